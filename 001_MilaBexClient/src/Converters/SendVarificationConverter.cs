@@ -1,0 +1,30 @@
+using System;
+using System.Windows;
+
+namespace MilaBex.Client.Converters
+{
+    /// <summary>
+    /// Expects two bools: credential validity first, customer verification second. Visible only
+    /// when both are false.
+    /// </summary>
+    public class SendVarificationConverter : System.Windows.Data.IMultiValueConverter
+    {
+        public object Convert(object[] value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // Both casts throw on a non-bool input.
+            bool isValidUnPassword = (bool)value[0];
+            bool isCustomerVerified = (bool)value[1];
+
+            if (isValidUnPassword == true) return Visibility.Collapsed; 
+            else if (isValidUnPassword == false && isCustomerVerified == true) return Visibility.Collapsed; 
+            else if (isValidUnPassword == false && isCustomerVerified == false) return Visibility.Visible; 
+            
+            else return Visibility.Collapsed;
+        }
+
+        public object[] ConvertBack(object value, Type[] targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return null;
+        }
+    }
+}

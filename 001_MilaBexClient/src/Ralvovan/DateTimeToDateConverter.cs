@@ -1,0 +1,50 @@
+using System;
+using System.Windows.Data;
+using MilaBex.Core;
+
+namespace Ralvovan
+{
+    /// <summary>
+    /// Shows only the date part; year 1900 and DateTime.MinValue are treated as "no value" and
+    /// shown as blank.
+    /// </summary>
+    class DateTimeToDateConverter : IValueConverter
+    {
+        #region IValueConverter Members
+
+        /// <summary>
+        /// Convert DateTime object to string representation to show  
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // The year is compared as text against "1900", so every date in that year shows as
+            // empty.
+            if (System.Convert.ToDateTime(value, GeneralDeclaration.CurrentAppCultureInfo).Year.ToString(GeneralDeclaration.CurrentAppCulture, GeneralDeclaration.CurrentAppCultureInfo).Equals("1900"))
+                return string.Empty;
+            else if (System.Convert.ToDateTime(value, GeneralDeclaration.CurrentAppCultureInfo).CompareTo(DateTime.MinValue) == 0)
+                return string.Empty;
+            else if (GeneralDeclaration.CurrentAppCulture.Equals(GeneralDeclaration.englishCulture, StringComparison.InvariantCultureIgnoreCase))
+                return System.Convert.ToDateTime(value, GeneralDeclaration.CurrentAppCultureInfo).ToString("yyyy-MM-dd");
+            else
+                return System.Convert.ToDateTime(value, GeneralDeclaration.CurrentAppCultureInfo).ToShortDateString();
+        }
+
+        /// <summary>
+        /// Conversion back is not supported
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // Only one-way binding is supported; any ConvertBack call throws.
+            try
+            {
+                throw new Exception("The method or operation is not implemented.");
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,71 @@
+namespace MilaBex.Data {
+
+    public class ListofTables {
+        private string tableNameDummy;
+        private int priorityDummy;
+
+        public string TableName {
+            get { return tableNameDummy; }
+            set { tableNameDummy = value; }
+        }
+
+        public int Priority {
+            get { return priorityDummy; }
+            set { priorityDummy = value; }
+        }
+    }
+
+    public class Enums1 {
+
+        public Enums1() {
+
+        }
+
+        public enum tableName {
+
+            Patient,
+            ScaleDeviceProfileInfo,
+            Measurements,
+            UserDevices,
+            UsersInRole,
+            UserTargetWeight,
+            GlucoseMeasurement,
+            ScaleMeasurement,
+            Settings,
+            DeviceClasses,
+            Devices,
+            OnlineStorage,
+            RoleMaster,
+            DeviceClassDurationSettings,
+            GlucoseSettings,
+            UserWHRManagement
+        }
+
+        public enum ColumnName {
+            PatientID,
+            StressLevel,
+            UserLevel,
+            DeviceClassDurationSettingId
+        }
+
+        /// <summary>
+        /// The numeric values, not the declaration order, identify each device class: the glucose
+        /// meter is 2 and the scale is 3.
+        /// </summary>
+        public enum DeviceClassName {
+            BloodPressureMonitor = 1,
+            DiagnosticScaleMonitor = 3,
+            BloodGlucoseMonitor = 2
+        }
+
+        /// <summary>
+        /// Values are set explicitly so stored or compared numbers keep their meaning if members
+        /// are reordered.
+        /// </summary>
+        public enum MigrationMode {
+            DataMigrationMode = 0,
+            RestoreApplication = 1,
+            SingleUserApplication = 2
+        }
+    }
+}

@@ -5,7 +5,7 @@ using System.Security.Principal;
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 using System.Collections.Generic;
 using System.Windows;

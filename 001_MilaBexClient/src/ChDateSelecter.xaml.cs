@@ -3,7 +3,7 @@ using System.Windows;
 
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 namespace MilaBex.Client
 {
     /// <summary>

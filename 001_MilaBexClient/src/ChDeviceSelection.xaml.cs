@@ -7,7 +7,7 @@ using System.Linq;
 using MilaBex.Core.Entity;
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 using MilaBex.Service.User;
 

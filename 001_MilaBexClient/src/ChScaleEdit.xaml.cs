@@ -4,7 +4,7 @@ using System.Windows.Input;
 using MilaBex.Core.Entity;
 using MilaBex.Core;
 using MilaBex.Client.HelperClasses;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using Telerik.Windows.Controls;
 
 namespace MilaBex.Client

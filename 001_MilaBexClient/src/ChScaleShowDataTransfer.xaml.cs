@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using MilaBex.Service;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using CustomControlsLib;
 using System.ComponentModel;
 

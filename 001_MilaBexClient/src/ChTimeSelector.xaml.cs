@@ -3,7 +3,7 @@ using System.Windows;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using MilaBex.Service;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Windows.Controls;
 using Microsoft.Win32;
 

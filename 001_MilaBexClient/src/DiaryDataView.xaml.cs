@@ -11,7 +11,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using Newtonsoft.Json;
 using MilaBex.Client.HelperClasses;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Windows.Media.Effects;
 using System.ComponentModel;
 using System.Threading;

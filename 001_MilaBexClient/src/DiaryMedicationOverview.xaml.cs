@@ -8,7 +8,7 @@ using MilaBex.Core.Entity;
 using MilaBex.Client.HelperClasses;
 using MilaBex.Service;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 namespace MilaBex.Client
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using F = Telerik.Windows.Documents.Layout;
 
 namespace MilaBex.Client

@@ -1,6 +1,6 @@
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Core.Utility;
 using MilaBex.Service;
 using ZoomAndPan;

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using MilaBex.Client.Controls;
 using MilaBex.Service;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Core;
 using MilaBex.Client.HelperClasses;
 using System.Windows.Input;

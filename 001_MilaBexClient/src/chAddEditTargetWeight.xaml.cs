@@ -3,7 +3,7 @@ using MilaBex.Core;
 using MilaBex.Service;
 using MilaBex.Core.Entity;
 using MilaBex.Client.HelperClasses;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;

@@ -7,7 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using MilaBex.Core.Entity;
 using MilaBex.Service;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
 using System.Linq.Expressions;

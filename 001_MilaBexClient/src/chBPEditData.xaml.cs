@@ -8,7 +8,7 @@ using System.Windows.Input;
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 namespace MilaBex.Client
 {

@@ -9,7 +9,7 @@ using MilaBex.Service;
 using Telerik.Windows.Controls;
 using System.Windows.Controls;
 using System.Windows.Input;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 namespace MilaBex.Client
 {

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Forms;
 using MilaBex.Common;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 namespace MilaBex.Client
 {

@@ -7,7 +7,7 @@ namespace MilaBex.Client
 
     using MilaBex.Core.Entity;
     using MilaBex.Service;
-    using MilaBex.Core.Enums;
+    using static MilaBex.Core.Enums;
     using MilaBex.Core.Constants;
 
     using MilaBex.Client.Common;

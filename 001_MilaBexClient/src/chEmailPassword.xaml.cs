@@ -10,7 +10,7 @@ namespace MilaBex.Client {
    using MilaBex.Core.Entity;
    using MilaBex.Client.HelperClasses;
    using MilaBex.Service;
-    using MilaBex.Core.Enums;
+    using static MilaBex.Core.Enums;
     
     public partial class chEmailPassword : Window {
         public event RoutedEventHandler OnUpdate;

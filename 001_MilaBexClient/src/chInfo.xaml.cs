@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 namespace MilaBex.Client
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using MilaBex.Core;
 using MilaBex.Service;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Core.Entity;
 using MilaBex.Client.HelperClasses;
 

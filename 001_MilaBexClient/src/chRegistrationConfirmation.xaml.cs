@@ -9,7 +9,7 @@ using MilaBex.Core.Entity;
 using MilaBex.Core.Utility;
 using MilaBex.Core.Config;
 using System.Data.SqlClient;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 
 namespace MilaBex.Client

@@ -1,7 +1,7 @@
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 using Evmeria.Evmeria.RemoveHVCertificate;
 using System;

@@ -8,7 +8,7 @@ using MilaBex.Core.Entity;
 using MilaBex.Service;
 using System.Windows.Controls;
 using System.Windows.Input;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 namespace MilaBex.Client
 {

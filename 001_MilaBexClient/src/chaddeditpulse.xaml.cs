@@ -10,7 +10,7 @@ using System.Windows.Media;
 using System.ComponentModel;
 using System.Data;
 using System.Windows.Markup;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Windows.Input;
 
 namespace MilaBex.Client

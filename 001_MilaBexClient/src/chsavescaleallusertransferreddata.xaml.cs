@@ -10,7 +10,7 @@ using MilaBex.Core.Entity;
 using MilaBex.Core;
 using Telerik.Windows.Controls.Primitives;
 using MilaBex.Service;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 namespace MilaBex.Client
 {

@@ -8,7 +8,7 @@ using System.Threading;
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 using Microsoft.Win32;
 using System.Windows;

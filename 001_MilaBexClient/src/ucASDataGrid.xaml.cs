@@ -7,7 +7,7 @@ using System.Windows.Controls.Primitives;
 using System.ComponentModel;
 using System.Windows.Media;
 using MilaBex.Utilities;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using MilaBex.Service;

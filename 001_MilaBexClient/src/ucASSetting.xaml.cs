@@ -9,7 +9,7 @@ namespace MilaBex.Client
     using MilaBex.Client.HelperClasses;
     using MilaBex.Core;
     using MilaBex.Core.Entity;
-    using MilaBex.Core.Enums;
+    using static MilaBex.Core.Enums;
     using System.Windows.Media.Imaging;
     using MilaBex.Service;
 

@@ -2,7 +2,7 @@ using Evmeria.RemoveHVCertificate;
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 using System;
 using System.Collections.Generic;

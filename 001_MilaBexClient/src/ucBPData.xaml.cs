@@ -10,7 +10,7 @@ using System.Windows.Input;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using MilaBex.Service;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Client.HelperClasses;
 #endregion
 

@@ -11,7 +11,7 @@ namespace MilaBex.Client
 
     using Core;
     using Core.Entity;
-    using Core.Enums;
+    using static Core.Enums;
     using Core.LookUpMethods;
     using MilaBex.Client.HelperClasses;
     using MilaBex.Service;

@@ -11,7 +11,7 @@ using MilaBex.Service;
 using MilaBex.Core.Entity;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.IO;

@@ -7,7 +7,7 @@ using System.Windows.Media;
 using System.ComponentModel;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 using MilaBex.Client.Modules.Glucose;
 using System.Windows.Input;

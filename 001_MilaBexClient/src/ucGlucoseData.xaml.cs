@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 using Microsoft.Win32;
 using MilaBex.Core.Entity;

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 using System.Threading;
 using System.ComponentModel;

@@ -8,7 +8,7 @@ using System.Windows.Documents;
 using System.ComponentModel;
 using CustomControlsLib;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Core.Entity;
 using MilaBex.Helper.Web;
 using Evmeria.DeviceCommunicator.SupportLib.Entity;

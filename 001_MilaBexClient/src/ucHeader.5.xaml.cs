@@ -15,7 +15,7 @@ using MilaBex.Service;
 using MilaBex.Core.Entity;
 using MilaBex.DatabaseAccess;
 using MilaBex.Resources.Languages.StringTableResources;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using Evmeria.DeviceCommunicator.SupportLib.Entity;

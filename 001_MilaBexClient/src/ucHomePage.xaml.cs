@@ -17,7 +17,7 @@ using Newtonsoft.Json;
 using Microsoft.Win32;
 using System.Windows.Threading;
 using MilaBex.Core.GenericController;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Core.Helper;
 using EntityServicePack.BuzzwordService;
 using MilaBex.Client.Module.MedicationManagement;

@@ -9,7 +9,7 @@ using System.Threading;
 
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 using MilaBex.Client.HelperClasses;
 using System.ComponentModel;

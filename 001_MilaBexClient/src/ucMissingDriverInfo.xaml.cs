@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 
 using MilaBex.Core.Entity;

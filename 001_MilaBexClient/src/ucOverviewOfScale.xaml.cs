@@ -3,7 +3,7 @@ using MilaBex.Client.HelperClasses;
 using MilaBex.Client.Utility;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Core.Factories;
 using MilaBex.Service;
 using System;

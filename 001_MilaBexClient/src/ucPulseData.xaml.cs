@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -10,7 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 using System.Linq;
 

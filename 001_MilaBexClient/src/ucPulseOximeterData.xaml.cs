@@ -11,7 +11,7 @@ namespace MilaBex.Client
     using MilaBex.Client.HelperClasses;
     using MilaBex.Core;
     using MilaBex.Core.Entity;
-    using MilaBex.Core.Enums;
+    using static MilaBex.Core.Enums;
     using MilaBex.Service;
     using System.Windows.Controls;
 

@@ -8,7 +8,7 @@ using MilaBex.Service;
 using System.ComponentModel;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Windows.Media;
 
 namespace MilaBex.Client

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Core.Entity;
 using MilaBex.Service;
 using System.Windows.Input;

@@ -12,7 +12,7 @@ using Telerik.Charting.Primitives;
 using Telerik.Windows.Controls.Charting;
 using MilaBex.Core.Entity;
 using MilaBex.Service;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Threading;
 using System.Windows.Media.Effects;
 using MilaBex.Core;

@@ -16,7 +16,7 @@ using Telerik.Windows.Controls.GridView;
 using MilaBex;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Threading;
 using Microsoft.Win32;
 using MilaBex.Service;

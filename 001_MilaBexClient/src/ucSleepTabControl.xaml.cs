@@ -1,5 +1,5 @@
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 using System;
 using System.Windows;

@@ -10,7 +10,7 @@ using System.Windows.Threading;
 using Telerik.Windows.Controls;
 using MilaBex.Core.Entity;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Core.Constants;
 
 namespace MilaBex.Client

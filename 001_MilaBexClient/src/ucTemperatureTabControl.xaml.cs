@@ -10,7 +10,7 @@ using MilaBex.Client.HelperClasses;
 using MilaBex.Client.Modules.Common;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using Telerik.Windows.Documents;
 using Telerik.Windows.Documents.Layout;
 using Telerik.Windows.Documents.Model;

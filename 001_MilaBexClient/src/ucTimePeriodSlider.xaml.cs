@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 
 namespace MilaBex.Client

@@ -13,7 +13,7 @@ using MilaBex.Client.HelperClasses;
 using MilaBex.Client.Modules.User;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 using MilaBex.Service.ServiceContracts;
 using Telerik.Windows.Controls;

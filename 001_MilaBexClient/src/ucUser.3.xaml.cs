@@ -13,7 +13,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Input.StylusPlugIns;
 using System.Windows.Threading;
 using EvmeriaHealthManager.HealthVaultProvider;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Client.Views;
 using MilaBex.Core.Entity.CloudEntity;
 using MilaBex.Client.Controls;

@@ -13,7 +13,7 @@ namespace MilaBex.Client
     using MilaBex.Client.Settings;
     using MilaBex.Core;
     using MilaBex.Core.Entity;
-    using MilaBex.Core.Enums;
+    using static MilaBex.Core.Enums;
     using MilaBex.Core.Utility;
     using MilaBex.Service;
     using System.IO;

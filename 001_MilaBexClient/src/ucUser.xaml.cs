@@ -5,7 +5,7 @@ using MilaBex.Client.SystemNotifications;
 using MilaBex.Core;
 using MilaBex.Core.BusinessEntity;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Core.HealthVaultDataProvider;
 using MilaBex.Core.Utility;
 using MilaBex.Resources;

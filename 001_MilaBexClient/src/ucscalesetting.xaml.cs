@@ -8,7 +8,7 @@ using System.Windows.Media.Imaging;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using MilaBex.Service;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Client.HelperClasses;
 using Devices = MilaBex.Core.Entity.Devices;
 

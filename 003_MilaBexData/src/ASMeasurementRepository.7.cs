@@ -5,7 +5,7 @@ namespace MilaBex.Data
     using System.Text;
     using MilaBex.Core;
     using System.Collections.Generic;
-    using MilaBex.Core.Enums;
+    using static MilaBex.Core.Enums;
     using System.Linq;
     using MilaBex.Core.Entity;
 

@@ -1,7 +1,7 @@
 using System.Data;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using Newtonsoft.Json;
 using System.Linq;
 using System.Collections.Generic;

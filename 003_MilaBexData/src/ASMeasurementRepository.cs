@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using Newtonsoft.Json;
 
 #pragma warning disable 1591

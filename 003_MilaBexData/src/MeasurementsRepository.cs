@@ -8,7 +8,7 @@ namespace MilaBex.Data
     using System.Text;
     using MilaBex.Core;
     using MilaBex.Core.Entity;
-    using Core.Enums;
+    using static Core.Enums;
     using Newtonsoft.Json;
     #endregion Using References
 

@@ -10,7 +10,7 @@ using MilaBex.Core.Helper;
 using MilaBex.Core.Entity;
 using MilaBex.Core.Utils.Logger;
 using MilaBex.Core.ErrorLogs;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 namespace MilaBex.Data
 {

@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using Newtonsoft.Json;
 
 namespace MilaBex.Data

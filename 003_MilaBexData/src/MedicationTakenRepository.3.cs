@@ -6,7 +6,7 @@ using System.Data.SqlClient;
 using System.Transactions;
 using MilaBex.Core.Entity;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 
 namespace MilaBex.Data

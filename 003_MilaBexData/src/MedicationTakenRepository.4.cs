@@ -4,7 +4,7 @@ using System.Linq;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using System.Data;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 namespace MilaBex.Data
 {

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 #endregion
 namespace MilaBex.Data
 {

@@ -7,7 +7,7 @@ using MilaBex.Core;
 using MilaBex.Core.Entity;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 namespace MilaBex.Data
 {

@@ -7,7 +7,7 @@ namespace MilaBex.Data
     using System.Text;
     using MilaBex.Core;
     using MilaBex.Core.Entity;
-    using MilaBex.Core.Enums;
+    using static MilaBex.Core.Enums;
 
 
     public partial class MedicationTakenRepository

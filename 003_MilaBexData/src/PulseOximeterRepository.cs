@@ -8,7 +8,7 @@ using System.Text;
 using Newtonsoft.Json;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 #endregion
 

@@ -1,7 +1,7 @@
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using MilaBex.Core.Response;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System;
 using System.Collections.Generic;
 using System.Data;

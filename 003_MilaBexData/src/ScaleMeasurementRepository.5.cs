@@ -5,7 +5,7 @@ using System.Text;
 using MilaBex.Core;
 using System.Data;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Data.SqlClient;
 
 namespace MilaBex.Data

@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Core.Utility;
 using Newtonsoft.Json;
 using MilaBex.Core;

@@ -6,7 +6,7 @@ using System.Data.SqlTypes;
 using System.Data;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using Newtonsoft.Json;
 
 namespace MilaBex.Data

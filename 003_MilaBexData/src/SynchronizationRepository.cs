@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Core.Utility;
 namespace MilaBex.Data
 {

@@ -6,7 +6,7 @@ using MilaBex.Core.Entity;
 using MilaBex.Core;
 using System.Data.SqlTypes;
 using Newtonsoft.Json;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 namespace MilaBex.Data
 {

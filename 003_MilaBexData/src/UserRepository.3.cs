@@ -2,7 +2,7 @@ namespace MilaBex.Data
 {
     using MilaBex.Core;
     using MilaBex.Core.Entity;
-    using MilaBex.Core.Enums;
+    using static MilaBex.Core.Enums;
     using MilaBex.Core.Utility;
     using System;
     using System.Collections.Generic;

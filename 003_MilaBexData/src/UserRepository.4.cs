@@ -1,6 +1,6 @@
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System;
 using System.Collections.Generic;
 using System.Data;

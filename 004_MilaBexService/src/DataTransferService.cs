@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Data;
 using DC = Evmeria.DeviceCommunicator.SupportLib.Measure;
 

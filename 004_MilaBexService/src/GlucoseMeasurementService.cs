@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MilaBex.Core.Entity;
 using MilaBex.Data;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Core;
 
 namespace MilaBex.Service 

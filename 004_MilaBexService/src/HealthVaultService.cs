@@ -3,7 +3,7 @@ using MilaBex.Core;
 using MilaBex.Core.Entity;
 using Microsoft.Health.ItemTypes;
 using System;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Linq;
 using MilaBex.Data;
 using Microsoft.Health;

@@ -4,7 +4,7 @@ using System.Linq;
 using MilaBex.Core.Entity;
 using MilaBex.Data;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Security.Cryptography;
 using System.Security;
 using System.Data;

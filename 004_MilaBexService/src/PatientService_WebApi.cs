@@ -4,7 +4,7 @@ using System.Linq;
 using MilaBex.Core.Entity;
 using MilaBex.Data;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Data;
 using DeviceCollections = Evmeria.DeviceCommunicator.SupportLib.Collections;
 using DeviceModels = Evmeria.DeviceCommunicator.SupportLib.Models;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 namespace MilaBex.Client.HelperClasses
 {

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Windows;
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 
 namespace MilaBex.Client.HelperClasses
 {

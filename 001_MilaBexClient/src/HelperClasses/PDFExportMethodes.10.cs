@@ -6,7 +6,7 @@ using System.Linq;
 using System.Data;
 using MilaBex.Core.Entity;
 using MilaBex.Service;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Windows.Markup;
 using System.Xml.XPath;
 using MilaBex.Core;

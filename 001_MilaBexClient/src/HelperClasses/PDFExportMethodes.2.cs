@@ -1,4 +1,4 @@
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using Telerik.Windows.Documents.FormatProviders.Pdf;
 using Telerik.Windows.Documents.Layout;
 using Telerik.Windows.Documents.Model;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using MilaBex.Service;
 using Telerik.Windows.Documents.Layout;
 using Telerik.Windows.Documents.Model;

@@ -3,7 +3,7 @@ using System.Linq;
 using MilaBex.Client.Evmeria_BusinessLogic_LIB.Entity;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents.Layout;
 using Telerik.Windows.Documents.Model;

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using Telerik.Windows.Controls;
 using System.Windows;
 using MilaBex.Core;

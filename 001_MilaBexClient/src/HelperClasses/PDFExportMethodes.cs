@@ -6,7 +6,7 @@ namespace MilaBex.Client.HelperClasses
     using System.Windows;
     using System.Windows.Media;
     using MilaBex.Core;
-    using MilaBex.Core.Enums;
+    using static MilaBex.Core.Enums;
     using MilaBex.Core.Entity;
     using MilaBex.Service;
     using Telerik.Windows.Documents.Model;

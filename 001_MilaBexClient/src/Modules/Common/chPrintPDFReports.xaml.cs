@@ -7,7 +7,7 @@ using System.Windows.Threading;
 using MilaBex.Client.Modules.Common;
 
 using MilaBex.Core;
-using MilaBex.Core.Enums;
+using static MilaBex.Core.Enums;
 using System.Data.OleDb;
 using Telerik.Windows.Documents;
 using Telerik.Windows.Controls;

@@ -14,7 +14,17 @@ namespace MilaBex.Core
             /// </summary>
             None,
             UserControl,
-            ChildWindow
+            ChildWindow,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            Page = UserControl, Settings = UserControl, SettingsDevice = UserControl, Setting = UserControl,
+            ModuleSetting = UserControl, User = UserControl, SettingsPage = UserControl, EditWindow = ChildWindow,
+            PulseOximeter = ChildWindow, chAddEditWHR = ChildWindow, ucActAndBtChildControl = ChildWindow,
+            AddEditMeasurementDataPage = ChildWindow, AddEditASMeasurements = ChildWindow, Diary = ChildWindow,
+            chAddEditTemperatureMeasurement = ChildWindow, ScalePopUp = ChildWindow,
+            ChGlucosemeasurementaddediitpage = ChildWindow, chAddEditTargetWeight = ChildWindow,
+            AddEditMeasurement = ChildWindow, Form = ChildWindow, TabControl = None, AppHome = None, Scale = None,
+            Blank = None, PulseAreaPage = None, List = None, HomePage = None, ChMainpage = None, DashBoard = None,
+            Dashboard = None, Analysis = None, AnalysisBP = None
         }
         /// <summary>
         /// Enum for selected button
@@ -27,7 +37,9 @@ namespace MilaBex.Core
             None,
             Save,
             DontSave,
-            Cancel
+            Cancel,
+            // Names the other parts use, numbered after the members above.
+            Ok, X
         }
 
         /// <summary>
@@ -36,8 +48,9 @@ namespace MilaBex.Core
         public enum TemperatureUnit
         {
             Fahrenheit,
-            Celsius
-
+            Celsius,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            Celcius = Celsius
         }
         /// <summary>
         /// Enum for the measurement unit - Metric
@@ -48,7 +61,9 @@ namespace MilaBex.Core
             /// Imperial is 1 and Metric is 2. A zero or unset value is not a named unit.
             /// </summary>
             Imperial = 1,
-            Metric = 2
+            Metric = 2,
+            // Names the other parts use, numbered after the members above.
+            Inch
         }
         /// <summary>
         /// Enum for the glucose units
@@ -59,7 +74,9 @@ namespace MilaBex.Core
             /// An underscore stands in for the slash, which is not allowed in a C# identifier.
             /// </summary>
             mg_dL,
-            mmol_L
+            mmol_L,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            MG_DL, MG_dl, MM_L, md_dL, mgDl, mg_dl, mgdL, mgdl, mmolL, mmol_l, mmoll, MGDL = mg_dL
         }
         /// <summary>
         /// Enum for the different devices in drop down 
@@ -80,7 +97,9 @@ namespace MilaBex.Core
         public enum TransferWindowOwner
         {
             DataTransfer,
-            ExcelExport
+            ExcelExport,
+            // Names the other parts use, numbered after the members above.
+            GlossoMX101, deviceSync
         }
 
 
@@ -145,7 +164,14 @@ namespace MilaBex.Core
             BF850 = 41,     /*BF_850 */
             BF713 = 42,     /* BF_713 */ 
             AS97 = 43,      /* AS_97 */
-            BF105 = 44	/* BF_105 */ 
+            BF105 = 44,	/* BF_105 */ 
+            // Names the other parts use. A name that stands for a member above takes its value.
+            ACCTIV_Schrittzähler, AS150, AS500, BC80Fi, BCT200, BF510, BF710, BF800, BF915, BF950, BLE_BCG,
+            BLE_BCG_750, BLE_BCG_WOW, BLM_9000, BM380, BM400BT, BM47, BM96, BPM200AND220, BPM25, BPM45, BUABOVE,
+            BUC_019, BodyAnalysisScale, DESKTOP, EAR45, EM49, EM59, EvmeriaHealthManager, Evmeria_BC54, Evmeria_BC57,
+            Evmeria_BC57_AFIB_FW21x, Evmeria_BC57_AFIB_FW22x, HomeDiagnostics, PAI015V01, PO30, PO40, PO60, PO80,
+            PROX100, PROX110, PROX350, SLEEP1, SLEEP2, SLEEP3, SLEEP4, ActivitySensor, Activity_Sensor,
+            MANUALLYADDED = None, Aktivsensor = AS50
         }
 
         /// <summary>
@@ -161,12 +187,16 @@ namespace MilaBex.Core
             Normalweight,
             Overweight,
             Obesity,
+            // Names the other parts use, numbered after the members above.
+            High, Low, Normal, Obese, ThesholdNormalWeight, ThesholdObesity, ThesholdOverWeight, ThesholdUnderWeight
         }
         public enum WaterRange
         {
             Bad,
             Good,
-            VeryGood
+            VeryGood,
+            // Names the other parts use, numbered after the members above.
+            ABOVERANGE, BELOWRANGE, High, Low, NORMAL, Normal
         }
         public enum BodyFatValues
         {
@@ -174,14 +204,18 @@ namespace MilaBex.Core
             Low,
             Normal,
             High,
-            VeryHigh
+            VeryHigh,
+            // Names the other parts use, numbered after the members above.
+            Invalid, ModerateH, ModerateL, MuscularBuild, NormalBuild, SlimBuild, StockyBuild
         }
         public enum MuscleRange
         {
             None,
             Little,
             Normal,
-            Good
+            Good,
+            // Names the other parts use, numbered after the members above.
+            High, Invalid, Low
         }
         /// <summary>
         /// Enum for the Log in platforms
@@ -194,7 +228,9 @@ namespace MilaBex.Core
             IOS,
             Android,
             PC,
-            WindowsPhone
+            WindowsPhone,
+            // Names the other parts use, numbered after the members above.
+            ShedLg
         }
         /// <summary>
         /// Gets the software prefix of the platforms
@@ -209,7 +245,11 @@ namespace MilaBex.Core
             AN,
             PC,
             WE,
-            WI
+            WI,
+            // Names the other parts use, numbered after the members above.
+            AS, A, Au, BDH, BHM, BM, BPM, B, CM, CPM, C, CommunityApp, Core, DMS, DM, Desktop, EvmeriaHealthManager,
+            EvmeriaMC, Evmeria, HDM, HM, HPM, MIM, Manual, Microsoft, MilaBex, PA, PB, PCM, PO, P, SCALE, SCL, SW, S,
+            ScaleMeasurement, Software, Sys, TMW, TablePlus, WBP, WHR, WPFClient, Web, WinPCManager
         }
         /// <summary>
         /// Gets the WHO Grade
@@ -226,7 +266,11 @@ namespace MilaBex.Core
             Grade1,
             HighNormal,
             Normal,
-            Optimum
+            Optimum,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            WHOGrade3, WHOGrade2, WHOGrade1, WHOGradeHighNormal, WHOGradeNormal, WHOGradeOptimal, NotKnown = None,
+            Level3 = Grade3, Level2 = Grade2, Level1 = Grade1, High_Normal = HighNormal, Optimal = Optimum,
+            Grade4 = HighNormal, Grade5 = Normal, Grade6 = Optimum
         }
 
         /// <summary>
@@ -237,7 +281,10 @@ namespace MilaBex.Core
             None,
             Pre,
             Post,
-            GeneralMark
+            GeneralMark,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            PreMeal = Pre, Fasting = Pre, PostMeal = Post, AfterMeal = Post, General = GeneralMark,
+            RegularMeasure = GeneralMark
         }
 
         /// <summary>
@@ -254,7 +301,15 @@ namespace MilaBex.Core
             Post_Lunch,
             Pre_Dinner,
             Post_Dinner,
-            Bedtime
+            Bedtime,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            ThreeAM = Pre_Breakfast, P1 = Pre_Breakfast, PreBreakfast = Pre_Breakfast,
+            Breakfast_Before = Pre_Breakfast, sixAM = Post_Breakfast, P2 = Post_Breakfast,
+            PostBreakfast = Post_Breakfast, Breakfast_After = Post_Breakfast, nineAM = Pre_Lunch, P3 = Pre_Lunch,
+            PreLunch = Pre_Lunch, Lunch_Before = Pre_Lunch, twelvePM = Post_Lunch, P4 = Post_Lunch,
+            PostLunch = Post_Lunch, Lunch_After = Post_Lunch, threePM = Pre_Dinner, P5 = Pre_Dinner,
+            PreDinner = Pre_Dinner, Dinner_Before = Pre_Dinner, sixPM = Post_Dinner, P6 = Post_Dinner,
+            PostDinner = Post_Dinner, Dinner_After = Post_Dinner, ninePM = Bedtime, P7 = Bedtime, BedTime = Bedtime
         }
 
         /// <summary>
@@ -269,7 +324,9 @@ namespace MilaBex.Core
             /// <summary>
             /// None comes last, so it is 4, not 0. An unset field of this type reads as Breakfast.
             /// </summary>
-            None
+            None,
+            // Names the other parts use, numbered after the members above.
+            Error, Morning
         }
 
         /// <summary>
@@ -279,7 +336,11 @@ namespace MilaBex.Core
         {
             AboveTarget,
             WithinTarget,
-            BelowTarget
+            BelowTarget,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            GlucoseTargetsGradeAboveHighTarget, GlucoseTargetsGradeBetweenLowandHighTarget,
+            GlucoseTargetsGradeBelowLowTarget, Bad = AboveTarget, TooHigh = AboveTarget, Ok = WithinTarget,
+            Within = WithinTarget, Low = BelowTarget, TooLow = BelowTarget
         }
         /// <summary>
         /// Gets the WeightType
@@ -292,7 +353,10 @@ namespace MilaBex.Core
             Obesity,
             OverWeight,
             NormalWeight,
-            UnderWeight
+            UnderWeight,
+            // Names the other parts use, numbered after the members above.
+            DARKGREEN, GREEN, ORANGE, RED, ThesholdNormalWeight, ThesholdObesity, ThesholdOverWeight,
+            ThesholdUnderWeight
         }
         /// <summary>
         /// Gets the Syncronization Status
@@ -306,8 +370,9 @@ namespace MilaBex.Core
             /// so tests must use these names, not assume consecutive values.
             /// </summary>
             Fail = 4,
-            Success = 5
-
+            Success = 5,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            Completed = Success, Pending = InProcess
         }
 
         //Using these enumaration for TransferData.cs
@@ -332,7 +397,10 @@ namespace MilaBex.Core
             DeviceNeedsToBeDetectedAgain,
             DataTransferFailure,
             FormateDataError,
-            DeviceNeedsToReset
+            DeviceNeedsToReset,
+            // Names the other parts use, numbered after the members above.
+            AppCouldNotConnect, DataTransferCanceled, DriverInformation, NoDeviceDriver, NoDevice, PressReset,
+            TransferFailed, TryAgain, WrongDeviceName
         }
 
         /// <summary>
@@ -347,7 +415,9 @@ namespace MilaBex.Core
             Blackberry,
             Windows,
             UpdateSite,
-            IPad
+            IPad,
+            // Names the other parts use, numbered after the members above.
+            Client, CloudServer, Desktop, PCManager, Server
         }
 
         /// <summary>
@@ -392,7 +462,18 @@ namespace MilaBex.Core
             MedicationTaken,
             TemperatureMeasurements,
             TemperatureSettings,
-            UserProfilePicture
+            UserProfilePicture,
+            // Names the other parts use, numbered after the members above.
+            ASAndSensormove, CMMEDICATION, Device, LookupDetails, MEDICIN, MRP, ManualMedication, Measurement,
+            Measurement_Medication_Ref, MedicationDetails, MedicationPatterns, MedicationRefOutbox,
+            Medication_Entries, MedicationsMaster, Medications, POMeasurement, SC_MEASUREMENT,
+            SC_USER_TARGET_WEIGHT_HISTORY, SC_USER_WHR_HISTORY, SynchronizationHistoryDetails,
+            TemperatureMeasurement, USRSETTINGS, UserProfilePic, UserTable, UserWHRManagementLastCount, User,
+            User_Profile_Picture, as_measurements_details_table, as_measurements_table, as_settings_table,
+            device_class_duration_settings_table, device_table, glucose_settings_table, lookup_table,
+            measurement_medication_ref_table, medication_master_table, medication_table, scale_measurement_table,
+            settings_table, tblPulseAlert, temp_bp_measurements_table, temp_glucose_measurements_table, usedevices,
+            user_devices_table, user_table, user_targetweight_goal_table, user_whr_management_table
         }
         /// <summary>
         /// Gets the lookup types
@@ -405,7 +486,10 @@ namespace MilaBex.Core
             DateFormat,
             TimeFormat,
             MetricFormat,
-            Language
+            Language,
+            // Names the other parts use, numbered after the members above.
+            Dose, HowMedicationTaken, MedicationDoseUnit, MedicationStrengthUnit, MedicationUnits, StrengthUnits,
+            Strength, dateFormat, lookup_language, metricFormat, timeFormat
         }
         /// <summary>
         /// Gets the Weight Group
@@ -465,7 +549,13 @@ namespace MilaBex.Core
             /// </summary>
             ASD, ASM, ASS, BPI, CLM, CLD, DDS, DEV, GLI,
             GLM, GLS, MMR, MEA, MED, MDM, PRO, PRD, SCI, SCM, SET, USE, USD, UTW, UWM, SYH, SHD, USS, SLM, SLD, POM, PUM, USM,
-            MET, TEM, TMS, UPP
+            MET, TEM, TMS, UPP,
+            // Names the other parts use, numbered after the members above.
+            ASMEASUREMENTS, ASSettings, AS, Aktivsensor, C, DeviceClassDurationSettings, GDM, GM, GlucoseSettings,
+            MM, M, MeasurementMedicationRef, Measurement, Measurement_Medication_Ref, MeasurmentMedication,
+            MedicationMeasurementRef, Medication, Medikationen, Patient, SET_TEMPERATURE, SET_USERPROFILEPICTURE,
+            SET_USERSYNCSETTINGS, SYNCHR, Scale, Settings, Sleep, TemperatureSettings, Thermometer, UD,
+            USERPROFILEPICTURE, USR, US, UWMI, UserDevices, UserProfilePicture, WS
         }
         ///<summary>
         /// Gets the Time Block
@@ -488,7 +578,10 @@ namespace MilaBex.Core
             Week = 7,
             Month = 30,
             Year = 365,
-            SelectDate = 0
+            SelectDate = 0,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            Date = SelectDate, Selected = SelectDate, FromToDate = SelectDate, Last30Days = Month, OneYear = Year,
+            Yearly = Year
         }
         public enum TimePeriod
         {
@@ -501,7 +594,9 @@ namespace MilaBex.Core
             Evening = 3,
             Night = 4,
             Day = 5,
-            RESTOFTHEDAY = 6
+            RESTOFTHEDAY = 6,
+            // Names the other parts use, numbered after the members above.
+            AllDay, All, EveningAfterMeal, ManualMeasurement, MorningAfterMeal, NONE, None, Other, Time, Whole
         }
         public enum TimePeriodGerman
         {
@@ -539,7 +634,11 @@ namespace MilaBex.Core
             SleepMeasurement,
             PulseOximeterMeasurement,
             PulseMeasurement,
-            TemperatureMeasurement
+            TemperatureMeasurement,
+            // Names the other parts use, numbered after the members above.
+            ActivitySensor, Activity, BPAnalysisReport, Dashboard, Data, DistributedAnalysis, DistributionAnalysis,
+            Glucose, MeasurementsPage, POMeasurement, PulseOximeterData, PulseOximeter, Pulse, Scale, Sleep,
+            TargetsAnalysis, TemperatureData, Temperature
         }
 
         /// <summary>
@@ -558,7 +657,46 @@ namespace MilaBex.Core
             Sleep = 5,
             PulseOximeter = 6,
             Pulse = 7,
-            Temperature = 8
+            Temperature = 8,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            AnalysisMaster, Verticalgo, None = 0, BloodPressure = BloodPressureMonitor,
+            BLOODPRESSURE = BloodPressureMonitor, BLOODPRESSUREMETER = BloodPressureMonitor,
+            BM = BloodPressureMonitor, BP = BloodPressureMonitor, BPDEVICE = BloodPressureMonitor,
+            BPM = BloodPressureMonitor, BloodPressurMonitor = BloodPressureMonitor,
+            BloodPressureMeasurement = BloodPressureMonitor, BloodPressuremeter = BloodPressureMonitor,
+            Blood_Pressure_Monitor = BloodPressureMonitor, Bloodpressure = BloodPressureMonitor,
+            BpMonitor = BloodPressureMonitor, bloodPressureMonitor = BloodPressureMonitor,
+            HighBPFile = BloodPressureMonitor, BG = BloodGlucoseMonitor, BLOODGLUCOSEMETER = BloodGlucoseMonitor,
+            BloodGlucose = BloodGlucoseMonitor, BloodSugar = BloodGlucoseMonitor,
+            Blood_Glucose_Monitor = BloodGlucoseMonitor, GLU = BloodGlucoseMonitor, GLUCOSE = BloodGlucoseMonitor,
+            GLUCOSEMETER = BloodGlucoseMonitor, GM = BloodGlucoseMonitor, Glucometer = BloodGlucoseMonitor,
+            Glucose = BloodGlucoseMonitor, GlucoseDevice = BloodGlucoseMonitor,
+            GlucoseMeasurement = BloodGlucoseMonitor, GlucoseMeter = BloodGlucoseMonitor,
+            Glucosemeter = BloodGlucoseMonitor, glucoseMeter = BloodGlucoseMonitor,
+            ClinicalDevices = BloodGlucoseMonitor, BE32 = BloodGlucoseMonitor, BFSM = DiagnosticScaleMonitor,
+            BalanceScale = DiagnosticScaleMonitor, BodyAnalysisScale = DiagnosticScaleMonitor,
+            BodyComposition = DiagnosticScaleMonitor, BodyCompositionMeasurement = DiagnosticScaleMonitor,
+            Body_composition_scale = DiagnosticScaleMonitor, DIAGNOSTICSCALE = DiagnosticScaleMonitor,
+            Fitness = DiagnosticScaleMonitor, SCALE = DiagnosticScaleMonitor, Scale = DiagnosticScaleMonitor,
+            ScaleMeasurement = DiagnosticScaleMonitor, TF_TanitaScale = DiagnosticScaleMonitor,
+            WA = DiagnosticScaleMonitor, WeighingScale = DiagnosticScaleMonitor,
+            Weighing_Scales = DiagnosticScaleMonitor, Weight = DiagnosticScaleMonitor,
+            diagnosticWeight = DiagnosticScaleMonitor, ACTIVITYSENSOR = ActivitySensor, AS = ActivitySensor,
+            ASensor = ActivitySensor, Activity = ActivitySensor, ActivityMonitor = ActivitySensor,
+            ActivityPiece = ActivitySensor, ActivityState = ActivitySensor, ActivityTracker = ActivitySensor,
+            Activity_Sensor = ActivitySensor, Activitysensor = ActivitySensor, activitySensor = ActivitySensor,
+            Spirometer = ActivitySensor, KM = ActivitySensor, SE = Sleep, SleepLab = Sleep, SleepManager = Sleep,
+            SleepMaster = Sleep, SleepMat = Sleep, SleepMonitoringSystem = Sleep, SleepScope = Sleep,
+            SleepScoring = Sleep, Sleep_Detector = Sleep, KN = Sleep, PO = PulseOximeter,
+            PulseOximeters = PulseOximeter, PulseOxymeter5 = PulseOximeter, Pulse_Oximeter = PulseOximeter,
+            CheckPointPulseOximeter = PulseOximeter, pulseOximeter = PulseOximeter,
+            PulseOximeter_PC60NW = PulseOximeter, Liveo = PulseOximeter, Bodyanalysis = PulseOximeter, P = Pulse,
+            PulseMeasurement = Pulse, PulseMeasurements = Pulse, PulseSensor = Pulse, PulseWatch = Pulse,
+            HeartRateMonitor = Pulse, Heart_Rate_Monitors = Pulse, EvmeriaBodySensorDevice = Pulse,
+            TensGalvanicPulse = Pulse, T = Temperature, BodyTemperatureThermometer = Temperature,
+            BodyTemperaturemeter = Temperature, THMtrDevice = Temperature, TemperatureApp = Temperature,
+            TemperatureMeasurement = Temperature, Thermometer = Temperature, ThermometerMeasurement = Temperature,
+            temperatureMeasurement = Temperature, WSL = DiagnosticScaleMonitor
         }
         /// <summary>
         /// enum for tool tip messages in scale measurement page
@@ -573,7 +711,10 @@ namespace MilaBex.Core
             BMI,
             IdealWeight,
             ActivityLevel,
-            WHR
+            WHR,
+            // Names the other parts use, numbered after the members above.
+            BF, BMITooltip, BodyFatTooltip, BodyWater, Body_Fat, Bodyfat, MusclePct, MuscleTooltip,
+            ProportionOfMuscle, WHRTooltip, WaterPct, WaterTooltip, Weight
         }
         /// <summary>
         /// Gets the Gendar
@@ -599,7 +740,9 @@ namespace MilaBex.Core
             _Small,
             _Large,
             _Medium,
-            _Thumbnail
+            _Thumbnail,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            Medium = _Medium
         }
 
         /// <summary>
@@ -607,7 +750,9 @@ namespace MilaBex.Core
         /// </summary>
         public enum ImageType
         {
-            png
+            png,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            DeviceClassImage = png
         }
 
         /// <summary>
@@ -630,7 +775,9 @@ namespace MilaBex.Core
             /// </summary>
             None,
             Admin,
-            Normal
+            Normal,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            AdminUser = Admin, Administrator = Admin, NormalUser = Normal, User = Normal
         }
         /// <summary>
         /// Gets the user slot on the device
@@ -647,7 +794,9 @@ namespace MilaBex.Core
         {
             DataMigrationMode,
             RestoreApplication,
-            SingleUserApplication
+            SingleUserApplication,
+            // Names the other parts use, numbered after the members above.
+            SingleUserRestore, SystemRestore
         }
 
         /// <summary>
@@ -656,7 +805,9 @@ namespace MilaBex.Core
         public enum SecurityMode
         {
             Add,
-            Update
+            Update,
+            // Names the other parts use, numbered after the members above.
+            AddPassword, ChangeSecurityPassword, SetSecurityMode, UpdatePassword
         }
 
         /// <summary>
@@ -671,7 +822,10 @@ namespace MilaBex.Core
             InValid,
             Deleted,
             Locked,
-            None
+            None,
+            // Names the other parts use, numbered after the members above.
+            Active, CEASED, CanceledDataSyncWithEmail, Couple, EntertPassword, Failed, Inactive, LoginSuccess, New,
+            NotExists, PasswordAttemptExceeds, SELFREGISTERED, Success
         }
         /// <summary>
         /// Gets the user level
@@ -679,7 +833,11 @@ namespace MilaBex.Core
         public enum UserLevel
         {
             Basic,
-            Advanced
+            Advanced,
+            // Names the other parts use, numbered after the members above.
+            ADVANCED, A, Admin, Administrator, Advance, AdvancedLevel, BasicLevel, DesignGroup, Doctor, FeatureUser,
+            FreeUser, Full, High, Hospital, Intermediate, Level1, Manager, Member, Normal, PATIENT, PROF, Premium,
+            Professional, Self, Standard, SuperAdmin, User, professional
         }
         /// <summary>
         /// Gets the Operation mode
@@ -692,7 +850,9 @@ namespace MilaBex.Core
             None,
             Add,
             Edit,
-            MemoryEdit
+            MemoryEdit,
+            // Names the other parts use, numbered after the members above.
+            AddNewPatient, AddNewandSupport, DataTransfer, Login, MultiAdd, MultiEdit, New, Update, View, add, read
         }
 
         /// <summary>
@@ -709,7 +869,9 @@ namespace MilaBex.Core
         public enum ActivityType
         {
             Walking,
-            Running
+            Running,
+            // Names the other parts use, numbered after the members above.
+            Normal, Intensive
         }
 
         /// <summary>
@@ -718,7 +880,9 @@ namespace MilaBex.Core
         public enum OnlineStorage
         {
             None,
-            HealthVault
+            HealthVault,
+            // Names the other parts use, numbered after the members above.
+            Health_Vault
         }
 
         /// <summary>
@@ -732,7 +896,9 @@ namespace MilaBex.Core
             /// </summary>
             single,
             two,
-            zero
+            zero,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            OnePlace = single, TwoPlaces = two, ZeroPlaces = zero
         }
 
         /// <summary>
@@ -744,7 +910,9 @@ namespace MilaBex.Core
             GlucoseSettings,
             AllSettings,
             TemperatureSettings,
-            UserProfilePicture
+            UserProfilePicture,
+            // Names the other parts use, numbered after the members above.
+            BloodPressure, DefaultSettings, Glucose, None
         }
 
         /// <summary>
@@ -760,7 +928,9 @@ namespace MilaBex.Core
             ASSetting,
             Communication,
             TemperatureSetting,
-            UserProfilePicture
+            UserProfilePicture,
+            // Names the other parts use, numbered after the members above.
+            ActiveUsers, ActivitySensor, BP, DeviceSelection, Device, GLUCOSE, GlucoseSettings, Profile, UserAccount
         }
 
         /// <summary>
@@ -785,7 +955,11 @@ namespace MilaBex.Core
             HomePage,
             Cockpit,
             Medication,
-            Diary
+            Diary,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            Feedback, NONE, SensorBox, Settings, UploadData, UserDevice, Home = HomePage, DashBoard = Cockpit,
+            Device = DeviceClassTab, Measurements = DeviceClassTab, Profile = UserProfileTab,
+            UserProfile = UserProfileTab, User = UserProfileTab, PatientDetails = UserProfileTab, Notes = Diary
         }
 
         /// <summary>
@@ -814,6 +988,8 @@ namespace MilaBex.Core
             Distance,
             Duretion,
             Calories,
+            // Names the other parts use, numbered after the members above.
+            Duration, Steps
         }
         /// <summary>
         /// Gets the DataTransferDateStatus
@@ -830,14 +1006,22 @@ namespace MilaBex.Core
         public enum DataTransferDeviceClass
         {
             BloodPresure,
-            DiagnosticScale
+            DiagnosticScale,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            BloodPressure = BloodPresure, BLOODPRESSURE = BloodPresure, Scale = DiagnosticScale,
+            SCALE = DiagnosticScale
         }
 
         public enum GridOwner
         {
             DataTab,
             DataTransfer,
-            HealthVault
+            HealthVault,
+            // Names the other parts use, numbered after the members above.
+            ASDataManagement, AnalysisSleep, Analysis, BPDataGrid, BeurereACAreaView, ChShowASDataTransfer,
+            CommonGrid, Datas, EditingScreen, GlucoseDataTransfer, GlucoseMeasurement, MemoryApp_Store, NA,
+            POMeasurementData, PulseOximeterData, PulseScreen, Scale, SleepData, chBPShowDataTransferPopup,
+            dataTransfer, database, memory, scaleDataTransfer, scaleData, ucAS
         }
 
         /// <summary>
@@ -862,7 +1046,12 @@ namespace MilaBex.Core
         {
             All,
             Medication,
-            MedicationRef
+            MedicationRef,
+            // Names the other parts use, numbered after the members above.
+            ActivitySensorData, ActivitySensor, BloodPressureMeasurement, CurrentUser, EnteredOnWebOrPC,
+            ForMeasurements, Import, Local, LocalizedData, MeasurementMedicationRef, Measurements, MedicationData,
+            MedicationMeasurementUnLinked, MedicationOverview, PersonalMedical, Reference, ScheduleMedication,
+            Synchronize
         }
 
         /// <summary>
@@ -886,7 +1075,9 @@ namespace MilaBex.Core
             /// </summary>
             Failure = 1,
             NoUpdate,
-            Success
+            Success,
+            // Names the other parts use, numbered after the members above.
+            APIerror, NewUpdateAvailable, NoNewUpdate
         }
 
         /// <summary>
@@ -899,7 +1090,91 @@ namespace MilaBex.Core
             /// </summary>
             FOREHEAD = 1,
             INNER_EAR,
-            OBJECT_MEASUREMENT
+            OBJECT_MEASUREMENT,
+            // Names the other parts use, numbered after the members above.
+            TemperaturePeriod
+        }
+
+        /// <summary>
+        /// Table names of the data file, as text (ToString).
+        /// </summary>
+        public enum tableName
+        {
+            Patient, ScaleDeviceProfileInfo, Measurements, UserDevices, UsersInRole, UserTargetWeight,
+            GlucoseMeasurement, ScaleMeasurement, Settings, DeviceClasses, Devices, OnlineStorage, RoleMaster,
+            DeviceClassDurationSettings, GlucoseSettings, UserWHRManagement
+        }
+
+        /// <summary>
+        /// Column names of the data file, as text (ToString).
+        /// </summary>
+        public enum ColumnName
+        {
+            PatientID, DeviceClassDurationSettingId
+        }
+
+        /// <summary>
+        /// Temperature unit as stored in TemperatureSettings.TemperatureUnit: 0 Fahrenheit, 1 Celsius.
+        /// </summary>
+        public enum Temperature
+        {
+            Fahrenheit = 0, Celsius = 1
+        }
+
+        /// <summary>
+        /// Device class ids, as in DeviceClasses.DeviceClassId.
+        /// </summary>
+        public enum DeviceClassType
+        {
+            Scale = 3
+        }
+
+        /// <summary>
+        /// Synchronization result codes; the same numbers as SynchronizationStatus Fail (4) and Success (5).
+        /// </summary>
+        public enum SyncStatus
+        {
+            TableError = 4, success = 5, DownloadIsFailWithErrors = 4, DownSuccess = 5
+        }
+
+        /// <summary>
+        /// Metric format names, as stored in Settings.MetricFormat.
+        /// </summary>
+        public enum MetricFormat
+        {
+            Imperial
+        }
+
+        /// <summary>
+        /// Temperature unit as stored in TemperatureSettings.TemperatureUnit: 0 Fahrenheit, 1 Celsius.
+        /// </summary>
+        public enum TemperatureConverstion
+        {
+            Fahrenheit = 0, Celsius = 1
+        }
+
+        /// <summary>
+        /// Tab index on the activity sensor page.
+        /// </summary>
+        public enum ActivitySensorPageType
+        {
+            BarChart, Data
+        }
+
+        /// <summary>
+        /// Tab index on the analysis pages.
+        /// </summary>
+        public enum AnalysisTab
+        {
+            Graph, Data
+        }
+
+        /// <summary>
+        /// Result of a data step: 0 failed, 1 passed, as the repositories return it.
+        /// </summary>
+        public enum ExecutionStatus
+        {
+            Failed, Passed
         }
     }
 }

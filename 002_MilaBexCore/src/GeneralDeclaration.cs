@@ -8,7 +8,6 @@ using Microsoft.Health;
 using System.Configuration;
 using System.IO;
 using SharpRaven;
-using MilaBex.Core.Mappers;
 
 namespace MilaBex.Core
 {

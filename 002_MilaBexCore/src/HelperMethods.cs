@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using MilaBex.Core.Entity;
 using Microsoft.Health.ItemTypes;
+using Medication = MilaBex.Core.Entity.Medication;
 using Newtonsoft.Json;
 using MilaBex.Core;
 using Microsoft.Win32;

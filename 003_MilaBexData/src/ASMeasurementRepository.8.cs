@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using System.Linq;
 using System.Collections.Generic;
 using System;
-using MilaBex.Core.HelperClasses;
 
 
 namespace MilaBex.Data

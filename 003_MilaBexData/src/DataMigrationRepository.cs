@@ -511,9 +511,9 @@ namespace MilaBex.Data
 
                 // The DataType text is the type name up to the first comma without "System.". For
                 // example, "System.Byte[]" followed by assembly details becomes "Byte[]".
-                var tableSchema = doc.Descendants("TableSchema").Select(Q => new k<string, string>(Q.Element("ColumnName").Value, Q.Element("DataType").Value.Split(',')[0].Replace("System.",""))).ToList();
+                var tableSchema = doc.Descendants("TableSchema").Select(Q => new ColumnSchemaEntry<string, string>(Q.Element("ColumnName").Value, Q.Element("DataType").Value.Split(',')[0].Replace("System.",""))).ToList();
 
-                foreach (k<string, string> columnInfo in tableSchema)
+                foreach (ColumnSchemaEntry<string, string> columnInfo in tableSchema)
                 {
                     DataRow dr1 = dtTableSchema.NewRow();
                     dr1["ColumnName"] = columnInfo.Name;

@@ -68,4 +68,17 @@ namespace MilaBex.Data {
             SingleUserApplication = 2
         }
     }
+
+    /// <summary>
+    /// A column name and the name of its data type, as read from a table's schema.
+    /// </summary>
+    public class ColumnSchemaEntry<TName, TDataType> {
+        public ColumnSchemaEntry(TName name, TDataType dataType) {
+            Name = name;
+            DataType = dataType;
+        }
+
+        public TName Name { get; set; }
+        public TDataType DataType { get; set; }
+    }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
+using Devices = MilaBex.Core.Entity.Devices;
 using static MilaBex.Core.Enums;
 using System.Data.SqlClient;
 using Newtonsoft.Json;

@@ -8,6 +8,8 @@ namespace MilaBex.Data
     using System.Text;
     using MilaBex.Core;
     using MilaBex.Core.Entity;
+    using MilaBex.Core.Utility;
+    using Devices = MilaBex.Core.Entity.Devices;
     using static Core.Enums;
     using Newtonsoft.Json;
     #endregion Using References
@@ -908,7 +910,7 @@ namespace MilaBex.Data
                     IncludeInGraph = data.Field<bool>("IncludeInGraph"),
                     IsDeleted = data.Field<bool>("IsDeleted"),
                     TimePeriod = (TimePeriod)Enum.Parse(typeof(TimePeriod), data.Field<string>("Duration"), true),
-                    ImageForWHO = data.Field<int?>("Systolic").GetWHOSpecificationImage(data.Field<int?>("Diastolic")),
+                    ImageForWHO = HelperMethods.GetWHOSpecificationImage(data.Field<int?>("Systolic"), data.Field<int?>("Diastolic")),
                     StressLevel = data.Field<double?>("StressLevel"),
                     IsAddedManually = data.Field<bool>("IsAddedManually"),
                     DeviceId = data.Field<int?>("DeviceId"),
@@ -963,7 +965,7 @@ namespace MilaBex.Data
                     Comment = data.Field<string>("Comment"),
                     IncludeInGraph = data.Field<bool>("IncludeInGraph"),
                     IsDeleted = data.Field<bool>("IsDeleted"),
-                    ImageForWHO = data.Field<int?>("Systolic").GetWHOSpecificationImage(data.Field<int?>("Diastolic")),
+                    ImageForWHO = HelperMethods.GetWHOSpecificationImage(data.Field<int?>("Systolic"), data.Field<int?>("Diastolic")),
                     StressLevel = data.Field<double?>("StressLevel"),
                     DeviceId = data.Field<int?>("DeviceId"),
                     IsAddedManually = data.Field<bool>("IsAddedManually"),
@@ -1252,7 +1254,7 @@ namespace MilaBex.Data
                     Comment = data.Field<string>("Comment"),
                     IncludeInGraph = data.Field<bool>("IncludeInGraph"),
                     IsDeleted = data.Field<bool>("IsDeleted"),
-                    ImageForWHO = data.Field<int?>("Systolic").GetWHOSpecificationImage(data.Field<int?>("Diastolic")),
+                    ImageForWHO = HelperMethods.GetWHOSpecificationImage(data.Field<int?>("Systolic"), data.Field<int?>("Diastolic")),
                     StressLevel = data.Field<double?>("StressLevel"),
                     IsAddedManually = data.Field<bool>("IsAddedManually"),
                     DeviceId = data.Field<int?>("DeviceId"),

@@ -6,10 +6,7 @@ using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using MilaBex.Core;
-using MilaBex.Core.Helper;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Utils.Logger;
-using MilaBex.Core.ErrorLogs;
 using static MilaBex.Core.Enums;
 
 namespace MilaBex.Data
@@ -267,12 +264,12 @@ namespace MilaBex.Data
                 oConnectionClass = new ConnectionClass();
                 var commonRepository = new CommonRepository();
                 var query = "select * from Medication where IsDeleted = false and PatientID=" + patientId;
-                DataTable data = new DataTable();
-                data = oConnectionClass.ExecuteQuery(query).Tables[0];
+                DataTable dt = new DataTable();
+                dt = oConnectionClass.ExecuteQuery(query).Tables[0];
                 var lookup = commonRepository.GetLookupDetailsByLookupName(Lookup.MedicationUnits.ToString(), GeneralDeclaration.CurrentAppCulture);
                 // First pass: DBNull in a non-nullable column makes Field<T> throw, so Strength
                 // and Dose must be stored for every row.
-                List<Medication> lstMedication = (from DataRow data1 in data.AsEnumerable()
+                List<Medication> lstMedication = (from DataRow data1 in dt.AsEnumerable()
                                                   select new Medication()
                                                   {
                                                       MedicationId = HelperMethods.ConvertToInt(data1.Field<int>("MedicationId")),

@@ -6,15 +6,15 @@ using System.Data.SqlClient;
 using System.Transactions;
 using MilaBex.Core.Entity;
 using MilaBex.Core;
+using MilaBex.Core.Utility;
 using static MilaBex.Core.Enums;
 
 
 namespace MilaBex.Data
 {
-    public class MedicationTakenRepository
+    public partial class MedicationTakenRepository
     {
         #region Variable Declareation
-        ConnectionClass oConnectionClass;
         #endregion
         #region Medication
         /// <summary>
@@ -55,7 +55,7 @@ namespace MilaBex.Data
                                      Note = Convert.ToString(row["Note"]),
                                      RevisionCount = Convert.ToInt16(row["RevisionCount"]),
                                      Source = Convert.ToString(row["Source"]),
-                                     GlobalTime = (Common.Misc.ConvertToHour(row["GlobalTime"].ToString()))
+                                     GlobalTime = (row["GlobalTime"].ConvertToDatetime())
 
                                  }).ToList();
 

@@ -13,7 +13,7 @@ namespace MilaBex.Data
     /// public method catches its own exceptions, logs them, and returns null. So callers cannot
     /// tell a failure apart from a missing row in the single-record methods.
     /// </summary>
-    public class MedicationTakenRepository
+    public partial class MedicationTakenRepository
     {
         /// <summary>
         /// Each method replaces this field with a new ConnectionClass before querying, so no

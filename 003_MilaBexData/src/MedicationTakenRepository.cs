@@ -11,8 +11,6 @@ namespace MilaBex.Data
 {
     public partial class MedicationTakenRepository
     {
-        ConnectionClass oConnectionClass;
-
         #region Insert Medication Taken 
         /// <summary>
         /// Inserts the medication taken (min. one)

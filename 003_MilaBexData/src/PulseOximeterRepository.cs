@@ -735,9 +735,9 @@ namespace MilaBex.Data
                                              IsNewRecord = data.Field<bool>("IsNewRecord"),
                                              Source = data.Field<string>("Source"),
                                              UpdatedSource = data.Field<string>("UpdatedSource"),
-                                             CommentWithMedication = data.Field<int>("POMeasurementId").GetCommentWithMedication(data.Field<string>("Comment")),
+                                             CommentWithMedication = GeneralMethods.GetCommentWithMedication(data.Field<int>("POMeasurementId"), data.Field<string>("Comment")),
                                              DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId"),
-                                             MeasurementMedicationRefToInsert = data.Field<int>("POMeasurementId").GetAssociatedMeasurementMedication(data.Field<string>("Source"))
+                                             MeasurementMedicationRefToInsert = GeneralMethods.GetAssociatedMeasurementMedication(data.Field<int>("POMeasurementId"), data.Field<string>("Source"))
                                          }).ToList();
                 return lstPOMeasurements;
             }
@@ -999,7 +999,7 @@ namespace MilaBex.Data
                                              IsNewRecord = data.Field<bool>("IsNewRecord"),
                                              Source = data.Field<string>("Source"),
                                              UpdatedSource = data.Field<string>("UpdatedSource"),
-                                             CommentWithMedication = data.Field<int>("POMeasurementId").GetCommentWithMedication(data.Field<string>("Comment")),
+                                             CommentWithMedication = GeneralMethods.GetCommentWithMedication(data.Field<int>("POMeasurementId"), data.Field<string>("Comment")),
                                              DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId")
                                          }).ToList();
                 return lstPOMeasurements;

@@ -1,6 +1,5 @@
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Response;
 using static MilaBex.Core.Enums;
 using System;
 using System.Collections.Generic;
@@ -339,7 +338,7 @@ namespace MilaBex.Data
                 {
                     scaleMeasurement.MeasurementTime = null;
                     // DeviceName stays null when no device of that class has the stored DeviceId.
-                    scaleMeasurement.DeviceName = deviceList.Where(t => t.DeviceID == scaleMeasurement.DeviceId).Select(t => t.DeviceName).FirstOrDefault();
+                    scaleMeasurement.DeviceName = deviceList.Where(t => t.DeviceId == scaleMeasurement.DeviceId).Select(t => t.DeviceName).FirstOrDefault();
                 }
             }
             catch (Exception ex)

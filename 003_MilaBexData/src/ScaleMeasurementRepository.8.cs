@@ -208,14 +208,5 @@ namespace MilaBex.Data
 
         }
 
-        private static string EscapeSqlText(string value)
-        {
-            if (value == null)
-                return null;
-            // Doubling each single quote keeps the value inside a quoted SQL literal; null passes
-            // through unchanged and is then concatenated as empty text.
-            return value.Replace("'", "''");
-        }
-
     }
 }

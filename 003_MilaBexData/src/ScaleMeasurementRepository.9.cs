@@ -1,5 +1,6 @@
 using MilaBex.Core;
 using MilaBex.Core.Entity;
+using Devices = MilaBex.Core.Entity.Devices;
 using static MilaBex.Core.Enums;
 using Newtonsoft.Json;
 using System;
@@ -32,7 +33,7 @@ namespace MilaBex.Data
 
             // Only devices of the scale class are loaded, once for the whole batch. This avoids a
             // lookup per measurement.
-            List<Devices> devicesDetail = repository.GetAllDevices().Where(t => t.DeviceClassId == (int?) DeviceType.SCALE).ToList();          
+            List<Devices> devicesDetail = repository.GetAllDevices().Where(t => t.DeviceClassId == (int?) DeviceClassType.Scale).ToList();          
             foreach (ScaleMeasurement measurement in scalemeasurementData)
             {
                 // A reading that has a DeviceName gets its DeviceId replaced by the matching

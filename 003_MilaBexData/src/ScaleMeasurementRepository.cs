@@ -11,6 +11,8 @@ namespace MilaBex.Data
 {
     public partial class ScaleMeasurementRepository
     {
+        ConnectionClass oConnectionClass;
+
         #region Insert ScaleMeasurement
         /// <summary>
         /// Insert new ScaleMeasurement

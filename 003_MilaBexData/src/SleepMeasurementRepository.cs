@@ -6,6 +6,7 @@ using System.Data.SqlTypes;
 using System.Data;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
+using Devices = MilaBex.Core.Entity.Devices;
 using static MilaBex.Core.Enums;
 using Newtonsoft.Json;
 

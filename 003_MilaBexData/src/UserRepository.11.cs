@@ -3,7 +3,6 @@ using System.Data.OleDb;
 using Newtonsoft.Json;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
-using MilaBex.Core.ViewModelHelpers;
 using MilaBex.Data;
 using MilaBex.Core.Utility;
 

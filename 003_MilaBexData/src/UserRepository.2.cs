@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using MilaBex.Core.Entity;
+using UserInRole = MilaBex.Core.Entity.UserInRole;
 using MilaBex.Core;
 using System.Data.SqlTypes;
 using Newtonsoft.Json;

@@ -2,6 +2,7 @@ namespace MilaBex.Data
 {
     using MilaBex.Core;
     using MilaBex.Core.Entity;
+    using Devices = MilaBex.Core.Entity.Devices;
     using static MilaBex.Core.Enums;
     using MilaBex.Core.Utility;
     using System;

@@ -1,5 +1,8 @@
 using MilaBex.Core;
 using MilaBex.Core.Entity;
+using UserInRole = MilaBex.Core.Entity.UserInRole;
+using Devices = MilaBex.Core.Entity.Devices;
+using UserRole = MilaBex.Core.Entity.UserRole;
 using static MilaBex.Core.Enums;
 using System;
 using System.Collections.Generic;

@@ -12,15 +12,6 @@ namespace MilaBex.Data
     public partial class UserRepository
     {
         /// <summary>
-        /// Doubles every single quote so a text value stays inside its quoted SQL literal. A null
-        /// input returns null, which concatenates as an empty string.
-        /// </summary>
-        private static string EscapeSqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
-        /// <summary>
         /// Saves the start and end times of each time slot. The return value is the affected-row
         /// count of the last statement only, so an empty list gives 0, and so does a logged
         /// exception.

@@ -6,6 +6,7 @@ using System.Text;
 using Newtonsoft.Json;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
+using MilaBex.Core.Utility;
 
 namespace MilaBex.Data
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using static MilaBex.Core.Enums;
+using Devices = MilaBex.Core.Enums.Devices;
 using MilaBex.Data;
 using DC = Evmeria.DeviceCommunicator.SupportLib.Measure;
 

@@ -7,6 +7,7 @@ using static MilaBex.Core.Enums;
 using System.Linq;
 using MilaBex.Data;
 using Microsoft.Health;
+using Medication = MilaBex.Core.Entity.Medication;
 
 namespace MilaBex.Service
 {

@@ -5,13 +5,13 @@ using MilaBex.Core.Entity;
 using MilaBex.Data;
 using MilaBex.Core;
 using static MilaBex.Core.Enums;
+using Devices = MilaBex.Core.Entity.Devices;
+using UserInRole = MilaBex.Core.Entity.UserInRole;
 using System.Security.Cryptography;
 using System.Security;
 using System.Data;
 using System.Security.Policy;
 using Newtonsoft.Json;
-using DeviceCollections = Evmeria.DeviceCommunicator.SupportLib.Collections;
-using DeviceModels = Evmeria.DeviceCommunicator.SupportLib.Models;
 
 
 namespace MilaBex.Service

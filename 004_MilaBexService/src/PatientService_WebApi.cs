@@ -5,9 +5,8 @@ using MilaBex.Core.Entity;
 using MilaBex.Data;
 using MilaBex.Core;
 using static MilaBex.Core.Enums;
+using Devices = MilaBex.Core.Entity.Devices;
 using System.Data;
-using DeviceCollections = Evmeria.DeviceCommunicator.SupportLib.Collections;
-using DeviceModels = Evmeria.DeviceCommunicator.SupportLib.Models;
 
 
 namespace MilaBex.Service

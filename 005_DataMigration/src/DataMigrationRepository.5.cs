@@ -6,6 +6,7 @@ using System.Data.OleDb;
 using System.Text;
 using System.Threading;
 using System.Globalization;
+using Enums = DataMigration.Enums1;
 
 #endregion
 

@@ -5,6 +5,7 @@ using System.Data.OleDb;
 using System.Text;
 using System.Windows.Forms;
 using System.IO;
+using Enums = DataMigration.Enums1;
 
 namespace DataMigration
 {

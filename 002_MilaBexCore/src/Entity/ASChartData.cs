@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MilaBex.Core.Entity.WeightScale;
 
 namespace MilaBex.Core.Entity
 {

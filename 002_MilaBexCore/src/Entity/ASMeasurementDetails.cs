@@ -50,6 +50,7 @@ namespace MilaBex.Core.Entity
         public List<MeasurementMedicationRef> MeasurementMedicationRefToInsert { get { return _MeasurementMedicationRefToInsert; } set { _MeasurementMedicationRefToInsert = value; } }
         public string UpdatedSource { get; set; }
         public string ASMeasurementSource { get; set; }
+        public int ASMeasurementOldId { get; set; }
         #endregion
 
         /// <summary>

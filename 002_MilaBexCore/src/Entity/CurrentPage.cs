@@ -1,4 +1,3 @@
-using MilaBex.Core.Entity.WeightScale;
 
 namespace MilaBex.Core.Entity
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MilaBex.Core.Entity.WeightScale;
 
 namespace MilaBex.Core.Entity
 {

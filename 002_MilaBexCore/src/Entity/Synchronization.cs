@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using MilaBex.Core.SqliteDBHelper;
 
 namespace MilaBex.Core.Entity
 {

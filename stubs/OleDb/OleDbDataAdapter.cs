@@ -1,0 +1,88 @@
+// Stand-in for the Jet OLE DB provider (Microsoft.Jet.OLEDB.4.0): the data adapter and reader
+// hand on to SQLite through Mono.Data.Sqlite and give columns the .NET types Jet gave.
+namespace System.Data.OleDb
+{
+    public class OleDbDataAdapter : IDisposable
+    {
+        private readonly OleDbCommand selectCommand;
+
+        public OleDbDataAdapter(OleDbCommand selectCommand)
+        {
+            this.selectCommand = selectCommand;
+        }
+
+        /// <summary>
+        /// Adds the result as table "Table", opening and closing a closed connection itself.
+        /// </summary>
+        public int Fill(DataSet dataSet)
+        {
+            OleDbConnection connection = this.selectCommand.Connection;
+            bool closed = connection.State == ConnectionState.Closed;
+            if (closed)
+                connection.Open();
+            try
+            {
+                DataTable table = this.selectCommand.Load();
+                table.TableName = "Table";
+                dataSet.Tables.Add(table);
+                return table.Rows.Count;
+            }
+            finally
+            {
+                if (closed)
+                    connection.Close();
+            }
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class OleDbDataReader : IDisposable
+    {
+        private readonly DataTable table;
+        private int row = -1;
+
+        internal OleDbDataReader(DataTable table)
+        {
+            this.table = table;
+        }
+
+        public object this[int ordinal]
+        {
+            get { return this.table.Rows[this.row][ordinal]; }
+        }
+
+        public object this[string name]
+        {
+            get { return this.table.Rows[this.row][name]; }
+        }
+
+        public bool Read()
+        {
+            return ++this.row < this.table.Rows.Count;
+        }
+
+        /// <summary>
+        /// One row per column, with its ColumnName and .NET DataType.
+        /// </summary>
+        public DataTable GetSchemaTable()
+        {
+            DataTable schema = new DataTable();
+            schema.Columns.Add("ColumnName", typeof(string));
+            schema.Columns.Add("DataType", typeof(Type));
+            foreach (DataColumn column in this.table.Columns)
+                schema.Rows.Add(column.ColumnName, column.DataType);
+            return schema;
+        }
+
+        public void Close()
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

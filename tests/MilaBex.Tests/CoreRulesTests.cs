@@ -1,0 +1,61 @@
+using System;
+using System.Configuration;
+using MilaBex.Core;
+using Xunit;
+
+namespace MilaBex.Tests
+{
+    /// <summary>
+    /// Rules of MilaBex.Core that the jobs rest on: grading, date ranges, unit conversion and the
+    /// settings read from the client's App.config.
+    /// </summary>
+    public class CoreRulesTests
+    {
+        [Theory]
+        [InlineData(185, 70, Enums.WHOGrade.Grade3)]
+        [InlineData(120, 110, Enums.WHOGrade.Grade3)]
+        [InlineData(160, 95, Enums.WHOGrade.Grade2)]
+        [InlineData(139, 90, Enums.WHOGrade.Grade1)]
+        [InlineData(130, 70, Enums.WHOGrade.HighNormal)]
+        [InlineData(119, 80, Enums.WHOGrade.Normal)]
+        [InlineData(119, 79, Enums.WHOGrade.Optimum)]
+        [InlineData(0, 80, Enums.WHOGrade.None)]
+        public void BloodPressureIsGradedByTheHigherOfItsTwoValues(double systolic, double diastolic, Enums.WHOGrade grade)
+        {
+            Assert.Equal(grade, HelperMethods.GetWHOGrade(systolic, diastolic));
+        }
+
+        [Fact]
+        public void DateRangeCountsTheEndDay()
+        {
+            var toDate = new DateTime(2024, 3, 10, 18, 30, 0);
+            Assert.Equal(new DateTime(2024, 3, 4), HelperMethods.GetFromDate(7, toDate));
+            Assert.Equal(new DateTime(2024, 2, 10), HelperMethods.GetFromDate(30, toDate));
+            Assert.Equal(6, HelperMethods.GetDateDiff(HelperMethods.GetFromDate(7, toDate), toDate));
+        }
+
+        [Fact]
+        public void GlucoseIsConvertedBetweenUnitsAndCheckedInMgPerDl()
+        {
+            Assert.Equal(5.6m, GeneralMethods.ConvertMGDLtoMMOL(100m));
+            Assert.Equal(101m, GeneralMethods.ConvertMMOLtoMGDL(5.6m));
+            Assert.Equal(630m, GeneralMethods.ConvertMMOLtoMGDL(40m));
+            // The data layer checks mg/dL readings under the name MGDL; the unit is stored by name.
+            Assert.Equal(Enums.GlucoseUnit.mg_dL, Enums.GlucoseUnit.MGDL);
+            Assert.Equal("mg_dL", Enums.GlucoseUnit.mg_dL.ToString());
+            Assert.False(HelperMethods.CheckForInvalidSugerLevel(120m, Enums.GlucoseUnit.MGDL));
+            Assert.True(HelperMethods.CheckForInvalidSugerLevel(12m, Enums.GlucoseUnit.MGDL));
+            Assert.True(HelperMethods.CheckForInvalidSugerLevel(40m, Enums.GlucoseUnit.mmol_L));
+        }
+
+        [Fact]
+        public void GlucoseTimeBlocksComeFromTheAppSettings()
+        {
+            Assert.Equal("http://127.0.0.1:5080/", ConfigurationManager.AppSettings["EvmeriaHealthManagerCentralWebAPI"]);
+            Assert.Equal(new TimeSpan(5, 0, 0), GeneralDeclaration.PreBreakfastStartTime);
+            Assert.Equal(Enums.GlucoseTimeBlocks.Pre_Breakfast, HelperMethods.GetMealTimingsBasedOnTime(new DateTime(2024, 3, 10, 7, 59, 30)));
+            Assert.Equal(Enums.GlucoseTimeBlocks.Post_Lunch, HelperMethods.GetMealTimingsBasedOnTime(new DateTime(2024, 3, 10, 13, 0, 0)));
+            Assert.Equal(Enums.GlucoseTimeBlocks.Bedtime, HelperMethods.GetMealTimingsBasedOnTime(new DateTime(2024, 3, 10, 23, 15, 0)));
+        }
+    }
+}

@@ -85,8 +85,8 @@ namespace MilaBex.Client
             pageLoadCompleted = false;
             this.txtTime.Is24Hours = GeneralDeclaration.settings.Is24Hours;
             glucoseMeasurementService = new GlucoseMeasurementService();
-            rdmgdl.Tag = GlucoseUnit.mgdl.ToString();
-            rdmmol.Tag = GlucoseUnit.mmoll.ToString();
+            rdmgdl.Tag = GlucoseUnit.mg_dL.ToString();
+            rdmmol.Tag = GlucoseUnit.mmol_L.ToString();
 
             App.chGlucoseMeasurement = sender as chAddEditGlucoseMeasurements;
             App.SetCurrentPage(PageType.ChGlucosemeasurementaddediitpage, null, App.chGlucoseMeasurement);
@@ -105,9 +105,9 @@ namespace MilaBex.Client
             // Checking a unit here fires rdmgdl_Checked or rdmmol_Checked. For a manually added
             // reading in Edit mode, that rewrites the sugar level text in the display unit: mg/dL
             // as a whole number (N0), mmol/L with one decimal (N1).
-            if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mgdl.ToString()))
+            if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mg_dL.ToString()))
                 rdmgdl.IsChecked = true;
-            else if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mmoll.ToString()))
+            else if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mmol_L.ToString()))
                 rdmmol.IsChecked = true;
 
             // From here on, changing the time picks the time-of-day block automatically.

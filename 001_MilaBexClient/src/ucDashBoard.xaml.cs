@@ -237,7 +237,7 @@ namespace MilaBex.Client
         public void DoPageLoad()
         {
             this.BindImage();
-            this.tbGlucoseUnit.Text = GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.md_dL.ToString())
+            this.tbGlucoseUnit.Text = GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mg_dL.ToString())
                                      ? System.Windows.Application.Current.Resources["DashBoard_TB_Unit_mg_dl"].ToString()
                                      : System.Windows.Application.Current.Resources["DashBoard_TB_Unit_mmol_L"].ToString();
 
@@ -437,7 +437,7 @@ namespace MilaBex.Client
                 // All readings in the list are taken to share one day, so only the first reading's
                 // date is shown.
                 this.lblGlucoseDate.Text = lastGlucoseMeasurement.FirstOrDefault().MeasurementDate.Date.ToShortDateString();
-                this.tbGlucoseUnit.Text = GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.md_dL.ToString())
+                this.tbGlucoseUnit.Text = GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mg_dL.ToString())
                                           ? Application.Current.Resources["DashBoard_TB_Unit_mg_dl"].ToString()
                                           : Application.Current.Resources["DashBoard_TB_Unit_mmol_L"].ToString();
 
@@ -454,7 +454,7 @@ namespace MilaBex.Client
                     minVal = 0;
                     // If DisplayUnit matches neither mg/dL nor mmol/L, formatString stays empty
                     // and both limits stay 0. In that case any positive level shows as High.
-                    if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.md_dL.ToString()))
+                    if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mg_dL.ToString()))
                     {
                         // mg/dL values are shown as whole numbers and mmol/L values with one
                         // decimal; for example, 5.55 mmol/L shows as "5.6".

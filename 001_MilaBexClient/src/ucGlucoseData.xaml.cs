@@ -653,13 +653,13 @@ namespace MilaBex.Client
                     // The display unit picks both the number format and the limits. mg/dL shows
                     // whole numbers (N0) and mmol/L shows one decimal (N1). For example, 5.55
                     // mmol/L shows as 5.6, depending on the culture's separator.
-                    if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.MG_dl.ToString()))
+                    if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mg_dL.ToString()))
                     {
                         sugarLevelStringFormat = "N0";
                         _maxGlucoseValue = GeneralDeclaration.glucoseMgDlMaxValue;
                         _minGlucoseValue = GeneralDeclaration.glucoseMgDlMinValue;
                     }
-                    else if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mmol_l.ToString()))
+                    else if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mmol_L.ToString()))
                     {
                         sugarLevelStringFormat = "N1";
                         _maxGlucoseValue = GeneralDeclaration.glucoseMmolMaxValue;

@@ -99,7 +99,7 @@ namespace MilaBex.Client
             {
                 // DisplayUnit holds the GlucoseUnit enum name, e.g. "mg_dl". mg/dl values show
                 // with no decimals and mmol/L with one, e.g. 5.5.
-                if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mg_dl.ToString()))
+                if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mg_dL.ToString()))
                 {
                     rdmgdl.IsChecked = true;
                     txtTargetZoneStart.Text = Convert.ToDecimal(GeneralDeclaration.GlucoseSettingForCurrentUser.TargetStartValue_mgdl).ToString("N0", GeneralDeclaration.CurrentAppCultureInfo);
@@ -150,7 +150,7 @@ namespace MilaBex.Client
                    GeneralDeclaration.UserDevicesForCurrentUser.Where(data => allUnitDevice.Contains(Convert.ToInt32(data.DeviceId)) && data.IsSelected == true).ToList().Count;
 
                 bool showDevice = false;
-                if (allUnitDevices == 0 && glucoseDevice.Unit.Equals(GlucoseUnit.mg_dl.ToString()))
+                if (allUnitDevices == 0 && glucoseDevice.Unit.Equals(GlucoseUnit.mg_dL.ToString()))
                     showDevice = true;
                 else if (allUnitDevices > 0)
                 {
@@ -436,7 +436,7 @@ namespace MilaBex.Client
              };
 
             if (rdmgdl.IsChecked == true)
-                glucoseSetting.DisplayUnit = GlucoseUnit.mg_dl.ToString();
+                glucoseSetting.DisplayUnit = GlucoseUnit.mg_dL.ToString();
             if (rdmmol.IsChecked == true)
                 glucoseSetting.DisplayUnit = GlucoseUnit.mmol_L.ToString();
 
@@ -979,7 +979,7 @@ GetUserDevicesToSave().Where(ud => ud.IsSelected == true).ToList(), this.selecte
         #region Glucose Settings
         private void rdmgdl_Checked(object sender, RoutedEventArgs e)
         {
-            txtblkUnitValue.Text = GlucoseUnit.mg_dl.ToString().Replace("_", "/");
+            txtblkUnitValue.Text = GlucoseUnit.mg_dL.ToString().Replace("_", "/");
             txtTargetZoneStart.Text = Convert.ToDecimal(GeneralDeclaration.GlucoseSettingForCurrentUser.TargetStartValue_mgdl).ToString("N0", GeneralDeclaration.CurrentAppCultureInfo);
             txtTargetZoneEnd.Text = Convert.ToDecimal(GeneralDeclaration.GlucoseSettingForCurrentUser.TargetEndValue_mgdl).ToString("N0", GeneralDeclaration.CurrentAppCultureInfo);
 

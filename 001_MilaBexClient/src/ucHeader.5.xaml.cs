@@ -264,12 +264,12 @@ namespace MilaBex.Client
                     {
                         // If the display unit is neither mg/dL nor mmol/L, the settings-unit and
                         // device-unit values keep whatever they already held.
-                        if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mgdL.ToString()))
+                        if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mg_dL.ToString()))
                         {
                             measurement.SugarLevelForSettingsUnit = measurement.SugarLevelMgDL;
                             measurement.SugarLevelForDeviceUnit = measurement.SugarLevelMMOLL;
                         }
-                        else if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mmolL.ToString()))
+                        else if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mmol_L.ToString()))
                         {
                             measurement.SugarLevelForSettingsUnit = measurement.SugarLevelMMOLL;
                             measurement.SugarLevelForDeviceUnit = measurement.SugarLevelMgDL;

@@ -64,10 +64,10 @@ namespace MilaBex.Client
         {
             // The same handler serves both unit radios. The Tag holds the enum name, and it is
             // compared as a string.
-            if ((sender as RadioButton).Tag.Equals(GlucoseUnit.MG_DL.ToString()))
-                currentSelectedGlucoseUnit = GlucoseUnit.MG_DL;
-            else if ((sender as RadioButton).Tag.Equals(GlucoseUnit.MM_L.ToString()))
-                currentSelectedGlucoseUnit = GlucoseUnit.MM_L;
+            if ((sender as RadioButton).Tag.Equals(GlucoseUnit.mg_dL.ToString()))
+                currentSelectedGlucoseUnit = GlucoseUnit.mg_dL;
+            else if ((sender as RadioButton).Tag.Equals(GlucoseUnit.mmol_L.ToString()))
+                currentSelectedGlucoseUnit = GlucoseUnit.mmol_L;
 
             ChangeGlucoseDevicesByUnit(sender as RadioButton);
         }
@@ -450,9 +450,9 @@ namespace MilaBex.Client
             TextBlock txtblkMGDL = new TextBlock();
             txtblkMGDL.Style = Application.Current.Resources["TextNormal"] as Style;
             // The enum name is shown with '/' in place of '_', so MG_DL reads "MG/DL".
-            txtblkMGDL.Text = (GlucoseUnit.MG_DL).ToString().Replace('_', '/');
+            txtblkMGDL.Text = (GlucoseUnit.mg_dL).ToString().Replace('_', '/');
             radioButtonScaleMGDL.Content = txtblkMGDL;
-            radioButtonScaleMGDL.Tag = GlucoseUnit.MG_DL.ToString();
+            radioButtonScaleMGDL.Tag = GlucoseUnit.mg_dL.ToString();
             radioButtonScaleMGDL.Checked += new RoutedEventHandler(rbMGDL_Checked);
             stk.Children.Add(radioButtonScaleMGDL);
 
@@ -463,30 +463,30 @@ namespace MilaBex.Client
             radioButtonScaleMMOL.Margin = new Thickness(10, 0, 7, 0);
             TextBlock txtblkMMOL = new TextBlock();
             txtblkMMOL.Style = Application.Current.Resources["TextNormal"] as Style;
-            txtblkMMOL.Text = (GlucoseUnit.MM_L).ToString().Replace('_', '/');
+            txtblkMMOL.Text = (GlucoseUnit.mmol_L).ToString().Replace('_', '/');
             radioButtonScaleMMOL.Content = txtblkMMOL;
-            radioButtonScaleMMOL.Tag = GlucoseUnit.MM_L.ToString();
+            radioButtonScaleMMOL.Tag = GlucoseUnit.mmol_L.ToString();
             radioButtonScaleMMOL.Checked += new RoutedEventHandler(rbMGDL_Checked);
             stk.Children.Add(radioButtonScaleMMOL);
 
             //Check if the user glucose device unit is for mmol/l or mg/dl
-            if (userGlucoseDeviceUnit.Equals(GlucoseUnit.MG_DL.ToString()))
+            if (userGlucoseDeviceUnit.Equals(GlucoseUnit.mg_dL.ToString()))
             {
                 // Setting IsChecked raises rbMGDL_Checked. The row has no parent yet, so
                 // ChangeGlucoseDevicesByUnit finds parentStack null and only the unit is stored.
                 radioButtonScaleMGDL.IsChecked = true;
-                currentSelectedGlucoseUnit = GlucoseUnit.MG_DL;
+                currentSelectedGlucoseUnit = GlucoseUnit.mg_dL;
             }
-            else if (userGlucoseDeviceUnit.Equals(GlucoseUnit.MM_L.ToString()))
+            else if (userGlucoseDeviceUnit.Equals(GlucoseUnit.mmol_L.ToString()))
             {
                 radioButtonScaleMMOL.IsChecked = true;
-                currentSelectedGlucoseUnit = GlucoseUnit.MM_L;
+                currentSelectedGlucoseUnit = GlucoseUnit.mmol_L;
             }
 
             else
             {
                 radioButtonScaleMGDL.IsChecked = true;
-                currentSelectedGlucoseUnit = GlucoseUnit.MG_DL;
+                currentSelectedGlucoseUnit = GlucoseUnit.mg_dL;
             }
 
             return stk;
@@ -613,18 +613,18 @@ namespace MilaBex.Client
                 // non-null Unit.
                 stk.Tag = device.Unit;
 
-                if (currentSelectedGlucoseUnit == GlucoseUnit.MG_DL)
+                if (currentSelectedGlucoseUnit == GlucoseUnit.mg_dL)
                 {
-                    if (!device.Unit.Contains(GlucoseUnit.MG_DL.ToString()))
+                    if (!device.Unit.Contains(GlucoseUnit.mg_dL.ToString()))
                     {
                         // Hidden rather than Collapsed keeps the row's space, so the column does
                         // not jump when the unit changes.
                         stk.Visibility = System.Windows.Visibility.Hidden;
                     }
                 }
-                else if (currentSelectedGlucoseUnit == GlucoseUnit.MM_L)
+                else if (currentSelectedGlucoseUnit == GlucoseUnit.mmol_L)
                 {
-                    if (!device.Unit.Contains(GlucoseUnit.MM_L.ToString()))
+                    if (!device.Unit.Contains(GlucoseUnit.mmol_L.ToString()))
                     {
                         stk.Visibility = System.Windows.Visibility.Hidden;
                     }

@@ -74,9 +74,7 @@ namespace MilaBex.Core
             /// An underscore stands in for the slash, which is not allowed in a C# identifier.
             /// </summary>
             mg_dL,
-            mmol_L,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            MG_DL, MG_dl, MM_L, md_dL, mgDl, mg_dl, mgdL, mgdl, mmolL, mmol_l, mmoll, MGDL = mg_dL
+            mmol_L
         }
         /// <summary>
         /// Enum for the different devices in drop down 
@@ -172,6 +170,15 @@ namespace MilaBex.Core
             Evmeria_BC57_AFIB_FW21x, Evmeria_BC57_AFIB_FW22x, HomeDiagnostics, PAI015V01, PO30, PO40, PO60, PO80,
             PROX100, PROX110, PROX350, SLEEP1, SLEEP2, SLEEP3, SLEEP4, ActivitySensor, Activity_Sensor,
             MANUALLYADDED = None, Aktivsensor = AS50
+        }
+
+        /// <summary>
+        /// Glucose meters whose readings are whole blood. No row of the Devices table holds these
+        /// ids, so no stored DeviceId (0 for manual readings) matches one of them.
+        /// </summary>
+        public enum MeterTypes
+        {
+            W500BT = -1, W550BT = -2, W1100BT = -3, W1100BTCGMS = -4
         }
 
         /// <summary>
@@ -852,7 +859,8 @@ namespace MilaBex.Core
             Edit,
             MemoryEdit,
             // Names the other parts use, numbered after the members above.
-            AddNewPatient, AddNewandSupport, DataTransfer, Login, MultiAdd, MultiEdit, New, Update, View, add, read
+            AddNewPatient, AddNewandSupport, DataTransfer, Login, MultiAdd, MultiEdit, New, Update, View, add, read,
+            edit
         }
 
         /// <summary>
@@ -898,7 +906,7 @@ namespace MilaBex.Core
             two,
             zero,
             // Names the other parts use. A name that stands for a member above takes its value.
-            OnePlace = single, TwoPlaces = two, ZeroPlaces = zero
+            OnePlace = single, TwoPlaces = two, ZeroPlaces = zero, one = single
         }
 
         /// <summary>
@@ -1175,6 +1183,14 @@ namespace MilaBex.Core
         public enum ExecutionStatus
         {
             Failed, Passed
+        }
+
+        /// <summary>
+        /// Cell alignment names for the Excel export, passed as text (ToString).
+        /// </summary>
+        public enum TextAlignmentForExcel
+        {
+            Left, Right
         }
     }
 }

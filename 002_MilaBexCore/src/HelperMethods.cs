@@ -2016,7 +2016,7 @@ namespace MilaBex.Core
                 return Enums.GlucoseTimeBlocks.Bedtime;
         }
 
-        public static void GetIdealWeightFromHeight(int HeightInCM)
+        public static decimal GetIdealWeightFromHeight(int HeightInCM)
         {
             GeneralDeclaration.idealWeightDictionary = new Dictionary<Enums.WeightType, List<double>>();
 
@@ -2061,7 +2061,7 @@ namespace MilaBex.Core
                     }
                 }
             }
-
+            return Convert.ToDecimal(GeneralDeclaration.BMIRangeDictionary[Enums.BMI.Normalweight][1]) * heightInMetre;
         }
 
         /// <summary>

@@ -25,7 +25,9 @@ namespace MilaBex.Core
             Verdana,
             ARIAL,
             Sanserif,
-            Calibri
+            Calibri,
+            // Font names the client also uses (ToString gives the name), numbered after the above.
+            Arial, Times_New_Roman
         }
 
         public enum Units
@@ -47,7 +49,9 @@ namespace MilaBex.Core
             Blue = 16711680,
             Green = 65280,
             Gray = 12566463,
-            Light = 1234154
+            Light = 1234154,
+            // Other spellings the client uses for black.
+            BLACK = Black, black = Black
         }
 
         private Evmeria.Excel9.Application oExcelApp;

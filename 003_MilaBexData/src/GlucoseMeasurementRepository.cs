@@ -82,7 +82,7 @@ namespace MilaBex.Data
                     // leaves the counter one past the last value used.
                     glucMeasurement.Source = GeneralMethods.GenerateSource(SoftwarePrefix.BPM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                         GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.GDM.ToString(), counter++);
-                    bool isInvalidData = HelperMethods.CheckForInvalidSugerLevel(glucMeasurement.SugarLevelMgDL, GlucoseUnit.MGDL);
+                    bool isInvalidData = HelperMethods.CheckForInvalidSugerLevel(glucMeasurement.SugarLevelMgDL, GlucoseUnit.mg_dL);
                     StringBuilder sb = new StringBuilder();
                     sb.Append("Insert Into GlucoseMeasurement(PatientId,MeasurementDate,MeasurementTime,SugarLevel_mgdl,SugarLevel_mmol,hBA1c,BreadUnits,InsulinLong,Insulin,Comment,IncludeInGraph,StressLevel,IsAddedManually,IsUpdatedManually,DeviceId,Unit,DeviceClassDurationSettingId, Marking, IsInvalidData, CreatedDate,RevisionCount,GlobalTime,Source,SerialNumber) ");
                     sb.Append("values( ");
@@ -211,7 +211,7 @@ namespace MilaBex.Data
                 {
                     return "Duplicate record found.";
                 }
-                bool isInvalidData = HelperMethods.CheckForInvalidSugerLevel(ManualGlucoseMeasurement.SugarLevelMgDL, GlucoseUnit.MGDL);
+                bool isInvalidData = HelperMethods.CheckForInvalidSugerLevel(ManualGlucoseMeasurement.SugarLevelMgDL, GlucoseUnit.mg_dL);
 
                 StringBuilder sb = new StringBuilder();
                 sb.Append("Insert Into GlucoseMeasurement(PatientId,MeasurementDate,MeasurementTime,SugarLevel_mgdl, SugarLevel_mmol ,hBA1c,BreadUnits,InsulinLong,Insulin,Comment,IncludeInGraph,StressLevel,IsAddedManually,IsUpdatedManually,DeviceId,Unit, DeviceClassDurationSettingId, Marking, IsInvalidData, CreatedDate,RevisionCount,GlobalTime,Source) ");
@@ -317,7 +317,7 @@ namespace MilaBex.Data
                 {
                     return "Duplicate record found.";
                 }
-                bool isInvalidData = HelperMethods.CheckForInvalidSugerLevel(GlucoseMeasurement.SugarLevelMgDL, GlucoseUnit.MGDL);
+                bool isInvalidData = HelperMethods.CheckForInvalidSugerLevel(GlucoseMeasurement.SugarLevelMgDL, GlucoseUnit.mg_dL);
                
                 StringBuilder sb = new StringBuilder();
                 sb.Append("Update GlucoseMeasurement set ");
@@ -1195,7 +1195,7 @@ namespace MilaBex.Data
                         bool resnew = ds == null || ds.Tables[0].Rows.Count == 0 || Convert.ToDateTime(ds.Tables[0].Rows[0]["GlobalTime"]) < item.GlobalTime;
                         if (resnew == true)
                         {
-                            bool isInvalidData = HelperMethods.CheckForInvalidSugerLevel(item.SugarLevelMgDL, GlucoseUnit.MGDL);
+                            bool isInvalidData = HelperMethods.CheckForInvalidSugerLevel(item.SugarLevelMgDL, GlucoseUnit.mg_dL);
                             StringBuilder sb = new StringBuilder();
                             // Unlike the local inserts, this one copies revision, deletion,
                             // timestamps and both Source fields from the received record. The row
@@ -1281,7 +1281,7 @@ namespace MilaBex.Data
                             {
                                 result.Add(-1);
                             }
-                            bool isInvalidData = HelperMethods.CheckForInvalidSugerLevel(item.SugarLevelMgDL, GlucoseUnit.MGDL);
+                            bool isInvalidData = HelperMethods.CheckForInvalidSugerLevel(item.SugarLevelMgDL, GlucoseUnit.mg_dL);
 
                             StringBuilder sb = new StringBuilder();
                             sb.Append("Update GlucoseMeasurement set ");

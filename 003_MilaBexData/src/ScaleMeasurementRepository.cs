@@ -167,6 +167,36 @@ namespace MilaBex.Data
             }
             return "Error occurred.";
         }
+
+        /// <summary>
+        /// Insert ScaleMeasurements transferred from a device. Each goes through
+        /// InsertManualScaleMeasurement, which skips a reading already stored.
+        /// </summary>
+        /// <param name="scaleMeasurements">ScaleMeasurement list</param>
+        /// <returns>Returns number of rows inserted, 999 when all were already stored.</returns>
+        public int InsertScaleMeasurement(List<Core.Entity.ScaleMeasurement> scaleMeasurements)
+        {
+            int count = 0, duplicates = 0;
+            try
+            {
+                foreach (Core.Entity.ScaleMeasurement scaleMeasurement in scaleMeasurements)
+                {
+                    scaleMeasurement.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.SCM.ToString(), new CommonRepository().GetLastUsedIdentity(scaleMeasurement.PatientId, Enums.MedicationTableList.ScaleMeasurement.ToString()).Counter);
+                    scaleMeasurement.Comment = scaleMeasurement.Comment ?? String.Empty;
+                    scaleMeasurement.MeasurementMedicationRefToInsert = scaleMeasurement.MeasurementMedicationRefToInsert ?? new List<MeasurementMedicationRef>();
+                    string result = InsertManualScaleMeasurement(scaleMeasurement);
+                    if (result == "Duplicate record found.")
+                        duplicates++;
+                    else if (result == "1")
+                        count++;
+                }
+            }
+            catch (Exception Ex)
+            {
+                HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, Ex);
+            }
+            return count == 0 && duplicates > 0 && duplicates == scaleMeasurements.Count ? 999 : count;
+        }
         #endregion
 
         #region UpdateScaleMeasurement

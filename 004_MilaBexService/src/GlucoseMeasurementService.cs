@@ -172,9 +172,9 @@ namespace MilaBex.Service
                 // SugarLevelForSettingsUnit unchanged.
                 if (!item.Unit.Equals(GeneralDeclaration.GlucoseMeasurementUnit, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    if (item.Unit.Equals(GlucoseUnit.mgdl.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                    if (item.Unit.Equals(GlucoseUnit.mg_dL.ToString(), StringComparison.InvariantCultureIgnoreCase))
                         item.SugarLevelForSettingsUnit = GeneralMethods.ConvertMGDLtoMMOL(item.SugarLevelMgDL);
-                    else if (item.Unit.Equals(GlucoseUnit.mmoll.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                    else if (item.Unit.Equals(GlucoseUnit.mmol_L.ToString(), StringComparison.InvariantCultureIgnoreCase))
                         item.SugarLevelForSettingsUnit = GeneralMethods.ConvertMMOLtoMGDL(item.SugarLevelMMOLL);
                 }
                 else
@@ -214,10 +214,10 @@ namespace MilaBex.Service
                 {
                     item.UnitDisplayText = GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit;
 
-                    if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mgdl.ToString()))
+                    if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mg_dL.ToString()))
                         item.SugarLevelForSettingsUnit = item.SugarLevelMgDL;
 
-                    if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mmoll.ToString()))
+                    if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(GlucoseUnit.mmol_L.ToString()))
                         item.SugarLevelForSettingsUnit = item.SugarLevelMMOLL;
 
                     item.GlucoseTargetImage = GeneralMethods.GetGlucoseTargetImage(item.SugarLevelForSettingsUnit, GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit);

@@ -415,7 +415,7 @@ namespace MilaBex.Service
                     massForDisplay.Units = GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Replace("_","/"); 
                     // Any display unit other than mg/dL is tagged mmol-per-l. The displayed unit
                     // text is the setting name with an underscore replaced by a slash.
-                    massForDisplay.UnitsCode = GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.ToString() == GlucoseUnit.mgDl.ToString() ? "mg-per-dl" : "mmol-per-l";
+                    massForDisplay.UnitsCode = GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.ToString() == GlucoseUnit.mg_dL.ToString() ? "mg-per-dl" : "mmol-per-l";
                     measurement.DisplayValue = massForDisplay;
                     bloodGlucose.Value = measurement;
 

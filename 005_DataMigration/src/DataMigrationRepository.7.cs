@@ -185,7 +185,7 @@ namespace DataMigration
                 { "POMeasurements", "POMeasurementID" }, { "PulseMeasurements", "PulseMeasurementID" }, { "TemperatureSettings", "TemperatureSettingsID" },
                 { "TemperatureMeasurements", "TemperatureMeasurementID" }, { "MedicationTaken", "MedicationTakenId" },
                 { "MeasurementMedicationRef", "MeasurementMedicationId" }, { "SynchronizationHistory", "SynchronizationHistoryID" },
-                { "SynchronizationHistoryDetail", "SynchronizationHistoryDetailID" }, { "MedicationMaster", "MedicationMasterId" },
+                { "SynchronizationHistoryDetail", "SynchronizationHistoryDetailID" }, { "MedicationMaster", "MedicationId" },
                 { "SyncRecordHistory", "ID" }, { "SynchronizationQueue", "ID" }, { "UserSyncSettings", "SyncSettingsId" },
                 { "UserProfilePicture", "UserProfilePictureId" }, { "DiaryFilter", "ID" }, { "UserMedication", "MeasurementMedicationId" }
             };

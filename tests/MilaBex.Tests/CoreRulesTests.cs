@@ -40,11 +40,11 @@ namespace MilaBex.Tests
             Assert.Equal(5.6m, GeneralMethods.ConvertMGDLtoMMOL(100m));
             Assert.Equal(101m, GeneralMethods.ConvertMMOLtoMGDL(5.6m));
             Assert.Equal(630m, GeneralMethods.ConvertMMOLtoMGDL(40m));
-            // The data layer checks mg/dL readings under the name MGDL; the unit is stored by name.
-            Assert.Equal(Enums.GlucoseUnit.mg_dL, Enums.GlucoseUnit.MGDL);
+            // The unit is stored by its name, so the names added to the enum must not change it.
             Assert.Equal("mg_dL", Enums.GlucoseUnit.mg_dL.ToString());
-            Assert.False(HelperMethods.CheckForInvalidSugerLevel(120m, Enums.GlucoseUnit.MGDL));
-            Assert.True(HelperMethods.CheckForInvalidSugerLevel(12m, Enums.GlucoseUnit.MGDL));
+            Assert.Equal("mmol_L", Enums.GlucoseUnit.mmol_L.ToString());
+            Assert.False(HelperMethods.CheckForInvalidSugerLevel(120m, Enums.GlucoseUnit.mg_dL));
+            Assert.True(HelperMethods.CheckForInvalidSugerLevel(12m, Enums.GlucoseUnit.mg_dL));
             Assert.True(HelperMethods.CheckForInvalidSugerLevel(40m, Enums.GlucoseUnit.mmol_L));
         }
 

@@ -252,7 +252,7 @@ namespace MilaBex.Client.HelperClasses
                         // The High/Low test uses SugarLevelForSettingsUnit in the user's display
                         // unit. The number written is the stored value for that unit,
                         // SugarLevelMgDL here and SugarLevelMMOLL below.
-                        if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(Enum.GlucoseUnit.mgPerdL.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                        if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(Enum.GlucoseUnit.mg_dL.ToString(), StringComparison.InvariantCultureIgnoreCase))
                         {
                             maxSugarLevel = (decimal)GeneralDeclaration.glucoseMgDlMaxValue;
                             minSugarLevel = (decimal)GeneralDeclaration.glucoseMgDlMinValue;
@@ -276,7 +276,7 @@ namespace MilaBex.Client.HelperClasses
                                 objExcelReport.InsertDecimalValue(patienDetailRow + i, patienGlucoseInfoCol++, lstGlucoseMeasurement[i].SugarLevelMgDL, typeof(Decimal), currentCulture.ToString(), Enum.DecimalPlaceForExcelExport.two.ToString(), isReadOnly);
                             }
                         }
-                        else if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(Enum.GlucoseUnit.mmolPerL.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                        else if (GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Equals(Enum.GlucoseUnit.mmol_L.ToString(), StringComparison.InvariantCultureIgnoreCase))
                         {
                             maxSugarLevel = GeneralDeclaration.glucoseMmolMaxValue;
                             minSugarLevel = GeneralDeclaration.glucoseMmolMinValue;

@@ -27,7 +27,7 @@ namespace MilaBex.Client.HelperClasses
         public static XLSExportDemo.ExcelColor GetGlucoseForNoExcel(decimal SugarLevelForSettingsUnit, string unit)
         {
             // The unit match ignores case, so "MGDL" and "mgdl" both take this branch.
-            if (unit.Equals(GlucoseUnit.mgdl.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (unit.Equals(GlucoseUnit.mg_dL.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 // Each comparison is against the threshold converted to decimal; the above and
                 // below checks are strict, while the within band includes both ends.
@@ -38,7 +38,7 @@ namespace MilaBex.Client.HelperClasses
                 if (SugarLevelForSettingsUnit < Convert.ToDecimal(GeneralDeclaration.mgdlBelowTarget))
                     return XLSExportDemo.ExcelColor.Glucose3;
             }
-            else if (unit.Equals(GlucoseUnit.mmoll.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            else if (unit.Equals(GlucoseUnit.mmol_L.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 // The mmol/L thresholds are converted using the user machine culture, so their
                 // decimal separator is read the way that culture writes it.

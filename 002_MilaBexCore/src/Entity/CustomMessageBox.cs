@@ -17,7 +17,9 @@ namespace MilaBex.Core.Entity
             None,
             Warning,
             DataTransferError,
-            DataTransferExit
+            DataTransferExit,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            HelpGlucose, HelpBloodPressure, HelpIconForErrorMessagesTransfer, Info = Information
         };
 
         /// <summary>
@@ -34,7 +36,9 @@ namespace MilaBex.Core.Entity
             Info,
             DeleteUserOption,
             DataTransferDateIssue,
-            HyperLink
+            HyperLink,
+            // Names the other parts use. A name that stands for a member above takes its value.
+            SaveDontSaveCancel, HelperServiceStatus, DataTransferOption, OK_Cancel = OkCancel, OkHyperLink = HyperLink
         }
 
         /// <summary>

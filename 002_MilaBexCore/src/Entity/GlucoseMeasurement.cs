@@ -36,6 +36,7 @@ namespace MilaBex.Core.Entity
         public short Marking { get; set; }
         public DateTime MeasurementDate { get; set; }
         public List<MeasurementMedicationRef> MeasurementMedicationRefToInsert { get; set; }
+        public List<int> MedicineIds { get; set; }
         public DateTime? MeasurementTime { get; set; }
         public DateTime? MeasurementTimeWithDate { get; set; }
         public int PatientId { get; set; }

@@ -43,6 +43,7 @@ namespace MilaBex.Core.Entity
         public DateTime? MeasurementDate { get; set; }
         public int MeasurementID { get; set; }
         public List<MeasurementMedicationRef> MeasurementMedicationRefToInsert { get; set; }
+        public List<int> MedicineIds { get; set; }
         public DateTime? MeasurementTime { get; set; }
         public DateTime? MeasurementTimeWithDate { get; set; }
         public string MinDiastolicComment { get; set; }

@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 
 namespace MilaBex.Core.Entity
 {
     /// <summary>
     /// One point of the scale charts: the averages of one day or month, or one weight of the
-    /// distribution chart with the number of days at it in SeriesCount.
+    /// distribution chart with the number of days at it in SeriesCount. AllData holds the readings
+    /// of a point.
     /// </summary>
     public class ScaleChartData
     {
@@ -24,5 +26,6 @@ namespace MilaBex.Core.Entity
         public string PointColor { get; set; }
         public string PulsePointColor { get; set; }
         public int TargetWeightPointSize { get; set; }
+        public List<ScaleMeasurement> AllData { get; set; }
     }
 }

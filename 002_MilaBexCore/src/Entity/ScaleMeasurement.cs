@@ -41,6 +41,7 @@ namespace MilaBex.Core.Entity
         public bool IsUpdatedManually { get; set; }
         public DateTime MeasurementDate { get; set; }
         public List<MeasurementMedicationRef> MeasurementMedicationRefToInsert { get; set; }
+        public List<int> MedicineIds { get; set; }
         public DateTime? MeasurementTime { get; set; }
         public DateTime MeasurementTimeWithDate { get; set; }
         public decimal? MusclePct { get; set; }

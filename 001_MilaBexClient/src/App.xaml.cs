@@ -197,7 +197,7 @@ namespace MilaBex.Client
             GeneralDeclaration.ToDate = DateTime.Now;
             // The default range ends now and starts iDays earlier, as computed by GetFromDate.
             GeneralDeclaration.FromDate = HelperMethods.GetFromDate(GeneralDeclaration.iDays, GeneralDeclaration.ToDate);
-            GeneralDeclaration.dateSearchCriteria = DateSearchCriteria.Last30Days.ToString();
+            GeneralDeclaration.dateSearchCriteria = DateSearchCriteria.Month.ToString();
 
             // For glucose analyis page
             InitializeSearchCriteriaForGlucoseMeasurements();
@@ -589,7 +589,7 @@ namespace MilaBex.Client
             {
                 switch (GeneralDeclaration.currentSelectedPage.PageType)
                 {
-                    case PageType.Page:
+                    case PageType.UserControl:
                         UserControl uControl = GeneralDeclaration.currentSelectedPage.PageName as UserControl;
                         if (uControl != null)
                         {
@@ -626,7 +626,7 @@ namespace MilaBex.Client
             GeneralDeclaration.currentSelectedPage.PageType = pageType;
             switch (pageType)
             {
-                case PageType.Page:
+                case PageType.UserControl:
                     GeneralDeclaration.currentSelectedPage.PageName = uc;
                     break;
 
@@ -912,7 +912,7 @@ namespace MilaBex.Client
             // false. Every other case returns false. currentSelectedPage must not be null.
             switch (GeneralDeclaration.currentSelectedPage.PageType)
             {
-                case PageType.Page:
+                case PageType.UserControl:
                     UserControl uControl = GeneralDeclaration.currentSelectedPage.PageName as UserControl;
                     if (uControl != null)
                     {
@@ -936,13 +936,13 @@ namespace MilaBex.Client
         {
             // All seven glucose time blocks are selected by default.
             GeneralDeclaration.glucoseSearchTimeSlots = new List<GlucoseTimeBlocks>();
-            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.P1);
-            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.P2);
-            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.P3);
-            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.P4);
-            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.P5);
-            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.P6);
-            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.P7);
+            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Pre_Breakfast);
+            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Post_Breakfast);
+            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Pre_Lunch);
+            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Post_Lunch);
+            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Pre_Dinner);
+            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Post_Dinner);
+            GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Bedtime);
         }
 
         /// <summary>
@@ -1038,26 +1038,26 @@ namespace MilaBex.Client
             switch (grade)
             {
                 // Each key must exist in the loaded language dictionary.
-                case WHOGrade.Level3:
+                case WHOGrade.Grade3:
                     return Application.Current.Resources["DistributedAnalysis_LegendName_Grade3"].ToString();
 
-                case WHOGrade.Level2:
+                case WHOGrade.Grade2:
                     return Application.Current.Resources["DistributedAnalysis_LegendName_Grade2"].ToString();
 
-                case WHOGrade.Level1:
+                case WHOGrade.Grade1:
                     return Application.Current.Resources["DistributedAnalysis_LegendName_Grade1"].ToString();
 
-                case WHOGrade.High_Normal:
+                case WHOGrade.HighNormal:
                     return Application.Current.Resources["DistributedAnalysis_LegendName_HighNormal"].ToString();
 
                 case WHOGrade.Normal:
                     return Application.Current.Resources["DistributedAnalysis_LegendName_Normal"].ToString();
 
-                case WHOGrade.Optimal:
+                case WHOGrade.Optimum:
                     return Application.Current.Resources["DistributedAnalysis_LegendName_Optimal"].ToString();
 
                 // NotKnown and any unlisted grade have no tooltip.
-                case WHOGrade.NotKnown:
+                case WHOGrade.None:
                     return string.Empty;
 
                 default:
@@ -1230,12 +1230,12 @@ namespace MilaBex.Client
             // These upper limits are applied after all rounding, so End can fall below max when
             // the data exceeds them: 300 for BP and AnalysisMaster, 700 for Scale, and no limit
             // for other classes.
-            if (deviceClassName == DeviceClassName.BP)
+            if (deviceClassName == DeviceClassName.BloodPressureMonitor)
             {
                 if (End > 300)
                     End = 300;
             }
-            else if (deviceClassName == DeviceClassName.Scale)
+            else if (deviceClassName == DeviceClassName.DiagnosticScaleMonitor)
             { if (End > 700) End = 700; }
             else if (deviceClassName == DeviceClassName.AnalysisMaster)
             { if (End > 300) End = 300; }

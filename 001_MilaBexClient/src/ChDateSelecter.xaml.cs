@@ -47,7 +47,7 @@ namespace MilaBex.Client
             if (String.IsNullOrEmpty(ValidationResult))
             {
                 // The to date is passed before the from date in this call.
-                HelperMethods.SetDates(DateSearchCriteria.Selected, dpToDate.SelectedDate.Value, dpFromDate.SelectedDate.Value);
+                HelperMethods.SetDates(DateSearchCriteria.SelectDate, dpToDate.SelectedDate.Value, dpFromDate.SelectedDate.Value);
                 GeneralDeclaration.FromDate = dpFromDate.SelectedDate.Value;
                 GeneralDeclaration.ToDate = dpToDate.SelectedDate.Value;
 

@@ -71,7 +71,7 @@ namespace MilaBex.Client
                 if (GeneralDeclaration.isUSCloud)
                 {
                     int temp = Convert.ToInt32(GeneralDeclaration.CurrentSelectedDeviceClassName);
-                    if (temp == Convert.ToInt32(DeviceClassName.Glucose))
+                    if (temp == Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor))
                     {
                         txtblkNoDevicesAvailable.Visibility = Visibility.Visible;
                         txtblkNoDevices.Visibility = Visibility.Collapsed;
@@ -164,15 +164,15 @@ namespace MilaBex.Client
         /// </summary>
         private string GetDeviceClassName(int deviceClassId)
         {
-            if (deviceClassId == Convert.ToInt32(DeviceClassName.BPM))
+            if (deviceClassId == Convert.ToInt32(DeviceClassName.BloodPressureMonitor))
                 return App.Current.Resources["DeviceSelection_TB_BPDevices"].ToString();
-            else if (deviceClassId == Convert.ToInt32(DeviceClassName.TF_TanitaScale))
+            else if (deviceClassId == Convert.ToInt32(DeviceClassName.DiagnosticScaleMonitor))
                 return App.Current.Resources["DeviceSelection_TB_ScaleDevices"].ToString();
-            else if (deviceClassId == Convert.ToInt32(DeviceClassName.Glucose))
+            else if (deviceClassId == Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor))
                 return App.Current.Resources["DeviceSelection_TB_GlucoseDevices"].ToString();
             else if (deviceClassId == Convert.ToInt32(DeviceClassName.ActivitySensor))
                 return App.Current.Resources["DeviceSelection_TB_ActivitySensorDevices"].ToString();
-            else if (deviceClassId == Convert.ToInt32(DeviceClassName.Pulse_Oximeter))
+            else if (deviceClassId == Convert.ToInt32(DeviceClassName.PulseOximeter))
                 return App.Current.Resources["DeviceSelection_TB_PulseOxiMeterDevices"].ToString();
             else
                 return string.Empty;

@@ -43,21 +43,21 @@ namespace MilaBex.Client
         private void FillSearchCriteria()
         { 
             // Morning
-            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Breakfast_Before))
+            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Pre_Breakfast))
                 chkPreBreakfast.IsChecked = true;
             // Each slot is checked on its own, so any mix of slots can be restored, including
             // none.
-            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Breakfast_After))
+            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Post_Breakfast))
                 chkPostBreakfast.IsChecked = true;
             // Afternoon
-            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Lunch_Before))
+            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Pre_Lunch))
                 chkPreLunch.IsChecked = true;
-            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Lunch_After))
+            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Post_Lunch))
                 chkPostLunch.IsChecked = true;
             // Night
-            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Dinner_Before))
+            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Pre_Dinner))
                 chkPreDinner.IsChecked = true;
-            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Dinner_After))
+            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Post_Dinner))
                 chkPostDinner.IsChecked = true;
             // Bedtime
             if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Bedtime))
@@ -76,19 +76,19 @@ namespace MilaBex.Client
 
             // Set GD with new search criteria of day time
             if (chkPreBreakfast.IsChecked == true)
-                GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Breakfast_Before);
+                GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Pre_Breakfast);
             if (chkPostBreakfast.IsChecked == true)
-                GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Breakfast_After);
+                GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Post_Breakfast);
             // Afternoon
             if (chkPreLunch.IsChecked == true)
-                GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Lunch_Before);
+                GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Pre_Lunch);
             if (chkPostLunch.IsChecked == true)
-                GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Lunch_After);
+                GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Post_Lunch);
             // Night
             if (chkPreDinner.IsChecked == true)
-                GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Dinner_Before);
+                GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Pre_Dinner);
             if (chkPostDinner.IsChecked == true)
-                GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Dinner_After);
+                GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Post_Dinner);
             // Bedtime
             if (chkBedTime.IsChecked == true)
                 GeneralDeclaration.glucoseSearchTimeSlots.Add(GlucoseTimeBlocks.Bedtime);

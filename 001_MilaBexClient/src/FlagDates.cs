@@ -30,7 +30,7 @@ namespace MilaBex.Client
                 GeneralDeclaration.IsPatientSelectionChanged = false;
                 switch (GeneralDeclaration.CurrentSelectedDeviceClassName)
                 {
-                    case DeviceClassName.BloodPressure:
+                    case DeviceClassName.BloodPressureMonitor:
                         previousSelectedDeviceClassName = GeneralDeclaration.CurrentSelectedDeviceClassName;
                         MeasurementsService service = new MeasurementsService();
                         List<DateTime> dates = service.SelectMeasurementDatesByPatientId(GeneralDeclaration.currentSelectedPatientId, false);
@@ -47,7 +47,7 @@ namespace MilaBex.Client
                         }
                         GeneralDeclaration.IsRecordInsertedOrUpdated = false;
                         break;
-                    case DeviceClassName.Fitness:
+                    case DeviceClassName.DiagnosticScaleMonitor:
                         previousSelectedDeviceClassName = GeneralDeclaration.CurrentSelectedDeviceClassName;
                         ScaleMeasurementService scaleService = new ScaleMeasurementService();
                         List<DateTime> scaleDates = scaleService.GetAllScaleMeasurementDatesByPatientId(GeneralDeclaration.currentSelectedPatientId, false);
@@ -62,7 +62,7 @@ namespace MilaBex.Client
                         }
                         GeneralDeclaration.IsRecordInsertedOrUpdated = false;
                         break;
-                    case DeviceClassName.Glucometer:
+                    case DeviceClassName.BloodGlucoseMonitor:
                         previousSelectedDeviceClassName = GeneralDeclaration.CurrentSelectedDeviceClassName;
                         GlucoseMeasurementService glucoseService = new GlucoseMeasurementService();
                         List<DateTime> glucoseDates = glucoseService.GetAllGlucoseMeasurementDateByPatientId(GeneralDeclaration.currentSelectedPatientId, false);
@@ -77,7 +77,7 @@ namespace MilaBex.Client
                         }
                         GeneralDeclaration.IsRecordInsertedOrUpdated = false;
                         break;
-                    case DeviceClassName.Spirometer:
+                    case DeviceClassName.ActivitySensor:
                         previousSelectedDeviceClassName = GeneralDeclaration.CurrentSelectedDeviceClassName;
                         ASMeasurementService aSService = new ASMeasurementService();
                         List<DateTime> aSDates = aSService.GetAllASMeasurementDatesByPatientID(GeneralDeclaration.currentSelectedPatientId, false);
@@ -89,7 +89,7 @@ namespace MilaBex.Client
                         }
                         GeneralDeclaration.IsRecordInsertedOrUpdated = false;
                         break;
-                    case DeviceClassName.SleepLab:
+                    case DeviceClassName.Sleep:
                         // This branch stores currentSelectedDeviceClass rather than
                         // CurrentSelectedDeviceClassName.
                         previousSelectedDeviceClassName = GeneralDeclaration.currentSelectedDeviceClass;

@@ -3,10 +3,6 @@ namespace MilaBex.Client
 	#region System
     using System.Windows;
 	using System.Windows.Controls;
-    using Telerik.Windows.Controls.DataPresentation;
-	using Telerik.Windows.Controls.GridView;
-	using MilaBex.Common.Dal;
-	using MilaBex.Common.Helpers;
 	#endregion
 	
     /// <summary>
@@ -14,16 +10,6 @@ namespace MilaBex.Client
 	/// </summary>
 	public partial class ucUser : UserControl
 	{
-		#region Constructor
-		public ucUser()
-		{
-			this.InitializeComponent();
-			// InitializeComponent must run first, because the named controls are only assigned by
-			// it and would still be null here otherwise.
-			this.ConnectEventHandlers();
-		}
-		#endregion
-
 		#region Event wiring
 		/// <summary>
 		/// Attaches every handler in code and is called once from the constructor, so calling it

@@ -3,7 +3,6 @@ using MilaBex.Core.Entity;
 using static MilaBex.Core.Enums;
 using MilaBex.Core.Utility;
 using MilaBex.Service;
-using ZoomAndPan;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -19,14 +18,9 @@ using System.Net.Http.Headers;
 using System.Linq.Expressions;
 using Telerik.Windows.Controls;
 using System.Net;
-using Evmeria.Evmeria.RemoveHVCertificate;
-using Telerik.Windows.Documents.Flow.Model.Styles;
-using Telerik.Windows.Controls.ChartView;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using MilaBex.Client.HelperClasses;
-using Telerik.Windows.Controls.Primitives;
-using Telerik.Windows.Controls.Chart;
 using Newtonsoft.Json;
 
 namespace MilaBex.Client
@@ -61,7 +55,7 @@ namespace MilaBex.Client
                 // The raw token is sent as the Authorization header value with no scheme prefix.
                 // This header is added in addition to whatever GetHttpClientObject sets up from
                 // the token.
-                if (GeneralDeclaration.IsTokenAuthorised)
+                if (GeneralDeclaration.IsTokenAuthorised && !GeneralDeclaration.IsTokenRequired)
                     httpClient.DefaultRequestHeaders.Add("Authorization", Token);
                 // Ten minutes, because the whole payload is sent in a single request and the call
                 // blocks until the response arrives.
@@ -107,12 +101,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.ASMeasurementDetailsLastCount == GeneralDeclaration.objUserSyncDownload.ASMeasurementDetailsLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ASMeasurementDetails, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ASMeasurementDetails, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ASMeasurementDetails, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ASMeasurementDetails, (int)SynchronizationStatus.InProcess);
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.ASMeasurementsLastCount > 0)
@@ -120,12 +114,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.ASMeasurementsLastCount == GeneralDeclaration.objUserSyncDownload.ASMeasurementsLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ASMeasurements, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ASMeasurements, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ASMeasurements, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ASMeasurements, (int)SynchronizationStatus.InProcess);
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.ASSettingsLastCount > 0)
@@ -133,12 +127,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.ASSettingsLastCount == GeneralDeclaration.objUserSyncDownload.ASSettingsLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ASSettings, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ASSettings, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ASSettings, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ASSettings, (int)SynchronizationStatus.InProcess);
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.DeviceClassDurationSettingsLastCount > 0)
@@ -146,12 +140,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.DeviceClassDurationSettingsLastCount == GeneralDeclaration.objUserSyncDownload.DeviceClassDurationSettingsLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.DeviceClassDurationSettings, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.DeviceClassDurationSettings, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.DeviceClassDurationSettings, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.DeviceClassDurationSettings, (int)SynchronizationStatus.InProcess);
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.GlucoseMeasurementLastCount > 0)
@@ -159,12 +153,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.GlucoseMeasurementLastCount == GeneralDeclaration.objUserSyncDownload.GlucoseMeasurementLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.GlucoseMeasurement, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.GlucoseMeasurement, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.GlucoseMeasurement, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.GlucoseMeasurement, (int)SynchronizationStatus.InProcess);
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.GlucoseSettingsLastCount > 0)
@@ -172,12 +166,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.GlucoseSettingsLastCount == GeneralDeclaration.objUserSyncDownload.GlucoseSettingsLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.GlucoseSettings, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.GlucoseSettings, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.GlucoseSettings, ((int)SynchronizationStatus.Pending));
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.GlucoseSettings, ((int)SynchronizationStatus.InProcess));
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.MeasurementMedicationRefLastCount > 0)
@@ -185,12 +179,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.MeasurementMedicationRefLastCount == GeneralDeclaration.objUserSyncDownload.MeasurementMedicationRefLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.MeasurementMedicationRef, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.MeasurementMedicationRef, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.MeasurementMedicationRef, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.MeasurementMedicationRef, (int)SynchronizationStatus.InProcess);
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.MeasurementsLastCount > 0)
@@ -198,12 +192,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.MeasurementsLastCount == GeneralDeclaration.objUserSyncDownload.MeasurementsLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.Measurements, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.Measurements, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.Measurements, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.Measurements, (int)SynchronizationStatus.InProcess);
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.MedicationLastCount > 0)
@@ -211,12 +205,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.MedicationLastCount == GeneralDeclaration.objUserSyncDownload.MedicationLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.Medication, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.Medication, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.Medication, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.Medication, (int)SynchronizationStatus.InProcess);
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.ScaleMeasurementLastCount > 0)
@@ -224,12 +218,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.ScaleMeasurementLastCount == GeneralDeclaration.objUserSyncDownload.ScaleMeasurementLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ScaleMeasurement, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ScaleMeasurement, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ScaleMeasurement, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.ScaleMeasurement, (int)SynchronizationStatus.InProcess);
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.UserDevicesLastCount > 0)
@@ -237,12 +231,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.UserDevicesLastCount == GeneralDeclaration.objUserSyncDownload.UserDevicesLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserDevices, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserDevices, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserDevices, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserDevices, (int)SynchronizationStatus.InProcess);
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.UserTargetWeightLastCount > 0)
@@ -250,12 +244,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.UserTargetWeightLastCount == GeneralDeclaration.objUserSyncDownload.UserTargetWeightLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserTargetWeight, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserTargetWeight, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserTargetWeight, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserTargetWeight, (int)SynchronizationStatus.InProcess);
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.UserLastCount > 0)
@@ -263,12 +257,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.UserLastCount == GeneralDeclaration.objUserSyncDownload.UserLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.User, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.User, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.User, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.User, (int)SynchronizationStatus.InProcess);
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.UserWHRManagementLastCount > 0)
@@ -278,12 +272,12 @@ namespace MilaBex.Client
                                 isRecordCountMatched = true;
                                 // The history detail for this table is recorded under the
                                 // UserWHRManagementLastCount member of MedicationTableList.
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserWHRManagementLastCount, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserWHRManagementLastCount, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserWHRManagementLastCount, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserWHRManagementLastCount, (int)SynchronizationStatus.InProcess);
                             }
                         }
 
@@ -292,12 +286,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.SleepMasterLastCount == GeneralDeclaration.objUserSyncDownload.SleepMasterLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.SleepMaster, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.SleepMaster, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.SleepMaster, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.SleepMaster, (int)SynchronizationStatus.InProcess);
                             }
                         }
 
@@ -306,12 +300,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.SleepDetailsLastCount == GeneralDeclaration.objUserSyncDownload.SleepDetailsLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.SleepDetails, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.SleepDetails, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.SleepDetails, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.SleepDetails, (int)SynchronizationStatus.InProcess);
                             }
                         }
 
@@ -320,12 +314,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.POMeasurementLastCount == GeneralDeclaration.objUserSyncDownload.POMeasurementLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.POMeasurement, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.POMeasurement, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.POMeasurement, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.POMeasurement, (int)SynchronizationStatus.InProcess);
                             }
                         }
 
@@ -334,12 +328,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.PulseMeasurementsLastCount == GeneralDeclaration.objUserSyncDownload.PulseMeasurementsLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.PulseMeasurements, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.PulseMeasurements, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.PulseMeasurements, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.PulseMeasurements, (int)SynchronizationStatus.InProcess);
                             }
                         }
 
@@ -350,12 +344,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.MedicationLastCount == GeneralDeclaration.objUserSyncDownload.MedicationLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.MedicationDetails, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.MedicationDetails, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.MedicationDetails, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.MedicationDetails, (int)SynchronizationStatus.InProcess);
                             }
                         }
 
@@ -364,12 +358,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.TemperatureMeasurementLastCount == GeneralDeclaration.objUserSyncDownload.TemperatureMeasurementLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.TemperatureMeasurement, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.TemperatureMeasurement, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.TemperatureMeasurement, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.TemperatureMeasurement, (int)SynchronizationStatus.InProcess);
                             }
                         }
 
@@ -378,12 +372,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.TemperatureSettingsLastCount == GeneralDeclaration.objUserSyncDownload.TemperatureSettingsLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.TemperatureSettings, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.TemperatureSettings, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.TemperatureSettings, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.TemperatureSettings, (int)SynchronizationStatus.InProcess);
                             }
                         }
 
@@ -392,12 +386,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.UserProfilePicLastCount == GeneralDeclaration.objUserSyncDownload.UserProfilePicLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserProfilePic, (int)SynchronizationStatus.Completed);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserProfilePic, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserProfilePic, (int)SynchronizationStatus.Pending);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserProfilePic, (int)SynchronizationStatus.InProcess);
                             }
                         }
 
@@ -409,7 +403,7 @@ namespace MilaBex.Client
                         // The overall history row takes its status from isRecordCountMatched as it
                         // stands after the last table check that ran, so the value written here
                         // depends on the order of the checks above.
-                        patientService.UpdatesynchronizationHistory(isRecordCountMatched ? (int)SynchronizationStatus.Completed : (int)SynchronizationStatus.Pending, syncHistoryId);
+                        patientService.UpdatesynchronizationHistory(isRecordCountMatched ? (int)SynchronizationStatus.Success : (int)SynchronizationStatus.InProcess, syncHistoryId);
 
                         // When no table had a positive local count, the detail list stays empty
                         // and the queue is left untouched, even though the overall history is then
@@ -419,7 +413,7 @@ namespace MilaBex.Client
                             // The queue for the current patient is cleared only when every detail
                             // row recorded in this call has Completed status; a single Pending row
                             // keeps the whole queue so a later sync can retry it.
-                            SynchronizationHistoryDetails objPendingSynchronizationHistoryDetails = synchronizationHistoryDetailListUpload.Where(s => s.UploadStatus != Convert.ToInt32(SynchronizationStatus.Completed)).FirstOrDefault();
+                            SynchronizationHistoryDetails objPendingSynchronizationHistoryDetails = synchronizationHistoryDetailListUpload.Where(s => s.UploadStatus != Convert.ToInt32(SynchronizationStatus.Success)).FirstOrDefault();
                             if (objPendingSynchronizationHistoryDetails == null)
                             {
                                 synchronizationService.DeletefromSynchronizationQueueTableByPatientID(GeneralDeclaration.currentSelectedPatientId);
@@ -470,7 +464,7 @@ namespace MilaBex.Client
                     return null;
                 }
                 HttpClient httpClient = objHelperClass.GetHttpClientObject(GeneralDeclaration.IsTokenRequired, Token);
-                if (GeneralDeclaration.IsTokenAuthorised)
+                if (GeneralDeclaration.IsTokenAuthorised && !GeneralDeclaration.IsTokenRequired)
                     httpClient.DefaultRequestHeaders.Add("Authorization", Token);
                 // Ten minutes, so that a large download can finish within the single blocking
                 // request.

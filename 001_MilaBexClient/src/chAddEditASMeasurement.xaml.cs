@@ -81,7 +81,7 @@ namespace MilaBex.Client
             // Registers this window as the application's current page so shared checks such as
             // CheckForChanges work on it.
             App.addEditASMeasurements = sender as chAddEditASMeasurement;
-            App.SetCurrentPage(Enums.PageType.AddEditASMeasurements, null, App.addEditASMeasurements);
+            App.SetCurrentPage(Enums.PageType.ChildWindow, null, App.addEditASMeasurements);
             SetControlValues();
             ShowHideControlsOnUserLevel();
             ShowHideControlsForASRecorType();
@@ -131,7 +131,7 @@ namespace MilaBex.Client
             if (isDataSaved)
             {
                 //Set Current Page to Parent 
-                App.SetCurrentPage(Enums.PageType.HomePage, null, null);
+                App.SetCurrentPage(Enums.PageType.None, null, null);
             }
             else
             {
@@ -143,7 +143,7 @@ namespace MilaBex.Client
                 else
                 {
                     //Set Current Page to Parent
-                    App.SetCurrentPage(Enums.PageType.HomePage, null, null);
+                    App.SetCurrentPage(Enums.PageType.None, null, null);
                     // The record-type flag is global, so it is reset on close to avoid carrying
                     // the reduced layout into the next dialog.
                     App.isAS80Record = false;

@@ -89,7 +89,7 @@ namespace MilaBex.Client
             rdmmol.Tag = GlucoseUnit.mmol_L.ToString();
 
             App.chGlucoseMeasurement = sender as chAddEditGlucoseMeasurements;
-            App.SetCurrentPage(PageType.ChGlucosemeasurementaddediitpage, null, App.chGlucoseMeasurement);
+            App.SetCurrentPage(PageType.ChildWindow, null, App.chGlucoseMeasurement);
 
             // Must run after the unit tags are assigned and before the display unit is checked. In
             // Edit mode it fills txtSugarLevel and reads glucoseMeasurementToInsert, which must
@@ -137,7 +137,7 @@ namespace MilaBex.Client
             // App.CheckForChanges decides, and a false result keeps the window open.
             if (isDataSaved)
             {
-                App.SetCurrentPage(PageType.ChMainpage);
+                App.SetCurrentPage(PageType.None);
             }
             else
             {
@@ -148,7 +148,7 @@ namespace MilaBex.Client
                     e.Cancel = true;  //to cancel the window closing
                 }
                 else
-                    App.SetCurrentPage(PageType.ChMainpage);
+                    App.SetCurrentPage(PageType.None);
             }
         }
 
@@ -351,7 +351,7 @@ namespace MilaBex.Client
             if (medicationsPresentForUser)
             {
                 mmr = new chMeasurementMedicationRef();
-                mmr.parentDeviceClass = DeviceClassName.ClinicalDevices;
+                mmr.parentDeviceClass = DeviceClassName.BloodGlucoseMonitor;
                 
                 // The child dialog's mode depends on this one. Edit works against a stored
                 // measurement ID; Add keeps choices in memory; MemoryEdit uses the data-transfer
@@ -553,9 +553,9 @@ namespace MilaBex.Client
 
                     // A Marking value outside these four leaves the meal timing unchecked.
                     // Checking rdBedTime above already forced rdNone.
-                    if (glucoseMeasurementToInsert.Marking == Convert.ToInt16(GlucoseMealTiming.PreMeal)) rdPreMeal.IsChecked = true;
-                    else if (glucoseMeasurementToInsert.Marking == Convert.ToInt16(GlucoseMealTiming.PostMeal)) rdPostMeal.IsChecked = true;
-                    else if (glucoseMeasurementToInsert.Marking == Convert.ToInt16(GlucoseMealTiming.General)) rdGeneralMark.IsChecked = true;
+                    if (glucoseMeasurementToInsert.Marking == Convert.ToInt16(GlucoseMealTiming.Pre)) rdPreMeal.IsChecked = true;
+                    else if (glucoseMeasurementToInsert.Marking == Convert.ToInt16(GlucoseMealTiming.Post)) rdPostMeal.IsChecked = true;
+                    else if (glucoseMeasurementToInsert.Marking == Convert.ToInt16(GlucoseMealTiming.GeneralMark)) rdGeneralMark.IsChecked = true;
                     else if (glucoseMeasurementToInsert.Marking == Convert.ToInt16(GlucoseMealTiming.None)) rdNone.IsChecked = true;
 
                     txtComment.Text = glucoseMeasurementToInsert.Comment;
@@ -930,13 +930,13 @@ namespace MilaBex.Client
                 glucoseMeasurement.IncludeInGraph = chkIncludeInGragh.IsChecked.Value;
 
             if (rdPreMeal.IsChecked == true)
-                glucoseMeasurement.Marking = Convert.ToInt16(GlucoseMealTiming.PreMeal); //PreMeal = 1,
+                glucoseMeasurement.Marking = Convert.ToInt16(GlucoseMealTiming.Pre); //PreMeal = 1,
 
             else if (rdPostMeal.IsChecked == true)
-                glucoseMeasurement.Marking = Convert.ToInt16(GlucoseMealTiming.PostMeal); //PostMeal = 2
+                glucoseMeasurement.Marking = Convert.ToInt16(GlucoseMealTiming.Post); //PostMeal = 2
 
             else if (rdGeneralMark.IsChecked == true)
-                glucoseMeasurement.Marking = Convert.ToInt16(GlucoseMealTiming.General);// General = 3
+                glucoseMeasurement.Marking = Convert.ToInt16(GlucoseMealTiming.GeneralMark);// General = 3
 
             else if (rdNone.IsChecked == true)
                 glucoseMeasurement.Marking = Convert.ToInt16(GlucoseMealTiming.None);//None = 0,
@@ -1058,7 +1058,7 @@ namespace MilaBex.Client
                 DeviceClassDurationSettings gdc = GeneralDeclaration.DurationSettingsForCurrentUser.Where(d =>
                     d.StartTime.Value.TimeOfDay <= txtTime.SelectedTime
                     && d.EndTime.Value.TimeOfDay >= txtTime.SelectedTime
-                    && d.DeviceClassId == Convert.ToInt32(DeviceClassName.ClinicalDevices)).FirstOrDefault();
+                    && d.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor)).FirstOrDefault();
 
                 string Gluc_Diurnal = gdc != null ? gdc.Duration : SettingsGlucoseTimeBlocks.Bedtime.ToString();
 

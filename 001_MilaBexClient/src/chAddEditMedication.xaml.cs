@@ -68,7 +68,7 @@ namespace MilaBex.Client
                 App.chAddEditMedication = sender as chAddEditMedication;
             // Registers this dialog as the current page, so the app-wide change check can reach
             // this dialog.
-            App.SetCurrentPage(PageType.ucActAndBtChildControl, null, App.chAddEditMedication);
+            App.SetCurrentPage(PageType.ChildWindow, null, App.chAddEditMedication);
             // The combos must be bound before AssignValues, or setting SelectedValue on them would
             // have no items to match.
             BindCombo();
@@ -89,7 +89,7 @@ namespace MilaBex.Client
             // After a successful save the change prompt is skipped.
             if (isDataSaved)
             {
-                App.SetCurrentPage(PageType.AppHome, null, null);
+                App.SetCurrentPage(PageType.None, null, null);
             }
             else
             {
@@ -101,7 +101,7 @@ namespace MilaBex.Client
                     e.Cancel = true;
                 }
                 else
-                    App.SetCurrentPage(PageType.AppHome, null, null);
+                    App.SetCurrentPage(PageType.None, null, null);
             }
         }
 

@@ -83,7 +83,7 @@ namespace MilaBex.Client
             // The future-date checks in ValidateControls and dpDate_SelectedDateChanged still
             // apply to other ways of setting the date.
             dpDate.BlackoutDates.Add(new CalendarDateRange(DateTime.Now.Date.AddDays(1), DateTime.MaxValue));
-            App.SetCurrentPage(PageType.Diary, null, App.chAddEditMedicationTaken);
+            App.SetCurrentPage(PageType.ChildWindow, null, App.chAddEditMedicationTaken);
             // The combos are filled before AssignValues, because setting SelectedValue needs their
             // items to be present already.
             BindCombo();
@@ -107,7 +107,7 @@ namespace MilaBex.Client
             // decides, and a false answer cancels the close.
             if (isDataSaved)
             {
-                App.SetCurrentPage(PageType.Blank, null, null);
+                App.SetCurrentPage(PageType.None, null, null);
             }
             else
             {
@@ -117,7 +117,7 @@ namespace MilaBex.Client
                     e.Cancel = true;
                 }
                 else
-                    App.SetCurrentPage(PageType.Blank, null, null);
+                    App.SetCurrentPage(PageType.None, null, null);
             }
         }
 

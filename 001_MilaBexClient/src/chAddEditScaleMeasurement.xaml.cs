@@ -88,7 +88,7 @@ namespace MilaBex.Client
             txtTime.Is24Hours = GeneralDeclaration.settings.Is24Hours;
 
             App.chScaleMeasurement = sender as chAddEditScaleMeasurement;
-            App.SetCurrentPage(PageType.ScalePopUp, null, App.chScaleMeasurement);
+            App.SetCurrentPage(PageType.ChildWindow, null, App.chScaleMeasurement);
 
             // Disable Future date selection in Calendar
             dpDate.BlackoutDates.Add(new System.Windows.Controls.CalendarDateRange(DateTime.Today.Date.AddDays(1), DateTime.MaxValue.Date));
@@ -103,7 +103,7 @@ namespace MilaBex.Client
             // app-level change check may cancel the close when the user declines to discard edits.
             if (isDataSaved)
             {
-                App.SetCurrentPage(PageType.Scale, null, null);
+                App.SetCurrentPage(PageType.None, null, null);
             }
             else
             {
@@ -116,7 +116,7 @@ namespace MilaBex.Client
                 }
 
                 else
-                    App.SetCurrentPage(PageType.Scale, null, null);
+                    App.SetCurrentPage(PageType.None, null, null);
             }
         }
 
@@ -462,7 +462,7 @@ namespace MilaBex.Client
                 // instance only. The callbacks below therefore read mmr, which always refers to
                 // the most recently opened picker.
                 mmr = new chMeasurementMedicationRef();
-                mmr.parentDeviceClass = DeviceClassName.BFSM;
+                mmr.parentDeviceClass = DeviceClassName.DiagnosticScaleMonitor;
                 // This picks the picker mode. Editing a stored reading uses Add with the linked
                 // medications and the measurement id. A new reading uses MemoryEdit on the
                 // in-memory list. "MemoryUpdate" mode uses DataTransfer.

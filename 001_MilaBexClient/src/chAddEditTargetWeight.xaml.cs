@@ -95,7 +95,7 @@ namespace MilaBex.Client
             // find it.
             if (sender != null)
                 App.chTargetWeight = sender as chAddEditTargetWeight;
-            App.SetCurrentPage(PageType.chAddEditTargetWeight, null, App.chTargetWeight);
+            App.SetCurrentPage(PageType.ChildWindow, null, App.chTargetWeight);
             this.Closing += new System.ComponentModel.CancelEventHandler(chAddEditTargetWeight_Closing);
             
             if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, MetricFormat.Imperial.ToString()))

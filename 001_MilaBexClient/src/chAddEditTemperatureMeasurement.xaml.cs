@@ -85,7 +85,7 @@ namespace MilaBex.Client
             txtTime.Is24Hours = GeneralDeclaration.settings.Is24Hours;
 
             App.chTemperatureMeasurement = sender as chAddEditTemperatureMeasurement;
-            App.SetCurrentPage(PageType.chAddEditTemperatureMeasurement, null, App.chTemperatureMeasurement);
+            App.SetCurrentPage(PageType.ChildWindow, null, App.chTemperatureMeasurement);
             // Every day from tomorrow onward is blacked out, so the calendar cannot pick a future
             // date. A future date can still be typed, which is why the selection and save paths
             // check it again.
@@ -97,7 +97,7 @@ namespace MilaBex.Client
         {
             if (isDataSaved)
             {
-                App.SetCurrentPage(PageType.TabControl, null, null); return;
+                App.SetCurrentPage(PageType.None, null, null); return;
             }
             bool IsContinue = App.CheckForChanges(true);
             if (!IsContinue)
@@ -105,7 +105,7 @@ namespace MilaBex.Client
                 e.Cancel = true;
             }
             else
-                App.SetCurrentPage(PageType.TabControl, null, null);
+                App.SetCurrentPage(PageType.None, null, null);
 
         }
 
@@ -303,7 +303,7 @@ namespace MilaBex.Client
             if (IsMedication)
             {
                 measurementMedicationRef = new chMeasurementMedicationRef();
-                measurementMedicationRef.parentDeviceClass = DeviceClassName.TemperatureMeasurement;
+                measurementMedicationRef.parentDeviceClass = DeviceClassName.Temperature;
                 // The medication dialog mode follows the state of the reading. A saved reading
                 // opened normally uses Add, which writes links against its id right away. A new
                 // reading uses MemoryEdit, which keeps the selection in memory until Save. A

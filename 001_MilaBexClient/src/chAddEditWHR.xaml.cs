@@ -68,7 +68,7 @@ namespace MilaBex.Client
             dpDate.BlackoutDates.Add(new System.Windows.Controls.CalendarDateRange(DateTime.Today.Date.AddDays(1), DateTime.MaxValue.Date));
             if (sender != null)
                 App.chWHR = sender as chAddEditWHR;
-            App.SetCurrentPage(PageType.chAddEditWHR, null, App.chWHR);
+            App.SetCurrentPage(PageType.ChildWindow, null, App.chWHR);
             // Hooked here rather than in the constructor, so a window closed before loading does
             // not run the discard check.
             Closing += new System.ComponentModel.CancelEventHandler(chAddEditWHR_Closing);

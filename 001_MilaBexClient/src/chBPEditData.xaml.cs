@@ -57,7 +57,7 @@ namespace MilaBex.Client
             // Days from tomorrow onward are blacked out in the calendar. Typed future dates are
             // still caught by the date-changed warning and by validation.
             this.dpDate.BlackoutDates.Add(new System.Windows.Controls.CalendarDateRange(DateTime.Now.Date.AddDays(1), DateTime.MaxValue));
-            App.SetCurrentPage(PageType.EditWindow, null, App.chBloodPressureMeasurement);
+            App.SetCurrentPage(PageType.ChildWindow, null, App.chBloodPressureMeasurement);
 
             AssignValues();
             ChangesForAdvanceLevelUser();
@@ -73,7 +73,7 @@ namespace MilaBex.Client
             // leaves the dialog open.
             if (isDataSaved)
             {
-                App.SetCurrentPage(PageType.AnalysisBP, null, null);
+                App.SetCurrentPage(PageType.None, null, null);
             }
             else
             {
@@ -84,7 +84,7 @@ namespace MilaBex.Client
                     return;
                 }
                 else
-                    App.SetCurrentPage(PageType.AnalysisBP, null, null);
+                    App.SetCurrentPage(PageType.None, null, null);
             }
 
         }
@@ -253,7 +253,7 @@ namespace MilaBex.Client
             if (result)
             {
                 measurementMedicationRef = new chMeasurementMedicationRef();
-                measurementMedicationRef.parentDeviceClass = DeviceClassName.BloodPressure;
+                measurementMedicationRef.parentDeviceClass = DeviceClassName.BloodPressureMonitor;
                 measurementMedicationRef.measurementID = measure.MeasurementID;
                 measurementMedicationRef.OnMemoryUpdate += new RoutedEventHandler(chBPEditData_OnMemoryUpdate);
                 measurementMedicationRef.OnInsert += new RoutedEventHandler(chBPEditData_OnInsert);
@@ -682,7 +682,7 @@ namespace MilaBex.Client
             }
             // The duration-setting id is looked up from the chosen time, so it has to run after
             // MeasurementTime and PatientId are final for the current mode.
-            measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, Convert.ToInt32(DeviceClassName.BloodPressure), measurement.PatientId);
+            measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, Convert.ToInt32(DeviceClassName.BloodPressureMonitor), measurement.PatientId);
 
             // The source is copied from the loaded reading in every mode. In add mode,
             // btnSave_Click overwrites it with a freshly generated source after this call.

@@ -104,7 +104,7 @@ namespace MilaBex.Client
         {
             medicationService = new MedicationService();
             helperClass = new HelperClass();
-            App.SetCurrentPage(PageType.Form, null, this);
+            App.SetCurrentPage(PageType.ChildWindow, null, this);
             // The explanatory note is shown only when links are being applied to several
             // measurements at once.
             if (operationMode.Equals(OperationMode.MultiAdd) || operationMode.Equals(OperationMode.MultiEdit))
@@ -119,7 +119,7 @@ namespace MilaBex.Client
             // unsaved changes.
             if (isDataSaved)
             {
-                App.SetCurrentPage(PageType.List, null, null);
+                App.SetCurrentPage(PageType.None, null, null);
                 return;
             }
 
@@ -131,7 +131,7 @@ namespace MilaBex.Client
                 e.Cancel = true;
                 return;
             }
-            App.SetCurrentPage(PageType.List, null, null);
+            App.SetCurrentPage(PageType.None, null, null);
         }
 
         /// <summary>
@@ -499,9 +499,9 @@ namespace MilaBex.Client
                     //Glucose or blood pressure
                     if (operationMode.Equals(OperationMode.Add) || operationMode.Equals(OperationMode.Edit))
                     {
-                        if (parentDeviceClass == DeviceClassName.Glucose)
+                        if (parentDeviceClass == DeviceClassName.BloodGlucoseMonitor)
                             measurementMedicationRef.GlucoseMeasurementId = measurementID;
-                        else if (parentDeviceClass == DeviceClassName.BloodPressurMonitor)
+                        else if (parentDeviceClass == DeviceClassName.BloodPressureMonitor)
                             measurementMedicationRef.BPMeasurementId = measurementID;
                     }
                     listOfMedicationRef.Add(measurementMedicationRef);

@@ -61,7 +61,7 @@ namespace MilaBex.Client
             // Every day from tomorrow onward is blocked, so the date picker cannot select a future
             // date.
             dpDate.BlackoutDates.Add(new System.Windows.Controls.CalendarDateRange(DateTime.Now.Date.AddDays(1), DateTime.MaxValue));
-            App.SetCurrentPage(PageType.PulseOximeter, null, App.chPulseOximeterEditData);
+            App.SetCurrentPage(PageType.ChildWindow, null, App.chPulseOximeterEditData);
             // AssignValues needs measure to be set before the window loads; it is read at once to
             // choose between add and edit.
             AssignValues();
@@ -75,7 +75,7 @@ namespace MilaBex.Client
         void chPulseOximeterEditData_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             if (isDataSaved)
-                App.SetCurrentPage(PageType.Dashboard, null, null);
+                App.SetCurrentPage(PageType.None, null, null);
             else
             {
                 // Closing without saving asks App.CheckForChanges; if the user does not confirm,
@@ -92,7 +92,7 @@ namespace MilaBex.Client
                     e.Cancel = true;
                 }
                 else
-                    App.SetCurrentPage(PageType.Dashboard, null, null);
+                    App.SetCurrentPage(PageType.None, null, null);
             }
         }
 
@@ -326,7 +326,7 @@ namespace MilaBex.Client
             if (hasMedication)
             {
                 this.measurementMedicationRef = new chMeasurementMedicationRef();
-                this.measurementMedicationRef.parentDeviceClass = DeviceClassName.CheckPointPulseOximeter;
+                this.measurementMedicationRef.parentDeviceClass = DeviceClassName.PulseOximeter;
                 // measure is read here without the null check used above, so it must be set before
                 // this link is clicked.
                 this.measurementMedicationRef.measurementID = measure.POMeasurementId;
@@ -700,7 +700,7 @@ namespace MilaBex.Client
 
             }
 
-            measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, Convert.ToInt32(DeviceClassName.CheckPointPulseOximeter), measurement.PatientId);
+            measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, Convert.ToInt32(DeviceClassName.PulseOximeter), measurement.PatientId);
             // The source is copied from the loaded measurement on every path; on add, the save
             // handler then replaces it with a newly generated one.
             measurement.Source = measure.Source;

@@ -61,7 +61,7 @@ namespace MilaBex.Client
         {
             if (isDataSaved)
             {
-                App.SetCurrentPage(PageType.Dashboard);
+                App.SetCurrentPage(PageType.None);
                 return;
             }
             else
@@ -75,7 +75,7 @@ namespace MilaBex.Client
                     e.Cancel = true;
                 }
                 else
-                    App.SetCurrentPage(PageType.Dashboard);
+                    App.SetCurrentPage(PageType.None);
             }
         }
 
@@ -269,7 +269,7 @@ namespace MilaBex.Client
             try
             {
                 GeneralDeclaration.currentSelectedPage.PageName = App.chSettings;
-                GeneralDeclaration.currentSelectedPage.PageType = PageType.Settings;
+                GeneralDeclaration.currentSelectedPage.PageType = PageType.UserControl;
 
                 // Focus goes to Save before the lists are bound.
                 btnSave.Focus();

@@ -149,7 +149,7 @@ namespace MilaBex.Client
             // land in the future, so the check in dpDate_SelectedDateChanged and ValidateControls
             // is still needed.
             dpDate.BlackoutDates.Add(new global::System.Windows.Controls.CalendarDateRange(DateTime.Now.Date.AddDays(1), DateTime.MaxValue));
-            App.SetCurrentPage(PageType.AddEditMeasurement, null, App.chSleepMeasurement);
+            App.SetCurrentPage(PageType.ChildWindow, null, App.chSleepMeasurement);
             // AssignValues runs first and SetControlValues second. For the title and the manual
             // label, whatever SetControlValues writes replaces what AssignValues wrote.
             AssignValues();

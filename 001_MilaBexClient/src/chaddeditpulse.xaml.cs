@@ -72,7 +72,7 @@ namespace MilaBex.Client
 
             // The page is registered before AssignValues, so change checks made through App refer
             // to this dialog.
-            App.SetCurrentPage(PageType.AddEditMeasurementDataPage, null, App.chAddEditPulse);//set current page to add or edit page
+            App.SetCurrentPage(PageType.ChildWindow, null, App.chAddEditPulse);//set current page to add or edit page
             AssignValues();
 
             // The slider is read after AssignValues has set the controls, and the layout is chosen
@@ -89,7 +89,7 @@ namespace MilaBex.Client
             if (isDataSaved)
             {
                 //To close this page and go to previous page
-                App.SetCurrentPage(PageType.PulseAreaPage, null, null);
+                App.SetCurrentPage(PageType.None, null, null);
             }
             else
             {
@@ -112,7 +112,7 @@ namespace MilaBex.Client
                     e.Cancel = true; //Do not close this page and there are changes                
                 }
                 else
-                    App.SetCurrentPage(PageType.PulseAreaPage, null, null); //To close this page and go to previous page
+                    App.SetCurrentPage(PageType.None, null, null); //To close this page and go to previous page
             }
         }
 
@@ -371,7 +371,7 @@ namespace MilaBex.Client
             if (result)
             {
                 measurementMedicationRef = new chMeasurementMedicationRef();
-                measurementMedicationRef.parentDeviceClass = DeviceClassName.EvmeriaBodySensorDevice;// 7
+                measurementMedicationRef.parentDeviceClass = DeviceClassName.Pulse;// 7
                 measurementMedicationRef.measurementID = measure.PulseMeasurementID;
                 measurementMedicationRef.OnMemoryUpdate += new RoutedEventHandler(chPAEditData_OnMemoryUpdate);
                 measurementMedicationRef.OnInsert += new RoutedEventHandler(chPAEditData_OnInsert);
@@ -791,7 +791,7 @@ namespace MilaBex.Client
                         pulsemeasurement.DeviceId = measure.DeviceId;
                 }
             }
-            pulsemeasurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(pulsemeasurement.MeasurementTime, Convert.ToInt32(DeviceClassName.HeartRateMonitor), pulsemeasurement.PatientId);
+            pulsemeasurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(pulsemeasurement.MeasurementTime, Convert.ToInt32(DeviceClassName.Pulse), pulsemeasurement.PatientId);
             // The source is always taken from the loaded reading; btnSave_Click replaces it with a
             // new source in add mode.
             pulsemeasurement.Source = measure.Source;

@@ -57,9 +57,9 @@ namespace MilaBex.Client
         {
             if(sender != null)
             App.chScaleTransferedData = sender as chSaveScaleAllUserTransferredData;
-            if (datatransferDeviceClass == DataTransferDeviceClass.SCALE)
+            if (datatransferDeviceClass == DataTransferDeviceClass.DiagnosticScale)
                 BindScaleAllUserTransferred();
-            else if (datatransferDeviceClass == DataTransferDeviceClass.BLOODPRESSURE)
+            else if (datatransferDeviceClass == DataTransferDeviceClass.BloodPresure)
                 BindBPAllUserTransferred();
         }
 
@@ -69,7 +69,7 @@ namespace MilaBex.Client
             // dialog's. App.ShowHideBusyIndicator goes through App.busyIndicator, so skipping this
             // would leave it pointing at a closed window.
             App.busyIndicator = (App.mainWindow as MainWindow).busyIndicator;
-            if (datatransferDeviceClass == DataTransferDeviceClass.SCALE)
+            if (datatransferDeviceClass == DataTransferDeviceClass.DiagnosticScale)
             {
                 //if datatransfer is done then raise event to redirect
                 if ((dgDataArea.ItemsSource as List<AllUsersScaleTransferedData>).Where(d => d.IsSaved).ToList().Count > 0
@@ -79,7 +79,7 @@ namespace MilaBex.Client
                         OnInsert(null, null);
                 }
             }
-            else if (datatransferDeviceClass == DataTransferDeviceClass.BLOODPRESSURE)
+            else if (datatransferDeviceClass == DataTransferDeviceClass.BloodPresure)
             {
                 //if datatransfer is done then raise event to redirect
                 if ((dgDataArea.ItemsSource as List<AllUsersBloodPresureTransferedData>).Where(d => d.IsSaved).ToList().Count > 0
@@ -94,9 +94,9 @@ namespace MilaBex.Client
         #region Background Worker
         void dataTransferWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            if (datatransferDeviceClass == DataTransferDeviceClass.SCALE)
+            if (datatransferDeviceClass == DataTransferDeviceClass.DiagnosticScale)
                 e.Result = SaveScaleMeasurements();
-            else if (datatransferDeviceClass == DataTransferDeviceClass.BLOODPRESSURE)
+            else if (datatransferDeviceClass == DataTransferDeviceClass.BloodPresure)
                 e.Result = SaveBPMeasurements();
         }
 
@@ -113,7 +113,7 @@ namespace MilaBex.Client
         //this method is for scale and bp when select or deselect checkbox
         void CheckBox_Click(object sender, RoutedEventArgs e)
         {
-            if (datatransferDeviceClass == DataTransferDeviceClass.SCALE)
+            if (datatransferDeviceClass == DataTransferDeviceClass.DiagnosticScale)
             {
 
                 if ((sender as CheckBox).IsChecked == true)
@@ -151,7 +151,7 @@ namespace MilaBex.Client
                 BindScaleAllUserTransferred();
             }
 
-            else if (datatransferDeviceClass == DataTransferDeviceClass.BLOODPRESSURE)
+            else if (datatransferDeviceClass == DataTransferDeviceClass.BloodPresure)
             {
                 if ((sender as CheckBox).IsChecked == true)
                 {
@@ -182,7 +182,7 @@ namespace MilaBex.Client
 
         void imgVeiwDetails_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (datatransferDeviceClass == DataTransferDeviceClass.SCALE)
+            if (datatransferDeviceClass == DataTransferDeviceClass.DiagnosticScale)
             {
                 scaleDataTransferResults = new chScaleShowDataTransfer();
                 scaleDataTransferResults.newScaleMeasurementList = GetCurrentUserScaleMeasurements();
@@ -190,7 +190,7 @@ namespace MilaBex.Client
                 scaleDataTransferResults.userDetail = (dgDataArea.SelectedItem as AllUsersScaleTransferedData).UserDetails;
                 scaleDataTransferResults.ShowDialog();
             }
-            else if (datatransferDeviceClass == DataTransferDeviceClass.BLOODPRESSURE)
+            else if (datatransferDeviceClass == DataTransferDeviceClass.BloodPresure)
             {
                 bpDataTransferResults = new chBPShowDataTransfer();
                 bpDataTransferResults.newMeasurementList = GetCurrentUserBPMeasurements();

@@ -346,23 +346,23 @@ namespace MilaBex.Client
                     // here; the image path is computed but not used in this method.
                     switch (GeneralDeclaration.CurrentSelectedDeviceClassName)
                     {
-                        case DeviceClassName.Bloodpressure:
+                        case DeviceClassName.BloodPressureMonitor:
                             App.ucHeader.cmbUserDevices.SelectedIndex = 0;
                             image = (App.ucHeader.cmbUserDevices.SelectedItem as DeviceClasses).Image.Replace("Thumbnail.png", "Medium.png");
                             break;
-                        case DeviceClassName.Weight:
+                        case DeviceClassName.DiagnosticScaleMonitor:
                             App.ucHeader.cmbUserDevices.SelectedIndex = 1;
                             image = (App.ucHeader.cmbUserDevices.SelectedItem as DeviceClasses).Image.Replace("Thumbnail.png", "Medium.png");
                             break;
-                        case DeviceClassName.Glucose:
+                        case DeviceClassName.BloodGlucoseMonitor:
                             App.ucHeader.cmbUserDevices.SelectedIndex = 2;
                             image = (App.ucHeader.cmbUserDevices.SelectedItem as DeviceClasses).Image.Replace("Thumbnail.png", "Medium.png");
                             break;
-                        case DeviceClassName.Activitysensor:
+                        case DeviceClassName.ActivitySensor:
                             App.ucHeader.cmbUserDevices.SelectedIndex = 3;
                             image = (App.ucHeader.cmbUserDevices.SelectedItem as DeviceClasses).Image.Replace("Thumbnail.png", "Medium.png");
                             break;
-                        case DeviceClassName.Bodyanalysis:
+                        case DeviceClassName.PulseOximeter:
                             App.ucHeader.cmbUserDevices.SelectedIndex = 5;
                             image = (App.ucHeader.cmbUserDevices.SelectedItem as DeviceClasses).Image.Replace("Thumbnail.png", "Medium.png");
                             break;
@@ -413,7 +413,7 @@ namespace MilaBex.Client
             stpnl_DeviceClassInfo = this.stkASDeviceClassInfo;
             this.FillDeviceClassInfo(stpnl_DeviceClassInfo);
 
-            App.SetCurrentPage(PageType.Setting, this, null);
+            App.SetCurrentPage(PageType.UserControl, this, null);
         }
 
         /// <summary>
@@ -485,7 +485,7 @@ namespace MilaBex.Client
             stkDeviceClassInfo.Children.Clear();
 
             List<Devices> ASDevices = GeneralDeclaration.AllDevices
-                                                        .Where(device => device.DeviceClassId == Convert.ToInt32(DeviceClassName.Activitysensor))
+                                                        .Where(device => device.DeviceClassId == Convert.ToInt32(DeviceClassName.ActivitySensor))
                                                         .OrderBy(deviceList => deviceList.DeviceName).ToList();
            
             UserDevices ud;
@@ -625,7 +625,7 @@ namespace MilaBex.Client
         {
             // Compares the stored selected tracker devices with what the page would save now, plus
             // the settings built from the controls.
-            bool isChanged = HelperMethods.CheckIfASSettingsChanged(GeneralDeclaration.UserDevicesForCurrentUser.Where(ud => ud.IsSelected == true && ud.DeviceClassId == Convert.ToInt32(DeviceClassName.Activitysensor)).ToList(), this.GetUserDevicesToSave().Where(ud => ud.IsSelected == true).ToList(), selectedDeviceIds, this.GetActivitySensorSettingsToSave());
+            bool isChanged = HelperMethods.CheckIfASSettingsChanged(GeneralDeclaration.UserDevicesForCurrentUser.Where(ud => ud.IsSelected == true && ud.DeviceClassId == Convert.ToInt32(DeviceClassName.ActivitySensor)).ToList(), this.GetUserDevicesToSave().Where(ud => ud.IsSelected == true).ToList(), selectedDeviceIds, this.GetActivitySensorSettingsToSave());
 
             if (isChanged)
             {
@@ -654,7 +654,7 @@ namespace MilaBex.Client
         {
             this.patientService = new PatientService();
             List<Devices> listASDevices = GeneralDeclaration.AllDevices
-                                                        .Where(device => device.DeviceClassId == Convert.ToInt32(DeviceClassName.Activitysensor))
+                                                        .Where(device => device.DeviceClassId == Convert.ToInt32(DeviceClassName.ActivitySensor))
                                                         .ToList();
 
             List<UserDevices> lstRetrieveUserDevicesWithoutDefaultFlagSet = new List<UserDevices>();

@@ -55,7 +55,7 @@ namespace MilaBex.Client
 
             // The unit header follows the MetricFormat setting. Any value other than "Imperial"
             // gets the metric header.
-            tbWeight.Text = GeneralDeclaration.settings.MetricFormat.CheckStringEquality("Imperial")
+            tbWeight.Text = HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial")
                 ? Application.Current.Resources["BMI_LBL_BodyWeightlb_Header"].ToString()
                 : Application.Current.Resources["BMI_LBL_BodyWeight_Header"].ToString();
             // Weights are rounded to 2 decimals with midpoints away from zero, so 62.345 shows as

@@ -39,7 +39,7 @@ namespace MilaBex.Client
         #region Methods
         private void SetWeightForUser()
         {
-            lblBodyWeightTitle.Text = GeneralDeclaration.settings.MetricFormat.CheckStringEquality("Imperial")
+            lblBodyWeightTitle.Text = HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial")
                 ? Application.Current.Resources["BMI_LBL_BodyWeightlb_Header"].ToString()
                 : Application.Current.Resources["BMI_LBL_BodyWeight_Header"].ToString();
 

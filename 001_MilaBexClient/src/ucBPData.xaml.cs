@@ -229,14 +229,14 @@ namespace MilaBex.Client
                         // the current user, filtered by measurement ID.
                         measurementMedicationRef.selectedMedications = GeneralDeclaration.measurementMedicationRefForCurrentUser.Where(t => t.BPMeasurementId == measurementID).ToList();
                         measurementMedicationRef.measurementID = measurementID;
-                        measurementMedicationRef.parentDeviceClass = DeviceClassName.BloodPressure;
+                        measurementMedicationRef.parentDeviceClass = DeviceClassName.BloodPressureMonitor;
                         measurementMedicationRef.OnInsert += new RoutedEventHandler(addBloodPressureMeasurement_OnInsert);
                         measurementMedicationRef.ShowDialog();
                     }
                     else
                     {
                         measurementMedicationRef.operationMode = chMeasurementMedicationRef.OperationMode.MultiEdit;
-                        measurementMedicationRef.parentDeviceClass = DeviceClassName.BloodPressure;
+                        measurementMedicationRef.parentDeviceClass = DeviceClassName.BloodPressureMonitor;
                         measurementMedicationRef.measurementIds = new List<int>();
                         measurementMedicationRef.measurementIds.AddRange(bpmeasurementIds);
                         measurementMedicationRef.OnInsert += new RoutedEventHandler(addBloodPressureMeasurement_OnInsert);

@@ -72,7 +72,7 @@ namespace MilaBex.Client
             stkDeviceClassInfo = stkBloodPresureDeviceClassInfo;
             FillDeviceClassInfo(stkDeviceClassInfo);
             timePeriodSlider.DoPageLoad();
-            App.SetCurrentPage(PageType.SettingsPage, this, null);
+            App.SetCurrentPage(PageType.UserControl, this, null);
         }
 
         private void FillDeviceClassInfo(StackPanel stkDeviceClassInfo)
@@ -80,7 +80,7 @@ namespace MilaBex.Client
             stkDeviceClassInfo.Children.Clear();
             // Only blood pressure devices are listed, sorted by name, so row order follows
             // DeviceName and not DeviceId.
-            var deviceList = GeneralDeclaration.AllDevices.Where(device => device.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressureMeasurement))
+            var deviceList = GeneralDeclaration.AllDevices.Where(device => device.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressureMonitor))
                                                     .OrderBy(device => device.DeviceName).ToList();
             UserDevices userDevice;
             int selectedDeviceCount;
@@ -309,7 +309,7 @@ namespace MilaBex.Client
                     App.ucHeader.FillUserDeviceCombo();
                     switch (GeneralDeclaration.CurrentSelectedDeviceClassName)
                     {
-                        case DeviceClassName.BloodPressureMeasurement:
+                        case DeviceClassName.BloodPressureMonitor:
                             {
                                 // These indexes depend on the order of entries in the header
                                 // device combo after FillUserDeviceCombo. Changing that order
@@ -317,17 +317,17 @@ namespace MilaBex.Client
                                 App.ucHeader.cmbUserDevices.SelectedIndex = 0;
                                 break;
                             }
-                        case DeviceClassName.BodyCompositionMeasurement:
+                        case DeviceClassName.DiagnosticScaleMonitor:
                             {
                                 App.ucHeader.cmbUserDevices.SelectedIndex = 1;
                                 break;
                             }
-                        case DeviceClassName.GlucoseMeasurement:
+                        case DeviceClassName.BloodGlucoseMonitor:
                             {
                                 App.ucHeader.cmbUserDevices.SelectedIndex = 2;
                                 break;
                             }
-                        case DeviceClassName.ThermometerMeasurement:
+                        case DeviceClassName.Temperature:
                             {
                                 App.ucHeader.cmbUserDevices.SelectedIndex = 5;
                                 break;
@@ -348,7 +348,7 @@ namespace MilaBex.Client
                     // DoPageLoad, so the rebuilt rows show what was just saved.
                     GeneralMethods.GetSettingsAndDevicesForCurrentUser(GeneralDeclaration.currentSelectedPatientId);
 
-                    helperClass.ShowMissingDriverInfo(DeviceClassName.BloodPressureMeasurement);
+                    helperClass.ShowMissingDriverInfo(DeviceClassName.BloodPressureMonitor);
 
                     DoPageLoad();
                 }
@@ -379,7 +379,7 @@ namespace MilaBex.Client
             // Builds a row for every blood pressure device, including unchecked ones. Unchecked
             // devices are saved as not selected, not default, slot 0, so their stored choices are
             // cleared.
-            var deviceDetailList = GeneralDeclaration.AllDevices.Where(device => device.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressureMeasurement)).ToList();
+            var deviceDetailList = GeneralDeclaration.AllDevices.Where(device => device.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressureMonitor)).ToList();
             List<UserDevices> currentDevices = new List<UserDevices>();
             currentDevices = patientService.GetUserDevicesByPatientIDWithoutDefault(GeneralDeclaration.currentSelectedPatientId);
             List<UserDevices> userDeviceList = new List<UserDevices>();
@@ -439,14 +439,14 @@ namespace MilaBex.Client
         {
             // The class id is narrowed to Int16 here, while the other lookups use Int32. This only
             // works while the id fits in a short.
-            int currentDeviceClassId = Convert.ToInt16(DeviceClassName.BloodPressureMeasurement);
+            int currentDeviceClassId = Convert.ToInt16(DeviceClassName.BloodPressureMonitor);
             List<DeviceClassDurationSettings> deviceClassDurationSettingListDefault = new List<DeviceClassDurationSettings>();
             deviceClassDurationSettingListDefault = GeneralDeclaration.DurationSettingsForCurrentUser.Where(d => d.DeviceClassId == currentDeviceClassId).ToList();
 
             // Compares stored selected devices with what would be saved now. GetUserDevicesToSave
             // generates a new Source for any device that has none, so this check can call the
             // identity service.
-            bool changes = HelperMethods.CheckIfBPSettingChanged(GeneralDeclaration.UserDevicesForCurrentUser.Where(ud => ud.IsSelected && ud.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressureMeasurement)).ToList(),
+            bool changes = HelperMethods.CheckIfBPSettingChanged(GeneralDeclaration.UserDevicesForCurrentUser.Where(ud => ud.IsSelected && ud.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressureMonitor)).ToList(),
                     GetUserDevicesToSave().Where(ud => ud.IsSelected == true).ToList(), selectedDeviceIds, timePeriodSlider.GetDeviceClassDurationSettings(), deviceClassDurationSettingListDefault);
 
             if (changes)
@@ -680,7 +680,7 @@ namespace MilaBex.Client
             // Skips the missing-driver notice for four fixed device ids and for calls made without
             // event args.
             if (e != null && chkBox.IsChecked.Value == true && Convert.ToInt32(chkBox.Tag) != 2 && Convert.ToInt32(chkBox.Tag) != 20 && Convert.ToInt32(chkBox.Tag) != 21 && Convert.ToInt32(chkBox.Tag) != 19)
-                new HelperClass().ShowMissingDriverInfoOnCheckChange(DeviceClassName.BloodPressureMeasurement, Convert.ToInt32(chkBox.Tag));
+                new HelperClass().ShowMissingDriverInfoOnCheckChange(DeviceClassName.BloodPressureMonitor, Convert.ToInt32(chkBox.Tag));
         }
 
         private void deviceUserComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)

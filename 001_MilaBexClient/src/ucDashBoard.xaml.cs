@@ -116,15 +116,15 @@ namespace MilaBex.Client
             // Border_MouseLeftButtonUp_N handlers.
             switch (GeneralDeclaration.CurrentSelectedDeviceClassName)
             {
-                case DeviceClassName.BloodPressure:
+                case DeviceClassName.BloodPressureMonitor:
                     page = new ucTabControls();
                     App.ucHeader.cmbUserDevices.SelectedIndex = 0;
                     break;
-                case DeviceClassName.BloodSugar:
+                case DeviceClassName.BloodGlucoseMonitor:
                     page = new ucGlucoseTabControl();
                     App.ucHeader.cmbUserDevices.SelectedIndex = 2;
                     break;
-                case DeviceClassName.Weight:
+                case DeviceClassName.DiagnosticScaleMonitor:
                     // Weight views need a valid height and age on the profile. Without them,
                     // result stays false and the user is sent to profile settings instead of the
                     // scale view.
@@ -136,7 +136,7 @@ namespace MilaBex.Client
                     else
                         result = false;
                     break;
-                case DeviceClassName.ActivityPiece:
+                case DeviceClassName.ActivitySensor:
                     page = new ucASTabControl();
                     App.ucHeader.cmbUserDevices.SelectedIndex = 3;
                     break;
@@ -164,7 +164,7 @@ namespace MilaBex.Client
             }
             if (result)
             {
-                GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Device;
+                GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.DeviceClassTab;
                 this.NavigateToPage(page);
             }
             else
@@ -243,7 +243,7 @@ namespace MilaBex.Client
 
             this.DisplayLastMeasurements();
             this.ShowHideControlsAccordingToUserLevel();
-            App.SetCurrentPage(PageType.DashBoard, null, null);
+            App.SetCurrentPage(PageType.None, null, null);
         }
 
 
@@ -487,25 +487,25 @@ namespace MilaBex.Client
                     // overwrites the earlier one.
                     switch ((GlucoseTimeBlocks)Enum.Parse(typeof(GlucoseTimeBlocks), glucoseMeasurement.DayDuration))
                     {
-                        case GlucoseTimeBlocks.PreBreakfast:
+                        case GlucoseTimeBlocks.Pre_Breakfast:
                             this.txtPreBreakfast.Text = sugarLevel;
                             break;
-                        case GlucoseTimeBlocks.PostBreakfast:
+                        case GlucoseTimeBlocks.Post_Breakfast:
                             this.txtPostBreakfast.Text = sugarLevel;
                             break;
-                        case GlucoseTimeBlocks.PreLunch:
+                        case GlucoseTimeBlocks.Pre_Lunch:
                             this.txtPreLunch.Text = sugarLevel;
                             break;
-                        case GlucoseTimeBlocks.PostLunch:
+                        case GlucoseTimeBlocks.Post_Lunch:
                             this.txtPostLunch.Text = sugarLevel;
                             break;
-                        case GlucoseTimeBlocks.PreDinner:
+                        case GlucoseTimeBlocks.Pre_Dinner:
                             this.txtPreDinner.Text = sugarLevel;
                             break;
-                        case GlucoseTimeBlocks.PostDinner:
+                        case GlucoseTimeBlocks.Post_Dinner:
                             this.txtPostDinner.Text = sugarLevel;
                             break;
-                        case GlucoseTimeBlocks.BedTime:
+                        case GlucoseTimeBlocks.Bedtime:
                             this.txtBedtime.Text = sugarLevel;
                             break;
                     }
@@ -704,11 +704,11 @@ namespace MilaBex.Client
         {
             // Device class names are compared as strings against the enum member names, so the
             // stored names must match exactly, including case.
-            List<DeviceClasses> UserDevices = patientService.GetDefaultUserDevicesByPatientID(GeneralDeclaration.currentSelectedPatientId, ImageSize.Medium);
+            List<DeviceClasses> UserDevices = patientService.GetDefaultUserDevicesByPatientID(GeneralDeclaration.currentSelectedPatientId, ImageSize._Medium);
 
             foreach (DeviceClasses item in UserDevices)
             {
-                if (item.DeviceClassName.Equals(DeviceClassName.BloodPressure.ToString()))
+                if (item.DeviceClassName.Equals(DeviceClassName.BloodPressureMonitor.ToString()))
                 {
 
                     BitmapImage imageSource = new BitmapImage();
@@ -719,7 +719,7 @@ namespace MilaBex.Client
                     imageSource.EndInit();
                     this.BPImage.Source = imageSource;
                 }
-                else if (item.DeviceClassName.Equals(DeviceClassName.Weight.ToString()))
+                else if (item.DeviceClassName.Equals(DeviceClassName.DiagnosticScaleMonitor.ToString()))
                 {
 
                     BitmapImage imageSource = new BitmapImage();
@@ -728,7 +728,7 @@ namespace MilaBex.Client
                     imageSource.EndInit();
                     this.ScaleImage.Source = imageSource;
                 }
-                else if (item.DeviceClassName.Equals(DeviceClassName.BloodSugar.ToString()))
+                else if (item.DeviceClassName.Equals(DeviceClassName.BloodGlucoseMonitor.ToString()))
                 {
 
                     BitmapImage imageSource = new BitmapImage();
@@ -888,8 +888,8 @@ namespace MilaBex.Client
             App.ucHeader.cmbUserDevices.SelectedIndex = 0;
             HelperClass.SetDate(GeneralDeclaration.CurrentSelectedDeviceClassName);
 
-            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Device;
-            GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.BloodPressure;
+            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.DeviceClassTab;
+            GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.BloodPressureMonitor;
             // These handlers navigate through the header, unlike Border_MouseLeftButtonUp, which
             // uses NavigateToPage on this control.
             App.ucHeader.NavigateToPage(page);
@@ -903,8 +903,8 @@ namespace MilaBex.Client
             App.ucHeader.cmbUserDevices.SelectedIndex = 1;
             HelperClass.SetDate(GeneralDeclaration.CurrentSelectedDeviceClassName);
 
-            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Device;
-            GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.Weight;
+            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.DeviceClassTab;
+            GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.DiagnosticScaleMonitor;
             App.ucHeader.NavigateToPage(page);
         }
 
@@ -914,7 +914,7 @@ namespace MilaBex.Client
             App.ucHeader.cmbUserDevices.SelectedIndex = 4;
             HelperClass.SetDate(GeneralDeclaration.CurrentSelectedDeviceClassName);
 
-            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Device;
+            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.DeviceClassTab;
             GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.Sleep;
             App.ucHeader.NavigateToPage(page);
         }
@@ -925,8 +925,8 @@ namespace MilaBex.Client
             App.ucHeader.cmbUserDevices.SelectedIndex = 2;
             HelperClass.SetDate(GeneralDeclaration.CurrentSelectedDeviceClassName);
 
-            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Device;
-            GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.BloodSugar;
+            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.DeviceClassTab;
+            GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.BloodGlucoseMonitor;
             App.ucHeader.NavigateToPage(page);
         }
 
@@ -936,8 +936,8 @@ namespace MilaBex.Client
             App.ucHeader.cmbUserDevices.SelectedIndex = 3;
             HelperClass.SetDate(GeneralDeclaration.CurrentSelectedDeviceClassName);
 
-            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Device;
-            GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.ActivityPiece;
+            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.DeviceClassTab;
+            GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.ActivitySensor;
             App.ucHeader.NavigateToPage(page);
         }
 
@@ -947,7 +947,7 @@ namespace MilaBex.Client
             App.ucHeader.cmbUserDevices.SelectedIndex = 5;
             HelperClass.SetDate(GeneralDeclaration.CurrentSelectedDeviceClassName);
 
-            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Device;
+            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.DeviceClassTab;
             GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.PulseOximeter;
             App.ucHeader.NavigateToPage(page);
         }
@@ -958,7 +958,7 @@ namespace MilaBex.Client
             App.ucHeader.cmbUserDevices.SelectedIndex = 6;
             HelperClass.SetDate(GeneralDeclaration.CurrentSelectedDeviceClassName);
 
-            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Device;
+            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.DeviceClassTab;
             GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.Pulse;
             App.ucHeader.NavigateToPage(page);
         }
@@ -977,7 +977,7 @@ namespace MilaBex.Client
             App.ucHeader.cmbUserDevices.SelectedIndex = 7;
             HelperClass.SetDate(GeneralDeclaration.CurrentSelectedDeviceClassName);
 
-            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Device;
+            GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.DeviceClassTab;
             GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.Temperature;
             App.ucHeader.NavigateToPage(page);
         }

@@ -67,7 +67,7 @@ namespace MilaBex.Client
                 txtblkDeviceName.Text = Application.Current.Resources[userDevice.DeviceName].ToString();
 
                 //HINT - check for the devic unit vs user-on-device
-                if (userDevice.DeviceClassId == Convert.ToInt32(DeviceClassName.Weighing_Scales))
+                if (userDevice.DeviceClassId == Convert.ToInt32(DeviceClassName.DiagnosticScaleMonitor))
                 {
                     txtblkDeviceUnit.Visibility = Visibility.Visible;
                     // Both text blocks share one Grid cell, so only one may show. Hidden rather
@@ -76,7 +76,7 @@ namespace MilaBex.Client
                     // For example "a_b" is shown as "a/b".
                     txtblkDeviceUnit.Text = userDevice.Unit.Replace("_", "/");
                 }
-                else if(userDevice.DeviceClassId == Convert.ToInt32(DeviceClassName.Heart_Rate_Monitors))
+                else if(userDevice.DeviceClassId == Convert.ToInt32(DeviceClassName.Pulse))
                 {
                     txtblkDeviceUnit.Visibility = Visibility.Hidden;
                     txtblkUserOnDevice.Visibility = Visibility.Hidden;

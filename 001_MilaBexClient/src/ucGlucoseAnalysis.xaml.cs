@@ -282,26 +282,26 @@ namespace MilaBex.Client
             List<GlucoseMeasurement> listOfBedTimeMeasurement = new List<GlucoseMeasurement>();
 
             //Fill data according to the time slot. Only those time slots which are selected in the search filter will be used for calculations
-            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.PreBreakfast))
-                listOfPreBreakfastMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.PreBreakfast.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
+            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Pre_Breakfast))
+                listOfPreBreakfastMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.Pre_Breakfast.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
 
-            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.PostBreakfast))
-                listOfPostBreakfastMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.PostBreakfast.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
+            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Post_Breakfast))
+                listOfPostBreakfastMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.Post_Breakfast.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
 
-            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.PreLunch))
-                listOfPreLunchMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.PreLunch.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
+            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Pre_Lunch))
+                listOfPreLunchMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.Pre_Lunch.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
 
-            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.PostLunch))
-                listOfPostLunchMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.PostLunch.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
+            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Post_Lunch))
+                listOfPostLunchMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.Post_Lunch.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
 
-            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.PreDinner))
-                listOfPreDinnerMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.PreDinner.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
+            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Pre_Dinner))
+                listOfPreDinnerMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.Pre_Dinner.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
 
-            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.PostDinner))
-                listOfPostDinnerMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.PostDinner.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
+            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Post_Dinner))
+                listOfPostDinnerMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.Post_Dinner.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
 
-            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.BedTime))
-                listOfBedTimeMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.BedTime.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
+            if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Bedtime))
+                listOfBedTimeMeasurement = listOfMeasurements.Where(data => data.DayDuration.Equals(GlucoseTimeBlocks.Bedtime.ToString(), StringComparison.InvariantCultureIgnoreCase)).ToList();
 
             bool isMeasurementPresentInAnalysis = false;
             string sugarType = string.Empty;

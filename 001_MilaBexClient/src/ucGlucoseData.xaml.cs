@@ -320,12 +320,12 @@ namespace MilaBex.Client
                     }
                     else
                     {
-                        measurementMedicationRef.parentDeviceClass = DeviceClassName.Glucose;
+                        measurementMedicationRef.parentDeviceClass = DeviceClassName.BloodGlucoseMonitor;
                         measurementMedicationRef.measurementIds = new List<int>();
                         measurementMedicationRef.measurementIds.AddRange(measurementIds);
                     }
 
-                    measurementMedicationRef.parentDeviceClass = DeviceClassName.Glucose;
+                    measurementMedicationRef.parentDeviceClass = DeviceClassName.BloodGlucoseMonitor;
                     measurementMedicationRef.OnInsert += new RoutedEventHandler(addMeasurementMedicationRef_OnInsert);
                     measurementMedicationRef.ShowDialog();
                 }

@@ -258,13 +258,13 @@ namespace MilaBex.Client
             {
                 switch (ch.GlucoseTargetsGrade)
                 {
-                    case GlucoseTargetsGrade.TooHigh:
+                    case GlucoseTargetsGrade.AboveTarget:
                         ch.GlucoseTargetsGradeValue = Application.Current.Resources["GlucoseDistributedAnalysis_TB_TooHigh"].ToString();
                         break;
-                    case GlucoseTargetsGrade.Within:
+                    case GlucoseTargetsGrade.WithinTarget:
                         ch.GlucoseTargetsGradeValue = Application.Current.Resources["GlucoseDistributedAnalysis_TB_Within"].ToString();
                         break;
-                    case GlucoseTargetsGrade.TooLow:
+                    case GlucoseTargetsGrade.BelowTarget:
                         ch.GlucoseTargetsGradeValue = Application.Current.Resources["GlucoseDistributedAnalysis_TB_TooLow"].ToString();
                         break;
                     default:

@@ -89,7 +89,7 @@ namespace MilaBex.Client
             this.FillGlucoseSettings();
             timePeriodSlider.DoPageLoad();
             this.FillDeviceClassInfo(childstkDeviceClassInfo);
-            App.SetCurrentPage(PageType.User, this);
+            App.SetCurrentPage(PageType.UserControl, this);
         }
 
 
@@ -128,7 +128,7 @@ namespace MilaBex.Client
             List<Devices> glucoseDevices = (GeneralDeclaration.AllDevices.Where(
                 device =>
                 device.DeviceClassId ==
-                Convert.ToInt32(DeviceClassName.GlucoseDevice))).OrderBy(
+                Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor))).OrderBy(
                     deviceList => deviceList.DeviceName).ToList();
 
             UserDevices activeUserDevice;
@@ -339,7 +339,7 @@ namespace MilaBex.Client
                     App.ucHeader.FillUserDeviceCombo();
                     switch (GeneralDeclaration.CurrentSelectedDeviceClassName)
                     {
-                        case DeviceClassName.BloodPressure:
+                        case DeviceClassName.BloodPressureMonitor:
                             // Header combo indexes are fixed per device class; they assume the
                             // header list order set by FillUserDeviceCombo.
                             App.ucHeader.cmbUserDevices.SelectedIndex = 0;
@@ -349,11 +349,11 @@ namespace MilaBex.Client
                             App.ucHeader.cmbUserDevices.SelectedIndex = 1;
                             deviceImageToShow = (App.ucHeader.cmbUserDevices.SelectedItem as DeviceClasses).Image.Replace("Thumbnail.png", "Medium.png");
                             break;
-                        case DeviceClassName.GlucoseDevice:
+                        case DeviceClassName.BloodGlucoseMonitor:
                             App.ucHeader.cmbUserDevices.SelectedIndex = 2;
                             deviceImageToShow = (App.ucHeader.cmbUserDevices.SelectedItem as DeviceClasses).Image.Replace("Thumbnail.png", "Medium.png");
                             break;
-                        case DeviceClassName.Liveo:
+                        case DeviceClassName.PulseOximeter:
                             App.ucHeader.cmbUserDevices.SelectedIndex = 5;
                             deviceImageToShow = (App.ucHeader.cmbUserDevices.SelectedItem as DeviceClasses).Image.Replace("Thumbnail.png", "Medium.png");
                             break;
@@ -368,7 +368,7 @@ namespace MilaBex.Client
                     helpFunc.GetUserDevicesForAllUsers();
 
                     GeneralMethods.GetSettingsAndDevicesForCurrentUser(GeneralDeclaration.currentSelectedPatientId);
-                    helpFunc.ShowMissingDriverInfo(DeviceClassName.GlucoseDevice);
+                    helpFunc.ShowMissingDriverInfo(DeviceClassName.BloodGlucoseMonitor);
                     //reload page
                     this.DoPageLoad();
                 }
@@ -560,7 +560,7 @@ namespace MilaBex.Client
             var glucoseDevices = GeneralDeclaration.AllDevices.Where(
                 device =>
                 device.DeviceClassId ==
-                Convert.ToInt32(DeviceClassName.GlucoseDevice)).ToList();
+                Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor)).ToList();
 
             var currentActiveUserDevices = this.patientService.GetUserDevicesByPatientIDWithoutDefault(GeneralDeclaration.currentSelectedPatientId);
             List<UserDevices> lstUserDevice = new List<UserDevices>();
@@ -618,12 +618,12 @@ namespace MilaBex.Client
         /// </summary>
         public bool AskUserToDiscardChange(bool showConfirmationMsg)
         {
-            int currentDeviceClassId = Convert.ToInt16(DeviceClassName.GlucoseDevice);
+            int currentDeviceClassId = Convert.ToInt16(DeviceClassName.BloodGlucoseMonitor);
             var lstCurrentUserDevice = new List<DeviceClassDurationSettings>();
             lstCurrentUserDevice = GeneralDeclaration.DurationSettingsForCurrentUser.Where(d => d.DeviceClassId == currentDeviceClassId).ToList();
             var isSettingsUpdated = HelperMethods.CheckIfGlucoseSettingChanged(
   GeneralDeclaration.UserDevicesForCurrentUser.Where(
-  ud => ud.IsSelected && ud.DeviceClassId == Convert.ToInt32(DeviceClassName.GlucoseDevice)).ToList(),
+  ud => ud.IsSelected && ud.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor)).ToList(),
 GetUserDevicesToSave().Where(ud => ud.IsSelected == true).ToList(), this.selectedDeviceIds,
   timePeriodSlider.GetDeviceClassDurationSettings(),lstCurrentUserDevice, GetGlucoseSettingsToSave());
             if (isSettingsUpdated)
@@ -936,7 +936,7 @@ GetUserDevicesToSave().Where(ud => ud.IsSelected == true).ToList(), this.selecte
                     if (currentDeviceId == 7 || currentDeviceId == 11)
                     {
                         var helpFunc = new HelperClass();
-                        helpFunc.ShowMissingDriverInfoOnCheckChange(DeviceClassName.GlucoseDevice, 0);
+                        helpFunc.ShowMissingDriverInfoOnCheckChange(DeviceClassName.BloodGlucoseMonitor, 0);
                     }
                 }
             }

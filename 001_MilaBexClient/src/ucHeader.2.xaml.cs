@@ -10,15 +10,11 @@ using CustomControlsLib;
 using MilaBex.Core;
 using static MilaBex.Core.Enums;
 using MilaBex.Core.Entity;
-using MilaBex.Helper.Web;
 using Evmeria.DeviceCommunicator.SupportLib.Entity;
 using MilaBex.Service;
 using System.Collections.Generic;
-using MilaBex.Core.Entity.CustomMessageBox;
+using static MilaBex.Core.Entity.CustomMessageBox;
 using MilaBex.Client.HelperClasses;
-using Evmeria.DeviceCommunicator.SupportLib.FileManager;
-using Evmeria.DeviceCommunicator.SupportLib.HelperMethods;
-using Evmeria.DeviceCommunicator.SupportLib.Handlers;
 using System.Xml.Serialization;
 
 namespace MilaBex.Client
@@ -53,7 +49,7 @@ namespace MilaBex.Client
                 // duplicate removal and review windows can be exercised without hardware.
                 if (GeneralDeclaration.testMode)
                 {
-                    if (GeneralDeclaration.selectedDataTransferDevice.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressure))
+                    if (GeneralDeclaration.selectedDataTransferDevice.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressureMonitor))
                     {
                         measureService = new MeasurementsService();
                         // Only the first 20 stored readings are used, so test mode never fills the
@@ -192,7 +188,7 @@ namespace MilaBex.Client
                             {
                                 chSaveScaleAllUserTransferredData allUserTransferredDataWindow = new chSaveScaleAllUserTransferredData();
                                 allUserTransferredDataWindow.BPTransferedMeasurements = transferedBpDataForAllUsers;
-                                allUserTransferredDataWindow.datatransferDeviceClass = DataTransferDeviceClass.BloodPressure;
+                                allUserTransferredDataWindow.datatransferDeviceClass = DataTransferDeviceClass.BloodPresure;
                                 allUserTransferredDataWindow.OnInsert += new RoutedEventHandler(dataTransferResults_OnInsert);
                                 allUserTransferredDataWindow.ShowDialog();
                             }
@@ -203,7 +199,7 @@ namespace MilaBex.Client
                             }
                         }
                     }
-                    else if (GeneralDeclaration.selectedDataTransferDevice.DeviceClassId == Convert.ToInt32(DeviceClassName.Scale))
+                    else if (GeneralDeclaration.selectedDataTransferDevice.DeviceClassId == Convert.ToInt32(DeviceClassName.DiagnosticScaleMonitor))
                     {
 
 
@@ -269,7 +265,7 @@ namespace MilaBex.Client
                         {
                             chSaveScaleAllUserTransferredData allUserTransferredDataWindow = new chSaveScaleAllUserTransferredData();
                             allUserTransferredDataWindow.scaleTransferedMeasurements = transferedScaleDataForAllUsers;
-                            allUserTransferredDataWindow.datatransferDeviceClass = DataTransferDeviceClass.Scale;
+                            allUserTransferredDataWindow.datatransferDeviceClass = DataTransferDeviceClass.DiagnosticScale;
                             allUserTransferredDataWindow.OnInsert += new RoutedEventHandler(dataTransferResults_OnInsert);
                             allUserTransferredDataWindow.ShowDialog();
                         }
@@ -281,7 +277,7 @@ namespace MilaBex.Client
 
 
                     }
-                    else if (GeneralDeclaration.selectedDataTransferDevice.DeviceClassId == Convert.ToInt32(DeviceClassName.Glucose))
+                    else if (GeneralDeclaration.selectedDataTransferDevice.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor))
                     {
                         glucoseDataTransferResults = new chShowGlucoseDataTransfer();
                         glucoseDataTransferResults.newGlucoseMeasurementList = new List<GlucoseMeasurement>();
@@ -442,7 +438,7 @@ namespace MilaBex.Client
                         if (dataTransferDetails != null && dataTransferDetails.connStatus == ConnectionStatus.Success)
                         {
 
-                            if (dataTransferDetails.deviceClassName == DeviceClassName.BloodPressure)
+                            if (dataTransferDetails.deviceClassName == DeviceClassName.BloodPressureMonitor)
                             {
                                 // An empty blood pressure result is reported as a connection
                                 // failure, not as "no data".
@@ -491,7 +487,7 @@ namespace MilaBex.Client
                                             {
                                                 chSaveScaleAllUserTransferredData allUserTransferredDataWindow = new chSaveScaleAllUserTransferredData();
                                                 allUserTransferredDataWindow.BPTransferedMeasurements = dataTransferDetails.BPTransferedDataForAllUsers;
-                                                allUserTransferredDataWindow.datatransferDeviceClass = DataTransferDeviceClass.BloodPressure;
+                                                allUserTransferredDataWindow.datatransferDeviceClass = DataTransferDeviceClass.BloodPresure;
                                                 allUserTransferredDataWindow.OnInsert += new RoutedEventHandler(dataTransferResults_OnInsert);
                                                 allUserTransferredDataWindow.ShowDialog();
 
@@ -524,7 +520,7 @@ namespace MilaBex.Client
                                 }
                             }
 
-                            else if (dataTransferDetails.deviceClassName == DeviceClassName.Glucose)
+                            else if (dataTransferDetails.deviceClassName == DeviceClassName.BloodGlucoseMonitor)
                             {
 
 
@@ -571,7 +567,7 @@ namespace MilaBex.Client
 
                             }
 
-                            else if (dataTransferDetails.deviceClassName == DeviceClassName.Scale)
+                            else if (dataTransferDetails.deviceClassName == DeviceClassName.DiagnosticScaleMonitor)
                             {
                                 // Checks that the scale the user selected matches the model
                                 // reported by the transfer. BF915 and BF950 must match exactly,
@@ -596,7 +592,7 @@ namespace MilaBex.Client
                                         {
                                             chSaveScaleAllUserTransferredData allUserTransferredDataWindow = new chSaveScaleAllUserTransferredData();
                                             allUserTransferredDataWindow.scaleTransferedMeasurements = dataTransferDetails.ScaleTransferedDataForAllUsers;
-                                            allUserTransferredDataWindow.datatransferDeviceClass = DataTransferDeviceClass.Scale;
+                                            allUserTransferredDataWindow.datatransferDeviceClass = DataTransferDeviceClass.DiagnosticScale;
 
                                             for (int i = 0; i < allUserTransferredDataWindow.scaleTransferedMeasurements.Count; i++)
                                             {

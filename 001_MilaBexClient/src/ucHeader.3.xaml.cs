@@ -1,4 +1,3 @@
-using Evmeria.DataMigration.BLL;
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
@@ -12,7 +11,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using MilaBex.Core.Medication;
 
 
 namespace MilaBex.Client
@@ -35,17 +33,17 @@ namespace MilaBex.Client
                 // The dashboard has its own reload. Every other tab reloads the control for the
                 // current device class, and true is passed to force the reload. THMtrDevice has no
                 // branch here, so nothing reloads for it.
-                if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.DashBoard)
+                if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Cockpit)
                 {
                     App.dashBoard.DoPageLoad();
                 }
                 else
                 {
-                    if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressure)
+                    if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressureMonitor)
                         App.tabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex, true);
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Scale)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.DiagnosticScaleMonitor)
                         App.scaleTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex, true);
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Glucose)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodGlucoseMonitor)
                         App.glucoseTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex, true);
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.ActivitySensor)
                         App.asTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex,true);
@@ -53,7 +51,7 @@ namespace MilaBex.Client
                         App.sleepTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex,true);
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.PulseOximeter)
                         App.pulseOximeterTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex,true);
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.PulseSensor)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Pulse)
                         App.pulseTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex, true); 
                 }
             }
@@ -194,7 +192,7 @@ namespace MilaBex.Client
                 case ConnectionErrorCode.NoDevice:
                     // This branch checks currentSelectedDeviceClass, while NoDataFound below
                     // checks the class of the transfer itself.
-                    if (GeneralDeclaration.currentSelectedDeviceClass == DeviceClassName.BloodPressure)
+                    if (GeneralDeclaration.currentSelectedDeviceClass == DeviceClassName.BloodPressureMonitor)
                         connectionErrorMessage = Application.Current.Resources["TransferError_NoDeviceBloodPressure"].ToString();
                     else
                         connectionErrorMessage = Application.Current.Resources["TransferError_NoDevice"].ToString();
@@ -203,11 +201,11 @@ namespace MilaBex.Client
                 case ConnectionErrorCode.NoDataFound:
                     // For device classes with no branch here, such as Sleep or PulseOximeter, the
                     // message stays an empty string.
-                    if (dataTransferDetails.deviceClassName == DeviceClassName.BloodPressure)
+                    if (dataTransferDetails.deviceClassName == DeviceClassName.BloodPressureMonitor)
                         connectionErrorMessage = Application.Current.Resources["TransferError_NoDataFoundBP"].ToString();
-                    else if (dataTransferDetails.deviceClassName == DeviceClassName.Scale)
+                    else if (dataTransferDetails.deviceClassName == DeviceClassName.DiagnosticScaleMonitor)
                         connectionErrorMessage = Application.Current.Resources["TransferError_NoDataFoundScale"].ToString();
-                    else if (dataTransferDetails.deviceClassName == DeviceClassName.Glucose)
+                    else if (dataTransferDetails.deviceClassName == DeviceClassName.BloodGlucoseMonitor)
                         connectionErrorMessage = Application.Current.Resources["TransferError_NoDataFoundGlucose"].ToString();
                     else if (dataTransferDetails.deviceClassName == DeviceClassName.ActivitySensor)
                         connectionErrorMessage = Application.Current.Resources["TransferError_NoDataFoundAS"].ToString();
@@ -313,7 +311,7 @@ namespace MilaBex.Client
                 }
                 if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.SensorBox)
                 {
-                    if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressure)
+                    if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressureMonitor)
                     {
                         // The fixed indexes 0 to 7 assume cmbUserDevices lists device classes in
                         // this order: BloodPressure, Scale, Glucose, ActivitySensor, Sleep,
@@ -322,12 +320,12 @@ namespace MilaBex.Client
                         cmbUserDevices.SelectedIndex = 0;
                         App.tabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex,true);
                     }
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Scale)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.DiagnosticScaleMonitor)
                     {
                         cmbUserDevices.SelectedIndex = 1;
                         App.scaleTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex,true);
                     }
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Glucose)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodGlucoseMonitor)
                     {
                         cmbUserDevices.SelectedIndex = 2;
                         App.glucoseTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex,true);
@@ -347,26 +345,26 @@ namespace MilaBex.Client
                         cmbUserDevices.SelectedIndex = 5;
                         App.pulseOximeterTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex, true);
                     }
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.PulseSensor)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Pulse)
                     {
                         cmbUserDevices.SelectedIndex = 6;
                         App.pulseTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex, true);
                     }
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.THMtrDevice)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Temperature)
                     {
                         cmbUserDevices.SelectedIndex = 7;
                         App.temperatureTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex);
                     }
                 }
-                else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Profile)
+                else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.UserProfileTab)
                 {
                     if (App.profileTabControl != null)
                         App.profileTabControl.EnableLoadControls();
-                    if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressure)
+                    if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressureMonitor)
                         cmbUserDevices.SelectedIndex = 0;
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Scale)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.DiagnosticScaleMonitor)
                         cmbUserDevices.SelectedIndex = 1;
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Glucose)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodGlucoseMonitor)
                         cmbUserDevices.SelectedIndex = 2;
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.ActivitySensor)
                         cmbUserDevices.SelectedIndex = 3;
@@ -374,9 +372,9 @@ namespace MilaBex.Client
                         cmbUserDevices.SelectedIndex = 4;
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.PulseOximeter)
                         cmbUserDevices.SelectedIndex = 5;
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.PulseSensor)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Pulse)
                         cmbUserDevices.SelectedIndex = 6;
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.THMtrDevice)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Temperature)
                         cmbUserDevices.SelectedIndex = 7;
                     App.profileTabControl.LoadUserControl(App.profileTabControl.tbUserProfileMainControl.SelectedIndex);
                 }
@@ -385,15 +383,15 @@ namespace MilaBex.Client
                     if (App.homePage != null)
                         App.homePage.FillUserDeviceDetails();
                 }
-                else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.DashBoard)
+                else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Cockpit)
                 {
                     if (App.dashBoard != null)
                         App.dashBoard.DoPageLoad();
-                    if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressure)
+                    if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressureMonitor)
                         cmbUserDevices.SelectedIndex = 0;
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Scale)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.DiagnosticScaleMonitor)
                         cmbUserDevices.SelectedIndex = 1;
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Glucose)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodGlucoseMonitor)
                         cmbUserDevices.SelectedIndex = 2;
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.ActivitySensor)
                         cmbUserDevices.SelectedIndex = 3;
@@ -401,20 +399,20 @@ namespace MilaBex.Client
                         cmbUserDevices.SelectedIndex = 4;
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.PulseOximeter)
                         cmbUserDevices.SelectedIndex = 5;
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.PulseSensor)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Pulse)
                         cmbUserDevices.SelectedIndex = 6;
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.THMtrDevice)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Temperature)
                         cmbUserDevices.SelectedIndex = 7;
                 }
                 else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Medication)
                 {
                     if (App.medicationData != null)
                         App.medicationData.DoPageLoad();
-                    if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressure)
+                    if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressureMonitor)
                         cmbUserDevices.SelectedIndex = 0;
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Scale)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.DiagnosticScaleMonitor)
                         cmbUserDevices.SelectedIndex = 1;
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Glucose)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodGlucoseMonitor)
                         cmbUserDevices.SelectedIndex = 2;
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.ActivitySensor)
                         cmbUserDevices.SelectedIndex = 3;
@@ -422,9 +420,9 @@ namespace MilaBex.Client
                         cmbUserDevices.SelectedIndex = 4;
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.PulseOximeter)
                         cmbUserDevices.SelectedIndex = 5;
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.PulseSensor)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Pulse)
                         cmbUserDevices.SelectedIndex = 6;
-                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.THMtrDevice)
+                    else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Temperature)
                         cmbUserDevices.SelectedIndex = 7;
                 }
                 else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Diary)

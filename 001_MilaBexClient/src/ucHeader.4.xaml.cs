@@ -65,7 +65,7 @@ namespace MilaBex.Client
                     // class before reading. The blood pressure and scale paths instead build a
                     // fresh dataTransferDetails inside their Process methods.
                     dataTransferDetails = new DataTransferDetails();
-                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BLOODGLUCOSEMETER;
+                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BloodGlucoseMonitor;
                     Evmeria.DeviceCommunicator.SupportLib.Devices.BloodGlucose.GL32 objGL32 = new Evmeria.DeviceCommunicator.SupportLib.Devices.BloodGlucose.GL32();
                     bloodGlucoseResponse = objGL32.ReadData();
                     // The unit is passed only to the glucose processing. The other device classes
@@ -74,35 +74,35 @@ namespace MilaBex.Client
                     break;
                 case Core.Enums.Devices.GL40:
                     dataTransferDetails = new DataTransferDetails();
-                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BLOODGLUCOSEMETER;
+                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BloodGlucoseMonitor;
                     Evmeria.DeviceCommunicator.SupportLib.Devices.BloodGlucose.GL40 objGL40 = new Evmeria.DeviceCommunicator.SupportLib.Devices.BloodGlucose.GL40();
                     bloodGlucoseResponse = objGL40.ReadData();
                     ProcessBloodGlucoseData(bloodGlucoseResponse, userOnDevice, unit);
                     break;
                 case Core.Enums.Devices.GL44:
                     dataTransferDetails = new DataTransferDetails();
-                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BLOODGLUCOSEMETER;
+                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BloodGlucoseMonitor;
                     Evmeria.DeviceCommunicator.SupportLib.Devices.BloodGlucose.GL44 objGL44 = new Evmeria.DeviceCommunicator.SupportLib.Devices.BloodGlucose.GL44();
                     bloodGlucoseResponse = objGL44.ReadData();
                     ProcessBloodGlucoseData(bloodGlucoseResponse, userOnDevice, unit);
                     break;
                 case Core.Enums.Devices.GL43:
                     dataTransferDetails = new DataTransferDetails();
-                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BLOODGLUCOSEMETER;
+                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BloodGlucoseMonitor;
                     Evmeria.DeviceCommunicator.SupportLib.Devices.BloodGlucose.GL43 objGL43 = new Evmeria.DeviceCommunicator.SupportLib.Devices.BloodGlucose.GL43();
                     bloodGlucoseResponse = objGL43.ReadData();
                     ProcessBloodGlucoseData(bloodGlucoseResponse, userOnDevice, unit);
                     break;
                 case Core.Enums.Devices.GL50:
                     dataTransferDetails = new DataTransferDetails();
-                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BLOODGLUCOSEMETER;
+                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BloodGlucoseMonitor;
                     Evmeria.DeviceCommunicator.SupportLib.Devices.BloodGlucose.GL50 objGL50 = new Evmeria.DeviceCommunicator.SupportLib.Devices.BloodGlucose.GL50();
                     bloodGlucoseResponse = objGL50.ReadData();
                     ProcessBloodGlucoseData(bloodGlucoseResponse, userOnDevice, unit);
                     break;
                 case Core.Enums.Devices.AS50:
                     dataTransferDetails = new DataTransferDetails();
-                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.ACTIVITYSENSOR;
+                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.ActivitySensor;
                     Evmeria.DeviceCommunicator.SupportLib.Devices.ActivitySensor.AS50 objAS50 = new Evmeria.DeviceCommunicator.SupportLib.Devices.ActivitySensor.AS50();
                     activitySensorObservation = objAS50.ReadData();
                     ProcessActivitySensorData(activitySensorObservation);
@@ -134,7 +134,7 @@ namespace MilaBex.Client
                     break;
                 case Core.Enums.Devices.GL50EVO:
                     dataTransferDetails = new DataTransferDetails();
-                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BLOODGLUCOSEMETER;
+                    dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BloodGlucoseMonitor;
                     Evmeria.DeviceCommunicator.SupportLib.Devices.BloodGlucose.GL50Evo objGL50EVO = new Evmeria.DeviceCommunicator.SupportLib.Devices.BloodGlucose.GL50Evo();
                     bloodGlucoseResponse = objGL50EVO.ReadData();
                     ProcessBloodGlucoseData(bloodGlucoseResponse, userOnDevice, unit);
@@ -183,7 +183,7 @@ namespace MilaBex.Client
             dataTransferDetails.BPTransferedDataForAllUsers = new List<AllUsersBloodPresureTransferedData>();
             dataTransferDetails.connStatus = response.ConnectionStatus;
             dataTransferDetails.connErrorCode = response.ConnectionErrorCode;
-            dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BLOODPRESSUREMETER;
+            dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.BloodPressureMonitor;
             if (response.ConnectionStatus == Evmeria.DeviceCommunicator.SupportLib.Entity.General.ConnectionStatus.Success)
             {
                 List<Evmeria.DeviceCommunicator.SupportLib.Measure.BloodPressure> bpMeasurements = new List<Evmeria.DeviceCommunicator.SupportLib.Measure.BloodPressure>();
@@ -239,7 +239,7 @@ namespace MilaBex.Client
                                         AllUsersBPTransferedData.PatientId = patientId.Value;
                                         // The full name is null when the patient id is not present
                                         // in the loaded patient list.
-                                        AllUsersBPTransferedData.PatientFullName = GeneralDeclaration.patientList.Where(t => t.Id == patientId).Select(t => t.FullName).FirstOrDefault();
+                                        AllUsersBPTransferedData.PatientFullName = GeneralDeclaration.patientList.Where(t => t.PatientID == patientId).Select(t => t.FullName).FirstOrDefault();
                                         AllUsersBPTransferedData.UserOnDevice = item.Key;
                                         // The readings are prepared separately for each patient
                                         // id, so every patient's entry has its own measurement
@@ -286,7 +286,7 @@ namespace MilaBex.Client
             dataTransferDetails.ScaleTransferedDataForAllUsers = new List<AllUsersScaleTransferedData>();
             dataTransferDetails.connStatus = diagnosticScaleObservation.ConnectionStatus;
             dataTransferDetails.connErrorCode = diagnosticScaleObservation.ConnectionErrorCode;
-            dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.DIAGNOSTICSCALE;
+            dataTransferDetails.deviceClassName = Core.Enums.DeviceClassName.DiagnosticScaleMonitor;
             // The name reported by the scale is kept even when the connection fails.
             dataTransferDetails.ScaleDeviceName = diagnosticScaleObservation.DeviceName;
 
@@ -327,7 +327,7 @@ namespace MilaBex.Client
                             {
                                 AllUsersScaleTransferedData = new AllUsersScaleTransferedData();
                                 AllUsersScaleTransferedData.PatientId = patientId.Value;
-                                AllUsersScaleTransferedData.PatientFullName = GeneralDeclaration.patientList.Where(t => t.Id == patientId).Select(t => t.FullName).FirstOrDefault();
+                                AllUsersScaleTransferedData.PatientFullName = GeneralDeclaration.patientList.Where(t => t.PatientID == patientId).Select(t => t.FullName).FirstOrDefault();
                                 AllUsersScaleTransferedData.UserOnDevice = item.Key;
                                 // Only the first profile whose key equals the device user number
                                 // is used. If no key matches, the defaults of a new

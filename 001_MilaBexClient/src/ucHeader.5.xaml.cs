@@ -13,15 +13,13 @@ using MilaBex.Core;
 using System.Data;
 using MilaBex.Service;
 using MilaBex.Core.Entity;
-using MilaBex.DatabaseAccess;
-using MilaBex.Resources.Languages.StringTableResources;
 using static MilaBex.Core.Enums;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using Evmeria.DeviceCommunicator.SupportLib.Entity;
 using Evmeria.DeviceCommunicator.SupportLib.Measure;
 using Evmeria.DeviceCommunicator.SupportLib.Entity.General;
-using MilaBex.Core.Enums.OtherEnums;
+using ConnectionStatus = MilaBex.Core.Enums.ConnectionStatus;
 
 namespace MilaBex.Client
 {
@@ -37,7 +35,7 @@ namespace MilaBex.Client
             dataTransferDetails = new DataTransferDetails();
             dataTransferDetails.connStatus = bloodGlucoseReponse.ConnectionStatus;
             dataTransferDetails.connErrorCode = bloodGlucoseReponse.ConnectionErrorCode;
-            dataTransferDetails.deviceClassName = DeviceClassName.Blood_Glucose_Monitor;
+            dataTransferDetails.deviceClassName = DeviceClassName.BloodGlucoseMonitor;
 
             if (bloodGlucoseReponse.ConnectionStatus == ConnectionStatus.Success)
             {
@@ -76,7 +74,7 @@ namespace MilaBex.Client
             dataTransferDetails = new DataTransferDetails();
             dataTransferDetails.connStatus = activitySensorReponse.ConnectionStatus;
             dataTransferDetails.connErrorCode = activitySensorReponse.ConnectionErrorCode;
-            dataTransferDetails.deviceClassName = DeviceClassName.Activity_Sensor;
+            dataTransferDetails.deviceClassName = DeviceClassName.ActivitySensor;
 
             if (activitySensorReponse.ConnectionStatus == ConnectionStatus.Success)
             {
@@ -120,7 +118,7 @@ namespace MilaBex.Client
                             if (GeneralDeclaration.testMode)
                             {
                                 measurement.PatientId = data.PatientId;
-                                measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, Convert.ToInt32(DeviceClassName.Blood_Pressure_Monitor), measurement.PatientId);
+                                measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, Convert.ToInt32(DeviceClassName.BloodPressureMonitor), measurement.PatientId);
                                 // Temporary ids run 1, 2, 3 over the new readings of this patient
                                 // only, and only in test mode.
                                 measurement.tempMeasurementID = tempMeasurementCounter;
@@ -138,7 +136,7 @@ namespace MilaBex.Client
                     data.IsSaved = false;
 
                     // A missing patient or a null password both count as no password.
-                    string patientsPassword = GeneralDeclaration.patientList.Where(p => p.Id == data.PatientId).Select(d => d.Password).FirstOrDefault() ?? string.Empty;
+                    string patientsPassword = GeneralDeclaration.patientList.Where(p => p.PatientID == data.PatientId).Select(d => d.Password).FirstOrDefault() ?? string.Empty;
                     // A password-protected user is never pre-checked and must be asked for the
                     // password first.
                     if (!patientsPassword.Equals(string.Empty))
@@ -212,7 +210,7 @@ namespace MilaBex.Client
                     data.ScaleMeasurements = newTransferedScaleMeasurements;
                     data.IsSaved = false;
 
-                    string patientsPassword = GeneralDeclaration.patientList.Where(p => p.Id == data.PatientId).Select(d => d.Password).FirstOrDefault() ?? string.Empty;
+                    string patientsPassword = GeneralDeclaration.patientList.Where(p => p.PatientID == data.PatientId).Select(d => d.Password).FirstOrDefault() ?? string.Empty;
                     if (!patientsPassword.Equals(string.Empty))
                     {
                         data.PatientPassword = patientsPassword;
@@ -282,7 +280,7 @@ namespace MilaBex.Client
                         measurement.SugarLevelStringForDeviceUnit = GeneralMethods.GetSugarLevelDisplayValue(measurement.SugarLevelForDeviceUnit, unit);
                         measurement.DeviceId = deviceId;
                         measurement.Unit = unit;
-                        measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, Convert.ToInt32(DeviceClassName.Blood_Glucose_Monitor), measurement.PatientId);
+                        measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor), measurement.PatientId);
                         // A null DeviceClassDurationSettingId is looked up as 0. The resulting
                         // value is used as a resource key, so that key must exist in the
                         // application resources.

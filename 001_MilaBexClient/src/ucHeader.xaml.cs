@@ -50,7 +50,7 @@ namespace MilaBex.Client
             headerTip.Width = 320;
             // The tooltip and hand cursor apply only on the upload and patient-details tabs;
             // elsewhere the tooltip is set with empty text.
-            if (GeneralDeclaration.currentSelectedTabCategory == Enums.TabControlCatagory.UploadData || GeneralDeclaration.currentSelectedTabCategory == Enums.TabControlCatagory.PatientDetails)
+            if (GeneralDeclaration.currentSelectedTabCategory == Enums.TabControlCatagory.UploadData || GeneralDeclaration.currentSelectedTabCategory == Enums.TabControlCatagory.UserProfileTab)
 
                 try
                 {

@@ -58,7 +58,7 @@ namespace MilaBex.Client
                     App.homePage = sender as ucHomePage;
 
                 App.ShowHideDateRange(true);
-                GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Home;
+                GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.HomePage;
                 App.ucHeader.ShowHideIcons(false);
                 FillUserDeviceDetails();
                 if (GeneralDeclaration.settings.IsAutomaticUpdateCheck)
@@ -96,17 +96,17 @@ namespace MilaBex.Client
 
             switch (GeneralDeclaration.CurrentSelectedDeviceClassName)
             {
-                case DeviceClassName.bloodPressureMonitor:
+                case DeviceClassName.BloodPressureMonitor:
                     uc = new ucTabControls();
                     // Each SelectedIndex ties the header device combo to its item order, so
                     // reordering the combo items means changing these numbers.
                     App.ucHeader.cmbUserDevices.SelectedIndex = 0;
                     break;
-                case DeviceClassName.glucoseMeter:
+                case DeviceClassName.BloodGlucoseMonitor:
                     uc = new ucGlucoseTabControl();
                     App.ucHeader.cmbUserDevices.SelectedIndex = 2;
                     break;
-                case DeviceClassName.diagnosticWeight:
+                case DeviceClassName.DiagnosticScaleMonitor:
                     // Scale data needs a valid height and age, so without them the scale view is
                     // not created and the user is sent to the profile page instead.
                     if (GeneralMethods.CheckForValidHeightAndAge())
@@ -117,15 +117,15 @@ namespace MilaBex.Client
                     else
                         statusFlag = false;
                     break;
-                case DeviceClassName.activitySensor:
+                case DeviceClassName.ActivitySensor:
                     uc = new ucASTabControl();
                     App.ucHeader.cmbUserDevices.SelectedIndex = 3;
                     break;
-                case DeviceClassName.pulseOximeter:
+                case DeviceClassName.PulseOximeter:
                     uc = new ucPulseOximeterTabControl();
                     App.ucHeader.cmbUserDevices.SelectedIndex = 5;
                     break;
-                case DeviceClassName.temperatureMeasurement:
+                case DeviceClassName.Temperature:
                     uc = new ucTemperatureTabControl();
                     App.ucHeader.cmbUserDevices.SelectedIndex = 7;
                     break;
@@ -154,7 +154,7 @@ namespace MilaBex.Client
                 // App.profileTabControl is set before SelectedIndex below because that line
                 // reaches the control through App.
                 App.profileTabControl = uct;
-                GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.UserProfile;
+                GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.UserProfileTab;
                 GeneralDeclaration.currentSelectedSettingsItem = SettingsComboItems.Profile;
                 // Index 0 opens the first profile tab, where height and age are expected to be
                 // entered.

@@ -285,7 +285,7 @@ namespace MilaBex.Client
                         // measurement, taken from the cached list.
                         measurementMedicationRef.selectedMedications = GeneralDeclaration.measurementMedicationRefForCurrentUser.Where(t => t.POMeasurementID == measurementID).ToList();
                         measurementMedicationRef.measurementID = measurementID;
-                        measurementMedicationRef.parentDeviceClass = DeviceClassName.PulseOximeters;
+                        measurementMedicationRef.parentDeviceClass = DeviceClassName.PulseOximeter;
                         measurementMedicationRef.OnInsert += addBloodPressureMeasurement_OnInsert;
                         measurementMedicationRef.ShowDialog();
                     }
@@ -294,7 +294,7 @@ namespace MilaBex.Client
                         // Multi edit shows no existing links, since the ticked measurements may
                         // each have different ones.
                         measurementMedicationRef.operationMode = chMeasurementMedicationRef.OperationMode.MultiEdit;
-                        measurementMedicationRef.parentDeviceClass = DeviceClassName.PulseOximeters;
+                        measurementMedicationRef.parentDeviceClass = DeviceClassName.PulseOximeter;
                         measurementMedicationRef.measurementIds = new List<int>();
                         measurementMedicationRef.measurementIds.AddRange(measurementIds);
                         measurementMedicationRef.OnInsert += addBloodPressureMeasurement_OnInsert;

@@ -535,7 +535,7 @@ namespace MilaBex.Client
                         // stored for that one measurement.
                         measurementMedicationRef.selectedMedications = GeneralDeclaration.measurementMedicationRefForCurrentUser.Where(t => (t.ScaleMeasurementId == selectedMeasurementID)).ToList();
                         measurementMedicationRef.measurementID = selectedMeasurementID;
-                        measurementMedicationRef.parentDeviceClass = DeviceClassName.Scale;
+                        measurementMedicationRef.parentDeviceClass = DeviceClassName.DiagnosticScaleMonitor;
                         measurementMedicationRef.OnInsert += new RoutedEventHandler(addMeasurementMedicationRef_OnInsert);
                         measurementMedicationRef.ShowDialog();
                     }
@@ -543,7 +543,7 @@ namespace MilaBex.Client
                     {
                         // For several rows only the ids are passed; existing links are not
                         // preloaded.
-                        measurementMedicationRef.parentDeviceClass = DeviceClassName.Scale;
+                        measurementMedicationRef.parentDeviceClass = DeviceClassName.DiagnosticScaleMonitor;
                         measurementMedicationRef.measurementIds = new List<int>();
                         measurementMedicationRef.measurementIds.AddRange(selectedDeviceMeasurementIds);
                         measurementMedicationRef.OnInsert += new RoutedEventHandler(addMeasurementMedicationRef_OnInsert);

@@ -94,7 +94,7 @@ namespace MilaBex.Client
         {
             // The criteria becomes Date even when the dialog is cancelled, while the button
             // highlight and the search stay on the previous range.
-            GeneralDeclaration.currentDateSearchCriteria = DateSearchCriteria.Date;
+            GeneralDeclaration.currentDateSearchCriteria = DateSearchCriteria.SelectDate;
             dateSelector = new chDateSelecter();
             dateSelector.ShowDialog();
             // Only a confirmed selection refreshes the parent; cancelling leaves the current data
@@ -198,7 +198,7 @@ namespace MilaBex.Client
             SetDefaultButtonStyle(GeneralDeclaration.dateSearchCriteria);
             // Glucose time slots are shown for a glucose meter in every host except
             // App.glucoseData.
-            if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Glucosemeter && parentUserControl != App.glucoseData)
+            if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodGlucoseMonitor && parentUserControl != App.glucoseData)
             {
                 bdrGlucoseTimeSlots.Visibility = System.Windows.Visibility.Visible;
                 SetToolTipForTimeSlot();
@@ -210,7 +210,7 @@ namespace MilaBex.Client
 
             // Blood-pressure slots are hidden on App.data; App.dataAnalysis shows Morning and
             // Evening but not Whole day.
-            if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressuremeter && parentUserControl != App.data)
+            if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressureMonitor && parentUserControl != App.data)
             {
                 if (parentUserControl != App.dataAnalysis)
                 {
@@ -247,7 +247,7 @@ namespace MilaBex.Client
                 SetButtonStyle(btnMonthFilter);
             else if (dateSearchCriteria.ToString().Equals(DateSearchCriteria.Year.ToString()))
                 SetButtonStyle(btnYearFilter);
-            else if (dateSearchCriteria.ToString().Equals(DateSearchCriteria.Date.ToString()))
+            else if (dateSearchCriteria.ToString().Equals(DateSearchCriteria.SelectDate.ToString()))
                 SetButtonStyle(btnDateFilter);
         }
         /// <summary>
@@ -374,25 +374,25 @@ namespace MilaBex.Client
             {
                 // Names are added in a fixed order, from pre-breakfast to bed time, whatever order
                 // the slots were chosen in, joined by a comma and a line break.
-                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.PreBreakfast))
+                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Pre_Breakfast))
                     toolTipText += (toolTipText != string.Empty ? ",\n" : string.Empty) + Application.Current.Resources["GlucoseTimeSlot_CHK_PreBreakfast"];
 
-                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.PostBreakfast))
+                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Post_Breakfast))
                     toolTipText += (toolTipText != string.Empty ? ",\n" : string.Empty) + Application.Current.Resources["GlucoseTimeSlot_CHK_PostBreakfast"];
 
-                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.PreLunch))
+                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Pre_Lunch))
                     toolTipText += (toolTipText != string.Empty ? ",\n" : string.Empty) + Application.Current.Resources["GlucoseTimeSlot_CHK_PreLunch"];
 
-                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.PostLunch))
+                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Post_Lunch))
                     toolTipText += (toolTipText != string.Empty ? ",\n" : string.Empty) + Application.Current.Resources["GlucoseTimeSlot_CHK_PostLunch"];
 
-                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.PreDinner))
+                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Pre_Dinner))
                     toolTipText += (toolTipText != string.Empty ? ",\n" : string.Empty) + Application.Current.Resources["GlucoseTimeSlot_CHK_PreDinner"];
 
-                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.PostDinner))
+                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Post_Dinner))
                     toolTipText += (toolTipText != string.Empty ? ",\n" : string.Empty) + Application.Current.Resources["GlucoseTimeSlot_CHK_PostDinner"];
 
-                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.BedTime))
+                if (GeneralDeclaration.glucoseSearchTimeSlots.Contains(GlucoseTimeBlocks.Bedtime))
                     toolTipText += (toolTipText != string.Empty ? ",\n" : string.Empty) + Application.Current.Resources["GlucoseTimeSlot_CHK_BedTime"];
 
                 tp.Visibility = System.Windows.Visibility.Visible;
@@ -416,19 +416,19 @@ namespace MilaBex.Client
             // StartTime or EndTime also throws on .Value.
             if (GeneralDeclaration.DurationSettingsForCurrentUser.Count > 0)
             {
-                DateTime startTime = GeneralDeclaration.DurationSettingsForCurrentUser.Where(d => d.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressuremeter) && d.Duration.Equals(TimePeriod.Morning.ToString(), StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault().StartTime.Value;
+                DateTime startTime = GeneralDeclaration.DurationSettingsForCurrentUser.Where(d => d.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressureMonitor) && d.Duration.Equals(TimePeriod.Morning.ToString(), StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault().StartTime.Value;
                 // Times use the English culture with the app's time format so the text does not
                 // depend on the system locale.
                 string startTimeMorning = startTime.ToString(GeneralMethods.TimeFormat(), GeneralDeclaration.englishCultureInfo);
-                DateTime endTime = GeneralDeclaration.DurationSettingsForCurrentUser.Where(d => d.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressuremeter) && d.Duration.Equals(TimePeriod.Morning.ToString(), StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault().EndTime.Value;
+                DateTime endTime = GeneralDeclaration.DurationSettingsForCurrentUser.Where(d => d.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressureMonitor) && d.Duration.Equals(TimePeriod.Morning.ToString(), StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault().EndTime.Value;
                 string endTimeMorning = endTime.ToString(GeneralMethods.TimeFormat(), GeneralDeclaration.englishCultureInfo);
                 // The resource text must hold the [val1] and [val2] placeholders for the start and
                 // end times.
                 chkMorning.ToolTip = Application.Current.Resources["SearchFilter_Chk_ToolTip"].ToString().Replace("[val1]", startTimeMorning).Replace("[val2]", endTimeMorning);
 
-                startTime = GeneralDeclaration.DurationSettingsForCurrentUser.Where(d => d.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressuremeter) && d.Duration.Equals(TimePeriod.Evening.ToString(), StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault().StartTime.Value;
+                startTime = GeneralDeclaration.DurationSettingsForCurrentUser.Where(d => d.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressureMonitor) && d.Duration.Equals(TimePeriod.Evening.ToString(), StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault().StartTime.Value;
                 string startTimeEvening = startTime.ToString(GeneralMethods.TimeFormat(), GeneralDeclaration.englishCultureInfo);
-                endTime = GeneralDeclaration.DurationSettingsForCurrentUser.Where(d => d.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressuremeter) && d.Duration.Equals(TimePeriod.Evening.ToString(), StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault().EndTime.Value;
+                endTime = GeneralDeclaration.DurationSettingsForCurrentUser.Where(d => d.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodPressureMonitor) && d.Duration.Equals(TimePeriod.Evening.ToString(), StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault().EndTime.Value;
                 string endTimeEvening = endTime.ToString(GeneralMethods.TimeFormat(), GeneralDeclaration.englishCultureInfo);
                 chkEvening.ToolTip = Application.Current.Resources["SearchFilter_Chk_ToolTip"].ToString().Replace("[val1]", startTimeEvening).Replace("[val2]", endTimeEvening);
             }

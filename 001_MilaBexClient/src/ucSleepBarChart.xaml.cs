@@ -201,9 +201,9 @@ namespace MilaBex.Client
 
                         searchFilter.ResetButtonStyle();
                         searchFilter.SetButtonStyle(searchFilter.btnYearFilter);
-                        GeneralDeclaration.currentDateSearchCriteria = DateSearchCriteria.Yearly;
+                        GeneralDeclaration.currentDateSearchCriteria = DateSearchCriteria.Year;
 
-                        HelperMethods.SetDates(DateSearchCriteria.Yearly, DateTime.Now);
+                        HelperMethods.SetDates(DateSearchCriteria.Year, DateTime.Now);
                         GeneralDeclaration.ToDate = toDate = System.DateTime.Now;
                         GeneralDeclaration.FromDate = fromData = HelperMethods.GetFromDate(GeneralDeclaration.iDays, GeneralDeclaration.ToDate);
                         App.ShowHideDateRange(false);
@@ -329,7 +329,7 @@ namespace MilaBex.Client
                 searchFilter.DoPageLoad();
                 FillData(fromDate, toDate);
 
-                App.SetCurrentPage(PageType.Analysis);
+                App.SetCurrentPage(PageType.None);
             }
             catch (Exception ex)
             {

@@ -265,14 +265,14 @@ namespace MilaBex.Client
                         measurementMedicationRef.selectedMedications = GeneralDeclaration.measurementMedicationRefForCurrentUser.Where(t => t.SleepMasterId == measurementID).ToList();
 
                         measurementMedicationRef.measurementID = measurementID;
-                        measurementMedicationRef.parentDeviceClass = DeviceClassName.SleepManager;
+                        measurementMedicationRef.parentDeviceClass = DeviceClassName.Sleep;
                         measurementMedicationRef.OnInsert += new RoutedEventHandler(addBloodPressureMeasurement_OnInsert);
                         measurementMedicationRef.ShowDialog();
                     }
                     else    // Multiple Measurement ids selected by user
                     {
                         measurementMedicationRef.operationMode = chMeasurementMedicationRef.OperationMode.MultiEdit;
-                        measurementMedicationRef.parentDeviceClass = DeviceClassName.SleepManager;
+                        measurementMedicationRef.parentDeviceClass = DeviceClassName.Sleep;
                         measurementMedicationRef.measurementIds = new List<int>();
                         measurementMedicationRef.measurementIds.AddRange(idList);
                         measurementMedicationRef.OnInsert += new RoutedEventHandler(addBloodPressureMeasurement_OnInsert);

@@ -410,8 +410,8 @@ namespace MilaBex.Client
                     App.ShowOkMsg(Application.Current.Resources["YearsValidation"].ToString());
                     searchFilter.ResetButtonStyle();
                     searchFilter.SetButtonStyle(searchFilter.btnYearFilter);
-                    GeneralDeclaration.currentDateSearchCriteria = DateSearchCriteria.OneYear;
-                    HelperMethods.SetDates(DateSearchCriteria.OneYear, DateTime.Now, null);
+                    GeneralDeclaration.currentDateSearchCriteria = DateSearchCriteria.Year;
+                    HelperMethods.SetDates(DateSearchCriteria.Year, DateTime.Now, null);
                     GeneralDeclaration.ToDate = toDate = DateTime.Now;
                     // FromDate is taken as iDays before ToDate; SetDates above is expected to have
                     // set iDays for OneYear.
@@ -495,7 +495,7 @@ namespace MilaBex.Client
                             measurementMedicationRef.selectedMedications = GeneralDeclaration.measurementMedicationRefForCurrentUser
                                                 .Where(t => t.TemperatureMeasurementID == measurementID).ToList();
                             measurementMedicationRef.measurementID = measurementID;
-                            measurementMedicationRef.parentDeviceClass = DeviceClassName.Thermometer;
+                            measurementMedicationRef.parentDeviceClass = DeviceClassName.Temperature;
 
                             // A new dialog object is created on each click, so the handler is
                             // attached once per dialog.
@@ -505,7 +505,7 @@ namespace MilaBex.Client
                         else
                         {
                             measurementMedicationRef.operationMode = chMeasurementMedicationRef.OperationMode.MultiEdit;
-                            measurementMedicationRef.parentDeviceClass = DeviceClassName.Thermometer;
+                            measurementMedicationRef.parentDeviceClass = DeviceClassName.Temperature;
                             measurementMedicationRef.measurementIds = new List<int>();
                             measurementMedicationRef.measurementIds.AddRange(measurementIdList);
                             measurementMedicationRef.OnInsert += addTemperatureMeasurement_OnInsert;

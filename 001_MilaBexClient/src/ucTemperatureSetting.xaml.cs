@@ -65,7 +65,7 @@ namespace MilaBex.Client
 
             FillTemperatureSettings();
 
-            App.SetCurrentPage(PageType.Settings, this);
+            App.SetCurrentPage(PageType.UserControl, this);
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace MilaBex.Client
             // With no cached settings the radio buttons keep whatever state they already had.
             if (GeneralDeclaration.TemperatureSettingsForCurrentUser != null)
             {
-                if (GeneralDeclaration.TemperatureSettingsForCurrentUser.TemperatureUnit == (short)TemperatureUnit.Celcius)
+                if (GeneralDeclaration.TemperatureSettingsForCurrentUser.TemperatureUnit == (short)TemperatureUnit.Celsius)
                 {
                     rdCelsius.IsChecked = true;
                 }
@@ -155,7 +155,7 @@ namespace MilaBex.Client
             // Fahrenheit.
             if (rdCelsius.IsChecked.GetValueOrDefault() && rdCelsius.IsChecked.HasValue)
             {
-                temperatureSettings.TemperatureUnit = (int)TemperatureUnit.Celcius;
+                temperatureSettings.TemperatureUnit = (int)TemperatureUnit.Celsius;
             }
             else
             {
@@ -200,7 +200,7 @@ namespace MilaBex.Client
 
             // Only the Celsius/Fahrenheit swap counts as a change; a stored unit that is neither
             // never reports changes. IsChecked.Value throws if a radio button's IsChecked is null.
-            if (GeneralDeclaration.TemperatureSettingsForCurrentUser.TemperatureUnit == (int)TemperatureUnit.Celcius && rdFahrenheit.IsChecked.Value)
+            if (GeneralDeclaration.TemperatureSettingsForCurrentUser.TemperatureUnit == (int)TemperatureUnit.Celsius && rdFahrenheit.IsChecked.Value)
             {
                 hasChanges = true;
             }

@@ -113,7 +113,7 @@ namespace MilaBex.Client
         private void btnPDFExport_Click(object sender, RoutedEventArgs e)
         {
             // Set before validation, so it stays set even when printing stops at a message below.
-            GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.BodyTemperatureThermometer;
+            GeneralDeclaration.CurrentSelectedDeviceClassName = DeviceClassName.Temperature;
             try
             {
                 if (App.ucHeader.cmbPatientName.SelectedIndex == -1)
@@ -145,7 +145,7 @@ namespace MilaBex.Client
                  
                     
                      {
-                        printPDFReports.deviceName = DeviceClassName.BodyTemperatureThermometer.ToString();
+                        printPDFReports.deviceName = DeviceClassName.Temperature.ToString();
                         printPDFReports.showUserData = true;
                         printPDFReports.showMedication = true;
                         printPDFReports.showDataGrid = true;

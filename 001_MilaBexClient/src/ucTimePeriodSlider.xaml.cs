@@ -372,7 +372,7 @@ namespace MilaBex.Client
 
             if (parentUserControl != null && parentUserControl == App.bpSettings)
             {
-                currentDeviceClassId = Convert.ToInt32(DeviceClassName.BP);
+                currentDeviceClassId = Convert.ToInt32(DeviceClassName.BloodPressureMonitor);
                 txtblkTimePeriod1.Text = Application.Current.Resources["TimePeriodSlider_TimePeriod_Morning"].ToString();
                 txtblkTimePeriod2.Text = Application.Current.Resources["TimePeriodSlider_TimePeriod_Daytime"].ToString();
                 txtblkTimePeriod3.Text = Application.Current.Resources["TimePeriodSlider_TimePeriod_Evening"].ToString();
@@ -383,7 +383,7 @@ namespace MilaBex.Client
             }
             else if (parentUserControl != null && parentUserControl == App.glucoseSettings)
             {
-                currentDeviceClassId = Convert.ToInt32(DeviceClassName.GLU);
+                currentDeviceClassId = Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor);
                 txtblkTimePeriod1.Text = Application.Current.Resources["TimePeriodSlider_TimePeriod_Breakfast"].ToString(); ;
                 txtblkTimePeriod2.Text = Application.Current.Resources["TimePeriodSlider_TimePeriod_Lunch"].ToString();
                 txtblkTimePeriod3.Text = Application.Current.Resources["TimePeriodSlider_TimePeriod_Dinner"].ToString();

@@ -231,10 +231,10 @@ namespace MilaBex.Client
         /// </summary>
         public void refreshCurrentRenderingPageAfterAutoSync()
         {
-            if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Measurements)
+            if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.DeviceClassTab)
             {
                 // Master (for bp) 
-                if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BPDEVICE &&
+                if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressureMonitor &&
                     (downloadResponseForRefreshPage.bpMeasurement != null && downloadResponseForRefreshPage.bpMeasurement.Count > 0))
                 {
                     // Each device class has its own tab control. The reload uses the globally
@@ -243,25 +243,25 @@ namespace MilaBex.Client
                 }
 
                 // Master (for (scale, userWHR)) 
-                else if ((GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BalanceScale &&
+                else if ((GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.DiagnosticScaleMonitor &&
                     (downloadResponseForRefreshPage.scaleMeasurement != null && downloadResponseForRefreshPage.scaleMeasurement.Count > 0 ||
                     (downloadResponseForRefreshPage.userTargetWeight != null && downloadResponseForRefreshPage.userTargetWeight.Count > 0 ||
                     (downloadResponseForRefreshPage.userWHRManagements != null && downloadResponseForRefreshPage.userWHRManagements.Count > 0)))))
                 {
                     App.scaleTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex, true);
                 }
-                else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.GlucoseMeter &&
+                else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodGlucoseMonitor &&
                     (downloadResponseForRefreshPage.glucoseMeasurement != null && downloadResponseForRefreshPage.glucoseMeasurement.Count > 0))
                 {
                     App.glucoseTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex, true);
                 }
-                else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.ActivityMonitor && 
+                else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.ActivitySensor && 
                     ((downloadResponseForRefreshPage.asMeasurement != null && downloadResponseForRefreshPage.asMeasurement.Count > 0) ||
                     (downloadResponseForRefreshPage.asMeasurementDetails != null && downloadResponseForRefreshPage.asMeasurementDetails.Count > 0)))
                 {
                     App.asTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex, true);
                 }
-                else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.SleepScoring &&
+                else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Sleep &&
                     ((downloadResponseForRefreshPage.SleepMaster != null && downloadResponseForRefreshPage.SleepMaster.Count > 0) ||
                     (downloadResponseForRefreshPage.SleepDetails != null && downloadResponseForRefreshPage.SleepDetails.Count > 0)))
                 {
@@ -278,13 +278,13 @@ namespace MilaBex.Client
                     // This is the only measurement reload called without the second argument true.
                     App.temperatureTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex);
                 }
-                else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.PulseMeasurement &&
+                else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Pulse &&
                   (downloadResponseForRefreshPage.PulseMeasurements != null && downloadResponseForRefreshPage.PulseMeasurements.Count > 0))
                 {
                     App.pulseTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex, true);
                 }
             }
-            else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Profile)
+            else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.UserProfileTab)
             {
                 // The profile tab control's index is shifted down by one to match the settings
                 // checks below, and index 0 maps to 0 as well. So the first two tabs both count as
@@ -376,12 +376,12 @@ namespace MilaBex.Client
                         App.medicationData.DoPageLoad();
                 }
             }
-            else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Notes)
+            else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Diary)
             {
                 // Same precedence as the Diary test: the tab check pairs only with bpMeasurement,
                 // and any other non-empty list, including medication references, rebuilds the
                 // diary view.
-                if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Notes &&
+                if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Diary &&
                     (downloadResponseForRefreshPage.bpMeasurement != null && downloadResponseForRefreshPage.bpMeasurement.Count > 0) ||
                     (downloadResponseForRefreshPage.scaleMeasurement != null && downloadResponseForRefreshPage.scaleMeasurement.Count > 0) ||
                     (downloadResponseForRefreshPage.userWHRManagements != null && downloadResponseForRefreshPage.userWHRManagements.Count > 0) ||

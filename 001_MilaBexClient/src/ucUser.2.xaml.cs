@@ -15,7 +15,6 @@ using MilaBex.Core;
 using MilaBex.Core.Entity;
 using static MilaBex.Core.Enums;
 using MilaBex.Service;
-using MilaBex.Service.ServiceContracts;
 using Telerik.Windows.Controls;
 
 

@@ -12,14 +12,8 @@ using System.Windows.Media;
 using System.Text.RegularExpressions;
 using System.Windows.Input.StylusPlugIns;
 using System.Windows.Threading;
-using EvmeriaHealthManager.HealthVaultProvider;
 using static MilaBex.Core.Enums;
-using MilaBex.Client.Views;
-using MilaBex.Core.Entity.CloudEntity;
-using MilaBex.Client.Controls;
-using MilaBex.Client.CommonViews;
 using System.Windows.Media.Animation;
-using MilaBex.CommunicationLib;
 using SharpRaven;
 using SharpRaven.Data;
 using UserInRole = MilaBex.Core.Entity.UserInRole;
@@ -483,13 +477,13 @@ namespace MilaBex.Client
                 userBinary.IsSelected = (bool)chkAdminRole.IsChecked;
             // Both role entries are always added. IsSelected records whether each box is ticked,
             // and an indeterminate box leaves the default value.
-            userBinary.RoleId = Convert.ToInt32(MilaBex.Core.Enums.UserInRole.Administrator);
+            userBinary.RoleId = Convert.ToInt32(MilaBex.Core.Enums.UserInRole.Admin);
             patientObject.UserRoles.Add(userBinary);
 
             userBinary = new UserInRole();
             if (chkNormalRole.IsChecked != null)
                 userBinary.IsSelected = (bool)chkNormalRole.IsChecked;
-            userBinary.RoleId = Convert.ToInt32(MilaBex.Core.Enums.UserInRole.User);
+            userBinary.RoleId = Convert.ToInt32(MilaBex.Core.Enums.UserInRole.Normal);
             patientObject.UserRoles.Add(userBinary);
 
             if (rdAdvanceLevel.IsChecked.HasValue && rdAdvanceLevel.IsChecked.Value == true)
@@ -545,7 +539,7 @@ namespace MilaBex.Client
                 {
                     App.profileTabControl.DisableLoadControls();
                     operationMode = OperationMode.New;
-                    GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.User;
+                    GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.UserProfileTab;
                 }
             }
             catch (Exception ex)

@@ -174,9 +174,9 @@ namespace MilaBex.Client
                     {
                         // Only the admin and normal role ids are mapped to checkboxes. Any other
                         // role id is ignored.
-                        if (userInRole.RoleId.Equals(Convert.ToInt32(Core.Enums.UserInRole.AdminUser)))
+                        if (userInRole.RoleId.Equals(Convert.ToInt32(Core.Enums.UserInRole.Admin)))
                             chkAdminRole.IsChecked = userInRole.IsSelected;
-                        else if (userInRole.RoleId.Equals(Convert.ToInt32(Core.Enums.UserInRole.NormalUser)))
+                        else if (userInRole.RoleId.Equals(Convert.ToInt32(Core.Enums.UserInRole.Normal)))
                             chkNormalRole.IsChecked = userInRole.IsSelected;
                     }
                 }

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MilaBex.Service;
 using MilaBex.Client.HelperClasses;
-using ExcelExport;
 using Telerik.Windows.Controls;
 using System.Net.Http;
 using Newtonsoft.Json;

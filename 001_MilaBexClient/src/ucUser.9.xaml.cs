@@ -10,7 +10,6 @@ namespace MilaBex.Client
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
-    using MilaBex.Client.Settings;
     using MilaBex.Core;
     using MilaBex.Core.Entity;
     using static MilaBex.Core.Enums;
@@ -513,7 +512,7 @@ namespace MilaBex.Client
 
                 if (chkNormalRole.IsChecked != null)
                     userInRole.IsSelected = (bool)chkNormalRole.IsChecked;
-                userInRole.RoleId =Convert.ToInt32(MilaBex.Core.Enums.UserInRole.User);
+                userInRole.RoleId =Convert.ToInt32(MilaBex.Core.Enums.UserInRole.Normal);
 
                 patient.UserRoles.Add(userInRole);
                 InsertInUserInRole(patient);

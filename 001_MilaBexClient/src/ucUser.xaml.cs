@@ -1,17 +1,9 @@
-using EvmeriaHealthManager.Models.Entity.System;
-using MilaBex.Client.Controls;
 using MilaBex.Client.HelperClasses;
-using MilaBex.Client.SystemNotifications;
 using MilaBex.Core;
-using MilaBex.Core.BusinessEntity;
 using MilaBex.Core.Entity;
 using static MilaBex.Core.Enums;
-using MilaBex.Core.HealthVaultDataProvider;
 using MilaBex.Core.Utility;
-using MilaBex.Resources;
 using MilaBex.Service;
-using MilaBexClient.Controls;
-using MilaBexClient.Graphs;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -27,26 +19,15 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.TimeBar;
-using Ionic.Zip;
-using MilaBex.Core.IntuityDataProvider;
 using System.ServiceModel;
 using System.Configuration.Install;
 using System.Security.Principal;
 using System.ServiceProcess;
-using MilaBex.Client.Windows;
 using Microsoft.Health;
-using Microsoft.Health.Web;
 using System.Web;
 using System.Web.Script.Serialization;
-using Telerik.Windows.Documents.Flow.Model.Lists;
 using System.Security.Cryptography;
-using MilaBex.Core.LumiraDataProvider;
 using Newtonsoft.Json;
-using System.Windows.Controls.Maps.Bing;
-using MilaBex.Core.SiteSync;
-using HtmlAgilityPack;
 
 
 
@@ -102,6 +83,9 @@ namespace MilaBex.Client
         public ucUser()
         {
             InitializeComponent();
+            // InitializeComponent must run first, because the named controls are only assigned by
+            // it and would still be null here otherwise.
+            ConnectEventHandlers();
             Loaded += new RoutedEventHandler(ucUser_Loaded);
         }
         #endregion
@@ -458,7 +442,7 @@ namespace MilaBex.Client
             {
                 // CheckForChanges returning true is the signal to go ahead with a new user. Any
                 // exception is logged and reported as a failed server request.
-                bool hasDataChanged = App.CheckForChanges(refreshUserScreen: true);
+                bool hasDataChanged = App.CheckForChanges(true);
                 if (hasDataChanged)
                 {
                     AddNewUser();

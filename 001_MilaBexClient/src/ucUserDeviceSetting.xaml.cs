@@ -104,7 +104,7 @@ namespace MilaBex.Client
                                                            deviceClass
                                                        }).Where(a => a.device.DeviceId == Convert.ToInt32(checkBox.Tag)).Select(a => a.deviceClass.DeviceClassName).FirstOrDefault();
 
-            if (deviceClassNameForSelectedDevice != null && deviceClassNameForSelectedDevice.Equals(DeviceClassName.Glucose.ToString()))
+            if (deviceClassNameForSelectedDevice != null && deviceClassNameForSelectedDevice.Equals(DeviceClassName.BloodGlucoseMonitor.ToString()))
             {
                 if (!dictionaryComboBox.ContainsKey(Convert.ToInt32(checkBox.Tag)))
                     dictionaryComboBox.Add(Convert.ToInt32(checkBox.Tag), 1);
@@ -309,7 +309,7 @@ namespace MilaBex.Client
 
             deviceClasses = new List<DeviceClasses>();
             List<DeviceClasses> devClasses = patientService.GetDefaultUserDevicesByPatientID
-                (GeneralDeclaration.currentSelectedPatientId,ImageSize.Medium);
+                (GeneralDeclaration.currentSelectedPatientId,ImageSize._Medium);
             //order the device classes according to the sequence number from the table DeviceClasses
             deviceClasses = (from deviceClass in devClasses
                              orderby deviceClass.Sequence
@@ -338,7 +338,7 @@ namespace MilaBex.Client
             }
 
 
-            App.SetCurrentPage(PageType.SettingsDevice, this, null);
+            App.SetCurrentPage(PageType.UserControl, this, null);
         }
 
         private void SetDeviceClassHeader(List<DeviceClasses> deviceClassesObj)
@@ -379,7 +379,7 @@ namespace MilaBex.Client
         {
             // The same column panels are reused on every fill, so old rows must go first.
             stkDeviceClassInfo.Children.Clear();
-            if (deviceClass.DeviceClassName.Equals(DeviceClassName.Glucose.ToString()))
+            if (deviceClass.DeviceClassName.Equals(DeviceClassName.BloodGlucoseMonitor.ToString()))
             {
                 // The unit comes from the selected glucose devices. If they have different units,
                 // only one of them is used.
@@ -604,9 +604,9 @@ namespace MilaBex.Client
             }
 
             cmbDeviceUser.TabIndex = Convert.ToInt32(device.DeviceId);
-            // This relies on the numeric value of DeviceClassName.Glucose matching the
+            // This relies on the numeric value of DeviceClassName.BloodGlucoseMonitor matching the
             // DeviceClassId stored for glucose devices.
-            if (device.DeviceClassId == Convert.ToInt32(DeviceClassName.Glucose))
+            if (device.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor))
             {
                 // The row Tag holds the unit string. ChangeGlucoseDevicesByUnit compares it with
                 // the selected unit's enum name to show or hide the row, so glucose devices need a
@@ -632,7 +632,7 @@ namespace MilaBex.Client
             }
             else
             {
-                if (device.DeviceClassId != Convert.ToInt32(DeviceClassName.Glucose))
+                if (device.DeviceClassId != Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor))
                 {
                     stk.Children.Add(cmbDeviceUser);
                 }
@@ -839,7 +839,7 @@ namespace MilaBex.Client
         {
             List<int> selectedDeviceIdsNotRequired = (from glucoseDevices in allDevices
                                                       where selectedDeviceIds.Contains(glucoseDevices.DeviceId) &&
-                                                  glucoseDevices.DeviceClassId == Convert.ToInt32(DeviceClassName.Glucose) &&
+                                                  glucoseDevices.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor) &&
                                                       !glucoseDevices.Unit.Equals(currentSelectedGlucoseUnit.ToString())
                                                       select glucoseDevices.DeviceId).ToList();
             if (selectedDeviceIdsNotRequired.Count > 0)
@@ -977,22 +977,22 @@ namespace MilaBex.Client
                         string storedImage;
                         switch (GeneralDeclaration.CurrentSelectedDeviceClassName)
                         {
-                            case DeviceClassName.BloodPressure:
+                            case DeviceClassName.BloodPressureMonitor:
                                 // These fixed indexes assume the header combo lists device classes
                                 // in this order and holds DeviceClasses items. An index beyond its
                                 // items leaves SelectedItem null.
                                 App.ucHeader.cmbUserDevices.SelectedIndex = 0;
                                 storedImage = ((DeviceClasses)App.ucHeader.cmbUserDevices.SelectedItem).Image.Replace("Thumbnail.png", "Medium.png");
                                 break;
-                            case DeviceClassName.Weight:
+                            case DeviceClassName.DiagnosticScaleMonitor:
                                 App.ucHeader.cmbUserDevices.SelectedIndex = 1;
                                 storedImage = ((DeviceClasses)App.ucHeader.cmbUserDevices.SelectedItem).Image.Replace("Thumbnail.png", "Medium.png");
                                 break;
-                            case DeviceClassName.Glucose:
+                            case DeviceClassName.BloodGlucoseMonitor:
                                 App.ucHeader.cmbUserDevices.SelectedIndex = 2;
                                 storedImage = ((DeviceClasses)App.ucHeader.cmbUserDevices.SelectedItem).Image.Replace("Thumbnail.png", "Medium.png");
                                 break;
-                            case DeviceClassName.Activity:
+                            case DeviceClassName.ActivitySensor:
                                 App.ucHeader.cmbUserDevices.SelectedIndex = 5;
                                 storedImage = ((DeviceClasses)App.ucHeader.cmbUserDevices.SelectedItem).Image.Replace("Thumbnail.png", "Medium.png");
                                 break;

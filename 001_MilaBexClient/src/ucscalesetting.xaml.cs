@@ -74,7 +74,7 @@ namespace MilaBex.Client
             var stkDeviceClassInfo = new StackPanel();
             stkDeviceClassInfo = stkScaleDeviceClassInfo;
             FillDeviceClassInfo(stkDeviceClassInfo);
-            App.SetCurrentPage(PageType.ModuleSetting, this);
+            App.SetCurrentPage(PageType.UserControl, this);
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace MilaBex.Client
             stkDeviceClassInfo.Children.Clear();
 
             #region Devices
-            var allNotSyncGlucoDevices = GeneralDeclaration.AllDevices.Where(device => device.DeviceClassId == Convert.ToInt32(DeviceClassName.WeighingScale)).OrderBy(deviceList => deviceList.DeviceName).ToList();
+            var allNotSyncGlucoDevices = GeneralDeclaration.AllDevices.Where(device => device.DeviceClassId == Convert.ToInt32(DeviceClassName.DiagnosticScaleMonitor)).OrderBy(deviceList => deviceList.DeviceName).ToList();
             
             foreach (var scaleDevice in allNotSyncGlucoDevices)
             {
@@ -356,17 +356,17 @@ namespace MilaBex.Client
                                 deviceImageToShow =
                                     (App.ucHeader.cmbUserDevices.SelectedItem as MilaBex.Core.Entity.DeviceClasses).Image.Replace("Thumbnail.png", "Medium.png");
                                 break;
-                            case DeviceClassName.WeighingScale:
+                            case DeviceClassName.DiagnosticScaleMonitor:
                                 App.ucHeader.cmbUserDevices.SelectedIndex = 1;
                                 deviceImageToShow =
                                     (App.ucHeader.cmbUserDevices.SelectedItem as MilaBex.Core.Entity.DeviceClasses).Image.Replace("Thumbnail.png", "Medium.png");
                                 break;
-                            case DeviceClassName.BloodPressure:
+                            case DeviceClassName.BloodPressureMonitor:
                                 App.ucHeader.cmbUserDevices.SelectedIndex = 2;
                                 deviceImageToShow =
                                     (App.ucHeader.cmbUserDevices.SelectedItem as MilaBex.Core.Entity.DeviceClasses).Image.Replace("Thumbnail.png", "Medium.png");
                                 break;
-                            case DeviceClassName.Thermometer:
+                            case DeviceClassName.Temperature:
                                 App.ucHeader.cmbUserDevices.SelectedIndex = 5;
                                 deviceImageToShow =
                                     (App.ucHeader.cmbUserDevices.SelectedItem as MilaBex.Core.Entity.DeviceClasses).Image.Replace("Thumbnail.png", "Medium.png");
@@ -417,7 +417,7 @@ namespace MilaBex.Client
         {
             patientService = new PatientService();
 
-            var cs = GeneralDeclaration.AllDevices.Where(device => device.DeviceClassId == Convert.ToInt32(DeviceClassName.WeighingScale)).ToList();
+            var cs = GeneralDeclaration.AllDevices.Where(device => device.DeviceClassId == Convert.ToInt32(DeviceClassName.DiagnosticScaleMonitor)).ToList();
             List<UserDevices> userDevices = new List<UserDevices>();
             List<UserDevices> source = new List<UserDevices>();
             // Existing records supply their Source value; a scale with no stored record or an
@@ -471,7 +471,7 @@ namespace MilaBex.Client
         {
             // Compares the stored selected scales with what saving now would write;
             // GetUserDevicesToSave calls the service, so this check reads from storage each time.
-            bool isDiffer = HelperMethods.CheckIfScaleDeviceSelectionChanged(GeneralDeclaration.UserDevicesForCurrentUser.Where(ud => ud.IsSelected && ud.DeviceClassId == Convert.ToInt32(MilaBex.Core.Enums.DeviceClassName.WeighingScale)).ToList(),
+            bool isDiffer = HelperMethods.CheckIfScaleDeviceSelectionChanged(GeneralDeclaration.UserDevicesForCurrentUser.Where(ud => ud.IsSelected && ud.DeviceClassId == Convert.ToInt32(MilaBex.Core.Enums.DeviceClassName.DiagnosticScaleMonitor)).ToList(),
                 GetUserDevicesToSave().Where(ud => ud.IsSelected).ToList(), selectedDeviceIds);
 
             // Returns false when there are unsaved changes and the user declines, or when no

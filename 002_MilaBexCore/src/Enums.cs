@@ -14,17 +14,7 @@ namespace MilaBex.Core
             /// </summary>
             None,
             UserControl,
-            ChildWindow,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            Page = UserControl, Settings = UserControl, SettingsDevice = UserControl, Setting = UserControl,
-            ModuleSetting = UserControl, User = UserControl, SettingsPage = UserControl, EditWindow = ChildWindow,
-            PulseOximeter = ChildWindow, chAddEditWHR = ChildWindow, ucActAndBtChildControl = ChildWindow,
-            AddEditMeasurementDataPage = ChildWindow, AddEditASMeasurements = ChildWindow, Diary = ChildWindow,
-            chAddEditTemperatureMeasurement = ChildWindow, ScalePopUp = ChildWindow,
-            ChGlucosemeasurementaddediitpage = ChildWindow, chAddEditTargetWeight = ChildWindow,
-            AddEditMeasurement = ChildWindow, Form = ChildWindow, TabControl = None, AppHome = None, Scale = None,
-            Blank = None, PulseAreaPage = None, List = None, HomePage = None, ChMainpage = None, DashBoard = None,
-            Dashboard = None, Analysis = None, AnalysisBP = None
+            ChildWindow
         }
         /// <summary>
         /// Enum for selected button
@@ -48,9 +38,7 @@ namespace MilaBex.Core
         public enum TemperatureUnit
         {
             Fahrenheit,
-            Celsius,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            Celcius = Celsius
+            Celsius
         }
         /// <summary>
         /// Enum for the measurement unit - Metric
@@ -163,13 +151,12 @@ namespace MilaBex.Core
             BF713 = 42,     /* BF_713 */ 
             AS97 = 43,      /* AS_97 */
             BF105 = 44,	/* BF_105 */ 
-            // Names the other parts use. A name that stands for a member above takes its value.
+            // Names the other parts use, numbered after the members above.
             ACCTIV_Schrittzähler, AS150, AS500, BC80Fi, BCT200, BF510, BF710, BF800, BF915, BF950, BLE_BCG,
             BLE_BCG_750, BLE_BCG_WOW, BLM_9000, BM380, BM400BT, BM47, BM96, BPM200AND220, BPM25, BPM45, BUABOVE,
             BUC_019, BodyAnalysisScale, DESKTOP, EAR45, EM49, EM59, EvmeriaHealthManager, Evmeria_BC54, Evmeria_BC57,
             Evmeria_BC57_AFIB_FW21x, Evmeria_BC57_AFIB_FW22x, HomeDiagnostics, PAI015V01, PO30, PO40, PO60, PO80,
-            PROX100, PROX110, PROX350, SLEEP1, SLEEP2, SLEEP3, SLEEP4, ActivitySensor, Activity_Sensor,
-            MANUALLYADDED = None, Aktivsensor = AS50
+            PROX100, PROX110, PROX350, SLEEP1, SLEEP2, SLEEP3, SLEEP4, ActivitySensor, Activity_Sensor
         }
 
         /// <summary>
@@ -274,10 +261,8 @@ namespace MilaBex.Core
             HighNormal,
             Normal,
             Optimum,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            WHOGrade3, WHOGrade2, WHOGrade1, WHOGradeHighNormal, WHOGradeNormal, WHOGradeOptimal, NotKnown = None,
-            Level3 = Grade3, Level2 = Grade2, Level1 = Grade1, High_Normal = HighNormal, Optimal = Optimum,
-            Grade4 = HighNormal, Grade5 = Normal, Grade6 = Optimum
+            // Names the other parts use, numbered after the members above.
+            WHOGrade3, WHOGrade2, WHOGrade1, WHOGradeHighNormal, WHOGradeNormal, WHOGradeOptimal
         }
 
         /// <summary>
@@ -288,10 +273,7 @@ namespace MilaBex.Core
             None,
             Pre,
             Post,
-            GeneralMark,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            PreMeal = Pre, Fasting = Pre, PostMeal = Post, AfterMeal = Post, General = GeneralMark,
-            RegularMeasure = GeneralMark
+            GeneralMark
         }
 
         /// <summary>
@@ -308,15 +290,7 @@ namespace MilaBex.Core
             Post_Lunch,
             Pre_Dinner,
             Post_Dinner,
-            Bedtime,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            ThreeAM = Pre_Breakfast, P1 = Pre_Breakfast, PreBreakfast = Pre_Breakfast,
-            Breakfast_Before = Pre_Breakfast, sixAM = Post_Breakfast, P2 = Post_Breakfast,
-            PostBreakfast = Post_Breakfast, Breakfast_After = Post_Breakfast, nineAM = Pre_Lunch, P3 = Pre_Lunch,
-            PreLunch = Pre_Lunch, Lunch_Before = Pre_Lunch, twelvePM = Post_Lunch, P4 = Post_Lunch,
-            PostLunch = Post_Lunch, Lunch_After = Post_Lunch, threePM = Pre_Dinner, P5 = Pre_Dinner,
-            PreDinner = Pre_Dinner, Dinner_Before = Pre_Dinner, sixPM = Post_Dinner, P6 = Post_Dinner,
-            PostDinner = Post_Dinner, Dinner_After = Post_Dinner, ninePM = Bedtime, P7 = Bedtime, BedTime = Bedtime
+            Bedtime
         }
 
         /// <summary>
@@ -344,10 +318,9 @@ namespace MilaBex.Core
             AboveTarget,
             WithinTarget,
             BelowTarget,
-            // Names the other parts use. A name that stands for a member above takes its value.
+            // Names the other parts use, numbered after the members above.
             GlucoseTargetsGradeAboveHighTarget, GlucoseTargetsGradeBetweenLowandHighTarget,
-            GlucoseTargetsGradeBelowLowTarget, Bad = AboveTarget, TooHigh = AboveTarget, Ok = WithinTarget,
-            Within = WithinTarget, Low = BelowTarget, TooLow = BelowTarget
+            GlucoseTargetsGradeBelowLowTarget
         }
         /// <summary>
         /// Gets the WeightType
@@ -377,9 +350,7 @@ namespace MilaBex.Core
             /// so tests must use these names, not assume consecutive values.
             /// </summary>
             Fail = 4,
-            Success = 5,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            Completed = Success, Pending = InProcess
+            Success = 5
         }
 
         //Using these enumaration for TransferData.cs
@@ -585,10 +556,7 @@ namespace MilaBex.Core
             Week = 7,
             Month = 30,
             Year = 365,
-            SelectDate = 0,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            Date = SelectDate, Selected = SelectDate, FromToDate = SelectDate, Last30Days = Month, OneYear = Year,
-            Yearly = Year
+            SelectDate = 0
         }
         public enum TimePeriod
         {
@@ -665,45 +633,8 @@ namespace MilaBex.Core
             PulseOximeter = 6,
             Pulse = 7,
             Temperature = 8,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            AnalysisMaster, Verticalgo, None = 0, BloodPressure = BloodPressureMonitor,
-            BLOODPRESSURE = BloodPressureMonitor, BLOODPRESSUREMETER = BloodPressureMonitor,
-            BM = BloodPressureMonitor, BP = BloodPressureMonitor, BPDEVICE = BloodPressureMonitor,
-            BPM = BloodPressureMonitor, BloodPressurMonitor = BloodPressureMonitor,
-            BloodPressureMeasurement = BloodPressureMonitor, BloodPressuremeter = BloodPressureMonitor,
-            Blood_Pressure_Monitor = BloodPressureMonitor, Bloodpressure = BloodPressureMonitor,
-            BpMonitor = BloodPressureMonitor, bloodPressureMonitor = BloodPressureMonitor,
-            HighBPFile = BloodPressureMonitor, BG = BloodGlucoseMonitor, BLOODGLUCOSEMETER = BloodGlucoseMonitor,
-            BloodGlucose = BloodGlucoseMonitor, BloodSugar = BloodGlucoseMonitor,
-            Blood_Glucose_Monitor = BloodGlucoseMonitor, GLU = BloodGlucoseMonitor, GLUCOSE = BloodGlucoseMonitor,
-            GLUCOSEMETER = BloodGlucoseMonitor, GM = BloodGlucoseMonitor, Glucometer = BloodGlucoseMonitor,
-            Glucose = BloodGlucoseMonitor, GlucoseDevice = BloodGlucoseMonitor,
-            GlucoseMeasurement = BloodGlucoseMonitor, GlucoseMeter = BloodGlucoseMonitor,
-            Glucosemeter = BloodGlucoseMonitor, glucoseMeter = BloodGlucoseMonitor,
-            ClinicalDevices = BloodGlucoseMonitor, BE32 = BloodGlucoseMonitor, BFSM = DiagnosticScaleMonitor,
-            BalanceScale = DiagnosticScaleMonitor, BodyAnalysisScale = DiagnosticScaleMonitor,
-            BodyComposition = DiagnosticScaleMonitor, BodyCompositionMeasurement = DiagnosticScaleMonitor,
-            Body_composition_scale = DiagnosticScaleMonitor, DIAGNOSTICSCALE = DiagnosticScaleMonitor,
-            Fitness = DiagnosticScaleMonitor, SCALE = DiagnosticScaleMonitor, Scale = DiagnosticScaleMonitor,
-            ScaleMeasurement = DiagnosticScaleMonitor, TF_TanitaScale = DiagnosticScaleMonitor,
-            WA = DiagnosticScaleMonitor, WeighingScale = DiagnosticScaleMonitor,
-            Weighing_Scales = DiagnosticScaleMonitor, Weight = DiagnosticScaleMonitor,
-            diagnosticWeight = DiagnosticScaleMonitor, ACTIVITYSENSOR = ActivitySensor, AS = ActivitySensor,
-            ASensor = ActivitySensor, Activity = ActivitySensor, ActivityMonitor = ActivitySensor,
-            ActivityPiece = ActivitySensor, ActivityState = ActivitySensor, ActivityTracker = ActivitySensor,
-            Activity_Sensor = ActivitySensor, Activitysensor = ActivitySensor, activitySensor = ActivitySensor,
-            Spirometer = ActivitySensor, KM = ActivitySensor, SE = Sleep, SleepLab = Sleep, SleepManager = Sleep,
-            SleepMaster = Sleep, SleepMat = Sleep, SleepMonitoringSystem = Sleep, SleepScope = Sleep,
-            SleepScoring = Sleep, Sleep_Detector = Sleep, KN = Sleep, PO = PulseOximeter,
-            PulseOximeters = PulseOximeter, PulseOxymeter5 = PulseOximeter, Pulse_Oximeter = PulseOximeter,
-            CheckPointPulseOximeter = PulseOximeter, pulseOximeter = PulseOximeter,
-            PulseOximeter_PC60NW = PulseOximeter, Liveo = PulseOximeter, Bodyanalysis = PulseOximeter, P = Pulse,
-            PulseMeasurement = Pulse, PulseMeasurements = Pulse, PulseSensor = Pulse, PulseWatch = Pulse,
-            HeartRateMonitor = Pulse, Heart_Rate_Monitors = Pulse, EvmeriaBodySensorDevice = Pulse,
-            TensGalvanicPulse = Pulse, T = Temperature, BodyTemperatureThermometer = Temperature,
-            BodyTemperaturemeter = Temperature, THMtrDevice = Temperature, TemperatureApp = Temperature,
-            TemperatureMeasurement = Temperature, Thermometer = Temperature, ThermometerMeasurement = Temperature,
-            temperatureMeasurement = Temperature, WSL = DiagnosticScaleMonitor
+            // Names the other parts use, numbered after the members above.
+            AnalysisMaster, Verticalgo, None = 0
         }
         /// <summary>
         /// enum for tool tip messages in scale measurement page
@@ -732,7 +663,7 @@ namespace MilaBex.Core
             /// Starts at 1, so 0 is not a named gender.
             /// </summary>
             Male = 1,
-            Female = 2,
+            Female = 2
         }
 
         /// <summary>
@@ -747,9 +678,7 @@ namespace MilaBex.Core
             _Small,
             _Large,
             _Medium,
-            _Thumbnail,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            Medium = _Medium
+            _Thumbnail
         }
 
         /// <summary>
@@ -757,9 +686,7 @@ namespace MilaBex.Core
         /// </summary>
         public enum ImageType
         {
-            png,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            DeviceClassImage = png
+            png
         }
 
         /// <summary>
@@ -782,9 +709,7 @@ namespace MilaBex.Core
             /// </summary>
             None,
             Admin,
-            Normal,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            AdminUser = Admin, Administrator = Admin, NormalUser = Normal, User = Normal
+            Normal
         }
         /// <summary>
         /// Gets the user slot on the device
@@ -904,9 +829,7 @@ namespace MilaBex.Core
             /// </summary>
             single,
             two,
-            zero,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            OnePlace = single, TwoPlaces = two, ZeroPlaces = zero, one = single
+            zero
         }
 
         /// <summary>
@@ -964,10 +887,8 @@ namespace MilaBex.Core
             Cockpit,
             Medication,
             Diary,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            Feedback, NONE, SensorBox, Settings, UploadData, UserDevice, Home = HomePage, DashBoard = Cockpit,
-            Device = DeviceClassTab, Measurements = DeviceClassTab, Profile = UserProfileTab,
-            UserProfile = UserProfileTab, User = UserProfileTab, PatientDetails = UserProfileTab, Notes = Diary
+            // Names the other parts use, numbered after the members above.
+            Feedback, NONE, SensorBox, Settings, UploadData, UserDevice
         }
 
         /// <summary>
@@ -1014,10 +935,7 @@ namespace MilaBex.Core
         public enum DataTransferDeviceClass
         {
             BloodPresure,
-            DiagnosticScale,
-            // Names the other parts use. A name that stands for a member above takes its value.
-            BloodPressure = BloodPresure, BLOODPRESSURE = BloodPresure, Scale = DiagnosticScale,
-            SCALE = DiagnosticScale
+            DiagnosticScale
         }
 
         public enum GridOwner

@@ -25,7 +25,7 @@ namespace MilaBex.Data
                 // The device list is filtered only by class AS, not by the record's DeviceId, so
                 // the name set below is the first AS device's name whatever device the record came
                 // from.
-                var Devices = userRepository.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.AS).ToList();
+                var Devices = userRepository.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.ActivitySensor).ToList();
                 ConnectionClass connection = new ConnectionClass();
                 // Id is an int, so concatenating it into the SQL cannot change the statement's
                 // shape.
@@ -186,7 +186,7 @@ namespace MilaBex.Data
                     measurementMedicationRefList.Add(measurementMedicationRef);
                 }
                 MedicationRepository medicationRepository = new MedicationRepository();
-                medicationRepository.DeleteMultipleMeasurementMedicationRef(measurementMedicationRefList, DeviceClassName.AS);
+                medicationRepository.DeleteMultipleMeasurementMedicationRef(measurementMedicationRefList, DeviceClassName.ActivitySensor);
 
                 // The reset is skipped when an exception is thrown, so the flag keeps its value
                 // after a failure.
@@ -346,7 +346,7 @@ namespace MilaBex.Data
                         lastCounter++;
                     }
                     MedicationRepository measurementMedicationRepository = new MedicationRepository();
-                    measurementMedicationRepository.InsertSingleMeasurementMedicationRef(asDetails.MeasurementMedicationRefToInsert, DeviceClassName.AS, ASMeasurementDetailID);
+                    measurementMedicationRepository.InsertSingleMeasurementMedicationRef(asDetails.MeasurementMedicationRefToInsert, DeviceClassName.ActivitySensor, ASMeasurementDetailID);
                 }
 
                 return affectedRows.ToString();

@@ -106,7 +106,7 @@ namespace MilaBex.Data
                 // or revision change for such a day.
                 if (checkexistinbocholog != null)
                 {
-                    int deviceid = Convert.ToInt32(Devices.Aktivsensor);
+                    int deviceid = Convert.ToInt32(Devices.AS50);
 
                     if (checkexistinbocholog.DeviceId == deviceid)
                     {

@@ -114,7 +114,7 @@ namespace MilaBex.Data
                     if (dtresult.Rows.Count > 0)
                     {
                         string deviceId = dtresult.Rows[0]["DeviceId"].ToString();
-                        if (Convert.ToInt32(deviceId) == Convert.ToInt32(MilaBex.Core.Enums.Devices.MANUALLYADDED))
+                        if (Convert.ToInt32(deviceId) == Convert.ToInt32(MilaBex.Core.Enums.Devices.None))
                         {
                             lstDevice.Add(it);
                             return lstDevice;
@@ -128,7 +128,7 @@ namespace MilaBex.Data
                     // This is the per-entry filter. It applies when the ASDetailId lookup returned
                     // no row or neither of its conditions ended the loop.
                     string itemDeviceId = it.DeviceId.ToString();
-                    if (Convert.ToInt32(itemDeviceId) == Convert.ToInt32(MilaBex.Core.Enums.Devices.MANUALLYADDED))
+                    if (Convert.ToInt32(itemDeviceId) == Convert.ToInt32(MilaBex.Core.Enums.Devices.None))
                     {
                         lstDevice.Add(it);
                     }

@@ -36,12 +36,12 @@ namespace MilaBex.Data
                 int val = cmd.ExecuteNonQuery();
                 // The flag is raised for these device classes even when the statement changed no
                 // rows, so a zero result still marks the data as changed.
-                if (GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.BG) ||
-                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.BM) ||
-                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.KM) ||
-                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.KN) ||
-                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.WA) ||
-                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.HighBPFile))
+                if (GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.BloodGlucoseMonitor) ||
+                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.BloodPressureMonitor) ||
+                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.ActivitySensor) ||
+                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.Sleep) ||
+                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.DiagnosticScaleMonitor) ||
+                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.BloodPressureMonitor))
                     GeneralDeclaration.IsRecordInsertedOrUpdated = true;
 
                 // The connection is closed only on the success path; when an exception is thrown
@@ -83,11 +83,11 @@ namespace MilaBex.Data
 
             // This list has no HighBPFile, so picture inserts for that class do not raise the
             // change flag.
-            if (GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.BG) ||
-                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.BM) ||
-                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.KM) ||
-                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.KN) ||
-                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.WA))
+            if (GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.BloodGlucoseMonitor) ||
+                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.BloodPressureMonitor) ||
+                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.ActivitySensor) ||
+                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.Sleep) ||
+                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.DiagnosticScaleMonitor))
                 GeneralDeclaration.IsRecordInsertedOrUpdated = true;
 
             if (con.State == ConnectionState.Open) con.Close();

@@ -279,7 +279,7 @@ namespace MilaBex.Data
                     }
 
                     MedicationRepository medication = new MedicationRepository();
-                    medication.InsertSingleMeasurementMedicationRef(ManualGlucoseMeasurement.MeasurementMedicationRefToInsert, DeviceClassName.Glucose, GlucoseMeasurementID);
+                    medication.InsertSingleMeasurementMedicationRef(ManualGlucoseMeasurement.MeasurementMedicationRefToInsert, DeviceClassName.BloodGlucoseMonitor, GlucoseMeasurementID);
                 }
             
                 return rowAffected.ToString();
@@ -472,7 +472,7 @@ namespace MilaBex.Data
                     measurementMedicationRefToBeDeleted.Add(measureMedicationRef);                  
                 }
                 MedicationRepository medication = new MedicationRepository();
-                medication.DeleteMultipleMeasurementMedicationRef(measurementMedicationRefToBeDeleted, DeviceClassName.Glucose);
+                medication.DeleteMultipleMeasurementMedicationRef(measurementMedicationRefToBeDeleted, DeviceClassName.BloodGlucoseMonitor);
                 return rowAffected;
             }
             catch (Exception ex)

@@ -335,7 +335,7 @@ namespace MilaBex.Data
                     medicineRepository = new MedicationRepository();
                     // The refs are handed over together with the measurement id, which is passed
                     // separately as well.
-                    medicineRepository.InsertSingleMeasurementMedicationRef(measurements.MeasurementMedicationRefToInsert, DeviceClassName.BloodPressure, measureID);
+                    medicineRepository.InsertSingleMeasurementMedicationRef(measurements.MeasurementMedicationRefToInsert, DeviceClassName.BloodPressureMonitor, measureID);
                 }
 
                 // Success returns the affected-row count as text, normally "1".
@@ -478,7 +478,7 @@ namespace MilaBex.Data
                     ameasurementMedicationRef.BPMeasurementId = item.MeasurementID;
                     measurementMedicationRefData.Add(ameasurementMedicationRef);
                 }
-                medicationRepository.DeleteMultipleMeasurementMedicationRef(measurementMedicationRefData, DeviceClassName.BloodPressure);
+                medicationRepository.DeleteMultipleMeasurementMedicationRef(measurementMedicationRefData, DeviceClassName.BloodPressureMonitor);
                 return deleteSelectedItems;
             }
             catch (Exception ex)

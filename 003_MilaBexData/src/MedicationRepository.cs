@@ -713,14 +713,14 @@ namespace MilaBex.Data
                         // Only the column belonging to currentTab receives the measurement id.
                         // Every other measurement column is NULL. For example, with PO and id 42,
                         // only POMeasurementID is 42.
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.GLUCOSE) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.BPM) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.WSL) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.AS) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.SE) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.PO) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.P) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.T) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.BloodGlucoseMonitor) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.BloodPressureMonitor) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.DiagnosticScaleMonitor) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.ActivitySensor) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.Sleep) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.PulseOximeter) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.Pulse) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.Temperature) ? MeasurementID.ToString() : "NULL") + ",");
                         query.Append(objSelectedMedicationData.PatientId + ",");
                         query.Append("'" + objSelectedMedicationData.Dose.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                         query.Append("'" + EscapeSql(objSelectedMedicationData.DoseUnit) + "',");
@@ -822,14 +822,14 @@ namespace MilaBex.Data
                             query.Append("(MedicationId, GlucoseMeasurementId, MeasurementID, ScaleMeasurementID, ASMeasurementDetailID,SleepMasterId, POMeasurementID, PulseMeasurementID,TemperatureMeasurementID, PatientId, Dose, DoseUnit, HowOftenTaken, CreatedDate,RevisionCount,GlobalTime, IsDeleted,Source)");
                             query.Append("VALUES(");
                             query.Append(objSelectedMedicationData.MedicationId.ToString() + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.GLUCOSE) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.BPM) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.WSL) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.AS) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.SE) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.PO) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.P) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.T) ? mId.ToString() : "NULL") + ",");
+                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.BloodGlucoseMonitor) ? mId.ToString() : "NULL") + ",");
+                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.BloodPressureMonitor) ? mId.ToString() : "NULL") + ",");
+                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.DiagnosticScaleMonitor) ? mId.ToString() : "NULL") + ",");
+                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.ActivitySensor) ? mId.ToString() : "NULL") + ",");
+                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.Sleep) ? mId.ToString() : "NULL") + ",");
+                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.PulseOximeter) ? mId.ToString() : "NULL") + ",");
+                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.Pulse) ? mId.ToString() : "NULL") + ",");
+                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.Temperature) ? mId.ToString() : "NULL") + ",");
                             query.Append(objSelectedMedicationData.PatientId + ",");
                             query.Append("'" + objSelectedMedicationData.Dose.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                             query.Append("'" + EscapeSql(objSelectedMedicationData.DoseUnit) + "',");
@@ -938,41 +938,41 @@ namespace MilaBex.Data
                     {
                         // The first id starts the list and later ids are appended with commas. A
                         // null id prints as empty text.
-                        if (deviceClassName == DeviceClassName.BPM)
+                        if (deviceClassName == DeviceClassName.BloodPressureMonitor)
                             MeasurementIDCommaSeparated = measurementMedicationRefDeleted.BPMeasurementId.ToString();
-                        else if (deviceClassName == DeviceClassName.GLUCOSE)
+                        else if (deviceClassName == DeviceClassName.BloodGlucoseMonitor)
                             MeasurementIDCommaSeparated = measurementMedicationRefDeleted.GlucoseMeasurementId.ToString();
-                        else if (deviceClassName == DeviceClassName.WSL)
+                        else if (deviceClassName == DeviceClassName.DiagnosticScaleMonitor)
                             MeasurementIDCommaSeparated = measurementMedicationRefDeleted.ScaleMeasurementId.ToString();
-                        else if (deviceClassName == DeviceClassName.AS)
+                        else if (deviceClassName == DeviceClassName.ActivitySensor)
                             MeasurementIDCommaSeparated = measurementMedicationRefDeleted.ASMeasurementDetailId.ToString();
-                        else if (deviceClassName == DeviceClassName.SE)
+                        else if (deviceClassName == DeviceClassName.Sleep)
                             MeasurementIDCommaSeparated = measurementMedicationRefDeleted.SleepMasterId.ToString();
-                        else if (deviceClassName == DeviceClassName.PO)
+                        else if (deviceClassName == DeviceClassName.PulseOximeter)
                             MeasurementIDCommaSeparated = measurementMedicationRefDeleted.POMeasurementID.ToString();
-                        else if (deviceClassName == DeviceClassName.P)
+                        else if (deviceClassName == DeviceClassName.Pulse)
                             MeasurementIDCommaSeparated = measurementMedicationRefDeleted.PulseMeasurementID.ToString();
-                        else if (deviceClassName == DeviceClassName.T)
+                        else if (deviceClassName == DeviceClassName.Temperature)
                             MeasurementIDCommaSeparated = measurementMedicationRefDeleted.TemperatureMeasurementID.ToString();
                         n++;
                     }
                     else
                     {
-                        if (deviceClassName == DeviceClassName.BPM)
+                        if (deviceClassName == DeviceClassName.BloodPressureMonitor)
                             MeasurementIDCommaSeparated = MeasurementIDCommaSeparated + "," + measurementMedicationRefDeleted.BPMeasurementId.ToString();
-                        else if (deviceClassName == DeviceClassName.GLUCOSE)
+                        else if (deviceClassName == DeviceClassName.BloodGlucoseMonitor)
                             MeasurementIDCommaSeparated = MeasurementIDCommaSeparated + "," + measurementMedicationRefDeleted.GlucoseMeasurementId.ToString();
-                        else if (deviceClassName == DeviceClassName.WSL)
+                        else if (deviceClassName == DeviceClassName.DiagnosticScaleMonitor)
                             MeasurementIDCommaSeparated = MeasurementIDCommaSeparated + "," + measurementMedicationRefDeleted.ScaleMeasurementId.ToString();
-                        else if (deviceClassName == DeviceClassName.AS)
+                        else if (deviceClassName == DeviceClassName.ActivitySensor)
                             MeasurementIDCommaSeparated = MeasurementIDCommaSeparated + "," + measurementMedicationRefDeleted.ASMeasurementDetailId.ToString();
-                        else if (deviceClassName == DeviceClassName.SE)
+                        else if (deviceClassName == DeviceClassName.Sleep)
                             MeasurementIDCommaSeparated = MeasurementIDCommaSeparated + "," + measurementMedicationRefDeleted.SleepMasterId.ToString();
-                        else if (deviceClassName == DeviceClassName.PO)
+                        else if (deviceClassName == DeviceClassName.PulseOximeter)
                             MeasurementIDCommaSeparated = MeasurementIDCommaSeparated + "," + measurementMedicationRefDeleted.POMeasurementID.ToString();
-                        else if (deviceClassName == DeviceClassName.P)
+                        else if (deviceClassName == DeviceClassName.Pulse)
                             MeasurementIDCommaSeparated = MeasurementIDCommaSeparated + "," + measurementMedicationRefDeleted.PulseMeasurementID.ToString();
-                        else if (deviceClassName == DeviceClassName.T)
+                        else if (deviceClassName == DeviceClassName.Temperature)
                             MeasurementIDCommaSeparated = MeasurementIDCommaSeparated + "," + measurementMedicationRefDeleted.TemperatureMeasurementID.ToString();
                     }
                 }
@@ -1626,31 +1626,31 @@ namespace MilaBex.Data
             {
                 oConnectionClass = new ConnectionClass();
                 query = "SELECT MedicationId,HowOftenTaken,Dose,DoseUnit,GlucoseMeasurementId,MeasurementID,ScaleMeasurementID,ASMeasurementDetailID,POMeasurementID,PulseMeasurementID,TemperatureMeasurementID,PatientID,Source FROM MeasurementMedicationRef where IsDeleted = 0";
-                if (deviceClassName == DeviceClassName.GLUCOSE)
+                if (deviceClassName == DeviceClassName.BloodGlucoseMonitor)
                 {
                     query = query + " and GlucoseMeasurementId is not null";
                 }
-                else if (deviceClassName == DeviceClassName.BPM)
+                else if (deviceClassName == DeviceClassName.BloodPressureMonitor)
                 {
                     query = query + " and MeasurementID is not null";
                 }
-                else if (deviceClassName == DeviceClassName.WSL)
+                else if (deviceClassName == DeviceClassName.DiagnosticScaleMonitor)
                 {
                     query = query + " and ScaleMeasurementID is not null";
                 }
-                else if (deviceClassName == DeviceClassName.AS)
+                else if (deviceClassName == DeviceClassName.ActivitySensor)
                 {
                     query = query + " and ASMeasurementDetailID is not null";
                 }
-                else if (deviceClassName == DeviceClassName.PO)
+                else if (deviceClassName == DeviceClassName.PulseOximeter)
                 {
                     query = query + " and POMeasurementID is not null";
                 }
-                else if (deviceClassName == DeviceClassName.P)
+                else if (deviceClassName == DeviceClassName.Pulse)
                 {
                     query = query + " and PulseMeasurementID is not null";
                 }
-                else if (deviceClassName == DeviceClassName.T)
+                else if (deviceClassName == DeviceClassName.Temperature)
                 {
                     query = query + " and TemperatureMeasurementID is not null";
                 }
@@ -1696,31 +1696,31 @@ namespace MilaBex.Data
             {
                 oConnectionClass = new ConnectionClass();
                 query = "SELECT MedicationId, MedicationName FROM Medication where MedicationId in (SELECT DISTINCT(MedicationId) FROM MeasurementMedicationRef WHERE (IsDeleted = 0)";
-                if (deviceClassName == DeviceClassName.GLUCOSE)
+                if (deviceClassName == DeviceClassName.BloodGlucoseMonitor)
                 {
                     query = query + " and GlucoseMeasurementId = " + MeasurementId;
                 }
-                else if (deviceClassName == DeviceClassName.BPM)
+                else if (deviceClassName == DeviceClassName.BloodPressureMonitor)
                 {
                     query = query + " and MeasurementID = " + MeasurementId;
                 }
-                else if (deviceClassName == DeviceClassName.WSL)
+                else if (deviceClassName == DeviceClassName.DiagnosticScaleMonitor)
                 {
                     query = query + " and ScaleMeasurementID = " + MeasurementId;
                 }
-                else if (deviceClassName == DeviceClassName.AS)
+                else if (deviceClassName == DeviceClassName.ActivitySensor)
                 {
                     query = query + " and ASMeasurementDetailID = " + MeasurementId;
                 }
-                else if (deviceClassName == DeviceClassName.PO)
+                else if (deviceClassName == DeviceClassName.PulseOximeter)
                 {
                     query = query + " and POMeasurementID = " + MeasurementId;
                 }
-                else if (deviceClassName == DeviceClassName.P)
+                else if (deviceClassName == DeviceClassName.Pulse)
                 {
                     query = query + " and PulseMeasurementID = " + MeasurementId;
                 }
-                else if (deviceClassName == DeviceClassName.T)
+                else if (deviceClassName == DeviceClassName.Temperature)
                 {
                     query = query + " and TemperatureMeasurementID = " + MeasurementId;
                 }
@@ -1754,35 +1754,35 @@ namespace MilaBex.Data
             {
                 oConnectionClass = new ConnectionClass();
                 query = "SELECT * FROM MeasurementMedicationRef where IsDeleted = 0  ";
-                if (deviceClassName == DeviceClassName.GLUCOSE)
+                if (deviceClassName == DeviceClassName.BloodGlucoseMonitor)
                 {
                     query = query + " and GlucoseMeasurementId in ( " + MeasurementId;
                 }
-                else if (deviceClassName == DeviceClassName.BPM)
+                else if (deviceClassName == DeviceClassName.BloodPressureMonitor)
                 {
                     query = query + " and MeasurementID in ( " + MeasurementId;
                 }
-                else if (deviceClassName == DeviceClassName.WSL)
+                else if (deviceClassName == DeviceClassName.DiagnosticScaleMonitor)
                 {
                     query = query + " and ScaleMeasurementID in ( " + MeasurementId;
                 }
-                else if (deviceClassName == DeviceClassName.AS)
+                else if (deviceClassName == DeviceClassName.ActivitySensor)
                 {
                     query = query + " and ASMeasurementDetailID in ( " + MeasurementId;
                 }
-                else if (deviceClassName == DeviceClassName.SE)
+                else if (deviceClassName == DeviceClassName.Sleep)
                 {
                     query = query + " and SleepMasterId in ( " + MeasurementId;
                 }
-                else if (deviceClassName == DeviceClassName.PO)
+                else if (deviceClassName == DeviceClassName.PulseOximeter)
                 {
                     query = query + " and POMeasurementID in ( " + MeasurementId;
                 }
-                else if (deviceClassName == DeviceClassName.P)
+                else if (deviceClassName == DeviceClassName.Pulse)
                 {
                     query = query + " and PulseMeasurementID in ( " + MeasurementId;
                 }
-                else if (deviceClassName == DeviceClassName.T)
+                else if (deviceClassName == DeviceClassName.Temperature)
                 {
                     query = query + " and TemperatureMeasurementID in ( " + MeasurementId;
                 }

@@ -212,13 +212,13 @@ namespace MilaBex.Data
                         // The order is GlucoseMeter, BpMonitor, Scale, Activity, SleepMaster,
                         // PulseOximeter, Thermometer, matched to the column order above. For
                         // example, the Thermometer value lands in PulseMeasurementID.
-                        oStringBuilder.Append((currentTab.Equals(DeviceClassName.GlucoseMeter) ? MeasurementID.ToString() : "NULL") + ",");
-                        oStringBuilder.Append((currentTab.Equals(DeviceClassName.BpMonitor) ? MeasurementID.ToString() : "NULL") + ",");
-                        oStringBuilder.Append((currentTab.Equals(DeviceClassName.Scale) ? MeasurementID.ToString() : "NULL") + ",");
-                        oStringBuilder.Append((currentTab.Equals(DeviceClassName.Activity) ? MeasurementID.ToString() : "NULL") + ",");
-                        oStringBuilder.Append((currentTab.Equals(DeviceClassName.SleepMaster) ? MeasurementID.ToString() : "NULL") + ",");
+                        oStringBuilder.Append((currentTab.Equals(DeviceClassName.BloodGlucoseMonitor) ? MeasurementID.ToString() : "NULL") + ",");
+                        oStringBuilder.Append((currentTab.Equals(DeviceClassName.BloodPressureMonitor) ? MeasurementID.ToString() : "NULL") + ",");
+                        oStringBuilder.Append((currentTab.Equals(DeviceClassName.DiagnosticScaleMonitor) ? MeasurementID.ToString() : "NULL") + ",");
+                        oStringBuilder.Append((currentTab.Equals(DeviceClassName.ActivitySensor) ? MeasurementID.ToString() : "NULL") + ",");
+                        oStringBuilder.Append((currentTab.Equals(DeviceClassName.Sleep) ? MeasurementID.ToString() : "NULL") + ",");
                         oStringBuilder.Append((currentTab.Equals(DeviceClassName.PulseOximeter) ? MeasurementID.ToString() : "NULL") + ",");
-                        oStringBuilder.Append((currentTab.Equals(DeviceClassName.Thermometer) ? MeasurementID.ToString() : "NULL") + ",");
+                        oStringBuilder.Append((currentTab.Equals(DeviceClassName.Temperature) ? MeasurementID.ToString() : "NULL") + ",");
                         oStringBuilder.Append(measurementMedicationRefObj1.PatientId + ",");
                         oStringBuilder.Append("'" + measurementMedicationRefObj1.Dose.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                         oStringBuilder.Append("'" + EscapeSqlLiteral(measurementMedicationRefObj1.DoseUnit) + "',");
@@ -339,13 +339,13 @@ namespace MilaBex.Data
                             oStringBuilder.Append("(MedicationId, GlucoseMeasurementId, MeasurementID, ScaleMeasurementID, ASMeasurementDetailID,SleepMasterId, POMeasurementID, PulseMeasurementID, PatientId, Dose, DoseUnit, HowOftenTaken, CreatedDate,RevisionCount,GlobalTime, IsDeleted,Source)");
                             oStringBuilder.Append("VALUES(");
                             oStringBuilder.Append(measurementMedicationRefObj1.MedicationId.ToString() + ",");
-                            oStringBuilder.Append((currentTab.Equals(DeviceClassName.GlucoseMeter) ? mes.ToString() : "NULL") + ",");
-                            oStringBuilder.Append((currentTab.Equals(DeviceClassName.BpMonitor) ? mes.ToString() : "NULL") + ",");
-                            oStringBuilder.Append((currentTab.Equals(DeviceClassName.Scale) ? mes.ToString() : "NULL") + ",");
-                            oStringBuilder.Append((currentTab.Equals(DeviceClassName.Activity) ? mes.ToString() : "NULL") + ",");
-                            oStringBuilder.Append((currentTab.Equals(DeviceClassName.SleepMaster) ? mes.ToString() : "NULL") + ",");
+                            oStringBuilder.Append((currentTab.Equals(DeviceClassName.BloodGlucoseMonitor) ? mes.ToString() : "NULL") + ",");
+                            oStringBuilder.Append((currentTab.Equals(DeviceClassName.BloodPressureMonitor) ? mes.ToString() : "NULL") + ",");
+                            oStringBuilder.Append((currentTab.Equals(DeviceClassName.DiagnosticScaleMonitor) ? mes.ToString() : "NULL") + ",");
+                            oStringBuilder.Append((currentTab.Equals(DeviceClassName.ActivitySensor) ? mes.ToString() : "NULL") + ",");
+                            oStringBuilder.Append((currentTab.Equals(DeviceClassName.Sleep) ? mes.ToString() : "NULL") + ",");
                             oStringBuilder.Append((currentTab.Equals(DeviceClassName.PulseOximeter) ? mes.ToString() : "NULL") + ",");
-                            oStringBuilder.Append((currentTab.Equals(DeviceClassName.Thermometer) ? mes.ToString() : "NULL") + ",");
+                            oStringBuilder.Append((currentTab.Equals(DeviceClassName.Temperature) ? mes.ToString() : "NULL") + ",");
                             oStringBuilder.Append(measurementMedicationRefObj1.PatientId + ",");
                             oStringBuilder.Append("'" + measurementMedicationRefObj1.Dose.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                             oStringBuilder.Append("'" + EscapeSqlLiteral(measurementMedicationRefObj1.DoseUnit) + "',");

@@ -43,15 +43,15 @@ namespace MilaBex.Data
                     // between commas.
                     if (i == 0)
                     {
-                        if (deviceClassName == Core.Enums.DeviceClassName.BloodPressure)
+                        if (deviceClassName == Core.Enums.DeviceClassName.BloodPressureMonitor)
                             MeasurementMedicationDeleteString = medicationRef.BPMeasurementId.ToString();
-                        else if (deviceClassName == Core.Enums.DeviceClassName.BloodGlucose)
+                        else if (deviceClassName == Core.Enums.DeviceClassName.BloodGlucoseMonitor)
                             MeasurementMedicationDeleteString = medicationRef.GlucoseMeasurementId.ToString();
-                        else if (deviceClassName == Core.Enums.DeviceClassName.BodyComposition)
+                        else if (deviceClassName == Core.Enums.DeviceClassName.DiagnosticScaleMonitor)
                             MeasurementMedicationDeleteString = medicationRef.ScaleMeasurementId.ToString();
-                        else if (deviceClassName == Core.Enums.DeviceClassName.ActivityTracker)
+                        else if (deviceClassName == Core.Enums.DeviceClassName.ActivitySensor)
                             MeasurementMedicationDeleteString = medicationRef.ASMeasurementDetailId.ToString();
-                        else if (deviceClassName == Core.Enums.DeviceClassName.SleepMat)
+                        else if (deviceClassName == Core.Enums.DeviceClassName.Sleep)
                             MeasurementMedicationDeleteString = medicationRef.SleepMasterId.ToString();
                         else if (deviceClassName == Core.Enums.DeviceClassName.PulseOximeter) 
                             MeasurementMedicationDeleteString = medicationRef.POMeasurementID.ToString();
@@ -66,15 +66,15 @@ namespace MilaBex.Data
                     {
                         // Each branch here must match the branch above for the same device class,
                         // or the list would mix ids of different measurement kinds.
-                        if (deviceClassName == Core.Enums.DeviceClassName.BloodPressure)
+                        if (deviceClassName == Core.Enums.DeviceClassName.BloodPressureMonitor)
                             MeasurementMedicationDeleteString = MeasurementMedicationDeleteString + "," + medicationRef.BPMeasurementId.ToString();
-                        else if (deviceClassName == Core.Enums.DeviceClassName.BloodGlucose)
+                        else if (deviceClassName == Core.Enums.DeviceClassName.BloodGlucoseMonitor)
                             MeasurementMedicationDeleteString = MeasurementMedicationDeleteString + "," + medicationRef.GlucoseMeasurementId.ToString();
-                        else if (deviceClassName == Core.Enums.DeviceClassName.BodyComposition)
+                        else if (deviceClassName == Core.Enums.DeviceClassName.DiagnosticScaleMonitor)
                             MeasurementMedicationDeleteString = MeasurementMedicationDeleteString + "," + medicationRef.ScaleMeasurementId.ToString();
-                        else if (deviceClassName == Core.Enums.DeviceClassName.ActivityTracker)
+                        else if (deviceClassName == Core.Enums.DeviceClassName.ActivitySensor)
                             MeasurementMedicationDeleteString = MeasurementMedicationDeleteString + "," + medicationRef.ASMeasurementDetailId.ToString();
-                        else if (deviceClassName == Core.Enums.DeviceClassName.SleepMat)
+                        else if (deviceClassName == Core.Enums.DeviceClassName.Sleep)
                             MeasurementMedicationDeleteString = MeasurementMedicationDeleteString + "," + medicationRef.SleepMasterId.ToString();
                         else if (deviceClassName == Core.Enums.DeviceClassName.PulseOximeter)
                             MeasurementMedicationDeleteString = MeasurementMedicationDeleteString + "," + medicationRef.POMeasurementID.ToString();
@@ -289,19 +289,19 @@ namespace MilaBex.Data
                 // SleepMasterId is not in this column list, so results from here never carry a
                 // sleep link.
                 string MeasurementMedicationQuery = "SELECT MedicationId,HowOftenTaken,Dose,DoseUnit,GlucoseMeasurementId,MeasurementID,ScaleMeasurementID,ASMeasurementDetailID,POMeasurementID,PulseMeasurementID,PatientID,Source FROM MeasurementMedicationRef where IsDeleted = 0";
-                if (deviceClassName == Core.Enums.DeviceClassName.BloodGlucose)
+                if (deviceClassName == Core.Enums.DeviceClassName.BloodGlucoseMonitor)
                 {
                     MeasurementMedicationQuery = MeasurementMedicationQuery + " and GlucoseMeasurementId <> null";
                 }
-                else if (deviceClassName == Core.Enums.DeviceClassName.BloodPressure)
+                else if (deviceClassName == Core.Enums.DeviceClassName.BloodPressureMonitor)
                 {
                     MeasurementMedicationQuery = MeasurementMedicationQuery + " and MeasurementID <> null";
                 }
-                else if (deviceClassName == Core.Enums.DeviceClassName.BodyComposition)
+                else if (deviceClassName == Core.Enums.DeviceClassName.DiagnosticScaleMonitor)
                 {
                     MeasurementMedicationQuery = MeasurementMedicationQuery + " and ScaleMeasurementID <> null";
                 }
-                else if (deviceClassName == Core.Enums.DeviceClassName.ActivityTracker)
+                else if (deviceClassName == Core.Enums.DeviceClassName.ActivitySensor)
                 {
                     MeasurementMedicationQuery = MeasurementMedicationQuery + " and ASMeasurementDetailID <> null";
                 }
@@ -359,19 +359,19 @@ namespace MilaBex.Data
                 // The subquery is left open here and closed below once the device filter has been
                 // added.
                 string selectMedicationQuery = "SELECT MedicationId, MedicationName FROM Medication where MedicationId in (SELECT DISTINCT(MedicationId) FROM MeasurementMedicationRef WHERE (IsDeleted = 0)";
-                if (deviceClassName == Core.Enums.DeviceClassName.BloodGlucose)
+                if (deviceClassName == Core.Enums.DeviceClassName.BloodGlucoseMonitor)
                 {
                     selectMedicationQuery = selectMedicationQuery + " and GlucoseMeasurementId = " + MeasurementId;
                 }
-                else if (deviceClassName == Core.Enums.DeviceClassName.BloodPressure)
+                else if (deviceClassName == Core.Enums.DeviceClassName.BloodPressureMonitor)
                 {
                     selectMedicationQuery = selectMedicationQuery + " and MeasurementID = " + MeasurementId ;
                 }
-                else if (deviceClassName == Core.Enums.DeviceClassName.BodyComposition)
+                else if (deviceClassName == Core.Enums.DeviceClassName.DiagnosticScaleMonitor)
                 {
                     selectMedicationQuery = selectMedicationQuery + " and ScaleMeasurementID = " + MeasurementId;
                 }
-                else if (deviceClassName == Core.Enums.DeviceClassName.ActivityTracker)
+                else if (deviceClassName == Core.Enums.DeviceClassName.ActivitySensor)
                 {
                     selectMedicationQuery = selectMedicationQuery + " and ASMeasurementDetailID = " + MeasurementId;
                 }
@@ -420,23 +420,23 @@ namespace MilaBex.Data
                 oConnectionClass = new ConnectionClass();
                 // Only active links are returned, and only their id and Source are mapped.
                 string selectMedicationQuery = "SELECT * FROM MeasurementMedicationRef where IsDeleted = 0  ";
-                if (deviceClassName == Core.Enums.DeviceClassName.BloodGlucose)
+                if (deviceClassName == Core.Enums.DeviceClassName.BloodGlucoseMonitor)
                 {
                     selectMedicationQuery = selectMedicationQuery + " and GlucoseMeasurementId in ( " + MeasurementId;
                 }
-                else if (deviceClassName == Core.Enums.DeviceClassName.BloodPressure)
+                else if (deviceClassName == Core.Enums.DeviceClassName.BloodPressureMonitor)
                 {
                     selectMedicationQuery = selectMedicationQuery + " and MeasurementID in ( " + MeasurementId;
                 }
-                else if (deviceClassName == Core.Enums.DeviceClassName.BodyComposition)
+                else if (deviceClassName == Core.Enums.DeviceClassName.DiagnosticScaleMonitor)
                 {
                     selectMedicationQuery = selectMedicationQuery + " and ScaleMeasurementID in ( " + MeasurementId;
                 }
-                else if (deviceClassName == Core.Enums.DeviceClassName.ActivityTracker)
+                else if (deviceClassName == Core.Enums.DeviceClassName.ActivitySensor)
                 {
                     selectMedicationQuery = selectMedicationQuery + " and ASMeasurementDetailID in ( " + MeasurementId;
                 }
-                else if (deviceClassName == Core.Enums.DeviceClassName.SleepMat)
+                else if (deviceClassName == Core.Enums.DeviceClassName.Sleep)
                 {
                     selectMedicationQuery = selectMedicationQuery + " and SleepMasterId in ( " + MeasurementId;
                 }

@@ -403,7 +403,7 @@ namespace MilaBex.Data
                     MedicationRepository medicationRepository = new MedicationRepository();
                     // Every ref is tied to the new POMeasurementID before this call, so the method
                     // must come after the loop.
-                    medicationRepository.InsertSingleMeasurementMedicationRef(pomeasurements.MeasurementMedicationRefToInsert, DeviceClassName.PulseOxymeter5, POMeasurementID);
+                    medicationRepository.InsertSingleMeasurementMedicationRef(pomeasurements.MeasurementMedicationRefToInsert, DeviceClassName.PulseOximeter, POMeasurementID);
                 }
                 // On success the affected row count is returned as text, usually "1". This shares
                 // the return channel with the two message strings.
@@ -1065,7 +1065,7 @@ namespace MilaBex.Data
                 }
                 // Only POMeasurementID is set on each ref, so the delete is keyed by measurement
                 // id alone.
-                oMedicationRepository.DeleteMultipleMeasurementMedicationRef(pMeasurementMedicationRef, DeviceClassName.PulseOxymeter5);
+                oMedicationRepository.DeleteMultipleMeasurementMedicationRef(pMeasurementMedicationRef, DeviceClassName.PulseOximeter);
 
                 // This returns the total rows flagged. The catch returns 0, which callers cannot
                 // tell apart from "nothing matched".

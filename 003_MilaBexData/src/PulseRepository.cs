@@ -430,7 +430,7 @@ namespace MilaBex.Data
                     }
                     MedicationRepository medicationRepository = new MedicationRepository();
 
-                    medicationRepository.InsertSingleMeasurementMedicationRef(pumeasurements.MeasurementMedicationRefToInsert, DeviceClassName.PulseMeasurements, PumeasurementId);
+                    medicationRepository.InsertSingleMeasurementMedicationRef(pumeasurements.MeasurementMedicationRefToInsert, DeviceClassName.Pulse, PumeasurementId);
                 }
 
                 return result.ToString();
@@ -984,7 +984,7 @@ namespace MilaBex.Data
                         measurementMedicationRefs.Add(ref_item);
                     }
 
-                    medicationRepository.DeleteMultipleMeasurementMedicationRef(measurementMedicationRefs, DeviceClassName.PulseMeasurements);
+                    medicationRepository.DeleteMultipleMeasurementMedicationRef(measurementMedicationRefs, DeviceClassName.Pulse);
                 }
 
                 return result;

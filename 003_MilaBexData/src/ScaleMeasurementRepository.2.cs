@@ -190,7 +190,7 @@ namespace MilaBex.Data
                 }
                 var objMedicationRepository = new MedicationRepository();
                 objMedicationRepository.DeleteMultipleMeasurementMedicationRef(measurementMedicationRef,
-                    DeviceClassName.SCALE);
+                    DeviceClassName.DiagnosticScaleMonitor);
                 return result;
             }
             catch (Exception ex)

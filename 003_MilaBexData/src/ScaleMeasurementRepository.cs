@@ -157,7 +157,7 @@ namespace MilaBex.Data
                         deviceMRcount++;
                     }
                     MedicationRepository repoMedication = new MedicationRepository();
-                    repoMedication.InsertSingleMeasurementMedicationRef(scaleMeasurement.MeasurementMedicationRefToInsert, Core.Enums.DeviceClassName.ScaleMeasurement, scaleMeasurementId);
+                    repoMedication.InsertSingleMeasurementMedicationRef(scaleMeasurement.MeasurementMedicationRefToInsert, Core.Enums.DeviceClassName.DiagnosticScaleMonitor, scaleMeasurementId);
                 }
                 return count.ToString();
             }

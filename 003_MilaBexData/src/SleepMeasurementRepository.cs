@@ -299,7 +299,7 @@ namespace MilaBex.Data
                     }
 
                     MedicationRepository medRepo = new MedicationRepository();
-                    medRepo.InsertSingleMeasurementMedicationRef(measurements.MeasurementMedicationRefToInsert, DeviceClassName.Sleep_Detector, id);
+                    medRepo.InsertSingleMeasurementMedicationRef(measurements.MeasurementMedicationRefToInsert, DeviceClassName.Sleep, id);
                 }
 
                 // On success the string holds the number of rows inserted, normally "1".
@@ -439,7 +439,7 @@ namespace MilaBex.Data
                 }
                 // Only SleepMasterId is filled in on these references, which is all the delete
                 // needs to find the linked medication rows.
-                obj.DeleteMultipleMeasurementMedicationRef(measure, DeviceClassName.Sleep_Detector);
+                obj.DeleteMultipleMeasurementMedicationRef(measure, DeviceClassName.Sleep);
                 // The flag is reset on the normal path only. If an exception is thrown it stays
                 // set until it is next assigned.
                 GeneralDeclaration.isDuplicateCheck = 0;
@@ -1198,7 +1198,7 @@ namespace MilaBex.Data
             List<DeviceClassDurationSettings> durationNames = new List<DeviceClassDurationSettings>();
             durationNames = RouserRepo.GetDurationnameforBPandGlucoseMeasurements(GeneralDeclaration.currentSelectedPatientId);
 
-            List<Devices> deviceList = RouserRepo.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.Sleep_Detector).ToList();
+            List<Devices> deviceList = RouserRepo.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.Sleep).ToList();
 
             // The cloud sends a device by name, which is mapped here to a local sleep-detector
             // DeviceId. An unknown name gives 0 through FirstOrDefault, and a null name leaves

@@ -125,7 +125,7 @@ namespace MilaBex.Data
                         Counter += 1;
                     }
                     MedicationRepository medicationRepository = new MedicationRepository();
-                    medicationRepository.InsertSingleMeasurementMedicationRef(temperatureMeasurement.MeasurementMedicationRefToInsert, DeviceClassName.BodyTemperaturemeter, TemperatureMeasurementID);
+                    medicationRepository.InsertSingleMeasurementMedicationRef(temperatureMeasurement.MeasurementMedicationRefToInsert, DeviceClassName.Temperature, TemperatureMeasurementID);
                 }
                 // On success this is the affected-row count as text, normally "1".
                 return success.ToString();
@@ -253,7 +253,7 @@ namespace MilaBex.Data
                     }
 
                     MedicationRepository obj_MedicationRepository = new MedicationRepository();
-                    obj_MedicationRepository.DeleteMultipleMeasurementMedicationRef(measurementMedicationRefs, DeviceClassName.BodyTemperaturemeter);
+                    obj_MedicationRepository.DeleteMultipleMeasurementMedicationRef(measurementMedicationRefs, DeviceClassName.Temperature);
                 }
                 return success;
             }

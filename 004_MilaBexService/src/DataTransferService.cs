@@ -38,11 +38,11 @@ namespace MilaBex.Service
                 // stay unset when no patient is selected (id 0 or less).
                 if (patientId > 0)
                 {
-                    measurementTimePeriod = HelperMethods.GetDayDurationBasedOnTime(measurementsObj.MeasurementTime, Convert.ToInt32(DeviceClassName.BLOODPRESSURE), patientId);
+                    measurementTimePeriod = HelperMethods.GetDayDurationBasedOnTime(measurementsObj.MeasurementTime, Convert.ToInt32(DeviceClassName.BloodPressureMonitor), patientId);
                     if (measurementTimePeriod != null)
                         measurementsObj.TimePeriod = (TimePeriod)Enum.Parse(typeof(TimePeriod), measurementTimePeriod, true);
                     
-                    measurementsObj.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurementsObj.MeasurementTime, Convert.ToInt32(DeviceClassName.BLOODPRESSURE), patientId);
+                    measurementsObj.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurementsObj.MeasurementTime, Convert.ToInt32(DeviceClassName.BloodPressureMonitor), patientId);
                 }
 				measurementsObj.ImageForWHO = HelperMethods.GetWHOSpecificationImage(measurementsObj.Systolic, measurementsObj.Diastolic);
 				measurementsObj.StressLevel = 5;
@@ -167,7 +167,7 @@ namespace MilaBex.Service
 				
 				measurementsObj.MeasurementDate = measurements.Date.Add(measurements.Time.TimeOfDay);
 				measurementsObj.MeasurementTime = measurements.Time;
-				measurementsObj.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurementsObj.MeasurementTime, Convert.ToInt32(DeviceClassName.GLUCOSEMETER), GeneralDeclaration.currentSelectedPatientId);
+				measurementsObj.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurementsObj.MeasurementTime, Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor), GeneralDeclaration.currentSelectedPatientId);
 
 				measurementsObj.SugarLevelMgDL = (decimal)measurements.SugarInmgdL;
 				// mmol/L is rounded to one decimal, for example 5.56 becomes 5.6, while mg/dL is
@@ -197,11 +197,11 @@ namespace MilaBex.Service
 				measurementsObj.SugarLevelStringForSettingsUnit = GeneralMethods.GetSugarLevelDisplayValue(measurementsObj.SugarLevelForSettingsUnit, "");
 				measurementsObj.SugarLevelStringForDeviceUnit = GeneralMethods.GetSugarLevelDisplayValue(measurementsObj.SugarLevelForDeviceUnit, unit);
 				if (measurements.MeasurementType == Evmeria.DeviceCommunicator.SupportLib.Entity.General.MeasurementType.BloodGlucoseRegularMeasure)
-					measurementsObj.Marking = Convert.ToInt16(GlucoseMealTiming.RegularMeasure);
+					measurementsObj.Marking = Convert.ToInt16(GlucoseMealTiming.GeneralMark);
 				else if (measurements.MeasurementType == Evmeria.DeviceCommunicator.SupportLib.Entity.General.MeasurementType.BloodGlucoseAfterMealMeasure)
-					measurementsObj.Marking = Convert.ToInt16(GlucoseMealTiming.AfterMeal);
+					measurementsObj.Marking = Convert.ToInt16(GlucoseMealTiming.Post);
 				else if (measurements.MeasurementType == Evmeria.DeviceCommunicator.SupportLib.Entity.General.MeasurementType.BloodGlucoseFastingMeasure)
-					measurementsObj.Marking = Convert.ToInt16(GlucoseMealTiming.Fasting);
+					measurementsObj.Marking = Convert.ToInt16(GlucoseMealTiming.Pre);
 				else
 					measurementsObj.Marking = Convert.ToInt16(GlucoseMealTiming.None);
 

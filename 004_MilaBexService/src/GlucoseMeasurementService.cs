@@ -145,7 +145,7 @@ namespace MilaBex.Service
 
             patientService = new PatientService();
             UserDevices patientDevice = new UserDevices();
-            patientDevice = patientService.GetDefaultUserDeviceByPatientIDForDeviceClasses(patientId, Convert.ToInt32(DeviceClassName.BloodSugar));
+            patientDevice = patientService.GetDefaultUserDeviceByPatientIDForDeviceClasses(patientId, Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor));
 
             if(patientDevice != null)
             {
@@ -305,25 +305,25 @@ namespace MilaBex.Service
                     switch (item.GlucoseTimeBlock)
                     {
                         
-                        case GlucoseTimeBlocks.ThreeAM:
+                        case GlucoseTimeBlocks.Pre_Breakfast:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 3, 0, 0);
                             break;
-                        case GlucoseTimeBlocks.sixAM:
+                        case GlucoseTimeBlocks.Post_Breakfast:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 6, 0, 0);
                             break;
-                        case GlucoseTimeBlocks.nineAM:
+                        case GlucoseTimeBlocks.Pre_Lunch:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 9, 0, 0);
                             break;
-                        case GlucoseTimeBlocks.twelvePM:
+                        case GlucoseTimeBlocks.Post_Lunch:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 12, 0, 0);
                             break;
-                        case GlucoseTimeBlocks.threePM:
+                        case GlucoseTimeBlocks.Pre_Dinner:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 15, 0, 0);
                             break;
-                        case GlucoseTimeBlocks.sixPM:
+                        case GlucoseTimeBlocks.Post_Dinner:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 18, 0, 0);
                             break;
-                        case GlucoseTimeBlocks.ninePM:
+                        case GlucoseTimeBlocks.Bedtime:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 21, 0, 0);
                             break;
                         default:
@@ -386,25 +386,25 @@ namespace MilaBex.Service
                     switch (item.GlucoseTimeBlock)
                     {
 
-                        case GlucoseTimeBlocks.ThreeAM:
+                        case GlucoseTimeBlocks.Pre_Breakfast:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 3, 0, 0);
                             break;
-                        case GlucoseTimeBlocks.sixAM:
+                        case GlucoseTimeBlocks.Post_Breakfast:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 6, 0, 0);
                             break;
-                        case GlucoseTimeBlocks.nineAM:
+                        case GlucoseTimeBlocks.Pre_Lunch:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 9, 0, 0);
                             break;
-                        case GlucoseTimeBlocks.twelvePM:
+                        case GlucoseTimeBlocks.Post_Lunch:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 12, 0, 0);
                             break;
-                        case GlucoseTimeBlocks.threePM:
+                        case GlucoseTimeBlocks.Pre_Dinner:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 15, 0, 0);
                             break;
-                        case GlucoseTimeBlocks.sixPM:
+                        case GlucoseTimeBlocks.Post_Dinner:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 18, 0, 0);
                             break;
-                        case GlucoseTimeBlocks.ninePM:
+                        case GlucoseTimeBlocks.Bedtime:
                             item.MeasurementDate = new DateTime(measurementTime.Year, measurementTime.Month, measurementTime.Day, 21, 0, 0);
                             break;
                         default:
@@ -416,9 +416,9 @@ namespace MilaBex.Service
                 List<GlucoseChartData> targetGradeData = new List<GlucoseChartData>();
 
                 // The order Low, Ok, Bad fixes the order of the returned series.
-                targetGradeData.Add(new GlucoseChartData { GlucoseTargetsGrade = GlucoseTargetsGrade.Low, SeriesColor = "Orange" });
-                targetGradeData.Add(new GlucoseChartData { GlucoseTargetsGrade = GlucoseTargetsGrade.Ok, SeriesColor = "#55ca8a" });
-                targetGradeData.Add(new GlucoseChartData { GlucoseTargetsGrade = GlucoseTargetsGrade.Bad, SeriesColor = "#ff5555" });
+                targetGradeData.Add(new GlucoseChartData { GlucoseTargetsGrade = GlucoseTargetsGrade.BelowTarget, SeriesColor = "Orange" });
+                targetGradeData.Add(new GlucoseChartData { GlucoseTargetsGrade = GlucoseTargetsGrade.WithinTarget, SeriesColor = "#55ca8a" });
+                targetGradeData.Add(new GlucoseChartData { GlucoseTargetsGrade = GlucoseTargetsGrade.AboveTarget, SeriesColor = "#ff5555" });
 
                 foreach (var glucoseChartData in targetGradeData)
                 {

@@ -349,9 +349,9 @@ namespace MilaBex.Service
             objChartData.Add(new ChartData { Grade = WHOGrade.Grade1, SeriesColor = "#aaff0000" });
             objChartData.Add(new ChartData { Grade = WHOGrade.Grade2, SeriesColor = "#aaffc000" });
             objChartData.Add(new ChartData { Grade = WHOGrade.Grade3, SeriesColor = "#aaffff00" });
-            objChartData.Add(new ChartData { Grade = WHOGrade.Grade4, SeriesColor = "#aa00b050" });
-            objChartData.Add(new ChartData { Grade = WHOGrade.Grade5, SeriesColor = "#aa00b050" });
-            objChartData.Add(new ChartData { Grade = WHOGrade.Grade6, SeriesColor = "#aa00b050" });
+            objChartData.Add(new ChartData { Grade = WHOGrade.HighNormal, SeriesColor = "#aa00b050" });
+            objChartData.Add(new ChartData { Grade = WHOGrade.Normal, SeriesColor = "#aa00b050" });
+            objChartData.Add(new ChartData { Grade = WHOGrade.Optimum, SeriesColor = "#aa00b050" });
 
             foreach (var item in objChartData)
             {

@@ -104,7 +104,7 @@ namespace MilaBex.Service
             return medicationRepository.UpdateMeasurementMedicationRef(measurementMedicationRefObj);
         }
 
-        public List<Medication> SelectMedicationByMeasurementId(int MeasurementId, DeviceClassName deviceClassName = DeviceClassName.BloodPressure)
+        public List<Medication> SelectMedicationByMeasurementId(int MeasurementId, DeviceClassName deviceClassName = DeviceClassName.BloodPressureMonitor)
         {
             return medicationRepository.SelectMedicationByMeasurementId(MeasurementId,deviceClassName);
         }

@@ -113,7 +113,7 @@ namespace MilaBex.Service
             return medicationTakenRepository.UpdateMeasurementMedicationRef(measurementMedicationRefObj);
         }
 
-        public List<Medication> SelectMedicationByMeasurementId(int MeasurementId, DeviceClassName deviceClassName = DeviceClassName.BloodPressure)
+        public List<Medication> SelectMedicationByMeasurementId(int MeasurementId, DeviceClassName deviceClassName = DeviceClassName.BloodPressureMonitor)
         {
             return medicationTakenRepository.SelectMedicationByMeasurementId(MeasurementId,deviceClassName);
         }

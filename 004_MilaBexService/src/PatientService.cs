@@ -238,7 +238,7 @@ namespace MilaBex.Service
                 // The size is appended straight to the base name. For example, an Image of "scale"
                 // with an imageSize named "Small" becomes "scaleSmall", using the enum's name.
                 // This runs for every class, so each Image ends up as a full path.
-                deviceClass.Image = HelperMethods.GetFullImagePath(deviceClass.Image + imageSize, ImageType.DeviceClassImage);
+                deviceClass.Image = HelperMethods.GetFullImagePath(deviceClass.Image + imageSize, ImageType.png);
             }
 
             return deviceClasses;

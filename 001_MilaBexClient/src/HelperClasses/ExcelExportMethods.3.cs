@@ -242,7 +242,7 @@ namespace MilaBex.Client.HelperClasses
                         objExcelReport.InsertValue(patienDetailRow + i, patienGlucoseInfoCol++, Convert.ToDateTime(lstGlucoseMeasurement[i].MeasurementTime).ToShortTimeString(), typeof(TimeSpan), GeneralDeclaration.settings.Language, Enum.DecimalPlaceForExcelExport.two.ToString(), Enum.TextAlignmentForExcel.Left.ToString());
                         objExcelReport.InsertValue(patienDetailRow + i, patienGlucoseInfoCol++, lstGlucoseMeasurement[i].DayDuration, typeof(string), currentCulture.ToString(), Enum.DecimalPlaceForExcelExport.two.ToString(), Enum.TextAlignmentForExcel.Left.ToString());
                         // The sports column says yes only when Marking equals PostMeal.
-                        if (lstGlucoseMeasurement[i].Marking == Convert.ToInt16(Enum.GlucoseMealTiming.PostMeal))
+                        if (lstGlucoseMeasurement[i].Marking == Convert.ToInt16(Enum.GlucoseMealTiming.Post))
                             objExcelReport.InsertValue(patienDetailRow + i, patienGlucoseInfoCol++, Application.Current.Resources["MessageYes"].ToString(), typeof(string), currentCulture.ToString(), Enum.DecimalPlaceForExcelExport.two.ToString(), Enum.TextAlignmentForExcel.Left.ToString());
                         else
                             objExcelReport.InsertValue(patienDetailRow + i, patienGlucoseInfoCol++, Application.Current.Resources["MessageNo"].ToString(), typeof(string), currentCulture.ToString(), Enum.DecimalPlaceForExcelExport.two.ToString(), Enum.TextAlignmentForExcel.Left.ToString());
@@ -293,7 +293,7 @@ namespace MilaBex.Client.HelperClasses
                             {
                                 // mmol/L values are written with one decimal place, unlike the two
                                 // used for mg/dL.
-                                objExcelReport.InsertDecimalValue(patienDetailRow + i, patienGlucoseInfoCol++, lstGlucoseMeasurement[i].SugarLevelMMOLL, typeof(Decimal), currentCulture.ToString(), Enum.DecimalPlaceForExcelExport.one.ToString(), isReadOnly);
+                                objExcelReport.InsertDecimalValue(patienDetailRow + i, patienGlucoseInfoCol++, lstGlucoseMeasurement[i].SugarLevelMMOLL, typeof(Decimal), currentCulture.ToString(), Enum.DecimalPlaceForExcelExport.single.ToString(), isReadOnly);
                             }
                         }
                         else

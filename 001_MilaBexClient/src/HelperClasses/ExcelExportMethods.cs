@@ -137,31 +137,31 @@ namespace MilaBex.Client.HelperClasses
                             // the other cells use currentCulture.
                             objExcelReport.InsertValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].Time, typeof(TimeSpan), GeneralDeclaration.settings.Language, "two", "Left");
                             if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
-                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].WeightPound.HasValue ? scaleMeasurementRecords[rowIndex].WeightPound.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
+                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].WeightPound.HasValue ? scaleMeasurementRecords[rowIndex].WeightPound.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
                             else
-                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].WeightKg.HasValue ? scaleMeasurementRecords[rowIndex].WeightKg.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
+                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].WeightKg.HasValue ? scaleMeasurementRecords[rowIndex].WeightKg.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
 
-                            objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BodyFatPct.HasValue ? scaleMeasurementRecords[rowIndex].BodyFatPct.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
+                            objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BodyFatPct.HasValue ? scaleMeasurementRecords[rowIndex].BodyFatPct.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
                             if (userLevel.Equals(Core.Enums.UserLevel.Professional.ToString(), StringComparison.InvariantCultureIgnoreCase))
                             {
-                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BodyFatPctUpper.HasValue ? scaleMeasurementRecords[rowIndex].BodyFatPctUpper.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
-                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BodyFatPctLower.HasValue ? scaleMeasurementRecords[rowIndex].BodyFatPctLower.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
+                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BodyFatPctUpper.HasValue ? scaleMeasurementRecords[rowIndex].BodyFatPctUpper.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
+                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BodyFatPctLower.HasValue ? scaleMeasurementRecords[rowIndex].BodyFatPctLower.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
 
-                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].WaterPct.HasValue ? scaleMeasurementRecords[rowIndex].WaterPct.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
-                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].MusclePct.HasValue ? scaleMeasurementRecords[rowIndex].MusclePct.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
-                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].MusclePctUpper.HasValue ? scaleMeasurementRecords[rowIndex].MusclePctUpper.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
-                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].MusclePctLower.HasValue ? scaleMeasurementRecords[rowIndex].MusclePctLower.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
+                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].WaterPct.HasValue ? scaleMeasurementRecords[rowIndex].WaterPct.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
+                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].MusclePct.HasValue ? scaleMeasurementRecords[rowIndex].MusclePct.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
+                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].MusclePctUpper.HasValue ? scaleMeasurementRecords[rowIndex].MusclePctUpper.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
+                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].MusclePctLower.HasValue ? scaleMeasurementRecords[rowIndex].MusclePctLower.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
                                
                                 if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
                                 {
-                                    objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BoneMassPound.HasValue ? scaleMeasurementRecords[rowIndex].BoneMassPound.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
+                                    objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BoneMassPound.HasValue ? scaleMeasurementRecords[rowIndex].BoneMassPound.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
                                 }
                                 else
                                 {
-                                    objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BoneMassKg.HasValue ? scaleMeasurementRecords[rowIndex].BoneMassKg.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
+                                    objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BoneMassKg.HasValue ? scaleMeasurementRecords[rowIndex].BoneMassKg.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
                                 }
                             }
-                            objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BMI.HasValue ? scaleMeasurementRecords[rowIndex].BMI.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
+                            objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BMI.HasValue ? scaleMeasurementRecords[rowIndex].BMI.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
                             if (userLevel.Equals(Core.Enums.UserLevel.Professional.ToString(), StringComparison.InvariantCultureIgnoreCase))
                             {
                                 // For these integer fields, zero is written as an empty cell
@@ -173,31 +173,31 @@ namespace MilaBex.Client.HelperClasses
 
                                 if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
                                 {
-                                    objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].WaistCircumferenceCm.HasValue ? scaleMeasurementRecords[rowIndex].WaistCircumferenceInches.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.TwoPlaces.ToString());
-                                    objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].HipCircumferenceCm.HasValue ? scaleMeasurementRecords[rowIndex].HipCircumferenceInches.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.TwoPlaces.ToString());
+                                    objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].WaistCircumferenceCm.HasValue ? scaleMeasurementRecords[rowIndex].WaistCircumferenceInches.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.two.ToString());
+                                    objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].HipCircumferenceCm.HasValue ? scaleMeasurementRecords[rowIndex].HipCircumferenceInches.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.two.ToString());
                                 }
                                 else
                                 {
                                     // Circumferences use two decimal places, while weights and
                                     // percentages elsewhere use zero.
-                                    objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].WaistCircumferenceCm.HasValue ? scaleMeasurementRecords[rowIndex].WaistCircumferenceCm.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.TwoPlaces.ToString());
-                                    objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].HipCircumferenceCm.HasValue ? scaleMeasurementRecords[rowIndex].HipCircumferenceCm.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.TwoPlaces.ToString());
+                                    objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].WaistCircumferenceCm.HasValue ? scaleMeasurementRecords[rowIndex].WaistCircumferenceCm.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.two.ToString());
+                                    objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].HipCircumferenceCm.HasValue ? scaleMeasurementRecords[rowIndex].HipCircumferenceCm.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.two.ToString());
                                 }
 
                                 // WHR uses one decimal place, which differs from every other
                                 // column.
-                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].WHR.HasValue ? scaleMeasurementRecords[rowIndex].WHR.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.OnePlace.ToString());
+                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].WHR.HasValue ? scaleMeasurementRecords[rowIndex].WHR.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.single.ToString());
                             }
                             if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
                             {
                                 // The target weight is converted with the user machine culture. A
                                 // value that does not parse under that culture throws and ends up
                                 // in the catch block below.
-                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, Convert.ToDecimal(scaleMeasurementRecords[rowIndex].TargetWeightPound, GeneralDeclaration.UserMachineCultureInfo), typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
+                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, Convert.ToDecimal(scaleMeasurementRecords[rowIndex].TargetWeightPound, GeneralDeclaration.UserMachineCultureInfo), typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
                             }
                             else
                             {
-                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, Convert.ToDecimal(scaleMeasurementRecords[rowIndex].TargetWeightKg, GeneralDeclaration.UserMachineCultureInfo), typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.ZeroPlaces.ToString());
+                                objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, Convert.ToDecimal(scaleMeasurementRecords[rowIndex].TargetWeightKg, GeneralDeclaration.UserMachineCultureInfo), typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
                             }
 
                             // "Yes" appears when the record was either added or edited by hand.

@@ -37,7 +37,7 @@ namespace MilaBex.Client.HelperClasses
             string driverPath = string.Empty;
             List<string> deviceNames = new List<string>();
             List<Devices> deviceIds = new List<Devices>();
-            if (selectedDeviceClass == DeviceClassName.BloodGlucose)
+            if (selectedDeviceClass == DeviceClassName.BloodGlucoseMonitor)
             {
                 // Blood glucose drivers are checked only when BF800 is selected for the current
                 // user.
@@ -50,11 +50,11 @@ namespace MilaBex.Client.HelperClasses
                 else
                     return;
             }
-            else if (selectedDeviceClass == DeviceClassName.BloodPressure)
+            else if (selectedDeviceClass == DeviceClassName.BloodPressureMonitor)
             {
                 // Blood pressure devices in this exclusion list are never offered the blood
                 // pressure driver dialog; only the selected devices of other models are.
-                var deviceNamesList = GeneralDeclaration.UserDevicesForCurrentUser.Where(d => d.DeviceClassId == (int)DeviceClassName.BloodPressure
+                var deviceNamesList = GeneralDeclaration.UserDevicesForCurrentUser.Where(d => d.DeviceClassId == (int)DeviceClassName.BloodPressureMonitor
                                     && d.DeviceName != Devices.BLM_9000.ToString() && d.DeviceName != Devices.BCT200.ToString() && d.DeviceName != Devices.AS500.ToString()
                                     && d.DeviceName != Devices.BM75.ToString() && d.IsSelected)
                                     .Select(d => d.DeviceName).ToList();
@@ -101,13 +101,13 @@ namespace MilaBex.Client.HelperClasses
             var deviceNames = new List<string>();
             var deviceIds = new List<Devices>();
 
-            if (selectedDeviceClass == DeviceClassName.BloodGlucose)
+            if (selectedDeviceClass == DeviceClassName.BloodGlucoseMonitor)
             {
                 deviceNames.Add(Devices.BF800.ToString());
                 driverName = GeneralDeclaration.GLDriverName;
                 driverPath = GeneralDeclaration.CommonApplicationDataPath + "drivers\\" + GeneralDeclaration.gldriverFileName;
             }
-            else if (selectedDeviceClass == DeviceClassName.BloodPressure)
+            else if (selectedDeviceClass == DeviceClassName.BloodPressureMonitor)
             {
                 // The device id is cast to the enum without validation, so an unknown id shows its
                 // number as the device name.
@@ -348,25 +348,25 @@ namespace MilaBex.Client.HelperClasses
         public static void SetDate(DeviceClassName currentSelectedDevice)
         {
             List<DateTime> measurementDateList = null;
-            if (currentSelectedDevice.Equals(DeviceClassName.BloodPressure))
+            if (currentSelectedDevice.Equals(DeviceClassName.BloodPressureMonitor))
             {
                 measurementDateList = new List<DateTime>();
                 MeasurementsService measurementService = new MeasurementsService();
                 measurementDateList.AddRange(measurementService.SelectMeasurementDatesByPatientId(GeneralDeclaration.currentSelectedPatientId, true));
             }
-            else if (currentSelectedDevice.Equals(DeviceClassName.Weight))
+            else if (currentSelectedDevice.Equals(DeviceClassName.DiagnosticScaleMonitor))
             {
                 measurementDateList = new List<DateTime>();
                 ScaleMeasurementService scaleMeasurementService = new ScaleMeasurementService();
                 measurementDateList.AddRange(scaleMeasurementService.GetAllScaleMeasurementDatesByPatientId(GeneralDeclaration.currentSelectedPatientId, true));
             }
-            else if (currentSelectedDevice.Equals(DeviceClassName.BloodGlucose))
+            else if (currentSelectedDevice.Equals(DeviceClassName.BloodGlucoseMonitor))
             {
                 measurementDateList = new List<DateTime>();
                 GlucoseMeasurementService glucoseMeasurementService = new GlucoseMeasurementService();
                 measurementDateList.AddRange(glucoseMeasurementService.GetAllGlucoseMeasurementDateByPatientId(GeneralDeclaration.currentSelectedPatientId, true));
             }
-            else if (currentSelectedDevice.Equals(DeviceClassName.ActivityState))
+            else if (currentSelectedDevice.Equals(DeviceClassName.ActivitySensor))
             {
                 measurementDateList = new List<DateTime>();
                 ASMeasurementService asMeasurementService = new ASMeasurementService();
@@ -387,7 +387,7 @@ namespace MilaBex.Client.HelperClasses
                 // it using iDays.
                 if (GeneralDeclaration.FromDate > measurementDateList.First())
                 {
-                    GeneralDeclaration.dateSearchCriteria = DateSearchCriteria.FromToDate.ToString();
+                    GeneralDeclaration.dateSearchCriteria = DateSearchCriteria.SelectDate.ToString();
                     GeneralDeclaration.ToDate = measurementDateList.First();
                     GeneralDeclaration.FromDate = HelperMethods.GetFromDate(GeneralDeclaration.iDays, MilaBex.Core.GeneralDeclaration.ToDate);
                     App.ShowHideDateRange(false);

@@ -151,7 +151,7 @@ namespace MilaBex.Client.HelperClasses
             {
                 section = new Section();
                 var paragraph = new Paragraph();
-                SetDateRangeTitle(section, sd, ed, MilaBex.Core.Enums.DeviceClassName.TemperatureApp);
+                SetDateRangeTitle(section, sd, ed, MilaBex.Core.Enums.DeviceClassName.Temperature);
                 section.Blocks.Add(paragraph);
 
                 ucTemperature.HorizontalAlignment = HorizontalAlignment.Stretch;
@@ -177,7 +177,7 @@ namespace MilaBex.Client.HelperClasses
                     section = new Section();
                     document.Sections.Add(section);
                 }
-                SetDateRangeTitle(section, sd, ed, MilaBex.Core.Enums.DeviceClassName.TemperatureApp);
+                SetDateRangeTitle(section, sd, ed, MilaBex.Core.Enums.DeviceClassName.Temperature);
                 SetNoMeasurementsFound(section, Application.Current.Resources["PatientDetail_LB_Msg"].ToString());
             }
         }

@@ -244,16 +244,16 @@ namespace MilaBex.Client.HelperClasses
             // from the loaded resources makes the indexer return null and ToString then throws.
             switch (deviceClassName)
             {
-                case DeviceClassName.BloodPressure:
+                case DeviceClassName.BloodPressureMonitor:
                     graphHeader = Application.Current.Resources["TabControl_TB_PatientPulse"].ToString();
                     break;
-                case DeviceClassName.Scale:
+                case DeviceClassName.DiagnosticScaleMonitor:
                     graphHeader = Application.Current.Resources["ScaleTabControl_TB_ScalePulse"].ToString();
                     break;
-                case DeviceClassName.Glucose:
+                case DeviceClassName.BloodGlucoseMonitor:
                     graphHeader = Application.Current.Resources["GlucoseTabControl_TB_GlucoseGraph"].ToString();
                     break;
-                case DeviceClassName.ActivityTracker:
+                case DeviceClassName.ActivitySensor:
                     graphHeader = Application.Current.Resources["ASTabControl_TB_Overview"].ToString();
                     break;
                 case DeviceClassName.Sleep:
@@ -263,7 +263,7 @@ namespace MilaBex.Client.HelperClasses
                 case DeviceClassName.Verticalgo:
                     graphHeader = Application.Current.Resources["PulseOximeterTabControl_TB_PulseOximeterOverview"].ToString();
                     break;
-                case DeviceClassName.PulseOximeter_PC60NW:
+                case DeviceClassName.PulseOximeter:
                     graphHeader = Application.Current.Resources["PulseOximeterTabControl_TB_PulseOximeterOverview"].ToString();
                     break;
                 case DeviceClassName.Temperature:

@@ -157,11 +157,11 @@ namespace MilaBex.Client.HelperClasses
                     {
                         spanText.Text = (System.Windows.Application.Current.Resources["Analysis_Print_BloodPressureHeader"]).ToString() + " " + MilaBex.Core.GeneralDeclaration.FromDate.ToShortDateString() + " - " + MilaBex.Core.GeneralDeclaration.ToDate.ToShortDateString();
                     }
-                    else if (MilaBex.Core.Enums.DeviceClassName.BodyAnalysisScale == deviceClassName)
+                    else if (MilaBex.Core.Enums.DeviceClassName.DiagnosticScaleMonitor == deviceClassName)
                     {
                         spanText.Text = (System.Windows.Application.Current.Resources["Analysis_Print_ScaleHeader"]).ToString() + " " + MilaBex.Core.GeneralDeclaration.FromDate.ToShortDateString() + " - " + MilaBex.Core.GeneralDeclaration.ToDate.ToShortDateString();
                     }
-                    else if (MilaBex.Core.Enums.DeviceClassName.GlucoseMeter == deviceClassName)
+                    else if (MilaBex.Core.Enums.DeviceClassName.BloodGlucoseMonitor == deviceClassName)
                     {
                         spanText.Text = (System.Windows.Application.Current.Resources["Analysis_Print_GlucoseHeader"]).ToString() + " " + MilaBex.Core.GeneralDeclaration.FromDate.ToShortDateString() + " - " + MilaBex.Core.GeneralDeclaration.ToDate.ToShortDateString();
                     }
@@ -169,7 +169,7 @@ namespace MilaBex.Client.HelperClasses
                     {
                         spanText.Text = (System.Windows.Application.Current.Resources["ASDataGrid_Print_ActivityHeader"]).ToString() + " " + MilaBex.Core.GeneralDeclaration.FromDate.ToShortDateString() + " - " + MilaBex.Core.GeneralDeclaration.ToDate.ToShortDateString();
                     }
-                    else if (MilaBex.Core.Enums.DeviceClassName.SleepMonitoringSystem == deviceClassName)
+                    else if (MilaBex.Core.Enums.DeviceClassName.Sleep == deviceClassName)
                     {
                         spanText.Text = (System.Windows.Application.Current.Resources["SleepActivity_ExcelHeader"]).ToString() + " " + MilaBex.Core.GeneralDeclaration.FromDate.ToShortDateString() + " - " + MilaBex.Core.GeneralDeclaration.ToDate.ToShortDateString();
                     }
@@ -177,11 +177,11 @@ namespace MilaBex.Client.HelperClasses
                     {
                         spanText.Text = (System.Windows.Application.Current.Resources["PulseOximeter_ExcelHeader"]).ToString() + " " + MilaBex.Core.GeneralDeclaration.FromDate.ToShortDateString() + " - " + MilaBex.Core.GeneralDeclaration.ToDate.ToShortDateString();
                     }
-                    else if (MilaBex.Core.Enums.DeviceClassName.PulseWatch == deviceClassName)
+                    else if (MilaBex.Core.Enums.DeviceClassName.Pulse == deviceClassName)
                     {
                         spanText.Text = (System.Windows.Application.Current.Resources["Pulse_ExcelHeader"]).ToString() + " " + MilaBex.Core.GeneralDeclaration.FromDate.ToShortDateString() + " - " + MilaBex.Core.GeneralDeclaration.ToDate.ToShortDateString();
                     }
-                    else if (MilaBex.Core.Enums.DeviceClassName.Thermometer == deviceClassName)
+                    else if (MilaBex.Core.Enums.DeviceClassName.Temperature == deviceClassName)
                     {
                         spanText.Text = (System.Windows.Application.Current.Resources["Temperature_Print_Header"]).ToString() + " " + MilaBex.Core.GeneralDeclaration.FromDate.ToShortDateString() + " - " + MilaBex.Core.GeneralDeclaration.ToDate.ToShortDateString();
                     }

@@ -155,7 +155,7 @@ namespace MilaBex.Client.HelperClasses
             {
                 section = new Section();
                 Paragraph para = new Paragraph();
-                SetDateRangeTitle(section, sd, ed, DeviceClassName.BPM);
+                SetDateRangeTitle(section, sd, ed, DeviceClassName.BloodPressureMonitor);
                 // The search filter and add-image areas are hidden, and the grid is disabled, so
                 // only the static chart appears in the export.
                 chart.grdSearchFilter.Visibility = Visibility.Collapsed;
@@ -201,7 +201,7 @@ namespace MilaBex.Client.HelperClasses
                     section = new Section();
                     document.Sections.Add(section);
                 }
-                SetDateRangeTitle(section, sd, ed, DeviceClassName.BPM);
+                SetDateRangeTitle(section, sd, ed, DeviceClassName.BloodPressureMonitor);
                 SetNoMeasurementsFound(section, Application.Current.Resources["PatientDetail_LB_Msg"].ToString());
             }
         }

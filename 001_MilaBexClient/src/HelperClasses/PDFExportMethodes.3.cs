@@ -103,7 +103,7 @@ namespace MilaBex.Client.HelperClasses
 
             if (showUserData)
             {
-                FillPatientDetailsForPrintPDF(radDocument, DeviceClassName.Scale);
+                FillPatientDetailsForPrintPDF(radDocument, DeviceClassName.DiagnosticScaleMonitor);
             }
 
             if (showMedicationData)

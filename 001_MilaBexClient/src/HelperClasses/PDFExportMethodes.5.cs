@@ -28,7 +28,7 @@ namespace MilaBex.Client.HelperClasses
 
                 // Title with date
                 Paragraph headerInlines = new Paragraph();
-                SetDateRangeTitle(section, sd, ed, DeviceClassName.Body_composition_scale);
+                SetDateRangeTitle(section, sd, ed, DeviceClassName.DiagnosticScaleMonitor);
                 // The paragraph is added to the section now, and the chart container goes into it
                 // further down, after the control is set up.
                 section.Blocks.Add(headerInlines);
@@ -90,7 +90,7 @@ namespace MilaBex.Client.HelperClasses
                     section = new Section();
                     document.Sections.Add(section);
                 }
-                SetDateRangeTitle(section, sd, ed, DeviceClassName.Body_composition_scale);
+                SetDateRangeTitle(section, sd, ed, DeviceClassName.DiagnosticScaleMonitor);
                 SetNoMeasurementsFound(section, Application.Current.Resources["PatientDetail_LB_Msg"].ToString());
             }
         }

@@ -377,7 +377,7 @@ namespace MilaBex.Client.HelperClasses
             {
                 section = new Section();
                 Paragraph paragraphGraph = new Paragraph();
-                SetDateRangeTitle(section, sd, ed, DeviceClassName.BE32);
+                SetDateRangeTitle(section, sd, ed, DeviceClassName.BloodGlucoseMonitor);
                 section.Blocks.Add(paragraphGraph);
                 // Filter and image-adding controls are hidden so that only the chart appears in
                 // the printed output.
@@ -417,7 +417,7 @@ namespace MilaBex.Client.HelperClasses
                 }
                 // Both branches print the same date-range title, so the period shows whether or
                 // not there is data.
-                SetDateRangeTitle(section, sd, ed, DeviceClassName.BE32);
+                SetDateRangeTitle(section, sd, ed, DeviceClassName.BloodGlucoseMonitor);
                 SetNoMeasurementsFound(section, Application.Current.Resources["PatientDetail_LB_Msg"].ToString());
             }
         }

@@ -289,7 +289,7 @@ namespace MilaBex.Client.HelperClasses
                 Paragraph paragraph = new Paragraph();
                 // The title is added to the section before the chart paragraph, so it prints above
                 // the chart.
-                SetDateRangeTitle(section, sd, ed, (Core.Enums.DeviceClassName.SleepScope));
+                SetDateRangeTitle(section, sd, ed, (Core.Enums.DeviceClassName.Sleep));
 
                 section.Blocks.Add(paragraph);
 
@@ -332,7 +332,7 @@ namespace MilaBex.Client.HelperClasses
                     document.Sections.Add(section);
                 }
 
-                SetDateRangeTitle(section, sd, ed, (Core.Enums.DeviceClassName.SleepScope));
+                SetDateRangeTitle(section, sd, ed, (Core.Enums.DeviceClassName.Sleep));
 
                 SetNoMeasurementsFound(section, Application.Current.Resources["PatientDetail_LB_Msg"].ToString());
             }
@@ -408,7 +408,7 @@ namespace MilaBex.Client.HelperClasses
                 section = new Section();
 
                 Paragraph paragraph = new Paragraph();
-                SetDateRangeTitle(section, sd, ed, (Core.Enums.DeviceClassName.TensGalvanicPulse));
+                SetDateRangeTitle(section, sd, ed, (Core.Enums.DeviceClassName.Pulse));
 
                 section.Blocks.Add(paragraph);
 
@@ -432,7 +432,7 @@ namespace MilaBex.Client.HelperClasses
                     document.Sections.Add(section);
                 }
 
-                SetDateRangeTitle(section, sd, ed, (Core.Enums.DeviceClassName.TensGalvanicPulse));
+                SetDateRangeTitle(section, sd, ed, (Core.Enums.DeviceClassName.Pulse));
 
                 SetNoMeasurementsFound(section, Application.Current.Resources["PatientDetail_LB_Msg"].ToString());
             }

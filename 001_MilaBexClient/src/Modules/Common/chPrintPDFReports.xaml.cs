@@ -142,24 +142,24 @@ namespace MilaBex.Client.Modules.Common
             // device name behaves the same way.
             if (!deviceName.Equals(string.Empty))
             {
-                if (deviceName.Equals(DeviceClassName.BPM.ToString()))
+                if (deviceName.Equals(DeviceClassName.BloodPressureMonitor.ToString()))
                 {
                     txtblkChart.Text = Application.Current.Resources["TabControl_TB_PatientPulse"].ToString();
                     txtblkDistributedAnalysis.Text = Application.Current.Resources["TabControl_TB_DistributedAnalysis"].ToString();
                     txtblkGrid.Text = Application.Current.Resources["TabControl_TB_Analysis"].ToString();
                 }
-                else if (deviceName.Equals(DeviceClassName.Scale.ToString()))
+                else if (deviceName.Equals(DeviceClassName.DiagnosticScaleMonitor.ToString()))
                 {
                     txtblkChart.Text = Application.Current.Resources["ScaleTabControl_TB_ScalePulse"].ToString();
                     txtblkGrid.Text = Application.Current.Resources["ScaleTabControl_TB_ScaleData"].ToString();
                 }
-                else if (deviceName.Equals(DeviceClassName.GM.ToString()))
+                else if (deviceName.Equals(DeviceClassName.BloodGlucoseMonitor.ToString()))
                 {
                     txtblkChart.Text = Application.Current.Resources["GlucoseTabControl_TB_GlucoseGraph"].ToString();
                     txtblkDistributedAnalysis.Text = Application.Current.Resources["GlucoseTabControl_TB_DistributedAnalysis"].ToString();
                     txtblkGrid.Text = Application.Current.Resources["GlucoseTabControl_TB_GlucoseData"].ToString();
                 }
-                else if (deviceName.Equals(DeviceClassName.ASensor.ToString()))
+                else if (deviceName.Equals(DeviceClassName.ActivitySensor.ToString()))
                 {
                     // For the activity sensor, the distance radio label and its tooltip follow the
                     // metric setting. The "Imperial" setting selects the miles wording.
@@ -240,12 +240,12 @@ namespace MilaBex.Client.Modules.Common
             // BPM and activity sub-options appear for every user level.
             if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Professional.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
-                if (deviceName.Equals(DeviceClassName.Scale.ToString()))
+                if (deviceName.Equals(DeviceClassName.DiagnosticScaleMonitor.ToString()))
                     stkScaleType.Visibility = Visibility.Visible;
             }
-            if (deviceName.Equals(DeviceClassName.BPM.ToString()))
+            if (deviceName.Equals(DeviceClassName.BloodPressureMonitor.ToString()))
                 stkBP.Visibility = Visibility.Visible;
-            if (deviceName.Equals(DeviceClassName.ASensor.ToString()))
+            if (deviceName.Equals(DeviceClassName.ActivitySensor.ToString()))
                 stkActivityType.Visibility = Visibility.Visible;
 
             showChart = chkChartData.IsChecked.Value;
@@ -311,11 +311,11 @@ namespace MilaBex.Client.Modules.Common
 
             // On uncheck, the sub-options are hidden without checking the user level. Collapsing a
             // panel that is already collapsed has no effect.
-            if (deviceName.Equals(DeviceClassName.Scale.ToString()))
+            if (deviceName.Equals(DeviceClassName.DiagnosticScaleMonitor.ToString()))
                 stkScaleType.Visibility = Visibility.Collapsed;
-            if (deviceName.Equals(DeviceClassName.BPM.ToString()))
+            if (deviceName.Equals(DeviceClassName.BloodPressureMonitor.ToString()))
                 stkBP.Visibility = Visibility.Collapsed;
-            if (deviceName.Equals(DeviceClassName.ASensor.ToString()))
+            if (deviceName.Equals(DeviceClassName.ActivitySensor.ToString()))
                 stkActivityType.Visibility = Visibility.Collapsed;
 
             showChart = chkChartData.IsChecked.Value;

@@ -3,7 +3,6 @@ namespace MilaBex.Client {
     using System.Net.Http;
     using System.Windows;
     using System.ComponentModel;
-    using MilaBex.Application;
     using MilaBex.Core;
     using System.IO;
     using Newtonsoft.Json;

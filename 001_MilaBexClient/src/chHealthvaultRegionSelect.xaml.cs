@@ -4,7 +4,6 @@ namespace MilaBex.Client
     using System.Windows.Controls;
     using MilaBex.Core;
     using MilaBex.Core.Entity;
-    using MilaBex.Application;
     
     /// <summary>
     /// Interaction logic for chHealthvaultRegionSelect.xaml

@@ -1,7 +1,6 @@
 namespace MilaBex.Client.Modules.User {
     using System.ComponentModel;
     using System.Windows;
-    using MilaBex.Application;
     using MilaBex.Core;
     using System.Windows.Input;
     

@@ -4,7 +4,6 @@ namespace MilaBex.Client.Modules.User {
     using Newtonsoft.Json;
     using System.IO;
     using MilaBex.Core.Entity;
-    using MilaBex.Application;
     using MilaBex.Core;
     using MilaBex.Service;
     using MilaBex.Client.HelperClasses;

@@ -48,7 +48,7 @@ namespace System.Data.OleDb
                 string day = culture.DateTimeFormat.ShortDatePattern;
                 DateTime date;
                 if (DateTime.TryParseExact(text, new[] { day + " HH':'mm':'ss", day + " " + culture.DateTimeFormat.LongTimePattern }, culture, DateTimeStyles.None, out date))
-                    return date.ToString(StoredDate, CultureInfo.InvariantCulture);
+                    return ToStored(date);
             }
 
             return text;

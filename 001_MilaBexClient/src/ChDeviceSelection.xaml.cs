@@ -9,7 +9,6 @@ using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
 using static MilaBex.Core.Enums;
 
-using MilaBex.Service.User;
 
 namespace MilaBex.Client
 {

@@ -172,7 +172,7 @@ namespace MilaBex.Client
             {
                 // Only errors raised while starting the save land here; exceptions thrown in
                 // DoWork do not.
-                CLLExceptionInfo info = GeneralMethods.HandleError(ex);
+                GeneralMethods.HandleError(ex);
                 this.Cursor = System.Windows.Input.Cursors.Arrow;
             }
         }

@@ -1,4 +1,3 @@
-using Evmeria.DeviceCommunicator.SupportLib.Interface;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using System.Collections.Generic;

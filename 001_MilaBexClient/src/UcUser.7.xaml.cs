@@ -18,6 +18,7 @@ using System.Net.Http.Headers;
 using System.Linq.Expressions;
 using Telerik.Windows.Controls;
 using System.Net;
+using Evmeria.Evmeria.RemoveHVCertificate;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using MilaBex.Client.HelperClasses;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using MilaBex.Client.Controls;
 using MilaBex.Service;
 using static MilaBex.Core.Enums;
 using MilaBex.Core;
@@ -878,7 +877,7 @@ namespace MilaBex.Client
                         glucoseMeasurement.SugarLevelMgDL = Convert.ToDecimal(txtSugarLevel.Text.Trim());
                         // The typed value is converted with the app culture, so the stored mmol/L
                         // value matches how the user entered it.
-                        glucoseMeasurement.SugarLevelMMOLL = Convert.ToDecimal(txtSugarLevel.Text, GeneralDeclaration.CurrentAppCultureInfo).ConvertMGDLtoMMOL();
+                        glucoseMeasurement.SugarLevelMMOLL = GeneralMethods.ConvertMGDLtoMMOL(Convert.ToDecimal(txtSugarLevel.Text, GeneralDeclaration.CurrentAppCultureInfo));
                         if (txthBA1c.Text.Trim() != "")
                         {
                             glucoseMeasurement.hBA1c = Convert.ToDecimal(txthBA1c.Text.Trim());
@@ -905,7 +904,7 @@ namespace MilaBex.Client
                     if (glucoseMeasurement.SugarLevelMMOLL != HelperMethods.ConvertToDecimal(txtSugarLevel.Text.Trim()))
                     {
                         glucoseMeasurement.SugarLevelMMOLL = Convert.ToDecimal(txtSugarLevel.Text.Trim());
-                        glucoseMeasurement.SugarLevelMgDL = Convert.ToDecimal(txtSugarLevel.Text, GeneralDeclaration.CurrentAppCultureInfo).ConvertMMOLtoMGDL();
+                        glucoseMeasurement.SugarLevelMgDL = GeneralMethods.ConvertMMOLtoMGDL(Convert.ToDecimal(txtSugarLevel.Text, GeneralDeclaration.CurrentAppCultureInfo));
                         if (txthBA1c.Text.Trim() != "")
                         {
                             glucoseMeasurement.hBA1c = Convert.ToDecimal(txthBA1c.Text.Trim());

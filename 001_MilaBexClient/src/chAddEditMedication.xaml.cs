@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
+using MilaBex.Core.Utility;
 using MilaBex.Core.Entity;
 using static MilaBex.Core.Enums;
 using MilaBex.Service;

@@ -1,5 +1,6 @@
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
+using MilaBex.Core.Utility;
 using MilaBex.Core.Entity;
 using static MilaBex.Core.Enums;
 using MilaBex.Service;

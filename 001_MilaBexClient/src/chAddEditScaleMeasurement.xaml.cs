@@ -362,7 +362,7 @@ namespace MilaBex.Client
                                 // GetValuesFromUserControl later parses that rounded text back, so
                                 // the saved BMI carries only one decimal.
                                 txtBMI.Text = GeneralMethods.CalculateBMIOnImperialMeasurement(Convert.ToDecimal(txtWeight.Text, GeneralDeclaration.CurrentAppCultureInfo), Convert.ToInt32(GeneralDeclaration.currentPatientDetails.HeightFeet), Convert.ToInt32(GeneralDeclaration.currentPatientDetails.HeightInch)).ToString("N1");
-                                txtBMR.Text = GeneralMethods.CalculateBMROnImperialMeasurement(gender, YearDiff, (double)GeneralDeclaration.currentPatientDetails.HeightCm, Convert.ToDouble(txtWeight.Text)).ToString();
+                                txtBMR.Text = GeneralMethods.CalculateBMROnImperialMeasurement(gender, YearDiff, (int)GeneralDeclaration.currentPatientDetails.HeightCm, Convert.ToDouble(txtWeight.Text)).ToString();
                                 // AMR needs both a BMR and an activity grade. Without a grade, the
                                 // previous AMR text stays in place.
                                 if (txtBMR.Text.Trim() != string.Empty && txtActivityLevel.Text.Trim() != string.Empty)
@@ -371,7 +371,7 @@ namespace MilaBex.Client
                             else
                             {
                                 txtBMI.Text = GeneralMethods.CalculateBMIOnMetricMeasurement(Convert.ToDecimal(txtWeight.Text, GeneralDeclaration.CurrentAppCultureInfo), Convert.ToInt32(GeneralDeclaration.currentPatientDetails.HeightCm)).ToString("N1");
-                                txtBMR.Text = GeneralMethods.CalculateBMROnMetricMeasurement(gender, YearDiff, (double)GeneralDeclaration.currentPatientDetails.HeightCm, Convert.ToDouble(txtWeight.Text)).ToString();
+                                txtBMR.Text = GeneralMethods.CalculateBMROnMetricMeasurement(gender, YearDiff, (int)GeneralDeclaration.currentPatientDetails.HeightCm, Convert.ToDouble(txtWeight.Text)).ToString();
                                 if (txtBMR.Text.Trim() != string.Empty && txtActivityLevel.Text.Trim() != string.Empty)
                                     txtAMR.Text = GeneralMethods.CalculateAMR(gender, Convert.ToInt32(txtBMR.Text), Convert.ToInt32(txtActivityLevel.Text)).ToString();
                             }

@@ -10,12 +10,11 @@ using MilaBex.Service;
 using static MilaBex.Core.Enums;
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
+using MilaBex.Core.Utility;
 using System.Linq.Expressions;
 using System.Windows.Media.Animation;
 using System.ComponentModel;
 using Telerik.Windows.Controls;
-using MilaBex.Client.Resources.Language;
-using MilaBex.Core.CustomException;
 using Newtonsoft.Json;
 using SharpRaven.Data;
 using Telerik.Windows.Documents.Model;
@@ -66,7 +65,7 @@ namespace MilaBex.Client
             }
             catch (Exception ex)
             {
-                ex.HandleError();
+                GeneralMethods.HandleError(ex);
             }
             InitializeComponent();
 
@@ -267,7 +266,7 @@ namespace MilaBex.Client
                     }
                     catch (Exception ex)
                     {
-                        ex.HandleError();
+                        GeneralMethods.HandleError(ex);
                     }
                 }
             }
@@ -288,7 +287,7 @@ namespace MilaBex.Client
             }
             catch (Exception ex)
             {
-                ex.HandleError();
+                GeneralMethods.HandleError(ex);
             }
         }
 
@@ -547,7 +546,7 @@ namespace MilaBex.Client
             }
             catch (Exception ex)
             {
-                ex.HandleError();
+                GeneralMethods.HandleError(ex);
             }
         }
 
@@ -656,7 +655,7 @@ namespace MilaBex.Client
         /// </summary>
         public bool AskUserToDiscardChange()
         {
-            string operationMode = this.measure.IsAddMode ? PageMode.Add.ToString() : PageMode.Edit.ToString();
+            string operationMode = this.measure.IsAddMode ? OperationMode.Add.ToString() : OperationMode.Edit.ToString();
 
             if
                 (

@@ -112,14 +112,14 @@ namespace MilaBex.Client
             // A saved record closes without a prompt; otherwise App.CheckForChanges decides, and a
             // refusal cancels the close.
             if (isDataSaved)
-                App.SetCurrentPage();
+                App.SetCurrentPage(PageType.None);
             else
             {
                 bool result = App.CheckForChanges(true);
                 if (!result)
                     e.Cancel = true;
                 else
-                    App.SetCurrentPage();
+                    App.SetCurrentPage(PageType.None);
             }
             #endregion
         }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Forms;
-using MilaBex.Common;
 using MilaBex.Core;
 using static MilaBex.Core.Enums;
 

@@ -8,9 +8,7 @@ namespace MilaBex.Client
     using MilaBex.Core.Entity;
     using MilaBex.Service;
     using static MilaBex.Core.Enums;
-    using MilaBex.Core.Constants;
 
-    using MilaBex.Client.Common;
 
     /// <summary>
     /// Interaction logic for chDiaryFilter.xaml.

@@ -77,11 +77,11 @@ namespace MilaBex.Client
                     ucBodyFatTooltip.Visibility = Visibility.Visible;
                     this.Title = System.Windows.Application.Current.Resources["BodyFat_LBL_BodyFatHeader"].ToString();
                     break;
-                case ScaleToolTip.ProportionOfMuscle:
+                case ScaleToolTip.Muscle:
                     this.ucMuscleTooltip.Visibility = Visibility.Visible;
                     this.Title = System.Windows.Application.Current.Resources["Muscle_LBL_ProportionOfMuscleHeader"].ToString();
                     break;
-                case ScaleToolTip.BodyWater:
+                case ScaleToolTip.Water:
                     this.ucWaterTooltip.Visibility = Visibility.Visible;
                     this.Title = System.Windows.Application.Current.Resources["Water_LBL_BodyWaterHeader1"].ToString();
                     break;

@@ -1,13 +1,12 @@
 using MilaBex.Core;
-using MilaBex.Core.DbVersion;
 using MilaBex.Service;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Net.Http;
 using MilaBex.Core.Entity;
 using MilaBex.Core.Utility;
-using MilaBex.Core.Config;
 using System.Data.SqlClient;
 using static MilaBex.Core.Enums;
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.ImageEditor;
 using Telerik.Windows.Media.Imaging;
 using Telerik.Windows.Media.Imaging.Commands;
 using Telerik.Windows.Media.Imaging.Tools;

@@ -8,7 +8,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using MilaBex.Core.Entity;
 using MilaBex.Core;
-using Telerik.Windows.Controls.Primitives;
 using MilaBex.Service;
 using static MilaBex.Core.Enums;
 

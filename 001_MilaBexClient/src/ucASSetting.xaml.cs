@@ -10,6 +10,7 @@ namespace MilaBex.Client
     using MilaBex.Core;
     using MilaBex.Core.Entity;
     using static MilaBex.Core.Enums;
+    using Devices = MilaBex.Core.Entity.Devices;
     using System.Windows.Media.Imaging;
     using MilaBex.Service;
 

@@ -43,15 +43,15 @@ namespace MilaBex.Client
             tbAge.Text = Convert.ToString(age);
 
             // set BMI threshold
-            tbBMIUnderWeight.Text = "<" + GeneralDeclaration.BMIRangeDictionary[Enums.BMI.ThesholdUnderWeight][0];
+            tbBMIUnderWeight.Text = "<" + GeneralDeclaration.BMIRangeDictionary[Enums.BMI.Underweight][0];
             // Each BMI range list holds the upper bound at index 0 and the lower bound at index 1,
             // so the lower bound is printed first.
-            tbBMINormalWeight.Text = GeneralDeclaration.BMIRangeDictionary[Enums.BMI.ThesholdNormalWeight][1] + " - " + GeneralDeclaration.BMIRangeDictionary[Enums.BMI.ThesholdNormalWeight][0];
+            tbBMINormalWeight.Text = GeneralDeclaration.BMIRangeDictionary[Enums.BMI.Normalweight][1] + " - " + GeneralDeclaration.BMIRangeDictionary[Enums.BMI.Normalweight][0];
             // 0.1 is added to the stored lower bound so this band starts just above where the
             // previous band ends. For example, a stored 25 shows as "25.1 - 30".
-            tbBMIOverWeight.Text = Convert.ToString(GeneralDeclaration.BMIRangeDictionary[Enums.BMI.ThesholdOverWeight][1] + 0.1) + " - " + GeneralDeclaration.BMIRangeDictionary[Enums.BMI.ThesholdOverWeight][0];
+            tbBMIOverWeight.Text = Convert.ToString(GeneralDeclaration.BMIRangeDictionary[Enums.BMI.Overweight][1] + 0.1) + " - " + GeneralDeclaration.BMIRangeDictionary[Enums.BMI.Overweight][0];
             // Only the lower bound plus 0.1 is shown; obesity has no upper limit.
-            tbBMIObesity.Text = ">" + Convert.ToString(GeneralDeclaration.BMIRangeDictionary[Enums.BMI.ThesholdObesity][1] + 0.1);
+            tbBMIObesity.Text = ">" + Convert.ToString(GeneralDeclaration.BMIRangeDictionary[Enums.BMI.Obesity][1] + 0.1);
 
             // The unit header follows the MetricFormat setting. Any value other than "Imperial"
             // gets the metric header.
@@ -60,13 +60,13 @@ namespace MilaBex.Client
                 : Application.Current.Resources["BMI_LBL_BodyWeight_Header"].ToString();
             // Weights are rounded to 2 decimals with midpoints away from zero, so 62.345 shows as
             // 62.35.
-            tbUnderWeight.Text = "<" + Math.Round(GeneralDeclaration.idealWeightDictionary[Enums.WeightType.ThesholdObesity][0], 2, MidpointRounding.AwayFromZero);
-            tbNormalWeight.Text = Convert.ToString(Math.Round(GeneralDeclaration.idealWeightDictionary[Enums.WeightType.ThesholdOverWeight][1], 2, MidpointRounding.AwayFromZero)) + 
-                " - " + Convert.ToString(Math.Round(GeneralDeclaration.idealWeightDictionary[Enums.WeightType.ThesholdOverWeight][0], 2, MidpointRounding.AwayFromZero));
+            tbUnderWeight.Text = "<" + Math.Round(GeneralDeclaration.idealWeightDictionary[Enums.WeightType.UnderWeight][0], 2, MidpointRounding.AwayFromZero);
+            tbNormalWeight.Text = Convert.ToString(Math.Round(GeneralDeclaration.idealWeightDictionary[Enums.WeightType.NormalWeight][1], 2, MidpointRounding.AwayFromZero)) + 
+                " - " + Convert.ToString(Math.Round(GeneralDeclaration.idealWeightDictionary[Enums.WeightType.NormalWeight][0], 2, MidpointRounding.AwayFromZero));
             // Here 0.1 is added after rounding, so the shown start is the rounded bound plus 0.1.
-            tbOverWeight.Text = Convert.ToString(Math.Round(GeneralDeclaration.idealWeightDictionary[Enums.WeightType.ThesholdNormalWeight][1], 2, MidpointRounding.AwayFromZero) + 0.1) + " - " + 
-                Convert.ToString(Math.Round(GeneralDeclaration.idealWeightDictionary[Enums.WeightType.ThesholdNormalWeight][0], 2, MidpointRounding.AwayFromZero));
-            tbObesity.Text = ">" + Convert.ToString(Math.Round(GeneralDeclaration.idealWeightDictionary[Enums.WeightType.ThesholdUnderWeight][1], 2, MidpointRounding.AwayFromZero) + 0.1);
+            tbOverWeight.Text = Convert.ToString(Math.Round(GeneralDeclaration.idealWeightDictionary[Enums.WeightType.OverWeight][1], 2, MidpointRounding.AwayFromZero) + 0.1) + " - " + 
+                Convert.ToString(Math.Round(GeneralDeclaration.idealWeightDictionary[Enums.WeightType.OverWeight][0], 2, MidpointRounding.AwayFromZero));
+            tbObesity.Text = ">" + Convert.ToString(Math.Round(GeneralDeclaration.idealWeightDictionary[Enums.WeightType.Obesity][1], 2, MidpointRounding.AwayFromZero) + 0.1);
         }
         #endregion
     }

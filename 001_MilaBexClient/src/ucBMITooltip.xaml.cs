@@ -49,13 +49,13 @@ namespace MilaBex.Client
             {
                 // Weights are rounded to 1 decimal with midpoints away from zero. Index 1 is
                 // printed before index 0, so 62.45 shows as 62.5.
-                if (idealWeight.Key == Enums.WeightType.ThesholdObesity)
+                if (idealWeight.Key == Enums.WeightType.Obesity)
                     lblBodyWeight4.Text = Math.Round(idealWeight.Value[1], 1, MidpointRounding.AwayFromZero) + "-" + Math.Round(idealWeight.Value[0], 1, MidpointRounding.AwayFromZero);
-                if (idealWeight.Key == Enums.WeightType.ThesholdOverWeight)
+                if (idealWeight.Key == Enums.WeightType.OverWeight)
                     lblBodyWeight3.Text = Math.Round(idealWeight.Value[1], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(idealWeight.Value[0], 1, MidpointRounding.AwayFromZero);
-                if (idealWeight.Key == Enums.WeightType.ThesholdNormalWeight)
+                if (idealWeight.Key == Enums.WeightType.NormalWeight)
                     lblBodyWeight2.Text = Math.Round(idealWeight.Value[1], 1, MidpointRounding.AwayFromZero) + "-" + Math.Round(idealWeight.Value[0], 1, MidpointRounding.AwayFromZero);
-                if (idealWeight.Key == Enums.WeightType.ThesholdUnderWeight)
+                if (idealWeight.Key == Enums.WeightType.UnderWeight)
                     lblBodyWeight1.Text = Math.Round(idealWeight.Value[1], 1, MidpointRounding.AwayFromZero) + "-" + Math.Round(idealWeight.Value[0], 1, MidpointRounding.AwayFromZero);
             }
         }

@@ -1,4 +1,3 @@
-using Evmeria.RemoveHVCertificate;
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
 using MilaBex.Core.Entity;

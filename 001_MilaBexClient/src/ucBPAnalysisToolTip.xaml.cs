@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using MilaBex.Core.Entity;
-using MilaBex.Client.ViewModels;
 using MilaBex.Core;
 using MilaBex.Service;
 

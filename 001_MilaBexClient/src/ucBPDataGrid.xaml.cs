@@ -1,6 +1,5 @@
 using MilaBex.Client.HelperClasses;
 using MilaBex.Core;
-using MilaBex.Core.CommonControls;
 using MilaBex.Core.Entity;
 using static MilaBex.Core.Enums;
 using MilaBex.Service;

@@ -1,6 +1,7 @@
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using static MilaBex.Core.Enums;
+using Devices = MilaBex.Core.Enums.Devices;
 using System;
 using System.Linq;
 using System.Windows;

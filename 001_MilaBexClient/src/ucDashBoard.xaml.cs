@@ -12,7 +12,6 @@ namespace MilaBex.Client
     using Core;
     using Core.Entity;
     using static Core.Enums;
-    using Core.LookUpMethods;
     using MilaBex.Client.HelperClasses;
     using MilaBex.Service;
     using Telerik.Windows.Controls;

@@ -14,6 +14,7 @@ namespace MilaBex.Client
     using MilaBex.Core;
     using MilaBex.Core.Entity;
     using static MilaBex.Core.Enums;
+    using Devices = MilaBex.Core.Entity.Devices;
     using MilaBex.Service;
 
     #endregion

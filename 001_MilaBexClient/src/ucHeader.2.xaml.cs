@@ -92,7 +92,7 @@ namespace MilaBex.Client
 
                                         AllUsersBloodPresureTransferedData transferedBpData = new AllUsersBloodPresureTransferedData();
                                         transferedBpData.PatientId = patientId.Value;
-                                        transferedBpData.PatientFullName = GeneralDeclaration.patientList.Where(p => p.PatientId == patientId).FirstOrDefault().FullName;
+                                        transferedBpData.PatientFullName = GeneralDeclaration.patientList.Where(p => p.PatientID == patientId).FirstOrDefault().FullName;
                                         transferedBpData.UserOnDevice = userOnDevice.Value;
                                         // Only the readings that match both the patient and the
                                         // device slot, compared via SystemSerialNumber, go into
@@ -231,7 +231,7 @@ namespace MilaBex.Client
 
                                     AllUsersScaleTransferedData transferedScaleData = new AllUsersScaleTransferedData();
                                     transferedScaleData.PatientId = patientId.Value;
-                                    transferedScaleData.PatientFullName = GeneralDeclaration.patientList.Where(p => p.PatientId == patientId).FirstOrDefault().FullName;
+                                    transferedScaleData.PatientFullName = GeneralDeclaration.patientList.Where(p => p.PatientID == patientId).FirstOrDefault().FullName;
                                     transferedScaleData.UserOnDevice = userOnDevice.Value;
                                     transferedScaleData.ScaleMeasurements = measurements.Where(d => d.PatientId == patientId && d.SystemSerialNumber == userOnDevice).Take(20).ToList();
                                     transferedScaleData.TotalMeasurements = transferedScaleData.ScaleMeasurements.Count;

@@ -20,6 +20,7 @@ using Evmeria.DeviceCommunicator.SupportLib.Entity;
 using Evmeria.DeviceCommunicator.SupportLib.Measure;
 using Evmeria.DeviceCommunicator.SupportLib.Entity.General;
 using ConnectionStatus = MilaBex.Core.Enums.ConnectionStatus;
+using Devices = MilaBex.Core.Enums.Devices;
 
 namespace MilaBex.Client
 {

@@ -6,24 +6,14 @@ using MilaBex.Client.HelperClasses;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using MilaBex.Core.Entity;
-using MilaBex.Client.Modules.Common.UserSettings;
 using MilaBex.Core;
-using MilaBex.Core.ThreadManager;
 using MilaBex.Client.Modules.Common;
 using Telerik.Windows.Controls;
 using System.Threading;
-using Telerik.Windows.Controls.ImageEditor;
 using Newtonsoft.Json;
 using Microsoft.Win32;
 using System.Windows.Threading;
-using MilaBex.Core.GenericController;
 using static MilaBex.Core.Enums;
-using MilaBex.Core.Helper;
-using EntityServicePack.BuzzwordService;
-using MilaBex.Client.Module.MedicationManagement;
-using MilaBex.Client.Modules.Common.WeightClasses;
-using MilaBex.Client.Modules.HealthManager.WeightClasses;
-using MilaBex.Core.StoreReadWrite.DataBaseServices.Migrations;
 using System.Windows.Controls.Primitives;
 using Evmeria.Evmeria.RemoveHVCertificate;
 
@@ -173,6 +163,23 @@ namespace MilaBex.Client
             App.MainPageNavigationBorder.Child = objUsercontrol;
             // Device views show the header icons that the Loaded handler hid on the home page.
             App.ucHeader.ShowHideIcons(true);
+        }
+
+        /// <summary>
+        /// Writes the names of the current user's selected devices under each device group.
+        /// </summary>
+        public void FillUserDeviceDetails()
+        {
+            tblkImgBloodPressure.Text = GetUserDeviceNames(DeviceClassName.BloodPressureMonitor);
+            txtblkActivitySensor.Text = GetUserDeviceNames(DeviceClassName.ActivitySensor);
+            tblkBloodGlucose.Text = GetUserDeviceNames(DeviceClassName.DiagnosticScaleMonitor);
+            tblkDiagnosticScale.Text = GetUserDeviceNames(DeviceClassName.BloodGlucoseMonitor);
+            tblkPulseOximeter.Text = GetUserDeviceNames(DeviceClassName.PulseOximeter);
+        }
+
+        private string GetUserDeviceNames(DeviceClassName deviceClassName)
+        {
+            return string.Join(", ", GeneralDeclaration.UserDevicesForCurrentUser.Where(d => d.IsSelected && d.DeviceClassId == (int)deviceClassName).Select(d => d.DeviceName));
         }
 
         /// <summary>

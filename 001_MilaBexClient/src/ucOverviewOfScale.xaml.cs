@@ -1,10 +1,7 @@
-using MilaBex.Client.BusinessLogic;
 using MilaBex.Client.HelperClasses;
-using MilaBex.Client.Utility;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using static MilaBex.Core.Enums;
-using MilaBex.Core.Factories;
 using MilaBex.Service;
 using System;
 using System.Collections.Generic;
@@ -15,7 +12,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Gauges;
-using Telerik.Windows.Controls.TransitionEffects;
 
 namespace MilaBex.Client
 {
@@ -131,7 +127,7 @@ namespace MilaBex.Client
             // ShowDialog is modal, so the dashboard does not respond until the info window closes.
             // currentPage must be set before the call to pick the content.
             chInfo cInfo = new chInfo();
-            cInfo.currentPage = ScaleToolTip.BMITooltip;
+            cInfo.currentPage = ScaleToolTip.BMI;
             cInfo.ShowDialog();
         }
 
@@ -143,7 +139,7 @@ namespace MilaBex.Client
         private void imgBodyFAT_info_black_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             chInfo cInfo = new chInfo();
-            cInfo.currentPage = ScaleToolTip.BodyFatTooltip;
+            cInfo.currentPage = ScaleToolTip.BodyFat;
             cInfo.ShowDialog();
         }
 
@@ -155,7 +151,7 @@ namespace MilaBex.Client
         private void imgWaterLevel_info_black_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             chInfo cInfo = new chInfo();
-            cInfo.currentPage = ScaleToolTip.WaterTooltip;
+            cInfo.currentPage = ScaleToolTip.Water;
             cInfo.ShowDialog();
         }
 
@@ -167,7 +163,7 @@ namespace MilaBex.Client
         private void imgMuscle_info_black_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             chInfo cInfo = new chInfo();
-            cInfo.currentPage = ScaleToolTip.MuscleTooltip;
+            cInfo.currentPage = ScaleToolTip.Muscle;
             cInfo.ShowDialog();
         }
 
@@ -180,7 +176,7 @@ namespace MilaBex.Client
         {
 
             chInfo cInfo = new chInfo();
-            cInfo.currentPage = ScaleToolTip.WHRTooltip;
+            cInfo.currentPage = ScaleToolTip.WHR;
             cInfo.ShowDialog();
         }
 
@@ -292,20 +288,20 @@ namespace MilaBex.Client
             // GeneralDeclaration.idealWeightDictionary.
             HelperMethods.GetIdealWeightFromHeight(GeneralDeclaration.currentPatientDetails.HeightCm.Value);
 
-            // Bands are checked in the order DARKGREEN, GREEN, ORANGE, RED. The scale minimum
-            // comes from the first band present and the maximum from the last. Reordering these
-            // blocks changes the dial limits.
-            if (GeneralDeclaration.idealWeightDictionary.ContainsKey(WeightType.DARKGREEN))
+            // Bands are checked in the order UnderWeight, NormalWeight, OverWeight, Obesity. The
+            // scale minimum comes from the first band present and the maximum from the last.
+            // Reordering these blocks changes the dial limits.
+            if (GeneralDeclaration.idealWeightDictionary.ContainsKey(WeightType.UnderWeight))
             {
                 // As in the other dictionaries, [1] is the lower bound and [0] the upper bound.
-                yMin = GeneralDeclaration.idealWeightDictionary[WeightType.DARKGREEN][1];
-                yMax = GeneralDeclaration.idealWeightDictionary[WeightType.DARKGREEN][0];
+                yMin = GeneralDeclaration.idealWeightDictionary[WeightType.UnderWeight][1];
+                yMax = GeneralDeclaration.idealWeightDictionary[WeightType.UnderWeight][0];
 
                 radialWeightScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.DARKGREEN][1], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.DARKGREEN][0], 1, MidpointRounding.AwayFromZero),
-                    Min = GeneralDeclaration.idealWeightDictionary[WeightType.DARKGREEN][1],
-                    Max = GeneralDeclaration.idealWeightDictionary[WeightType.DARKGREEN][0],
+                    ToolTip = Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.UnderWeight][1], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.UnderWeight][0], 1, MidpointRounding.AwayFromZero),
+                    Min = GeneralDeclaration.idealWeightDictionary[WeightType.UnderWeight][1],
+                    Max = GeneralDeclaration.idealWeightDictionary[WeightType.UnderWeight][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -314,18 +310,18 @@ namespace MilaBex.Client
                 });
             }
 
-            if (GeneralDeclaration.idealWeightDictionary.ContainsKey(WeightType.GREEN))
+            if (GeneralDeclaration.idealWeightDictionary.ContainsKey(WeightType.NormalWeight))
             {
                 // Only fills yMin when an earlier band has not set it. yMax is always overwritten,
                 // so the last band present wins.
-                if (yMin == -1) yMin = GeneralDeclaration.idealWeightDictionary[WeightType.GREEN][1];
-                yMax = GeneralDeclaration.idealWeightDictionary[WeightType.GREEN][0];
+                if (yMin == -1) yMin = GeneralDeclaration.idealWeightDictionary[WeightType.NormalWeight][1];
+                yMax = GeneralDeclaration.idealWeightDictionary[WeightType.NormalWeight][0];
 
                 radialWeightScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.GREEN][1], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.GREEN][0], 1, MidpointRounding.AwayFromZero),
-                    Min = GeneralDeclaration.idealWeightDictionary[WeightType.GREEN][1],
-                    Max = GeneralDeclaration.idealWeightDictionary[WeightType.GREEN][0],
+                    ToolTip = Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.NormalWeight][1], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.NormalWeight][0], 1, MidpointRounding.AwayFromZero),
+                    Min = GeneralDeclaration.idealWeightDictionary[WeightType.NormalWeight][1],
+                    Max = GeneralDeclaration.idealWeightDictionary[WeightType.NormalWeight][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -334,16 +330,16 @@ namespace MilaBex.Client
                 });
             }
 
-            if (GeneralDeclaration.idealWeightDictionary.ContainsKey(WeightType.ORANGE))
+            if (GeneralDeclaration.idealWeightDictionary.ContainsKey(WeightType.OverWeight))
             {
-                if (yMin == -1) yMin = GeneralDeclaration.idealWeightDictionary[WeightType.ORANGE][1];
-                yMax = GeneralDeclaration.idealWeightDictionary[WeightType.ORANGE][0];
+                if (yMin == -1) yMin = GeneralDeclaration.idealWeightDictionary[WeightType.OverWeight][1];
+                yMax = GeneralDeclaration.idealWeightDictionary[WeightType.OverWeight][0];
 
                 radialWeightScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.ORANGE][1], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.ORANGE][0], 1, MidpointRounding.AwayFromZero),
-                    Min = GeneralDeclaration.idealWeightDictionary[WeightType.ORANGE][1],
-                    Max = GeneralDeclaration.idealWeightDictionary[WeightType.ORANGE][0],
+                    ToolTip = Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.OverWeight][1], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.OverWeight][0], 1, MidpointRounding.AwayFromZero),
+                    Min = GeneralDeclaration.idealWeightDictionary[WeightType.OverWeight][1],
+                    Max = GeneralDeclaration.idealWeightDictionary[WeightType.OverWeight][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -352,16 +348,16 @@ namespace MilaBex.Client
                 });
             }
 
-            if (GeneralDeclaration.idealWeightDictionary.ContainsKey(WeightType.RED))
+            if (GeneralDeclaration.idealWeightDictionary.ContainsKey(WeightType.Obesity))
             {
-                if (yMin == -1) yMin = GeneralDeclaration.idealWeightDictionary[WeightType.RED][1];
-                yMax = GeneralDeclaration.idealWeightDictionary[WeightType.RED][0];
+                if (yMin == -1) yMin = GeneralDeclaration.idealWeightDictionary[WeightType.Obesity][1];
+                yMax = GeneralDeclaration.idealWeightDictionary[WeightType.Obesity][0];
 
                 radialWeightScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.RED][1], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.RED][0], 1, MidpointRounding.AwayFromZero),
-                    Min = GeneralDeclaration.idealWeightDictionary[WeightType.RED][1],
-                    Max = GeneralDeclaration.idealWeightDictionary[WeightType.RED][0],
+                    ToolTip = Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.Obesity][1], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.idealWeightDictionary[WeightType.Obesity][0], 1, MidpointRounding.AwayFromZero),
+                    Min = GeneralDeclaration.idealWeightDictionary[WeightType.Obesity][1],
+                    Max = GeneralDeclaration.idealWeightDictionary[WeightType.Obesity][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -370,8 +366,8 @@ namespace MilaBex.Client
                 });
             }
 
-            // The dial spans the outermost present bands. With DARKGREEN 45–55, GREEN 55–70 and
-            // RED 80–100 (no ORANGE), the scale runs from 45 to 100.
+            // The dial spans the outermost present bands. With UnderWeight 45–55, NormalWeight
+            // 55–70 and Obesity 80–100 (no OverWeight), the scale runs from 45 to 100.
             radialWeightScale.Max = yMax;
             radialWeightScale.Min = yMin;
 
@@ -488,17 +484,18 @@ namespace MilaBex.Client
             radialBFScale.Min = 3;
             radialBFScale.Max = 80;
 
-            // When GetBodyFatValues returns a dictionary, it must contain Low, ModerateL,
-            // ModerateH and High. Any missing key throws. Bounds are ints, [1] low and [0] high.
+            // When GetBodyFatValues returns a dictionary, it must contain MuscularBuild,
+            // SlimBuild, NormalBuild and StockyBuild. Any missing key throws. Bounds are ints,
+            // [1] low and [0] high.
             Dictionary<BodyFatValues, List<int>> Range = BodyFatRules.GetBodyFatValues();
             if (Range != null)
             {
                 #region RAGE 1
                 radialBFScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = Range[BodyFatValues.Low][1] + " -  " + Range[BodyFatValues.Low][0],
-                    Min = (double)Range[BodyFatValues.Low][1],
-                    Max = (double)Range[BodyFatValues.Low][0],
+                    ToolTip = Range[BodyFatValues.MuscularBuild][1] + " -  " + Range[BodyFatValues.MuscularBuild][0],
+                    Min = (double)Range[BodyFatValues.MuscularBuild][1],
+                    Max = (double)Range[BodyFatValues.MuscularBuild][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -510,9 +507,9 @@ namespace MilaBex.Client
                 #region RANGE 2
                 radialBFScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = Range[BodyFatValues.ModerateL][1] + " -  " + Range[BodyFatValues.ModerateL][0],
-                    Min = (double)Range[BodyFatValues.ModerateL][1],
-                    Max = (double)Range[BodyFatValues.ModerateL][0],
+                    ToolTip = Range[BodyFatValues.SlimBuild][1] + " -  " + Range[BodyFatValues.SlimBuild][0],
+                    Min = (double)Range[BodyFatValues.SlimBuild][1],
+                    Max = (double)Range[BodyFatValues.SlimBuild][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -524,9 +521,9 @@ namespace MilaBex.Client
                 #region RANGE 3
                 radialBFScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = Range[BodyFatValues.ModerateH][1] + " -  " + Range[BodyFatValues.ModerateH][0],
-                    Min = (double)Range[BodyFatValues.ModerateH][1],
-                    Max = (double)Range[BodyFatValues.ModerateH][0],
+                    ToolTip = Range[BodyFatValues.NormalBuild][1] + " -  " + Range[BodyFatValues.NormalBuild][0],
+                    Min = (double)Range[BodyFatValues.NormalBuild][1],
+                    Max = (double)Range[BodyFatValues.NormalBuild][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -538,9 +535,9 @@ namespace MilaBex.Client
                 #region RANGE 4
                 radialBFScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = Range[BodyFatValues.High][1] + " -  " + Range[BodyFatValues.High][0],
-                    Min = (double)Range[BodyFatValues.High][1],
-                    Max = (double)Range[BodyFatValues.High][0],
+                    ToolTip = Range[BodyFatValues.StockyBuild][1] + " -  " + Range[BodyFatValues.StockyBuild][0],
+                    Min = (double)Range[BodyFatValues.StockyBuild][1],
+                    Max = (double)Range[BodyFatValues.StockyBuild][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -686,17 +683,17 @@ namespace MilaBex.Client
             MuscleRules.SetAgeIndexValue();
             MuscleRules.GetMuscleRangeValues();
 
-            // Only entries 1 to 3 are drawn, with [1] low and [0] high. Entry 0, if present, gets
-            // no band. A non-empty dictionary missing any of 1 to 3 throws.
+            // The Low, Normal and High entries are drawn, with [1] low and [0] high. A non-empty
+            // dictionary missing any of them throws.
             if (GeneralDeclaration.MuscleRangeDictionary != null && GeneralDeclaration.MuscleRangeDictionary.Count > 0)
             {
                 #region RANGE 2
 
                 radialMuscleScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = GeneralDeclaration.MuscleRangeDictionary[(MuscleRange)1][1] + " -  " + GeneralDeclaration.MuscleRangeDictionary[(MuscleRange)1][0],
-                    Min = (double)GeneralDeclaration.MuscleRangeDictionary[(MuscleRange)1][1],
-                    Max = (double)GeneralDeclaration.MuscleRangeDictionary[(MuscleRange)1][0],
+                    ToolTip = GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Low][1] + " -  " + GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Low][0],
+                    Min = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Low][1],
+                    Max = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Low][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -708,9 +705,9 @@ namespace MilaBex.Client
                 #region RANGE 3
                 radialMuscleScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = GeneralDeclaration.MuscleRangeDictionary[(MuscleRange)2][1] + " -  " + GeneralDeclaration.MuscleRangeDictionary[(MuscleRange)2][0],
-                    Min = (double)GeneralDeclaration.MuscleRangeDictionary[(MuscleRange)2][1],
-                    Max = (double)GeneralDeclaration.MuscleRangeDictionary[(MuscleRange)2][0],
+                    ToolTip = GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Normal][1] + " -  " + GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Normal][0],
+                    Min = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Normal][1],
+                    Max = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Normal][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -723,9 +720,9 @@ namespace MilaBex.Client
 
                 radialMuscleScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = GeneralDeclaration.MuscleRangeDictionary[(MuscleRange)3][1] + " -  " + GeneralDeclaration.MuscleRangeDictionary[(MuscleRange)3][0],
-                    Min = (double)GeneralDeclaration.MuscleRangeDictionary[(MuscleRange)3][1],
-                    Max = (double)GeneralDeclaration.MuscleRangeDictionary[(MuscleRange)3][0],
+                    ToolTip = GeneralDeclaration.MuscleRangeDictionary[MuscleRange.High][1] + " -  " + GeneralDeclaration.MuscleRangeDictionary[MuscleRange.High][0],
+                    Min = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.High][1],
+                    Max = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.High][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,

@@ -81,7 +81,8 @@ namespace MilaBex.Client
                     if (tbPOMainControl.SelectedIndex >= 0)
                     {
                         GeneralDeclaration.currentSelectedTabIndex = tbPOMainControl.SelectedIndex;
-                        this.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex);
+                        // Deferred until the page of the new tab has loaded and registered itself in App.
+                        Dispatcher.BeginInvoke(new Action(() => this.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex)), System.Windows.Threading.DispatcherPriority.Loaded);
                     }
                 }
                 else

@@ -59,7 +59,8 @@ namespace MilaBex.Client
                     if (tbPulseMainControl.SelectedIndex >= 0)
                     {
                         GeneralDeclaration.currentSelectedTabIndex = tbPulseMainControl.SelectedIndex;
-                        LoadUserControl(GeneralDeclaration.currentSelectedTabIndex);
+                        // Deferred until the page of the new tab has loaded and registered itself in App.
+                        Dispatcher.BeginInvoke(new Action(() => LoadUserControl(GeneralDeclaration.currentSelectedTabIndex)), System.Windows.Threading.DispatcherPriority.Loaded);
                     }
                 }
                 else

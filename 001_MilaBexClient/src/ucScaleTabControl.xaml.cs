@@ -4,9 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using MilaBex.Client.HelperClasses;
-using MilaBex.Client.UserControls;
 using MilaBex.Core;
-using MilaBex.Core.Interfaces;
 using MilaBex.Core.Entity;
 
 namespace MilaBex.Client
@@ -54,7 +52,8 @@ namespace MilaBex.Client
                         return;
 
                     GeneralDeclaration.currentSelectedTabIndex = tbScaleMainControl.SelectedIndex;
-                    LoadUserControl(GeneralDeclaration.currentSelectedTabIndex);
+                    // Deferred until the page of the new tab has loaded and registered itself in App.
+                    Dispatcher.BeginInvoke(new Action(() => LoadUserControl(GeneralDeclaration.currentSelectedTabIndex)), System.Windows.Threading.DispatcherPriority.Loaded);
                 }
                 else
                     GeneralDeclaration.isGridSelectionChange = false;

@@ -8,7 +8,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using Telerik.Charting.Primitives;
 using Telerik.Windows.Controls.Charting;
 using MilaBex.Core.Entity;
 using MilaBex.Service;

@@ -8,8 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Docking;
-using Telerik.Windows.Controls.GridView;
 
 
 

@@ -73,7 +73,8 @@ namespace MilaBex.Client
                     if (tbASMainControl.SelectedIndex >= 0)
                     {
                         GeneralDeclaration.currentSelectedTabIndex = tbASMainControl.SelectedIndex;
-                        LoadUserControl(GeneralDeclaration.currentSelectedTabIndex);
+                        // Deferred until the page of the new tab has loaded and registered itself in App.
+                        Dispatcher.BeginInvoke(new Action(() => LoadUserControl(GeneralDeclaration.currentSelectedTabIndex)), System.Windows.Threading.DispatcherPriority.Loaded);
                     }
                 }
                 else

@@ -70,7 +70,8 @@ namespace MilaBex.Client
                         GeneralDeclaration.currentSelectedTabIndex = tbMainControl.SelectedIndex;
                         // loadGraph is false here, so switching to the blood-pressure tab does not
                         // reload its chart, while the other tabs always reload.
-                        LoadUserControl(GeneralDeclaration.currentSelectedTabIndex, false);
+                        // Deferred until the page of the new tab has loaded and registered itself in App.
+                        Dispatcher.BeginInvoke(new Action(() => LoadUserControl(GeneralDeclaration.currentSelectedTabIndex, false)), System.Windows.Threading.DispatcherPriority.Loaded);
                     }
                 }
                 else

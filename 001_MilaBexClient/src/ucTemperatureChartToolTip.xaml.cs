@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Telerik.Windows.Controls.ChartView;
 using MilaBex.Core.Entity;
 using MilaBex.Core;
 namespace MilaBex.Client

@@ -5,13 +5,11 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using MilaBex.Client.ViewModels;
 using System.Windows.Threading;
 using Telerik.Windows.Controls;
 using MilaBex.Core.Entity;
 using MilaBex.Core;
 using static MilaBex.Core.Enums;
-using MilaBex.Core.Constants;
 
 namespace MilaBex.Client
 {

@@ -14,6 +14,7 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using System.IO;
 using Newtonsoft.Json;
+using Evmeria.Evmeria.RemoveHVCertificate;
 using System.Security.Policy;
 using System.Diagnostics;
 using Microsoft.Win32;

@@ -532,6 +532,115 @@ namespace MilaBex.Client
 
         #endregion
 
+        #region Page load and save
+        /// <summary>
+        /// Shows the current user, or an empty form for a new user when no user is selected.
+        /// </summary>
+        public void DoPageLoad()
+        {
+            App.SetCurrentPage(PageType.UserControl, this);
+            btnSave.Visibility = Visibility.Visible;
+            btnFinish.Visibility = Visibility.Collapsed;
+            UnitChange();
+            FillPatientDetails();
+            if (GeneralDeclaration.currentSelectedPatientId > 0)
+            {
+                txtblkHeadline.Visibility = Visibility.Collapsed;
+                btnRemove.IsEnabled = true;
+            }
+            else
+                AddNewUser();
+        }
+
+        /// <summary>
+        /// Empties the form for a new user. Save then inserts instead of updating; Cancel goes back
+        /// to the user selected before.
+        /// </summary>
+        public void AddNewUser()
+        {
+            patientId = GeneralDeclaration.currentSelectedPatientId;
+            patient = null;
+            operationMode = OperationMode.AddNewPatient;
+            ClearValues();
+            txtblkHeadline.Visibility = Visibility.Visible;
+            btnRemove.IsEnabled = false;
+            txtEmail.IsReadOnly = false;
+            SetSignUpToCloudControlVisiblity(Visibility.Collapsed, Visibility.Collapsed, Visibility.Visible);
+            setVisiblityForSyncSettingControls(Visibility.Collapsed);
+        }
+
+        /// <summary>
+        /// Inserts a new user or updates the shown one. App.SaveUserDataOnCurrentPage calls it by
+        /// name with false. Returns false when a field is missing or invalid.
+        /// </summary>
+        public bool SaveData(bool showSuccessmsg)
+        {
+            if (!ValidateAllControls())
+            {
+                App.ShowWarningMsg(validationMessage);
+                return false;
+            }
+            if (patient == null || operationMode == OperationMode.AddNewPatient || operationMode == OperationMode.New)
+                Save(showSuccessmsg);
+            else
+                Update(showSuccessmsg);
+            return true;
+        }
+
+        /// <summary>
+        /// The cloud fields: e-mail and cloud password, the password confirmation (only for a new
+        /// cloud account) and the sign-up button.
+        /// </summary>
+        public void SetSignUpToCloudControlVisiblity(Visibility emailAndPasswordVisibility, Visibility confirmPasswordVisibility, Visibility signUpVisibility)
+        {
+            bdEmail.Visibility = txtEmail.Visibility = emailAndPasswordVisibility;
+            txtblkCloudPassword.Visibility = txtCloudPassword.Visibility = emailAndPasswordVisibility;
+            txtblkCloudConfirmPassword.Visibility = txtCloudConfirmPassword.Visibility = confirmPasswordVisibility;
+            btnSignUpToCloud.Visibility = signUpVisibility;
+        }
+
+        /// <summary>
+        /// Shows the profile picture, or the empty picture when there is none.
+        /// </summary>
+        private void BindImageWithSource(byte[] imageData)
+        {
+            if (imageData != null && imageData.Length > 0)
+            {
+                BitmapImage image = new BitmapImage();
+                image.BeginInit();
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.StreamSource = new MemoryStream(imageData);
+                image.EndInit();
+                brdUserImage.Background = new ImageBrush(image) { Stretch = Stretch.UniformToFill };
+                brdUserImage.Visibility = Visibility.Visible;
+                brdRemoveUserImage.Visibility = Visibility.Visible;
+                brdNoUserImage.Visibility = Visibility.Collapsed;
+            }
+            else
+            {
+                brdUserImage.Background = null;
+                brdUserImage.Visibility = Visibility.Collapsed;
+                brdRemoveUserImage.Visibility = Visibility.Collapsed;
+                brdNoUserImage.Visibility = Visibility.Visible;
+            }
+        }
+
+        /// <summary>
+        /// True, after a warning, when another user has the same first and last name.
+        /// </summary>
+        private bool CheckIfUserWithSameNameExists()
+        {
+            bool userExists = false;
+            if (!txtFirstName.Text.Trim().Equals(string.Empty) && !txtLastName.Text.Trim().Equals(string.Empty))
+            {
+                userExists = patientService.CheckIfPatientIsDuplicate(txtFirstName.Text.Trim(), txtLastName.Text, patient != null ? patient.PatientID : 0);
+                if (userExists)
+                    App.ShowWarningMsg(Application.Current.Resources["User_DuplicateUserName"].ToString());
+            }
+            return userExists;
+        }
+        #endregion
+
 
 
 

@@ -1,6 +1,7 @@
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using static MilaBex.Core.Enums;
+using Devices = MilaBex.Core.Entity.Devices;
 using MilaBex.Service;
 using System;
 using System.Collections.Generic;

@@ -5,19 +5,13 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.ComponentModel;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Data;
 using Telerik.Windows;
 using Microsoft.Win32;
 using MilaBex;
 using MilaBex.Core;
 using MilaBex.Service;
-using MilaBex.Client.Module.User.ViewModel;
 using CustomControlsLib;
-using MilaBex.Client.Module.User.Model;
-using Evmeria.HealthManager.Helper;
 using Microsoft.Health;
-using MilaBex.Client.Helper;
-using MilaBex.Client.Admin;
 using SharpRaven.Data;
 
 namespace MilaBex.Client

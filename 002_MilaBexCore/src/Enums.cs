@@ -180,9 +180,7 @@ namespace MilaBex.Core
             Underweight,
             Normalweight,
             Overweight,
-            Obesity,
-            // Names the other parts use, numbered after the members above.
-            High, Low, Normal, Obese, ThesholdNormalWeight, ThesholdObesity, ThesholdOverWeight, ThesholdUnderWeight
+            Obesity
         }
         public enum WaterRange
         {
@@ -200,7 +198,7 @@ namespace MilaBex.Core
             High,
             VeryHigh,
             // Names the other parts use, numbered after the members above.
-            Invalid, ModerateH, ModerateL, MuscularBuild, NormalBuild, SlimBuild, StockyBuild
+            Invalid, MuscularBuild, NormalBuild, SlimBuild, StockyBuild
         }
         public enum MuscleRange
         {
@@ -260,9 +258,7 @@ namespace MilaBex.Core
             Grade1,
             HighNormal,
             Normal,
-            Optimum,
-            // Names the other parts use, numbered after the members above.
-            WHOGrade3, WHOGrade2, WHOGrade1, WHOGradeHighNormal, WHOGradeNormal, WHOGradeOptimal
+            Optimum
         }
 
         /// <summary>
@@ -317,10 +313,7 @@ namespace MilaBex.Core
         {
             AboveTarget,
             WithinTarget,
-            BelowTarget,
-            // Names the other parts use, numbered after the members above.
-            GlucoseTargetsGradeAboveHighTarget, GlucoseTargetsGradeBetweenLowandHighTarget,
-            GlucoseTargetsGradeBelowLowTarget
+            BelowTarget
         }
         /// <summary>
         /// Gets the WeightType
@@ -333,10 +326,7 @@ namespace MilaBex.Core
             Obesity,
             OverWeight,
             NormalWeight,
-            UnderWeight,
-            // Names the other parts use, numbered after the members above.
-            DARKGREEN, GREEN, ORANGE, RED, ThesholdNormalWeight, ThesholdObesity, ThesholdOverWeight,
-            ThesholdUnderWeight
+            UnderWeight
         }
         /// <summary>
         /// Gets the Syncronization Status
@@ -611,9 +601,8 @@ namespace MilaBex.Core
             PulseMeasurement,
             TemperatureMeasurement,
             // Names the other parts use, numbered after the members above.
-            ActivitySensor, Activity, BPAnalysisReport, Dashboard, Data, DistributedAnalysis, DistributionAnalysis,
-            Glucose, MeasurementsPage, POMeasurement, PulseOximeterData, PulseOximeter, Pulse, Scale, Sleep,
-            TargetsAnalysis, TemperatureData, Temperature
+            ActivitySensor, BPAnalysisReport, Dashboard, Data, DistributedAnalysis, DistributionAnalysis,
+            POMeasurement, PulseOximeterData, Scale, Sleep, TargetsAnalysis, TemperatureData
         }
 
         /// <summary>
@@ -651,8 +640,7 @@ namespace MilaBex.Core
             ActivityLevel,
             WHR,
             // Names the other parts use, numbered after the members above.
-            BF, BMITooltip, BodyFatTooltip, BodyWater, Body_Fat, Bodyfat, MusclePct, MuscleTooltip,
-            ProportionOfMuscle, WHRTooltip, WaterPct, WaterTooltip, Weight
+            Bodyfat, MusclePct, WaterPct, Weight
         }
         /// <summary>
         /// Gets the Gendar

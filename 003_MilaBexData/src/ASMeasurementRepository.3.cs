@@ -78,7 +78,7 @@ namespace MilaBex.Data
                 if (resultRows != 0)
                 {
                     //Update last used identity
-                    new CommonRepository().UpdateLastUsedIdentity(asMeasurements.PatientID, MedicationTableList.Medications.ToString(), Convert.ToInt32(asMeasurements.Source.Substring(14, 6)));
+                    new CommonRepository().UpdateLastUsedIdentity(asMeasurements.PatientID, MedicationTableList.ASMeasurements.ToString(), Convert.ToInt32(asMeasurements.Source.Substring(14, 6)));
 
                     // The new row's id is taken as the highest ASMeasurementID in the whole table,
                     // across all patients.

@@ -71,7 +71,7 @@ namespace MilaBex.Data
                 // One counter value is read up front and then incremented locally per inserted
                 // reading. Each new row therefore gets a distinct counter in its Source within
                 // this batch.
-                var commonIdentityResult = commonRepository.GetLastUsedIdentity(patientId, ((int)MedicationTableList.Measurement).ToString());
+                var commonIdentityResult = commonRepository.GetLastUsedIdentity(patientId, MedicationTableList.Measurements.ToString());
 
                 int currentCounter = commonIdentityResult.Counter;
 
@@ -79,7 +79,7 @@ namespace MilaBex.Data
                 foreach (Measurements oMeasurements in measurementsToInsert)
                 {
                     oMeasurements.Source = GeneralMethods.GenerateSource(((int)SoftwarePrefix.Microsoft).ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
-                                                                         GeneralDeclaration.currentPatientDetails.DeviceId, ((int)TablePrefix.Measurement).ToString(), currentCounter++);
+                                                                         GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MEA.ToString(), currentCounter++);
 
                     sbCommand.Append(
                         "Insert Into Measurements (PatientId,Systolic,Diastolic,Pulse,HeartRhythmDisorder,RestingIndicator,MeasurementDate,MeasurementTime,Comment,IncludeInGraph,StressLevel,IsAddedManually,IsUpdatedManually,DeviceId,DeviceClassDurationSettingId,CreatedDate,RevisionCount,GlobalTime,Source) values(");
@@ -145,7 +145,7 @@ namespace MilaBex.Data
                     if (insertedMeasurementsSynthesised != 0)
                     {
                         ////    // Update Last used device Identity count
-                        new CommonRepository().UpdateLastUsedIdentity(oMeasurements.PatientId, ((int)MedicationTableList.Measurement).ToString(), Convert.ToInt32(oMeasurements.Source.Substring(14, 6)));
+                        new CommonRepository().UpdateLastUsedIdentity(oMeasurements.PatientId, MedicationTableList.Measurements.ToString(), Convert.ToInt32(oMeasurements.Source.Substring(14, 6)));
 
                         // The new id is taken as the highest MeasurementId in the whole table.
                         // This relies on ids increasing and on no other insert landing between the
@@ -195,7 +195,7 @@ namespace MilaBex.Data
 
                 // Writes the counter after the last Source generated. Example: a stored counter of
                 // 40 and three new readings produce counters 40, 41 and 42, and 43 is stored here.
-                new CommonRepository().UpdateLastUsedIdentity(patientId, ((int)MedicationTableList.Measurement).ToString(), currentCounter);
+                new CommonRepository().UpdateLastUsedIdentity(patientId, MedicationTableList.Measurements.ToString(), currentCounter);
 
                 // 999 is returned when every incoming reading was already stored. This keeps
                 // "nothing new" apart from 0, which is also the result after an exception.
@@ -305,7 +305,7 @@ namespace MilaBex.Data
                 if (count != 0)
                 {
                     ////    // Update Last used device Identity count
-                    new CommonRepository().UpdateLastUsedIdentity(measurements.PatientId, ((int)MedicationTableList.Measurement).ToString(), Convert.ToInt32(measurements.Source.Substring(14, 6)));
+                    new CommonRepository().UpdateLastUsedIdentity(measurements.PatientId, MedicationTableList.Measurements.ToString(), Convert.ToInt32(measurements.Source.Substring(14, 6)));
 
                     string selectCommand1 = "select max(MeasurementId) as result from Measurements";
                     DataTable dt1 = new DataTable();

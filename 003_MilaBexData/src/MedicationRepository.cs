@@ -813,7 +813,7 @@ namespace MilaBex.Data
                             // A fresh Source is generated for every row from the running counter.
                             // The same object is reused for each measurement, so its Source is
                             // overwritten each time.
-                            objSelectedMedicationData.Source = GeneralMethods.GenerateSource(SoftwarePrefix.WBP.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MedicationMeasurementRef.ToString(), Lastupdatedid);
+                            objSelectedMedicationData.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MMR.ToString(), Lastupdatedid);
                             // The counter advances per generated row. The last used identity is
                             // also stored after each successful insert.
                             Lastupdatedid++;

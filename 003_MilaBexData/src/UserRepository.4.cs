@@ -117,7 +117,7 @@ namespace MilaBex.Data
                         if (!GeneralDeclaration.IsSynchronization)
                         {
                             data.RevisionCount = 1;
-                            data.Source = GeneralMethods.GenerateSource(SoftwarePrefix.SW.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.UserDevices.ToString(), new CommonRepository().GetLastUsedIdentity(data.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
+                            data.Source = GeneralMethods.GenerateSource(SoftwarePrefix.SW.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(), new CommonRepository().GetLastUsedIdentity(data.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
                         }
                         InsertUserDevices(data);
                     }
@@ -144,7 +144,7 @@ namespace MilaBex.Data
                             // Source is built from the last used identity counter of the
                             // UserDevices table for this patient, so each generated record gets
                             // its own Source.
-                            insertuserdevicedata.Source = GeneralMethods.GenerateSource(SoftwarePrefix.SW.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.UserDevices.ToString(), new CommonRepository().GetLastUsedIdentity(insertuserdevicedata.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
+                            insertuserdevicedata.Source = GeneralMethods.GenerateSource(SoftwarePrefix.SW.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(), new CommonRepository().GetLastUsedIdentity(insertuserdevicedata.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
                             insertuserdevicedata.IsSelected = false;
                             insertuserdevicedata.IsDefault = false;
                             insertuserdevicedata.UserOnDevice = null;

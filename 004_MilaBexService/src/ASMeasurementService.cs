@@ -298,7 +298,7 @@ namespace MilaBex.Service
                     
                     ASMeasurements activitySensorInformation = GeneralMethods.GetASMeasurementsToInsert(asMeasurementDetailsList, asDetails.MeasurementDate);
                     // The source is built from the last used identity counter for this patient.
-                    activitySensorInformation.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.Au.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.AS.ToString(), new CommonService().GetLastUsedIdentity(activitySensorInformation.PatientID, Enums.MedicationTableList.Medications.ToString()).Counter);
+                    activitySensorInformation.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.Au.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.ASM.ToString(), new CommonService().GetLastUsedIdentity(activitySensorInformation.PatientID, Enums.MedicationTableList.ASMeasurements.ToString()).Counter);
                     if (GeneralDeclaration.IsSynchronization)
                     { }
                     else

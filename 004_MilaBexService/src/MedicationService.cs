@@ -82,7 +82,7 @@ namespace MilaBex.Service
                     // Each key is built from the software prefix, the current release version, the
                     // current patient's device id, the MMR table prefix and the counter. Only the
                     // counter differs between items in one call.
-                    item.Source = GeneralMethods.GenerateSource(SoftwarePrefix.BPM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MMR.ToString(), lastCounter);
+                    item.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MMR.ToString(), lastCounter);
                     // Counters rise one per item in list order; for example, a read of 5 and three
                     // items give keys using 5, 6 and 7. Two calls that read the same counter
                     // before either insert lands would produce the same keys.

@@ -150,6 +150,10 @@ namespace DataMigration
                             patientIds = PatientIDs[Convert.ToInt32(dtResult.Rows[j]["PatientId"])];
                         else if (UserIdExist && PatientIDs.ContainsKey(Convert.ToInt32(dtResult.Rows[j]["UserId"])))
                             patientIds = PatientIDs[Convert.ToInt32(dtResult.Rows[j]["UserId"])];
+                        // Rows of a user who was not copied stay behind: a single-user backup
+                        // deletes only the other users' Patient rows.
+                        else if (PatientIdExist || UserIdExist)
+                            continue;
                         // The next per-user counter for this table comes from LastUsedIdentity in
                         // the new database. It is passed to the value builder and stored back
                         // below as counter + 1.

@@ -86,10 +86,10 @@ namespace MilaBex.Client.HelperClasses
 
             // Lists are [upper, lower]. The fourth cut-off is read but never used in the bands; 60
             // is the fixed top of Obese. Example: an adult gets Normal [25, 18.5].
-            GeneralDeclaration.BMIRangeDictionary.Add(BMI.Low, GetLowerAndUpperBMIValues(val1, 0));
-            GeneralDeclaration.BMIRangeDictionary.Add(BMI.Normal, GetLowerAndUpperBMIValues(val2, val1));
-            GeneralDeclaration.BMIRangeDictionary.Add(BMI.High, GetLowerAndUpperBMIValues(val3, val2));
-            GeneralDeclaration.BMIRangeDictionary.Add(BMI.Obese, GetLowerAndUpperBMIValues(60, val3));
+            GeneralDeclaration.BMIRangeDictionary.Add(BMI.Underweight, GetLowerAndUpperBMIValues(val1, 0));
+            GeneralDeclaration.BMIRangeDictionary.Add(BMI.Normalweight, GetLowerAndUpperBMIValues(val2, val1));
+            GeneralDeclaration.BMIRangeDictionary.Add(BMI.Overweight, GetLowerAndUpperBMIValues(val3, val2));
+            GeneralDeclaration.BMIRangeDictionary.Add(BMI.Obesity, GetLowerAndUpperBMIValues(60, val3));
         }
 
         public static List<double> GetLowerAndUpperBMIValues(double upperValue, double lowerValue)

@@ -5,8 +5,6 @@ using MilaBex.Core;
 using MilaBex.Service;
 using MilaBex.Core.Entity;
 using System.Windows;
-using MilaBex.SharedResources.Dialogs;
-using ExcelExport;
 
 using System.IO;
 using System.Windows.Controls;
@@ -422,21 +420,21 @@ namespace MilaBex.Client.HelperClasses
 
             // The row after the profile is passed to the page-specific writer as its starting row.
             // A pageName that matches none of these values produces a file with the profile only.
-            if (pageName.Equals(Core.Enums.ExcelExportPageName.MeasurementsPage.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (pageName.Equals(Core.Enums.ExcelExportPageName.BPAnalysisReport.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
             else if (pageName.Equals(Core.Enums.ExcelExportPageName.Scale.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportScaleMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
-            else if (pageName.Equals(Core.Enums.ExcelExportPageName.Glucose.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            else if (pageName.Equals(Core.Enums.ExcelExportPageName.Data.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportGlucoseMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
-            else if (pageName.Equals(Core.Enums.ExcelExportPageName.Activity.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            else if (pageName.Equals(Core.Enums.ExcelExportPageName.ActivitySensor.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportActivityMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
             else if (pageName.Equals(Core.Enums.ExcelExportPageName.Sleep.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportSleepMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
-            else if (pageName.Equals(Core.Enums.ExcelExportPageName.PulseOximeter.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            else if (pageName.Equals(Core.Enums.ExcelExportPageName.PulseOximeterData.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportPulseOximeterMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
-            else if (pageName.Equals(Core.Enums.ExcelExportPageName.Pulse.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            else if (pageName.Equals(Core.Enums.ExcelExportPageName.POMeasurement.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportPulseMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
-            else if (pageName.Equals(Core.Enums.ExcelExportPageName.Temperature.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            else if (pageName.Equals(Core.Enums.ExcelExportPageName.TemperatureData.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportTemperatureMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
 
             // Nothing reaches the file until Save, so every page writer must finish before this

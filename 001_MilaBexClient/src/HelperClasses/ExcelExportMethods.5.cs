@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Windows;
 using MilaBex.Core;
+using MilaBex.Service;
 using static MilaBex.Core.Enums;
 
 namespace MilaBex.Client.HelperClasses
@@ -15,6 +16,19 @@ namespace MilaBex.Client.HelperClasses
         /// so it must be set before any export method runs.
         /// </summary>
         CultureInfo currentCulture = GeneralDeclaration.UserMachineCultureInfo;
+        clsExcelReport objExcelReport;
+        /// <summary>
+        /// Major version of the installed Excel, set by SaveDataToExcel.
+        /// </summary>
+        int excelVersion;
+        MeasurementsService measurementsService;
+        ScaleMeasurementService scaleMeasurementService;
+        GlucoseMeasurementService glucoseMeasurementService;
+        ASMeasurementService asMeasurementService;
+        SleepMeasurementsService sleepMeasurementService;
+        PulseOximeterService POMeasurementService;
+        PulseService PUMeasurementService;
+        TemperatureService temperatureMeasurementService;
         #endregion
 
         #region Public Methods...

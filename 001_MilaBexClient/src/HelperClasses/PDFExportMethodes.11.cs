@@ -1,15 +1,11 @@
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using static MilaBex.Core.Enums;
-using MilaBex.Service.Implementation;
-using MilaBex.Service.Models;
 using System;
 using System.Linq;
-using MilaBex.Core.LanguageResource.HelperClasses;
 using System.Windows;
 using Telerik.Windows.Documents.Layout;
 using Telerik.Windows.Documents.Model;
-using MilaBex.Core.LanguageResource;
 
 namespace MilaBex.Client.HelperClasses
 {

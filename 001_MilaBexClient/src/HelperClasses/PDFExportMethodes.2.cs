@@ -34,22 +34,22 @@ namespace MilaBex.Client.HelperClasses
             {
                 // Optimal, Normal and HighNormal share one green dot. A grade string that matches
                 // none of these branches is printed as its raw text, with no color.
-                if (value.Equals(nameof(WHOGrade.WHOGradeOptimal), StringComparison.InvariantCultureIgnoreCase) || value.Equals(nameof(WHOGrade.WHOGradeNormal), StringComparison.InvariantCultureIgnoreCase) || value.Equals(nameof(WHOGrade.WHOGradeHighNormal), StringComparison.InvariantCultureIgnoreCase))
+                if (value.Equals(nameof(WHOGrade.Optimum), StringComparison.InvariantCultureIgnoreCase) || value.Equals(nameof(WHOGrade.Normal), StringComparison.InvariantCultureIgnoreCase) || value.Equals(nameof(WHOGrade.HighNormal), StringComparison.InvariantCultureIgnoreCase))
                 {
                     value = "•";
                     span.ForeColor = System.Windows.Media.Color.FromRgb(101, 194, 148);
                 }
-                else if (value.Equals(nameof(WHOGrade.WHOGrade2), StringComparison.InvariantCultureIgnoreCase))
+                else if (value.Equals(nameof(WHOGrade.Grade2), StringComparison.InvariantCultureIgnoreCase))
                 {
                     value = "•";
                     span.ForeColor = System.Windows.Media.Color.FromRgb(249, 164, 80);
                 }
-                else if (value.Equals(nameof(WHOGrade.WHOGrade3), StringComparison.InvariantCultureIgnoreCase))
+                else if (value.Equals(nameof(WHOGrade.Grade3), StringComparison.InvariantCultureIgnoreCase))
                 {
                     value = "•";
                     span.ForeColor = System.Windows.Media.Color.FromRgb(240, 59, 67);
                 }
-                else if (value.Equals(nameof(WHOGrade.WHOGrade1), StringComparison.InvariantCultureIgnoreCase))
+                else if (value.Equals(nameof(WHOGrade.Grade1), StringComparison.InvariantCultureIgnoreCase))
                 {
                     value = "•";
                     span.ForeColor = System.Windows.Media.Color.FromRgb(255, 212, 87);
@@ -72,7 +72,7 @@ namespace MilaBex.Client.HelperClasses
             }
             else if (colUniqueName.Equals("GlucoseTargetImage", StringComparison.InvariantCultureIgnoreCase))
             {
-                if (value.Equals(nameof(GlucoseTargetsGrade.GlucoseTargetsGradeBelowLowTarget), StringComparison.InvariantCultureIgnoreCase))
+                if (value.Equals(nameof(GlucoseTargetsGrade.BelowTarget), StringComparison.InvariantCultureIgnoreCase))
                 {
                     value = "•";
                     // Glucose colors are read from the application resources rather than fixed RGB
@@ -82,14 +82,14 @@ namespace MilaBex.Client.HelperClasses
                     System.Windows.Media.SolidColorBrush colorval = brush as System.Windows.Media.SolidColorBrush;
                     span.ForeColor = colorval.Color;
                 }
-                else if (value.Equals(nameof(GlucoseTargetsGrade.GlucoseTargetsGradeBetweenLowandHighTarget), StringComparison.InvariantCultureIgnoreCase))
+                else if (value.Equals(nameof(GlucoseTargetsGrade.WithinTarget), StringComparison.InvariantCultureIgnoreCase))
                 {
                     value = "•";
                     var brush = (System.Windows.Media.Brush)System.Windows.Application.Current.Resources["WHOGreenColor"];
                     System.Windows.Media.SolidColorBrush colorval = brush as System.Windows.Media.SolidColorBrush;
                     span.ForeColor = colorval.Color;
                 }
-                else if (value.Equals(nameof(GlucoseTargetsGrade.GlucoseTargetsGradeAboveHighTarget), StringComparison.InvariantCultureIgnoreCase))
+                else if (value.Equals(nameof(GlucoseTargetsGrade.AboveTarget), StringComparison.InvariantCultureIgnoreCase))
                 {
                     value = "•";
                     var brush = (System.Windows.Media.Brush)System.Windows.Application.Current.Resources["WHOBlueColor"];
@@ -150,7 +150,7 @@ namespace MilaBex.Client.HelperClasses
 
             // The chart control loads its own data for the date range, and chartDataCount decides
             // whether a chart section is built at all.
-            MilaBex.Client.Views.ucBPPulse chart = new MilaBex.Client.Views.ucBPPulse(sd, ed);
+            ucBPPulse chart = new ucBPPulse(sd, ed);
             if (chart.chartDataCount > 0)
             {
                 section = new Section();
@@ -216,7 +216,7 @@ namespace MilaBex.Client.HelperClasses
             Section section;
             // The distribution control also loads its own data for the range. Zero data takes the
             // title-plus-message path below.
-            MilaBex.Client.Views.ucDistributedAnalysis distributionAnalysis = new MilaBex.Client.Views.ucDistributedAnalysis(sd, ed);
+            ucDistributedAnalysis distributionAnalysis = new ucDistributedAnalysis(sd, ed);
             if (distributionAnalysis.chartDataCount > 0)
             {
                 section = new Section();
@@ -291,7 +291,7 @@ namespace MilaBex.Client.HelperClasses
             addspan.FontFamily = new System.Windows.Media.FontFamily("Verdana");
             addspan.FontSize = 10;
             tit.Inlines.Add(addspan);
-            MilaBex.Client.Views.ucBPAnalysis analyisis = new MilaBex.Client.Views.ucBPAnalysis(true);
+            ucBPAnalysis analyisis = new ucBPAnalysis(true);
             analyisis.searchFilter.Visibility = Visibility.Collapsed;
             analyisis.imgAdd.Visibility = Visibility.Collapsed;
             analyisis.gridBPAnalysis.IsEnabled = false;
@@ -411,14 +411,14 @@ namespace MilaBex.Client.HelperClasses
             innerTable.Rows.Add(innerTableRow);
             // Grades are listed from Grade 3 down to Optimal. Each call adds two cells, so the
             // single row ends with twelve cells.
-            AddWhoSpecification(innerTableRow, nameof(WHOGrade.WHOGrade3), Application.Current.Resources["DistributedAnalysis_LegendName_Grade3"].ToString());
-            AddWhoSpecification(innerTableRow, nameof(WHOGrade.WHOGrade2), Application.Current.Resources["DistributedAnalysis_LegendName_Grade2"].ToString());
-            AddWhoSpecification(innerTableRow, nameof(WHOGrade.WHOGrade1), Application.Current.Resources["DistributedAnalysis_LegendName_Grade1"].ToString());
+            AddWhoSpecification(innerTableRow, nameof(WHOGrade.Grade3), Application.Current.Resources["DistributedAnalysis_LegendName_Grade3"].ToString());
+            AddWhoSpecification(innerTableRow, nameof(WHOGrade.Grade2), Application.Current.Resources["DistributedAnalysis_LegendName_Grade2"].ToString());
+            AddWhoSpecification(innerTableRow, nameof(WHOGrade.Grade1), Application.Current.Resources["DistributedAnalysis_LegendName_Grade1"].ToString());
             // The HighNormal label gets width 85 instead of the default 60, presumably to fit its
             // longer text.
-            AddWhoSpecification(innerTableRow, nameof(WHOGrade.WHOGradeHighNormal), Application.Current.Resources["DistributedAnalysis_LegendName_HighNormal"].ToString(), 85);
-            AddWhoSpecification(innerTableRow, nameof(WHOGrade.WHOGradeNormal), Application.Current.Resources["DistributedAnalysis_LegendName_Normal"].ToString());
-            AddWhoSpecification(innerTableRow, nameof(WHOGrade.WHOGradeOptimal), Application.Current.Resources["DistributedAnalysis_LegendName_Optimal"].ToString());
+            AddWhoSpecification(innerTableRow, nameof(WHOGrade.HighNormal), Application.Current.Resources["DistributedAnalysis_LegendName_HighNormal"].ToString(), 85);
+            AddWhoSpecification(innerTableRow, nameof(WHOGrade.Normal), Application.Current.Resources["DistributedAnalysis_LegendName_Normal"].ToString());
+            AddWhoSpecification(innerTableRow, nameof(WHOGrade.Optimum), Application.Current.Resources["DistributedAnalysis_LegendName_Optimal"].ToString());
             // The section's header top margin is set here, so it applies to every page of this
             // section.
             section.HeaderTopMargin = 2000;
@@ -470,22 +470,22 @@ namespace MilaBex.Client.HelperClasses
                 value = " ";
             Span span = new Span();
             // Unknown grade names fall through and are printed as plain text instead of a dot.
-            if (value.Equals(nameof(WHOGrade.WHOGradeOptimal), StringComparison.InvariantCultureIgnoreCase) || value.Equals(nameof(WHOGrade.WHOGradeNormal), StringComparison.InvariantCultureIgnoreCase) || value.Equals(nameof(WHOGrade.WHOGradeHighNormal), StringComparison.InvariantCultureIgnoreCase))
+            if (value.Equals(nameof(WHOGrade.Optimum), StringComparison.InvariantCultureIgnoreCase) || value.Equals(nameof(WHOGrade.Normal), StringComparison.InvariantCultureIgnoreCase) || value.Equals(nameof(WHOGrade.HighNormal), StringComparison.InvariantCultureIgnoreCase))
             {
                 value = "•";
                 span.ForeColor = System.Windows.Media.Color.FromRgb(101, 194, 148);
             }
-            else if (value.Equals(nameof(WHOGrade.WHOGrade2), StringComparison.InvariantCultureIgnoreCase))
+            else if (value.Equals(nameof(WHOGrade.Grade2), StringComparison.InvariantCultureIgnoreCase))
             {
                 value = "•";
                 span.ForeColor = System.Windows.Media.Color.FromRgb(249, 164, 80);
             }
-            else if (value.Equals(nameof(WHOGrade.WHOGrade3), StringComparison.InvariantCultureIgnoreCase))
+            else if (value.Equals(nameof(WHOGrade.Grade3), StringComparison.InvariantCultureIgnoreCase))
             {
                 value = "•";
                 span.ForeColor = System.Windows.Media.Color.FromRgb(240, 59, 67);
             }
-            else if (value.Equals(nameof(WHOGrade.WHOGrade1), StringComparison.InvariantCultureIgnoreCase))
+            else if (value.Equals(nameof(WHOGrade.Grade1), StringComparison.InvariantCultureIgnoreCase))
             {
                 value = "•";
                 span.ForeColor = System.Windows.Media.Color.FromRgb(255, 212, 87);

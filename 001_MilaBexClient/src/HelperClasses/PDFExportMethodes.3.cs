@@ -5,6 +5,7 @@ using System.Windows;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using static MilaBex.Core.Enums;
+using Devices = MilaBex.Core.Enums.Devices;
 using MilaBex.Service;
 using Telerik.Windows.Documents.Layout;
 using Telerik.Windows.Documents.Model;

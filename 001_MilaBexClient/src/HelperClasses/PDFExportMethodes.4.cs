@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
-using MilaBex.Client.Evmeria_BusinessLogic_LIB.Entity;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
 using static MilaBex.Core.Enums;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents.Layout;
 using Telerik.Windows.Documents.Model;
-using Telerik.Windows.Documents.Model.Styles.Extensions;
 
 namespace MilaBex.Client.HelperClasses
 {

@@ -36,7 +36,7 @@ namespace MilaBex.Client.HelperClasses
                 // Draw graph
                 switch (scaleType)
                 {
-                    case ScaleToolTip.Body_Fat:
+                    case ScaleToolTip.BodyFat:
                         {
                             // Any scaleType other than these three leaves the radio buttons in
                             // whatever state the ucScalePulse constructor set.

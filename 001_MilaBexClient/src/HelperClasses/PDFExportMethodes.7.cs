@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Media;
 using MilaBex.Core.Entity;
-using MilaBex.Core.Entity.PdfExportEntity;
 using Telerik.Windows.Documents.Layout;
 using Telerik.Windows.Documents.Model;
 using Border = Telerik.Windows.Documents.Model.Border;

@@ -6,7 +6,6 @@ using System.Windows.Media;
 
 using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Documents.Layout;
-using MilaBex.Client.Controls;
 using MilaBex.Core.Entity;
 using MilaBex.Core;
 

@@ -103,6 +103,14 @@ namespace Telerik.Windows.Controls.Charting
     {
     }
 
+    public class LineSeriesDefinition : SeriesDefinition
+    {
+    }
+
+    public class BarSeriesDefinition : SeriesDefinition
+    {
+    }
+
     public class ChartDefaultView
     {
         public ChartDefaultView()

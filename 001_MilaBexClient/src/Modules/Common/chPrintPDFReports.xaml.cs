@@ -46,7 +46,7 @@ namespace MilaBex.Client.Modules.Common
         /// These defaults match the radio buttons checked in XAML (BF and Steps). They hold even if
         /// the user never opens the chart sub-options.
         /// </summary>
-        public ScaleToolTip scaleType = ScaleToolTip.BF;
+        public ScaleToolTip scaleType = ScaleToolTip.BodyFat;
         public ASType asType = ASType.Steps;
         public bool showMAD = false; // Added for Move Average
         public bool showMedication = false;// Added for reprint Medication Data
@@ -69,7 +69,7 @@ namespace MilaBex.Client.Modules.Common
             showChart = false;
             showDistributedAnalysis = false;
             showAnalysis = false;
-            scaleType = ScaleToolTip.BF;
+            scaleType = ScaleToolTip.BodyFat;
             showMedication = false;
             // The layout is deferred to Loaded because the caller sets print, deviceName and the
             // row flags between construction and showing the dialog.
@@ -350,8 +350,8 @@ namespace MilaBex.Client.Modules.Common
         {
             // The Tag strings in XAML must match the ScaleToolTip enum names exactly. If no tag
             // matches, scaleType stays unchanged.
-            if (((RadioButton)sender).Tag.ToString().Equals(ScaleToolTip.BF.ToString()))
-                scaleType = ScaleToolTip.BF;
+            if (((RadioButton)sender).Tag.ToString().Equals(ScaleToolTip.BodyFat.ToString()))
+                scaleType = ScaleToolTip.BodyFat;
             else if (((RadioButton)sender).Tag.ToString().Equals(ScaleToolTip.Water.ToString()))
                 scaleType = ScaleToolTip.Water;
             else if (((RadioButton)sender).Tag.ToString().Equals(ScaleToolTip.Muscle.ToString()))

@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MilaBex.Core;
+using MilaBex.Core.Entity;
+using MilaBex.Service;
+using Xunit;
+using static MilaBex.Core.Enums;
+
+namespace MilaBex.Tests
+{
+    /// <summary>
+    /// Issue 4: user profiles and blood pressure by hand, through the services as ucUser, chBPEditData,
+    /// ucBPData, ucBPDataGrid and ucBPAnalysis call them.
+    /// </summary>
+    public class PatientAndBloodPressureTests : TestDatabase
+    {
+        public PatientAndBloodPressureTests()
+        {
+            ClientSteps.StartApp();
+        }
+
+        [Fact]
+        public void NewUserIsListedWithTheDefaultsItNeeds()
+        {
+            int patientId = ClientSteps.CreateUser(ClientSteps.PatientFromForm("Jörg", "O'Neill"));
+
+            Assert.True(patientId > 0);
+            var patientService = new PatientService();
+            Assert.Equal("Jörg O'Neill", patientService.SelectPatientFullName().Single(p => p.PatientID == patientId).FullName);
+            Assert.Equal(GlucoseUnit.mg_dL.ToString(), patientService.SelectGlucoseSettingsByPatientID(patientId).DisplayUnit);
+            Assert.Single(new TemperatureService().SelectAllTemperatureSettings(), t => t.PatientId == patientId);
+            Assert.Equal(new[] { "Morning", "Evening", "Breakfast", "Lunch", "Dinner", "Bedtime" },
+                patientService.GetAllDeviceDurationSettings().Where(d => d.PatientId == patientId).Select(d => d.Duration));
+            Assert.Equal(patientId, patientService.SelectASSettingsByPatientID(patientId).PatientID);
+            Assert.NotNull(new DiaryService().GetDiaryFilterJsonData(patientId).FilterData);
+        }
+
+        [Fact]
+        public void UserWithTheSameNameIsCaughtUnlessItIsTheOneBeingEdited()
+        {
+            int patientId = ClientSteps.CreateUser(ClientSteps.PatientFromForm("Jörg", "O'Neill"));
+            var patientService = new PatientService();
+
+            Assert.True(patientService.CheckIfPatientIsDuplicate("Jörg", "O'Neill"));
+            Assert.False(patientService.CheckIfPatientIsDuplicate("Jörg", "O'Neill", patientId));
+            Assert.False(patientService.CheckIfPatientIsDuplicate("Jörg", "Neill"));
+        }
+
+        [Fact]
+        public void UserIsEditedAndDeleted()
+        {
+            int patientId = ClientSteps.CreateAndSelectUser("Jörg", "O'Neill");
+            Patient stored = GeneralDeclaration.currentPatientDetails;
+            var patientService = new PatientService();
+
+            // ucUser.Update: the form's values with the stored id, device and an updated source.
+            Patient edited = ClientSteps.PatientFromForm("Jörg", "Brandt");
+            edited.PatientID = patientId;
+            edited.City = "Neu-Ulm";
+            edited.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.EvmeriaMC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), stored.DeviceId, stored.Source);
+            edited.DeviceId = stored.DeviceId;
+            edited.UpdatedDate = DateTime.Now;
+            Assert.Equal(1, patientService.UpdatePatient(edited));
+
+            Patient reread = patientService.SelectPatientByID(patientId);
+            Assert.Equal(new[] { "Brandt", "Neu-Ulm" }, new[] { reread.LastName, reread.City });
+            Assert.Equal("Jörg Brandt", patientService.SelectPatientFullName().Single(p => p.PatientID == patientId).FullName);
+
+            Assert.Equal(1, patientService.DeletePatient(patientId));
+            Assert.DoesNotContain(patientService.SelectPatientFullName(), p => p.PatientID == patientId);
+            Assert.False(patientService.CheckIfPatientIsDuplicate("Jörg", "Brandt"));
+        }
+
+        [Fact]
+        public void BloodPressureByHandIsAddedEditedAndDeleted()
+        {
+            int patientId = ClientSteps.CreateAndSelectUser("Jörg", "O'Neill");
+            var service = new MeasurementsService();
+            var day = new DateTime(2024, 3, 5);
+
+            Assert.Equal("1", service.InsertMeasurementsSingle(ClientSteps.ReadingByHand(day, new TimeSpan(12, 30, 0), 135, 85, 72), true));
+            Assert.Equal("Duplicate record found.", service.InsertMeasurementsSingle(ClientSteps.ReadingByHand(day, new TimeSpan(12, 30, 0), 135, 85, 72), true));
+            Assert.Equal("1", service.InsertMeasurementsSingle(ClientSteps.ReadingByHand(day, new TimeSpan(19, 0, 0), 128, 80, 64), true));
+
+            // chBPEditData in edit mode: the grid row is the loaded reading, the form gives the new values.
+            Measurements loaded = service.SelectMeasurementsByPatientIdWithDateRange(patientId, day, day).First();
+            Measurements edit = ClientSteps.ReadingByHand(day, new TimeSpan(12, 45, 0), 138, 86, 70, "edited");
+            edit.MeasurementID = loaded.MeasurementID;
+            edit.IsAddedManually = loaded.IsAddedManually;
+            edit.RevisionCount = loaded.RevisionCount + 1;
+            edit.Source = loaded.Source;
+            edit.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.DM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, loaded.Source);
+            Assert.Equal("1", service.UpdateMeasurements(edit));
+            edit.MeasurementTime = new DateTime().Add(new TimeSpan(19, 0, 0));
+            edit.Systolic = 128; edit.Diastolic = 80; edit.Pulse = 64;
+            Assert.Equal("Duplicate record found.", service.UpdateMeasurements(edit));
+
+            List<Measurements> grid = service.SelectMeasurementsByPatientIdWithDateRange(patientId, day.AddDays(-6), day);
+            Assert.Equal(new object[] { 138, 86, 70, "edited", new TimeSpan(12, 45, 0), 2 },
+                new object[] { grid[0].Systolic, grid[0].Diastolic, grid[0].Pulse, grid[0].Comment, grid[0].MeasurementTime.Value.TimeOfDay, grid[0].RevisionCount });
+
+            // ucBPData: the ticked rows, each with its id and an updated source.
+            var ticked = new List<Measurements> { new Measurements { MeasurementID = grid[0].MeasurementID, UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.Software.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, grid[0].Source) } };
+            Assert.Equal(1, service.DeleteSelectedMeasurements(ticked));
+            Assert.Equal(new int?[] { 128 }, service.SelectMeasurementsByPatientIdWithDateRange(patientId, day.AddDays(-6), day).Select(m => m.Systolic));
+        }
+
+        [Fact]
+        public void AnalysisAveragesAndWhoPieBucketsCoverSeveralDays()
+        {
+            int patientId = ClientSteps.CreateAndSelectUser("Jörg", "O'Neill");
+            var service = new MeasurementsService();
+            var readings = new[]
+            {
+                ClientSteps.ReadingByHand(new DateTime(2024, 3, 1), new TimeSpan(12, 30, 0), 145, 92, 70),
+                ClientSteps.ReadingByHand(new DateTime(2024, 3, 1), new TimeSpan(14, 0, 0), 135, 88, 66),
+                ClientSteps.ReadingByHand(new DateTime(2024, 3, 2), new TimeSpan(13, 0, 0), 118, 76, 60),
+                ClientSteps.ReadingByHand(new DateTime(2024, 3, 3), new TimeSpan(12, 0, 0), 165, 101, 80),
+                ClientSteps.ReadingByHand(new DateTime(2024, 3, 4), new TimeSpan(7, 0, 0), 182, 112, 75)
+            };
+            foreach (var reading in readings)
+                Assert.Equal("1", service.InsertMeasurementsSingle(reading, true));
+            DateTime from = new DateTime(2024, 3, 1), to = new DateTime(2024, 3, 7);
+
+            // ucBPAnalysis: morning, evening and the readings outside the user's durations, averaged by day.
+            List<List<Measurements>> averages = service.SelectMeasurementsByPatientIdAndFiltersForAverage(patientId, from, to, true, true, true, true);
+            Assert.Equal(3, averages.Count);
+            Assert.Equal(new[] { "1 140 90 68", "2 118 76 60", "3 165 101 80" },
+                averages[2].Select(a => a.MeasurementDate.Value.Day + " " + a.AvgSystolic + " " + a.AvgDiastolic + " " + a.AvgPulse));
+
+            // The WHO pie over the daily averages of every reading in range.
+            GeneralDeclaration.bloodPresureSearchTimeSlots = new List<TimePeriod> { TimePeriod.ManualMeasurement };
+            List<ChartData> pie = service.PrepareDataForPieChart(service.SelectMeasurementsByPatientIdForDistributedAnalysis(patientId, from, to).Single());
+            Assert.Equal(new[] { "Grade3 1", "Grade2 1", "Grade1 1", "HighNormal 0", "Normal 0", "Optimum 1" }, pie.Select(b => b.Grade + " " + b.SeriesCount));
+            Assert.Equal("#aaff0000", pie.Single(b => b.Grade == WHOGrade.Grade1).SeriesColor);
+        }
+    }
+}

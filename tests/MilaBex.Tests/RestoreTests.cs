@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MilaBex.Core;
+using MilaBex.Core.Entity;
+using MilaBex.Data;
+using MilaBex.Service;
+using Xunit;
+
+namespace MilaBex.Tests
+{
+    /// <summary>
+    /// Restore of a backup through 005 as chBackupRestoreData.DoMigration calls it: the backup is
+    /// a database filled through the services, the target the program's own database.
+    /// </summary>
+    public class RestoreTests : TestDatabase
+    {
+        private static readonly DateTime BPDate = new DateTime(2024, 3, 5), GlucoseDate = new DateTime(2024, 3, 6);
+        private static readonly TimeSpan BPTime = new TimeSpan(7, 45, 10), GlucoseTime = new TimeSpan(21, 5, 0);
+
+        [Fact]
+        public void SystemRestoreBringsTheUserWithReadingsDatesAndLinks()
+        {
+            string backup = MakeBackup(() => AddUserWithReadings("Ann", "Lee"));
+            new PatientService().SelectPatient(); // the program's database, made from the template
+
+            new DataMigration.DataMigrationRepository().ExportAccessData(GeneralDeclaration.UserMachineCultureInfo, backup, DatabasePath, string.Empty, "SystemRestore");
+
+            Patient ann = new PatientService().SelectPatient().Single();
+            Assert.Equal("Lee", ann.LastName);
+            AssertReadingsOf(ann.PatientID);
+        }
+
+        [Fact]
+        public void SingleUserRestoreBringsOnlyTheChosenUser()
+        {
+            int ownId = AddUserWithReadings("Own", "User");
+            int annId = 0;
+            string backup = MakeBackup(() =>
+            {
+                annId = AddUserWithReadings("Ann", "Lee");
+                AddUserWithReadings("Bob", "Other");
+            });
+
+            // hypbkpSingleData_Click: the copy keeps only the chosen user; hyprstSingleData_Click
+            // finds no local user of that name, so it comes in as a new user.
+            File.Copy(backup, backup + ".single");
+            new PatientService().DeleteDataForBackUp(annId, backup + ".single");
+            Assert.Equal(string.Empty, new PatientService().GetBackUpDataOfSingleUser(backup + ".single"));
+            new DataMigration.DataMigrationRepository().ExportAccessData(GeneralDeclaration.UserMachineCultureInfo, backup + ".single", DatabasePath, string.Empty, "SingleUserRestore");
+
+            List<Patient> patients = new PatientService().SelectPatient();
+            Assert.Equal(new[] { "User", "Lee" }, patients.Select(patient => patient.LastName));
+            Assert.NotEqual(annId, patients[1].PatientID);
+            AssertReadingsOf(patients[1].PatientID);
+            AssertReadingsOf(ownId);
+        }
+
+        /// <summary>
+        /// Fills a fresh database file beside the target through the services, then points the
+        /// program back at the target.
+        /// </summary>
+        private string MakeBackup(Action fill)
+        {
+            string backup = Path.Combine(DatabaseFolder, "Backup.evmeria");
+            string target = ConnectionClass.strConnectionString;
+            ConnectionClass.strConnectionString = ConnectionStringFor(backup);
+            fill();
+            ConnectionClass.strConnectionString = target;
+            return backup;
+        }
+
+        private static void AssertReadingsOf(int patientId)
+        {
+            Measurements bp = new MeasurementsService().SelectMeasurementsByPatientId(patientId).Single();
+            Assert.Equal(new int?[] { 131, 85 }, new[] { bp.Systolic, bp.Diastolic });
+            Assert.Equal(BPDate, bp.MeasurementDate.Value.Date);
+            Assert.Equal(BPTime, bp.MeasurementTime.Value.TimeOfDay);
+
+            // The glucose list grades readings by the user's targets, as after selecting the user.
+            GeneralDeclaration.GlucoseSettingForCurrentUser = new PatientService().SelectAllGlucoseSettings().Single(settings => settings.PatientId == patientId);
+            GlucoseMeasurement glucose = new GlucoseMeasurementService().GetAllGlucoseMeasurementByPatientId(patientId).Single();
+            Assert.Equal(112m, glucose.SugarLevelMgDL);
+            Assert.Equal(GlucoseDate, glucose.MeasurementDate.Date);
+            Assert.Equal(GlucoseTime, glucose.MeasurementTime.Value.TimeOfDay);
+
+            Medication medication = new MedicationService().SelectMedicationByPatientId(patientId).Single();
+            Medication linked = new MedicationService().SelectMedicationByMeasurementId(glucose.GlucoseMeasurementID, Enums.DeviceClassName.BloodGlucoseMonitor).Single();
+            Assert.Equal(new object[] { "Ramipril", medication.MedicationId }, new object[] { linked.MedicationName, linked.MedicationId });
+        }
+
+        /// <summary>
+        /// A user as ucUser.Save makes one, with a blood pressure reading (chBPEditData) and a glucose
+        /// reading that names a medication (chAddEditMedication, chAddEditGlucoseMeasurements).
+        /// </summary>
+        private static int AddUserWithReadings(string firstName, string lastName)
+        {
+            // Each user as the first of a fresh start: with one selected, the defaults are that user's.
+            ClientSteps.StartApp();
+            int patientId = ClientSteps.CreateAndSelectUser(firstName, lastName);
+            Medication medication = new Medication { PatientId = patientId, MedicationName = "Ramipril", Strength = 5, StrengthUnit = "mg", DoseUnit = string.Empty, HowTaken = string.Empty, HowOftenTaken = "1", ReasonForTaking = string.Empty, Note = string.Empty, RevisionCount = 1 };
+            // chAddEditMedication names TablePrefix.Medication, whose long name InsertMedication
+            // cannot read its counter back from; the three-letter prefix keeps the Source layout.
+            medication.Source = Source(Enums.SoftwarePrefix.AS, Enums.TablePrefix.MED, patientId, Enums.MedicationTableList.Medication);
+            Assert.Equal("1", new MedicationService().InsertMedication(medication));
+            int medicationId = new MedicationService().SelectMedicationByPatientId(patientId).Single().MedicationId;
+
+            Assert.Equal("1", new MeasurementsService().InsertMeasurementsSingle(ClientSteps.ReadingByHand(BPDate, BPTime, 131, 85, 70), true));
+
+            GlucoseMeasurement glucose = new GlucoseMeasurement { PatientId = patientId, MeasurementDate = GlucoseDate, MeasurementTime = new DateTime().Add(GlucoseTime), Unit = Enums.GlucoseUnit.mg_dL.ToString(), SugarLevelMgDL = 112m, SugarLevelMMOLL = GeneralMethods.ConvertMGDLtoMMOL(112m), IncludeInGraph = true, Marking = (short)Enums.GlucoseMealTiming.Pre, Comment = string.Empty, IsAddedManually = true, RevisionCount = 1 };
+            glucose.DeviceClassDurationSettingId = GeneralDeclaration.DurationSettingsForAllUsers.First(duration => duration.PatientId == patientId && duration.Duration == Enums.SettingsGlucoseTimeBlocks.Dinner.ToString()).DeviceClassDurationSettingID;
+            glucose.Source = Source(Enums.SoftwarePrefix.CPM, Enums.TablePrefix.GM, patientId, Enums.MedicationTableList.GlucoseMeasurement);
+            glucose.MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef> { new MeasurementMedicationRef { MedicationId = medicationId, MedicationName = "Ramipril", Dose = 1, HowOftenTaken = "1", PatientId = patientId } };
+            Assert.Equal("1", new GlucoseMeasurementService().InsertManualGlucoseMeasurement(glucose));
+            return patientId;
+        }
+
+        private static string Source(Enums.SoftwarePrefix software, Enums.TablePrefix table, int patientId, Enums.MedicationTableList counter)
+        {
+            return GeneralMethods.GenerateSource(software.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, table.ToString(), new CommonService().GetLastUsedIdentity(patientId, counter.ToString()).Counter);
+        }
+    }
+}

@@ -161,7 +161,7 @@ namespace MilaBex.Client
                                   select new UserWHRManagement
                                   {
                                       UserWHRId = userQuery.UserWHRId,
-                                      UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.Evmeria.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                                      UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                                        GeneralDeclaration.currentPatientDetails.DeviceId, userQuery.Source)
 
                                   }).ToList();

@@ -203,7 +203,7 @@ namespace MilaBex.Client
                     // in this batch. If the stored counter is 41 and three medications are
                     // checked, the suffixes are 41, 42 and 43, so entries saved together do not
                     // share a counter.
-                    measurements.Source = GeneralMethods.GenerateSource(((char)SoftwarePrefix.Evmeria).ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, ((char)TablePrefix.Medication).ToString(), new CommonService().GetLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, ((char)MedicationTableList.MedicationTaken).ToString()).Counter + incrementCounter);
+                    measurements.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MET.ToString(), new CommonService().GetLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, MedicationTableList.MedicationTaken.ToString()).Counter + incrementCounter);
                     medicationTakenList.Add(measurements);
                     incrementCounter++;
                 }

@@ -172,7 +172,7 @@ namespace MilaBex.Client
                     // The generated source uses the last identity counter read for the patient
                     // from the medication table list value, so it depends on that lookup returning
                     // a record.
-                    asMeasurementUpdate.Source = MilaBex.Core.GeneralMethods.GenerateSource((Enums.SoftwarePrefix.EvmeriaHealthManager).ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.ASMEASUREMENTS.ToString(), new CommonService().GetLastUsedIdentity(asMeasurementUpdate.PatientID, Enums.MedicationTableList.CMMEDICATION.ToString()).Counter);
+                    asMeasurementUpdate.Source = MilaBex.Core.GeneralMethods.GenerateSource((Enums.SoftwarePrefix.PC).ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.ASD.ToString(), new CommonService().GetLastUsedIdentity(asMeasurementUpdate.PatientID, Enums.MedicationTableList.ASMeasurementDetails.ToString()).Counter);
                     var response = asMeasurementService.InsertManualASMeasurement(asMeasurementUpdate);
 
                     HelperClass helper = new HelperClass();
@@ -200,7 +200,7 @@ namespace MilaBex.Client
                 else if (operationMode == OperationMode.Edit)
                 {
                     asMeasurementService = new ASMeasurementService();
-                    asMeasurementUpdate.UpdatedSource = MilaBex.Core.GeneralMethods.UpdateSource((Enums.SoftwarePrefix.EvmeriaHealthManager).ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMeasurementUpdate.Source);
+                    asMeasurementUpdate.UpdatedSource = MilaBex.Core.GeneralMethods.UpdateSource((Enums.SoftwarePrefix.PC).ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMeasurementUpdate.Source);
                     var response = asMeasurementService.UpdateManualASMeasurementDetails(asMeasurementUpdate, IsMeasurementDateChanged);
 
                     if (response == "Duplicate record found.")

@@ -231,9 +231,9 @@ namespace MilaBex.Client
 
                     //Generate the souce value if the operation performed is an insert
                     glucoseMeasurementToInsert.Source = GeneralMethods.GenerateSource(
-                          SoftwarePrefix.CPM.ToString(),
+                          SoftwarePrefix.PC.ToString(),
                           GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
-                          GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.GM.ToString(),
+                          GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.GLM.ToString(),
                           new MilaBex.Service.CommonService().GetLastUsedIdentity(
                           glucoseMeasurementToInsert.PatientId, MedicationTableList.GlucoseMeasurement.ToString()).Counter);
 
@@ -277,7 +277,7 @@ namespace MilaBex.Client
                     {
                         //this is used to generate the update source value
                         glucoseMeasurementToInsert.UpdatedSource = GeneralMethods.UpdateSource(
-                            SoftwarePrefix.CPM.ToString(),
+                            SoftwarePrefix.PC.ToString(),
                             GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                             GeneralDeclaration.currentPatientDetails.DeviceId,
                             glucoseMeasurementToInsert.Source);

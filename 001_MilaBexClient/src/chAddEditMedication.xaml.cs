@@ -450,8 +450,8 @@ namespace MilaBex.Client
                 // New records start at revision 1 with a source built from the patient's last used
                 // medication identity counter.
                 med.RevisionCount = 1;
-                med.Source = GeneralMethods.GenerateSource(SoftwarePrefix.AS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId,
-                 TablePrefix.Medication.ToString(), new CommonService().GetLastUsedIdentity(med.PatientId, MedicationTableList.Medication.ToString()).Counter);
+                med.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId,
+                 TablePrefix.MED.ToString(), new CommonService().GetLastUsedIdentity(med.PatientId, MedicationTableList.Medication.ToString()).Counter);
             }
             else
             {
@@ -459,7 +459,7 @@ namespace MilaBex.Client
                 // editing source separately.
                 med.RevisionCount = medication.RevisionCount + 1;
                 med.Source = medication.Source;
-                med.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.AS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId,
+                med.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId,
                 med.Source);
             }
             return med;

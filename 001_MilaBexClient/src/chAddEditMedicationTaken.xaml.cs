@@ -407,7 +407,7 @@ namespace MilaBex.Client
                 // A new entry gets a fresh Source built from the patient's last used identity
                 // counter. An edited entry keeps its original Source and records the change in
                 // UpdatedSource.
-                medication.Source = GeneralMethods.GenerateSource(SoftwarePrefix.MilaBex.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.Medication.ToString(), new CommonService().GetLastUsedIdentity(medication.PatientId, MedicationTableList.Medication.ToString()).Counter);
+                medication.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MET.ToString(), new CommonService().GetLastUsedIdentity(medication.PatientId, MedicationTableList.MedicationTaken.ToString()).Counter);
             }
             else
             {

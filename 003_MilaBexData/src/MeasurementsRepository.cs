@@ -1634,7 +1634,7 @@ namespace MilaBex.Data
                 // patient's id and the Measurement table code.
                 SynchronizationQueue synchronizationQueue = new SynchronizationQueue
                 {
-                    TableName = ((int)MedicationTableList.Measurement).ToString(),
+                    TableName = MedicationTableList.Measurements.ToString(),
                     UserId = measurements.PatientId,
                     RecordData = JsonConvert.SerializeObject(measurements)
                 };

@@ -62,7 +62,7 @@ namespace MilaBex.Client
 
         private void chScaleShowDataTransfer_Loaded(object sender, RoutedEventArgs e)
         {
-            scaleDataGrid.gridOwner = GridOwner.dataTransfer;
+            scaleDataGrid.gridOwner = GridOwner.DataTransfer;
             ShowHideInfoMessage();
 
             BindDataToDataGrid(newScaleMeasurementList);

@@ -65,7 +65,7 @@ namespace MilaBex.Client
             DiaryCalender.SelectedDatesChanged += new EventHandler<SelectionChangedEventArgs>(DiaryCalender_SelectedDatesChanged);
             DiaryScroll.ScrollChanged += new ScrollChangedEventHandler(DiaryScroll_ScrollChanged);
             this.Loaded += new RoutedEventHandler(DiaryDataView_Loaded);
-            new HelperClass().SelectMedicationForAllUsers(MedicationDataType.Reference);
+            new HelperClass().SelectMedicationForAllUsers(MedicationDataType.All);
             new HelperClass().SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
             
         }

@@ -213,7 +213,7 @@ namespace MilaBex.Client
                 HelperClass helperClass = new HelperClass();
                 // This reloads scheduled medications for all users whether or not the insert
                 // succeeded.
-                helperClass.SelectMedicationForAllUsers(MedicationDataType.ScheduleMedication);
+                helperClass.SelectMedicationForAllUsers(MedicationDataType.Medication);
                 // A null status means the batch as a whole failed. Clearing the pending list stops
                 // the next Save from sending these entries a second time.
                 if (status == null)

@@ -258,12 +258,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.UserLastCount == GeneralDeclaration.objUserSyncDownload.UserLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.User, (int)SynchronizationStatus.Success);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.Patient, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.User, (int)SynchronizationStatus.InProcess);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.Patient, (int)SynchronizationStatus.InProcess);
                             }
                         }
                         if (GeneralDeclaration.objUserSyncDownload.UserWHRManagementLastCount > 0)
@@ -272,13 +272,13 @@ namespace MilaBex.Client
                             {
                                 isRecordCountMatched = true;
                                 // The history detail for this table is recorded under the
-                                // UserWHRManagementLastCount member of MedicationTableList.
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserWHRManagementLastCount, (int)SynchronizationStatus.Success);
+                                // UserWHRManagement member of MedicationTableList.
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserWHRManagement, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserWHRManagementLastCount, (int)SynchronizationStatus.InProcess);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserWHRManagement, (int)SynchronizationStatus.InProcess);
                             }
                         }
 
@@ -315,12 +315,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.POMeasurementLastCount == GeneralDeclaration.objUserSyncDownload.POMeasurementLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.POMeasurement, (int)SynchronizationStatus.Success);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.POMeasurements, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.POMeasurement, (int)SynchronizationStatus.InProcess);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.POMeasurements, (int)SynchronizationStatus.InProcess);
                             }
                         }
 
@@ -339,18 +339,18 @@ namespace MilaBex.Client
                         }
 
                         // This check compares MedicationLastCount, the same pair of counts as the
-                        // Medication check above, and records the result under MedicationDetails.
+                        // Medication check above, and records the result under Medication again.
                         if (GeneralDeclaration.objUserSyncDownload.MedicationLastCount > 0)
                         {
                             if (downloadSyncRequest.MedicationLastCount == GeneralDeclaration.objUserSyncDownload.MedicationLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.MedicationDetails, (int)SynchronizationStatus.Success);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.Medication, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.MedicationDetails, (int)SynchronizationStatus.InProcess);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.Medication, (int)SynchronizationStatus.InProcess);
                             }
                         }
 
@@ -359,12 +359,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.TemperatureMeasurementLastCount == GeneralDeclaration.objUserSyncDownload.TemperatureMeasurementLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.TemperatureMeasurement, (int)SynchronizationStatus.Success);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.TemperatureMeasurements, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.TemperatureMeasurement, (int)SynchronizationStatus.InProcess);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.TemperatureMeasurements, (int)SynchronizationStatus.InProcess);
                             }
                         }
 
@@ -387,12 +387,12 @@ namespace MilaBex.Client
                             if (downloadSyncRequest.UserProfilePicLastCount == GeneralDeclaration.objUserSyncDownload.UserProfilePicLastCount)
                             {
                                 isRecordCountMatched = true;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserProfilePic, (int)SynchronizationStatus.Success);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserProfilePicture, (int)SynchronizationStatus.Success);
                             }
                             else
                             {
                                 isRecordCountMatched = false;
-                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserProfilePic, (int)SynchronizationStatus.InProcess);
+                                AddRecordInSynchronizationHistoryDetailListForUpload(MedicationTableList.UserProfilePicture, (int)SynchronizationStatus.InProcess);
                             }
                         }
 

@@ -178,7 +178,7 @@ namespace MilaBex.Client
                     HelperClass helper = new HelperClass();
                     // The medication selection is refreshed right after the insert call, before
                     // the result is checked, so it runs even on a duplicate or error response.
-                    helper.SelectMedicationForAllUsers(MilaBex.Core.Enums.MedicationDataType.ActivitySensorData);
+                    helper.SelectMedicationForAllUsers(MilaBex.Core.Enums.MedicationDataType.MedicationRef);
 
                     // The service reports failures through these exact English strings. Any change
                     // to its wording would send a failure down the success path.

@@ -248,7 +248,7 @@ namespace MilaBex.Client
                     HelperClass hc = new HelperClass();
                     // Reloads the medication data after the insert, so the shared lists include
                     // any links just written.
-                    hc.SelectMedicationForAllUsers(MedicationDataType.Measurements);
+                    hc.SelectMedicationForAllUsers(MedicationDataType.MedicationRef);
 
                     // The service reports failure through these exact strings. Any other return
                     // value is treated as success, so changes to the service messages must be

@@ -412,7 +412,7 @@ namespace MilaBex.Client
             else
             {
                 medication.Source = medicationTaken.Source;
-                medication.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.MilaBex.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, medication.Source);
+                medication.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, medication.Source);
             }
             return medication;
         }

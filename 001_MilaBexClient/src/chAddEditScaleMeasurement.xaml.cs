@@ -199,7 +199,7 @@ namespace MilaBex.Client
                         {
                             var commonService = new CommonService();
                             // Generate Source
-                            measure.Source = GeneralMethods.GenerateSource(SoftwarePrefix.CommunityApp.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.Scale.ToString(), commonService.GetLastUsedIdentity(measure.PatientId, MedicationTableList.MeasurementMedicationRef.ToString()).Counter);
+                            measure.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.SCM.ToString(), commonService.GetLastUsedIdentity(measure.PatientId, MedicationTableList.ScaleMeasurement.ToString()).Counter);
                             //set IsAddedManually = true for Manually added measurements
                             measure.IsAddedManually = true;
                             measure.IsUpdatedManually = false;
@@ -212,7 +212,7 @@ namespace MilaBex.Client
                             // The shared medication cache is refreshed right after the insert
                             // call, before its result is checked, so it also runs when the insert
                             // reports a duplicate or an error.
-                            mObj.SelectMedicationForAllUsers(MedicationDataType.ForMeasurements);
+                            mObj.SelectMedicationForAllUsers(MedicationDataType.MedicationRef);
 
                             // The service reports its outcome as text. Only these two exact
                             // strings are treated as failures; any other returned string counts as
@@ -245,7 +245,7 @@ namespace MilaBex.Client
                         {
                             // Source Related Logic for Update
                             measure.RevisionCount = measure.RevisionCount + 1; ;
-                            measure.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.CommunityApp.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measure.Source);
+                            measure.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measure.Source);
                             // Call the service that updates the scale Measurement
                             string isUpdated = measurementService.UpdateManualScaleMeasurement(measure);
                             // Same outcome strings as the insert path; anything else is taken as

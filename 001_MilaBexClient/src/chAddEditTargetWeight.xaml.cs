@@ -270,7 +270,7 @@ namespace MilaBex.Client
                             // The source stamp combines the software prefix, release version,
                             // device id, table prefix and a counter read from the service for this
                             // patient.
-                            _targetWeight.Source = GeneralMethods.GenerateSource(SoftwarePrefix.BM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.UTW.ToString(), new CommonService().GetLastUsedIdentity(_targetWeight.PatientId, MedicationTableList.tblPulseAlert.ToString()).Counter);
+                            _targetWeight.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.UTW.ToString(), new CommonService().GetLastUsedIdentity(_targetWeight.PatientId, MedicationTableList.UserTargetWeight.ToString()).Counter);
                             // A new record starts at revision 1; every edit adds one.
                             _targetWeight.RevisionCount = 1;
 
@@ -323,7 +323,7 @@ namespace MilaBex.Client
                     targetWeight.RevisionCount = targetWeight.RevisionCount+1;
                     // The update stamp is built from the stored source so the record keeps track
                     // of where it came from.
-                    targetWeight.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.BM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, targetWeight.Source);
+                    targetWeight.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, targetWeight.Source);
                     int result = scaleService.UpdateUserTargetWeight(targetWeight);
                     if (result > 0)
                     {

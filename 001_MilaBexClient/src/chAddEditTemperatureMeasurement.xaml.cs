@@ -176,7 +176,7 @@ namespace MilaBex.Client
                             // manual prefix, the release version, the patient's device id, the
                             // thermometer table prefix and the next counter from
                             // GetLastUsedIdentity.
-                            measure.Source = GeneralMethods.GenerateSource(SoftwarePrefix.Manual.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.Thermometer.ToString(), new CommonService().GetLastUsedIdentity(measure.PatientId, MedicationTableList.ManualMedication.ToString()).Counter);
+                            measure.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.TEM.ToString(), new CommonService().GetLastUsedIdentity(measure.PatientId, MedicationTableList.TemperatureMeasurements.ToString()).Counter);
                             measure.IsAddedManually = true;
                             measure.IsUpdatedManually = false;
 
@@ -188,7 +188,7 @@ namespace MilaBex.Client
                             HelperClass helperClass = new HelperClass();
                             // After the insert, the shared medication caches are reloaded so that
                             // the new links show up elsewhere.
-                            helperClass.SelectMedicationForAllUsers(MedicationDataType.MedicationMeasurementUnLinked);
+                            helperClass.SelectMedicationForAllUsers(MedicationDataType.MedicationRef);
 
                             helperClass.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
 
@@ -219,7 +219,7 @@ namespace MilaBex.Client
                             // An edit keeps the original Source and records a derived
                             // UpdatedSource. The medication records below are tied to that
                             // UpdatedSource.
-                            measure.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.Manual.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measure.Source);
+                            measure.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measure.Source);
                             // Each medication chosen in memory is rebuilt as a UserMedication. The
                             // record points at the current patient and this measurement, takes its
                             // date and time from the measurement, and has its JSON payload
@@ -235,7 +235,7 @@ namespace MilaBex.Client
                                 userMedicationJsonData.Dose = iLoop.UserJsonData.Dose;
                                 userMedicationJsonData.DoseUnit = iLoop.UserJsonData.DoseUnit;
                                 userMedicationJsonData.HowOftenTaken = iLoop.UserJsonData.HowOftenTaken;
-                                userMedicationJsonData.RecordIdentifier = GeneralMethods.UpdateSource(SoftwarePrefix.Manual.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, medicationData.Source);
+                                userMedicationJsonData.RecordIdentifier = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, medicationData.Source);
                                 userMedicationJsonData.IsDeleted = false;
                                 userMedicationJsonData.MedicationTakenDate = measure.MeasurementDate;
                                 userMedicationJsonData.MedicationTakenTime = measure.MeasurementDate;

@@ -210,8 +210,8 @@ namespace MilaBex.Client
                         UserWHRManagement userWHRManagementInsert = GetValuesFromUserControl();
                         // The identity counter is read for MedicationPatterns, not the WHR table,
                         // and is passed into the generated source key.
-                        userWHRManagementInsert.Source = GeneralMethods.GenerateSource(SoftwarePrefix.HM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString()
-                            , GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.UWMI.ToString(), new CommonService().GetLastUsedIdentity(userWHRManagementInsert.PatientId, MedicationTableList.MedicationPatterns.ToString()).Counter);
+                        userWHRManagementInsert.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString()
+                            , GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.UWM.ToString(), new CommonService().GetLastUsedIdentity(userWHRManagementInsert.PatientId, MedicationTableList.UserWHRManagement.ToString()).Counter);
                         int res = scaleService.InsertUserWHR(userWHRManagementInsert);
                         // Positive means saved, zero means a general failure, and negative means a
                         // duplicate record.
@@ -243,7 +243,7 @@ namespace MilaBex.Client
                     userWHRManagement.Comment = txtComment.Text.Trim();
                     // Keeps the original Source and records this device and version as the
                     // updater.
-                    userWHRManagement.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.HM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                    userWHRManagement.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                         GeneralDeclaration.currentPatientDetails.DeviceId, userWHRManagement.Source);
                     int res = scaleService.UpdateUserWHR(userWHRManagement);
                     if (res > 0)

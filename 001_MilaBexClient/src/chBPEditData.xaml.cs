@@ -118,12 +118,12 @@ namespace MilaBex.Client
                 // insert reports a duplicate or an error.
                 if (measure.IsAddMode)
                 {
-                    string source = GeneralMethods.GenerateSource(SoftwarePrefix.DM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MED.ToString(), (new CommonService()).GetLastUsedIdentity(measurement.PatientId, MedicationTableList.MEDICIN.ToString()).Counter);
+                    string source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MEA.ToString(), (new CommonService()).GetLastUsedIdentity(measurement.PatientId, MedicationTableList.Measurements.ToString()).Counter);
 
                     measurement.Source = source;
                     var returnValue = measurementService.InsertMeasurementsSingle(measurement, true);
                     HelperClass helperClass = new HelperClass();
-                    helperClass.SelectMedicationForAllUsers(MedicationDataType.MedicationOverview);
+                    helperClass.SelectMedicationForAllUsers(MedicationDataType.MedicationRef);
                     // The service reports failure with fixed message strings, so the wording must
                     // match exactly. Any other return value is treated as success.
                     switch (returnValue)
@@ -149,7 +149,7 @@ namespace MilaBex.Client
                 }
                 else
                 {
-                    measurement.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.DM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measurement.Source);
+                    measurement.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measurement.Source);
 
                     var returnValue = measurementService.UpdateMeasurements(measurement);
                     if (returnValue == "Duplicate record found.")

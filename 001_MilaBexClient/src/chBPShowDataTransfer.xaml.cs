@@ -55,7 +55,7 @@ namespace MilaBex.Client
                     App.chBPDataTransfer = sender as chBPShowDataTransfer;
 
                 //Prepare UI and bind data to it
-                BPDataGrid.gridOwner = GridOwner.chBPShowDataTransferPopup;
+                BPDataGrid.gridOwner = GridOwner.DataTransfer;
                 // Must run after newMeasurementList is assigned by the caller. A null list throws
                 // here and is passed to HandleError.
                 ShowHideInfoMessage();

@@ -125,12 +125,12 @@ namespace MilaBex.Client
                         // A new reading gets a source built from the release version, the
                         // patient's device and the last used identity counter for the
                         // medication-reference outbox table.
-                        measurement.Source = GeneralMethods.GenerateSource(SoftwarePrefix.Sys.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.WS.ToString(), new CommonService().GetLastUsedIdentity(measurement.PatientId, MedicationTableList.MedicationRefOutbox.ToString()).Counter);
+                        measurement.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.POM.ToString(), new CommonService().GetLastUsedIdentity(measurement.PatientId, MedicationTableList.POMeasurements.ToString()).Counter);
                         var error = measurementService.InsertPulseOximeterManual(measurement, true);
                         HelperClass h = new HelperClass();
                         // Medication references are reloaded for all users after the insert,
                         // whatever the result, so later lookups see the new links.
-                        h.SelectMedicationForAllUsers(MedicationDataType.MeasurementMedicationRef);
+                        h.SelectMedicationForAllUsers(MedicationDataType.MedicationRef);
                         switch (error)
                         {
                             // The service reports its outcome as text; these exact strings pick
@@ -154,7 +154,7 @@ namespace MilaBex.Client
                     }
                     else
                     {
-                        measurement.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.Sys.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measurement.Source);
+                        measurement.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measurement.Source);
 
                         var error = measurementService.UpdatePOMeasurementsManual(measurement);
 

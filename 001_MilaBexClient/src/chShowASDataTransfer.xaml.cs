@@ -45,7 +45,7 @@ namespace MilaBex.Client
             // Busy indicator calls made while this dialog is open go to its own indicator; Closing
             // hands them back to the main window.
             App.busyIndicator = dataTransferBusyIndicator;
-            ASDataGrid.gridOwner = Core.Enums.GridOwner.ChShowASDataTransfer;
+            ASDataGrid.gridOwner = Core.Enums.GridOwner.DataTransfer;
             ASDataGrid.DoPageLoad();
             // Clears the old source before the list is bound, so the grid starts out showing only
             // this list.

@@ -62,7 +62,7 @@ namespace MilaBex.Client
                 // App.ShowHideBusyIndicator covers this dialog; Closing hands it back to the main
                 // window.
                 App.busyIndicator = dataTransferBusyIndicator;
-                glucoseDataGrid.gridOwner = GridOwner.GlucoseDataTransfer;
+                glucoseDataGrid.gridOwner = GridOwner.DataTransfer;
 
                 //Hide check column and check all checkbox
                 glucoseDataGrid.chkCol.Visibility = Visibility.Collapsed;

@@ -214,7 +214,7 @@ namespace MilaBex.Client
                                                        .Select(data => new UserTargetWeight
                                                        {
                                                            TargetWeightId = data.TargetWeightId,
-                                                           UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.SCL.ToString(),
+                                                           UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.PC.ToString(),
                                                            GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
                                                        }).ToList();
 

@@ -400,7 +400,7 @@ namespace MilaBex.Client
                     if (measure.IsAddMode)
                     {
                         // Generate Source for sleep measurement
-                        measurement.Source = GeneralMethods.GenerateSource(SoftwarePrefix.TMW.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.SLM.ToString(), new CommonService().GetLastUsedIdentity(measurement.PatientId, MedicationTableList.Medication.ToString()).Counter);
+                        measurement.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.SLM.ToString(), new CommonService().GetLastUsedIdentity(measurement.PatientId, MedicationTableList.SleepMaster.ToString()).Counter);
 
                         // The true argument is passed through to the service unchanged.
                         string result = measurementService.InsertMeasurementsSingle(measurement, true);
@@ -447,7 +447,7 @@ namespace MilaBex.Client
 
 
                         // Generate Source for sleep measurement
-                        measurement.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.TMW.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measurement.Source);
+                        measurement.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measurement.Source);
                         // Update based on the modified userControl property
                         string result = measurementService.UpdateMeasurements(measurement, dateDif);
                         switch (result)

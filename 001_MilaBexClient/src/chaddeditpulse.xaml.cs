@@ -161,7 +161,7 @@ namespace MilaBex.Client
                     {
                         // A source string is created only for new readings; edits keep the stored
                         // source and add an updated-source string below.
-                        measurement.Source = GeneralMethods.GenerateSource(Convert.ToString(SoftwarePrefix.BDH), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(TablePrefix.POM), new CommonService().GetLastUsedIdentity(measurement.PatientId, Convert.ToString(MedicationTableList.MRP)).Counter);
+                        measurement.Source = GeneralMethods.GenerateSource(Convert.ToString(SoftwarePrefix.PC), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(TablePrefix.PUM), new CommonService().GetLastUsedIdentity(measurement.PatientId, Convert.ToString(MedicationTableList.PulseMeasurements)).Counter);
                         var result = measurementService.InsertPulseManual(measurement,true);
                         // The service returns fixed message strings. Any other value is taken as
                         // success, and only then is the dialog marked saved and the owner told to
@@ -186,7 +186,7 @@ namespace MilaBex.Client
                     }
                     else
                     {
-                        measurement.UpdatedSource = GeneralMethods.UpdateSource(Convert.ToString(SoftwarePrefix.BDH), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measurement.Source);
+                        measurement.UpdatedSource = GeneralMethods.UpdateSource(Convert.ToString(SoftwarePrefix.PC), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measurement.Source);
                         var result = measurementService.UpdatePUMeasurementsManual(measurement);
                         if (result == "Duplicate record found.")
                             App.ShowWarningMsg(Application.Current.Resources["PODuplicateMessage"].ToString());

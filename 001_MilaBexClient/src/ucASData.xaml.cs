@@ -68,7 +68,7 @@ namespace MilaBex.Client
 
             // Tells the shared grid control which screen owns it, so its rows and events are
             // handled as activity-sensor data.
-            ASDataGrid.gridOwner = GridOwner.ucAS;
+            ASDataGrid.gridOwner = GridOwner.DataTab;
 
             #region Background Worker for Get Filtered Data
             fillGridWorker = new BackgroundWorker();
@@ -116,7 +116,7 @@ namespace MilaBex.Client
                 var helperClass = new HelperClass();
                 // Loads the medication lists into shared state before the readings are fetched, so
                 // medication links shown in the grid resolve against current data.
-                helperClass.SelectMedicationForAllUsers(MedicationDataType.ActivitySensor);
+                helperClass.SelectMedicationForAllUsers(MedicationDataType.All);
                 helperClass.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
                 // GetFilteredData returns null rather than an empty list when the range has no
                 // readings, so the grid receives null in that case.
@@ -149,7 +149,7 @@ namespace MilaBex.Client
             {
                 Thread.CurrentThread.CurrentCulture = GeneralDeclaration.startupCultureInfo;
                 var helperClass = new HelperClass();
-                helperClass.SelectMedicationForAllUsers(MedicationDataType.ActivitySensor);
+                helperClass.SelectMedicationForAllUsers(MedicationDataType.All);
                 helperClass.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
                 e.Result = GetFilteredDataForASDetails(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
             }
@@ -248,7 +248,7 @@ namespace MilaBex.Client
             if (officeType == null)
             {
                 objExportUserDetail = new ExcelExportMethods();
-                objExportUserDetail.ExportUserDetail(patientDetails, ExcelExportPageName.ActivitySensor.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
+                objExportUserDetail.ExportUserDetail(patientDetails, ExcelExportPageName.ActivityMeasurement.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
             }
             else
             {
@@ -274,7 +274,7 @@ namespace MilaBex.Client
                             // SaveDataToExcel returns the path it actually wrote, which replaces
                             // the chosen name. The completed handler opens whatever name is stored
                             // here.
-                            excelFileName = objExportUserDetail.SaveDataToExcel(patientDetails, ExcelExportPageName.ActivitySensor.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
+                            excelFileName = objExportUserDetail.SaveDataToExcel(patientDetails, ExcelExportPageName.ActivityMeasurement.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
                         }
                         else
                             App.ShowOkMsg(Application.Current.Resources["DownloadDataNotAvailable"].ToString());
@@ -362,7 +362,7 @@ namespace MilaBex.Client
                         masterMeasurementsToDelete = masterdata.Where(data => data.CheckAll).Select(data => new ASMeasurements()
                         {
                             ASMeasurementId = data.ASMeasurementId,
-                            UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.BHM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
+                            UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
                         }).ToList();
 
                         // Expands every selected master into all of its detail rows, so deleting a
@@ -376,7 +376,7 @@ namespace MilaBex.Client
                                                     ASMeasurementId = data.ASMeasurementId,
                                                     ASMeasurementDetailID = data.ASMeasurementDetailID,
                                                     CheckAll = true,
-                                                    UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.BHM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
+                                                    UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
                                                 }).ToList();
 
 
@@ -394,7 +394,7 @@ namespace MilaBex.Client
                                                         ASMeasurementId = data.ASMeasurementId,
                                                         ASMeasurementDetailID = data.ASMeasurementDetailID,
                                                         CheckAll = true,
-                                                        UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.BHM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
+                                                        UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
 
                                                     }).ToList();
 
@@ -613,7 +613,7 @@ namespace MilaBex.Client
             // with fewer than two words makes index 1 out of range.
             saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(),
                                                                     GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(),
-                                                                    ExcelExportPageName.ActivitySensor.ToString(),
+                                                                    ExcelExportPageName.ActivityMeasurement.ToString(),
                                                                     excelVersion);
 
             // Versions above the configured threshold get .xlsx, others get the older .xls. When

@@ -246,7 +246,7 @@ namespace MilaBex.Client
                     addEditASMeasurement = new chAddEditASMeasurement();
 
                     //edit till local memory not to database
-                    if (gridOwner == GridOwner.NA)
+                    if (gridOwner == GridOwner.DataTransfer)
                     {
                         // In memory mode the pending medication links are handed to the dialog,
                         // because nothing has been stored in the database yet.
@@ -254,7 +254,7 @@ namespace MilaBex.Client
                         addEditASMeasurement.operationMode = chAddEditASMeasurement.OperationMode.MemoryEdit;
                         addEditASMeasurement.ShowMedicationLink = false;
                     }
-                    else if (gridOwner == GridOwner.ASDataManagement)
+                    else if (gridOwner == GridOwner.DataTab)
                         addEditASMeasurement.operationMode = chAddEditASMeasurement.OperationMode.Edit;
                   
                     // The handler is attached before ShowDialog, since the dialog is modal and
@@ -282,7 +282,7 @@ namespace MilaBex.Client
                 if (currentSelectedMasterMeasurement != null)
                 {
                     obj = new ASMeasurementService();
-                    if (gridOwner == GridOwner.ASDataManagement)
+                    if (gridOwner == GridOwner.DataTab)
                     {
                         List<ASMeasurementDetails> list = obj.getDetails(currentSelectedMasterMeasurement.ASMeasurementId);
                         // Records from the sensor device, or whose first detail has a Source
@@ -313,7 +313,7 @@ namespace MilaBex.Client
                             {   
                                 App.onlyNavigationFromMasterToDetail = false;
                                 addEditASMeasurement = new chAddEditASMeasurement();
-                                if (gridOwner == GridOwner.ASDataManagement)
+                                if (gridOwner == GridOwner.DataTab)
                                     addEditASMeasurement.operationMode = chAddEditASMeasurement.OperationMode.Edit;
                                 addEditASMeasurement.OnUpdate += new RoutedEventHandler(addEditASMeasurement_OnUpdate);
                                 obj = new ASMeasurementService();
@@ -333,7 +333,7 @@ namespace MilaBex.Client
                         // after the editor closes.
                         dgASMeasurementDetails.ItemsSource = list;
                     }
-                    else if (gridOwner == GridOwner.NA)
+                    else if (gridOwner == GridOwner.DataTransfer)
                     {
                         ASMeasurements measurement = new ASMeasurements();
                         // First() throws if the selected master row is not in
@@ -498,7 +498,7 @@ namespace MilaBex.Client
         }
         public void DoPageLoad()
         {
-            if (gridOwner == GridOwner.NA)
+            if (gridOwner == GridOwner.DataTransfer)
             {
                 // In transfer (NA) mode the count label uses different text and select-all is
                 // hidden.

@@ -45,7 +45,7 @@ namespace MilaBex.Client
          {
              // The page loads its data only when it is the current settings item or when the
              // profile tab at index 5 is selected.
-             if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.ActivitySensor)
+             if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.ASSetting)
                  DoPageLoad();
              else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == 5)
                  DoPageLoad();
@@ -695,14 +695,14 @@ namespace MilaBex.Client
                     UserDevices objTempUserDevices = lstRetrieveUserDevicesWithoutDefaultFlagSet.Where(t => t.DeviceId == item.DeviceId).FirstOrDefault();
                     if (objTempUserDevices != null && objTempUserDevices.Source != null && objTempUserDevices.Source != string.Empty)
                     {
-                        objUserDevices.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.P.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, objTempUserDevices.Source);
+                        objUserDevices.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, objTempUserDevices.Source);
                         objUserDevices.Source = objTempUserDevices.Source;
                     }
                     else
-                        objUserDevices.Source = GeneralMethods.GenerateSource(SoftwarePrefix.P.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),GeneralDeclaration.currentPatientDetails.DeviceId,TablePrefix.US.ToString(), new CommonService().GetLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, MedicationTableList.usedevices.ToString()).Counter);
+                        objUserDevices.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),GeneralDeclaration.currentPatientDetails.DeviceId,TablePrefix.USD.ToString(), new CommonService().GetLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, MedicationTableList.UserDevices.ToString()).Counter);
                 }
                 else
-                    objUserDevices.Source = GeneralMethods.GenerateSource(SoftwarePrefix.P.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.US.ToString(),new CommonService().GetLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, MedicationTableList.usedevices.ToString()).Counter);
+                    objUserDevices.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(),new CommonService().GetLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, MedicationTableList.UserDevices.ToString()).Counter);
                 
                 objUserDevices.UpdatedDate = DateTime.Now;
                 objUserDevices.Revision = 0;
@@ -733,7 +733,7 @@ namespace MilaBex.Client
                 StrideRunFt = GeneralDeclaration.ASSettingForCurrentUser.StrideRunFt,
                 StrideRunInch = GeneralDeclaration.ASSettingForCurrentUser.StrideRunInch,
                 RevisionCount = GeneralDeclaration.ASSettingForCurrentUser.RevisionCount + 1,
-                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.P.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, GeneralDeclaration.ASSettingForCurrentUser.Source)
+                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, GeneralDeclaration.ASSettingForCurrentUser.Source)
             };
 
             // An empty selection converts to 0; Save only reaches here after ValidateControls has

@@ -59,7 +59,7 @@ namespace MilaBex.Client
             // this screen.
             if (sender != null)
                 App.data = sender as ucBPData;
-            ucBPDataGrid.gridOwner = GridOwner.BPDataGrid;
+            ucBPDataGrid.gridOwner = GridOwner.DataTab;
             ms = new MeasurementsService();
 
             exportExcelWorker = new BackgroundWorker();
@@ -159,7 +159,7 @@ namespace MilaBex.Client
                         new Measurements()
                         {
                             MeasurementID = data.MeasurementID,
-                            UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.Software.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
+                            UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
                         }).ToList();
                     // The check is made on the filtered copy, so an empty grid and a grid with
                     // nothing ticked give different warnings.
@@ -278,7 +278,7 @@ namespace MilaBex.Client
                 HelperClass objHelperClass = new HelperClass();
                 // Both caches are refreshed before filtering, so the medication links shown in the
                 // grid reflect the latest data.
-                objHelperClass.SelectMedicationForAllUsers(MedicationDataType.BloodPressureMeasurement);
+                objHelperClass.SelectMedicationForAllUsers(MedicationDataType.All);
                 objHelperClass.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);//added to refresh the cache
                 e.Result = ucBPDataGrid.GetFilteredData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
             }
@@ -315,7 +315,7 @@ namespace MilaBex.Client
             if (officeType == null)
             {
                 ExcelExportMethods objExcelExportMethods = new ExcelExportMethods();
-                objExcelExportMethods.ExportUserDetail(patientDetail, ExcelExportPageName.BPAnalysisReport.ToString(),
+                objExcelExportMethods.ExportUserDetail(patientDetail, ExcelExportPageName.BPMeasurement.ToString(),
                     GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
             }
             else
@@ -342,7 +342,7 @@ namespace MilaBex.Client
                             ExcelExportMethods objExcelExportMethods = new ExcelExportMethods();
                             // SaveDataToExcel returns the file name that was actually written. The
                             // completed handler opens that name, not the one from the dialog.
-                            excelFileName = objExcelExportMethods.SaveDataToExcel(patientDetail, ExcelExportPageName.BPAnalysisReport.ToString(),
+                            excelFileName = objExcelExportMethods.SaveDataToExcel(patientDetail, ExcelExportPageName.BPMeasurement.ToString(),
                                 GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
                         }
                         else
@@ -474,7 +474,7 @@ namespace MilaBex.Client
             // The first word of the full name and, if present, the second are passed on. Any
             // further words are dropped. With a single-word name, the second part is empty.
             saveFileDialog.FileName = ExcelExportMethods.GetFileName(nameParts[0].ToString(), nameParts.Length > 1 ? nameParts[1].ToString() : string.Empty,
-                    ExcelExportPageName.BPAnalysisReport.ToString(), excelVersion);
+                    ExcelExportPageName.BPMeasurement.ToString(), excelVersion);
 
             // The version decides both the default extension and the filter. Only a version above
             // GeneralDeclaration.ExcelVersion gets .xlsx, so the two checks below must stay in

@@ -277,7 +277,7 @@ namespace MilaBex.Client
 
         private void editAnalysis_OnUpdate(object sender, RoutedEventArgs e)
         {
-            if (gridOwner == GridOwner.Analysis)
+            if (gridOwner == GridOwner.DataTab)
             {
                 // Only the analysis view reloads from the store after an edit, using the globally
                 // chosen date range.
@@ -297,7 +297,7 @@ namespace MilaBex.Client
             this.chkSelectAll.IsChecked = false;
             dgDataArea.ItemsSource = null;
 
-            if (gridOwner == GridOwner.Analysis)
+            if (gridOwner == GridOwner.DataTab)
             {
                 if (measure == null || measure.Count == 0)
                 {

@@ -412,17 +412,17 @@ namespace MilaBex.Client
                     // used identity counter.
                     if (userDeviceOriginal != null && userDeviceOriginal.Source != null && userDeviceOriginal.Source != string.Empty)
                     {
-                        userDevice.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.BPM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                        userDevice.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                             GeneralDeclaration.currentPatientDetails.DeviceId, userDeviceOriginal.Source);
                         userDevice.Source = userDeviceOriginal.Source;
                     }
                     else
-                        userDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.BPM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
-                            GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.UD.ToString(), new CommonService().GetLastUsedIdentity((int)userDevice.PatientId, MedicationTableList.UserDevices.ToString()).Counter);
+                        userDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                            GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(), new CommonService().GetLastUsedIdentity((int)userDevice.PatientId, MedicationTableList.UserDevices.ToString()).Counter);
                 }
                 else
-                    userDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.BPM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
-                        GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.UD.ToString(), new CommonService().GetLastUsedIdentity((int)userDevice.PatientId, MedicationTableList.UserDevices.ToString()).Counter);
+                    userDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                        GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(), new CommonService().GetLastUsedIdentity((int)userDevice.PatientId, MedicationTableList.UserDevices.ToString()).Counter);
 
 
                 userDevice.UpdatedDate = DateTime.Now;

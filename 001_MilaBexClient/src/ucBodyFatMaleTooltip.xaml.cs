@@ -32,10 +32,10 @@ namespace MilaBex.Client
             if (range == null)
                 return;
             // Each list holds the upper bound first, then the lower bound.
-            lblMuscularBuild.Text = "< " + range[BodyFatValues.MuscularBuild][0] + " %";
-            lblSlimBuild.Text = range[BodyFatValues.SlimBuild][1] + " - " + range[BodyFatValues.SlimBuild][0] + " %";
-            lblNormalBuild.Text = range[BodyFatValues.NormalBuild][1] + " - " + range[BodyFatValues.NormalBuild][0] + " %";
-            lblStockyBuild.Text = "> " + range[BodyFatValues.StockyBuild][1] + " %";
+            lblMuscularBuild.Text = "< " + range[BodyFatValues.Low][0] + " %";
+            lblSlimBuild.Text = range[BodyFatValues.Normal][1] + " - " + range[BodyFatValues.Normal][0] + " %";
+            lblNormalBuild.Text = range[BodyFatValues.High][1] + " - " + range[BodyFatValues.High][0] + " %";
+            lblStockyBuild.Text = "> " + range[BodyFatValues.VeryHigh][1] + " %";
         }
     }
 }

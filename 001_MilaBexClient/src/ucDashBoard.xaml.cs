@@ -176,7 +176,7 @@ namespace MilaBex.Client
                 App.profileTabControl = ucUser;
 
                 GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Settings;
-                GeneralDeclaration.currentSelectedSettingsItem = SettingsComboItems.UserAccount;
+                GeneralDeclaration.currentSelectedSettingsItem = SettingsComboItems.MyProfile;
                 App.profileTabControl.tbUserProfileMainControl.SelectedIndex = 0;
                 App.ucHeader.CheckForDefaultImageInCombox(App.ucHeader.cmbUserDevices, GeneralDeclaration.defaultDeviceImagePath);
             }

@@ -70,7 +70,7 @@ namespace MilaBex.Client
                 App.glucoseData = sender as ucGlucoseData;
 
             // The grid is told its owner before any data is loaded into it.
-            this.glucoseDataGrid.gridOwner = GridOwner.GlucoseMeasurement;
+            this.glucoseDataGrid.gridOwner = GridOwner.DataTab;
 
             fillGridWorker = new BackgroundWorker();
             fillGridWorker.DoWork += new DoWorkEventHandler(fillGridWorker_DoWork);
@@ -115,7 +115,7 @@ namespace MilaBex.Client
                 HelperClass _helperClass = new HelperClass();
                 // Both medication lists are reloaded before the measurements are fetched. This
                 // keeps the lookup used by the link dialog in step with the data shown.
-                _helperClass.SelectMedicationForAllUsers(MedicationDataType.EnteredOnWebOrPC);
+                _helperClass.SelectMedicationForAllUsers(MedicationDataType.All);
                 _helperClass.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
 
                 e.Result = GetFilteredData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
@@ -163,7 +163,7 @@ namespace MilaBex.Client
             if (officeType == null)
             {
                 ExcelExportMethods _excelExportMethod = new ExcelExportMethods();
-                _excelExportMethod.ExportUserDetail(_patient, ExcelExportPageName.Data.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
+                _excelExportMethod.ExportUserDetail(_patient, ExcelExportPageName.GlucoseMeasurement.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
             }
             else
             {
@@ -187,7 +187,7 @@ namespace MilaBex.Client
                             ExcelExportMethods _excelExportMethod = new ExcelExportMethods();
                             // SaveDataToExcel returns the final file name. The completion handler
                             // opens the file by that name.
-                            excelFileName = _excelExportMethod.SaveDataToExcel(_patient, ExcelExportPageName.Data.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
+                            excelFileName = _excelExportMethod.SaveDataToExcel(_patient, ExcelExportPageName.GlucoseMeasurement.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
                         }
                         else
                         {
@@ -417,7 +417,7 @@ namespace MilaBex.Client
                     measurementsToDelete = searchList.Where(data => data.IsChecked).Select(data => new GlucoseMeasurement
                     {
                         GlucoseMeasurementID = data.GlucoseMeasurementID,
-                        UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.B.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
+                        UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
                     }).ToList();
 
                     if (measurementsToDelete.Count < 1)
@@ -690,7 +690,7 @@ namespace MilaBex.Client
            (Environment.SpecialFolder.DesktopDirectory);
             // The file name is built from the first two space-separated words of the patient's
             // full name.
-            saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.Data.ToString(), excelVersion);
+            saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.GlucoseMeasurement.ToString(), excelVersion);
 
             // Versions above GeneralDeclaration.ExcelVersion get .xlsx and every other version
             // gets .xls. A version of 0 therefore always gets .xls.

@@ -165,13 +165,13 @@ namespace MilaBex.Client
                     editGlucoseMeasurement = new chAddEditGlucoseMeasurements();
                     // Device-memory rows are edited with their pending medication references and
                     // without the medication link; stored rows use the plain Edit mode.
-                    if (gridOwner == GridOwner.memory)
+                    if (gridOwner == GridOwner.DataTransfer)
                     {
                         editGlucoseMeasurement.memoryUpdatedMedications = currentSelectedGlucoseMeasurement.MeasurementMedicationRefToInsert;
                         editGlucoseMeasurement.operationMode = chAddEditGlucoseMeasurements.OperationMode.MemoryEdit;
                         editGlucoseMeasurement.ShowMedicationLink = false;
                     }
-                    else if (gridOwner == GridOwner.database)
+                    else if (gridOwner == GridOwner.DataTab)
                         editGlucoseMeasurement.operationMode = chAddEditGlucoseMeasurements.OperationMode.Edit;
 
                     // Subscribe before ShowDialog, because ShowDialog blocks until the dialog

@@ -48,7 +48,7 @@ namespace MilaBex.Client
 
         private void ucGlucoseSetting_Loaded(object sender, RoutedEventArgs e)
         {
-            if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.GlucoseSettings)
+            if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.GlucoseSetting)
             {
                 this.DoPageLoad();
             }
@@ -433,7 +433,7 @@ namespace MilaBex.Client
                 IsDeleted = GeneralDeclaration.GlucoseSettingForCurrentUser.IsDeleted,
                 Revision = GeneralDeclaration.GlucoseSettingForCurrentUser.Revision,
                 RevisionCount = (GeneralDeclaration.GlucoseSettingForCurrentUser.RevisionCount + 1),
-                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.WinPCManager.ToString(),GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),GeneralDeclaration.currentPatientDetails.DeviceId,GeneralDeclaration.GlucoseSettingForCurrentUser.Source)
+                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(),GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),GeneralDeclaration.currentPatientDetails.DeviceId,GeneralDeclaration.GlucoseSettingForCurrentUser.Source)
              };
 
             if (rdmgdl.IsChecked == true)
@@ -593,16 +593,16 @@ namespace MilaBex.Client
                     // UserDevices table.
                     if (currentGlucoseDevice != null && currentGlucoseDevice.Source != null && currentGlucoseDevice.Source != string.Empty)
                     {
-                        glucoseUserDevice.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.WinPCManager.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, currentGlucoseDevice.Source);
+                        glucoseUserDevice.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, currentGlucoseDevice.Source);
                         glucoseUserDevice.Source = currentGlucoseDevice.Source;
                     }
                     else
-                        glucoseUserDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.WinPCManager.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
-                    GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.UD.ToString(), new CommonService().GetLastUsedIdentity(glucoseUserDevice.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
+                        glucoseUserDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                    GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(), new CommonService().GetLastUsedIdentity(glucoseUserDevice.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
                 }
                 else
-                    glucoseUserDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.WinPCManager.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
-                    GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.UD.ToString(), new CommonService().GetLastUsedIdentity(glucoseUserDevice.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
+                    glucoseUserDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                    GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(), new CommonService().GetLastUsedIdentity(glucoseUserDevice.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
 
                 glucoseUserDevice.UpdatedDate = DateTime.Now;
 

@@ -334,7 +334,7 @@ namespace MilaBex.Client
                         break;
                     case "Devices":
                         GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Settings;
-                        GeneralDeclaration.currentSelectedSettingsItem = SettingsComboItems.Device;
+                        GeneralDeclaration.currentSelectedSettingsItem = SettingsComboItems.MyDevices;
                         NavigateToPage(new ucUserDeviceSetting());
                         ShowHideIcons(false);
                         break;
@@ -387,6 +387,28 @@ namespace MilaBex.Client
                 printPDFReports.deviceName = GeneralDeclaration.CurrentSelectedDeviceClassName.ToString();
                 printPDFReports.showDistributedAnalysisRow = true;
                 printPDFReports.ShowDialog();
+                if (printPDFReports.cancel || !printPDFReports.showprintPDFPreviewDialog)
+                    return;
+                // The document of the selected device class, shown in the print preview as the
+                // temperature tab's PDF button shows its own.
+                Telerik.Windows.Documents.Model.RadDocument document;
+                switch (GeneralDeclaration.CurrentSelectedDeviceClassName)
+                {
+                    case DeviceClassName.DiagnosticScaleMonitor: document = PDFExportMethodes.CreateScaleDocument(printPDFReports.showUserData, printPDFReports.showMedication, printPDFReports.showDataGrid, printPDFReports.showChart, printPDFReports.scaleType, printPDFReports.showDistributedAnalysis, printPDFReports.showAnalysis, printPDFReports.showOverview); break;
+                    case DeviceClassName.BloodGlucoseMonitor: document = PDFExportMethodes.CreateGlucoseDocument(printPDFReports.showUserData, printPDFReports.showMedication, printPDFReports.showDataGrid, printPDFReports.showChart); break;
+                    case DeviceClassName.ActivitySensor: document = PDFExportMethodes.CreateActivityDocument(printPDFReports.showUserData, printPDFReports.showMedication, printPDFReports.showDataGrid, printPDFReports.showChart, printPDFReports.asType); break;
+                    case DeviceClassName.Sleep: document = PDFExportMethodes.CreateSleepDocument(printPDFReports.showUserData, printPDFReports.showMedication, printPDFReports.showDataGrid, printPDFReports.showChart); break;
+                    case DeviceClassName.PulseOximeter: document = PDFExportMethodes.CreatePulseOximeterDocument(printPDFReports.showUserData, printPDFReports.showMedication, printPDFReports.showDataGrid, printPDFReports.showChart); break;
+                    case DeviceClassName.Pulse: document = PDFExportMethodes.CreatePulseDocument(printPDFReports.showUserData, printPDFReports.showMedication, printPDFReports.showDataGrid, printPDFReports.showChart); break;
+                    case DeviceClassName.Temperature: document = PDFExportMethodes.CreateTemperatureDocument(printPDFReports.showUserData, printPDFReports.showMedication, printPDFReports.showDataGrid, printPDFReports.showChart, printPDFReports.showDistributedAnalysis, printPDFReports.showAnalysis, printPDFReports.showOverview, printPDFReports.showMAD, true); break;
+                    default: document = PDFExportMethodes.CreateBPDocument(printPDFReports.showUserData, printPDFReports.showMedication, printPDFReports.showDataGrid, printPDFReports.showChart, printPDFReports.showDistributedAnalysis, printPDFReports.showAnalysis, printPDFReports.showMAD); break;
+                }
+                document.LayoutMode = Telerik.Windows.Documents.DocumentLayoutMode.Paged;
+                if (App.printPreviewDialog == null)
+                    App.printPreviewDialog = new chPrintPreview();
+                App.printPreviewDialog.RadRichTextBox1.IsReadOnly = true;
+                App.printPreviewDialog.RadRichTextBox1.Document = document;
+                App.printPreviewDialog.ShowDialog();
             }
         }
 

@@ -145,7 +145,7 @@ namespace MilaBex.Client
                 // reaches the control through App.
                 App.profileTabControl = uct;
                 GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.UserProfileTab;
-                GeneralDeclaration.currentSelectedSettingsItem = SettingsComboItems.Profile;
+                GeneralDeclaration.currentSelectedSettingsItem = SettingsComboItems.MyProfile;
                 // Index 0 opens the first profile tab, where height and age are expected to be
                 // entered.
                 App.profileTabControl.tbUserProfileMainControl.SelectedIndex = 0;

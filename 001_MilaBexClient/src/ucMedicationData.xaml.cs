@@ -109,7 +109,7 @@ namespace MilaBex.Client
                     medicationToDelete = _list.Where(data => data.CheckAll == true).Select(data => new Medication()
                     {
                         MedicationId = data.MedicationId,
-                        UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.CM.ToString(),
+                        UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(),
                                                             GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                                                             GeneralDeclaration.currentPatientDetails.DeviceId,
                                                             data.Source)
@@ -271,7 +271,7 @@ namespace MilaBex.Client
             // The cached medication lists are reloaded before DoPageLoad so later reads see the
             // deleted rows gone.
             HelperClass helperClass = new HelperClass();
-            helperClass.SelectMedicationForAllUsers(MedicationDataType.CurrentUser);
+            helperClass.SelectMedicationForAllUsers(MedicationDataType.All);
             helperClass.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
             DoPageLoad();
         }

@@ -32,9 +32,9 @@ namespace MilaBex.Client
             if (GeneralDeclaration.MuscleRangeDictionary.Count == 0)
                 return;
             // Each list holds the upper bound first, then the lower bound.
-            lblLow.Text = "< " + GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Low][0] + " %";
+            lblLow.Text = "< " + GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Little][0] + " %";
             lblNormal.Text = GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Normal][1] + " - " + GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Normal][0] + " %";
-            lblHigh.Text = "> " + GeneralDeclaration.MuscleRangeDictionary[MuscleRange.High][1] + " %";
+            lblHigh.Text = "> " + GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Good][1] + " %";
         }
     }
 }

@@ -484,8 +484,8 @@ namespace MilaBex.Client
             radialBFScale.Min = 3;
             radialBFScale.Max = 80;
 
-            // When GetBodyFatValues returns a dictionary, it must contain MuscularBuild,
-            // SlimBuild, NormalBuild and StockyBuild. Any missing key throws. Bounds are ints,
+            // When GetBodyFatValues returns a dictionary, it must contain Low, Normal,
+            // High and VeryHigh. Any missing key throws. Bounds are ints,
             // [1] low and [0] high.
             Dictionary<BodyFatValues, List<int>> Range = BodyFatRules.GetBodyFatValues();
             if (Range != null)
@@ -493,9 +493,9 @@ namespace MilaBex.Client
                 #region RAGE 1
                 radialBFScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = Range[BodyFatValues.MuscularBuild][1] + " -  " + Range[BodyFatValues.MuscularBuild][0],
-                    Min = (double)Range[BodyFatValues.MuscularBuild][1],
-                    Max = (double)Range[BodyFatValues.MuscularBuild][0],
+                    ToolTip = Range[BodyFatValues.Low][1] + " -  " + Range[BodyFatValues.Low][0],
+                    Min = (double)Range[BodyFatValues.Low][1],
+                    Max = (double)Range[BodyFatValues.Low][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -507,9 +507,9 @@ namespace MilaBex.Client
                 #region RANGE 2
                 radialBFScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = Range[BodyFatValues.SlimBuild][1] + " -  " + Range[BodyFatValues.SlimBuild][0],
-                    Min = (double)Range[BodyFatValues.SlimBuild][1],
-                    Max = (double)Range[BodyFatValues.SlimBuild][0],
+                    ToolTip = Range[BodyFatValues.Normal][1] + " -  " + Range[BodyFatValues.Normal][0],
+                    Min = (double)Range[BodyFatValues.Normal][1],
+                    Max = (double)Range[BodyFatValues.Normal][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -521,9 +521,9 @@ namespace MilaBex.Client
                 #region RANGE 3
                 radialBFScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = Range[BodyFatValues.NormalBuild][1] + " -  " + Range[BodyFatValues.NormalBuild][0],
-                    Min = (double)Range[BodyFatValues.NormalBuild][1],
-                    Max = (double)Range[BodyFatValues.NormalBuild][0],
+                    ToolTip = Range[BodyFatValues.High][1] + " -  " + Range[BodyFatValues.High][0],
+                    Min = (double)Range[BodyFatValues.High][1],
+                    Max = (double)Range[BodyFatValues.High][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -535,9 +535,9 @@ namespace MilaBex.Client
                 #region RANGE 4
                 radialBFScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = Range[BodyFatValues.StockyBuild][1] + " -  " + Range[BodyFatValues.StockyBuild][0],
-                    Min = (double)Range[BodyFatValues.StockyBuild][1],
-                    Max = (double)Range[BodyFatValues.StockyBuild][0],
+                    ToolTip = Range[BodyFatValues.VeryHigh][1] + " -  " + Range[BodyFatValues.VeryHigh][0],
+                    Min = (double)Range[BodyFatValues.VeryHigh][1],
+                    Max = (double)Range[BodyFatValues.VeryHigh][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -594,15 +594,15 @@ namespace MilaBex.Client
             if (GeneralDeclaration.WaterRangeDictionary != null && GeneralDeclaration.WaterRangeDictionary.Count > 0)
             {
 
-                if (GeneralDeclaration.WaterRangeDictionary.ContainsKey(WaterRange.BELOWRANGE))
+                if (GeneralDeclaration.WaterRangeDictionary.ContainsKey(WaterRange.Bad))
                 {
                     // Unlike the other gauges, the water entries hold the lower bound in [0] and
                     // the upper bound in [1].
                     radialWaterScale.Ranges.Add(new RadialRange()
                        {
-                           ToolTip = Math.Round(GeneralDeclaration.WaterRangeDictionary[WaterRange.BELOWRANGE][0], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.WaterRangeDictionary[WaterRange.BELOWRANGE][1], 1, MidpointRounding.AwayFromZero),
-                           Min = Convert.ToDouble(GeneralDeclaration.WaterRangeDictionary[WaterRange.BELOWRANGE][0]),
-                           Max = Convert.ToDouble(GeneralDeclaration.WaterRangeDictionary[WaterRange.BELOWRANGE][1]),
+                           ToolTip = Math.Round(GeneralDeclaration.WaterRangeDictionary[WaterRange.Bad][0], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.WaterRangeDictionary[WaterRange.Bad][1], 1, MidpointRounding.AwayFromZero),
+                           Min = Convert.ToDouble(GeneralDeclaration.WaterRangeDictionary[WaterRange.Bad][0]),
+                           Max = Convert.ToDouble(GeneralDeclaration.WaterRangeDictionary[WaterRange.Bad][1]),
                            StartWidth = 0.1,
                            EndWidth = 0.1,
                            Location = ScaleObjectLocation.Outside,
@@ -610,13 +610,13 @@ namespace MilaBex.Client
                            BorderBrush = Brushes.Black
                        });
                 }
-                if (GeneralDeclaration.WaterRangeDictionary.ContainsKey(WaterRange.NORMAL))
+                if (GeneralDeclaration.WaterRangeDictionary.ContainsKey(WaterRange.Good))
                 {
                     radialWaterScale.Ranges.Add(new RadialRange()
                        {
-                           ToolTip = Math.Round(GeneralDeclaration.WaterRangeDictionary[WaterRange.NORMAL][0], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.WaterRangeDictionary[WaterRange.NORMAL][1], 1, MidpointRounding.AwayFromZero),
-                           Min = Convert.ToDouble(GeneralDeclaration.WaterRangeDictionary[WaterRange.NORMAL][0]),
-                           Max = Convert.ToDouble(GeneralDeclaration.WaterRangeDictionary[WaterRange.NORMAL][1]),
+                           ToolTip = Math.Round(GeneralDeclaration.WaterRangeDictionary[WaterRange.Good][0], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.WaterRangeDictionary[WaterRange.Good][1], 1, MidpointRounding.AwayFromZero),
+                           Min = Convert.ToDouble(GeneralDeclaration.WaterRangeDictionary[WaterRange.Good][0]),
+                           Max = Convert.ToDouble(GeneralDeclaration.WaterRangeDictionary[WaterRange.Good][1]),
                            StartWidth = 0.1,
                            EndWidth = 0.1,
                            Location = ScaleObjectLocation.Outside,
@@ -624,14 +624,14 @@ namespace MilaBex.Client
                            BorderBrush = Brushes.Black
                        });
                 }
-                if (GeneralDeclaration.WaterRangeDictionary.ContainsKey(WaterRange.ABOVERANGE))
+                if (GeneralDeclaration.WaterRangeDictionary.ContainsKey(WaterRange.VeryGood))
                 {
 
                     radialWaterScale.Ranges.Add(new RadialRange()
                        {
-                           ToolTip = Math.Round(GeneralDeclaration.WaterRangeDictionary[WaterRange.ABOVERANGE][0], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.WaterRangeDictionary[WaterRange.ABOVERANGE][1], 1, MidpointRounding.AwayFromZero),
-                           Min = Convert.ToDouble(GeneralDeclaration.WaterRangeDictionary[WaterRange.ABOVERANGE][0]),
-                           Max = Convert.ToDouble(GeneralDeclaration.WaterRangeDictionary[WaterRange.ABOVERANGE][1]),
+                           ToolTip = Math.Round(GeneralDeclaration.WaterRangeDictionary[WaterRange.VeryGood][0], 1, MidpointRounding.AwayFromZero) + " - " + Math.Round(GeneralDeclaration.WaterRangeDictionary[WaterRange.VeryGood][1], 1, MidpointRounding.AwayFromZero),
+                           Min = Convert.ToDouble(GeneralDeclaration.WaterRangeDictionary[WaterRange.VeryGood][0]),
+                           Max = Convert.ToDouble(GeneralDeclaration.WaterRangeDictionary[WaterRange.VeryGood][1]),
                            StartWidth = 0.1,
                            EndWidth = 0.1,
                            Location = ScaleObjectLocation.Outside,
@@ -683,7 +683,7 @@ namespace MilaBex.Client
             MuscleRules.SetAgeIndexValue();
             MuscleRules.GetMuscleRangeValues();
 
-            // The Low, Normal and High entries are drawn, with [1] low and [0] high. A non-empty
+            // The Little, Normal and Good entries are drawn, with [1] low and [0] high. A non-empty
             // dictionary missing any of them throws.
             if (GeneralDeclaration.MuscleRangeDictionary != null && GeneralDeclaration.MuscleRangeDictionary.Count > 0)
             {
@@ -691,9 +691,9 @@ namespace MilaBex.Client
 
                 radialMuscleScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Low][1] + " -  " + GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Low][0],
-                    Min = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Low][1],
-                    Max = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Low][0],
+                    ToolTip = GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Little][1] + " -  " + GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Little][0],
+                    Min = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Little][1],
+                    Max = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Little][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,
@@ -720,9 +720,9 @@ namespace MilaBex.Client
 
                 radialMuscleScale.Ranges.Add(new RadialRange()
                 {
-                    ToolTip = GeneralDeclaration.MuscleRangeDictionary[MuscleRange.High][1] + " -  " + GeneralDeclaration.MuscleRangeDictionary[MuscleRange.High][0],
-                    Min = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.High][1],
-                    Max = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.High][0],
+                    ToolTip = GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Good][1] + " -  " + GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Good][0],
+                    Min = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Good][1],
+                    Max = (double)GeneralDeclaration.MuscleRangeDictionary[MuscleRange.Good][0],
                     StartWidth = 0.1,
                     EndWidth = 0.1,
                     Location = ScaleObjectLocation.Outside,

@@ -59,7 +59,7 @@ namespace MilaBex.Client
                 App.pulseData = sender as ucPulseData;
 
             // Tells the shared grid control that it is showing pulse-oximeter data.
-            PulseDataGrid.gridOwner = GridOwner.POMeasurementData;
+            PulseDataGrid.gridOwner = GridOwner.DataTab;
 
             ps = new PulseService();
 
@@ -192,7 +192,7 @@ namespace MilaBex.Client
                                   {
 
                                       PulseMeasurementID = data.PulseMeasurementID,
-                                      UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.HM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source),
+                                      UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source),
                                   })
                                   .ToList();
 
@@ -331,7 +331,7 @@ namespace MilaBex.Client
                 HelperClasses.HelperClass hc = new HelperClasses.HelperClass();
                 // The medication caches are reloaded before the readings so the grid can show
                 // current links for this patient.
-                hc.SelectMedicationForAllUsers(Core.Enums.MedicationDataType.PersonalMedical);
+                hc.SelectMedicationForAllUsers(Core.Enums.MedicationDataType.All);
                 hc.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
 
                 // The filter dates are read from GeneralDeclaration, not from the FillData
@@ -376,7 +376,7 @@ namespace MilaBex.Client
                 //Do the things that can optionally be done without Excel
 
                 HelperClasses.ExcelExportMethods em = new HelperClasses.ExcelExportMethods();
-                em.ExportUserDetail(selectedPatient, ExcelExportPageName.POMeasurement.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
+                em.ExportUserDetail(selectedPatient, ExcelExportPageName.PulseMeasurement.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
 
 
             }
@@ -406,7 +406,7 @@ namespace MilaBex.Client
                             HelperClasses.ExcelExportMethods em = new HelperClasses.ExcelExportMethods();
                             // SaveDataToExcel may return a different path, and the completed
                             // handler opens that returned path.
-                            excelFileName = em.SaveDataToExcel(selectedPatient, ExcelExportPageName.POMeasurement.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
+                            excelFileName = em.SaveDataToExcel(selectedPatient, ExcelExportPageName.PulseMeasurement.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
                         }
                         else
                             App.ShowOkMsg(Application.Current.Resources["DownloadDataNotAvailable"].ToString());
@@ -526,7 +526,7 @@ namespace MilaBex.Client
             saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
             // The patient's full name is split at spaces into first and last name, so it must
             // contain at least two words.
-            saveFileDialog.FileName = HelperClasses.ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.POMeasurement.ToString(), excelVersion);
+            saveFileDialog.FileName = HelperClasses.ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.PulseMeasurement.ToString(), excelVersion);
 
             // Versions above the configured threshold get .xlsx, and all others, including 0 for
             // no Excel, get .xls.

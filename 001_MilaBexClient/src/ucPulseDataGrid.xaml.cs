@@ -52,7 +52,7 @@ namespace MilaBex.Client
         private void ucPulseDataGrid_Loaded(object sender, RoutedEventArgs e)
         {
             // hide checkbox mode for Script / Editing page
-            if (gridOwner == GridOwner.EditingScreen)
+            if (gridOwner == GridOwner.DataTransfer)
             {
                 chkCol.Visibility = Visibility.Collapsed;
                 txtblkDataCount.Text = Application.Current.Resources["Analysis_TB_DataCountForDataTransfer"].ToString();
@@ -140,7 +140,7 @@ namespace MilaBex.Client
                     editData.measure.IsAddMode = false;
                     editData.OnUpdate += editAnalysis_OnUpdate;
                     editData.OnMemoryUpdate += editData_OnMemoryUpdate;
-                    if (gridOwner == GridOwner.EditingScreen)
+                    if (gridOwner == GridOwner.DataTransfer)
                     {
                         editData.memoryUpdatedMedications = currentSelectedMeasurement.MeasurementMedicationRefToInsert;
                         // On the Editing screen the data is not saved yet. The dialog gets the
@@ -284,7 +284,7 @@ namespace MilaBex.Client
 
         void editAnalysis_OnUpdate(object sender, RoutedEventArgs e)
         {
-            if (this.gridOwner == GridOwner.PulseScreen)
+            if (this.gridOwner == GridOwner.DataTab)
             {
                 // Saved edits are shown by reloading from the service for the current global date
                 // range.
@@ -304,7 +304,7 @@ namespace MilaBex.Client
             // The DataGrid forgets its sort when ItemsSource is reset, which is why the stored
             // sort is added again below.
             dgDataArea.ItemsSource = null;
-            if (this.gridOwner == GridOwner.PulseScreen)
+            if (this.gridOwner == GridOwner.DataTab)
             {
                 if (measure == null || measure.Count == 0)
                 {
@@ -353,7 +353,7 @@ namespace MilaBex.Client
 
                 App.ShowHideBusyIndicator(false);
             }
-            else if (this.gridOwner == GridOwner.EditingScreen)
+            else if (this.gridOwner == GridOwner.DataTransfer)
             {
                 try
                 {

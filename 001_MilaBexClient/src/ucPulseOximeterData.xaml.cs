@@ -72,7 +72,7 @@ namespace MilaBex.Client
 
             // Tells the shared grid which screen owns it, set before any fill so filtering uses
             // this owner.
-            PulseOximeterDataGrid.gridOwner = GridOwner.PulseOximeterData;
+            PulseOximeterDataGrid.gridOwner = GridOwner.DataTab;
 
             // Create Service Instance.
             ps = new PulseOximeterService();
@@ -205,7 +205,7 @@ namespace MilaBex.Client
                                                  select new PulseOximeter
                                                      {
                                                          POMeasurementId = data.POMeasurementId,
-                                                         UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PO.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
+                                                         UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
                                                      }).ToList();
 
                     // An empty selection warns and never starts the worker, so the completion
@@ -345,7 +345,7 @@ namespace MilaBex.Client
                 HelperClass helperClassObject = new HelperClass();
                 // Both medication caches are refreshed before the grid data is read so the rows
                 // can show current links.
-                helperClassObject.SelectMedicationForAllUsers(MedicationDataType.MedicationData);
+                helperClassObject.SelectMedicationForAllUsers(MedicationDataType.All);
                 helperClassObject.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
                 e.Result = this.PulseOximeterDataGrid.GetFilteredData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
             }
@@ -392,7 +392,7 @@ namespace MilaBex.Client
             if (officeType == null)
             {
                 ExcelExportMethods exportDataToExcelObj = new ExcelExportMethods();
-                exportDataToExcelObj.ExportUserDetail(patient, ExcelExportPageName.PulseOximeterData.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
+                exportDataToExcelObj.ExportUserDetail(patient, ExcelExportPageName.PulseOximeterMeasurement.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
             }
             else
             {
@@ -418,7 +418,7 @@ namespace MilaBex.Client
                             ExcelExportMethods exportDataToExcelObj = new ExcelExportMethods();
                             // The exporter may return a different name, which is then the one
                             // opened on completion.
-                            excelFileName = exportDataToExcelObj.SaveDataToExcel(patient, ExcelExportPageName.PulseOximeterData.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
+                            excelFileName = exportDataToExcelObj.SaveDataToExcel(patient, ExcelExportPageName.PulseOximeterMeasurement.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
                         }
                         else
                         {
@@ -539,7 +539,7 @@ namespace MilaBex.Client
             // here.
             string firstName = GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString();
             string lastName = GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString();
-            saveFileDialog.FileName = ExcelExportMethods.GetFileName(firstName, lastName, ExcelExportPageName.PulseOximeterData.ToString(), excelVersion);
+            saveFileDialog.FileName = ExcelExportMethods.GetFileName(firstName, lastName, ExcelExportPageName.PulseOximeterMeasurement.ToString(), excelVersion);
 
             // Versions newer than the configured limit get .xlsx; that limit and older, including
             // 0 for no Excel, get .xls.

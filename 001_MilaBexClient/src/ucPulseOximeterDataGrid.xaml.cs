@@ -304,7 +304,7 @@ namespace MilaBex.Client
         {
             // Only the stored-data grid reloads from the service for the global date range. The
             // transfer grid is updated in memory instead.
-            if (gridOwner == GridOwner.CommonGrid)
+            if (gridOwner == GridOwner.DataTab)
             {
                 pulseOximeterData.FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
             }
@@ -319,7 +319,7 @@ namespace MilaBex.Client
             // Replacing ItemsSource gives the grid a fresh view without the user's
             // SortDescriptions, so the sort is added again below.
             dgDataArea.ItemsSource = null;
-            if (gridOwner == GridOwner.CommonGrid)
+            if (gridOwner == GridOwner.DataTab)
             {
                 if (measure == null || measure.Count == 0)
                 {

@@ -54,7 +54,7 @@ namespace MilaBex.Client
             if (sender != null)
                 App.scaleData = sender as ucScaleData;
 
-            ucScaleDataGrid.gridOwner = GridOwner.Scale;
+            ucScaleDataGrid.gridOwner = GridOwner.DataTab;
 
             fillGridWorker = new BackgroundWorker();
             fillGridWorker.DoWork += fillGridWorker_DoWork;
@@ -331,7 +331,7 @@ namespace MilaBex.Client
                 if (officeType == null)
                 {
                     ExcelExportMethods excelExportMethods = new ExcelExportMethods();
-                    excelExportMethods.ExportUserDetail(currentPatientDetails, ExcelExportPageName.Scale.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, this.excelFileName);
+                    excelExportMethods.ExportUserDetail(currentPatientDetails, ExcelExportPageName.ScaleMeasurement.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, this.excelFileName);
                 }
                 else
                 {
@@ -350,7 +350,7 @@ namespace MilaBex.Client
                         if (currentPatientDetails != null)
                         {
                             ExcelExportMethods excelExportMethods = new ExcelExportMethods();
-                            this.excelFileName = excelExportMethods.SaveDataToExcel(currentPatientDetails, ExcelExportPageName.Scale.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, this.excelFileName);
+                            this.excelFileName = excelExportMethods.SaveDataToExcel(currentPatientDetails, ExcelExportPageName.ScaleMeasurement.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, this.excelFileName);
                         }
                         else
                         {
@@ -483,7 +483,7 @@ namespace MilaBex.Client
             // The first two space-separated parts of the patient's full name form the file name,
             // so a name with no space throws an index error that the caller's catch turns into the
             // Excel error message.
-            this.saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.Scale.ToString(), excelVersion);
+            this.saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.ScaleMeasurement.ToString(), excelVersion);
 
             // Only a version strictly above the configured threshold gets .xlsx; an equal version
             // or 0 (no Excel found) gets .xls.

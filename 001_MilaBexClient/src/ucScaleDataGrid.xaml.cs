@@ -67,7 +67,7 @@ namespace MilaBex.Client
         {
             // In data-transfer mode the tick column and the select-all box are hidden, since rows
             // there are only edited and not selected.
-            if (gridOwner == GridOwner.scaleDataTransfer)
+            if (gridOwner == GridOwner.DataTransfer)
             {
                 chkCol.Visibility = Visibility.Hidden;
                 chkSelectAll.Visibility = Visibility.Hidden;
@@ -277,7 +277,7 @@ namespace MilaBex.Client
                     editData.OnMemoryUpdate += new RoutedEventHandler(editData_OnMemoryUpdate);
                     // In data-transfer mode the dialog works in memory and reports back through
                     // OnMemoryUpdate, not OnUpdate.
-                    if (gridOwner == GridOwner.scaleDataTransfer)
+                    if (gridOwner == GridOwner.DataTransfer)
                     {
                         editData.operationMode = "MemoryUpdate";
                         editData.memoryUpdatedMedications = currentSelectedScaleMeasurement.MeasurementMedicationRefToInsert;
@@ -300,11 +300,11 @@ namespace MilaBex.Client
         {
             // For the scale-data owner the list is fetched again over the global date range so it
             // shows what was saved.
-            if (gridOwner == GridOwner.scaleData)
+            if (gridOwner == GridOwner.DataTab)
             {
                 scaleData.FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate); // For Manual Editing
             }
-            else if (gridOwner == GridOwner.scaleDataTransfer)
+            else if (gridOwner == GridOwner.DataTransfer)
             {
             }
         }
@@ -350,7 +350,7 @@ namespace MilaBex.Client
             // Clearing the source first makes the grid drop its old rows even when the same list
             // instance is assigned again.
             dgDataArea.ItemsSource = null;
-            if (gridOwner == GridOwner.scaleData)
+            if (gridOwner == GridOwner.DataTab)
             {
                 // For the scale-data owner, an empty or null result hides the grid in the owning
                 // control and shows its message label in its place.
@@ -382,7 +382,7 @@ namespace MilaBex.Client
                 // owner does not reach this call.
                 App.ShowHideBusyIndicator(false);
             }
-            else if (gridOwner == GridOwner.scaleDataTransfer)
+            else if (gridOwner == GridOwner.DataTransfer)
             {
                 dgDataArea.ItemsSource = null;
                 dgDataArea.ItemsSource = measure;

@@ -234,7 +234,7 @@ namespace MilaBex.Client
                 {
                     currentItem = data,
                     IsWeight = isWeight,
-                    ScaleType = rbWaterPct.IsChecked == true ? ScaleToolTip.WaterPct : rbMuscle.IsChecked == true ? ScaleToolTip.MusclePct : ScaleToolTip.Bodyfat
+                    ScaleType = rbWaterPct.IsChecked == true ? ScaleToolTip.Water : rbMuscle.IsChecked == true ? ScaleToolTip.Muscle : ScaleToolTip.BodyFat
                 };
             }
             catch (Exception ex)

@@ -105,7 +105,7 @@ namespace MilaBex.Client
 
                 switch (ScaleType)
                 {
-                    case ScaleToolTip.Bodyfat:
+                    case ScaleToolTip.BodyFat:
                         grdclmBF.Visibility = Visibility.Visible;
                         // Upper and lower bound columns exist only for body fat and muscle; water
                         // has none.
@@ -119,12 +119,12 @@ namespace MilaBex.Client
                         // (or "23,5" in a comma-decimal culture).
                         txtblkAverageValue.Text = Application.Current.Resources["ScalePulse_GH_Bodyfat"].ToString() + " " + Convert.ToDecimal(currentItem.BodyFatPct).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo) + " ";
                         break;
-                    case ScaleToolTip.WaterPct:
+                    case ScaleToolTip.Water:
                         grdclmWaterPct.Visibility = Visibility.Visible;
 
                         txtblkAverageValue.Text = Application.Current.Resources["Scale_DG_Water"].ToString() + " " + Convert.ToDecimal(currentItem.WaterPct).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo) + " ";
                         break;
-                    case ScaleToolTip.MusclePct:
+                    case ScaleToolTip.Muscle:
                         grdclmMusclePct.Visibility = Visibility.Visible;
                         if (GeneralDeclaration.IsUpperLowerShow)
                         {

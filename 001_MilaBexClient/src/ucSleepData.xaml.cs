@@ -52,7 +52,7 @@ namespace MilaBex.Client
             // Publishes this instance on App so other parts of the application can reach the sleep
             // screen.
             if (sender != null) App.sleepData = sender as ucSleepData;
-            ucSleepDataGrid.gridOwner = GridOwner.SleepData;
+            ucSleepDataGrid.gridOwner = GridOwner.DataTab;
             ms = new SleepMeasurementsService();
             // The workers are created on every Loaded event, so each time the control is loaded
             // again they are replaced with fresh instances and fresh handlers.
@@ -177,7 +177,7 @@ namespace MilaBex.Client
                         SleepMasterId = data.SleepMasterId,
                         UpdatedSource =
                             GeneralMethods.UpdateSource(
-                                SoftwarePrefix.HPM.ToString(),
+                                SoftwarePrefix.PC.ToString(),
                                 GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                                 GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
                     }).ToList();
@@ -306,7 +306,7 @@ namespace MilaBex.Client
                 var helper = new HelperClasses.HelperClass();
                 // The medication caches are refreshed before the rows are fetched, so the reload
                 // also brings in new medication links.
-                helper.SelectMedicationForAllUsers(MedicationDataType.LocalizedData);
+                helper.SelectMedicationForAllUsers(MedicationDataType.All);
                 helper.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
                 // The range comes from GeneralDeclaration, not from the arguments passed to
                 // FillData.
@@ -346,7 +346,7 @@ namespace MilaBex.Client
             if (officeType == null)
             {
                 var helperClass = new HelperClasses.ExcelExportMethods();
-                helperClass.ExportUserDetail(currentUser, ExcelExportPageName.Sleep.ToString(),
+                helperClass.ExportUserDetail(currentUser, ExcelExportPageName.SleepMeasurement.ToString(),
                                              GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
                 // Microsoft.Office.Interop.Excel.Application not found
             }
@@ -375,7 +375,7 @@ namespace MilaBex.Client
                             var helperClass = new HelperClasses.ExcelExportMethods();
                             // SaveDataToExcel may return a different path, and that path is the
                             // one opened on completion.
-                            excelFileName = helperClass.SaveDataToExcel(currentUser, ExcelExportPageName.Sleep.ToString(),
+                            excelFileName = helperClass.SaveDataToExcel(currentUser, ExcelExportPageName.SleepMeasurement.ToString(),
                                                                         GeneralDeclaration.FromDate,
                                                                         GeneralDeclaration.ToDate, excelFileName);
                         }
@@ -475,7 +475,7 @@ namespace MilaBex.Client
             saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
             // The default file name is built from the first two space-separated words of the
             // patient's full name. A name with only one word makes the [1] index throw.
-            saveFileDialog.FileName = HelperClasses.ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.Sleep.ToString(), excelVersion);
+            saveFileDialog.FileName = HelperClasses.ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.SleepMeasurement.ToString(), excelVersion);
             // Versions above GeneralDeclaration.ExcelVersion get .xlsx. All others get .xls, and
             // that includes 0, the value used when Excel is missing.
             if (excelVersion > GeneralDeclaration.ExcelVersion) saveFileDialog.DefaultExt = ".xlsx";

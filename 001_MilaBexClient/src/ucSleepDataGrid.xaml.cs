@@ -313,7 +313,7 @@ namespace MilaBex.Client
 
         private void editAnalysis_OnUpdate(object sender, RoutedEventArgs e)
         {
-            if (gridOwner == GridOwner.AnalysisSleep)
+            if (gridOwner == GridOwner.DataTab)
             {
                 // Reload Data and call Analysis Graph
                 SleepData.FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
@@ -327,7 +327,7 @@ namespace MilaBex.Client
             chkSelectAll.IsChecked = false;
             dgDataArea.ItemsSource = null;
 
-            if (gridOwner == GridOwner.AnalysisSleep)
+            if (gridOwner == GridOwner.DataTab)
             {
                 // An empty or null list hides the grid, the count labels and the add-medicine
                 // image and shows the message label.

@@ -59,7 +59,7 @@ namespace MilaBex.Client
                 App.temperatureData = sender as ucTemperatureData;
             // The workers are created on Loaded, so FillData and the handlers throw
             // NullReferenceException if called before the control loads.
-            this.ucTemperatureDataGrid.gridOwner = (GridOwner)(GridOwner.Datas);
+            this.ucTemperatureDataGrid.gridOwner = (GridOwner)(GridOwner.DataTab);
             this.fillGridWorker = new BackgroundWorker();
             this.fillGridWorker.DoWork += new DoWorkEventHandler(this.fillGridWorker_DoWork);
             this.fillGridWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.fillGridWorker_RunWorkerCompleted);
@@ -138,7 +138,7 @@ namespace MilaBex.Client
                     measurementsToDelete = list.Where(data => data.CheckAll).Select(data => new TemperatureMeasurement
                     {
                         TemperatureMeasurementID = data.TemperatureMeasurementID,
-                        UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.Web.ToString(),
+                        UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(),
                                                 GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                                                 GeneralDeclaration.currentPatientDetails.DeviceId, data.Source)
                     }).ToList();
@@ -274,7 +274,7 @@ namespace MilaBex.Client
                 {
                     ExcelExportMethods objExcelExportMethod = new ExcelExportMethods();
                     objExcelExportMethod.ExportUserDetail(selectedPatient,
-                                        ExcelExportPageName.TemperatureData.ToString(), GeneralDeclaration.FromDate,
+                                        ExcelExportPageName.TemperatureMeasurement.ToString(), GeneralDeclaration.FromDate,
                                         GeneralDeclaration.ToDate, excelFileName);
                 }
                 else
@@ -296,7 +296,7 @@ namespace MilaBex.Client
                             ExcelExportMethods objExcelExportMethod = new ExcelExportMethods();
                             // SaveDataToExcel returns the file name that is later opened, so
                             // excelFileName can differ from the name picked in the dialog.
-                            excelFileName = objExcelExportMethod.SaveDataToExcel(selectedPatient, ExcelExportPageName.TemperatureData.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
+                            excelFileName = objExcelExportMethod.SaveDataToExcel(selectedPatient, ExcelExportPageName.TemperatureMeasurement.ToString(), GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, excelFileName);
                         }
                         else
                         {
@@ -440,7 +440,7 @@ namespace MilaBex.Client
             saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
             // FullName is split on a space and parts 0 and 1 are used, so a name with no space
             // throws IndexOutOfRangeException before the dialog opens.
-            saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.TemperatureData.ToString(), excelVersion);
+            saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.TemperatureMeasurement.ToString(), excelVersion);
             // excelVersion must be set before SaveDialog runs, because the extension and filter
             // follow it: above GeneralDeclaration.ExcelVersion gives .xlsx, otherwise .xls, and 0
             // always gives .xls.

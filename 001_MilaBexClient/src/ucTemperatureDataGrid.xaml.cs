@@ -96,7 +96,7 @@ namespace MilaBex.Client
         {
             // In the MemoryApp_Store screen the tick column and the header box are hidden, and the
             // count label uses the data-transfer text.
-            if (gridOwner == GridOwner.MemoryApp_Store)
+            if (gridOwner == GridOwner.DataTransfer)
             {
                 chkCol.Visibility = System.Windows.Visibility.Hidden;
                 chkSelectAll.Visibility = System.Windows.Visibility.Hidden;
@@ -275,7 +275,7 @@ namespace MilaBex.Client
                     // In the MemoryApp_Store screen the dialog works in "MemoryUpdate" mode and
                     // starts from the medications already held on the row; the other screen is
                     // refreshed through OnUpdate.
-                    if (gridOwner == GridOwner.MemoryApp_Store)
+                    if (gridOwner == GridOwner.DataTransfer)
                     {
                         editData.operationMode = "MemoryUpdate";
                         editData.memoryUpdatedMedications = currentSelectedTemperatureMeasurement.MeasurementMedicationRefToInsert;
@@ -303,7 +303,7 @@ namespace MilaBex.Client
         {
             // After a saved edit, only the BeurereACAreaView screen reloads data, for the shared
             // FromDate and ToDate range.
-            if (gridOwner == GridOwner.BeurereACAreaView)
+            if (gridOwner == GridOwner.DataTab)
             {
                 temperatureData.FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
             }
@@ -373,7 +373,7 @@ namespace MilaBex.Client
             chkSelectAll.IsChecked = false;
             dgDataArea.ItemsSource = null;
 
-            if (gridOwner == GridOwner.BeurereACAreaView)
+            if (gridOwner == GridOwner.DataTab)
             {
                 // An empty or null list hides the grid and shows lblMsg on the owning
                 // ucTemperatureData in its place, with a count of "0".
@@ -405,7 +405,7 @@ namespace MilaBex.Client
                 // The busy indicator is turned off only on the BeurereACAreaView path.
                 App.ShowHideBusyIndicator(false);
             }
-            else if (gridOwner == GridOwner.MemoryApp_Store)
+            else if (gridOwner == GridOwner.DataTransfer)
             {
                 dgDataArea.ItemsSource = null;
                 dgDataArea.ItemsSource = measure;
@@ -482,7 +482,7 @@ namespace MilaBex.Client
                     editData.measure.IsAddMode = false;
                     editData.OnUpdate += editAnalysis_OnUpdate;
                     editData.OnMemoryUpdate += editData_OnMemoryUpdate;
-                    if (gridOwner == GridOwner.MemoryApp_Store)
+                    if (gridOwner == GridOwner.DataTransfer)
                     {
                         editData.operationMode = "MemoryUpdate";
                         editData.memoryUpdatedMedications = currentSelectedTemperatureMeasurement.MeasurementMedicationRefToInsert;

@@ -146,7 +146,7 @@ namespace MilaBex.Client
                 PatientId = GeneralDeclaration.TemperatureSettingsForCurrentUser.PatientId,
                 TemperatureUnit = GeneralDeclaration.TemperatureSettingsForCurrentUser.TemperatureUnit,
                 GlobalTime = GeneralDeclaration.TemperatureSettingsForCurrentUser.GlobalTime,
-                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PCM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, GeneralDeclaration.TemperatureSettingsForCurrentUser.Source)
+                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, GeneralDeclaration.TemperatureSettingsForCurrentUser.Source)
             };
 
             // Anything other than Celsius checked, including neither button checked, falls back to

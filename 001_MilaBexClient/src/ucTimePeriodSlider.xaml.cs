@@ -126,8 +126,8 @@ namespace MilaBex.Client
         void ucTimePeriodSlider_Loaded(object sender, RoutedEventArgs e)
         {
             //if settings page or recieve mode
-            if (GeneralDeclaration.currentSelectedSettingsItem == Core.Enums.SettingsComboItems.BP
-                || GeneralDeclaration.currentSelectedSettingsItem == Core.Enums.SettingsComboItems.GLUCOSE)
+            if (GeneralDeclaration.currentSelectedSettingsItem == Core.Enums.SettingsComboItems.BPSetting
+                || GeneralDeclaration.currentSelectedSettingsItem == Core.Enums.SettingsComboItems.GlucoseSetting)
                 DoPageLoad();
             else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == 1 || App.profileTabControl.tbUserProfileMainControl.SelectedIndex == 3)//Receive mode
                 DoPageLoad();
@@ -544,7 +544,7 @@ namespace MilaBex.Client
                         UpdatedDate = classSettings.UpdatedDate,
                         RevisionCount = classSettings.RevisionCount,
                         Source = classSettings.Source,
-                        UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.BHM.ToString(), 
+                        UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), 
                             GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), 
                             GeneralDeclaration.currentPatientDetails.DeviceId, 
                             classSettings.Source)

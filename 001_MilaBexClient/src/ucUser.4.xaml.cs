@@ -218,13 +218,13 @@ namespace MilaBex.Client
                 patientobj.LocalProfileImage = UserImageData;
                 patientobj.DeviceId = deviceId;
                 if (string.IsNullOrEmpty(source))
-                    patientobj.Source = GeneralMethods.GenerateSource(SoftwarePrefix.EvmeriaMC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patientobj.DeviceId, TablePrefix.Patient.ToString(), 0);
+                    patientobj.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patientobj.DeviceId, TablePrefix.USE.ToString(), 0);
                 else
                     patientobj.Source = source;
 
                 GlucoseSettings GlucoseSettingsToUpdate = new GlucoseSettings();
                 GlucoseSettingsToUpdate = GeneralMethods.CreateDefaultGlucoseSettings();
-                GlucoseSettingsToUpdate.Source = GeneralMethods.GenerateSource(SoftwarePrefix.EvmeriaMC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patientobj.DeviceId, TablePrefix.GlucoseSettings.ToString(), 0);
+                GlucoseSettingsToUpdate.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patientobj.DeviceId, TablePrefix.GLS.ToString(), 0);
 
                 List<DeviceClassDurationSettings> DevicedurationSettingsToUpdate = new List<DeviceClassDurationSettings>();
                 DevicedurationSettingsToUpdate.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForBloodPresure());
@@ -235,12 +235,12 @@ namespace MilaBex.Client
                 int iSettingsIndex = 0;
                 foreach (DeviceClassDurationSettings item in DevicedurationSettingsToUpdate)
                 {
-                    item.Source = GeneralMethods.GenerateSource(SoftwarePrefix.EvmeriaMC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patientobj.DeviceId, TablePrefix.DeviceClassDurationSettings.ToString(), iSettingsIndex);
+                    item.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patientobj.DeviceId, TablePrefix.DDS.ToString(), iSettingsIndex);
                     iSettingsIndex++;
                 }
                 TemperatureSettings TemperatureSettingsToUpdate = new TemperatureSettings();
                 TemperatureSettingsToUpdate = GeneralMethods.CreateDefaultTemperatureSettings();
-                TemperatureSettingsToUpdate.Source = GeneralMethods.GenerateSource(SoftwarePrefix.EvmeriaMC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patientobj.DeviceId, TablePrefix.TemperatureSettings.ToString(), 0);
+                TemperatureSettingsToUpdate.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patientobj.DeviceId, TablePrefix.TMS.ToString(), 0);
 
                 ASSettings AsSettingsToUpdate = new ASSettings();
                 // The static height, age and gender on GeneralMethods must be set before
@@ -250,7 +250,7 @@ namespace MilaBex.Client
                 GeneralMethods.age = App.age;
                 GeneralMethods.gender = App.gender;
                 AsSettingsToUpdate = GeneralMethods.CreateDefaultASSettings();
-                AsSettingsToUpdate.Source = GeneralMethods.GenerateSource(SoftwarePrefix.EvmeriaMC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patientobj.DeviceId, TablePrefix.ASSettings.ToString(), 0);
+                AsSettingsToUpdate.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patientobj.DeviceId, TablePrefix.ASS.ToString(), 0);
 
                 patientobj.UpgradedFromVersion = GeneralDeclaration.version.ToString();
                 patientobj.IsInsertedInSyncQueue = true;
@@ -373,7 +373,7 @@ namespace MilaBex.Client
             {
                 // An empty updatedSource is derived from the stored patient's DeviceId and Source.
                 // An empty deviceId also keeps the stored one.
-                patientobj.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.EvmeriaMC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patient.DeviceId, patient.Source);
+                patientobj.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patient.DeviceId, patient.Source);
             }
             else
                 patientobj.UpdatedSource = updatedSource;

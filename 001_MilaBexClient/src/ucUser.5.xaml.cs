@@ -55,8 +55,8 @@ namespace MilaBex.Client
             Synchronization _asSettings = new Synchronization();
             _asSettings.settings = _settingservice.SelectSettingsforsynchronization().ToList();
             _asSettings.FinalIdentifier = TID;
-            _asSettings.SourcePlateform = synchronizationPlatform.Client.ToString();
-            _asSettings.DestinationPlateform = synchronizationPlatform.Server.ToString();
+            _asSettings.SourcePlateform = synchronizationPlatform.PC.ToString();
+            _asSettings.DestinationPlateform = synchronizationPlatform.Cloud.ToString();
             _asSettings.SourceSyncId = Convert.ToInt64(syncHistoryId);
 
 
@@ -127,8 +127,8 @@ namespace MilaBex.Client
 
             _assSettings.asSettings = _patientservice.SelectASSettingsforSynchronization(GeneralDeclaration.currentSelectedPatientId).ToList();
             _assSettings.FinalIdentifier = TID;
-            _assSettings.SourcePlateform = synchronizationPlatform.Client.ToString();
-            _assSettings.DestinationPlateform = synchronizationPlatform.Server.ToString();
+            _assSettings.SourcePlateform = synchronizationPlatform.PC.ToString();
+            _assSettings.DestinationPlateform = synchronizationPlatform.Cloud.ToString();
             _assSettings.SourceSyncId = Convert.ToInt64(syncHistoryId);
             SynchronizationHistoryDetails _syncHistoryDetails2 = new SynchronizationHistoryDetails();
             _syncHistoryDetails2.SynchronizationHistoryID = syncHistoryId;
@@ -191,8 +191,8 @@ namespace MilaBex.Client
 
             _glucoseSettings.glucoseSettings = _patientservice.SelectGlucoseSettingsforSynchronization(GeneralDeclaration.currentSelectedPatientId).ToList();
             _glucoseSettings.FinalIdentifier = TID;
-            _glucoseSettings.SourcePlateform = synchronizationPlatform.Client.ToString();
-            _glucoseSettings.DestinationPlateform = synchronizationPlatform.Server.ToString();
+            _glucoseSettings.SourcePlateform = synchronizationPlatform.PC.ToString();
+            _glucoseSettings.DestinationPlateform = synchronizationPlatform.Cloud.ToString();
             _glucoseSettings.SourceSyncId = Convert.ToInt64(syncHistoryId);
             //Maintain History Details
             SynchronizationHistoryDetails _syncHistoryDetails3 = new SynchronizationHistoryDetails();
@@ -249,8 +249,8 @@ namespace MilaBex.Client
             // below reads the service's own list object.
             _deviceClassSettings.deviceClassDurationSettings = _patientservice.SelectDeviceClassDurationsettingsforSynchronization(GeneralDeclaration.currentSelectedPatientId);
             _deviceClassSettings.FinalIdentifier = TID;
-            _deviceClassSettings.SourcePlateform = synchronizationPlatform.Client.ToString();
-            _deviceClassSettings.DestinationPlateform = synchronizationPlatform.Server.ToString();
+            _deviceClassSettings.SourcePlateform = synchronizationPlatform.PC.ToString();
+            _deviceClassSettings.DestinationPlateform = synchronizationPlatform.Cloud.ToString();
             _deviceClassSettings.SourceSyncId = Convert.ToInt64(syncHistoryId);
 
             SynchronizationHistoryDetails _syncHistoryDetails4 = new SynchronizationHistoryDetails();
@@ -327,12 +327,12 @@ namespace MilaBex.Client
 
 
             _synchronizationByJsonObject.FinalIdentifier = TID;
-            _synchronizationByJsonObject.SourcePlateform = synchronizationPlatform.Client.ToString();
-            _synchronizationByJsonObject.DestinationPlateform = synchronizationPlatform.Server.ToString();
+            _synchronizationByJsonObject.SourcePlateform = synchronizationPlatform.PC.ToString();
+            _synchronizationByJsonObject.DestinationPlateform = synchronizationPlatform.Cloud.ToString();
             // The prefix joins the client name, the release number padded to three digits and the
             // patient's device id. For example, version 7 becomes "007" and 123 stays "123". A
             // number of four or more digits is not cut, so the prefix then grows longer.
-            _synchronizationByJsonObject.SourcePrefix = SoftwarePrefix.WPFClient.ToString() + GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString().PadLeft(3, '0') + GeneralDeclaration.currentPatientDetails.DeviceId;
+            _synchronizationByJsonObject.SourcePrefix = SoftwarePrefix.PC.ToString() + GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString().PadLeft(3, '0') + GeneralDeclaration.currentPatientDetails.DeviceId;
             _synchronizationByJsonObject.IsAutomaticSync = false;
 
             // Local time, not UTC, is sent as the client timestamp.
@@ -359,14 +359,14 @@ namespace MilaBex.Client
 
             // The counter seeds identity generation for the history detail rows, so the rows built
             // from it continue the last sequence used for this patient and table name.
-            int counter = (new CommonService().GetLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, MedicationTableList.SynchronizationHistoryDetails.ToString())).Counter;
+            int counter = (new CommonService().GetLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, MedicationTableList.SynchronizationHistoryDetail.ToString())).Counter;
 
             // syncHistoryId here is the instance member, not the local of the settings method, so
             // it must already be set before this method runs.
             _lstsynchronizationHistoryDetails = GeneralMethods.GenerateSynchronizationHistoryDetailsForAllTables(syncHistoryId, counter);
 
             if (_patientservice.InsertsynchronizationHistoryDetailList(_lstsynchronizationHistoryDetails) > 0)
-                new CommonService().UpdateLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, MedicationTableList.SynchronizationHistoryDetails.ToString(), Convert.ToInt32(_lstsynchronizationHistoryDetails.Last().Source.Substring(14, 6)));
+                new CommonService().UpdateLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, MedicationTableList.SynchronizationHistoryDetail.ToString(), Convert.ToInt32(_lstsynchronizationHistoryDetails.Last().Source.Substring(14, 6)));
 
             // The result of the upload alone decides the flag. The history details inserted above
             // stay in place whatever the result.

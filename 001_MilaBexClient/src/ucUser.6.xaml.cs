@@ -34,10 +34,10 @@ namespace MilaBex.Client
             // known counts per table and can send only what changed.
             objSyncDownload = objSynchronizationService.GetSyncRecordHistory(GeneralDeclaration.currentSelectedPatientId);
             objSyncDownload.FinalIdentifier = patientService.Selectfinalidentifierforcurrentuser(GeneralDeclaration.currentSelectedPatientId);
-            objSyncDownload.SourcePlateform = synchronizationPlatform.Desktop.ToString();
+            objSyncDownload.SourcePlateform = synchronizationPlatform.PC.ToString();
             // The prefix joins the software prefix, the release number padded to three digits and
             // the device id. For example, release 7 gives "HDM007" followed by the device id.
-            objSyncDownload.SourcePrefix = SoftwarePrefix.HDM.ToString() + GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString().PadLeft(3, '0') + GeneralDeclaration.currentPatientDetails.DeviceId;
+            objSyncDownload.SourcePrefix = SoftwarePrefix.PC.ToString() + GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString().PadLeft(3, '0') + GeneralDeclaration.currentPatientDetails.DeviceId;
             // Value is read without a null check, so this line throws if the history has no last
             // sync time for the patient.
             objSyncDownload.LastSyncDateForDownlaodTables = new SynchronizationService().GetLastSyncTimeFromSyncHistory(GeneralDeclaration.currentSelectedPatientId).Value;
@@ -47,7 +47,7 @@ namespace MilaBex.Client
             // Marks this as a user-started sync, not an automatic one.
             objSyncDownload.IsAutomaticSync = false;
             objSyncDownload.ClientDateTime = DateTime.Now;
-            objSyncDownload.CurrentPlateformVersions = SoftwarePrefix.HDM.ToString() + GeneralDeclaration.version;
+            objSyncDownload.CurrentPlateformVersions = SoftwarePrefix.PC.ToString() + GeneralDeclaration.version;
             var response = DownloadRequest(objSyncDownload, Token);
 
             // The raw response is kept, even when it is null, so the page can be refreshed from it
@@ -71,13 +71,13 @@ namespace MilaBex.Client
                         downloadStatus = false;
                     // The detail status is 4 when the table had a failure and 5 when every row
                     // saved; the same rule is used for every table below.
-                    AddRecordInSynchronizationHistoryDetailList(MedicationTableList.User, response.userDetails.Count,
+                    AddRecordInSynchronizationHistoryDetailList(MedicationTableList.Patient, response.userDetails.Count,
                         status.Contains(-1)
                             ? 4
                             : 5);
                     // Records the server's last count for the table so the next request can resume
                     // from it.
-                    AddRecordInSyncRecordHistoryList(MedicationTableList.User, response.objSyncDownload.UserLastCount);
+                    AddRecordInSyncRecordHistoryList(MedicationTableList.Patient, response.objSyncDownload.UserLastCount);
 
                 }
                 // Settings are compared before they are saved, because once they are stored the
@@ -116,7 +116,7 @@ namespace MilaBex.Client
                     status = patientService.InsertUpdateDevice(response.devices);
                     if (status.Contains(-1))
                         downloadStatus = false;
-                    AddRecordInSynchronizationHistoryDetailList(MedicationTableList.Device, response.devices.Count, status.Contains(-1) ? 4 : 5);
+                    AddRecordInSynchronizationHistoryDetailList(MedicationTableList.Devices, response.devices.Count, status.Contains(-1) ? 4 : 5);
                 }
                 if (response.userDevices != null && response.userDevices.Count > 0)
                 {
@@ -193,7 +193,7 @@ namespace MilaBex.Client
                     status = objMedicationService.InsertUpdateSyncResponceforMedicationMaster(response.medicationsMaster);
                     if (status.Contains(-1))
                         downloadStatus = false;
-                    AddRecordInSynchronizationHistoryDetailList(MedicationTableList.MedicationsMaster, response.medicationsMaster.Count, status.Contains(-1) ? 4 : 5);
+                    AddRecordInSynchronizationHistoryDetailList(MedicationTableList.MedicationMaster, response.medicationsMaster.Count, status.Contains(-1) ? 4 : 5);
                 }
                 if (response.glucoseMeasurement != null && response.glucoseMeasurement.Count > 0)
                 {
@@ -268,7 +268,7 @@ namespace MilaBex.Client
                     status = objCommonService.InsertUpdateSyncResponceforlookupdetails(response.lookupDetails, response.lookupMaster);
                     if (status.Contains(-1))
                         downloadStatus = false;
-                    AddRecordInSynchronizationHistoryDetailList(MedicationTableList.LookupDetails, response.lookupDetails.Count, status.Contains(-1) ? 4 : 5);
+                    AddRecordInSynchronizationHistoryDetailList(MedicationTableList.LookUpDetails, response.lookupDetails.Count, status.Contains(-1) ? 4 : 5);
                 }
                 // Sleep details are saved through the master's branch, so details without any
                 // master rows are skipped.
@@ -303,8 +303,8 @@ namespace MilaBex.Client
                     status = objPulseOximeterService.InsertUpdateSyncResponceforpo(response.POMeasurements);
                     if (status.Contains(-1))
                         downloadStatus = false;
-                    AddRecordInSynchronizationHistoryDetailList(MedicationTableList.POMeasurement, response.POMeasurements.Count, status.Contains(-1) ? 4 : 5);
-                    AddRecordInSyncRecordHistoryList(MedicationTableList.POMeasurement, response.objSyncDownload.POMeasurementLastCount);
+                    AddRecordInSynchronizationHistoryDetailList(MedicationTableList.POMeasurements, response.POMeasurements.Count, status.Contains(-1) ? 4 : 5);
+                    AddRecordInSyncRecordHistoryList(MedicationTableList.POMeasurements, response.objSyncDownload.POMeasurementLastCount);
                 }
                 if (response.PulseMeasurements != null && response.PulseMeasurements.Count > 0)
                 {
@@ -323,8 +323,8 @@ namespace MilaBex.Client
                     status = objTemperatureService.InsertUpdateSyncResponceforTemperature(response.TemperatureMeasurements);
                     if (status.Contains(-1))
                         downloadStatus = false;
-                    AddRecordInSynchronizationHistoryDetailList(MedicationTableList.TemperatureMeasurement, response.TemperatureMeasurements.Count, status.Contains(-1) ? 4 : 5);
-                    AddRecordInSyncRecordHistoryList(MedicationTableList.TemperatureMeasurement, response.objSyncDownload.TemperatureMeasurementLastCount);
+                    AddRecordInSynchronizationHistoryDetailList(MedicationTableList.TemperatureMeasurements, response.TemperatureMeasurements.Count, status.Contains(-1) ? 4 : 5);
+                    AddRecordInSyncRecordHistoryList(MedicationTableList.TemperatureMeasurements, response.objSyncDownload.TemperatureMeasurementLastCount);
                 }
                 if (response.TemperatureSettings != null && response.TemperatureSettings.Count > 0)
                 {

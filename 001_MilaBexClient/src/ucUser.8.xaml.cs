@@ -54,13 +54,13 @@ namespace MilaBex.Client
             Synchronization unsyncedUserDetails = new Synchronization();
             unsyncedUserDetails.userDetails = patientSrvObj.SelectPatientforSynchronization(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId).ToList();
             unsyncedUserDetails.FinalIdentifier = FinalIdentifier;
-            unsyncedUserDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedUserDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedUserDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedUserDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedUserDetails.SourceSyncId = syncHistoryId;
             unsyncedUserDetails.SynchronizationEndTime = synchronizationenddatetime;
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj.SynchronizationHistoryID = syncHistoryId;
-            obj.TableName = MilaBex.Core.Enums.MedicationTableList.user_table.ToString();
+            obj.TableName = MilaBex.Core.Enums.MedicationTableList.Patient.ToString();
             // The detail row is inserted before the POST and updated after it, so a table whose
             // request fails still has a row. If the request or parsing throws, the row keeps
             // whatever status it was created with, and the tables after it are not sent.
@@ -117,13 +117,13 @@ namespace MilaBex.Client
             Synchronization unsyncedsettings = new Synchronization();
             unsyncedsettings.settings = settingSrvObj.SelectSettingsforsynchronization().ToList();
             unsyncedsettings.FinalIdentifier = FinalIdentifier;
-            unsyncedsettings.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedsettings.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedsettings.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedsettings.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedsettings.SourceSyncId = syncHistoryId;
             unsyncedsettings.SynchronizationEndTime = synchronizationenddatetime;
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj1 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj1.SynchronizationHistoryID = syncHistoryId;
-            obj1.TableName = MilaBex.Core.Enums.MedicationTableList.settings_table.ToString();
+            obj1.TableName = MilaBex.Core.Enums.MedicationTableList.Settings.ToString();
             int tableid1 = patientSrvObj.InsertsynchronizationHistoryDetail(obj1);
             HttpResponseMessage postedResult1 = null;
             postedResult1 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForSettingsTable/", unsyncedsettings).Result;
@@ -173,12 +173,12 @@ namespace MilaBex.Client
             // last sync date. The server's reply alone decides which devices are stored.
             Add_Devices.SynchronizationEndTime = Convert.ToDateTime("01.01.2000 11:30:45");
             Add_Devices.FinalIdentifier = FinalIdentifier;
-            Add_Devices.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            Add_Devices.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            Add_Devices.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            Add_Devices.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             Add_Devices.SourceSyncId = syncHistoryId;
             SynchronizationHistoryDetails devicesyncHistoryDetailscreation = new SynchronizationHistoryDetails();
             devicesyncHistoryDetailscreation.SynchronizationHistoryID = syncHistoryId;
-            devicesyncHistoryDetailscreation.TableName = MilaBex.Core.Enums.MedicationTableList.device_table.ToString();
+            devicesyncHistoryDetailscreation.TableName = MilaBex.Core.Enums.MedicationTableList.Devices.ToString();
             int tableid2 = patientSrvObj.InsertsynchronizationHistoryDetail(devicesyncHistoryDetailscreation);
             HttpResponseMessage postedResult2 = null;
             postedResult2 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForDevicesTable/", Add_Devices).Result;
@@ -210,13 +210,13 @@ namespace MilaBex.Client
             Synchronization Userdevices = new Synchronization();
             Userdevices.userDevices = patientSrvObj.SelectuserDevicesforSynchronization(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId).ToList();
             Userdevices.FinalIdentifier = FinalIdentifier;
-            Userdevices.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            Userdevices.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            Userdevices.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            Userdevices.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             Userdevices.SourceSyncId = syncHistoryId;
             Userdevices.SynchronizationEndTime = synchronizationenddatetime;
             MilaBex.Core.Entity.SynchronizationHistoryDetails devicesyncHistoryDetails = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             devicesyncHistoryDetails.SynchronizationHistoryID = syncHistoryId;
-            devicesyncHistoryDetails.TableName = MilaBex.Core.Enums.MedicationTableList.user_devices_table.ToString();
+            devicesyncHistoryDetails.TableName = MilaBex.Core.Enums.MedicationTableList.UserDevices.ToString();
             int tableiduserDevices = patientSrvObj.InsertsynchronizationHistoryDetail(devicesyncHistoryDetails);
             HttpResponseMessage postedResult3 = null;
             postedResult3 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForUserDevicesTable/", Userdevices).Result;
@@ -265,13 +265,13 @@ namespace MilaBex.Client
             Synchronization unsyncedUserTargetWeight = new Synchronization();
             unsyncedUserTargetWeight.userTargetWeight = scaleSrvObj.SelectUserTaregetweightforsynchronization(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId).ToList();
             unsyncedUserTargetWeight.FinalIdentifier = FinalIdentifier;
-            unsyncedUserTargetWeight.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedUserTargetWeight.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedUserTargetWeight.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedUserTargetWeight.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedUserTargetWeight.SourceSyncId = syncHistoryId;
             unsyncedUserTargetWeight.SynchronizationEndTime = synchronizationenddatetime;
             MilaBex.Core.Entity.SynchronizationHistoryDetails userTargetWeight = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             userTargetWeight.SynchronizationHistoryID = syncHistoryId;
-            userTargetWeight.TableName = MilaBex.Core.Enums.MedicationTableList.user_targetweight_goal_table.ToString();
+            userTargetWeight.TableName = MilaBex.Core.Enums.MedicationTableList.UserTargetWeight.ToString();
             int tableid4 = patientSrvObj.InsertsynchronizationHistoryDetail(userTargetWeight);
             HttpResponseMessage postedResult4 = null;
             postedResult4 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForUserTargetWeightsTable/", unsyncedUserTargetWeight).Result;
@@ -318,13 +318,13 @@ namespace MilaBex.Client
             Synchronization unsyncedUserWHR = new Synchronization();
             unsyncedUserWHR.userWHRManagements = scaleSrvObj.SelectUserWHRforsynchronization(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId).ToList();
             unsyncedUserWHR.FinalIdentifier = FinalIdentifier;
-            unsyncedUserWHR.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedUserWHR.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedUserWHR.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedUserWHR.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedUserWHR.SourceSyncId = syncHistoryId;
             unsyncedUserWHR.SynchronizationEndTime = synchronizationenddatetime;
             MilaBex.Core.Entity.SynchronizationHistoryDetails userWHR = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             userWHR.SynchronizationHistoryID = syncHistoryId;
-            userWHR.TableName = MilaBex.Core.Enums.MedicationTableList.user_whr_management_table.ToString();
+            userWHR.TableName = MilaBex.Core.Enums.MedicationTableList.UserWHRManagement.ToString();
             int tableid6 = patientSrvObj.InsertsynchronizationHistoryDetail(userWHR);
             HttpResponseMessage postedResult6 = null;
             postedResult6 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForUserWHRManagementsTable/", unsyncedUserWHR).Result;
@@ -370,13 +370,13 @@ namespace MilaBex.Client
             Synchronization unsyncedASSettingDetails = new Synchronization();
             unsyncedASSettingDetails.asSettings = patientSrvObj.SelectASSettingsforSynchronization(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId).ToList();
             unsyncedASSettingDetails.FinalIdentifier = FinalIdentifier;
-            unsyncedASSettingDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedASSettingDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedASSettingDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedASSettingDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedASSettingDetails.SourceSyncId = syncHistoryId;
             unsyncedASSettingDetails.SynchronizationEndTime = synchronizationenddatetime;
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj7 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj7.SynchronizationHistoryID = syncHistoryId;
-            obj7.TableName = MilaBex.Core.Enums.MedicationTableList.as_settings_table.ToString();
+            obj7.TableName = MilaBex.Core.Enums.MedicationTableList.ASSettings.ToString();
             int tableid7 = patientSrvObj.InsertsynchronizationHistoryDetail(obj7);
             HttpResponseMessage postedResult7 = null;
             postedResult7 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForASSettingsTable/", unsyncedASSettingDetails).Result;
@@ -423,13 +423,13 @@ namespace MilaBex.Client
             Synchronization unsyncedGlucosesettings = new Synchronization();
             unsyncedGlucosesettings.glucoseSettings = patientSrvObj.SelectGlucoseSettingsforSynchronization(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId).ToList();
             unsyncedGlucosesettings.FinalIdentifier = FinalIdentifier;
-            unsyncedGlucosesettings.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedGlucosesettings.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedGlucosesettings.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedGlucosesettings.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedGlucosesettings.SourceSyncId = syncHistoryId;
             unsyncedGlucosesettings.SynchronizationEndTime = synchronizationenddatetime;
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj4 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj4.SynchronizationHistoryID = syncHistoryId;
-            obj4.TableName = MilaBex.Core.Enums.MedicationTableList.glucose_settings_table.ToString();
+            obj4.TableName = MilaBex.Core.Enums.MedicationTableList.GlucoseSettings.ToString();
             int tableid3 = patientSrvObj.InsertsynchronizationHistoryDetail(obj4);
             HttpResponseMessage postedResult8 = null;
             postedResult8 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForGlucoseSettingsTable/", unsyncedGlucosesettings).Result;
@@ -478,13 +478,13 @@ namespace MilaBex.Client
             // the check below.
             unsyncedDeviceDurationSettingDetails.deviceClassDurationSettings = patientSrvObj.SelectDeviceClassDurationsettingsforSynchronization(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);
             unsyncedDeviceDurationSettingDetails.FinalIdentifier = FinalIdentifier;
-            unsyncedDeviceDurationSettingDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedDeviceDurationSettingDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedDeviceDurationSettingDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedDeviceDurationSettingDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedDeviceDurationSettingDetails.SourceSyncId = syncHistoryId;
             unsyncedDeviceDurationSettingDetails.SynchronizationEndTime = synchronizationenddatetime;
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj3 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj3.SynchronizationHistoryID = syncHistoryId;
-            obj3.TableName = MilaBex.Core.Enums.MedicationTableList.device_class_duration_settings_table.ToString();
+            obj3.TableName = MilaBex.Core.Enums.MedicationTableList.DeviceClassDurationSettings.ToString();
             int tableid5 = patientSrvObj.InsertsynchronizationHistoryDetail(obj3);
             HttpResponseMessage postedResult5 = null;
             postedResult5 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForDeviceClassDurationSettingsTable/", unsyncedDeviceDurationSettingDetails).Result;
@@ -533,12 +533,12 @@ namespace MilaBex.Client
             // saved as returned, without patient stamping.
             unsyncedmedicationMaster.SynchronizationEndTime = synchronizationenddatetime;
             unsyncedmedicationMaster.FinalIdentifier = FinalIdentifier;
-            unsyncedmedicationMaster.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedmedicationMaster.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedmedicationMaster.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedmedicationMaster.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedmedicationMaster.SourceSyncId = syncHistoryId;
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj11 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj11.SynchronizationHistoryID = syncHistoryId;
-            obj11.TableName = MilaBex.Core.Enums.MedicationTableList.medication_master_table.ToString();
+            obj11.TableName = MilaBex.Core.Enums.MedicationTableList.MedicationMaster.ToString();
             int tableid9 = patientSrvObj.InsertsynchronizationHistoryDetail(obj11);
             HttpResponseMessage postedResult10 = null;
             postedResult10 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForMedicationMasterTable/", unsyncedmedicationMaster).Result;
@@ -569,13 +569,13 @@ namespace MilaBex.Client
             Synchronization unsyncedglucoseMeasurements = new Synchronization();
             unsyncedglucoseMeasurements.glucoseMeasurement = glucoseMeasurementSrvObj.SelectMeasurementsforsynchronization(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId).ToList();
             unsyncedglucoseMeasurements.FinalIdentifier = FinalIdentifier;
-            unsyncedglucoseMeasurements.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedglucoseMeasurements.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedglucoseMeasurements.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedglucoseMeasurements.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedglucoseMeasurements.SourceSyncId = syncHistoryId;
             unsyncedglucoseMeasurements.SynchronizationEndTime = synchronizationenddatetime;
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj5 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj5.SynchronizationHistoryID = syncHistoryId;
-            obj5.TableName = MilaBex.Core.Enums.MedicationTableList.temp_glucose_measurements_table.ToString();
+            obj5.TableName = MilaBex.Core.Enums.MedicationTableList.GlucoseMeasurement.ToString();
             int tableid11 = patientSrvObj.InsertsynchronizationHistoryDetail(obj5);
             HttpResponseMessage postedResult11 = null;
             postedResult11 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForGlucoseMeasurementsTable/", unsyncedglucoseMeasurements).Result;
@@ -621,13 +621,13 @@ namespace MilaBex.Client
             Synchronization unsyncedBPMeasurementDetails = new Synchronization();
             unsyncedBPMeasurementDetails.bpMeasurement = measurementSrvObj.SelectMeasurementsforsynchronization(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId).ToList();
             unsyncedBPMeasurementDetails.FinalIdentifier = FinalIdentifier;
-            unsyncedBPMeasurementDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedBPMeasurementDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedBPMeasurementDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedBPMeasurementDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedBPMeasurementDetails.SourceSyncId = syncHistoryId;
             unsyncedBPMeasurementDetails.SynchronizationEndTime = synchronizationenddatetime;
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj17 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj17.SynchronizationHistoryID = syncHistoryId;
-            obj17.TableName = MilaBex.Core.Enums.MedicationTableList.temp_bp_measurements_table.ToString();
+            obj17.TableName = MilaBex.Core.Enums.MedicationTableList.Measurements.ToString();
             int tableid17 = patientSrvObj.InsertsynchronizationHistoryDetail(obj17);
             HttpResponseMessage postedResult17 = null;
             postedResult17 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForBPMeasurementsTable/", unsyncedBPMeasurementDetails).Result;
@@ -673,13 +673,13 @@ namespace MilaBex.Client
             Synchronization unsyncedScaleMeasurementDetails = new Synchronization();
             unsyncedScaleMeasurementDetails.scaleMeasurement = scaleSrvObj.Selectscalemeasurementsforsynchronization(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId).ToList();
             unsyncedScaleMeasurementDetails.FinalIdentifier = FinalIdentifier;
-            unsyncedScaleMeasurementDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedScaleMeasurementDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedScaleMeasurementDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedScaleMeasurementDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedScaleMeasurementDetails.SourceSyncId = syncHistoryId;
             unsyncedScaleMeasurementDetails.SynchronizationEndTime = synchronizationenddatetime;
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj16 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj16.SynchronizationHistoryID = syncHistoryId;
-            obj16.TableName = MilaBex.Core.Enums.MedicationTableList.scale_measurement_table.ToString();
+            obj16.TableName = MilaBex.Core.Enums.MedicationTableList.ScaleMeasurement.ToString();
             int tableiddocalev = patientSrvObj.InsertsynchronizationHistoryDetail(obj16);
             HttpResponseMessage postedResultdodcumentweb = null;
             postedResultdodcumentweb = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForScaleMeasurementsTable/", unsyncedScaleMeasurementDetails).Result;
@@ -724,8 +724,8 @@ namespace MilaBex.Client
             // AS Measurements and details
             Synchronization unsyncedasMeasurementdetails = new Synchronization();
             unsyncedasMeasurementdetails.FinalIdentifier = FinalIdentifier;
-            unsyncedasMeasurementdetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedasMeasurementdetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedasMeasurementdetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedasMeasurementdetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedasMeasurementdetails.SourceSyncId = syncHistoryId;
             unsyncedasMeasurementdetails.SynchronizationEndTime = synchronizationenddatetime;
             // Measurements and their details go in one request, so both lists are loaded here
@@ -734,13 +734,13 @@ namespace MilaBex.Client
             unsyncedasMeasurementdetails.asMeasurementDetails = asSrvObj.SelectASDetailsforsynchronization(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId).ToList();
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj20 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj20.SynchronizationHistoryID = syncHistoryId;
-            obj20.TableName = MilaBex.Core.Enums.MedicationTableList.as_measurements_details_table.ToString();
+            obj20.TableName = MilaBex.Core.Enums.MedicationTableList.ASMeasurementDetails.ToString();
             // Two detail rows are created for this one request, one for details and one for
             // measurements. Both receive the same status at the end.
             int tableid20 = patientSrvObj.InsertsynchronizationHistoryDetail(obj20);
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj12 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj12.SynchronizationHistoryID = syncHistoryId;
-            obj12.TableName = MilaBex.Core.Enums.MedicationTableList.as_measurements_table.ToString();
+            obj12.TableName = MilaBex.Core.Enums.MedicationTableList.ASMeasurements.ToString();
             int tableid12 = patientSrvObj.InsertsynchronizationHistoryDetail(obj12);
             HttpResponseMessage postedResult20 = null;
             postedResult20 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForASMeasurementsTable/", unsyncedasMeasurementdetails).Result;
@@ -798,13 +798,13 @@ namespace MilaBex.Client
             Synchronization unsyncedmedicationDetails = new Synchronization();
             unsyncedmedicationDetails.FinalIdentifier = FinalIdentifier;
             unsyncedmedicationDetails.medication = medicationSrvObj.SelectMedicationsforsynchronization(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId).ToList();
-            unsyncedmedicationDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedmedicationDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedmedicationDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedmedicationDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedmedicationDetails.SourceSyncId = syncHistoryId;
             unsyncedmedicationDetails.SynchronizationEndTime = synchronizationenddatetime;
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj10 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj10.SynchronizationHistoryID = syncHistoryId;
-            obj10.TableName = MilaBex.Core.Enums.MedicationTableList.medication_table.ToString();
+            obj10.TableName = MilaBex.Core.Enums.MedicationTableList.Medication.ToString();
             int tableid8 = patientSrvObj.InsertsynchronizationHistoryDetail(obj10);
             HttpResponseMessage postedResult9 = null;
             postedResult9 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForMedicationTable/", unsyncedmedicationDetails).Result;
@@ -852,12 +852,12 @@ namespace MilaBex.Client
             // Lookup sends no local rows. The reply fills both lookup lists, if it carries them.
             unsyncedLookup.SynchronizationEndTime = synchronizationenddatetime;
             unsyncedLookup.FinalIdentifier = FinalIdentifier;
-            unsyncedLookup.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedLookup.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedLookup.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedLookup.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedLookup.SourceSyncId = syncHistoryId;
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj9 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj9.SynchronizationHistoryID = syncHistoryId;
-            obj9.TableName = MilaBex.Core.Enums.MedicationTableList.lookup_table.ToString();
+            obj9.TableName = MilaBex.Core.Enums.MedicationTableList.LookUpDetails.ToString();
             int tableid19 = patientSrvObj.InsertsynchronizationHistoryDetail(obj9);
             HttpResponseMessage postedResult19 = null;
             postedResult19 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForLookupTable/", unsyncedLookup).Result;
@@ -895,12 +895,12 @@ namespace MilaBex.Client
             // The medication references are sent after medications and measurements in this
             // method.
             unsyncedmedicationRefDetails.measurementMedicationRef = medicationSrvObj.SelectMedicationrefforsynchronization(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId).ToList();
-            unsyncedmedicationRefDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PCManager.ToString();
-            unsyncedmedicationRefDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.CloudServer.ToString();
+            unsyncedmedicationRefDetails.SourcePlateform = MilaBex.Core.Enums.synchronizationPlatform.PC.ToString();
+            unsyncedmedicationRefDetails.DestinationPlateform = MilaBex.Core.Enums.synchronizationPlatform.Cloud.ToString();
             unsyncedmedicationRefDetails.SourceSyncId = syncHistoryId;
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj13 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj13.SynchronizationHistoryID = syncHistoryId;
-            obj13.TableName = MilaBex.Core.Enums.MedicationTableList.measurement_medication_ref_table.ToString();
+            obj13.TableName = MilaBex.Core.Enums.MedicationTableList.MeasurementMedicationRef.ToString();
             int tableid13 = patientSrvObj.InsertsynchronizationHistoryDetail(obj13);
             HttpResponseMessage postedResult13 = null;
             postedResult13 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForMeasurementMedicationRefTable/", unsyncedmedicationRefDetails).Result;

@@ -160,7 +160,7 @@ namespace MilaBex.Client
 
                 // The release number is left-padded to three digits, e.g. 7 becomes "007" and 12
                 // becomes "012".
-                var api = string.Concat("User/GetDeviceIdForDevice?FinalIdentifier=", objPatient.FinalIdentifier, "&SoftwareType=", SoftwarePrefix.DMS.ToString(), "&ReleaseVersion=", GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString().PadLeft(3, '0'));
+                var api = string.Concat("User/GetDeviceIdForDevice?FinalIdentifier=", objPatient.FinalIdentifier, "&SoftwareType=", SoftwarePrefix.PC.ToString(), "&ReleaseVersion=", GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString().PadLeft(3, '0'));
 				// .Result blocks the calling thread until the response arrives.
 				apiResponse = httpClient.GetAsync(api).Result;
 
@@ -444,14 +444,14 @@ namespace MilaBex.Client
                     patient.TemperatureSettings = new TemperatureSettings();
                     patient.TemperatureSettings = GeneralMethods.CreateDefaultTemperatureSettings();
 
-                    patient.TemperatureSettings.Source = GeneralMethods.GenerateSource(SoftwarePrefix.DMS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patient.DeviceId, TablePrefix.SET_TEMPERATURE.ToString(),0);
+                    patient.TemperatureSettings.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patient.DeviceId, TablePrefix.TMS.ToString(),0);
                 }
                 if (patient.UserProfilePicture == null)
                 {
                     patient.UserProfilePicture = new UserProfilePicture();
                     patient.UserProfilePicture = GeneralMethods.CreateDefaultUserProfilePicture();
 
-                    patient.UserProfilePicture.Source = GeneralMethods.GenerateSource(SoftwarePrefix.DMS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patient.DeviceId, TablePrefix.SET_USERPROFILEPICTURE.ToString(), 0);
+                    patient.UserProfilePicture.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patient.DeviceId, TablePrefix.UPP.ToString(), 0);
                 }
                 File.AppendAllText(GeneralDeclaration.LocalApplicationDataPath + @"Logs\" + GeneralDeclaration.applicationErrorLogFileName, "public void ProcessExistingCloudUser() InsertPatient Method called." + "\r\n");
                 int iPatientID = patientService.InsertPatient(patient, patient.GlucoseSettings, patient.DeviceClassDurationSetting, patient.ActivitySensorSettings, chHVRegionSelect.hvOnlineStorage, new DiaryFilter(), patient.TemperatureSettings);
@@ -620,13 +620,13 @@ namespace MilaBex.Client
                 {
                     // Insert Operation.
                     userSyncSettings.Revision = 1;
-                    userSyncSettings.Source = GeneralMethods.GenerateSource(SoftwarePrefix.DMS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), deviceID, TablePrefix.SET_USERSYNCSETTINGS.ToString(), 0);
+                    userSyncSettings.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), deviceID, TablePrefix.USS.ToString(), 0);
 
                     CommonService common = new CommonService();
                     // Source characters 14 to 19 are parsed as an int. A shorter or non-numeric
                     // Source throws. The exception is caught below and logged, so the insert is
                     // skipped.
-                    common.UpdateLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, MedicationTableList.USRSETTINGS.ToString(), Convert.ToInt32(userSyncSettings.Source.Substring(14, 6)));
+                    common.UpdateLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, MedicationTableList.UserSyncSettings.ToString(), Convert.ToInt32(userSyncSettings.Source.Substring(14, 6)));
 
                     settingService.InsertUserSyncSettings(userSyncSettings);
                 }
@@ -635,7 +635,7 @@ namespace MilaBex.Client
                     // Update Operation.
                     userSyncSettings.Revision = userSyncSettings.Revision + 1;
                     userSyncSettings.Source = userSyncSettings.Source;
-                    userSyncSettings.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.DMS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), deviceID, userSyncSettings.Source);
+                    userSyncSettings.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), deviceID, userSyncSettings.Source);
 
                     settingService.UpdateUserSyncSettings(userSyncSettings);
                 }
@@ -669,12 +669,12 @@ namespace MilaBex.Client
                 {
                     // Insert Operation.
                     userSyncSettings.Revision = 1;
-                    userSyncSettings.Source = GeneralMethods.GenerateSource(SoftwarePrefix.DMS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), deviceID, TablePrefix.SET_USERSYNCSETTINGS.ToString(), 0);
+                    userSyncSettings.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), deviceID, TablePrefix.USS.ToString(), 0);
 
                     CommonService common = new CommonService();
                     // Same rule as above: Source must have a numeric 6-character field at offset
                     // 14, or the insert does not happen.
-                    common.UpdateLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, MedicationTableList.USRSETTINGS.ToString(), Convert.ToInt32(userSyncSettings.Source.Substring(14, 6)));
+                    common.UpdateLastUsedIdentity(GeneralDeclaration.currentSelectedPatientId, MedicationTableList.UserSyncSettings.ToString(), Convert.ToInt32(userSyncSettings.Source.Substring(14, 6)));
 
                     settingService.InsertUserSyncSettings(userSyncSettings);
                 }
@@ -683,7 +683,7 @@ namespace MilaBex.Client
                     // Update Operation.
                     userSyncSettings.Revision = userSyncSettings.Revision + 1;
                     userSyncSettings.Source = userSyncSettings.Source;
-                    userSyncSettings.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.DMS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), deviceID, userSyncSettings.Source);
+                    userSyncSettings.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), deviceID, userSyncSettings.Source);
 
                     settingService.UpdateUserSyncSettings(userSyncSettings);
                 }

@@ -97,7 +97,7 @@ namespace MilaBex.Client
             {
                 // The page loads only when Active Users is the current settings item, or the first
                 // profile tab is selected.
-                if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.ActiveUsers)
+                if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.MyProfile)
                     DoPageLoad();
                 else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == 0)
                     DoPageLoad();
@@ -271,9 +271,9 @@ namespace MilaBex.Client
                 else
                     updateSiteUser.DOB = null;
                 updateSiteUser.Settings = GeneralDeclaration.settings;
-                // Source is SoftwarePrefix.C followed by the release number padded to three
+                // Source is SoftwarePrefix.PC followed by the release number padded to three
                 // digits. For example, version 7 becomes "007" after the prefix.
-                updateSiteUser.Source = SoftwarePrefix.C + GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString().PadLeft(3, '0');
+                updateSiteUser.Source = SoftwarePrefix.PC + GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString().PadLeft(3, '0');
                 updateSiteUser.culture = GeneralDeclaration.settings.Language.ConvertToString();
                 HelperClass helperClass = new HelperClass();
 

@@ -41,7 +41,7 @@ namespace MilaBex.Client
             // The loaded instance is kept in App.userDeviceSetting so other parts can reach it.
             if (sender != null) App.userDeviceSetting = sender as ucUserDeviceSetting;
             // Rows are built only when Device is the active settings item.
-            if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.Device)
+            if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.MyDevices)
                 FillUserDeviceSettings();
         }
 
@@ -897,19 +897,19 @@ namespace MilaBex.Client
                     // Source-less record gets a Source built from the last used identity counter.
                     if (userDeviceSource != null && userDeviceSource.Source != null && userDeviceSource.Source != string.Empty)
                     {
-                        userDevice.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.S.ToString(),
+                        userDevice.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(),
                             GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                             GeneralDeclaration.currentPatientDetails.DeviceId, userDeviceSource.Source);
                         userDevice.Source = userDeviceSource.Source;
                     }
                     else
-                        userDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.S.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
-                        GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USR.ToString(),
+                        userDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                        GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(),
                             new CommonService().GetLastUsedIdentity(userDevice.PatientId.Value,MedicationTableList.UserDevices.ToString()).Counter);
                 }
                 else
-                    userDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.S.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
-                        GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USR.ToString(),
+                    userDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                        GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(),
                         new CommonService().GetLastUsedIdentity(userDevice.PatientId.Value,MedicationTableList.UserDevices.ToString()).Counter);
 
                 userDevice.UpdatedDate = System.DateTime.Now;

@@ -50,9 +50,9 @@ namespace MilaBex.Client
         /// </summary>
         private void ucScaleSetting_Loaded(object sender, RoutedEventArgs e)
         {
-            if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.DeviceSelection)
+            if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.ScaleSetting)
                 DoPageLoad();
-            else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == (int)SettingsComboItems.DeviceSelection)
+            else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == (int)SettingsComboItems.ScaleSetting)
                 DoPageLoad();
 
             if(sender!=null)
@@ -448,16 +448,16 @@ namespace MilaBex.Client
                     UserDevices src = source.Where(t => t.DeviceId == item.DeviceId).FirstOrDefault();
                     if (src != null && src.Source != null && src.Source != string.Empty)
                     {
-                        userDevice.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.A.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, src.Source);
+                        userDevice.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, src.Source);
                         userDevice.Source = src.Source;
                     }
                     else
-                        userDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.A.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
-                                             GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.UD.ToString(), new CommonService().GetLastUsedIdentity(userDevice.PatientId.Value, MedicationTableList.Medication.ToString()).Counter);
+                        userDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                                             GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(), new CommonService().GetLastUsedIdentity(userDevice.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
                 }
                 else
-                    userDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.A.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
-                                             GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.UD.ToString(), new CommonService().GetLastUsedIdentity(userDevice.PatientId.Value, MedicationTableList.Medication.ToString()).Counter);
+                    userDevice.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                                             GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(), new CommonService().GetLastUsedIdentity(userDevice.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
 
                 // Revision is reset to 0 on every save.
                 userDevice.UpdatedDate = DateTime.Now;

@@ -186,9 +186,7 @@ namespace MilaBex.Core
         {
             Bad,
             Good,
-            VeryGood,
-            // Names the other parts use, numbered after the members above.
-            ABOVERANGE, BELOWRANGE, High, Low, NORMAL, Normal
+            VeryGood
         }
         public enum BodyFatValues
         {
@@ -196,18 +194,14 @@ namespace MilaBex.Core
             Low,
             Normal,
             High,
-            VeryHigh,
-            // Names the other parts use, numbered after the members above.
-            Invalid, MuscularBuild, NormalBuild, SlimBuild, StockyBuild
+            VeryHigh
         }
         public enum MuscleRange
         {
             None,
             Little,
             Normal,
-            Good,
-            // Names the other parts use, numbered after the members above.
-            High, Invalid, Low
+            Good
         }
         /// <summary>
         /// Enum for the Log in platforms
@@ -601,8 +595,7 @@ namespace MilaBex.Core
             PulseMeasurement,
             TemperatureMeasurement,
             // Names the other parts use, numbered after the members above.
-            ActivitySensor, BPAnalysisReport, Dashboard, Data, DistributedAnalysis, DistributionAnalysis,
-            POMeasurement, PulseOximeterData, Scale, Sleep, TargetsAnalysis, TemperatureData
+            Dashboard, DistributedAnalysis, DistributionAnalysis, TargetsAnalysis
         }
 
         /// <summary>
@@ -638,9 +631,7 @@ namespace MilaBex.Core
             BMI,
             IdealWeight,
             ActivityLevel,
-            WHR,
-            // Names the other parts use, numbered after the members above.
-            Bodyfat, MusclePct, WaterPct, Weight
+            WHR
         }
         /// <summary>
         /// Gets the Gendar
@@ -847,9 +838,7 @@ namespace MilaBex.Core
             ASSetting,
             Communication,
             TemperatureSetting,
-            UserProfilePicture,
-            // Names the other parts use, numbered after the members above.
-            ActiveUsers, ActivitySensor, BP, DeviceSelection, Device, GLUCOSE, GlucoseSettings, Profile, UserAccount
+            UserProfilePicture
         }
 
         /// <summary>
@@ -930,12 +919,7 @@ namespace MilaBex.Core
         {
             DataTab,
             DataTransfer,
-            HealthVault,
-            // Names the other parts use, numbered after the members above.
-            ASDataManagement, AnalysisSleep, Analysis, BPDataGrid, BeurereACAreaView, ChShowASDataTransfer,
-            CommonGrid, Datas, EditingScreen, GlucoseDataTransfer, GlucoseMeasurement, MemoryApp_Store, NA,
-            POMeasurementData, PulseOximeterData, PulseScreen, Scale, SleepData, chBPShowDataTransferPopup,
-            dataTransfer, database, memory, scaleDataTransfer, scaleData, ucAS
+            HealthVault
         }
 
         /// <summary>
@@ -960,12 +944,7 @@ namespace MilaBex.Core
         {
             All,
             Medication,
-            MedicationRef,
-            // Names the other parts use, numbered after the members above.
-            ActivitySensorData, ActivitySensor, BloodPressureMeasurement, CurrentUser, EnteredOnWebOrPC,
-            ForMeasurements, Import, Local, LocalizedData, MeasurementMedicationRef, Measurements, MedicationData,
-            MedicationMeasurementUnLinked, MedicationOverview, PersonalMedical, Reference, ScheduleMedication,
-            Synchronize
+            MedicationRef
         }
 
         /// <summary>

@@ -42,22 +42,22 @@ namespace MilaBex.Client.HelperClasses
         public static BodyFatValues GetBodyFatValue(decimal bf)
         {
             // Zero or negative readings are invalid, whatever the age.
-            if (ageIndex < 0 || bf <= 0) return BodyFatValues.Invalid;
+            if (ageIndex < 0 || bf <= 0) return BodyFatValues.None;
 
             // Any gender value other than Male takes the woman table.
             if (GeneralDeclaration.currentPatientDetails.Gender == Convert.ToInt16(Gender.Male))
             {
-                if (bf < _MAN[ageIndex, 0]) return BodyFatValues.MuscularBuild;
-                else if (bf <= _MAN[ageIndex, 1]) return BodyFatValues.SlimBuild;
-                else if (bf <= _MAN[ageIndex, 2]) return BodyFatValues.NormalBuild;
-                else return BodyFatValues.StockyBuild;
+                if (bf < _MAN[ageIndex, 0]) return BodyFatValues.Low;
+                else if (bf <= _MAN[ageIndex, 1]) return BodyFatValues.Normal;
+                else if (bf <= _MAN[ageIndex, 2]) return BodyFatValues.High;
+                else return BodyFatValues.VeryHigh;
             }
             else
             {
-                if (bf < _WOMAN[ageIndex, 0]) return BodyFatValues.MuscularBuild;
-                else if (bf <= _WOMAN[ageIndex, 1]) return BodyFatValues.SlimBuild;
-                else if (bf <= _WOMAN[ageIndex, 2]) return BodyFatValues.NormalBuild;
-                else return BodyFatValues.StockyBuild;
+                if (bf < _WOMAN[ageIndex, 0]) return BodyFatValues.Low;
+                else if (bf <= _WOMAN[ageIndex, 1]) return BodyFatValues.Normal;
+                else if (bf <= _WOMAN[ageIndex, 2]) return BodyFatValues.High;
+                else return BodyFatValues.VeryHigh;
             }
         }
 
@@ -85,11 +85,11 @@ namespace MilaBex.Client.HelperClasses
                 val3 = _WOMAN[ageIndex, 2];
             }
 
-            _dict.Add(BodyFatValues.MuscularBuild, GetLowerAndUpperWeightValues(val1, 3));
-            _dict.Add(BodyFatValues.SlimBuild, GetLowerAndUpperWeightValues(val2, val1));
-            _dict.Add(BodyFatValues.NormalBuild, GetLowerAndUpperWeightValues(val3, val2));
+            _dict.Add(BodyFatValues.Low, GetLowerAndUpperWeightValues(val1, 3));
+            _dict.Add(BodyFatValues.Normal, GetLowerAndUpperWeightValues(val2, val1));
+            _dict.Add(BodyFatValues.High, GetLowerAndUpperWeightValues(val3, val2));
             // 80 and 3 are fixed outer limits for the stocky and muscular bands.
-            _dict.Add(BodyFatValues.StockyBuild, GetLowerAndUpperWeightValues(80, val3));
+            _dict.Add(BodyFatValues.VeryHigh, GetLowerAndUpperWeightValues(80, val3));
             return _dict;
         }       
         

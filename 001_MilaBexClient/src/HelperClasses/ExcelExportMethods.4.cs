@@ -420,21 +420,21 @@ namespace MilaBex.Client.HelperClasses
 
             // The row after the profile is passed to the page-specific writer as its starting row.
             // A pageName that matches none of these values produces a file with the profile only.
-            if (pageName.Equals(Core.Enums.ExcelExportPageName.BPAnalysisReport.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (pageName.Equals(Core.Enums.ExcelExportPageName.BPMeasurement.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
-            else if (pageName.Equals(Core.Enums.ExcelExportPageName.Scale.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            else if (pageName.Equals(Core.Enums.ExcelExportPageName.ScaleMeasurement.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportScaleMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
-            else if (pageName.Equals(Core.Enums.ExcelExportPageName.Data.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            else if (pageName.Equals(Core.Enums.ExcelExportPageName.GlucoseMeasurement.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportGlucoseMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
-            else if (pageName.Equals(Core.Enums.ExcelExportPageName.ActivitySensor.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            else if (pageName.Equals(Core.Enums.ExcelExportPageName.ActivityMeasurement.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportActivityMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
-            else if (pageName.Equals(Core.Enums.ExcelExportPageName.Sleep.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            else if (pageName.Equals(Core.Enums.ExcelExportPageName.SleepMeasurement.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportSleepMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
-            else if (pageName.Equals(Core.Enums.ExcelExportPageName.PulseOximeterData.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            else if (pageName.Equals(Core.Enums.ExcelExportPageName.PulseOximeterMeasurement.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportPulseOximeterMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
-            else if (pageName.Equals(Core.Enums.ExcelExportPageName.POMeasurement.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            else if (pageName.Equals(Core.Enums.ExcelExportPageName.PulseMeasurement.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportPulseMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
-            else if (pageName.Equals(Core.Enums.ExcelExportPageName.TemperatureData.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            else if (pageName.Equals(Core.Enums.ExcelExportPageName.TemperatureMeasurement.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 ExportTemperatureMeasurementDataForNoExcel(oPatient.PatientID, subRow, fromDate, toDate, oPatient.UserLevel, oExcel);
 
             // Nothing reaches the file until Save, so every page writer must finish before this

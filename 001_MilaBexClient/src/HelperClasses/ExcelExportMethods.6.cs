@@ -48,21 +48,21 @@ namespace MilaBex.Client.HelperClasses
             }
 
             // The writers are given the last row of the profile.
-            if (pageName == ExcelExportPageName.BPAnalysisReport.ToString())
+            if (pageName == ExcelExportPageName.BPMeasurement.ToString())
                 ExportMeasurementData(patient.PatientID, row - 1, fromDate, toDate, strVersion, patient.UserLevel);
-            else if (pageName == ExcelExportPageName.Scale.ToString())
+            else if (pageName == ExcelExportPageName.ScaleMeasurement.ToString())
                 ExportScaleMeasurementData(patient.PatientID, row - 1, fromDate, toDate, strVersion, patient.UserLevel);
-            else if (pageName == ExcelExportPageName.Data.ToString())
+            else if (pageName == ExcelExportPageName.GlucoseMeasurement.ToString())
                 ExportGlucoseMeasurementData(patient.PatientID, row - 1, fromDate, toDate, strVersion);
-            else if (pageName == ExcelExportPageName.ActivitySensor.ToString())
+            else if (pageName == ExcelExportPageName.ActivityMeasurement.ToString())
                 ExportActivitySensorMeasurementData(patient.PatientID, row - 1, fromDate, toDate, strVersion);
-            else if (pageName == ExcelExportPageName.Sleep.ToString())
+            else if (pageName == ExcelExportPageName.SleepMeasurement.ToString())
                 ExportSleepMeasurementData(patient.PatientID, row - 1, fromDate, toDate, strVersion);
-            else if (pageName == ExcelExportPageName.PulseOximeterData.ToString())
+            else if (pageName == ExcelExportPageName.PulseOximeterMeasurement.ToString())
                 ExportPulseOximeterMeasurementData(patient.PatientID, row - 1, fromDate, toDate, strVersion);
-            else if (pageName == ExcelExportPageName.POMeasurement.ToString())
+            else if (pageName == ExcelExportPageName.PulseMeasurement.ToString())
                 ExportPulseMeasurementData(patient.PatientID, row - 1, fromDate, toDate, strVersion);
-            else if (pageName == ExcelExportPageName.TemperatureData.ToString())
+            else if (pageName == ExcelExportPageName.TemperatureMeasurement.ToString())
                 ExportTemperatureMeasurementData(patient.PatientID, row - 1, fromDate, toDate, strVersion);
 
             objExcelReport.SaveAsWorksheet();

@@ -407,16 +407,16 @@ namespace MilaBex.Client.HelperClasses
                 // Local loads all three sets; Synchronize skips the measurement references and
                 // Import skips the master medications, so the sets it skips keep their earlier
                 // contents.
-                case MedicationDataType.Local:
+                case MedicationDataType.All:
                     GeneralDeclaration.medicationsForAllUsers = medicationService.SelectAllMedication();
                     GeneralDeclaration.measurementMedicationRefForAllUsers = medicationService.SelectMeasurementMedicationRefs();
                     GeneralDeclaration.measurementUserMedicationForAllUser = medicationService.SelectAllUserMedication();
                     break;
-                case MedicationDataType.Synchronize:
+                case MedicationDataType.Medication:
                     GeneralDeclaration.medicationsForAllUsers = medicationService.SelectAllMedication();
                     GeneralDeclaration.measurementUserMedicationForAllUser = medicationService.SelectAllUserMedication();
                     break;
-                case MedicationDataType.Import:
+                case MedicationDataType.MedicationRef:
                     GeneralDeclaration.measurementMedicationRefForAllUsers = medicationService.SelectMeasurementMedicationRefs();
                     GeneralDeclaration.measurementUserMedicationForAllUser = medicationService.SelectAllUserMedication();
                     break;

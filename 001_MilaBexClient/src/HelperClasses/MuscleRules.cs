@@ -58,9 +58,9 @@ namespace MilaBex.Client.HelperClasses
 
             // Lists are [upper, lower]. Example: a woman aged 25 (row 2) gets Low [34, 25], Normal
             // [39, 34], High [80, 39].
-            GeneralDeclaration.MuscleRangeDictionary.Add(MuscleRange.Low, GetLowerAndUpperMuscleValues(val1, startRange));
+            GeneralDeclaration.MuscleRangeDictionary.Add(MuscleRange.Little, GetLowerAndUpperMuscleValues(val1, startRange));
             GeneralDeclaration.MuscleRangeDictionary.Add(MuscleRange.Normal, GetLowerAndUpperMuscleValues(val2, val1));
-            GeneralDeclaration.MuscleRangeDictionary.Add(MuscleRange.High, GetLowerAndUpperMuscleValues(endRange, val2));
+            GeneralDeclaration.MuscleRangeDictionary.Add(MuscleRange.Good, GetLowerAndUpperMuscleValues(endRange, val2));
         }
 
         public static List<int> GetLowerAndUpperMuscleValues(int upperValue, int lowerValue)
@@ -74,18 +74,18 @@ namespace MilaBex.Client.HelperClasses
         /// </summary>
         public static MuscleRange GetMuscleStatus(decimal musclePer)
         {
-            if (ageIndex < 0 || musclePer <=0 ) return MuscleRange.Invalid;
+            if (ageIndex < 0 || musclePer <=0 ) return MuscleRange.None;
 
             if (GeneralDeclaration.currentPatientDetails.Gender == Convert.ToInt16(Gender.Male))
             {
-                if (musclePer < _MAN[ageIndex, 0]) return MuscleRange.Low;
+                if (musclePer < _MAN[ageIndex, 0]) return MuscleRange.Little;
                 else if (musclePer <= _MAN[ageIndex, 1]) return MuscleRange.Normal;
-                else return MuscleRange.High;
+                else return MuscleRange.Good;
             } else
             {
-                if (musclePer < _WOMAN[ageIndex, 0]) return MuscleRange.Low;
+                if (musclePer < _WOMAN[ageIndex, 0]) return MuscleRange.Little;
                 else if (musclePer <= _WOMAN[ageIndex, 1]) return MuscleRange.Normal;
-                else return MuscleRange.High;
+                else return MuscleRange.Good;
             }
         }
     }

@@ -96,7 +96,7 @@ namespace MilaBex.Client.HelperClasses
         /// Create Scale Document
         /// </summary>
         /// <returns></returns>
-        public static RadDocument CreateScaleDocument(Boolean showUserData = true, Boolean showMedicationData = true, Boolean showDataGrid = true, Boolean showChart = true, ScaleToolTip scaleType = ScaleToolTip.Weight, Boolean showDistributedAnalysis = true, Boolean showAnalysis = true, Boolean showOverview = true)
+        public static RadDocument CreateScaleDocument(Boolean showUserData = true, Boolean showMedicationData = true, Boolean showDataGrid = true, Boolean showChart = true, ScaleToolTip scaleType = ScaleToolTip.IdealWeight, Boolean showDistributedAnalysis = true, Boolean showAnalysis = true, Boolean showOverview = true)
         {
             RadDocument radDocument = new RadDocument();
 

@@ -42,9 +42,9 @@ namespace MilaBex.Client.HelperClasses
 
             // Lists are [start, end]: ascending order, unlike the other rule classes. Example: a
             // male patient gets Low [25, 50], Normal [50, 65], High [65, 75].
-            GeneralDeclaration.WaterRangeDictionary.Add(WaterRange.Low, GetStartAndEndValues(rangeStart, val1));
-            GeneralDeclaration.WaterRangeDictionary.Add(WaterRange.Normal, GetStartAndEndValues(val1, val2));
-            GeneralDeclaration.WaterRangeDictionary.Add(WaterRange.High, GetStartAndEndValues(val2, rangeEnd));            
+            GeneralDeclaration.WaterRangeDictionary.Add(WaterRange.Bad, GetStartAndEndValues(rangeStart, val1));
+            GeneralDeclaration.WaterRangeDictionary.Add(WaterRange.Good, GetStartAndEndValues(val1, val2));
+            GeneralDeclaration.WaterRangeDictionary.Add(WaterRange.VeryGood, GetStartAndEndValues(val2, rangeEnd));            
         }
 
         public static List<decimal> GetStartAndEndValues(decimal startValue, decimal endValue)
@@ -60,15 +60,15 @@ namespace MilaBex.Client.HelperClasses
         {
             if (GeneralDeclaration.currentPatientDetails.Gender == Convert.ToInt16(Gender.Male))
             {
-                if (waterPct < Man_NormalStart) return WaterRange.Low;
-                else if (waterPct <= Man_NormalEnd) return WaterRange.Normal;
-                else return WaterRange.High;
+                if (waterPct < Man_NormalStart) return WaterRange.Bad;
+                else if (waterPct <= Man_NormalEnd) return WaterRange.Good;
+                else return WaterRange.VeryGood;
             }
             else
             {
-                if (waterPct < Woman_NormalStart) return WaterRange.Low;
-                else if (waterPct <= Woman_NormalEnd) return WaterRange.Normal;
-                else return WaterRange.High;
+                if (waterPct < Woman_NormalStart) return WaterRange.Bad;
+                else if (waterPct <= Woman_NormalEnd) return WaterRange.Good;
+                else return WaterRange.VeryGood;
             }            
         }
     }

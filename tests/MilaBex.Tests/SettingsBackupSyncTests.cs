@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MilaBex.Core;
+using MilaBex.Core.Entity;
+using MilaBex.Data;
+using MilaBex.Service;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace MilaBex.Tests
+{
+    /// <summary>
+    /// Program settings (chSettings), per-device settings (ucUserDeviceSetting, ucBPSetting,
+    /// ucGlucoseSetting, ucASSetting), the backup of one user (chBackupRestoreData) and the data
+    /// handed to and taken from the cloud synchronization.
+    /// </summary>
+    public class SettingsBackupSyncTests : ClientPatientDatabase
+    {
+        [Fact]
+        public void ProgramSettingsAreSaved()
+        {
+            CreatePatient("Anna", "Berg");
+            var service = new SettingsService();
+            Settings stored = service.SelectSettings();
+            Assert.Equal(Enums.Unit.Metric, stored.MetricFormat1);
+            Assert.True(stored.Is24Hours);
+
+            // chSettings.GetSettingsDetailsFromUserControl after FillControls.
+            var settings = new Settings
+            {
+                SettingID = stored.SettingID, DateFormat = "MM/dd/yyyy", TimeFormat = "12-hours", MetricFormat = Enums.Unit.Imperial.ToString(),
+                Language = stored.Language, RevisionCount = stored.RevisionCount + 1, IsAutomaticUpdateCheck = false
+            };
+            Assert.Equal(1, service.UpdateSettings(settings));
+            Settings saved = service.SelectSettings();
+            Assert.Equal("MM/dd/yyyy", saved.DateFormat);
+            Assert.False(saved.Is24Hours);
+            Assert.Equal(Enums.Unit.Imperial, saved.MetricFormat1);
+            Assert.False(saved.IsAutomaticUpdateCheck);
+            Assert.Equal(stored.RevisionCount + 1, saved.RevisionCount);
+        }
+
+        [Fact]
+        public void DeviceSettingsAreSaved()
+        {
+            int patientId = CreatePatient("Anna", "Berg");
+            var patientService = new PatientService();
+
+            // ucUserDeviceSetting: BM58 (user 2 on the device) chosen and default, the other devices not.
+            List<UserDevices> devices = patientService.GetAllDevices().OrderBy(d => d.DeviceClassId).Select(d => new UserDevices
+            {
+                PatientId = patientId, DeviceId = d.DeviceId, IsSelected = d.DeviceId == 1, IsDefault = d.DeviceId == 1, UserOnDevice = d.DeviceId == 1 ? 2 : 0,
+                Source = ClientReadings.Source(Enums.TablePrefix.USD), UpdatedDate = DateTime.Now
+            }).ToList();
+            patientService.UserDevicesInsertUpdate(devices);
+            UserDevices bm58 = patientService.GetDefaultUserDeviceByPatientIDForDeviceClasses(patientId, (int)Enums.DeviceClassName.BloodPressureMonitor);
+            Assert.Equal(new int?[] { 1, 2 }, new[] { bm58.DeviceId, bm58.UserOnDevice });
+
+            // ucBPSetting: BM70 chosen as well, as user 1; the morning ends at 10:00.
+            List<UserDevices> stored = patientService.GetUserDevicesByPatientIDWithoutDefault(patientId);
+            List<UserDevices> bpDevices = GeneralDeclaration.AllDevices.Where(d => d.DeviceClassId == (int)Enums.DeviceClassName.BloodPressureMonitor).Select(d => new UserDevices
+            {
+                PatientId = patientId, DeviceId = d.DeviceId, IsSelected = d.DeviceId <= 2, IsDefault = d.DeviceId == 1, UserOnDevice = d.DeviceId == 1 ? 2 : d.DeviceId == 2 ? 1 : 0,
+                Source = stored.Single(s => s.DeviceId == d.DeviceId).Source, UpdatedDate = DateTime.Now
+            }).ToList();
+            List<DeviceClassDurationSettings> durations = patientService.GetDeviceDurationSettingsByPatientIDAndDeviceClassId(patientId, (int)Enums.DeviceClassName.BloodPressureMonitor);
+            DeviceClassDurationSettings morning = durations.Single(d => d.Duration == Enums.TimePeriod.Morning.ToString());
+            morning.EndTime = morning.EndTime.Value.Date.AddHours(10);
+            durations.ForEach(d => d.RevisionCount++);
+            Assert.Equal(1, patientService.UpdateDeviceDurations(durations));
+            patientService.UserDevicesInsertUpdate(bpDevices);
+            Assert.Equal(new TimeSpan(10, 0, 0), patientService.GetDeviceDurationSettingsByPatientIDAndDeviceClassId(patientId, (int)Enums.DeviceClassName.BloodPressureMonitor)
+                .Single(d => d.Duration == Enums.TimePeriod.Morning.ToString()).EndTime.Value.TimeOfDay);
+            Assert.Equal(new int?[] { 1, 2 }, patientService.GetUserDevicesByDeviceClass(patientId, (int)Enums.DeviceClassName.BloodPressureMonitor).Where(d => d.IsSelected).Select(d => d.DeviceId).OrderBy(id => id));
+
+            // ucGlucoseSetting: display in mmol/L with a target of 80 to 140 mg/dL.
+            GlucoseSettings glucose = patientService.SelectGlucoseSettingsByPatientID(patientId);
+            glucose.DisplayUnit = Enums.GlucoseUnit.mmol_L.ToString();
+            glucose.TargetStartValue_mgdl = 80m;
+            glucose.TargetStartValue_mmol = GeneralMethods.ConvertMGDLtoMMOL(80m);
+            glucose.TargetEndValue_mgdl = 140m;
+            glucose.TargetEndValue_mmol = GeneralMethods.ConvertMGDLtoMMOL(140m);
+            glucose.UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, glucose.Source);
+            Assert.Equal(1, patientService.UpdateGlucoseSettings(glucose));
+            GlucoseSettings savedGlucose = patientService.SelectGlucoseSettingsByPatientID(patientId);
+            Assert.Equal(Enums.GlucoseUnit.mmol_L.ToString(), savedGlucose.DisplayUnit);
+            Assert.Equal(new decimal?[] { 80m, 140m }, new[] { savedGlucose.TargetStartValue_mgdl, savedGlucose.TargetEndValue_mgdl });
+
+            // ucASSetting: a goal of 8000 steps and a walking stride of 70 cm.
+            ASSettings activity = patientService.SelectASSettingsByPatientID(patientId);
+            activity.GoalSteps = 8000;
+            activity.StrideWalkCM = 70;
+            activity.RevisionCount++;
+            Assert.Equal(1, patientService.UpdateActivitySensorSettings(activity));
+            ASSettings savedActivity = patientService.SelectASSettingsByPatientID(patientId);
+            Assert.Equal(new int?[] { 8000, 70 }, new[] { savedActivity.GoalSteps, savedActivity.StrideWalkCM });
+        }
+
+        [Fact]
+        public void BackupOfOneUserKeepsOnlyThatUser()
+        {
+            int annaId = CreatePatient("Anna", "Berg");
+            ClientReadings.BloodPressure(annaId, DateTime.Today.AddHours(8), 120);
+            int benId = CreatePatient("Ben", "Cole");
+            ClientReadings.BloodPressure(benId, DateTime.Today.AddHours(9), 140);
+
+            // hypbkpSingleData_Click: the whole database is copied, then the copy is trimmed.
+            string copy = Path.Combine(DatabaseFolder, "Anna Berg.evmeria");
+            File.Copy(DatabasePath, copy);
+            Assert.Equal(0, new PatientService().DeleteDataForBackUp(annaId, copy));
+
+            Assert.Equal(2, new PatientService().SelectPatient().Count);
+            ConnectionClass.strConnectionString = ConnectionStringFor(copy);
+            Patient anna = Assert.Single(new PatientService().SelectPatient());
+            Assert.Equal(annaId, anna.PatientID);
+            Assert.Equal(120, Assert.Single(new MeasurementsService().SelectMeasurementsByPatientId(annaId)).Systolic);
+        }
+
+        [Fact]
+        public void ChangesAreHandedToTheSynchronizationAndCloudRecordsAreStored()
+        {
+            int patientId = CreatePatient("Anna", "Berg");
+            var medicationService = new MedicationService();
+            var syncService = new SynchronizationService();
+            // The new user's own records wait in the queue.
+            int queued = syncService.GetJsonDataRecordsListByUserID(patientId).Count;
+            Assert.True(syncService.IsSynchronizationQueueHasdata(patientId));
+
+            var medication = new Medication
+            {
+                PatientId = patientId, MedicationName = "Aspirin", Strength = 100m, StrengthUnit = "Milligrams", Dose = 1m, DoseUnit = "Tablets", HowTaken = "Oral",
+                HowOftenTaken = string.Empty, ReasonForTaking = string.Empty, Note = string.Empty, RevisionCount = 1, Source = ClientReadings.Source(Enums.TablePrefix.MED)
+            };
+            Assert.Equal("1", medicationService.InsertMedication(medication));
+            ClientReadings.BloodPressure(patientId, DateTime.Today.AddHours(8), 120);
+
+            List<JsonDataRecordsList> records = syncService.GetJsonDataRecordsListByUserID(patientId);
+            Assert.Equal(queued + 2, records.Count);
+            Medication sent = JsonConvert.DeserializeObject<Medication>(records.Single(r => r.TableName == Enums.MedicationTableList.Medication.ToString()).RecordData);
+            Assert.Equal(new object[] { "Aspirin", medication.Source }, new object[] { sent.MedicationName, sent.Source });
+            Assert.Equal(1, GeneralDeclaration.objUserSyncDownload.MedicationLastCount);
+            Assert.Equal(1, GeneralDeclaration.objUserSyncDownload.MeasurementsLastCount);
+            Assert.NotNull(medicationService.SelectMedicationsforsynchronization(patientId));
+            Assert.NotNull(new MeasurementsService().SelectMeasurementsforsynchronization(patientId));
+
+            // ucUser.6 download: a medication made on another device, then a later change of it.
+            var fromCloud = new Medication
+            {
+                PatientId = patientId, MedicationName = "Ramipril", Strength = 5m, StrengthUnit = "Milligrams", Dose = 1m, DoseUnit = "Tablets", HowTaken = "Oral",
+                HowOftenTaken = string.Empty, ReasonForTaking = string.Empty, Note = string.Empty, RevisionCount = 1, CreatedDate = DateTime.Now.AddDays(-1),
+                GlobalTime = DateTime.UtcNow.AddDays(-1), Source = "IO314ABCDEFMED000001"
+            };
+            Assert.Equal(new[] { 1 }, medicationService.InsertUpdateSyncResponceforMedications(new List<Medication> { fromCloud }));
+            Assert.Equal(5m, medicationService.SelectMedicationByPatientId(patientId).Single(m => m.MedicationName == "Ramipril").Strength);
+            fromCloud.Strength = 10m;
+            fromCloud.RevisionCount = 2;
+            fromCloud.GlobalTime = DateTime.UtcNow;
+            Assert.Equal(new[] { 1 }, medicationService.InsertUpdateSyncResponceforMedications(new List<Medication> { fromCloud }));
+            // An older copy of the same record changes nothing.
+            fromCloud.Strength = 20m;
+            fromCloud.GlobalTime = DateTime.UtcNow.AddDays(-2);
+            Assert.Empty(medicationService.InsertUpdateSyncResponceforMedications(new List<Medication> { fromCloud }));
+            Assert.Equal(10m, medicationService.SelectMedicationByPatientId(patientId).Single(m => m.MedicationName == "Ramipril").Strength);
+            // What came from the cloud is not queued to be sent back.
+            Assert.Equal(queued + 2, syncService.GetJsonDataRecordsListByUserID(patientId).Count);
+        }
+    }
+}

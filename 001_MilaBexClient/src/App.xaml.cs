@@ -716,7 +716,7 @@ namespace MilaBex.Client
                                 break;
 
                             //Comfort Oscillometric Blood Pressure Monitor BM47
-                            case Devices.BM47:
+                            case Devices.BM47Connect:
                                 Evmeria.DeviceCommunicator.SupportLib.Devices.BloodPressure.BM47 bm47 =
                                     new Evmeria.DeviceCommunicator.SupportLib.Devices.BloodPressure.BM47();
                                 //Here All USB port Not-Suported
@@ -951,9 +951,9 @@ namespace MilaBex.Client
         /// </summary>
         private void InitializeSearchCriteriaForBloodPresureMeasurements()
         {
-            // Blood pressure and pulse analysis start filtered on TimePeriod.Time only.
+            // Blood pressure and pulse analysis start filtered on TimePeriod.RESTOFTHEDAY only.
             GeneralDeclaration.bloodPresureSearchTimeSlots = new List<TimePeriod>();
-            GeneralDeclaration.bloodPresureSearchTimeSlots.Add(TimePeriod.Time);
+            GeneralDeclaration.bloodPresureSearchTimeSlots.Add(TimePeriod.RESTOFTHEDAY);
         }
         #endregion
 
@@ -1336,7 +1336,7 @@ namespace MilaBex.Client
                 {
                     updateCheckResult = commonFunction.CheckPcUpdate(GeneralDeclaration.version);
 
-                    if (updateCheckResult.UpdateResult == UpdateCheckStatus.NoNewUpdate)
+                    if (updateCheckResult.UpdateResult == UpdateCheckStatus.NoUpdate)
                     {
                         //Nothing to do
                     }
@@ -1345,7 +1345,7 @@ namespace MilaBex.Client
                         clsShowMsg.ShowOkMsg(updateCheckResult.ErrorString);
 
                     }
-                    else if (updateCheckResult.UpdateResult == UpdateCheckStatus.NewUpdateAvailable)
+                    else if (updateCheckResult.UpdateResult == UpdateCheckStatus.Success)
                     {
                         MessageBoxTest eShowMsg = new MessageBoxTest();
                         eShowMsg.txtblkMessage.Text = Application.Current.Resources["NewUpdateAvailable"].ToString();

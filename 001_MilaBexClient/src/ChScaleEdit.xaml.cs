@@ -16,7 +16,7 @@ namespace MilaBex.Client
         /// Starts in add mode; Loaded fills the controls from scaleMeasurementForCurrentUser only
         /// when this is edit.
         /// </summary>
-        OperationMode operationMode = OperationMode.add;
+        OperationMode operationMode = OperationMode.Add;
         public ScaleMeasurement scaleMeasurementForCurrentUser = new ScaleMeasurement();
         public event RoutedEventHandler OnUpdate;
         #endregion
@@ -45,11 +45,11 @@ namespace MilaBex.Client
             // of day, because FillControlFromUserData sets only body fat, weight, comment and
             // date.
             ClearControls();
-            if (operationMode == OperationMode.add)
+            if (operationMode == OperationMode.Add)
             {
             }
             //*** Display the control for update data
-            else if (operationMode == OperationMode.edit)
+            else if (operationMode == OperationMode.Edit)
             {
                 FillControlFromUserData();
             }

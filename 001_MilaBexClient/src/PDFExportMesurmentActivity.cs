@@ -191,7 +191,7 @@ namespace MilaBex.Client
             // The user level is compared by the enum's name, ignoring case, so "intermediate" and
             // "Intermediate" both match. A null UserLevel string throws here, because Equals is
             // called on it.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Intermediate.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 // Intermediate users see the full comment heading. Every other level gets the
                 // basic wording.

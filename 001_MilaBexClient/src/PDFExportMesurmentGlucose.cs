@@ -254,7 +254,7 @@ namespace MilaBex.Client
             // The comment heading depends on the patient's account level. The match against the
             // FeatureUser enum name ignores case, so "featureuser" also selects the full heading;
             // any other level, including an unknown one, gets the basic heading.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(Core.Enums.UserLevel.FeatureUser.ToString(), System.StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(Core.Enums.UserLevel.Advanced.ToString(), System.StringComparison.InvariantCultureIgnoreCase))
             {
                 this.Comment_Header = Application.Current.Resources["Scale_DG_Comment"].ToString();
             }

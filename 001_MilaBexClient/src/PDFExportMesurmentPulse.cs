@@ -35,7 +35,7 @@ namespace MilaBex.Client
             // UserLevel is compared by name, ignoring case, so "professional" and "Professional"
             // both match. Any other value, including an unknown one, gets the basic heading. This
             // line throws if currentPatientDetails or its UserLevel is null.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Professional.ToString(),
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(),
                 System.StringComparison.InvariantCultureIgnoreCase))
             {
                 Comment_Header = Application.Current.Resources["Analysis_DG_Comment"].ToString();

@@ -79,12 +79,12 @@ namespace MilaBex.Client
             ImageForIsManually_Header = Application.Current.Resources["SleepActivity_Manual"].ToString();
             Analysis_Header = Application.Current.Resources["SleepActivity_Analysis"].ToString();
             PulseOximeter_Pulse_Or_min_Average_For_Grid_Header = Application.Current.Resources["PulseOximeter_Pulse_Or_min_Average_For_Grid"].ToString();
-            // Only a user level that matches the name of UserLevel.professional, ignoring case
+            // Only a user level that matches the name of UserLevel.Advanced, ignoring case
             // under invariant culture, gets the professional comment heading. Every other value,
             // including any level added later, falls through to the basic heading. The comparison
             // runs on currentPatientDetails, so a patient must already be loaded when this object
             // is built; otherwise the check throws before any width or alignment is set.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.professional.ToString(), System.StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), System.StringComparison.InvariantCultureIgnoreCase))
             {
                 Comment_Header = Application.Current.Resources["Analysis_DG_Comment"].ToString();
             }

@@ -59,7 +59,7 @@ namespace MilaBex.Client
             ImageForIsManually_Header = Application.Current.Resources["SleepActivity_Manual"].ToString();
             Analysis_Header = Application.Current.Resources["SleepActivity_Analysis"].ToString();
 
-            if(GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advance.ToString(), System.StringComparison.InvariantCultureIgnoreCase))
+            if(GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), System.StringComparison.InvariantCultureIgnoreCase))
             {
                 Comment_Header = Application.Current.Resources["Scale_DG_Comment"].ToString();
             }

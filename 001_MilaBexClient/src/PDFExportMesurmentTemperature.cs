@@ -23,7 +23,7 @@ namespace MilaBex.Client
 
             // The comparison works like the pulse report's, but professional users get a different
             // resource key here. This line also needs currentPatientDetails to be set.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Professional.ToString(),
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(),
                 System.StringComparison.InvariantCultureIgnoreCase))
             {
                 Comment_Header = Application.Current.Resources["PONote"].ToString();

@@ -534,7 +534,7 @@ namespace MilaBex.Client
         {
             // Only Normal-level users see the medication link; other levels get the basic comment
             // label.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(Enums.UserLevel.Normal.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(Enums.UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 txtblkComment.Text = Application.Current.Resources["ASAddEdit_DG_Comment"].ToString();
                 stkMedicationLink.Visibility = Visibility.Visible;
@@ -553,7 +553,7 @@ namespace MilaBex.Client
         {
             // Unlike the check above, this comparison is case-sensitive, so a differently cased
             // user level shows no medications here.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(Enums.UserLevel.Normal.ToString()))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(Enums.UserLevel.Advanced.ToString()))
             {
                 if (operationMode == OperationMode.Edit)
                 {

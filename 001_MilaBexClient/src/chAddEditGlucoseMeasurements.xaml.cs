@@ -112,7 +112,7 @@ namespace MilaBex.Client
             // From here on, changing the time picks the time-of-day block automatically.
             pageLoadCompleted = true;
 
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advance.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 txtblkComment.Text = Application.Current.Resources["GlucoseAddEdit_DG_Comment"].ToString();
                 stkMedicationLink.Visibility = Visibility.Visible;
@@ -809,7 +809,7 @@ namespace MilaBex.Client
         /// </summary>
         public void ChangesForAdvanceLevelUser()
         {
-            if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advance.ToString(),StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(),StringComparison.InvariantCultureIgnoreCase))
             {
             }
             else
@@ -944,9 +944,9 @@ namespace MilaBex.Client
 
 
 
-            // Error stays only when no block is checked. Validation blocks that on save, but the
+            // None stays only when no block is checked. Validation blocks that on save, but the
             // discard check can still reach it.
-            SettingsGlucoseTimeBlocks Gluc_Diurnal = SettingsGlucoseTimeBlocks.Error;
+            SettingsGlucoseTimeBlocks Gluc_Diurnal = SettingsGlucoseTimeBlocks.None;
 
             if (rdBreakfast.IsChecked == true) Gluc_Diurnal = SettingsGlucoseTimeBlocks.Breakfast; //Breakfast = 0,
             else if (rdLunch.IsChecked == true) Gluc_Diurnal = SettingsGlucoseTimeBlocks.Lunch; //Lunch
@@ -1129,7 +1129,7 @@ namespace MilaBex.Client
         private void UpdateMedicineNames()
         {
             // Medication names are shown only to advanced users. Other users keep an empty list.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advance.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 // In Edit mode the names come from the stored references for this measurement, not
                 // from choices held in memory.

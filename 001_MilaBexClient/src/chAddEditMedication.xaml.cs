@@ -298,8 +298,8 @@ namespace MilaBex.Client
         {
             // The unit and intake lists are fetched in the current app culture, so display text is
             // localised while Value stays the stored key.
-            lstStrengthUnit = commonService.GetLookupDetailsByLookupMasterId(Enums.Lookup.Strength.ToString(), GeneralDeclaration.CurrentAppCulture);
-            lstDoseUnit = commonService.GetLookupDetailsByLookupMasterId(Enums.Lookup.Dose.ToString(), GeneralDeclaration.CurrentAppCulture);
+            lstStrengthUnit = commonService.GetLookupDetailsByLookupMasterId(Enums.Lookup.StrengthUnit.ToString(), GeneralDeclaration.CurrentAppCulture);
+            lstDoseUnit = commonService.GetLookupDetailsByLookupMasterId(Enums.Lookup.DoseUnit.ToString(), GeneralDeclaration.CurrentAppCulture);
             lstHowTaken = commonService.GetLookupDetailsByLookupMasterId(Enums.Lookup.HowTaken.ToString(), GeneralDeclaration.CurrentAppCulture);
 
             //Clear if any items exists

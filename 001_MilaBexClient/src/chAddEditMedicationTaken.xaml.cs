@@ -263,9 +263,9 @@ namespace MilaBex.Client
         {
             // The lookup lists are loaded in the current application culture, so the displayed
             // texts are localized. Items match stored values through their Value property.
-            lstStrengthUnit = commonService.GetLookupDetailsByLookupMasterId(Core.Enums.Lookup.MedicationStrengthUnit.ToString(), GeneralDeclaration.CurrentAppCulture);
-            lstDoseUnit = commonService.GetLookupDetailsByLookupMasterId(Core.Enums.Lookup.MedicationDoseUnit.ToString(), GeneralDeclaration.CurrentAppCulture);
-            lstHowTaken = commonService.GetLookupDetailsByLookupMasterId(Core.Enums.Lookup.HowMedicationTaken.ToString(), GeneralDeclaration.CurrentAppCulture);
+            lstStrengthUnit = commonService.GetLookupDetailsByLookupMasterId(Core.Enums.Lookup.StrengthUnit.ToString(), GeneralDeclaration.CurrentAppCulture);
+            lstDoseUnit = commonService.GetLookupDetailsByLookupMasterId(Core.Enums.Lookup.DoseUnit.ToString(), GeneralDeclaration.CurrentAppCulture);
+            lstHowTaken = commonService.GetLookupDetailsByLookupMasterId(Core.Enums.Lookup.HowTaken.ToString(), GeneralDeclaration.CurrentAppCulture);
 
             // ItemsSource is cleared before it is reassigned, so a repeated bind starts from the
             // new list.

@@ -742,7 +742,7 @@ namespace MilaBex.Client
 
                 // Activity grade is required only for level A users, because other users never see
                 // that box.
-                if ((GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.A.ToString(), StringComparison.InvariantCultureIgnoreCase)))
+                if ((GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase)))
                 {
                     if (txtActivityLevel.Text.Trim() == string.Empty)
                     {
@@ -820,7 +820,7 @@ namespace MilaBex.Client
                         NotValid = NotValid + "\n" + Application.Current.Resources["ScaleAnalysis_TB_Bodyfat"].ToString();
                 }
 
-                if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.A.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     if (txtBodyFatAbove.Text.Trim() != string.Empty)
                     {
@@ -982,7 +982,7 @@ namespace MilaBex.Client
         /// </summary>
         public void ChangesForAdvanceLevelUser()
         {
-            if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.A.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 lblComment.Text = Application.Current.Resources["ScaleAddEdit_DG_Comment"].ToString();
                 stkMedicationLink.Visibility = Visibility.Visible;
@@ -1273,7 +1273,7 @@ namespace MilaBex.Client
         {
             String isConver = String.Empty;
 
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.A.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 if (!measure.IsAddMode && operationMode.Equals(string.Empty))
                 {

@@ -428,7 +428,7 @@ namespace MilaBex.Client
             string medicineNames;
             // The medicine line is refreshed only for users whose UserLevel equals Admin, compared
             // without regard to case.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Admin.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 if (!measure.IsAddMode && operationMode.Equals(string.Empty))
                 {
@@ -695,7 +695,7 @@ namespace MilaBex.Client
                 IncludeInGraph = this.chkIncludeInGragh.IsChecked == true ? true : false,
                 IsAddedManually = measure.IsAddedManually,
                 IsUpdatedManually = measure.IsUpdatedManually,
-                MeasurementType = (int)TemperatureMeasurementType.TemperaturePeriod,
+                MeasurementType = (int)TemperatureMeasurementType.FOREHEAD,
                 HasFever = false,
                 IsNewRecord = true
             };

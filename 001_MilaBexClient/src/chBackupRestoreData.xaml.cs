@@ -163,7 +163,7 @@ namespace MilaBex.Client
                     {
                         if (App.ShowYesNoMsg(Application.Current.Resources["RestoreDataMessage"].ToString(), ""))
                         {
-                            migrationMode = MigrationMode.SystemRestore.ToString();
+                            migrationMode = MigrationMode.RestoreApplication.ToString();
                             // Setting IsBusy only when it is false avoids re-raising the busy
                             // state while it is already shown.
                             if (!dataMigrationBusyIndicator.IsBusy) dataMigrationBusyIndicator.IsBusy = true;
@@ -182,7 +182,7 @@ namespace MilaBex.Client
                 {
                     if (App.ShowYesNoMsg(Application.Current.Resources["RestoreDataMessage"].ToString(), ""))
                     {
-                        migrationMode = MigrationMode.SystemRestore.ToString();
+                        migrationMode = MigrationMode.RestoreApplication.ToString();
                         if (!dataMigrationBusyIndicator.IsBusy) dataMigrationBusyIndicator.IsBusy = true;
                         dataMigrationWorker.RunWorkerAsync();
                     }
@@ -211,7 +211,7 @@ namespace MilaBex.Client
                 {
                     if (new HelperClass().IsValidBackupToRestore(sourcePath))
                     {
-                        migrationMode = MigrationMode.SingleUserRestore.ToString();
+                        migrationMode = MigrationMode.SingleUserApplication.ToString();
                         PatientService service = new PatientService();
                         string userName = service.GetBackUpDataOfSingleUser(sourcePath);
                         // This exact text, compared without regard to case, marks a file that is
@@ -300,7 +300,7 @@ namespace MilaBex.Client
                 {
                     // On the US cloud the IsValidBackupToRestore check is skipped and the name
                     // lookup runs on the chosen file directly.
-                    migrationMode = MigrationMode.SingleUserRestore.ToString();
+                    migrationMode = MigrationMode.SingleUserApplication.ToString();
                     PatientService service = new PatientService();
                     string userName = service.GetBackUpDataOfSingleUser(sourcePath);
                     if (userName.Equals("Wrong Database.", StringComparison.InvariantCultureIgnoreCase))
@@ -373,7 +373,7 @@ namespace MilaBex.Client
             try
             {
                 GeneralDeclaration.hvClientForCurrentUser = new HealthVaultClient();
-                if (migrationMode == MigrationMode.SystemRestore.ToString())
+                if (migrationMode == MigrationMode.RestoreApplication.ToString())
                 {
                     // Offline, no cloud record is unlinked at all and the restore still proceeds.
                     if (new HelperClass().IsConnectedToInternet())
@@ -390,7 +390,7 @@ namespace MilaBex.Client
                         }
                     }
                 }
-                else if (migrationMode == MigrationMode.SingleUserRestore.ToString())
+                else if (migrationMode == MigrationMode.SingleUserApplication.ToString())
                 {
                     if (new HelperClass().IsConnectedToInternet())
                     {

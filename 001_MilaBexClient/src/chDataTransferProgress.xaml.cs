@@ -21,7 +21,7 @@ namespace MilaBex.Client
 
         #region Public Fields
 
-        public TransferWindowOwner windowInitiator = TransferWindowOwner.deviceSync;
+        public TransferWindowOwner windowInitiator = TransferWindowOwner.DataTransfer;
 
         #endregion Public Fields
 

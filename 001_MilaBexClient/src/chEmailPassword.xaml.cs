@@ -53,7 +53,7 @@ namespace MilaBex.Client {
             if (objClientCallDownload != null)
             {
                 //Check the reason behind particular token generated is ceased
-                if (objClientCallDownload.userStatus.Equals(UserStatus.CEASED.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                if (objClientCallDownload.userStatus.Equals(UserStatus.Locked.ToString(), StringComparison.CurrentCultureIgnoreCase))
                 {
                     // A ceased status means too many failed password attempts; the message is
                     // shown but the caller continues.

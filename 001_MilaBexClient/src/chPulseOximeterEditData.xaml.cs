@@ -712,7 +712,7 @@ namespace MilaBex.Client
         {
             // Medication names are listed only for users at the Doctor level; for others the text
             // stays empty.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Doctor.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 if (operationMode == "MemoryUpdate")
                 {

@@ -394,7 +394,7 @@ namespace MilaBex.Client
         private void FillLanguages(string culture)
         {
             commonService = new CommonService();
-            languages = commonService.GetValuesByLookupName(Lookup.lookup_language.ToString(), culture);
+            languages = commonService.GetValuesByLookupName(Lookup.Language.ToString(), culture);
             // Clearing the source first makes the combo box drop old items before the new list is
             // bound.
             cmbLanguage.ItemsSource = null;
@@ -411,7 +411,7 @@ namespace MilaBex.Client
         private void FillDateFormats(string culture)
         {
             commonService = new CommonService();
-            dateFormat = commonService.GetValuesByLookupName(Lookup.dateFormat.ToString(), culture);
+            dateFormat = commonService.GetValuesByLookupName(Lookup.DateFormat.ToString(), culture);
             cmbDateFormat.ItemsSource = null;
             cmbDateFormat.ItemsSource = dateFormat;
             cmbDateFormat.DisplayMemberPath = "DisplayMember";
@@ -428,7 +428,7 @@ namespace MilaBex.Client
         private void FillTimeFormats(string culture)
         {
             commonService = new CommonService();
-            timeFormat = commonService.GetValuesByLookupName(Lookup.timeFormat.ToString(), culture);
+            timeFormat = commonService.GetValuesByLookupName(Lookup.TimeFormat.ToString(), culture);
             cmbTimeFormat.ItemsSource = null;
             cmbTimeFormat.ItemsSource = timeFormat;
             cmbTimeFormat.DisplayMemberPath = "DisplayMember";
@@ -445,7 +445,7 @@ namespace MilaBex.Client
         private void FillMetricFormat(string culture)
         {
             commonService = new CommonService();
-            metricFormat = commonService.GetValuesByLookupName(Lookup.metricFormat.ToString(), culture);
+            metricFormat = commonService.GetValuesByLookupName(Lookup.MetricFormat.ToString(), culture);
             cmbMetricFormat.ItemsSource = null;
             cmbMetricFormat.ItemsSource = metricFormat;
             cmbMetricFormat.DisplayMemberPath = "DisplayMember";

@@ -296,7 +296,7 @@ namespace MilaBex.Client
         private void UpdateMedicineNames()
         {
             // Medication names are only filled in for Premium users. The comparison ignores case.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Premium.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 if (operationMode == "MemoryUpdate")
                 {

@@ -38,7 +38,7 @@ namespace MilaBex.Client
         private void chUserSecurity_Loaded(object sender, RoutedEventArgs e)
         {
             this.ClearControls();
-            if (this.windowType == SecurityMode.AddPassword)
+            if (this.windowType == SecurityMode.Add)
             {
                 this.txtNewPassword.Focus();
                 this.Title = Application.Current.Resources["User_WT_AddSecurity"].ToString();
@@ -80,7 +80,7 @@ namespace MilaBex.Client
                 // covers that case defensively.
                 this.password = this.txtNewPassword.Password;
                 this.passwordChanged = true;
-                if (this.windowType == SecurityMode.UpdatePassword)
+                if (this.windowType == SecurityMode.Update)
                 {
                     if (string.IsNullOrEmpty(this.password))
                     {
@@ -130,7 +130,7 @@ namespace MilaBex.Client
             string newpassword = this.txtNewPassword.Password;
             string cnfrmpassword = this.txtCnfrmPassword.Password;
 
-            if (this.windowType == SecurityMode.UpdatePassword)
+            if (this.windowType == SecurityMode.Update)
             {
                 if (string.IsNullOrEmpty(oldpassword))
                 {
@@ -156,7 +156,7 @@ namespace MilaBex.Client
 
             // The old password is compared with the oldPassword field set by the caller, and only
             // when something was typed, so a blank entry yields just the required-field message.
-            if (this.windowType == SecurityMode.UpdatePassword && !string.IsNullOrEmpty(oldpassword))
+            if (this.windowType == SecurityMode.Update && !string.IsNullOrEmpty(oldpassword))
             {
                 if (oldpassword != this.oldPassword)
                 {

@@ -807,7 +807,7 @@ namespace MilaBex.Client
         private void UpdateMedicineNames()
         {
             // Medication names are shown only for member-level users.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Member.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 if (operationMode == "MemoryUpdate")
                 {

@@ -722,7 +722,7 @@ namespace MilaBex.Client
 
             // Medication linking is shown only to users whose level matches High, compared without
             // regard to case.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.High.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 imgAddMedication.Visibility = Visibility.Visible;
             else imgAddMedication.Visibility = Visibility.Collapsed;
             

@@ -289,7 +289,7 @@ namespace MilaBex.Client
                         // containing "PC" or "WE", open the detail list. Any other record opens
                         // its first detail directly in the editor. First() throws when the master
                         // record has no details.
-                        if (currentSelectedMasterMeasurement.DeviceId == Convert.ToInt32(Devices.ActivitySensor) || list.First().Source.Contains("PC") || list.First().Source.Contains("WE"))
+                        if (currentSelectedMasterMeasurement.DeviceId == Convert.ToInt32(Devices.AS50) || list.First().Source.Contains("PC") || list.First().Source.Contains("WE"))
                         {                            
                             App.onlyNavigationFromMasterToDetail = true;
                             App.isAS80Record = false;                            

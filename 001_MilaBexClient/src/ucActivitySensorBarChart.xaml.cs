@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
@@ -17,31 +14,14 @@ namespace MilaBex.Client
     /// Interaction logic for ucActivitySensorBarChart.xaml: steps, distance, activity time or
     /// calories per day, normal and intensive parts stacked, as chosen by the radio buttons.
     /// </summary>
-    public partial class ucActivitySensorBarChart : UserControl
+    public partial class ucActivitySensorBarChart : ChartPage<ASChartData>
     {
-        #region Private Members
-
-        private bool isPrintLayout;
-        private DateTime fromDate;
-        private DateTime toDate;
-        public int chartDataCount = 0;
-        BackgroundWorker fillChartDataWorker;
-        List<ASChartData> chartData;
-
-        #endregion Private Members
-
         #region Constructor
 
         public ucActivitySensorBarChart()
         {
             InitializeComponent();
             Loaded += ucActivitySensorBarChart_Loaded;
-
-            fillChartDataWorker = new BackgroundWorker();
-            fillChartDataWorker.DoWork += new DoWorkEventHandler(fillChartDataWorker_DoWork);
-            fillChartDataWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(fillChartDataWorker_RunWorkerCompleted);
-            fromDate = GeneralDeclaration.FromDate;
-            toDate = GeneralDeclaration.ToDate;
             rbDistanceChart.Content = Application.Current.Resources[HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial") ? "ASChart_ChartTitleDistanceMiles" : "ASChart_ChartTitleDistance"].ToString();
             rbStepChart.IsChecked = true;
         }
@@ -51,10 +31,8 @@ namespace MilaBex.Client
         /// </summary>
         public ucActivitySensorBarChart(DateTime sd, DateTime ed) : this()
         {
-            isPrintLayout = true;
-            fromDate = sd;
-            toDate = ed;
-            UpdateChartDataSource(PrepareDataForChart());
+            SetPrintLayout(sd, ed);
+            FillData(sd, ed);
         }
 
         void ucActivitySensorBarChart_Loaded(object sender, RoutedEventArgs e)
@@ -68,40 +46,11 @@ namespace MilaBex.Client
 
         #endregion Constructor
 
-        #region Fill Chart Data asyncronously
-
-        void fillChartDataWorker_DoWork(object sender, DoWorkEventArgs e)
-        {
-            try
-            {
-                fromDate = GeneralDeclaration.FromDate;
-                toDate = GeneralDeclaration.ToDate;
-                Thread.CurrentThread.CurrentCulture = GeneralDeclaration.startupCultureInfo;
-                e.Result = PrepareDataForChart();
-            }
-            catch (Exception ex)
-            {
-                GeneralMethods.HandleError(ex);
-            }
-        }
-
-        void fillChartDataWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
-        {
-            Dispatcher.BeginInvoke(new Action<List<ASChartData>>(UpdateChartDataSource), e.Result);
-        }
-
-        #endregion Fill Chart Data asyncronously
-
         #region Events
 
         public void Layoutroot_LayoutUpdated(object sender, EventArgs e)
         {
-            double available = isPrintLayout ? Width : Layoutroot.ActualWidth;
-            if (double.IsNaN(available) || available <= 10)
-                return;
-            // On screen each day gets at least 60 pixels and a longer range scrolls.
-            double widthForDays = isPrintLayout ? 0 : (HelperMethods.GetDateDiff(fromDate, toDate) + 1) * 60;
-            RadChart1.Width = Math.Max(widthForDays, available - 10);
+            SetChartWidth(RadChart1, Layoutroot, 60);
         }
 
         /// <summary>
@@ -155,78 +104,33 @@ namespace MilaBex.Client
         {
             var ASMeasurementsAddEdit = new chAddEditASMeasurement();
             ASMeasurementsAddEdit.operationMode = chAddEditASMeasurement.OperationMode.Add;
-            ASMeasurementsAddEdit.OnInsert += addeditASMeasurement_OnInsert;
+            ASMeasurementsAddEdit.OnInsert += Measurement_OnUpdate;
             ASMeasurementsAddEdit.ShowDialog();
-        }
-
-        private void addeditASMeasurement_OnInsert(object sender, RoutedEventArgs e)
-        {
-            FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
         }
 
         #endregion Events
 
         #region Public Methods
 
-        public void DoPageLoad()
+        public override List<ASChartData> PrepareDataForChart()
         {
-            try
-            {
-                searchFilter.DoPageLoad();
-                FillData(fromDate, toDate);
-                App.SetCurrentPage(PageType.None);
-            }
-            catch (Exception ex)
-            {
-                GeneralMethods.HandleError(ex);
-            }
+            return new ASMeasurementService().GetActivitySensorChartData(GeneralDeclaration.currentSelectedPatientId, fromDate, toDate);
         }
 
-        public void FillData(DateTime fromDate, DateTime toDate)
+        public override void UpdateChartDataSource(List<ASChartData> list)
         {
-            if (isPrintLayout)
-                UpdateChartDataSource(PrepareDataForChart());
-            else if (!fillChartDataWorker.IsBusy && !App.busyIndicator.IsBusy)
+            if (SetChartData(list))
             {
-                App.ShowHideBusyIndicator(true);
-                fillChartDataWorker.RunWorkerAsync();
-            }
-        }
-
-        public List<ASChartData> PrepareDataForChart()
-        {
-            ASMeasurementService service = new ASMeasurementService();
-            List<ASChartData> list = service.GetActivitySensorChartData(GeneralDeclaration.currentSelectedPatientId, fromDate, toDate);
-            chartDataCount = list == null ? 0 : list.Count;
-            return list;
-        }
-
-        #endregion Public Methods
-
-        #region Private Methods
-
-        private void UpdateChartDataSource(List<ASChartData> list)
-        {
-            chartData = list;
-            if (list == null || list.Count == 0 || GeneralDeclaration.currentSelectedPatientId == 0)
-            {
-                chartDataCount = 0;
-                RadChart1.DataContext = null;
-            }
-            else
-            {
-                chartDataCount = list.Count;
-                RadChart1.DefaultView.ChartArea.AxisX.DefaultLabelFormat = GeneralDeclaration.settings.DateFormat.Equals("yyyy-MM-dd") ? GeneralDeclaration.settings.DateFormat.Substring(4, 6) : GeneralDeclaration.settings.DateFormat.Substring(0, 6);
+                SetDayLabelFormat(RadChart1);
                 RadChart1.DefaultView.ChartArea.ItemWidthPercent = 50;
                 rbChart_Checked(null, null);
                 Layoutroot_LayoutUpdated(null, null);
             }
-            grdChartGridMain.Visibility = stkChart1Info.Visibility = chartDataCount > 0 ? Visibility.Visible : Visibility.Collapsed;
-            lblMsg.Visibility = chartDataCount > 0 ? Visibility.Collapsed : Visibility.Visible;
-            if (!isPrintLayout)
-                App.ShowHideBusyIndicator(false);
+            else
+                RadChart1.DataContext = null;
+            ShowChartOrMessage(chartDataCount > 0, lblMsg, grdChartGridMain, stkChart1Info);
         }
 
-        #endregion Private Methods
+        #endregion Public Methods
     }
 }

@@ -174,12 +174,12 @@ namespace MilaBex.Client
             foreach (Measurements add in lstMeasurements)
             {
                 objTemp = add;
-                // A reading whose TimePeriod converts to an empty string is set to AllDay here.
+                // A reading whose TimePeriod converts to an empty string is set to RESTOFTHEDAY here.
                 // This changes the objects in the caller's list, so lstMeasurement keeps this
                 // default after the call.
                 if (String.IsNullOrEmpty(Convert.ToString(objTemp.TimePeriod)))
                 {
-                    objTemp.TimePeriod = TimePeriod.AllDay;
+                    objTemp.TimePeriod = TimePeriod.RESTOFTHEDAY;
                 }
             }
 
@@ -207,7 +207,7 @@ namespace MilaBex.Client
             {
 
                 // Each inner list comes from the service's average query. Only entries whose
-                // TimePeriod is Morning, Evening or AllDay add to a sum.
+                // TimePeriod is Morning, Evening or RESTOFTHEDAY add to a sum.
                 foreach (Measurements item in measurements)
                 {
                     objTemp = item;
@@ -229,7 +229,7 @@ namespace MilaBex.Client
                             dblEveningPulseAvg = dblEveningPulseAvg + objTemp.AvgPulse;
                             dblEveningCount = measurements.Count;
                         }
-                        else if (objTemp.TimePeriod == TimePeriod.AllDay)
+                        else if (objTemp.TimePeriod == TimePeriod.RESTOFTHEDAY)
                         {
                             dblAllDaySystolicAvg = dblAllDaySystolicAvg + objTemp.AvgSystolic;
                             dblAllDayDiastolicAvg = dblAllDayDiastolicAvg + objTemp.AvgDiastolic;

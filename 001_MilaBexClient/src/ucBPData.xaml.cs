@@ -79,7 +79,7 @@ namespace MilaBex.Client
 
             // The user level is compared case-insensitively with the Doctor name. Only doctors see
             // the add-medication icon.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Doctor.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 imgAddMedicine.Visibility = System.Windows.Visibility.Visible;
             }

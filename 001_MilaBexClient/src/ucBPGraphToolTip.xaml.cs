@@ -38,9 +38,9 @@ namespace MilaBex.Client
 
                 // Add Time Period Lablels in Average
                 string strTimePeriod = string.Empty;
-                // NONE and Other add no period label. Any other period needs a matching
+                // None and Other add no period label. Any other period needs a matching
                 // "PatientDetail_CHK_" resource, or the ToString call throws.
-                if (currentItem.TimePeriod != TimePeriod.NONE && currentItem.TimePeriod != TimePeriod.Other)
+                if (currentItem.TimePeriod != TimePeriod.None && currentItem.TimePeriod != TimePeriod.Other)
                     strTimePeriod = App.Current.Resources["PatientDetail_CHK_" + currentItem.TimePeriod.ToString()].ToString();
 
 

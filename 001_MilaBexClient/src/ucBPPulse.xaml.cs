@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls.Charting;
 using MilaBex.Core;
@@ -17,30 +14,14 @@ namespace MilaBex.Client
     /// <summary>
     /// Interaction logic for ucBPPulse.xaml: systolic, diastolic, pulse and MAD averaged per day.
     /// </summary>
-    public partial class ucBPPulse : UserControl
+    public partial class ucBPPulse : ChartPage<ChartData>
     {
-        #region Private Members
-
-        private bool isPrintLayout;
-        private DateTime fromDate;
-        private DateTime toDate;
-        public int chartDataCount = 0;
-        BackgroundWorker fillChartDataWorker;
-
-        #endregion Private Members
-
         #region Constructor
 
         public ucBPPulse()
         {
             InitializeComponent();
             Loaded += ucBPPulse_Loaded;
-
-            fillChartDataWorker = new BackgroundWorker();
-            fillChartDataWorker.DoWork += new DoWorkEventHandler(fillChartDataWorker_DoWork);
-            fillChartDataWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(fillChartDataWorker_RunWorkerCompleted);
-            fromDate = GeneralDeclaration.FromDate;
-            toDate = GeneralDeclaration.ToDate;
         }
 
         /// <summary>
@@ -48,10 +29,8 @@ namespace MilaBex.Client
         /// </summary>
         public ucBPPulse(DateTime sd, DateTime ed) : this()
         {
-            isPrintLayout = true;
-            fromDate = sd;
-            toDate = ed;
-            UpdateChartDataSource(PrepareDataForChart());
+            SetPrintLayout(sd, ed);
+            FillData(sd, ed);
         }
 
         void ucBPPulse_Loaded(object sender, RoutedEventArgs e)
@@ -65,38 +44,11 @@ namespace MilaBex.Client
 
         #endregion Constructor
 
-        #region Fill Chart Data asyncronously
-
-        void fillChartDataWorker_DoWork(object sender, DoWorkEventArgs e)
-        {
-            try
-            {
-                // The worker reads the global range when it runs, and sets the startup culture,
-                // which a background thread does not inherit.
-                fromDate = GeneralDeclaration.FromDate;
-                toDate = GeneralDeclaration.ToDate;
-                Thread.CurrentThread.CurrentCulture = GeneralDeclaration.startupCultureInfo;
-                e.Result = PrepareDataForChart();
-            }
-            catch (Exception ex)
-            {
-                GeneralMethods.HandleError(ex);
-            }
-        }
-
-        void fillChartDataWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
-        {
-            // A failed load leaves e.Result null, which shows the "no data" message.
-            Dispatcher.BeginInvoke(new Action<List<ChartData>>(UpdateChartDataSource), e.Result);
-        }
-
-        #endregion Fill Chart Data asyncronously
-
         #region Events
 
         public void Layoutroot_LayoutUpdated(object sender, EventArgs e)
         {
-            SetChartSize();
+            SetChartWidth(RadChart1, Layoutroot, 30);
         }
 
         private void imgAdd_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -106,13 +58,8 @@ namespace MilaBex.Client
             editBPData.measure.IsAddedManually = true;
             editBPData.measure.IsAddMode = true;
             editBPData.measure.PatientId = GeneralDeclaration.currentSelectedPatientId;
-            editBPData.OnUpdate += new RoutedEventHandler(editBPData_OnUpdate);
+            editBPData.OnUpdate += new RoutedEventHandler(Measurement_OnUpdate);
             editBPData.ShowDialog();
-        }
-
-        void editBPData_OnUpdate(object sender, RoutedEventArgs e)
-        {
-            FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
         }
 
         private void chkMAD_Changed(object sender, RoutedEventArgs e)
@@ -142,82 +89,26 @@ namespace MilaBex.Client
 
         #region Public Methods
 
-        public void DoPageLoad()
+        public override List<ChartData> PrepareDataForChart()
         {
-            try
-            {
-                searchFilter.DoPageLoad();
-                FillData(fromDate, toDate);
-                App.SetCurrentPage(PageType.None);
-            }
-            catch (Exception ex)
-            {
-                GeneralMethods.HandleError(ex);
-            }
+            return new MeasurementsService().SelectMeasurementsByPatientIdAndFiltersForChart(GeneralDeclaration.currentSelectedPatientId, fromDate, toDate);
         }
 
-        /// <summary>
-        /// The print layout loads at once; on screen a request is dropped while the worker or the
-        /// busy indicator is running.
-        /// </summary>
-        public void FillData(DateTime fromDate, DateTime toDate)
+        public override void UpdateChartDataSource(List<ChartData> chartData)
         {
-            if (isPrintLayout)
-                UpdateChartDataSource(PrepareDataForChart());
-            else if (!fillChartDataWorker.IsBusy && !App.busyIndicator.IsBusy)
+            if (SetChartData(chartData))
             {
-                App.ShowHideBusyIndicator(true);
-                fillChartDataWorker.RunWorkerAsync();
-            }
-        }
-
-        public List<ChartData> PrepareDataForChart()
-        {
-            MeasurementsService service = new MeasurementsService();
-            List<ChartData> list = service.SelectMeasurementsByPatientIdAndFiltersForChart(GeneralDeclaration.currentSelectedPatientId, fromDate, toDate);
-            chartDataCount = list == null ? 0 : list.Count;
-            return list;
-        }
-
-        #endregion Public Methods
-
-        #region Private Methods
-
-        private void UpdateChartDataSource(List<ChartData> chartData)
-        {
-            if (chartData == null || chartData.Count == 0 || GeneralDeclaration.currentSelectedPatientId == 0)
-            {
-                chartDataCount = 0;
-                RadChart1.DataContext = null;
-            }
-            else
-            {
-                chartDataCount = chartData.Count;
                 // The Y range runs from the lowest diastolic or pulse to the highest systolic.
                 App.SetYAxes(RadChart1, chartData.Min(c => Math.Min(c.Diastolic, c.Pulse)), chartData.Max(c => Math.Max(c.Systolic, c.MAD)), DeviceClassName.BloodPressureMonitor);
                 RadChart1.DataContext = chartData;
-                RadChart1.DefaultView.ChartArea.AxisX.DefaultLabelFormat = GeneralDeclaration.settings.DateFormat.Equals("yyyy-MM-dd") ? GeneralDeclaration.settings.DateFormat.Substring(4, 6) : GeneralDeclaration.settings.DateFormat.Substring(0, 6);
-                SetChartSize();
+                SetDayLabelFormat(RadChart1);
+                Layoutroot_LayoutUpdated(null, null);
             }
-            grdChartGridMain.Visibility = stkChartInfo.Visibility = chartDataCount > 0 ? Visibility.Visible : Visibility.Collapsed;
-            lblMsg.Visibility = chartDataCount > 0 ? Visibility.Collapsed : Visibility.Visible;
-            if (!isPrintLayout)
-                App.ShowHideBusyIndicator(false);
+            else
+                RadChart1.DataContext = null;
+            ShowChartOrMessage(chartDataCount > 0, lblMsg, grdChartGridMain, stkChartInfo);
         }
 
-        /// <summary>
-        /// The print copy fills the width the report gives it; on screen each day gets at least 30
-        /// pixels and a longer range scrolls.
-        /// </summary>
-        private void SetChartSize()
-        {
-            double available = isPrintLayout ? Width : Layoutroot.ActualWidth;
-            if (double.IsNaN(available) || available <= 10)
-                return;
-            double widthForDays = isPrintLayout ? 0 : (HelperMethods.GetDateDiff(fromDate, toDate) + 1) * 30;
-            RadChart1.Width = Math.Max(widthForDays, available - 10);
-        }
-
-        #endregion Private Methods
+        #endregion Public Methods
     }
 }

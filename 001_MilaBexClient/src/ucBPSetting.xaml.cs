@@ -744,7 +744,7 @@ namespace MilaBex.Client
                 HelperClass helperClass = new HelperClass();
                 // Restores defaults in storage, then reloads cached settings. Only the time
                 // periods are redrawn here; the device rows are not rebuilt.
-                helperClass.ResetDefaultSettings(GeneralDeclaration.currentSelectedPatientId, ResetSettings.DefaultSettings);
+                helperClass.ResetDefaultSettings(GeneralDeclaration.currentSelectedPatientId, ResetSettings.BPDurationSettings);
                 GeneralMethods.GetSettingsAndDevicesForCurrentUser(GeneralDeclaration.currentSelectedPatientId);
                 timePeriodSlider.DoPageLoad();
                 App.ShowOkMsg(Application.Current.Resources["BPSettingRestoreSuccess"].ToString());

@@ -175,7 +175,7 @@ namespace MilaBex.Client
                 App.MainPageNavigationBorder.Child = ucUser;
                 App.profileTabControl = ucUser;
 
-                GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Settings;
+                GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.UserProfileTab;
                 GeneralDeclaration.currentSelectedSettingsItem = SettingsComboItems.MyProfile;
                 App.profileTabControl.tbUserProfileMainControl.SelectedIndex = 0;
                 App.ucHeader.CheckForDefaultImageInCombox(App.ucHeader.cmbUserDevices, GeneralDeclaration.defaultDeviceImagePath);
@@ -830,7 +830,7 @@ namespace MilaBex.Client
         /// </summary>
         private void ShowHideControlsAccordingToUserLevel()
         {
-            if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(Enum.GetName(typeof(UserLevel), UserLevel.Standard), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(Enum.GetName(typeof(UserLevel), UserLevel.Basic), StringComparison.InvariantCultureIgnoreCase))
             {
                 this.imgWater.Visibility = Visibility.Hidden;
                 this.txtWater.Visibility = Visibility.Hidden;

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls.Charting;
 using MilaBex.Core;
@@ -17,26 +14,14 @@ namespace MilaBex.Client
     /// Interaction logic for ucDistributedAnalysis.xaml: the daily blood pressure averages counted
     /// per WHO grade in a pie chart.
     /// </summary>
-    public partial class ucDistributedAnalysis : UserControl
+    public partial class ucDistributedAnalysis : ChartPage<ChartData>
     {
-        /// <summary>
-        /// Number of daily averages behind the pie; the PDF report leaves the chart out when 0.
-        /// </summary>
-        public int chartDataCount = 0;
-        BackgroundWorker fillChartWorker;
-        bool isPrintLayout;
-        DateTime fromDate;
-        DateTime toDate;
-
         #region Constructor
 
         public ucDistributedAnalysis()
         {
             InitializeComponent();
             this.Loaded += new RoutedEventHandler(ucDistributedAnalysis_Loaded);
-            fillChartWorker = new BackgroundWorker();
-            fillChartWorker.DoWork += new DoWorkEventHandler(fillChartWorker_DoWork);
-            fillChartWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(fillChartWorker_RunWorkerCompleted);
         }
 
         /// <summary>
@@ -44,9 +29,7 @@ namespace MilaBex.Client
         /// </summary>
         public ucDistributedAnalysis(DateTime sd, DateTime ed) : this()
         {
-            isPrintLayout = true;
-            fromDate = sd;
-            toDate = ed;
+            SetPrintLayout(sd, ed);
             UpdateChartDataSource(PrepareDataForChart());
         }
 
@@ -93,65 +76,34 @@ namespace MilaBex.Client
             editBPData.measure.IsAddedManually = true;
             editBPData.measure.IsAddMode = true;
             editBPData.measure.PatientId = GeneralDeclaration.currentSelectedPatientId;
-            editBPData.OnUpdate += new RoutedEventHandler(editBPData_OnUpdate);
+            editBPData.OnUpdate += new RoutedEventHandler(Measurement_OnUpdate);
             editBPData.ShowDialog();
-        }
-
-        private void editBPData_OnUpdate(object sender, RoutedEventArgs e)
-        {
-            FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
-        }
-
-        #endregion
-
-        #region BackgroundWorker Events
-
-        void fillChartWorker_DoWork(object sender, DoWorkEventArgs e)
-        {
-            try
-            {
-                Thread.CurrentThread.CurrentCulture = GeneralDeclaration.startupCultureInfo;
-                e.Result = PrepareDataForChart();
-            }
-            catch (Exception ex)
-            {
-                GeneralMethods.HandleError(ex);
-            }
-        }
-
-        void fillChartWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
-        {
-            this.Dispatcher.BeginInvoke(new Action<List<ChartData>>(UpdateChartDataSource), e.Result);
         }
 
         #endregion
 
         #region Public Methods
 
-        public void DoPageLoad()
+        public override void DoPageLoad()
         {
             searchFilter.DoPageLoad();
             FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
         }
 
-        public void FillData(DateTime fromDate, DateTime toDate)
+        /// <summary>
+        /// The worker reads the global range, also for the print layout.
+        /// </summary>
+        public override void FillData(DateTime fromDate, DateTime toDate)
         {
-            if (fillChartWorker.IsBusy)
-                return;
-            if (App.busyIndicator.IsBusy == false)
-            {
-                this.fromDate = fromDate;
-                this.toDate = toDate;
-                App.ShowHideBusyIndicator(true);
-                fillChartWorker.RunWorkerAsync();
-            }
+            RunChartWorker();
         }
 
         /// <summary>
         /// The morning and evening lists (or the one list of all readings) are counted together into
-        /// the six WHO grades.
+        /// the six WHO grades. chartDataCount counts the daily averages; the PDF report leaves the
+        /// chart out when it is 0.
         /// </summary>
-        public List<ChartData> PrepareDataForChart()
+        public override List<ChartData> PrepareDataForChart()
         {
             MeasurementsService service = new MeasurementsService();
             List<List<ChartData>> days = service.SelectMeasurementsByPatientIdForDistributedAnalysis(GeneralDeclaration.currentSelectedPatientId, fromDate, toDate);
@@ -161,7 +113,7 @@ namespace MilaBex.Client
             return service.PrepareDataForPieChart(days.SelectMany(d => d).ToList());
         }
 
-        public void UpdateChartDataSource(List<ChartData> itemSource)
+        public override void UpdateChartDataSource(List<ChartData> itemSource)
         {
             if (itemSource == null || itemSource.Count == 0 || GeneralDeclaration.currentSelectedPatientId == 0)
             {

@@ -168,7 +168,7 @@ namespace MilaBex.Client
             objClientCallDownload = objHelperClass.LogINToAPI(Guid.Empty);
             if (objClientCallDownload != null)
             {
-                if (objClientCallDownload.userStatus.Equals(UserStatus.PasswordAttemptExceeds.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                if (objClientCallDownload.userStatus.Equals(UserStatus.Locked.ToString(), StringComparison.CurrentCultureIgnoreCase))
                 {
                     App.ShowOkMsg(Application.Current.Resources["PasswordAttemptExceedsMessage"].ToString());
                 }

@@ -615,7 +615,7 @@ namespace MilaBex.Client
             // This check runs after both branches and overrides them. The medication button
             // depends only on whether the user level is Doctor, even when there are no rows.
             App.ShowHideBusyIndicator(false);
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Doctor.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 imgAddMedication.Visibility = Visibility.Visible;
             else
                 imgAddMedication.Visibility = Visibility.Collapsed;

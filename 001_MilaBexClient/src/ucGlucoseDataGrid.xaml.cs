@@ -41,7 +41,7 @@ namespace MilaBex.Client
         public void ucGlucoseDataGrid_Loaded(object sender, RoutedEventArgs e)
         {
             //Header Text of Comment Column
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advance.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 //Comment
                 dgComment.Header = Application.Current.Resources["Glucose_DG_Comment"].ToString();
@@ -222,7 +222,7 @@ namespace MilaBex.Client
 
         public void ShowStressLevelForAdvanceUser()
         {
-            if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advance.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
             }
             else

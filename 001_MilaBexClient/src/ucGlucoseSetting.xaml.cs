@@ -1036,7 +1036,7 @@ GetUserDevicesToSave().Where(ud => ud.IsSelected == true).ToList(), this.selecte
             if (showMessage)
             {
                 HelperClass helpFunc = new HelperClass();
-                helpFunc.ResetDefaultSettings(GeneralDeclaration.currentSelectedPatientId, ResetSettings.Glucose);
+                helpFunc.ResetDefaultSettings(GeneralDeclaration.currentSelectedPatientId, ResetSettings.GlucoseSettings);
                 GeneralMethods.GetSettingsAndDevicesForCurrentUser(GeneralDeclaration.currentSelectedPatientId);
                 this.FillGlucoseSettings();
                 timePeriodSlider.DoPageLoad();

@@ -514,7 +514,7 @@ namespace MilaBex.Client
                                 }
                                 else
                                 {
-                                    strMessage = Application.Current.Resources["TransferError"].ToString() + "\n\n" + ConnectionErrorMessage(ConnectionErrorCode.AppCouldNotConnect);
+                                    strMessage = Application.Current.Resources["TransferError"].ToString() + "\n\n" + ConnectionErrorMessage(ConnectionErrorCode.NoDeviceDetected);
                                     App.messageBoxHelpIcon = MessageBoxIcon.HelpIconForErrorMessagesTransfer;
                                     App.ShowErrorMsg(strMessage, deviceNameImagePath);
                                 }
@@ -560,7 +560,7 @@ namespace MilaBex.Client
                                 else
                                 {
 
-                                    strMessage = Application.Current.Resources["TransferError"].ToString() + "\n\n" + ConnectionErrorMessage(ConnectionErrorCode.AppCouldNotConnect);
+                                    strMessage = Application.Current.Resources["TransferError"].ToString() + "\n\n" + ConnectionErrorMessage(ConnectionErrorCode.NoDeviceDetected);
                                     App.messageBoxHelpIcon = MessageBoxIcon.HelpIconForErrorMessagesTransfer;
                                     App.ShowErrorMsg(strMessage, deviceNameImagePath);
                                 }
@@ -617,7 +617,7 @@ namespace MilaBex.Client
                                     }
                                     else
                                     {
-                                        strMessage = Application.Current.Resources["TransferError"].ToString() + "\n\n" + ConnectionErrorMessage(ConnectionErrorCode.AppCouldNotConnect);
+                                        strMessage = Application.Current.Resources["TransferError"].ToString() + "\n\n" + ConnectionErrorMessage(ConnectionErrorCode.NoDeviceDetected);
                                         App.messageBoxHelpIcon = MessageBoxIcon.HelpIconForErrorMessagesTransfer;
                                         App.ShowErrorMsg(strMessage, deviceNameImagePath);
                                     }
@@ -676,7 +676,7 @@ namespace MilaBex.Client
                                 }
                                 else
                                 {
-                                    strMessage = Application.Current.Resources["TransferError"].ToString() + "\n\n" + ConnectionErrorMessage(ConnectionErrorCode.AppCouldNotConnect);
+                                    strMessage = Application.Current.Resources["TransferError"].ToString() + "\n\n" + ConnectionErrorMessage(ConnectionErrorCode.NoDeviceDetected);
                                     App.messageBoxHelpIcon = MessageBoxIcon.HelpIconForErrorMessagesTransfer;
                                     App.ShowErrorMsg(strMessage, deviceNameImagePath);
                                 }
@@ -697,7 +697,7 @@ namespace MilaBex.Client
                     {
                         // Cancellation shows the same transfer error box, with the cancelled
                         // message in place of the connection reason.
-                        strMessage = Application.Current.Resources["TransferError"].ToString() + "\n\n" + ConnectionErrorMessage(ConnectionErrorCode.DataTransferCanceled);
+                        strMessage = Application.Current.Resources["TransferError"].ToString() + "\n\n" + ConnectionErrorMessage(ConnectionErrorCode.DataTransferFailure);
                         App.messageBoxHelpIcon = MessageBoxIcon.HelpIconForErrorMessagesTransfer;
                         App.ShowErrorMsg(strMessage, deviceNameImagePath);
                     }

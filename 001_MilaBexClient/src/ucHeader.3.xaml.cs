@@ -185,11 +185,11 @@ namespace MilaBex.Client
             string connectionErrorMessage = string.Empty;
             switch (errorCode)
             {
-                case ConnectionErrorCode.NoDeviceDriver:
+                case ConnectionErrorCode.NoDeviceDriverDetected:
                     connectionErrorMessage = Application.Current.Resources["TransferError_NoDeviceDriverInstalled"].ToString();
                     break;
 
-                case ConnectionErrorCode.NoDevice:
+                case ConnectionErrorCode.NoDeviceDetected:
                     // This branch checks currentSelectedDeviceClass, while NoDataFound below
                     // checks the class of the transfer itself.
                     if (GeneralDeclaration.currentSelectedDeviceClass == DeviceClassName.BloodPressureMonitor)
@@ -211,16 +211,16 @@ namespace MilaBex.Client
                         connectionErrorMessage = Application.Current.Resources["TransferError_NoDataFoundAS"].ToString();
                     break;
 
-                case ConnectionErrorCode.TryAgain:
+                case ConnectionErrorCode.DeviceNeedsToBeDetectedAgain:
                     connectionErrorMessage = Application.Current.Resources["TransferError_DetectAgain"].ToString();
                     break;
 
-                case ConnectionErrorCode.TransferFailed:
+                case ConnectionErrorCode.DataTransferFailure:
                     connectionErrorMessage = Application.Current.Resources["TransferError_TransferFailure"].ToString();
                     break;
 
 
-                case ConnectionErrorCode.PressReset:
+                case ConnectionErrorCode.DeviceNeedsToReset:
                     connectionErrorMessage = Application.Current.Resources["TransferError_PressReset"].ToString();
                     break;
 
@@ -273,8 +273,8 @@ namespace MilaBex.Client
             FillSettingsCombo();
 
             // Icons are hidden when there are no users, when no user is selected, or when the
-            // Feedback tab is open.
-            if ((cmbPatientName.Items.Count) == 0 || cmbPatientName.SelectedIndex == -1 || GeneralDeclaration.currentSelectedTabCategory== TabControlCatagory.Feedback)
+            // home page is open.
+            if ((cmbPatientName.Items.Count) == 0 || cmbPatientName.SelectedIndex == -1 || GeneralDeclaration.currentSelectedTabCategory== TabControlCatagory.HomePage)
                 ShowHideIcons(false);
             else
                 ShowHideIcons();
@@ -309,7 +309,7 @@ namespace MilaBex.Client
                         App.ShowOkMsg(Application.Current.Resources["ServerRequest_Msg_Failed"].ToString());
                     }
                 }
-                if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.SensorBox)
+                if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.DeviceClassTab)
                 {
                     if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.BloodPressureMonitor)
                     {
@@ -378,7 +378,7 @@ namespace MilaBex.Client
                         cmbUserDevices.SelectedIndex = 7;
                     App.profileTabControl.LoadUserControl(App.profileTabControl.tbUserProfileMainControl.SelectedIndex);
                 }
-                else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Feedback)
+                else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.HomePage)
                 {
                     if (App.homePage != null)
                         App.homePage.FillUserDeviceDetails();

@@ -107,7 +107,7 @@ namespace MilaBex.Client
                     activitySensorObservation = objAS50.ReadData();
                     ProcessActivitySensorData(activitySensorObservation);
                     break;
-                case Core.Enums.Devices.BM47:
+                case Core.Enums.Devices.BM47Connect:
                     Evmeria.DeviceCommunicator.SupportLib.Devices.BloodPressure.BM47 objBM47 = new Evmeria.DeviceCommunicator.SupportLib.Devices.BloodPressure.BM47();
                     bpObservation = objBM47.ReadData(GeneralDeclaration.dataTransferPort);
                     ProcessBloodPressureData(bpObservation, userOnDevice);

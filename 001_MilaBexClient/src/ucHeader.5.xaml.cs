@@ -323,7 +323,7 @@ namespace MilaBex.Client
                         string Source = rowToDelete.Source.ToString();
                         int? _deviceID = rowToDelete.DeviceId;
                         // This local deviceId hides the field of the same name inside this block.
-                        int deviceId = Convert.ToInt32(Devices.Activity_Sensor);
+                        int deviceId = Convert.ToInt32(Devices.AS50);
                         if (_deviceID == deviceId && _deviceID != null)
                         {
                             //dont delete

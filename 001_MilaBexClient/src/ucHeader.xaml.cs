@@ -116,7 +116,7 @@ namespace MilaBex.Client
             headerTip.Width = 320;
             // The tooltip and hand cursor apply only on the upload and patient-details tabs;
             // elsewhere the tooltip is set with empty text.
-            if (GeneralDeclaration.currentSelectedTabCategory == Enums.TabControlCatagory.UploadData || GeneralDeclaration.currentSelectedTabCategory == Enums.TabControlCatagory.UserProfileTab)
+            if (GeneralDeclaration.currentSelectedTabCategory == Enums.TabControlCatagory.DeviceClassTab || GeneralDeclaration.currentSelectedTabCategory == Enums.TabControlCatagory.UserProfileTab)
 
                 try
                 {
@@ -333,7 +333,7 @@ namespace MilaBex.Client
                         ShowHideIcons(false);
                         break;
                     case "Devices":
-                        GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.Settings;
+                        GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.UserProfileTab;
                         GeneralDeclaration.currentSelectedSettingsItem = SettingsComboItems.MyDevices;
                         NavigateToPage(new ucUserDeviceSetting());
                         ShowHideIcons(false);

@@ -131,7 +131,7 @@ namespace MilaBex.Client
             if (statusFlag)
             {
                 HelperClass.SetDate(GeneralDeclaration.CurrentSelectedDeviceClassName);
-                GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.UserDevice;
+                GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.DeviceClassTab;
                 NavigateToPage(uc);
             }
             else

@@ -79,7 +79,7 @@ namespace MilaBex.Client
 
             // The medication link button is visible only when the user level equals "Doctor",
             // compared without regard to case.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Doctor.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 imgAddMedicine.Visibility = Visibility.Visible;
             }

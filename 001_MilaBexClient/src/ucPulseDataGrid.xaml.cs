@@ -339,7 +339,7 @@ namespace MilaBex.Client
                 // its own. The icon is shown only for a Manager user, even when the list is empty.
                 if (GeneralDeclaration.currentPatientDetails != null &&
                  GeneralDeclaration.currentPatientDetails.UserLevel.Equals(
-                     UserLevel.Manager.ToString(),
+                     UserLevel.Advanced.ToString(),
                      StringComparison.InvariantCultureIgnoreCase))
                 {
                     pulseData.imgAddMedicine.Visibility = Visibility.Visible;

@@ -96,7 +96,7 @@ namespace MilaBex.Client
 
             // The add-medication button is shown only for plain users; other levels keep its space
             // but hide it.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.User.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 imgAddMedicine.Visibility = System.Windows.Visibility.Visible;
             }

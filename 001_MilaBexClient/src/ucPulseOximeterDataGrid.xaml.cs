@@ -358,7 +358,7 @@ namespace MilaBex.Client
 
                 // This overrides the imgAddMedicine visibility set above. It is shown only for
                 // Hospital-level users, whether or not the list is empty.
-                if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Hospital.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     pulseOximeterData.imgAddMedicine.Visibility = Visibility.Visible;
                 }

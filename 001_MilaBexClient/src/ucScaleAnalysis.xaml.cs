@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
@@ -17,20 +14,14 @@ namespace MilaBex.Client
     /// Interaction logic for ucScaleAnalysis.xaml: how many days the daily average weight, rounded
     /// to whole units, fell on each value, coloured by weight class.
     /// </summary>
-    public partial class ucScaleAnalysis : UserControl
+    public partial class ucScaleAnalysis : ChartPage<ScaleChartData>
     {
-        BackgroundWorker fillChartWorker;
-        private bool isPrintLayout;
-
         #region Constructor
 
         public ucScaleAnalysis()
         {
             InitializeComponent();
             Loaded += new RoutedEventHandler(ucScaleAnalysis_Loaded);
-            fillChartWorker = new BackgroundWorker();
-            fillChartWorker.DoWork += new DoWorkEventHandler(fillChartWorker_DoWork);
-            fillChartWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(fillChartWorker_RunWorkerCompleted);
             txtAxisXTitle.Text = Application.Current.Resources[HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial") ? "ScalePulse_TB_WeightAxisYTitlePound" : "ScalePulse_TB_WeightAxisYTitleKG"].ToString();
         }
 
@@ -51,28 +42,6 @@ namespace MilaBex.Client
 
         #endregion
 
-        #region BackgroundWorker Events
-
-        void fillChartWorker_DoWork(object sender, DoWorkEventArgs e)
-        {
-            try
-            {
-                Thread.CurrentThread.CurrentCulture = GeneralDeclaration.startupCultureInfo;
-                e.Result = PrepareDataForChart();
-            }
-            catch (Exception ex)
-            {
-                GeneralMethods.HandleError(ex);
-            }
-        }
-
-        void fillChartWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
-        {
-            Dispatcher.BeginInvoke(new Action<List<ScaleChartData>>(UpdateChartDataSource), e.Result);
-        }
-
-        #endregion
-
         #region Events
 
         private void imgAdd_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -82,58 +51,45 @@ namespace MilaBex.Client
             addMeasurementDataWindow.measure.IsAddedManually = true;
             addMeasurementDataWindow.measure.IsAddMode = true;
             addMeasurementDataWindow.measure.PatientId = GeneralDeclaration.currentSelectedPatientId;
-            addMeasurementDataWindow.OnUpdate += new RoutedEventHandler(editData_OnUpdate);
+            addMeasurementDataWindow.OnUpdate += new RoutedEventHandler(Measurement_OnUpdate);
             addMeasurementDataWindow.ShowDialog();
-        }
-
-        private void editData_OnUpdate(object sender, RoutedEventArgs e)
-        {
-            FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
         }
 
         #endregion
 
         #region Public Methods
 
-        public void DoPageLoad()
+        public override void DoPageLoad()
         {
             searchFilter.DoPageLoad();
             FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
         }
 
         /// <summary>
-        /// PrepareDataForChart reads the global range itself; a request is dropped while the worker
-        /// or the busy indicator is running.
+        /// PrepareDataForChart reads the global range itself; the print layout loads nothing here.
         /// </summary>
-        public void FillData(DateTime fromDate, DateTime toDate)
+        public override void FillData(DateTime fromDate, DateTime toDate)
         {
-            if (!isPrintLayout && !fillChartWorker.IsBusy && !App.busyIndicator.IsBusy)
-            {
-                App.ShowHideBusyIndicator(true);
-                fillChartWorker.RunWorkerAsync();
-            }
+            if (!isPrintLayout)
+                RunChartWorker();
         }
 
-        public List<ScaleChartData> PrepareDataForChart()
+        public override List<ScaleChartData> PrepareDataForChart()
         {
             ScaleMeasurementService service = new ScaleMeasurementService();
             return service.SelectScaleMeasurementsByPatientIdForDistributedAnalysis(GeneralDeclaration.currentSelectedPatientId, GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
         }
 
-        public void UpdateChartDataSource(List<ScaleChartData> itemSource)
+        public override void UpdateChartDataSource(List<ScaleChartData> itemSource)
         {
-            bool hasData = itemSource != null && itemSource.Count > 0 && GeneralDeclaration.currentSelectedPatientId != 0;
-            if (hasData)
+            if (SetChartData(itemSource))
             {
                 App.SetYAxes(RadChart1, 0, itemSource.Max(c => c.SeriesCount), DeviceClassName.DiagnosticScaleMonitor);
                 RadChart1.DataContext = itemSource;
             }
             else
                 RadChart1.DataContext = null;
-            grdChartGridMain.Visibility = Group2.Visibility = hasData ? Visibility.Visible : Visibility.Collapsed;
-            lblMsg.Visibility = hasData ? Visibility.Collapsed : Visibility.Visible;
-            if (!isPrintLayout)
-                App.ShowHideBusyIndicator(false);
+            ShowChartOrMessage(chartDataCount > 0, lblMsg, grdChartGridMain, Group2);
         }
 
         #endregion

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls.Charting;
 using MilaBex.Core;
@@ -18,31 +15,14 @@ namespace MilaBex.Client
     /// Interaction logic for ucScalePulse.xaml: the daily average weight, and below it body fat,
     /// body water or muscle as chosen by the radio buttons.
     /// </summary>
-    public partial class ucScalePulse : UserControl
+    public partial class ucScalePulse : ChartPage<ScaleChartData>
     {
-        #region Private Members
-
-        private bool isPrintLayout;
-        private DateTime fromDate;
-        private DateTime toDate;
-        public int chartDataCount = 0;
-        BackgroundWorker fillChartDataWorker;
-        List<ScaleChartData> chartData;
-
-        #endregion Private Members
-
         #region Constructor
 
         public ucScalePulse()
         {
             InitializeComponent();
             Loaded += ucScalePulse_Loaded;
-
-            fillChartDataWorker = new BackgroundWorker();
-            fillChartDataWorker.DoWork += new DoWorkEventHandler(fillChartDataWorker_DoWork);
-            fillChartDataWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(fillChartDataWorker_RunWorkerCompleted);
-            fromDate = GeneralDeclaration.FromDate;
-            toDate = GeneralDeclaration.ToDate;
             rbBF.IsChecked = true;
         }
 
@@ -51,10 +31,8 @@ namespace MilaBex.Client
         /// </summary>
         public ucScalePulse(DateTime sd, DateTime ed) : this()
         {
-            isPrintLayout = true;
-            fromDate = sd;
-            toDate = ed;
-            UpdateChartDataSource(PrepareDataForChart());
+            SetPrintLayout(sd, ed);
+            FillData(sd, ed);
         }
 
         /// <summary>
@@ -69,30 +47,6 @@ namespace MilaBex.Client
         }
 
         #endregion Constructor
-
-        #region Fill Chart Data asyncronously
-
-        void fillChartDataWorker_DoWork(object sender, DoWorkEventArgs e)
-        {
-            try
-            {
-                fromDate = GeneralDeclaration.FromDate;
-                toDate = GeneralDeclaration.ToDate;
-                Thread.CurrentThread.CurrentCulture = GeneralDeclaration.startupCultureInfo;
-                e.Result = PrepareDataForChart();
-            }
-            catch (Exception ex)
-            {
-                GeneralMethods.HandleError(ex);
-            }
-        }
-
-        void fillChartDataWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
-        {
-            Dispatcher.BeginInvoke(new Action<List<ScaleChartData>>(UpdateChartDataSource), e.Result);
-        }
-
-        #endregion Fill Chart Data asyncronously
 
         #region Events
 
@@ -139,13 +93,8 @@ namespace MilaBex.Client
             addMeasurementDataWindow.measure.IsAddedManually = true;
             addMeasurementDataWindow.measure.IsAddMode = true;
             addMeasurementDataWindow.measure.PatientId = GeneralDeclaration.currentSelectedPatientId;
-            addMeasurementDataWindow.OnUpdate += new RoutedEventHandler(editData_OnUpdate);
+            addMeasurementDataWindow.OnUpdate += new RoutedEventHandler(Measurement_OnUpdate);
             addMeasurementDataWindow.ShowDialog();
-        }
-
-        private void editData_OnUpdate(object sender, RoutedEventArgs e)
-        {
-            FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
         }
 
         private void WeightChartArea_ItemToolTipOpening(ItemToolTip2D tooltip, ItemToolTipEventArgs e)
@@ -162,63 +111,27 @@ namespace MilaBex.Client
 
         #region Public Methods
 
-        public void DoPageLoad()
+        public override List<ScaleChartData> PrepareDataForChart()
         {
-            try
-            {
-                searchFilter.DoPageLoad();
-                FillData(fromDate, toDate);
-                App.SetCurrentPage(PageType.None);
-            }
-            catch (Exception ex)
-            {
-                GeneralMethods.HandleError(ex);
-            }
+            return new ScaleMeasurementService().SelectScaleMeasurementsByPatientIdAndFiltersForChart(GeneralDeclaration.currentSelectedPatientId, fromDate, toDate);
         }
 
-        public void FillData(DateTime fromDate, DateTime toDate)
+        public override void UpdateChartDataSource(List<ScaleChartData> list)
         {
-            if (isPrintLayout)
-                UpdateChartDataSource(PrepareDataForChart());
-            else if (!fillChartDataWorker.IsBusy && !App.busyIndicator.IsBusy)
+            if (SetChartData(list))
             {
-                App.ShowHideBusyIndicator(true);
-                fillChartDataWorker.RunWorkerAsync();
+                App.SetYAxes(RadChartWeight, (int)list.Min(c => c.Weight.Value), (int)Math.Ceiling(list.Max(c => c.Weight.Value)), DeviceClassName.DiagnosticScaleMonitor);
+                RadChartWeight.DataContext = list;
+                rbScaleType_Checked(null, null);
             }
-        }
-
-        public List<ScaleChartData> PrepareDataForChart()
-        {
-            ScaleMeasurementService service = new ScaleMeasurementService();
-            List<ScaleChartData> list = service.SelectScaleMeasurementsByPatientIdAndFiltersForChart(GeneralDeclaration.currentSelectedPatientId, fromDate, toDate);
-            chartDataCount = list == null ? 0 : list.Count;
-            return list;
+            else
+                RadChartWeight.DataContext = RadChartPct.DataContext = null;
+            ShowChartOrMessage(chartDataCount > 0, lblMsg, grdChartGridMain);
         }
 
         #endregion Public Methods
 
         #region Private Methods
-
-        private void UpdateChartDataSource(List<ScaleChartData> list)
-        {
-            chartData = list;
-            if (list == null || list.Count == 0 || GeneralDeclaration.currentSelectedPatientId == 0)
-            {
-                chartDataCount = 0;
-                RadChartWeight.DataContext = RadChartPct.DataContext = null;
-            }
-            else
-            {
-                chartDataCount = list.Count;
-                App.SetYAxes(RadChartWeight, (int)list.Min(c => c.Weight.Value), (int)Math.Ceiling(list.Max(c => c.Weight.Value)), DeviceClassName.DiagnosticScaleMonitor);
-                RadChartWeight.DataContext = list;
-                rbScaleType_Checked(null, null);
-            }
-            grdChartGridMain.Visibility = chartDataCount > 0 ? Visibility.Visible : Visibility.Collapsed;
-            lblMsg.Visibility = chartDataCount > 0 ? Visibility.Collapsed : Visibility.Visible;
-            if (!isPrintLayout)
-                App.ShowHideBusyIndicator(false);
-        }
 
         /// <summary>
         /// The day's single readings are read when the tooltip opens.

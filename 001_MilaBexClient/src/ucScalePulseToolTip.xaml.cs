@@ -63,7 +63,7 @@ namespace MilaBex.Client
         {
             try
             {
-                if (Core.GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Full.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (Core.GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     dgComment.Header = Application.Current.Resources["Scale_DG_Comment"].ToString();
                 }

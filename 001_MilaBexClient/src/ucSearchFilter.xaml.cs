@@ -131,7 +131,7 @@ namespace MilaBex.Client
             GeneralDeclaration.bloodPresureSearchTimeSlots.Clear();
             if (chkWholeDay.IsChecked == true)
             {
-                GeneralDeclaration.bloodPresureSearchTimeSlots.Add(TimePeriod.Whole);
+                GeneralDeclaration.bloodPresureSearchTimeSlots.Add(TimePeriod.RESTOFTHEDAY);
                 chkMorning.IsChecked = false;
                 chkEvening.IsChecked = false;
             }
@@ -170,7 +170,7 @@ namespace MilaBex.Client
             // so at least one slot is always selected.
             if (chkEvening.IsChecked == false && chkMorning.IsChecked == false)
             {
-                GeneralDeclaration.bloodPresureSearchTimeSlots.Add(TimePeriod.Whole);
+                GeneralDeclaration.bloodPresureSearchTimeSlots.Add(TimePeriod.RESTOFTHEDAY);
                 chkWholeDay.IsChecked = true;
             }
             SearchDataForParentControl();
@@ -352,7 +352,7 @@ namespace MilaBex.Client
                 chkEvening.IsChecked = false;
             }
 
-            if (GeneralDeclaration.bloodPresureSearchTimeSlots.Contains(TimePeriod.Whole))
+            if (GeneralDeclaration.bloodPresureSearchTimeSlots.Contains(TimePeriod.RESTOFTHEDAY))
             {
                 chkWholeDay.IsChecked = true;
             }

@@ -71,7 +71,7 @@ namespace MilaBex.Client
             deleteSleepDataWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(deleteSleepDataWorker_RunWorkerCompleted);
             // The add-medication icon is shown only when the current user's level matches
             // FreeUser, compared without regard to case; every other level hides it.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.FreeUser.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 imgAddMedicine.Visibility = Visibility.Visible;
             }

@@ -365,7 +365,7 @@ namespace MilaBex.Client
 
                 // The add-medicine image is shown only for Standard-level patients, which
                 // overrides the visibility set above.
-                if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Standard.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     SleepData.imgAddMedicine.Visibility = Visibility.Visible;
                 }

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading;
 using System.Windows;
-using System.Windows.Controls;
 using Telerik.Windows.Controls.Charting;
 using MilaBex.Core;
 using MilaBex.Core.Entity;
@@ -17,31 +14,14 @@ namespace MilaBex.Client
     /// Interaction logic for ucTemperatureChart.xaml: every temperature reading marked for the
     /// chart, in the user's unit.
     /// </summary>
-    public partial class ucTemperatureChart : UserControl
+    public partial class ucTemperatureChart : ChartPage<TemperatureMeasurement>
     {
-        #region Private Members
-
-        private bool isPrintLayout;
-        private DateTime fromDate;
-        private DateTime toDate;
-        public int chartDataCount = 0;
-        BackgroundWorker fillChartDataWorker;
-        List<TemperatureMeasurement> chartData;
-
-        #endregion Private Members
-
         #region Constructor
 
         public ucTemperatureChart()
         {
             InitializeComponent();
             Loaded += ucTemperatureChart_Loaded;
-
-            fillChartDataWorker = new BackgroundWorker();
-            fillChartDataWorker.DoWork += new DoWorkEventHandler(fillChartDataWorker_DoWork);
-            fillChartDataWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(fillChartDataWorker_RunWorkerCompleted);
-            fromDate = GeneralDeclaration.FromDate;
-            toDate = GeneralDeclaration.ToDate;
         }
 
         /// <summary>
@@ -50,9 +30,7 @@ namespace MilaBex.Client
         /// </summary>
         public ucTemperatureChart(DateTime sd, DateTime ed) : this()
         {
-            isPrintLayout = true;
-            fromDate = sd;
-            toDate = ed;
+            SetPrintLayout(sd, ed);
         }
 
         void ucTemperatureChart_Loaded(object sender, RoutedEventArgs e)
@@ -73,47 +51,14 @@ namespace MilaBex.Client
         public List<TemperatureMeasurement> dataList
         {
             get { return chartData; }
-            set
-            {
-                chartData = value;
-                UpdateChartDataSource(value);
-            }
+            set { UpdateChartDataSource(value); }
         }
-
-        #region Fill Chart Data asyncronously
-
-        void fillChartDataWorker_DoWork(object sender, DoWorkEventArgs e)
-        {
-            try
-            {
-                fromDate = GeneralDeclaration.FromDate;
-                toDate = GeneralDeclaration.ToDate;
-                Thread.CurrentThread.CurrentCulture = GeneralDeclaration.startupCultureInfo;
-                e.Result = PrepareDataForChart();
-            }
-            catch (Exception ex)
-            {
-                GeneralMethods.HandleError(ex);
-            }
-        }
-
-        void fillChartDataWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
-        {
-            Dispatcher.BeginInvoke(new Action(() => dataList = e.Result as List<TemperatureMeasurement>));
-        }
-
-        #endregion Fill Chart Data asyncronously
 
         #region Events
 
         public void Layoutroot_LayoutUpdated(object sender, EventArgs e)
         {
-            double available = isPrintLayout ? Width : Layoutroot.ActualWidth;
-            if (double.IsNaN(available) || available <= 10)
-                return;
-            // On screen each day gets at least 30 pixels and a longer range scrolls.
-            double widthForDays = isPrintLayout ? 0 : (HelperMethods.GetDateDiff(fromDate, toDate) + 1) * 30;
-            RadChart1.Width = Math.Max(widthForDays, available - 10);
+            SetChartWidth(RadChart1, Layoutroot, 30);
         }
 
         /// <summary>
@@ -136,58 +81,29 @@ namespace MilaBex.Client
 
         #region Public Methods
 
-        /// <summary>
-        /// The print layout loads at once; on screen the worker reads the global range, and a
-        /// request is dropped while it or the busy indicator is running.
-        /// </summary>
-        public void FillData(DateTime fromDate, DateTime toDate)
+        public override List<TemperatureMeasurement> PrepareDataForChart()
         {
-            if (isPrintLayout)
-                dataList = PrepareDataForChart();
-            else if (!fillChartDataWorker.IsBusy && !App.busyIndicator.IsBusy)
-            {
-                App.ShowHideBusyIndicator(true);
-                fillChartDataWorker.RunWorkerAsync();
-            }
+            return new TemperatureService().SelectTemperatureMeasurementsByPatientIdAndFiltersForChart(GeneralDeclaration.currentSelectedPatientId, fromDate, toDate);
         }
 
-        public List<TemperatureMeasurement> PrepareDataForChart()
+        public override void UpdateChartDataSource(List<TemperatureMeasurement> list)
         {
-            TemperatureService service = new TemperatureService();
-            List<TemperatureMeasurement> list = service.SelectTemperatureMeasurementsByPatientIdAndFiltersForChart(GeneralDeclaration.currentSelectedPatientId, fromDate, toDate);
-            chartDataCount = list == null ? 0 : list.Count;
-            return list;
-        }
-
-        #endregion Public Methods
-
-        #region Private Methods
-
-        private void UpdateChartDataSource(List<TemperatureMeasurement> list)
-        {
-            if (list == null || list.Count == 0 || GeneralDeclaration.currentSelectedPatientId == 0)
+            if (SetChartData(list))
             {
-                chartDataCount = 0;
-                RadChart1.DataContext = null;
-            }
-            else
-            {
-                chartDataCount = list.Count;
                 bool isFahrenheit = GeneralDeclaration.TemperatureSettingsForCurrentUser != null && GeneralDeclaration.TemperatureSettingsForCurrentUser.TemperatureUnit == (int)TemperatureUnit.Fahrenheit;
                 Func<TemperatureMeasurement, decimal> value = t => isFahrenheit ? t.Fahrenheit : t.Celsius;
                 RadChart1.SeriesMappings[0].ItemMappings[1].FieldName = isFahrenheit ? "Fahrenheit" : "Celsius";
                 txtTemperatureLegend.Text = Application.Current.Resources["Temperature_Value"].ToString() + " (" + list[0].AvgValueSemi + ")";
                 App.SetYAxes(RadChart1, (int)list.Min(value), (int)Math.Ceiling(list.Max(value)), DeviceClassName.Temperature, list.Max(value));
                 RadChart1.DataContext = list;
-                RadChart1.DefaultView.ChartArea.AxisX.DefaultLabelFormat = GeneralDeclaration.settings.DateFormat.Equals("yyyy-MM-dd") ? GeneralDeclaration.settings.DateFormat.Substring(4, 6) : GeneralDeclaration.settings.DateFormat.Substring(0, 6);
+                SetDayLabelFormat(RadChart1);
                 Layoutroot_LayoutUpdated(null, null);
             }
-            grdChartGridMain.Visibility = stkChartInfo.Visibility = chartDataCount > 0 ? Visibility.Visible : Visibility.Collapsed;
-            lblMsg.Visibility = chartDataCount > 0 ? Visibility.Collapsed : Visibility.Visible;
-            if (!isPrintLayout)
-                App.ShowHideBusyIndicator(false);
+            else
+                RadChart1.DataContext = null;
+            ShowChartOrMessage(chartDataCount > 0, lblMsg, grdChartGridMain, stkChartInfo);
         }
 
-        #endregion Private Methods
+        #endregion Public Methods
     }
 }

@@ -58,11 +58,11 @@ namespace MilaBex.Client
                                 GenerateToken();
 
                                 // Sync runs only when GenerateToken left a non-empty access token
-                                // and the server reports the user as Couple. Otherwise neither
+                                // and the server reports the user as Valid. Otherwise neither
                                 // worker starts, while the sync button stays disabled and
                                 // IsAnySyncIsWorking stays true.
                                 if (objClientCallDownload != null && objClientCallDownload.CurrentAccessToken != Guid.Empty
-                                    && objClientCallDownload.userStatus.Equals(UserStatus.Couple.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                                    && objClientCallDownload.userStatus.Equals(UserStatus.Valid.ToString(), StringComparison.CurrentCultureIgnoreCase))
                                 {
                                     //Save Client Details
                                     Token = objClientCallDownload.LoginPlatform.ToString() + "#" + objClientCallDownload.FinalIdentifier.ToString() + "#" + objClientCallDownload.CurrentAccessToken.ToString();
@@ -204,7 +204,7 @@ namespace MilaBex.Client
                         {
                             // A null body is recorded on the local objClientCall only; the method
                             // still returns false below.
-                            objClientCall.userStatus = UserStatus.New.ToString();
+                            objClientCall.userStatus = UserStatus.None.ToString();
                             objClientCall.CurrentAccessToken = Guid.Empty;
                         }
                     }

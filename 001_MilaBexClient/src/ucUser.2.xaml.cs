@@ -80,7 +80,7 @@ namespace MilaBex.Client
                                     if (objClientCallDownload != null &&
                                         objClientCallDownload.CurrentAccessToken != Guid.Empty &&
                                         objClientCallDownload.userStatus.Equals(
-                                            UserStatus.LoginSuccess.ToString(),
+                                            UserStatus.Valid.ToString(),
                                             StringComparison.CurrentCultureIgnoreCase))
                                     {
                                         // The token is three parts joined by '#', for example
@@ -165,7 +165,7 @@ namespace MilaBex.Client
                 var IstrCancel = App.CheckForChanges(true);
                 if (IstrCancel)
                 {
-                    if (operationMode.Equals(OperationMode.AddNewPatient) || operationMode.Equals(OperationMode.Login))
+                    if (operationMode.Equals(OperationMode.Add) || operationMode.Equals(OperationMode.Login))
                     {
                         GeneralDeclaration.currentPatientDetails =
                             patientService.SelectPatientByID(GeneralDeclaration.currentSelectedPatientId);
@@ -210,10 +210,10 @@ namespace MilaBex.Client
             // Having no stored password opens the dialog in set mode; otherwise change mode needs
             // the old password to verify against.
             if (string.IsNullOrEmpty(userPassword))
-                userSecurity.windowType = SecurityMode.SetSecurityMode;
+                userSecurity.windowType = SecurityMode.Add;
             else
             {
-                userSecurity.windowType = SecurityMode.ChangeSecurityPassword;
+                userSecurity.windowType = SecurityMode.Update;
                 userSecurity.oldPassword = userPassword;
             }
             userSecurity.Closed += userSecurity_Closed;

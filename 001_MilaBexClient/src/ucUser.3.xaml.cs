@@ -538,7 +538,7 @@ namespace MilaBex.Client
                 else
                 {
                     App.profileTabControl.DisableLoadControls();
-                    operationMode = OperationMode.New;
+                    operationMode = OperationMode.Add;
                     GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.UserProfileTab;
                 }
             }

@@ -105,9 +105,9 @@ namespace MilaBex.Client
                 btnCancel.IsEnabled = true;
                 // UserLevel and OnlineStorageMedium are stored as enum names, so they are compared
                 // by string. A value matching neither leaves both radio buttons as they were.
-                if (patientObjToFill.UserLevel == UserLevel.AdvancedLevel.ToString())
+                if (patientObjToFill.UserLevel == UserLevel.Advanced.ToString())
                     rdAdvanceLevel.IsChecked = true;
-                else if (patientObjToFill.UserLevel == UserLevel.BasicLevel.ToString())
+                else if (patientObjToFill.UserLevel == UserLevel.Basic.ToString())
                     rdBasicLevel.IsChecked = true;
                 if (patientObjToFill.OnlineStorageMedium == OnlineStorage.HealthVault.ToString())
                     rdHealthVault.IsChecked = true;
@@ -276,7 +276,7 @@ namespace MilaBex.Client
                         //Refreshing current patient list and currently opened control.
                         GeneralDeclaration.patientList = patientService.SelectPatientFullName();
                         GeneralDeclaration.onlineStorage = settingService.GetHealthVaultURLsOfSelectedRegion();
-                        operationMode = OperationMode.Update;
+                        operationMode = OperationMode.Edit;
                         if (!string.IsNullOrEmpty(patientobj.Password))
                             GeneralDeclaration.alreadySavedPassword = true;
                         //Refreshing header control with new patient user detail
@@ -319,7 +319,7 @@ namespace MilaBex.Client
                         imgIcon.Stretch = Stretch.None;
 
                         App.ucHeader.cmbUserDevices.SelectedIndex = -1;
-                        if (patientobj.UserLevel.Equals(UserLevel.AdvancedLevel.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                        if (patientobj.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                         {
                             App.ucHeader.btnMedication.Visibility = Visibility.Visible;
                             App.ucHeader.btnMedication1.Visibility = Visibility.Visible;
@@ -441,7 +441,7 @@ namespace MilaBex.Client
                         // leaves the roles unchanged.
                         InsertInUserInRole(patientobj);
                         App.ShowOkMsg(Application.Current.Resources["UserDataUpdateSuccess"].ToString());
-                        operationMode = OperationMode.Update;
+                        operationMode = OperationMode.Edit;
                         RefreshHeaderCombo();
                         //Set header combo to same user whose data was updated
                         App.ucHeader.cmbPatientName.SelectedValue = GeneralDeclaration.currentSelectedPatientId;
@@ -539,7 +539,7 @@ namespace MilaBex.Client
                     btnRemove.IsEnabled = false;
                     AddNewUser();
                     App.ucHeader.CheckForUsers();
-                    operationMode = OperationMode.New;
+                    operationMode = OperationMode.Add;
                 }
                 else
                     btnRemove.IsEnabled = true;

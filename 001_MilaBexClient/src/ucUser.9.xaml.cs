@@ -113,19 +113,19 @@ namespace MilaBex.Client
 
 					if(objClientCall != null)
 					{
-						if(objClientCall.CurrentAccessToken != Guid.Empty && objClientCall.userStatus.Equals(UserStatus.Success.ToString(), StringComparison.CurrentCultureIgnoreCase))
+						if(objClientCall.CurrentAccessToken != Guid.Empty && objClientCall.userStatus.Equals(UserStatus.Valid.ToString(), StringComparison.CurrentCultureIgnoreCase))
 						{
                             User = objClientCall.LoginPlatform.ToString() + "#" + objClientCall.FinalIdentifier.ToString() + "#" + objClientCall.CurrentAccessToken.ToString();
 						}
-						else if(objClientCall.userStatus.Equals(UserStatus.EntertPassword.ToString(), StringComparison.CurrentCultureIgnoreCase))
+						else if(objClientCall.userStatus.Equals(UserStatus.InValid.ToString(), StringComparison.CurrentCultureIgnoreCase))
 						{
 							OpenReEnterPasswordWindow();
                         }
-						else if (objClientCall.userStatus.Equals(UserStatus.PasswordAttemptExceeds.ToString(), StringComparison.CurrentCultureIgnoreCase))
+						else if (objClientCall.userStatus.Equals(UserStatus.Locked.ToString(), StringComparison.CurrentCultureIgnoreCase))
 						{
 							App.ShowOkMsg(Application.Current.Resources["PasswordAttemptExceedsMessage"].ToString());
 						}
-						else if (objClientCall.userStatus.Equals(UserStatus.NotExists.ToString(), StringComparison.CurrentCultureIgnoreCase))
+						else if (objClientCall.userStatus.Equals(UserStatus.Deleted.ToString(), StringComparison.CurrentCultureIgnoreCase))
 						{
 							// The sync button is re-enabled before the modal dialog, so it stays
 							// usable whichever button is chosen.
@@ -342,13 +342,13 @@ namespace MilaBex.Client
             objClientCallDownload = helperClass.LogINToAPI(default(Guid));
             if (objClientCallDownload != null)
             {
-                if (objClientCallDownload.userStatus.Equals(UserStatus.EntertPassword.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                if (objClientCallDownload.userStatus.Equals(UserStatus.InValid.ToString(), StringComparison.CurrentCultureIgnoreCase))
                 {
                     btnSynchronization.IsEnabled = true;
                     GeneralDeclaration.IsAnySyncIsWorking = false;
                     OpenReEnterPasswordWindow();
                 }
-                else if (objClientCallDownload.userStatus.Equals(UserStatus.PasswordAttemptExceeds.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                else if (objClientCallDownload.userStatus.Equals(UserStatus.Locked.ToString(), StringComparison.CurrentCultureIgnoreCase))
                 {
                     btnSynchronization.IsEnabled = true;
                     GeneralDeclaration.IsAnySyncIsWorking = false;
@@ -357,7 +357,7 @@ namespace MilaBex.Client
                     // message.
                     DeletePatient(patient.PatientID);
                 }
-                else if (objClientCallDownload.userStatus.Equals(UserStatus.NotExists.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                else if (objClientCallDownload.userStatus.Equals(UserStatus.Deleted.ToString(), StringComparison.CurrentCultureIgnoreCase))
                 {
                     btnSynchronization.IsEnabled = true;
                     GeneralDeclaration.IsAnySyncIsWorking = false;
@@ -372,7 +372,7 @@ namespace MilaBex.Client
                         UpdatePatientFinalIdentifier(patient.PatientID);
                     }
                 }
-                else if (objClientCallDownload.userStatus.Equals(UserStatus.Failed.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                else if (objClientCallDownload.userStatus.Equals(UserStatus.None.ToString(), StringComparison.CurrentCultureIgnoreCase))
                 {
                     btnSynchronization.IsEnabled = true;
                     GeneralDeclaration.IsAnySyncIsWorking = false;
@@ -482,7 +482,7 @@ namespace MilaBex.Client
                 // For Updating authentication Properties and Updated selected GeneralDeclaration.patientId and PatientName
                 GeneralDeclaration.patientList = patientService.SelectPatientFullName();
                 GeneralDeclaration.onlineStorage = settingService.GetHealthVaultURLsOfSelectedRegion();
-                operationMode = OperationMode.View;
+                operationMode = OperationMode.Edit;
 
                 App.ucHeader.FillPatientCombo();
                 txtblkHeadline.Visibility = Visibility.Collapsed;
@@ -537,7 +537,7 @@ namespace MilaBex.Client
                 image.Stretch = Stretch.None;
                 App.ucHeader.cmbUserDevices.SelectedIndex = -1;
 
-                if (patient.UserLevel.Equals(UserLevel.Administrator.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (patient.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     App.ucHeader.btnMedication.Visibility = Visibility.Visible;
                     App.ucHeader.btnMedication1.Visibility = Visibility.Visible;

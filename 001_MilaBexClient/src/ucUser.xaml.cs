@@ -352,7 +352,7 @@ namespace MilaBex.Client
                                     App.ShowOkMsg(Application.Current.Resources["UserDataSaveSuccess"].ToString());
                                     GeneralDeclaration.patientList = patientService.SelectPatientFullName();
                                     GeneralDeclaration.onlineStorage = settingService.GetHealthVaultURLsOfSelectedRegion();
-                                    operationMode = OperationMode.read;
+                                    operationMode = OperationMode.Edit;
                                     App.ucHeader.FillPatientCombo();
                                     txtblkHeadline.Visibility = System.Windows.Visibility.Collapsed;
                                     btnRemove.IsEnabled = true;
@@ -560,7 +560,7 @@ namespace MilaBex.Client
         {
             patientId = GeneralDeclaration.currentSelectedPatientId;
             patient = null;
-            operationMode = OperationMode.AddNewPatient;
+            operationMode = OperationMode.Add;
             ClearValues();
             txtblkHeadline.Visibility = Visibility.Visible;
             btnRemove.IsEnabled = false;
@@ -580,7 +580,7 @@ namespace MilaBex.Client
                 App.ShowWarningMsg(validationMessage);
                 return false;
             }
-            if (patient == null || operationMode == OperationMode.AddNewPatient || operationMode == OperationMode.New)
+            if (patient == null || operationMode == OperationMode.Add || operationMode == OperationMode.Add)
                 Save(showSuccessmsg);
             else
                 Update(showSuccessmsg);

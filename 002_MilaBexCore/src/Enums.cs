@@ -152,10 +152,10 @@ namespace MilaBex.Core
             AS97 = 43,      /* AS_97 */
             BF105 = 44,	/* BF_105 */ 
             // Names the other parts use, numbered after the members above.
-            ACCTIV_Schrittzähler, AS150, AS500, BC80Fi, BCT200, BF510, BF710, BF800, BF915, BF950, BLE_BCG,
+            ACCTIV_Schrittzähler, AS150, AS500, BC80Fi, BCT200, BF800, BF915, BF950, BLE_BCG,
             BLE_BCG_750, BLE_BCG_WOW, BLM_9000, BM380, BM400BT, BM47, BM96, BPM200AND220, BPM25, BPM45, BUABOVE,
             BUC_019, BodyAnalysisScale, DESKTOP, EAR45, EM49, EM59, EvmeriaHealthManager, Evmeria_BC54, Evmeria_BC57,
-            Evmeria_BC57_AFIB_FW21x, Evmeria_BC57_AFIB_FW22x, HomeDiagnostics, PAI015V01, PO30, PO40, PO60, PO80,
+            Evmeria_BC57_AFIB_FW21x, Evmeria_BC57_AFIB_FW22x, HomeDiagnostics, PO30, PO40, PO60, PO80,
             PROX100, PROX110, PROX350, SLEEP1, SLEEP2, SLEEP3, SLEEP4, ActivitySensor, Activity_Sensor
         }
 
@@ -214,9 +214,7 @@ namespace MilaBex.Core
             IOS,
             Android,
             PC,
-            WindowsPhone,
-            // Names the other parts use, numbered after the members above.
-            ShedLg
+            WindowsPhone
         }
         /// <summary>
         /// Gets the software prefix of the platforms
@@ -233,9 +231,9 @@ namespace MilaBex.Core
             WE,
             WI,
             // Names the other parts use, numbered after the members above.
-            AS, A, Au, BDH, BHM, BM, BPM, B, CM, CPM, C, CommunityApp, Core, DMS, DM, Desktop, EvmeriaHealthManager,
-            EvmeriaMC, Evmeria, HDM, HM, HPM, MIM, Manual, Microsoft, MilaBex, PA, PB, PCM, PO, P, SCALE, SCL, SW, S,
-            ScaleMeasurement, Software, Sys, TMW, TablePlus, WBP, WHR, WPFClient, Web, WinPCManager
+            A, BDH, BHM, BM, CM, CPM, C, CommunityApp, DMS, DM, EvmeriaHealthManager,
+            EvmeriaMC, Evmeria, HDM, HM, HPM, Manual, MilaBex, PO, P, SCL, S,
+            Sys, TMW, WPFClient, Web, WinPCManager
         }
         /// <summary>
         /// Gets the WHO Grade
@@ -297,7 +295,7 @@ namespace MilaBex.Core
             /// </summary>
             None,
             // Names the other parts use, numbered after the members above.
-            Error, Morning
+            Error
         }
 
         /// <summary>
@@ -426,12 +424,10 @@ namespace MilaBex.Core
             TemperatureSettings,
             UserProfilePicture,
             // Names the other parts use, numbered after the members above.
-            ASAndSensormove, CMMEDICATION, Device, LookupDetails, MEDICIN, MRP, ManualMedication, Measurement,
-            Measurement_Medication_Ref, MedicationDetails, MedicationPatterns, MedicationRefOutbox,
-            Medication_Entries, MedicationsMaster, Medications, POMeasurement, SC_MEASUREMENT,
-            SC_USER_TARGET_WEIGHT_HISTORY, SC_USER_WHR_HISTORY, SynchronizationHistoryDetails,
-            TemperatureMeasurement, USRSETTINGS, UserProfilePic, UserTable, UserWHRManagementLastCount, User,
-            User_Profile_Picture, as_measurements_details_table, as_measurements_table, as_settings_table,
+            CMMEDICATION, Device, LookupDetails, MEDICIN, MRP, ManualMedication, MedicationDetails, MedicationPatterns,
+            MedicationRefOutbox, MedicationsMaster, POMeasurement, SynchronizationHistoryDetails,
+            TemperatureMeasurement, USRSETTINGS, UserWHRManagementLastCount, User,
+            as_measurements_details_table, as_measurements_table, as_settings_table,
             device_class_duration_settings_table, device_table, glucose_settings_table, lookup_table,
             measurement_medication_ref_table, medication_master_table, medication_table, scale_measurement_table,
             settings_table, tblPulseAlert, temp_bp_measurements_table, temp_glucose_measurements_table, usedevices,
@@ -450,8 +446,7 @@ namespace MilaBex.Core
             MetricFormat,
             Language,
             // Names the other parts use, numbered after the members above.
-            Dose, HowMedicationTaken, MedicationDoseUnit, MedicationStrengthUnit, MedicationUnits, StrengthUnits,
-            Strength, dateFormat, lookup_language, metricFormat, timeFormat
+            Dose, Strength, dateFormat, lookup_language, metricFormat, timeFormat
         }
         /// <summary>
         /// Gets the Weight Group
@@ -513,11 +508,10 @@ namespace MilaBex.Core
             GLM, GLS, MMR, MEA, MED, MDM, PRO, PRD, SCI, SCM, SET, USE, USD, UTW, UWM, SYH, SHD, USS, SLM, SLD, POM, PUM, USM,
             MET, TEM, TMS, UPP,
             // Names the other parts use, numbered after the members above.
-            ASMEASUREMENTS, ASSettings, AS, Aktivsensor, C, DeviceClassDurationSettings, GDM, GM, GlucoseSettings,
-            MM, M, MeasurementMedicationRef, Measurement, Measurement_Medication_Ref, MeasurmentMedication,
-            MedicationMeasurementRef, Medication, Medikationen, Patient, SET_TEMPERATURE, SET_USERPROFILEPICTURE,
-            SET_USERSYNCSETTINGS, SYNCHR, Scale, Settings, Sleep, TemperatureSettings, Thermometer, UD,
-            USERPROFILEPICTURE, USR, US, UWMI, UserDevices, UserProfilePicture, WS
+            ASMEASUREMENTS, ASSettings, DeviceClassDurationSettings, GM, GlucoseSettings,
+            Measurement, MedicationMeasurementRef, Medication, Patient, SET_TEMPERATURE, SET_USERPROFILEPICTURE,
+            SET_USERSYNCSETTINGS, Scale, TemperatureSettings, Thermometer, UD,
+            USR, US, UWMI, WS
         }
         ///<summary>
         /// Gets the Time Block
@@ -555,7 +549,7 @@ namespace MilaBex.Core
             Day = 5,
             RESTOFTHEDAY = 6,
             // Names the other parts use, numbered after the members above.
-            AllDay, All, EveningAfterMeal, ManualMeasurement, MorningAfterMeal, NONE, None, Other, Time, Whole
+            AllDay, NONE, None, Other, Time, Whole
         }
         public enum TimePeriodGerman
         {
@@ -748,7 +742,7 @@ namespace MilaBex.Core
             // Names the other parts use, numbered after the members above.
             ADVANCED, A, Admin, Administrator, Advance, AdvancedLevel, BasicLevel, DesignGroup, Doctor, FeatureUser,
             FreeUser, Full, High, Hospital, Intermediate, Level1, Manager, Member, Normal, PATIENT, PROF, Premium,
-            Professional, Self, Standard, SuperAdmin, User, professional
+            Self, Standard, professional
         }
         /// <summary>
         /// Gets the Operation mode
@@ -781,9 +775,7 @@ namespace MilaBex.Core
         public enum ActivityType
         {
             Walking,
-            Running,
-            // Names the other parts use, numbered after the members above.
-            Normal, Intensive
+            Running
         }
 
         /// <summary>

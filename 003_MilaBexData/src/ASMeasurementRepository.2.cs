@@ -313,7 +313,7 @@ namespace MilaBex.Data
                     // 20 characters long and hold digits there, or Substring or Convert.ToInt32
                     // throws and the catch returns "Error occurred." after the row has already
                     // been inserted.
-                    commonRepository.UpdateLastUsedIdentity(asDetails.PatientID, MedicationTableList.Medication_Entries.ToString(), Convert.ToInt32(asDetails.Source.Substring(14,6))); // updating counter in LastUsedIdentity table for medicationds.
+                    commonRepository.UpdateLastUsedIdentity(asDetails.PatientID, MedicationTableList.ASMeasurementDetails.ToString(), Convert.ToInt32(asDetails.Source.Substring(14,6))); // updating counter in LastUsedIdentity table for medicationds.
 
                     // The new id is taken as the highest id in the whole table, not the one scoped
                     // to this insert, so it is only correct when no other insert lands between the
@@ -331,17 +331,17 @@ namespace MilaBex.Data
                     // The counter is read once and then increased locally per entry, so three
                     // entries starting at counter 5 get the Source counters 5, 6 and 7.
                     if (asDetails.MeasurementMedicationRefToInsert != null && asDetails.MeasurementMedicationRefToInsert.Count > 0)
-                        lastCounter = commonRepository.GetLastUsedIdentity(asDetails.MeasurementMedicationRefToInsert[0].PatientId, MedicationTableList.Measurement_Medication_Ref.ToString()).Counter;
+                        lastCounter = commonRepository.GetLastUsedIdentity(asDetails.MeasurementMedicationRefToInsert[0].PatientId, MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
                     // This loop runs even when MeasurementMedicationRefToInsert is null, and a
                     // null list throws here after the row is already written.
                     foreach (MeasurementMedicationRef measurementMedicationRef in asDetails.MeasurementMedicationRefToInsert)
                     {
                         measurementMedicationRef.ASMeasurementDetailId = ASMeasurementDetailID;
                         measurementMedicationRef.Source = GeneralMethods.GenerateSource(
-                            SoftwarePrefix.Software.ToString(),
+                            SoftwarePrefix.PC.ToString(),
                             GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                             GeneralDeclaration.currentPatientDetails.DeviceId,
-                            TablePrefix.Measurement_Medication_Ref.ToString(),
+                            TablePrefix.MMR.ToString(),
                             lastCounter);
                         lastCounter++;
                     }

@@ -146,7 +146,7 @@ namespace MilaBex.Data
                     // empty list ends in the catch.
                     asMeasurements = GeneralMethods.GetASMeasurementsToInsert(lstDetails, asMeasurementDetails.MeasurementDate);
                     asMeasurements.ASMeasurementId = asMeasurementDetails.ASMeasurementId;
-                    asMeasurements.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PCM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, lstDetails[0].ASMeasurementSource);
+                    asMeasurements.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, lstDetails[0].ASMeasurementSource);
                     // During synchronization the revision count is left as
                     // GetASMeasurementsToInsert produced it.
                     if (GeneralDeclaration.IsSynchronization)
@@ -218,7 +218,7 @@ namespace MilaBex.Data
 
                     asMeasurements = GeneralMethods.GetASMeasurementsToInsert(lstDetails, asMeasurementDetails.MeasurementDate);
                     asMeasurements.ASMeasurementId = asMeasurementDetails.ASMeasurementId;
-                    asMeasurements.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PCM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMeasurement.Source);
+                    asMeasurements.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMeasurement.Source);
                     UpdateASMeasurementMasterData(asMeasurements, true);
                 }
                 else
@@ -230,7 +230,7 @@ namespace MilaBex.Data
                     asMeasureDetails.Add(asMeasurementDetails);
                     ASMeasurements asMeasurements = new ASMeasurements();
                     asMeasurements = GeneralMethods.GetASMeasurementsToInsert(asMeasureDetails, asMeasurementDetails.MeasurementDate);
-                    asMeasurements.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PCM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.AS.ToString(), new CommonRepository().GetLastUsedIdentity(asMeasurements.PatientID, MedicationTableList.Medications.ToString()).Counter);
+                    asMeasurements.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.ASM.ToString(), new CommonRepository().GetLastUsedIdentity(asMeasurements.PatientID, MedicationTableList.ASMeasurements.ToString()).Counter);
 
                     // The detail is saved only after the insert so it can carry the new master id.
                     // A failed insert returns 0, and the detail is then saved with master id 0.
@@ -251,7 +251,7 @@ namespace MilaBex.Data
                     // The old master's date is taken from its first remaining detail.
                     ASMeasurements asMeasurements = GeneralMethods.GetASMeasurementsToInsert(existingDetailData, existingDetailData.FirstOrDefault().MeasurementDate);
                     asMeasurements.ASMeasurementId = asMeasurementsID;
-                    asMeasurements.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PCM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMeasurement1.Source);
+                    asMeasurements.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMeasurement1.Source);
                     return UpdateASMeasurementMasterData(asMeasurements, true);                    
                 }
                 else
@@ -260,7 +260,7 @@ namespace MilaBex.Data
                     // returned as text.
                     if (asMeasurement1 != null)
                     {
-                        asMeasurement1.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PCM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMeasurement1.Source);
+                        asMeasurement1.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMeasurement1.Source);
                         List<ASMeasurements> asMeasurement2 = new List<ASMeasurements>();
                         asMeasurement2.Add(asMeasurement1);
                         //delete master record if no more details exist for that ASMeasurement

@@ -174,7 +174,7 @@ namespace MilaBex.Data
                             // each new detail. It is written back after the loop, so each Source
                             // string in this batch gets a distinct number as long as nothing else
                             // uses the counter in between.
-                            int Counter = new CommonRepository().GetLastUsedIdentity(item.ASMeasurementDetails[0].PatientID, ((int)MedicationTableList.Medication).ToString()).Counter;
+                            int Counter = new CommonRepository().GetLastUsedIdentity(item.ASMeasurementDetails[0].PatientID, MedicationTableList.ASMeasurementDetails.ToString()).Counter;
                             foreach (ASMeasurementDetails asMeasurementDetails in item.ASMeasurementDetails)
                             {
                                 // A detail counts as a duplicate when an existing detail of the
@@ -184,7 +184,7 @@ namespace MilaBex.Data
                                     .FirstOrDefault(t => t.MeasurementTime == asMeasurementDetails.MeasurementTime);
                                 if (already == null)
                                 {
-                                    asMeasurementDetails.Source = GeneralMethods.GenerateSource(((int)SoftwarePrefix.TablePlus).ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, ((int)TablePrefix.Medikationen).ToString(), Counter++);
+                                    asMeasurementDetails.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.ASD.ToString(), Counter++);
                                     StringBuilder insertQuerry = new StringBuilder();
                                     insertQuerry.Append("Insert Into ASMeasurementDetails(PatientId,ASMeasurementID,MeasurementDate,MeasurementTime,NormalDuration,IntensiveDuration,StepWalked,StepRun,Comment,IncludeInGraph,IsAddedManually,IsUpdatedManually,DeviceId,CreatedDate,RevisionCount,GlobalTime,Source) ");
                                     insertQuerry.Append("values( ");
@@ -228,7 +228,7 @@ namespace MilaBex.Data
 
                             // Saves the advanced counter, so the next import continues after the
                             // last number used here.
-                            new CommonRepository().UpdateLastUsedIdentity(item.ASMeasurementDetails[0].PatientID, ((int)MedicationTableList.Medication).ToString(), Counter);
+                            new CommonRepository().UpdateLastUsedIdentity(item.ASMeasurementDetails[0].PatientID, MedicationTableList.ASMeasurementDetails.ToString(), Counter);
                         }
 
                         StringBuilder updateBuilder = new StringBuilder();
@@ -280,7 +280,7 @@ namespace MilaBex.Data
                         updateBuilder.Append(" TotalNormalDistanceMiles= '" + AS.TotalNormalDistanceMile.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                         updateBuilder.Append(" TotalIntensiveDistanceMiles= '" + AS.TotalIntensiveDistanceMile.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
 
-                        updateBuilder.Append(" UpdatedSource= '" + GeneralMethods.UpdateSource(((int)SoftwarePrefix.TablePlus).ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, AS.Source) + "',");
+                        updateBuilder.Append(" UpdatedSource= '" + GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, AS.Source) + "',");
                         updateBuilder.Append(" UpdatedDate='" + DateTime.Now.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                         updateBuilder.Append(" Revision = Revision + 1 ,");
                         updateBuilder.Append("RevisionCount = " + AS.RevisionCount + ",");
@@ -294,10 +294,9 @@ namespace MilaBex.Data
                     }
                     else
                     {
-                        // A new day record gets its Source from the ASAndSensormove counter. That
-                        // counter is only read here and not advanced, unlike the Medication
-                        // counter.
-                        item.Source = GeneralMethods.GenerateSource(((int)SoftwarePrefix.TablePlus).ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, ((int)TablePrefix.Aktivsensor).ToString(), new CommonRepository().GetLastUsedIdentity(item.PatientID, ((int)MedicationTableList.ASAndSensormove).ToString()).Counter);
+                        // A new day record gets its Source from the ASMeasurements counter, which
+                        // InsertIntoASMeasurements advances.
+                        item.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.ASM.ToString(), new CommonRepository().GetLastUsedIdentity(item.PatientID, MedicationTableList.ASMeasurements.ToString()).Counter);
 
                         // Inserted right away, not queued, because its id is needed as the parent
                         // id of the detail rows below.
@@ -309,10 +308,10 @@ namespace MilaBex.Data
                         // time-based duplicate check runs here, since the day is new.
                         if (item.ASMeasurementDetails != null && item.ASMeasurementDetails.Count > 0 && resultValue > 0)
                         {
-                            int Counter = new CommonRepository().GetLastUsedIdentity(item.ASMeasurementDetails[0].PatientID, ((int)MedicationTableList.Medication).ToString()).Counter;
+                            int Counter = new CommonRepository().GetLastUsedIdentity(item.ASMeasurementDetails[0].PatientID, MedicationTableList.ASMeasurementDetails.ToString()).Counter;
                             foreach (ASMeasurementDetails asMeasurementDetails in item.ASMeasurementDetails)
                             {
-                                asMeasurementDetails.Source = GeneralMethods.GenerateSource(((int)SoftwarePrefix.TablePlus).ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, ((int)TablePrefix.Medikationen).ToString(), Counter++);
+                                asMeasurementDetails.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.ASD.ToString(), Counter++);
 
                                 StringBuilder insertQuerry = new StringBuilder();
                                 insertQuerry.Append("Insert Into ASMeasurementDetails(PatientId,ASMeasurementID,MeasurementDate,MeasurementTime,NormalDuration,IntensiveDuration,StepWalked,StepRun,Comment,IncludeInGraph,IsAddedManually,IsUpdatedManually,DeviceId,CreatedDate,RevisionCount,GlobalTime,Source) ");
@@ -337,7 +336,7 @@ namespace MilaBex.Data
                                 insertQuerry.Append("'" + asMeasurementDetails.Source + "')");
                                 logQuery.Add(insertQuerry.ToString());
                             }
-                            new CommonRepository().UpdateLastUsedIdentity(item.ASMeasurementDetails[0].PatientID, ((int)MedicationTableList.Medication).ToString(), Counter);
+                            new CommonRepository().UpdateLastUsedIdentity(item.ASMeasurementDetails[0].PatientID, MedicationTableList.ASMeasurementDetails.ToString(), Counter);
                         }
 
                     }
@@ -370,6 +369,7 @@ namespace MilaBex.Data
                     // used to find its parent day.
                     logList.Add(SelectASMeasurementsDetailsBySource(assource.Source));
                 }
+                logList.RemoveAll(d => d == null);
                 int logCount = logList.Count;
                 if (logCount > 0)
                 {

@@ -29,9 +29,9 @@ namespace MilaBex.Data
             bool isCheck = false, isNullCheck = false;
             ConnectionClass conClass = new ConnectionClass();
             UserRepository repository = new UserRepository();
-            // Devices are loaded once and filtered to the PAI015V01 class, then used to fill
+            // Devices are loaded once and filtered to the AS80 class, then used to fill
             // DeviceId on every item below.
-            List<Core.Entity.Devices> devicesList = repository.GetAllDevices().Where(t => t.DeviceClassId == (int)Core.Enums.Devices.PAI015V01).ToList();
+            List<Core.Entity.Devices> devicesList = repository.GetAllDevices().Where(t => t.DeviceClassId == (int)Core.Enums.Devices.AS80).ToList();
             if (asdata != null)
             {
                 foreach (ASMeasurements item in asdata)
@@ -40,7 +40,7 @@ namespace MilaBex.Data
                     {
                         // A master item gets a device id only when DeviceName is set. When no
                         // device of this class exists, FirstOrDefault gives 0.
-                        item.DeviceId = devicesList.Where(c => c.DeviceClassId == (int)Core.Enums.Devices.PAI015V01).Select(c => c.DeviceId).FirstOrDefault();
+                        item.DeviceId = devicesList.Where(c => c.DeviceClassId == (int)Core.Enums.Devices.AS80).Select(c => c.DeviceId).FirstOrDefault();
                     }
                 }
             }
@@ -51,7 +51,7 @@ namespace MilaBex.Data
                 {
                     // Detail items always get the device id, whether or not a name is present.
                     // This can overwrite an id the caller set.
-                    item.DeviceId = devicesList.Where(c => c.DeviceClassId == (int)Core.Enums.Devices.PAI015V01).Select(c => c.DeviceId).FirstOrDefault();
+                    item.DeviceId = devicesList.Where(c => c.DeviceClassId == (int)Core.Enums.Devices.AS80).Select(c => c.DeviceId).FirstOrDefault();
                 }
             }
 
@@ -76,7 +76,7 @@ namespace MilaBex.Data
                         if (tablecheck == null || tablecheck.Rows.Count == 0)
                         {
                             string source = item.Source.ToString();
-                            if (item.DeviceId == Convert.ToInt32(Core.Enums.Devices.PAI015V01))
+                            if (item.DeviceId == Convert.ToInt32(Core.Enums.Devices.AS80))
                             {
                                 isCheck = true;
                             }
@@ -101,7 +101,7 @@ namespace MilaBex.Data
                             if (dsDup != null && dsDup.Tables[0].Rows.Count > 0 && Convert.ToDateTime(dsDup.Tables[0].Rows[0]["GlobalTime"]) < item.GlobalTime)
                             {
                                 List<ASMeasurements> asListData = new List<ASMeasurements>();
-                                asListData.Add(new ASMeasurements { ASMeasurementId = Convert.ToInt32(dsDup.Tables[0].Rows[0]["ASMeasurementID"]), UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.AS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(dsDup.Tables[0].Rows[0]["Source"])) });
+                                asListData.Add(new ASMeasurements { ASMeasurementId = Convert.ToInt32(dsDup.Tables[0].Rows[0]["ASMeasurementID"]), UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(dsDup.Tables[0].Rows[0]["Source"])) });
                                 GeneralDeclaration.isDuplicateCheck = 1;
                                 this.DeleteASMeasurementMasterData(asListData);
                             }
@@ -246,7 +246,7 @@ namespace MilaBex.Data
                                 if (asDetails != null)
                                 {
                                     #region if any settings changed for same date then the update it
-                                    // isCheck is true when the item comes from the PAI015V01
+                                    // isCheck is true when the item comes from the AS80
                                     // device class or its Source starts with the IO or AN prefix.
                                     // Sources like these replace a same-day master outright. Other
                                     // sources merge detail entries by time of day.
@@ -264,7 +264,7 @@ namespace MilaBex.Data
                                             // gets the current UTC time, and DeletedDate gets
                                             // local time, so the deletion carries a newer
                                             // timestamp than the data it removes.
-                                            if (Convert.ToInt32(dsDup.Tables[0].Rows[0]["DeviceId"]) == Convert.ToInt32(Core.Enums.Devices.PAI015V01))
+                                            if (Convert.ToInt32(dsDup.Tables[0].Rows[0]["DeviceId"]) == Convert.ToInt32(Core.Enums.Devices.AS80))
                                             {
                                                 int id = Convert.ToInt32(dsDup.Tables[0].Rows[0]["ASMeasurementID"]);
                                                 string sql1 = "update ASMeasurements set IsDeleted = true , GlobalTime = '" + DateTime.Now.ToUniversalTime().ToString(GeneralDeclaration.UserMachineCultureInfo) + "' , DeletedDate = '" + DateTime.Now.ToString(GeneralDeclaration.UserMachineCultureInfo) + "' where ASMeasurementID = " + id;
@@ -302,7 +302,7 @@ namespace MilaBex.Data
                                                 if (ds != null && ds.Tables[0].Rows.Count > 0 && Convert.ToDateTime(ds.Tables[0].Rows[0]["GlobalTime"]) < aSDetailItem.GlobalTime)
                                                 {
                                                     List<ASMeasurementDetails> aSMeasurementDetailsList = new List<ASMeasurementDetails>();
-                                                    aSMeasurementDetailsList.Add(new ASMeasurementDetails { ASMeasurementDetailID = Convert.ToInt32(ds.Tables[0].Rows[0]["ASMeasurementDetailID"]), UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.AS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(ds.Tables[0].Rows[0]["Source"])) });
+                                                    aSMeasurementDetailsList.Add(new ASMeasurementDetails { ASMeasurementDetailID = Convert.ToInt32(ds.Tables[0].Rows[0]["ASMeasurementDetailID"]), UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(ds.Tables[0].Rows[0]["Source"])) });
                                                     GeneralDeclaration.isDuplicateCheck = 1;
                                                     this.DeleteSelectedASMeausrements(aSMeasurementDetailsList);
                                                     returnValue.Add(-1);
@@ -419,7 +419,7 @@ namespace MilaBex.Data
                                                 if (ds != null && ds.Tables[0].Rows.Count > 0 && Convert.ToDateTime(ds.Tables[0].Rows[0]["GlobalTime"]) < aSDetailItem.GlobalTime)
                                                 {
                                                     List<ASMeasurementDetails> aSMeasurementDetailsList = new List<ASMeasurementDetails>();
-                                                    aSMeasurementDetailsList.Add(new ASMeasurementDetails { ASMeasurementDetailID = Convert.ToInt32(ds.Tables[0].Rows[0]["ASMeasurementDetailID"]), UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.AS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(ds.Tables[0].Rows[0]["Source"])) });
+                                                    aSMeasurementDetailsList.Add(new ASMeasurementDetails { ASMeasurementDetailID = Convert.ToInt32(ds.Tables[0].Rows[0]["ASMeasurementDetailID"]), UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(ds.Tables[0].Rows[0]["Source"])) });
                                                     GeneralDeclaration.isDuplicateCheck = 1;
                                                     this.DeleteSelectedASMeausrements(aSMeasurementDetailsList);
                                                     returnValue.Add(-1);
@@ -870,7 +870,7 @@ namespace MilaBex.Data
                                         if (dsduplicateInsert != null && dsduplicateInsert.Tables[0].Rows.Count > 0 && Convert.ToDateTime(dsduplicateInsert.Tables[0].Rows[0]["GlobalTime"]) < aSDetailItem.GlobalTime)
                                         {
                                             List<ASMeasurementDetails> aSMeasurementDetailsList = new List<ASMeasurementDetails>();
-                                            aSMeasurementDetailsList.Add(new ASMeasurementDetails { ASMeasurementDetailID = Convert.ToInt32(dsduplicateInsert.Tables[0].Rows[0]["ASMeasurementDetailID"]), UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.AS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(dsduplicateInsert.Tables[0].Rows[0]["Source"])) });
+                                            aSMeasurementDetailsList.Add(new ASMeasurementDetails { ASMeasurementDetailID = Convert.ToInt32(dsduplicateInsert.Tables[0].Rows[0]["ASMeasurementDetailID"]), UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(dsduplicateInsert.Tables[0].Rows[0]["Source"])) });
                                             this.DeleteSelectedASMeausrements(aSMeasurementDetailsList);
                                         }
 
@@ -1059,7 +1059,7 @@ namespace MilaBex.Data
                                 List<ASMeasurements> dataToDelete = new List<ASMeasurements>();
                                 // The id and Source here come from a freshly constructed
                                 // ASMeasurements, not from a stored row.
-                                dataToDelete.Add(new ASMeasurements { ASMeasurementId = asMasterData.ASMeasurementId, UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.AS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMasterData.Source) });
+                                dataToDelete.Add(new ASMeasurements { ASMeasurementId = asMasterData.ASMeasurementId, UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMasterData.Source) });
                                 this.DeleteASMeasurementMasterData(dataToDelete);
                             }
                         }

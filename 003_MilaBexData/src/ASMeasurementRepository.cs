@@ -94,7 +94,7 @@ namespace MilaBex.Data
                                                  data.Field<string>("Comment"))
                                     }).ToList();
 
-                // This keeps only entries whose device is MANUALLYADDED or whose Source starts
+                // This keeps only entries whose device is the AS80 or whose Source starts
                 // with "AN" or "IO". All other entries are dropped.
                 List<ASMeasurementDetails> lstDevice = new List<ASMeasurementDetails>();
                 foreach (var it in lstAll)
@@ -114,7 +114,7 @@ namespace MilaBex.Data
                     if (dtresult.Rows.Count > 0)
                     {
                         string deviceId = dtresult.Rows[0]["DeviceId"].ToString();
-                        if (Convert.ToInt32(deviceId) == Convert.ToInt32(MilaBex.Core.Enums.Devices.None))
+                        if (Convert.ToInt32(deviceId) == Convert.ToInt32(MilaBex.Core.Enums.Devices.AS80))
                         {
                             lstDevice.Add(it);
                             return lstDevice;
@@ -128,7 +128,7 @@ namespace MilaBex.Data
                     // This is the per-entry filter. It applies when the ASDetailId lookup returned
                     // no row or neither of its conditions ended the loop.
                     string itemDeviceId = it.DeviceId.ToString();
-                    if (Convert.ToInt32(itemDeviceId) == Convert.ToInt32(MilaBex.Core.Enums.Devices.None))
+                    if (Convert.ToInt32(itemDeviceId) == Convert.ToInt32(MilaBex.Core.Enums.Devices.AS80))
                     {
                         lstDevice.Add(it);
                     }

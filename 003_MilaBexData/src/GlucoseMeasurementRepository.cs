@@ -80,8 +80,8 @@ namespace MilaBex.Data
                 {
                     // The post-increment gives the first new row the stored value itself and
                     // leaves the counter one past the last value used.
-                    glucMeasurement.Source = GeneralMethods.GenerateSource(SoftwarePrefix.BPM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
-                        GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.GDM.ToString(), counter++);
+                    glucMeasurement.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                        GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.GLM.ToString(), counter++);
                     bool isInvalidData = HelperMethods.CheckForInvalidSugerLevel(glucMeasurement.SugarLevelMgDL, GlucoseUnit.mg_dL);
                     StringBuilder sb = new StringBuilder();
                     sb.Append("Insert Into GlucoseMeasurement(PatientId,MeasurementDate,MeasurementTime,SugarLevel_mgdl,SugarLevel_mmol,hBA1c,BreadUnits,InsulinLong,Insulin,Comment,IncludeInGraph,StressLevel,IsAddedManually,IsUpdatedManually,DeviceId,Unit,DeviceClassDurationSettingId, Marking, IsInvalidData, CreatedDate,RevisionCount,GlobalTime,Source,SerialNumber) ");
@@ -157,7 +157,7 @@ namespace MilaBex.Data
                                 // Each link must carry the new measurement's id before
                                 // MedicationRepository stores it.
                                 measure.GlucoseMeasurementId = GlucoseMeasurementID;
-                                measure.Source = GeneralMethods.GenerateSource(SoftwarePrefix.BPM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                                measure.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                                             GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MMR.ToString(), counter1);
                                 counter1++;
                                 measurementMedicationRefToBeInserted.Add(measure);
@@ -273,7 +273,7 @@ namespace MilaBex.Data
                     foreach (MeasurementMedicationRef measure in ManualGlucoseMeasurement.MeasurementMedicationRefToInsert)
                     {
                         measure.GlucoseMeasurementId = GlucoseMeasurementID;
-                        measure.Source = GeneralMethods.GenerateSource(SoftwarePrefix.BPM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                        measure.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                                     GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MMR.ToString(), counter);
                         counter++;
                     }
@@ -374,7 +374,7 @@ namespace MilaBex.Data
             {
                 foreach (GlucoseMeasurement item in glucoseMeasurements)
                 {
-                    item.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.BPM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                    item.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                            GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(item.Source));
                     oConnectionClass = new ConnectionClass();
                     StringBuilder sb = new StringBuilder();
@@ -1126,7 +1126,7 @@ namespace MilaBex.Data
                         // Last fallback is the Morning setting, so a received reading always lands
                         // in some time block if that setting exists. If it doesn't, the id stays
                         // 0.
-                        item.DeviceClassDurationSettingId = (objDeviceclas.Where(t => t.Duration == SettingsGlucoseTimeBlocks.Morning.ToString()).Select(b => b.DeviceClassDurationSettingID).FirstOrDefault());
+                        item.DeviceClassDurationSettingId = (objDeviceclas.Where(t => t.Duration == SettingsGlucoseTimeBlocks.Breakfast.ToString()).Select(b => b.DeviceClassDurationSettingID).FirstOrDefault());
 
                     }
                 }
@@ -1180,7 +1180,7 @@ namespace MilaBex.Data
                             if (res == true)
                             {
                                 List<GlucoseMeasurement> glucose = new List<GlucoseMeasurement>();
-                                glucose.Add(new GlucoseMeasurement { GlucoseMeasurementID = Convert.ToInt32(ds.Tables[0].Rows[0]["GlucoseMeasurementID"]), UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.BPM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                                glucose.Add(new GlucoseMeasurement { GlucoseMeasurementID = Convert.ToInt32(ds.Tables[0].Rows[0]["GlucoseMeasurementID"]), UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                                                        GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(ds.Tables[0].Rows[0]["Source"])) });
                                 // This delete runs immediately, not in the batch at the end. It
                                 // also queues a history entry unless IsSynchronization is set, and

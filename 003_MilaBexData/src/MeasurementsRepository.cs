@@ -78,7 +78,7 @@ namespace MilaBex.Data
                 //// Loop through the Measurements list and insert each Measurement into database
                 foreach (Measurements oMeasurements in measurementsToInsert)
                 {
-                    oMeasurements.Source = GeneralMethods.GenerateSource(((int)SoftwarePrefix.Microsoft).ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                    oMeasurements.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                                                                          GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MEA.ToString(), currentCounter++);
 
                     sbCommand.Append(
@@ -164,7 +164,7 @@ namespace MilaBex.Data
                         // The medication-ref counter is read once per measurement and is taken
                         // from the first ref's patient.
                         if (oMeasurements.MeasurementMedicationRefToInsert != null && oMeasurements.MeasurementMedicationRefToInsert.Count > 0)
-                            currentMedRefCounter = new CommonRepository().GetLastUsedIdentity(oMeasurements.MeasurementMedicationRefToInsert[0].PatientId, ((int)MedicationTableList.MeasurementMedicationRef).ToString()).Counter;
+                            currentMedRefCounter = new CommonRepository().GetLastUsedIdentity(oMeasurements.MeasurementMedicationRefToInsert[0].PatientId, MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
 
                         if (oMeasurements.MeasurementMedicationRefToInsert != null && oMeasurements.MeasurementMedicationRefToInsert.Count > 0)
                         {
@@ -175,8 +175,8 @@ namespace MilaBex.Data
                             medRefForThisMed.ForEach(measurementMedicationRef =>
                             {
                                 measurementMedicationRef.BPMeasurementId = measureID;
-                                measurementMedicationRef.Source = GeneralMethods.GenerateSource(((int)SoftwarePrefix.Microsoft).ToString(),
-                                    GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, ((int)TablePrefix.MeasurementMedicationRef).ToString(), currentMedRefCounter);
+                                measurementMedicationRef.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(),
+                                    GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MMR.ToString(), currentMedRefCounter);
                                 currentMedRefCounter++;
                                 measurementMedicationRefsToInsert.Add(measurementMedicationRef);
                             });
@@ -317,7 +317,7 @@ namespace MilaBex.Data
 
                     var currentCounter = 0;
                     if (measurements.MeasurementMedicationRefToInsert != null && measurements.MeasurementMedicationRefToInsert.Count > 0)
-                        currentCounter = new CommonRepository().GetLastUsedIdentity(measurements.MeasurementMedicationRefToInsert[0].PatientId, ((int)MedicationTableList.MeasurementMedicationRef).ToString()).Counter;
+                        currentCounter = new CommonRepository().GetLastUsedIdentity(measurements.MeasurementMedicationRefToInsert[0].PatientId, MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
 
                     // MeasurementMedicationRefToInsert is dereferenced without a null check. A
                     // null list throws after the measurement and its history have been written.
@@ -325,8 +325,8 @@ namespace MilaBex.Data
                     medRefForThisMed.ForEach(measurementMedicationRef =>
                     {
                         measurementMedicationRef.BPMeasurementId = measureID;
-                        measurementMedicationRef.Source = GeneralMethods.GenerateSource(((int)SoftwarePrefix.Microsoft).ToString(),
-                            GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, ((int)TablePrefix.MeasurementMedicationRef).ToString(), currentCounter);
+                        measurementMedicationRef.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(),
+                            GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MMR.ToString(), currentCounter);
 
                         currentCounter++;
                     });
@@ -733,13 +733,13 @@ namespace MilaBex.Data
                 if (measurementsData != null)
                 {
                     // A missing setting leaves Duration null, and the check below then turns it
-                    // into All.
+                    // into RESTOFTHEDAY.
                     measurementsData.DeviceDuration = deviceDurationList.Where(t => t.DeviceClassDurationSettingID == measurementsData.DeviceClassDurationSettingId).Select(b => b.Duration).FirstOrDefault();
 
-                    // Only the two after-meal periods are kept; every other duration, null
-                    // included, is reported as All. The sync insert reverses this mapping.
-                    if (measurementsData.DeviceDuration != TimePeriod.MorningAfterMeal.ToString() && measurementsData.DeviceDuration != TimePeriod.EveningAfterMeal.ToString())
-                        measurementsData.DeviceDuration = TimePeriod.All.ToString();
+                    // Only the Morning and Evening periods are kept; every other duration, null
+                    // included, is reported as RESTOFTHEDAY. The sync insert reverses this mapping.
+                    if (measurementsData.DeviceDuration != TimePeriod.Morning.ToString() && measurementsData.DeviceDuration != TimePeriod.Evening.ToString())
+                        measurementsData.DeviceDuration = TimePeriod.RESTOFTHEDAY.ToString();
 
                     // DeviceName is the first device of the class, not one looked up by this row's
                     // DeviceId.
@@ -810,8 +810,8 @@ namespace MilaBex.Data
                 {
                     measurementsData.DeviceDuration = deviceDurationList.Where(t => t.DeviceClassDurationSettingID == measurementsData.DeviceClassDurationSettingId).Select(b => b.Duration).FirstOrDefault();
 
-                    if (measurementsData.DeviceDuration != TimePeriod.MorningAfterMeal.ToString() && measurementsData.DeviceDuration != TimePeriod.EveningAfterMeal.ToString())
-                        measurementsData.DeviceDuration = TimePeriod.All.ToString();
+                    if (measurementsData.DeviceDuration != TimePeriod.Morning.ToString() && measurementsData.DeviceDuration != TimePeriod.Evening.ToString())
+                        measurementsData.DeviceDuration = TimePeriod.RESTOFTHEDAY.ToString();
 
                     measurementsData.DeviceName = devicesList.Select(t => t.DeviceName).FirstOrDefault();
                 }
@@ -1343,10 +1343,10 @@ namespace MilaBex.Data
                 {
                     item.DeviceDuration = deviceDurationList.Where(t => t.DeviceClassDurationSettingID == item.DeviceClassDurationSettingId).Select(b => b.Duration).FirstOrDefault();
 
-                    // Same after-meal mapping as the single-record select, so outgoing rows carry
+                    // Same Morning/Evening mapping as the single-record select, so outgoing rows carry
                     // a duration label instead of a local id.
-                    if (item.DeviceDuration != TimePeriod.MorningAfterMeal.ToString() && item.DeviceDuration != TimePeriod.EveningAfterMeal.ToString())
-                        item.DeviceDuration = TimePeriod.All.ToString();
+                    if (item.DeviceDuration != TimePeriod.Morning.ToString() && item.DeviceDuration != TimePeriod.Evening.ToString())
+                        item.DeviceDuration = TimePeriod.RESTOFTHEDAY.ToString();
 
                     item.DeviceName = devicesList.Select(t => t.DeviceName).FirstOrDefault();
                 }
@@ -1381,12 +1381,12 @@ namespace MilaBex.Data
             deviceDurationList = userRepository.GetDurationnameforBPandGlucoseMeasurements(GeneralDeclaration.currentSelectedPatientId);
             List<Devices> devicesList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == 1 && t.DeviceClassId != null).ToList();
 
-            // Device-specific labels are turned back into local ids. Only MorningAfterMeal and
-            // EveningAfterMeal map to a duration setting; every other value stores 0. A DeviceName
+            // Device-specific labels are turned back into local ids. Only Morning and
+            // Evening map to a duration setting; every other value stores 0. A DeviceName
             // that matches no device leaves DeviceId as 0 via FirstOrDefault.
             foreach (var item in bpData)
             {
-                if (item.DeviceDuration == TimePeriod.MorningAfterMeal.ToString() || item.DeviceDuration == TimePeriod.EveningAfterMeal.ToString())
+                if (item.DeviceDuration == TimePeriod.Morning.ToString() || item.DeviceDuration == TimePeriod.Evening.ToString())
                     item.DeviceClassDurationSettingId = deviceDurationList.Where(t => t.Duration == item.DeviceDuration).Select(b => b.DeviceClassDurationSettingID).FirstOrDefault();
                 else
                     item.DeviceClassDurationSettingId = 0;
@@ -1440,7 +1440,7 @@ namespace MilaBex.Data
                             measurmentsList.Add(new Measurements
                             {
                                 MeasurementID = Convert.ToInt32(returnDataTable.Rows[0]["MeasurementId"]),
-                                UpdatedSource = GeneralMethods.UpdateSource(((int)SoftwarePrefix.Microsoft).ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                                 GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(returnDataTable.Rows[0]["Source"])),
                             });
 

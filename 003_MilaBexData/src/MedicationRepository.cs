@@ -266,7 +266,7 @@ namespace MilaBex.Data
                 var query = "select * from Medication where IsDeleted = false and PatientID=" + patientId;
                 DataTable dt = new DataTable();
                 dt = oConnectionClass.ExecuteQuery(query).Tables[0];
-                var lookup = commonRepository.GetLookupDetailsByLookupName(Lookup.MedicationUnits.ToString(), GeneralDeclaration.CurrentAppCulture);
+                var lookup = commonRepository.GetLookupDetailsByLookupName(Lookup.DoseUnit.ToString(), GeneralDeclaration.CurrentAppCulture);
                 // First pass: DBNull in a non-nullable column makes Field<T> throw, so Strength
                 // and Dose must be stored for every row.
                 List<Medication> lstMedication = (from DataRow data1 in dt.AsEnumerable()
@@ -295,9 +295,9 @@ namespace MilaBex.Data
                     // entry. Their display text becomes empty instead of the row being dropped. A
                     // value that matches two lookup entries produces duplicate rows.
                     List<Medication> lstMedicationRef = (from data in lstMedication
-                                                         join ld in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.MedicationUnits.ToString()) on data.DoseUnit equals ld.Value into lookuplist
+                                                         join ld in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.DoseUnit.ToString()) on data.DoseUnit equals ld.Value into lookuplist
                                                          from ld in lookuplist.DefaultIfEmpty()
-                                                         join ld1 in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.StrengthUnits.ToString()) on data.StrengthUnit equals ld1.Value into lookuplist1
+                                                         join ld1 in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.StrengthUnit.ToString()) on data.StrengthUnit equals ld1.Value into lookuplist1
                                                          from ld1 in lookuplist1.DefaultIfEmpty()
                                                          join ld2 in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.HowTaken.ToString()) on data.HowTaken equals ld2.Value into lookuplist2
                                                          from ld2 in lookuplist2.DefaultIfEmpty()
@@ -354,7 +354,7 @@ namespace MilaBex.Data
                 DataTable data = new DataTable();
                 data = oConnectionClass.ExecuteQuery(query).Tables[0];
                 var commonRepository = new CommonRepository();
-                var lookup = commonRepository.GetLookupDetailsByLookupName(Lookup.MedicationUnits.ToString(), GeneralDeclaration.CurrentAppCulture);
+                var lookup = commonRepository.GetLookupDetailsByLookupName(Lookup.DoseUnit.ToString(), GeneralDeclaration.CurrentAppCulture);
                 List<Medication> lstMedication = (from DataRow data1 in data.AsEnumerable()
                                                   select new Medication()
                                                   {
@@ -383,9 +383,9 @@ namespace MilaBex.Data
                 if (lstMedication != null && lstMedication.Count > 0)
                 {
                     List<Medication> lstMedicationRef = (from data2 in lstMedication
-                                                         join ld in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.MedicationUnits.ToString()) on data2.DoseUnit equals ld.Value into lookuplist
+                                                         join ld in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.DoseUnit.ToString()) on data2.DoseUnit equals ld.Value into lookuplist
                                                          from ld in lookuplist.DefaultIfEmpty()
-                                                         join ld1 in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.StrengthUnits.ToString()) on data2.StrengthUnit equals ld1.Value into lookuplist1
+                                                         join ld1 in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.StrengthUnit.ToString()) on data2.StrengthUnit equals ld1.Value into lookuplist1
                                                          from ld1 in lookuplist1.DefaultIfEmpty()
                                                          join ld2 in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.HowTaken.ToString()) on data2.HowTaken equals ld2.Value into lookuplist2
                                                          from ld2 in lookuplist2.DefaultIfEmpty()
@@ -685,7 +685,7 @@ namespace MilaBex.Data
                 foreach (var res in lstSelectedMedicinesByMedictationId)
                 {
                     MeasurementMedicationRef medicinObj = res;
-                    medicinObj.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.WBP.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, medicinObj.Source);
+                    medicinObj.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, medicinObj.Source);
                     var query = new StringBuilder();
                     query.Append("Update MeasurementMedicationRef SET IsDeleted = 1 ,UpdatedSource = '" + EscapeSql(medicinObj.UpdatedSource) + "', GlobalTime = '" + DateTime.Now.ToUniversalTime().ToString(GeneralDeclaration.UserMachineCultureInfo) + "' , Revision = Revision + 1 WHERE ");
                     query.Append(" MeasurementMedicationId = " + medicinObj.MeasurementMedicationRefId);
@@ -787,7 +787,7 @@ namespace MilaBex.Data
                 foreach (MeasurementMedicationRef res in lstSelectedMedicineByMedicationId)
                 {
                     MeasurementMedicationRef medicinObj = res;
-                    medicinObj.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.WBP.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, medicinObj.Source);
+                    medicinObj.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, medicinObj.Source);
                     var query = new StringBuilder();
                     query.Append("Update MeasurementMedicationRef SET UpdatedSource = '" + EscapeSql(medicinObj.UpdatedSource) + "',IsDeleted = 1, GlobalTime = '" + DateTime.Now.ToUniversalTime().ToString(GeneralDeclaration.UserMachineCultureInfo) + "' , Revision = Revision + 1 WHERE ");
                     query.Append(" MeasurementMedicationId = " + medicinObj.MeasurementMedicationRefId);
@@ -984,7 +984,7 @@ namespace MilaBex.Data
                 {
                     MeasurementMedicationRef medicinObj = res;
                     var query = new StringBuilder();
-                    medicinObj.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.WBP.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, medicinObj.Source);
+                    medicinObj.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, medicinObj.Source);
                     query.Append("Update MeasurementMedicationRef SET UpdatedSource = '" + EscapeSql(medicinObj.UpdatedSource) + "',IsDeleted = 1 ,GlobalTime = '" + DateTime.Now.ToUniversalTime().ToString(GeneralDeclaration.UserMachineCultureInfo) + "' ,Revision = Revision + 1 WHERE  ");
                     query.Append(" MeasurementMedicationId = " + medicinObj.MeasurementMedicationRefId);
                     var resp = oConnectionClass.ExecuteNonQuery(query.ToString());
@@ -1159,7 +1159,7 @@ namespace MilaBex.Data
                             dlt.Add(new Medication
                             {
                                 MedicationId = Convert.ToInt32(duplicateQueryResult.Tables[0].Rows[0]["MedicationId"]),
-                                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.WBP.ToString(),GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(),GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                                 GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(duplicateQueryResult.Tables[0].Rows[0]["Source"])),
                             });
                             DeleteMedicationList(dlt);

@@ -38,7 +38,7 @@ namespace MilaBex.Data
                 dtMedication = new DataTable();
                 // Only the first table of the returned set is read.
                 dtMedication = oConnectionClass.ExecuteQuery(lSQLStr).Tables[0];
-                var lookup = oCommonRepository.GetLookupDetailsByLookupName(Lookup.MedicationDoseUnit.ToString(), GeneralDeclaration.CurrentAppCulture);
+                var lookup = oCommonRepository.GetLookupDetailsByLookupName(Lookup.DoseUnit.ToString(), GeneralDeclaration.CurrentAppCulture);
                 lstMedication = (from DataRow row in dtMedication.AsEnumerable()
                                  select new Medication
                                  {
@@ -67,11 +67,11 @@ namespace MilaBex.Data
                     // so a record with no matching lookup row stays in the result with a null
                     // lookup and empty display texts. If several lookup rows share one Value under
                     // the same Name, the record appears once per match.
-                    var lResultMedication = lstMedication.GroupJoin(GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.MedicationDoseUnit.ToString()), data => data.DoseUnit, ld => ld.Value, (data, j) => new { data, j })
+                    var lResultMedication = lstMedication.GroupJoin(GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.DoseUnit.ToString()), data => data.DoseUnit, ld => ld.Value, (data, j) => new { data, j })
                                        .SelectMany(b => b.j.DefaultIfEmpty(), (b, ld) => new { b, ld })
-                                       .GroupJoin(GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.MedicationStrengthUnit.ToString()), b => b.b.data.StrengthUnit, ld1 => ld1.Value, (b, lookuplist) => new { b, lookuplist })
+                                       .GroupJoin(GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.StrengthUnit.ToString()), b => b.b.data.StrengthUnit, ld1 => ld1.Value, (b, lookuplist) => new { b, lookuplist })
                                        .SelectMany(b => b.lookuplist.DefaultIfEmpty(), (b, ld1) => new { b, ld1 })
-                                        .GroupJoin(GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.HowMedicationTaken.ToString()), b => b.b.b.b.data.HowTaken, ld2 => ld2.Value, (b, lookuplist1) => new { b, lookuplist1 })
+                                        .GroupJoin(GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.HowTaken.ToString()), b => b.b.b.b.data.HowTaken, ld2 => ld2.Value, (b, lookuplist1) => new { b, lookuplist1 })
                                        .SelectMany(b => b.lookuplist1.DefaultIfEmpty(), (b, ld2) => new Medication
                                        {
                                            DoseDisplayValue = HelperMethods.ConvertToDecimal(b.b.b.b.b.data.Dose) == 0 ? string.Empty : HelperMethods.ConvertToString(HelperMethods.ConvertToDecimal(b.b.b.b.b.data.Dose)) + " " + (b.b.b.b.ld == null ? string.Empty : b.b.b.b.ld.DisplayText),

@@ -175,7 +175,7 @@ namespace MilaBex.Data
                     // on that object and the freshly created instance is discarded.
                     measurementMedicationRefDeleteObj = item;                 
 
-                    measurementMedicationRefDeleteObj.UpdatedSource = GeneralMethods.UpdateSource(Convert.ToString(SoftwarePrefix.MIM), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measurementMedicationRefDeleteObj.Source);               
+                    measurementMedicationRefDeleteObj.UpdatedSource = GeneralMethods.UpdateSource(Convert.ToString(SoftwarePrefix.PC), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measurementMedicationRefDeleteObj.Source);               
 
                     StringBuilder oStringBuilderDeleteQuery = new StringBuilder();
                     // This is a soft delete: the row is kept, flagged IsDeleted = 1, stamped with
@@ -298,7 +298,7 @@ namespace MilaBex.Data
                     measurementMedicationRefDeleteObj = item;
 
                     // The doubled semicolon is an empty statement and has no effect.
-                    measurementMedicationRefDeleteObj.UpdatedSource = GeneralMethods.UpdateSource(Convert.ToString(SoftwarePrefix.MIM), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measurementMedicationRefDeleteObj.Source); ;                 
+                    measurementMedicationRefDeleteObj.UpdatedSource = GeneralMethods.UpdateSource(Convert.ToString(SoftwarePrefix.PC), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, measurementMedicationRefDeleteObj.Source); ;                 
 
                     StringBuilder oStringBuilderDeleteQuery = new StringBuilder();
                     oStringBuilderDeleteQuery.Append("Update MeasurementMedicationRef SET UpdatedSource = '" + EscapeSqlLiteral(measurementMedicationRefDeleteObj.UpdatedSource) + "',IsDeleted = 1, GlobalTime = '" + DateTime.Now.ToUniversalTime().ToString(GeneralDeclaration.UserMachineCultureInfo) + "' , Revision = Revision + 1 WHERE " + " MeasurementMedicationId = " + measurementMedicationRefDeleteObj.MeasurementMedicationRefId);
@@ -332,7 +332,7 @@ namespace MilaBex.Data
                             // This overwrites Source on the caller's own object, because the
                             // variable refers to that object. After the call, each item holds the
                             // Source of its last insert.
-                            measurementMedicationRefObj1.Source = GeneralMethods.GenerateSource(Convert.ToString(SoftwarePrefix.MIM), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(TablePrefix.MeasurementMedicationRef), lastSyncIdentity);
+                            measurementMedicationRefObj1.Source = GeneralMethods.GenerateSource(Convert.ToString(SoftwarePrefix.PC), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(TablePrefix.MMR), lastSyncIdentity);
                             lastSyncIdentity++;
                             StringBuilder oStringBuilder = new StringBuilder();
                             oStringBuilder.Append("INSERT INTO MeasurementMedicationRef");

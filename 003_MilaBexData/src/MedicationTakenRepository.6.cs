@@ -98,7 +98,7 @@ namespace MilaBex.Data
                     StringBuilder medicationDeleteQuery = new StringBuilder();
 
                     //updated source
-                    medicationRef.UpdatedSource = GeneralMethods.UpdateSource(Core.Enums.SoftwarePrefix.PCM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, medicationRef.Source);
+                    medicationRef.UpdatedSource = GeneralMethods.UpdateSource(Core.Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, medicationRef.Source);
                     // Single quotes are doubled so that UpdatedSource stays inside the SQL string
                     // literal. GlobalTime is the current UTC time formatted with the user machine
                     // culture. Revision is raised by one on each soft delete.

@@ -203,7 +203,7 @@ namespace MilaBex.Data
                             delList.Add(new Medication()
                             {
                                 MedicationId = Convert.ToInt32(dsSameRecord.Tables[0].Rows[0]["MedicationId"]),
-                                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.Core.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(dsSameRecord.Tables[0].Rows[0]["Source"]))
+                                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(dsSameRecord.Tables[0].Rows[0]["Source"]))
                             });
                             DeleteMedicationList(delList);
                         }

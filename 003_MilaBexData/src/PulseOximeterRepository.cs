@@ -392,10 +392,10 @@ namespace MilaBex.Data
                     foreach (var measurementMedicationRef in pomeasurements.MeasurementMedicationRefToInsert)
                     {
                         measurementMedicationRef.POMeasurementID = POMeasurementID;
-                        measurementMedicationRef.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PCM.ToString(),
+                        measurementMedicationRef.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(),
                         GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                         GeneralDeclaration.currentPatientDetails.DeviceId,
-                        TablePrefix.M.ToString(), medicationRefLastUsedIdentity);
+                        TablePrefix.MMR.ToString(), medicationRefLastUsedIdentity);
                         // The counter is advanced after GenerateSource so the first ref uses the
                         // stored value itself.
                         medicationRefLastUsedIdentity++;
@@ -814,7 +814,7 @@ namespace MilaBex.Data
                                 lPO.Add(new PulseOximeter()
                                 {
                                     MeasurementID = Convert.ToInt32(lst[0].POMeasurementId),
-                                    UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PCM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, lst.FirstOrDefault().Source)
+                                    UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, lst.FirstOrDefault().Source)
                                 });
                                 DeleteSelectedPOMeasurements(lPO);
                             }

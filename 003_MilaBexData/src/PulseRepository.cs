@@ -422,9 +422,9 @@ namespace MilaBex.Data
                     foreach (MeasurementMedicationRef pumesurereffrance in pumeasurements.MeasurementMedicationRefToInsert)
                     {
                         pumesurereffrance.PulseMeasurementID = PumeasurementId;
-                        pumesurereffrance.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PA.ToString(),
+                        pumesurereffrance.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(),
                             GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId,
-                            TablePrefix.MM.ToString(), lastCount);
+                            TablePrefix.MMR.ToString(), lastCount);
 
                         lastCount++;
                     }
@@ -823,7 +823,7 @@ namespace MilaBex.Data
                             List<PulseMeasurements> measurements = new List<PulseMeasurements>();
                             // UpdatedSource marks the delete as made by this software, based on
                             // the Source of the row being replaced.
-                            measurements.Add(new PulseMeasurements() { PulseMeasurementID = Convert.ToInt32(dsResult.Tables[0].Rows[0]["PulseMeasurementID"]), UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PA.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(dsResult.Tables[0].Rows[0]["Source"])) });
+                            measurements.Add(new PulseMeasurements() { PulseMeasurementID = Convert.ToInt32(dsResult.Tables[0].Rows[0]["PulseMeasurementID"]), UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(dsResult.Tables[0].Rows[0]["Source"])) });
                             DeleteSelectedPUMeasurements(measurements);
                         }
 

@@ -134,7 +134,7 @@ namespace MilaBex.Data
                             hist.Add(new UserWHRManagement()
                             {
                                 UserWHRId = Convert.ToInt32(ds.Tables[0].Rows[0]["UserWHRId"]),
-                                UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.WHR.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(ds.Tables[0].Rows[0]["Source"]))
+                                UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(ds.Tables[0].Rows[0]["Source"]))
                             });
                             DeleteUserWHRList(hist);
                         }

@@ -95,7 +95,7 @@ namespace MilaBex.Data
                                 new ScaleMeasurement()
                                 {
                                     ScaleMeasurementID = Convert.ToInt32(ds.Tables[0].Rows[0]["ScaleMeasurementID"]),
-                                    UpdatedSource=GeneralMethods.UpdateSource(SoftwarePrefix.SCALE.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(ds.Tables[0].Rows[0]["Source"]))
+                                    UpdatedSource=GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(ds.Tables[0].Rows[0]["Source"]))
                                 }
 
                             });
@@ -269,7 +269,7 @@ namespace MilaBex.Data
                     // Target-weight changes are not written locally here; they are serialized to
                     // JSON and queued for server sync under their table name.
                     SynchronizationQueue syncData = new SynchronizationQueue();
-                    syncData.TableName = MedicationTableList.SC_USER_TARGET_WEIGHT_HISTORY.ToString();
+                    syncData.TableName = MedicationTableList.UserTargetWeight.ToString();
                     syncData.UserId = userTargetWeight.PatientId;
                     syncData.RecordData = JsonConvert.SerializeObject(userTargetWeight);
                     return CommonRepository.InsertSynchronizationQueue(syncData);
@@ -298,7 +298,7 @@ namespace MilaBex.Data
                     // Waist-to-hip changes are queued the same way, as JSON under their own table
                     // name.
                     SynchronizationQueue syncData = new SynchronizationQueue();
-                    syncData.TableName = MedicationTableList.SC_USER_WHR_HISTORY.ToString();
+                    syncData.TableName = MedicationTableList.UserWHRManagement.ToString();
                     syncData.UserId = userWHRManagement.PatientId;
                     syncData.RecordData = JsonConvert.SerializeObject(userWHRManagement);
                     return CommonRepository.InsertSynchronizationQueue(syncData);
@@ -327,7 +327,7 @@ namespace MilaBex.Data
                     // The whole measurement is serialized, so every public property ends up in the
                     // sync queue record.
                     SynchronizationQueue syncData = new SynchronizationQueue();
-                    syncData.TableName = MedicationTableList.SC_MEASUREMENT.ToString();
+                    syncData.TableName = MedicationTableList.ScaleMeasurement.ToString();
                     syncData.UserId = scaleMeasurement.PatientId;
                     syncData.RecordData = JsonConvert.SerializeObject(scaleMeasurement);
                     return CommonRepository.InsertSynchronizationQueue(syncData);

@@ -153,7 +153,7 @@ namespace MilaBex.Data
                     foreach (var measurementMR in scaleMeasurement.MeasurementMedicationRefToInsert)
                     {
                         measurementMR.ScaleMeasurementId = scaleMeasurementId;
-                        measurementMR.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.ScaleMeasurement.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.MeasurementMedicationRef.ToString(), deviceMRcount);
+                        measurementMR.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.MMR.ToString(), deviceMRcount);
                         deviceMRcount++;
                     }
                     MedicationRepository repoMedication = new MedicationRepository();

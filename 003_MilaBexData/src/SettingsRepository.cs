@@ -133,7 +133,7 @@ namespace MilaBex.Data
                             // The first 11 characters of the device ID are split 2 + 3 + 6 and
                             // passed to GenerateSource with the Settings table prefix and 0. For
                             // example, "ABCDEFGHIJKL" gives "AB", "CDE" and "FGHIJK".
-                            updatedSource = GeneralMethods.GenerateSource(source[1].Substring(0, 2), source[1].Substring(2, 3), source[1].Substring(5, 6), TablePrefix.Settings.ToString(), 0);
+                            updatedSource = GeneralMethods.GenerateSource(source[1].Substring(0, 2), source[1].Substring(2, 3), source[1].Substring(5, 6), TablePrefix.SET.ToString(), 0);
                             if (oldSettings != null)
                             {
                                 commandText.Append("Source = '" + EscapeSql(updatedSource.ConvertToString()) + "',");

@@ -70,10 +70,10 @@ namespace MilaBex.Data
                 {
                     // Source is created before the insert because the insert stores it and the
                     // counter is read back from it afterwards.
-                    data.Source = GeneralMethods.GenerateSource(SoftwarePrefix.B.ToString(),
+                    data.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(),
                   GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                   GeneralDeclaration.currentPatientDetails.DeviceId,
-                  TablePrefix.Sleep.ToString(), lastUsedCounter++);
+                  TablePrefix.SLM.ToString(), lastUsedCounter++);
 
                     insertQuery.Append("Insert Into SleepMaster (PatientId,TotalSleep,DeepSleep,LightSleep,Awake,GoalSleep,[Date],Comment,IncludeInGraph,IsAddedManually,IsUpdatedManually,DeviceId,CreatedDate,GlobalTime,Source) values(");
 
@@ -148,10 +148,10 @@ namespace MilaBex.Data
                                 // just inserted, so this must happen after the id is read.
                                 measurement.SleepMasterId = id;
 
-                                measurement.Source = GeneralMethods.GenerateSource(SoftwarePrefix.B.ToString(),
+                                measurement.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(),
                          GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                          GeneralDeclaration.currentPatientDetails.DeviceId,
-                         TablePrefix.C.ToString(), lastUsedCounters);
+                         TablePrefix.MMR.ToString(), lastUsedCounters);
                                 lastUsedCounters++;
                                 oRefMedicationToAdd.Add(measurement);
                             }
@@ -290,10 +290,10 @@ namespace MilaBex.Data
                     {
                         measurement.SleepMasterId = id;
 
-                        measurement.Source = GeneralMethods.GenerateSource(SoftwarePrefix.B.ToString(),
+                        measurement.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(),
                  GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                  GeneralDeclaration.currentPatientDetails.DeviceId,
-                 TablePrefix.C.ToString(), lastUsedCounters);
+                 TablePrefix.MMR.ToString(), lastUsedCounters);
                         lastUsedCounters++;
 
                     }
@@ -1245,7 +1245,7 @@ namespace MilaBex.Data
                             toDelete.Add(new SleepMaster
                             {
                                 SleepMasterId = Convert.ToInt32(dt1.Rows[0]["SleepMasterId"]),
-                                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.B.ToString(),
+                                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(),
                    GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                    GeneralDeclaration.currentPatientDetails.DeviceId,
                     Convert.ToString(dt1.Rows[0]["Source"]))
@@ -1447,7 +1447,7 @@ namespace MilaBex.Data
                             {
                                 SleepMasterId =Convert.ToInt32(dt1.Rows[0]["SleepMasterId"]),
                                 SleepDetailId = Convert.ToInt32(dt1.Rows[0]["SleepDetailId"]),
-                                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.B.ToString(),
+                                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(),
                    GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                    GeneralDeclaration.currentPatientDetails.DeviceId,
                     Convert.ToString(dt1.Rows[0]["Source"]))

@@ -88,7 +88,7 @@ namespace MilaBex.Data
                     GeneralDeclaration.objUserSyncDownload.ScaleMeasurementLastCount = ObjDataRecords.Where(AS => AS.TableName.Equals(MedicationTableList.ScaleMeasurement.ToString())).Count();
                     GeneralDeclaration.objUserSyncDownload.UserDevicesLastCount = ObjDataRecords.Where(AS => AS.TableName.Equals(MedicationTableList.UserDevices.ToString())).Count();
                     GeneralDeclaration.objUserSyncDownload.UserTargetWeightLastCount = ObjDataRecords.Where(AS => AS.TableName.Equals(MedicationTableList.UserTargetWeight.ToString())).Count();
-                    GeneralDeclaration.objUserSyncDownload.UserLastCount = ObjDataRecords.Where(AS => AS.TableName.Equals(MedicationTableList.UserTable.ToString())).Count();
+                    GeneralDeclaration.objUserSyncDownload.UserLastCount = ObjDataRecords.Where(AS => AS.TableName.Equals(MedicationTableList.Patient.ToString())).Count();
                     GeneralDeclaration.objUserSyncDownload.UserWHRManagementLastCount = ObjDataRecords.Where(AS => AS.TableName.Equals(MedicationTableList.UserWHRManagement.ToString())).Count();
                     GeneralDeclaration.objUserSyncDownload.SleepMasterLastCount = ObjDataRecords.Where(Sleep => Sleep.TableName.Equals(MedicationTableList.SleepMaster.ToString())).Count();
                     GeneralDeclaration.objUserSyncDownload.SleepDetailsLastCount = ObjDataRecords.Where(SleepDetail => SleepDetail.TableName.Equals(MedicationTableList.SleepDetails.ToString())).Count();
@@ -96,7 +96,7 @@ namespace MilaBex.Data
                     GeneralDeclaration.objUserSyncDownload.PulseMeasurementsLastCount = ObjDataRecords.Where(pulseDetail => pulseDetail.TableName.Equals(MedicationTableList.PulseMeasurements.ToString())).Count();
                     GeneralDeclaration.objUserSyncDownload.TemperatureMeasurementLastCount = ObjDataRecords.Where(AS => AS.TableName.Equals(MedicationTableList.TemperatureMeasurements.ToString())).Count();
                     GeneralDeclaration.objUserSyncDownload.TemperatureSettingsLastCount = ObjDataRecords.Where(AS => AS.TableName.Equals(MedicationTableList.TemperatureSettings.ToString())).Count();
-                    GeneralDeclaration.objUserSyncDownload.UserProfilePicLastCount = ObjDataRecords.Where(AS => AS.TableName.Equals(MedicationTableList.UserProfilePic.ToString())).Count();
+                    GeneralDeclaration.objUserSyncDownload.UserProfilePicLastCount = ObjDataRecords.Where(AS => AS.TableName.Equals(MedicationTableList.UserProfilePicture.ToString())).Count();
 
                 }
                 else
@@ -155,7 +155,7 @@ namespace MilaBex.Data
                             MedicationLastCount = syncRecordHistoryList.Where(t => t.TableName == MedicationTableList.Medication.ToString()).ToList().FirstOrDefault().LastsyncHistoryID,
                             ScaleMeasurementLastCount = syncRecordHistoryList.Where(t => t.TableName == MedicationTableList.ScaleMeasurement.ToString()).ToList().FirstOrDefault().LastsyncHistoryID,
                             SettingsLastCount = syncRecordHistoryList.Where(t => t.TableName == MedicationTableList.Settings.ToString()).ToList().FirstOrDefault().LastsyncHistoryID,
-                            UserLastCount = syncRecordHistoryList.Where(t => t.TableName == MedicationTableList.UserTable.ToString()).ToList().FirstOrDefault().LastsyncHistoryID,
+                            UserLastCount = syncRecordHistoryList.Where(t => t.TableName == MedicationTableList.Patient.ToString()).ToList().FirstOrDefault().LastsyncHistoryID,
                             UserDevicesLastCount = syncRecordHistoryList.Where(t => t.TableName == MedicationTableList.UserDevices.ToString()).ToList().FirstOrDefault().LastsyncHistoryID,
                             UserTargetWeightLastCount = syncRecordHistoryList.Where(t => t.TableName == MedicationTableList.UserTargetWeight.ToString()).ToList().FirstOrDefault().LastsyncHistoryID,
                             UserWHRManagementLastCount = syncRecordHistoryList.Where(t => t.TableName == MedicationTableList.UserWHRManagement.ToString()).ToList().FirstOrDefault().LastsyncHistoryID,
@@ -165,7 +165,7 @@ namespace MilaBex.Data
                             PulseMeasurementsLastCount = syncRecordHistoryList.Where(t => t.TableName == MedicationTableList.PulseMeasurements.ToString()).ToList().FirstOrDefault().LastsyncHistoryID,
                             TemperatureMeasurementLastCount = syncRecordHistoryList.Where(t => t.TableName == MedicationTableList.TemperatureMeasurements.ToString()).ToList().FirstOrDefault().LastsyncHistoryID,
                             TemperatureSettingsLastCount = syncRecordHistoryList.Where(t => t.TableName == MedicationTableList.TemperatureSettings.ToString()).ToList().FirstOrDefault().LastsyncHistoryID,
-                            UserProfilePicLastCount = syncRecordHistoryList.Where(t => t.TableName == MedicationTableList.UserProfilePic.ToString()).ToList().FirstOrDefault().LastsyncHistoryID
+                            UserProfilePicLastCount = syncRecordHistoryList.Where(t => t.TableName == MedicationTableList.UserProfilePicture.ToString()).ToList().FirstOrDefault().LastsyncHistoryID
                         };
             }
             else

@@ -121,7 +121,7 @@ namespace MilaBex.Data
                         measurementMedicationRef.TemperatureMeasurementID = TemperatureMeasurementID;
                         // The counter is passed to GenerateSource first and increased afterwards,
                         // so the first link uses the stored value as it is.
-                        measurementMedicationRef.Source = GeneralMethods.GenerateSource(SoftwarePrefix.Desktop.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MeasurmentMedication.ToString(), Counter);
+                        measurementMedicationRef.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MMR.ToString(), Counter);
                         Counter += 1;
                     }
                     MedicationRepository medicationRepository = new MedicationRepository();
@@ -476,7 +476,7 @@ namespace MilaBex.Data
                             _listtemperatureMeasurements.Add(new TemperatureMeasurement()
                             {
                                 TemperatureMeasurementID = Convert.ToInt32(resultTable.Tables[0].Rows[0]["TemperatureMeasurementID"]),
-                                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.Desktop.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(resultTable.Tables[0].Rows[0]["Source"])),
+                                UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(resultTable.Tables[0].Rows[0]["Source"])),
                             });
                             DeleteSelectedTemperatureMeasurement(_listtemperatureMeasurements);
                         }

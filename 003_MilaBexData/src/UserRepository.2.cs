@@ -419,9 +419,9 @@ namespace MilaBex.Data
                     FinalIdentifier = string.IsNullOrEmpty(data.Field<string>("FinalIdentifier")) || string.IsNullOrEmpty(data.Field<string>("FinalIdentifier")) ? Guid.Empty :
                                                                    new Guid(data.Field<string>("FinalIdentifier"))
                 }).FirstOrDefault();
-                // History views always show the patient with SuperAdmin level, whatever is stored
+                // History views always show the patient with Advanced level, whatever is stored
                 // in UserLevel.
-                record.UserLevel = UserLevel.SuperAdmin.ToString();
+                record.UserLevel = UserLevel.Advanced.ToString();
 
                 //GetProfileOfEachPatient
                 if (record != null)

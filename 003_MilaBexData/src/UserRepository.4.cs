@@ -117,7 +117,7 @@ namespace MilaBex.Data
                         if (!GeneralDeclaration.IsSynchronization)
                         {
                             data.RevisionCount = 1;
-                            data.Source = GeneralMethods.GenerateSource(SoftwarePrefix.SW.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(), new CommonRepository().GetLastUsedIdentity(data.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
+                            data.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(), new CommonRepository().GetLastUsedIdentity(data.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
                         }
                         InsertUserDevices(data);
                     }
@@ -144,7 +144,7 @@ namespace MilaBex.Data
                             // Source is built from the last used identity counter of the
                             // UserDevices table for this patient, so each generated record gets
                             // its own Source.
-                            insertuserdevicedata.Source = GeneralMethods.GenerateSource(SoftwarePrefix.SW.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(), new CommonRepository().GetLastUsedIdentity(insertuserdevicedata.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
+                            insertuserdevicedata.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(), new CommonRepository().GetLastUsedIdentity(insertuserdevicedata.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
                             insertuserdevicedata.IsSelected = false;
                             insertuserdevicedata.IsDefault = false;
                             insertuserdevicedata.UserOnDevice = null;
@@ -165,7 +165,7 @@ namespace MilaBex.Data
                             // The caller's objects are changed in place. Their RevisionCount is
                             // raised by one and UpdatedSource is derived from the existing Source.
                             data.RevisionCount = data.RevisionCount + 1;
-                            data.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.SW.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source);
+                            data.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, data.Source);
                         }
                     }
                     // Runs after the revision data is set, so the new counts are the ones written.

@@ -474,11 +474,11 @@ namespace MilaBex.Data
 
                 }).ToList();
 
-                // UserLevel is overwritten to Professional for every returned row, replacing the
+                // UserLevel is overwritten to Advanced for every returned row, replacing the
                 // value read from Patient_History.
                 foreach (var item in finalData)
                 {
-                    item.UserLevel = UserLevel.Professional.ToString();
+                    item.UserLevel = UserLevel.Advanced.ToString();
                 }
 
                 return finalData;
@@ -506,7 +506,7 @@ namespace MilaBex.Data
                 // The source is built from the counter returned by GetLastUsedIdentity for this
                 // patient and the SynchronizationHistory table, and it is read before the insert.
                 // The counter is written back only after the insert succeeds.
-                string source = GeneralMethods.GenerateSource(SoftwarePrefix.PCM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.SYNCHR.ToString(), new CommonRepository().GetLastUsedIdentity(patientId, MedicationTableList.SynchronizationHistory.ToString()).Counter);
+                string source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.SYH.ToString(), new CommonRepository().GetLastUsedIdentity(patientId, MedicationTableList.SynchronizationHistory.ToString()).Counter);
 
                 strSynchHistory.Append("Insert" + " " + "Into");
                 strSynchHistory.Append(" " + "SynchronizationHistory(StartTime,GlobalStartTime,EndTime,GlobalEndTime,PatientID,Status,Source " + ") " + "values(" + " ");

@@ -551,7 +551,7 @@ namespace MilaBex.Data
                         FinalIdentifier = ((data.Field<string>("FinalIdentifier") != null && data.Field<string>("FinalIdentifier") != string.Empty) ? new Guid(data.Field<string>("FinalIdentifier")) : Guid.Empty),
                         Password = data.Field<string>("CloudPassword"),
                         AccessToken = ((data.Field<string>("AccessToken") != null && data.Field<string>("AccessToken") != string.Empty) ? new Guid(data.Field<string>("AccessToken")) : Guid.Empty),
-                        LoginPlatform = LoginPlatform.ShedLg.ToString(),
+                        LoginPlatform = LoginPlatform.PC.ToString(),
                         AccessTokenExpirationDateTime = data.Field<DateTime?>("AccessTokenExpirationDateTime"),
                         SyncIntervalTime = data.Field<int>("SyncTimeInterval"),
                     }).FirstOrDefault();
@@ -567,7 +567,7 @@ namespace MilaBex.Data
                             Username = data.Field<string>("EmailId"),
                             FinalIdentifier = ((data.Field<string>("FinalIdentifier") != null && data.Field<string>("FinalIdentifier") != string.Empty) ? new Guid(data.Field<string>("FinalIdentifier")) : Guid.Empty),
                             Password = data.Field<string>("CloudPassword"),
-                            LoginPlatform =  LoginPlatform.ShedLg.ToString(),
+                            LoginPlatform =  LoginPlatform.PC.ToString(),
                         }).FirstOrDefault();
                         return user;
                     }

@@ -211,7 +211,7 @@ namespace MilaBex.Data
                     {
                         picture.ImageData = patient.LocalProfileImage;
                         picture.IsDeleted = false;
-                        picture.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PB.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                        picture.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                                             GeneralDeclaration.currentPatientDetails.DeviceId, picture.Source);
                         UpdateUserProfilePicture(picture);
                     }
@@ -220,8 +220,8 @@ namespace MilaBex.Data
                         picture = new UserProfilePicture();
                         picture.PatientId = patient.PatientID;
                         picture.ImageData = patient.LocalProfileImage;
-                        picture.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PB.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
-                            patient.DeviceId, TablePrefix.UserProfilePicture.ToString(), new CommonRepository().GetLastUsedIdentity(patient.PatientID, MedicationTableList.User_Profile_Picture.ToString()).Counter);
+                        picture.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                            patient.DeviceId, TablePrefix.UPP.ToString(), new CommonRepository().GetLastUsedIdentity(patient.PatientID, MedicationTableList.UserProfilePicture.ToString()).Counter);
                         this.InsertUserProfilePicture(picture);
                     }
                 }else
@@ -232,7 +232,7 @@ namespace MilaBex.Data
                     {
                         picture.ImageData = null;
                         picture.IsDeleted = true;
-                        picture.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PB.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
+                        picture.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                                             GeneralDeclaration.currentPatientDetails.DeviceId, picture.Source);
                         UpdateUserProfilePicture(picture);
                     }

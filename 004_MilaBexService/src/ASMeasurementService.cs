@@ -195,7 +195,7 @@ namespace MilaBex.Service
                         // The new totals are built from the remaining rows and dated by the first
                         // of them.
                         ASMeasurements aSMeasurements = GeneralMethods.GetASMeasurementsToInsert(aSMeasurementDetailsData, aSMeasurementDetailsData.FirstOrDefault().MeasurementDate);
-                        aSMeasurements.UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.Au.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, aSMeasurementDetailsData[0].ASMeasurementSource);
+                        aSMeasurements.UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, aSMeasurementDetailsData[0].ASMeasurementSource);
                         if (aSMeasurements != null)
                             aSMeasurementRepository.UpdateASMeasurementMasterData(aSMeasurements, true);
 
@@ -284,7 +284,7 @@ namespace MilaBex.Service
                                     int mRevisionCount = mDataTable.AsEnumerable().Select(data => data.Field<int>("RevisionCount")).FirstOrDefault();
                                     aSMeasurementData.RevisionCount = mRevisionCount + 1;
                                 }
-                                aSMeasurementData.UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.Au.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMeasurementDetails[0].ASMeasurementSource);
+                                aSMeasurementData.UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMeasurementDetails[0].ASMeasurementSource);
 
                                 aSMeasurementRepository.UpdateASMeasurementMasterData(aSMeasurementData, true);                          
                         }
@@ -298,7 +298,7 @@ namespace MilaBex.Service
                     
                     ASMeasurements activitySensorInformation = GeneralMethods.GetASMeasurementsToInsert(asMeasurementDetailsList, asDetails.MeasurementDate);
                     // The source is built from the last used identity counter for this patient.
-                    activitySensorInformation.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.Au.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.ASM.ToString(), new CommonService().GetLastUsedIdentity(activitySensorInformation.PatientID, Enums.MedicationTableList.ASMeasurements.ToString()).Counter);
+                    activitySensorInformation.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.ASM.ToString(), new CommonService().GetLastUsedIdentity(activitySensorInformation.PatientID, Enums.MedicationTableList.ASMeasurements.ToString()).Counter);
                     if (GeneralDeclaration.IsSynchronization)
                     { }
                     else

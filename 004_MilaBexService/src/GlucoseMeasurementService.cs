@@ -35,9 +35,9 @@ namespace MilaBex.Service
             var rowCountFromDB = glucoseMeasurementRepository.GetGlucoseMeasurementCount(glucoseMeasurements[0].SerialNumber, GeneralDeclaration.currentSelectedPatientId);
 
             allGlucoseMeasurement = glucoseMeasurementRepository.GetAllGlucoseMeasurementByPatientId(patientID);
-            // Only BF510 and BF710 imports are checked for duplicates; readings from any other
+            // Only GL50 EVO imports are checked for duplicates; readings from any other
             // device are inserted as given, so re-importing them stores them again.
-            if (glucoseMeasurements[0].DeviceId == (int) MilaBex.Core.Enums.Devices.BF510 ||  glucoseMeasurements[0].DeviceId == (int) MilaBex.Core.Enums.Devices.BF710)
+            if (glucoseMeasurements[0].DeviceId == (int) MilaBex.Core.Enums.Devices.GL50Evo_mgdL ||  glucoseMeasurements[0].DeviceId == (int) MilaBex.Core.Enums.Devices.GL50EVO)
             {
                 // When rows with this serial number already exist, only readings with no stored
                 // match are inserted and the count returned is whatever the repository reports for

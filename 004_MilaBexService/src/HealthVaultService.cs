@@ -728,8 +728,8 @@ namespace MilaBex.Service
                     if (measures.TotalNormalDistanceKm > 0 && measures.TotalNormalDistanceKm != null)
                     {
                         bloodGlucose = new Exercise();
-                        bloodGlucose.Activity = new CodableValue(ActivityType.Normal.ToString());
-                        bloodGlucose.Title = ActivityType.Normal.ToString();
+                        bloodGlucose.Activity = new CodableValue(ActivityType.Walking.ToString());
+                        bloodGlucose.Title = ActivityType.Walking.ToString();
                         // Distance is kept in kilometres locally and stored in metres, so 2.35 km
                         // is stored as 2350 meters.
                         massForDisplay = new DisplayValue(Convert.ToDouble(measures.TotalNormalDistanceKm * 1000), "meters");
@@ -745,8 +745,8 @@ namespace MilaBex.Service
                     if (measures.TotalIntensiveDistanceKm > 0 && measures.TotalIntensiveDistanceKm != null)
                     {
                         bloodGlucose = new Exercise();
-                        bloodGlucose.Activity = new CodableValue(ActivityType.Intensive.ToString());
-                        bloodGlucose.Title = ActivityType.Intensive.ToString();
+                        bloodGlucose.Activity = new CodableValue(ActivityType.Running.ToString());
+                        bloodGlucose.Title = ActivityType.Running.ToString();
                         massForDisplay = new DisplayValue(Convert.ToDouble(measures.TotalIntensiveDistanceKm * 1000), "meters");
                         bloodGlucose.Distance = new Length(Convert.ToDouble(measures.TotalIntensiveDistanceKm * 1000), massForDisplay);
                         bloodGlucose.When = new ApproximateDateTime(
@@ -790,8 +790,8 @@ namespace MilaBex.Service
                 {
                     healthVaultData = new ASMeasurements();
                     // Title tells the two kinds apart when reading back. Any title other than
-                    // Intensive is treated as normal walking.
-                    if (HelperMethods.CheckStringEquality(scaleBodyComposition.Title, ActivityType.Intensive.ToString()))
+                    // Running is treated as normal walking.
+                    if (HelperMethods.CheckStringEquality(scaleBodyComposition.Title, ActivityType.Running.ToString()))
                     {
                         // Metres are turned back into kilometres, so 2350 gives 2.35.
                         healthVaultData.TotalIntensiveDistanceKm = Convert.ToDecimal(scaleBodyComposition.Distance.Value / 1000);

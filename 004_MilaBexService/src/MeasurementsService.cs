@@ -79,10 +79,10 @@ namespace MilaBex.Service
                 List<List<ChartData>> data = new List<List<ChartData>>();
 
                 // The global time-slot selection decides the shape of the result: without
-                // ManualMeasurement it holds two lists, morning first and evening second, and with
+                // RESTOFTHEDAY it holds two lists, morning first and evening second, and with
                 // it a single list built from every measurement in range. Callers index the result
                 // by position, so this order must stay fixed.
-                if (!GeneralDeclaration.bloodPresureSearchTimeSlots.Contains(TimePeriod.ManualMeasurement))
+                if (!GeneralDeclaration.bloodPresureSearchTimeSlots.Contains(TimePeriod.RESTOFTHEDAY))
                 {
                     List<Measurements> morningMeasurements = GeneralDeclaration.bloodPresureSearchTimeSlots.Contains(TimePeriod.Morning) ? HelperMethods.SelectMeasurementsByFilterCriteria(measurements, TimePeriod.Morning) : new List<Measurements>();
                     List<Measurements> eveningMeasurements = GeneralDeclaration.bloodPresureSearchTimeSlots.Contains(TimePeriod.Evening) ? HelperMethods.SelectMeasurementsByFilterCriteria(measurements, TimePeriod.Evening) : new List<Measurements>();
@@ -95,7 +95,7 @@ namespace MilaBex.Service
                 }
                 else
                 {
-                    data.Add(HelperMethods.GetAverageMeasurementsByDayForDistributedAnalysis(measurements, TimePeriod.ManualMeasurement));                    
+                    data.Add(HelperMethods.GetAverageMeasurementsByDayForDistributedAnalysis(measurements, TimePeriod.RESTOFTHEDAY));                    
                 }
 
                 return data;
@@ -147,19 +147,19 @@ namespace MilaBex.Service
             foreach (Measurements measurement in measurements)
             {
                 if (string.IsNullOrEmpty(measurement.Duration))
-                    measurement.TimePeriod = TimePeriod.ManualMeasurement;
+                    measurement.TimePeriod = TimePeriod.RESTOFTHEDAY;
             }
             List<Measurements> morningMeasurements = isMorning ? HelperMethods.SelectMeasurementsByFilterCriteria(measurements, TimePeriod.Morning) : new List<Measurements>();
             List<Measurements> eveningMeasurements = isEvening ? HelperMethods.SelectMeasurementsByFilterCriteria(measurements, TimePeriod.Evening) : new List<Measurements>();
             // Manual measurements are always included, regardless of the morning and evening
             // flags. The isDayTime and isNight flags only affect the all-off check above.
-            List<Measurements> manualMeasurements = HelperMethods.SelectMeasurementsByFilterCriteria(measurements, TimePeriod.ManualMeasurement);
+            List<Measurements> manualMeasurements = HelperMethods.SelectMeasurementsByFilterCriteria(measurements, TimePeriod.RESTOFTHEDAY);
 
             // The result always holds three lists in this order: morning, evening, manual. An
             // empty list still yields an entry, so callers can index by position.
             data.Add(HelperMethods.GetAverageDataByTime(morningMeasurements, measurementDates, TimePeriod.Morning));
             data.Add(HelperMethods.GetAverageDataByTime(eveningMeasurements, measurementDates, TimePeriod.Evening));
-            data.Add(HelperMethods.GetAverageDataByTime(manualMeasurements, measurementDates, TimePeriod.ManualMeasurement));
+            data.Add(HelperMethods.GetAverageDataByTime(manualMeasurements, measurementDates, TimePeriod.RESTOFTHEDAY));
 
             return data;
         }
@@ -207,7 +207,7 @@ namespace MilaBex.Service
                 // graph and whose TimePeriod is one of the selected slots. When it is selected,
                 // all measurements in range, including those not marked for the graph, reach the
                 // daily average.
-                if (!GeneralDeclaration.bloodPresureSearchTimeSlots.Contains(TimePeriod.ManualMeasurement))
+                if (!GeneralDeclaration.bloodPresureSearchTimeSlots.Contains(TimePeriod.RESTOFTHEDAY))
                     measurements = measurements.Where(m => m.IncludeInGraph && GeneralDeclaration.bloodPresureSearchTimeSlots.Contains(m.TimePeriod)).ToList();
                 objChartData = HelperMethods.GetAverageMeasurementsByDay(measurements);
                 return objChartData;

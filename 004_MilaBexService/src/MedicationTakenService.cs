@@ -94,7 +94,7 @@ namespace MilaBex.Service
 
                 foreach (var item in measurementMedicationRefObj)
                 {
-                    item.Source = GeneralMethods.GenerateSource(SoftwarePrefix.BPM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MMR.ToString(), lastCounter);
+                    item.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MMR.ToString(), lastCounter);
                     lastCounter++;
                 }
 

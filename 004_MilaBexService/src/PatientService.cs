@@ -115,8 +115,8 @@ namespace MilaBex.Service
                     UserProfilePicture.ImageData = patient.LocalProfileImage;
                     // The Source counter is read from the last-used identity entry keyed by
                     // MedicationTableList.TemperatureSettings, even though the table prefix passed
-                    // is USERPROFILEPICTURE.
-                    UserProfilePicture.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patient.DeviceId, TablePrefix.USERPROFILEPICTURE.ToString(), new CommonRepository().GetLastUsedIdentity(PatientId, MedicationTableList.TemperatureSettings.ToString()).Counter);
+                    // is UPP.
+                    UserProfilePicture.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patient.DeviceId, TablePrefix.UPP.ToString(), new CommonRepository().GetLastUsedIdentity(PatientId, MedicationTableList.TemperatureSettings.ToString()).Counter);
                     userRepository.InsertUserProfilePicture(UserProfilePicture);
                 }
                 int id = userRepository.InsertGlucoseSettings(glucoseSettings);

@@ -135,9 +135,9 @@ namespace MilaBex.Service
                 scaleMeasurementList = scaleMeasurementList.Where(s => s.IncludeInGraph == true).ToList();
 
                 // This sets the shared IsUpperLowerShow flag as a side effect. It is true only for
-                // User-level patients who have a manual reading or one from device 4 in the range;
+                // Advanced-level patients who have a manual reading or one from device 4 in the range;
                 // every other case clears it.
-                if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.User.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     if (scaleMeasurementList.Where(m => m.IsAddedManually == true || m.DeviceId == 4).Count() > 0)
                     {

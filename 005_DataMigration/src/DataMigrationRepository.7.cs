@@ -28,8 +28,7 @@ namespace DataMigration
         /// Copies the user data of the database at oldDatabasePath into a newer one. With tempPath
         /// (startup migration) the data goes into tempPath, which the caller then puts in place with
         /// ReplaceDatabase. Without it (restore) the data goes into a copy of currentSetupPath that
-        /// replaces currentSetupPath when no step failed. The client's restore modes SystemRestore
-        /// and SingleUserRestore are RestoreApplication and SingleUserApplication here.
+        /// replaces currentSetupPath when no step failed.
         /// </summary>
         public void ExportAccessData(CultureInfo cultureInfo, string oldDatabasePath, string currentSetupPath, string tempPath = "", string DataMigrationMode = "")
         {
@@ -37,11 +36,6 @@ namespace DataMigration
             {
                 errorLogPath = currentSetupPath.Replace("Database\\Evmeria.mdb", "");
                 this.cultureInfo = cultureInfo;
-                if (DataMigrationMode == "SystemRestore")
-                    DataMigrationMode = Enums1.MigrationMode.RestoreApplication.ToString();
-                else if (DataMigrationMode == "SingleUserRestore")
-                    DataMigrationMode = Enums1.MigrationMode.SingleUserApplication.ToString();
-
                 if (!DataMigrationMode.Equals(Enums1.MigrationMode.DataMigrationMode.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     CreateCopyOfDatabase(currentSetupPath);
                 if (!string.IsNullOrEmpty(tempPath))

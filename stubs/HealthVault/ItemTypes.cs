@@ -104,9 +104,12 @@ namespace Microsoft.Health.ItemTypes
         Normal
     }
 
-    public class HealthServiceDate
+    /// <summary>
+    /// Year, month and day, as both date types hold them.
+    /// </summary>
+    public abstract class CalendarDay
     {
-        public HealthServiceDate(int year, int month, int day)
+        protected CalendarDay(int year, int month, int day)
         {
             this.Year = year;
             this.Month = month;
@@ -118,6 +121,13 @@ namespace Microsoft.Health.ItemTypes
         public int Month { get; set; }
 
         public int Day { get; set; }
+    }
+
+    public class HealthServiceDate : CalendarDay
+    {
+        public HealthServiceDate(int year, int month, int day) : base(year, month, day)
+        {
+        }
     }
 
     public class HealthServiceDateTime
@@ -137,20 +147,11 @@ namespace Microsoft.Health.ItemTypes
         public ApproximateTime Time { get; set; }
     }
 
-    public class ApproximateDate
+    public class ApproximateDate : CalendarDay
     {
-        public ApproximateDate(int year, int month, int day)
+        public ApproximateDate(int year, int month, int day) : base(year, month, day)
         {
-            this.Year = year;
-            this.Month = month;
-            this.Day = day;
         }
-
-        public int Year { get; set; }
-
-        public int Month { get; set; }
-
-        public int Day { get; set; }
     }
 
     /// <summary>
@@ -182,9 +183,8 @@ namespace Microsoft.Health.ItemTypes
             this.ApproximateDate = date;
         }
 
-        public ApproximateDateTime(ApproximateDate date, ApproximateTime time)
+        public ApproximateDateTime(ApproximateDate date, ApproximateTime time) : this(date)
         {
-            this.ApproximateDate = date;
             this.ApproximateTime = time;
         }
 
@@ -217,9 +217,8 @@ namespace Microsoft.Health.ItemTypes
             this.Text = text;
         }
 
-        public CodableValue(string text, CodedValue code)
+        public CodableValue(string text, CodedValue code) : this(text)
         {
-            this.Text = text;
             this.Code = code;
         }
 
@@ -262,9 +261,8 @@ namespace Microsoft.Health.ItemTypes
             this.Kilograms = kilograms;
         }
 
-        public WeightValue(double kilograms, DisplayValue displayValue)
+        public WeightValue(double kilograms, DisplayValue displayValue) : this(kilograms)
         {
-            this.Kilograms = kilograms;
             this.DisplayValue = displayValue;
         }
 

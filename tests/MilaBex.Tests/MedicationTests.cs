@@ -23,7 +23,7 @@ namespace MilaBex.Tests
             {
                 PatientId = patientId, MedicationName = name, Strength = 500m, StrengthUnit = "Milligrams", Dose = 2m, DoseUnit = "Tablets",
                 HowTaken = "Oral", HowOftenTaken = "twice a day", ReasonForTaking = "pain", Note = string.Empty, RevisionCount = 1,
-                Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.AS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId,
+                Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId,
                     Enums.TablePrefix.MED.ToString(), new CommonService().GetLastUsedIdentity(patientId, Enums.MedicationTableList.Medication.ToString()).Counter)
             };
         }
@@ -47,7 +47,7 @@ namespace MilaBex.Tests
             edited.Dose = 1m;
             edited.RevisionCount = saved.RevisionCount + 1;
             edited.Source = saved.Source;
-            edited.UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.AS.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, saved.Source);
+            edited.UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, saved.Source);
             Assert.True(saved.CheckIfMedicationChanged(edited, Enums.OperationMode.Edit.ToString()));
             Assert.Equal("1", service.UpdateMedication(edited));
             Medication reread = Assert.Single(service.SelectMedicationByPatientId(patientId));

@@ -101,7 +101,7 @@ namespace MilaBex.Tests
                 new object[] { grid[0].Systolic, grid[0].Diastolic, grid[0].Pulse, grid[0].Comment, grid[0].MeasurementTime.Value.TimeOfDay, grid[0].RevisionCount });
 
             // ucBPData: the ticked rows, each with its id and an updated source.
-            var ticked = new List<Measurements> { new Measurements { MeasurementID = grid[0].MeasurementID, UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.Software.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, grid[0].Source) } };
+            var ticked = new List<Measurements> { new Measurements { MeasurementID = grid[0].MeasurementID, UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, grid[0].Source) } };
             Assert.Equal(1, service.DeleteSelectedMeasurements(ticked));
             Assert.Equal(new int?[] { 128 }, service.SelectMeasurementsByPatientIdWithDateRange(patientId, day.AddDays(-6), day).Select(m => m.Systolic));
         }
@@ -130,7 +130,7 @@ namespace MilaBex.Tests
                 averages[2].Select(a => a.MeasurementDate.Value.Day + " " + a.AvgSystolic + " " + a.AvgDiastolic + " " + a.AvgPulse));
 
             // The WHO pie over the daily averages of every reading in range.
-            GeneralDeclaration.bloodPresureSearchTimeSlots = new List<TimePeriod> { TimePeriod.ManualMeasurement };
+            GeneralDeclaration.bloodPresureSearchTimeSlots = new List<TimePeriod> { TimePeriod.RESTOFTHEDAY };
             List<ChartData> pie = service.PrepareDataForPieChart(service.SelectMeasurementsByPatientIdForDistributedAnalysis(patientId, from, to).Single());
             Assert.Equal(new[] { "Grade3 1", "Grade2 1", "Grade1 1", "HighNormal 0", "Normal 0", "Optimum 1" }, pie.Select(b => b.Grade + " " + b.SeriesCount));
             Assert.Equal("#aaff0000", pie.Single(b => b.Grade == WHOGrade.Grade1).SeriesColor);

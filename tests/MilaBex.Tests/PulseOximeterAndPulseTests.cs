@@ -22,10 +22,10 @@ namespace MilaBex.Tests
             ManualReadingPatient.Create();
         }
 
-        // chPulseOximeterEditData.GetValuesFromUserControl and btnSave_Click in add mode.
-        private string AddOximeterReading(DateTime date, TimeSpan start, TimeSpan end, int spo2Average, int pulseAverage)
+        // chPulseOximeterEditData.GetValuesFromUserControl in add mode; the edit test changes what differs.
+        private PulseOximeter OximeterReading(DateTime date, TimeSpan start, TimeSpan end, int spo2Average, int pulseAverage)
         {
-            var measurement = new PulseOximeter
+            return new PulseOximeter
             {
                 PatientId = GeneralDeclaration.currentSelectedPatientId,
                 MeasurementDate = date,
@@ -46,15 +46,22 @@ namespace MilaBex.Tests
                 IsUpdatedManually = false,
                 RevisionCount = 1
             };
+        }
+
+        // chPulseOximeterEditData.btnSave_Click in add mode.
+        private string AddOximeterReading(DateTime date, TimeSpan start, TimeSpan end, int spo2Average, int pulseAverage)
+        {
+            PulseOximeter measurement = OximeterReading(date, start, end, spo2Average, pulseAverage);
             measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, (int)Enums.DeviceClassName.PulseOximeter, measurement.PatientId);
             measurement.Source = ManualReadingPatient.Source(Enums.TablePrefix.POM, Enums.MedicationTableList.POMeasurements);
             return oximeterService.InsertPulseOximeterManual(measurement, true);
         }
 
-        // chAddEditPulse.GetValuesFromUserControl and btnSave_Click in add mode (activity pulse, no resting rate).
-        private string AddPulseReading(DateTime date, TimeSpan start, TimeSpan end, int average)
+        // chAddEditPulse.GetValuesFromUserControl in add mode (activity pulse, no resting rate); the edit test
+        // changes what differs.
+        private PulseMeasurements PulseReading(DateTime date, TimeSpan start, TimeSpan end, int average)
         {
-            var measurement = new PulseMeasurements
+            return new PulseMeasurements
             {
                 PatientId = GeneralDeclaration.currentSelectedPatientId,
                 MeasurementDate = date,
@@ -73,6 +80,12 @@ namespace MilaBex.Tests
                 IsUpdatedManually = false,
                 RevisionCount = 1
             };
+        }
+
+        // chAddEditPulse.btnSave_Click in add mode.
+        private string AddPulseReading(DateTime date, TimeSpan start, TimeSpan end, int average)
+        {
+            PulseMeasurements measurement = PulseReading(date, start, end, average);
             measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, (int)Enums.DeviceClassName.Pulse, measurement.PatientId);
             measurement.Source = ManualReadingPatient.Source(Enums.TablePrefix.PUM, Enums.MedicationTableList.PulseMeasurements);
             return pulseService.InsertPulseManual(measurement, true);
@@ -98,29 +111,14 @@ namespace MilaBex.Tests
 
             // chPulseOximeterEditData in edit mode: the average oxygen is corrected and a comment added.
             measure.IsAddMode = false;
-            var measurement = new PulseOximeter
-            {
-                PatientId = GeneralDeclaration.currentSelectedPatientId,
-                MeasurementDate = day,
-                MeasurementTime = new DateTime().Add(new TimeSpan(22, 0, 0)),
-                StartDate = day,
-                EndDate = day,
-                StartTime = new DateTime().Add(new TimeSpan(22, 0, 0)),
-                EndTime = new DateTime().Add(new TimeSpan(23, 30, 0)),
-                Duration = 90,
-                SPO2MaxVal = 98,
-                SPO2MinVal = 93,
-                SPO2AvgVal = 95,
-                PulseAvgVal = 62,
-                Comment = "after a cold",
-                IncludeInGraph = true,
-                IsAddedManually = measure.IsAddedManually,
-                IsUpdatedManually = false,
-                POMeasurementId = measure.POMeasurementId,
-                RevisionCount = measure.RevisionCount + 1,
-                DeviceId = measure.DeviceId,
-                Source = measure.Source
-            };
+            PulseOximeter measurement = OximeterReading(day, new TimeSpan(22, 0, 0), new TimeSpan(23, 30, 0), 95, 62);
+            measurement.SPO2MaxVal = 98;
+            measurement.Comment = "after a cold";
+            measurement.IsAddedManually = measure.IsAddedManually;
+            measurement.POMeasurementId = measure.POMeasurementId;
+            measurement.RevisionCount = measure.RevisionCount + 1;
+            measurement.DeviceId = measure.DeviceId;
+            measurement.Source = measure.Source;
             measurement.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.Sys, measurement.Source);
             Assert.Equal("1", oximeterService.UpdatePOMeasurementsManual(measurement));
             PulseOximeter edited = OximeterReadings().Single();
@@ -152,26 +150,15 @@ namespace MilaBex.Tests
 
             // chAddEditPulse in edit mode: the reading is moved to the evening with a new average.
             measure.IsAddMode = false;
-            var measurement = new PulseMeasurements
-            {
-                PatientId = GeneralDeclaration.currentSelectedPatientId,
-                MeasurementDate = day,
-                StartTime = day.AddHours(19),
-                EndTime = day.AddHours(19.5),
-                Duration = 30,
-                PulseMin = 70,
-                PulseMax = 110,
-                PulseAverage = 92,
-                Type = 1,
-                Comment = "cycling",
-                IncludeInGraph = true,
-                IsAddedManually = measure.IsAddedManually,
-                IsUpdatedManually = false,
-                PulseMeasurementID = measure.PulseMeasurementID,
-                RevisionCount = measure.RevisionCount + 1,
-                DeviceId = measure.DeviceId,
-                Source = measure.Source
-            };
+            PulseMeasurements measurement = PulseReading(day, new TimeSpan(19, 0, 0), new TimeSpan(19, 30, 0), 92);
+            measurement.PulseMin = 70;
+            measurement.PulseMax = 110;
+            measurement.Comment = "cycling";
+            measurement.IsAddedManually = measure.IsAddedManually;
+            measurement.PulseMeasurementID = measure.PulseMeasurementID;
+            measurement.RevisionCount = measure.RevisionCount + 1;
+            measurement.DeviceId = measure.DeviceId;
+            measurement.Source = measure.Source;
             measurement.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.BDH, measurement.Source);
             Assert.Equal("1", pulseService.UpdatePUMeasurementsManual(measurement));
             PulseMeasurements edited = PulseReadings().Single();

@@ -102,7 +102,7 @@ namespace MilaBex.Tests
             Medication medication = new Medication { PatientId = patientId, MedicationName = "Ramipril", Strength = 5, StrengthUnit = "mg", DoseUnit = string.Empty, HowTaken = string.Empty, HowOftenTaken = "1", ReasonForTaking = string.Empty, Note = string.Empty, RevisionCount = 1 };
             // chAddEditMedication names TablePrefix.Medication, whose long name InsertMedication
             // cannot read its counter back from; the three-letter prefix keeps the Source layout.
-            medication.Source = Source(Enums.SoftwarePrefix.AS, Enums.TablePrefix.MED, patientId, Enums.MedicationTableList.Medication);
+            medication.Source = Source(Enums.SoftwarePrefix.PC, Enums.TablePrefix.MED, patientId, Enums.MedicationTableList.Medication);
             Assert.Equal("1", new MedicationService().InsertMedication(medication));
             int medicationId = new MedicationService().SelectMedicationByPatientId(patientId).Single().MedicationId;
 

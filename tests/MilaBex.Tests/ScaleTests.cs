@@ -67,7 +67,7 @@ namespace MilaBex.Tests
             edited.Source = stored.Source;
             edited.Revision = stored.Revision;
             edited.RevisionCount = 1;
-            edited.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.CommunityApp, stored.Source);
+            edited.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, stored.Source);
             Assert.Equal("1", service.UpdateManualScaleMeasurement(edited));
 
             // ucOverviewOfScale: the latest reading.
@@ -106,7 +106,7 @@ namespace MilaBex.Tests
             Assert.Equal(75m, stored.TargetWeightKg);
             stored.Comment = "by July";
             stored.RevisionCount++;
-            stored.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.BM, stored.Source);
+            stored.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, stored.Source);
             Assert.True(service.UpdateUserTargetWeight(stored) > 0);
             Assert.Equal("by July", service.GetUsertargetWeightByPatientId(GeneralDeclaration.currentSelectedPatientId).Single().Comment);
 
@@ -139,7 +139,7 @@ namespace MilaBex.Tests
             Assert.Equal(0.85m, stored.WHR);
             Assert.Equal(33m, stored.WaistCircumferenceInches);
             stored.Comment = "after run";
-            stored.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.HM, stored.Source);
+            stored.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, stored.Source);
             Assert.True(service.UpdateUserWHR(stored) > 0);
             Assert.Equal("after run", service.GetUserWHRByPatientId(GeneralDeclaration.currentSelectedPatientId).Single().Comment);
 

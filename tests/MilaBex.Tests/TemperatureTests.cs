@@ -62,7 +62,7 @@ namespace MilaBex.Tests
                 PatientId = current.PatientId,
                 TemperatureUnit = (int)Enums.TemperatureUnit.Fahrenheit,
                 GlobalTime = current.GlobalTime,
-                UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PCM, current.Source)
+                UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, current.Source)
             };
             Assert.Equal(1, service.UpdateTemperatureSettings(settings));
             GeneralDeclaration.TemperatureSettingsForAllUsers = service.SelectAllTemperatureSettings();

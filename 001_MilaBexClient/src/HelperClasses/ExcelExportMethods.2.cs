@@ -66,7 +66,7 @@ namespace MilaBex.Client.HelperClasses
                     // Comparing against the PROF name without regard to case also picks which
                     // comment heading is used. Professional users get the full comment label and
                     // everyone else gets the basic one.
-                    if (userLevel.Equals(Enums.UserLevel.PROF.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                    if (userLevel.Equals(Enums.UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     {
                         strComment = Application.Current.Resources["Analysis_DG_Comment"].ToString();
                         objExcelReport.InsertValue(patienDetailRow, countExcelCol++, Application.Current.Resources["Analysis_DG_HeartRhythmDisorder"].ToString(), typeof(int), currentCulture.ToString(), "two", "Left");
@@ -138,7 +138,7 @@ namespace MilaBex.Client.HelperClasses
                         // Heart rhythm and resting indicator cells are written only for the PROF
                         // user level. This must match the header test, where the same comparison
                         // ignores case.
-                        if (userLevel.Equals(Enums.UserLevel.PROF.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                        if (userLevel.Equals(Enums.UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                         {
                             if (Convert.ToBoolean(measurementList[i].HeartRhythmDisturbance))
                                 objExcelReport.InsertValue(patienDetailRow + i, excelCol++, Application.Current.Resources["MessageYes"].ToString(), typeof(string), currentCulture.ToString(), "two", "Left");

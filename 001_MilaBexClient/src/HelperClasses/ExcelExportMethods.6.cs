@@ -118,7 +118,7 @@ namespace MilaBex.Client.HelperClasses
         {
             List<Measurements> list = new MeasurementsService().SelectMeasurementsByPatientIdAndFilters(patientId, fromDate, toDate, false, false, false, false);
             new HelperClass().ShowRestIndicator(list);
-            bool isProf = userLevel != null && userLevel.Equals(UserLevel.PROF.ToString(), StringComparison.InvariantCultureIgnoreCase);
+            bool isProf = userLevel != null && userLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase);
             bool showRest = isProf && GeneralDeclaration.IsRestIndicatorShow;
             List<object> header = Texts("Analysis_DG_Date", "Analysis_DG_Time", "Analysis_DG_DayDuration", "Analysis_DG_ABR_Systolic", "Analysis_DG_ABR_Diastolic", "Analysis_DG_Pulse", "PatientDetail_TT_MAD");
             if (isProf)
@@ -143,7 +143,7 @@ namespace MilaBex.Client.HelperClasses
         private void ExportScaleMeasurementDataForNoExcel(int patientId, int row, DateTime fromDate, DateTime toDate, string userLevel, XLSExportDemo.ExcelDocument oExcel)
         {
             List<ScaleMeasurement> list = new ScaleMeasurementService().GetScaleMeasurementsByPatientIdWithDateRange(patientId, fromDate, toDate, false);
-            bool isProf = userLevel != null && userLevel.Equals(UserLevel.Professional.ToString(), StringComparison.InvariantCultureIgnoreCase);
+            bool isProf = userLevel != null && userLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase);
             bool isImperial = HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial");
             List<object> header = Texts("Scale_DG_Date", "Scale_DG_Time", isImperial ? "Scale_DG_WeightPound" : "Scale_DG_WeightKG", "Scale_DG_BodyFat");
             if (isProf)
@@ -152,7 +152,7 @@ namespace MilaBex.Client.HelperClasses
             if (isProf)
                 header.AddRange(Texts("Scale_DG_BMR", "Scale_DG_AMR", "Scale_DG_ActivityLevel", isImperial ? "Scale_DG_WaistCircumferenceInch" : "Scale_DG_WaistCircumference", isImperial ? "Scale_DG_HipCircumferenceInch" : "Scale_DG_HipCircumference", "Scale_DG_WHR"));
             header.AddRange(Texts(isImperial ? "Scale_Excel_TergetWeightPound" : "Scale_Excel_TergetWeightKg", "Scale_DG_ABR_Manual", "Scale_Excel_ABR_IncludedinAnalysis",
-                GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Professional.ToString(), StringComparison.InvariantCultureIgnoreCase) ? "Scale_DG_Comment" : "Scale_DG_CommentBasic"));
+                GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase) ? "Scale_DG_Comment" : "Scale_DG_CommentBasic"));
 
             WriteTableForNoExcel(oExcel, row, "Scale_Print_Header", "Scale_TB_to", fromDate, toDate, header, list == null ? null : list.Select(s =>
             {

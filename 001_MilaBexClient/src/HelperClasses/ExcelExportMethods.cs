@@ -26,7 +26,7 @@ namespace MilaBex.Client.HelperClasses
                 string commnetWithMedication = string.Empty;
                 // The comment header text depends on the current patient's user level. The
                 // userLevel parameter decides which columns appear, so the two checks can differ.
-                if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(Core.Enums.UserLevel.Professional.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(Core.Enums.UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     commnetWithMedication = Application.Current.Resources["Scale_DG_Comment"].ToString();
                 }
@@ -61,7 +61,7 @@ namespace MilaBex.Client.HelperClasses
                     else
                         objExcelReport.InsertValue(patienDetailRow, colIndex++, Application.Current.Resources["Scale_DG_WeightKG"].ToString(), typeof(string), currentCulture.ToString(), "two", "Left");
                     objExcelReport.InsertValue(patienDetailRow, colIndex++, Application.Current.Resources["Scale_DG_BodyFat"].ToString(), typeof(string), currentCulture.ToString(), "two", "Left");
-                    if (userLevel.Equals(Core.Enums.UserLevel.Professional.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                    if (userLevel.Equals(Core.Enums.UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     {
                         objExcelReport.InsertValue(patienDetailRow, colIndex++, Application.Current.Resources["Scale_DG_BodyFatAbove"].ToString(), typeof(string), currentCulture.ToString(), "two", "Left");
                         objExcelReport.InsertValue(patienDetailRow, colIndex++, Application.Current.Resources["Scale_DG_BodyFatDown"].ToString(), typeof(string), currentCulture.ToString(), "two", "Left");
@@ -79,7 +79,7 @@ namespace MilaBex.Client.HelperClasses
                             objExcelReport.InsertValue(patienDetailRow, colIndex++, Application.Current.Resources["Scale_DG_BoneMassKG"].ToString(), typeof(string), currentCulture.ToString(), "two", "Left");
                     }
                     objExcelReport.InsertValue(patienDetailRow, colIndex++, Application.Current.Resources["Scale_DG_BMI"].ToString(), typeof(string), currentCulture.ToString(), "two", "Left");
-                    if (userLevel.Equals(Core.Enums.UserLevel.Professional.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                    if (userLevel.Equals(Core.Enums.UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     {
                         objExcelReport.InsertValue(patienDetailRow, colIndex++, Application.Current.Resources["Scale_DG_BMR"].ToString(), typeof(string), currentCulture.ToString(), "two", "Left");
                         objExcelReport.InsertValue(patienDetailRow, colIndex++, Application.Current.Resources["Scale_DG_AMR"].ToString(), typeof(string), currentCulture.ToString(), "two", "Left");
@@ -142,7 +142,7 @@ namespace MilaBex.Client.HelperClasses
                                 objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].WeightKg.HasValue ? scaleMeasurementRecords[rowIndex].WeightKg.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
 
                             objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BodyFatPct.HasValue ? scaleMeasurementRecords[rowIndex].BodyFatPct.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
-                            if (userLevel.Equals(Core.Enums.UserLevel.Professional.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                            if (userLevel.Equals(Core.Enums.UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                             {
                                 objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BodyFatPctUpper.HasValue ? scaleMeasurementRecords[rowIndex].BodyFatPctUpper.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
                                 objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BodyFatPctLower.HasValue ? scaleMeasurementRecords[rowIndex].BodyFatPctLower.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
@@ -162,7 +162,7 @@ namespace MilaBex.Client.HelperClasses
                                 }
                             }
                             objExcelReport.InsertDecimalValue(patienDetailRow + rowIndex, colIndex++, scaleMeasurementRecords[rowIndex].BMI.HasValue ? scaleMeasurementRecords[rowIndex].BMI.Value : 0, typeof(Decimal), currentCulture.ToString(), Core.Enums.DecimalPlaceForExcelExport.zero.ToString());
-                            if (userLevel.Equals(Core.Enums.UserLevel.Professional.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                            if (userLevel.Equals(Core.Enums.UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                             {
                                 // For these integer fields, zero is written as an empty cell
                                 // instead of "0". Zero is therefore treated as "not measured" and

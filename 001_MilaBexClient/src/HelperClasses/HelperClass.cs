@@ -145,7 +145,7 @@ namespace MilaBex.Client.HelperClasses
         /// <param name="errorCode">ConnectionErrorCode</param>
         public void CheckForMissingDrivers(ConnectionErrorCode errorCode, DeviceClassName selectedDeviceClass)
         {
-            if (errorCode == ConnectionErrorCode.DriverInformation)
+            if (errorCode == ConnectionErrorCode.NoDeviceDriverDetected)
                 ShowMissingDriverInfo(selectedDeviceClass);
         }
 
@@ -227,7 +227,7 @@ namespace MilaBex.Client.HelperClasses
             patientService = new PatientService();
             switch (settings)
             {
-                case ResetSettings.Glucose:
+                case ResetSettings.GlucoseSettings:
                     var GlucosesSettings = GeneralMethods.CreateDefaultGlucoseSettings();
                     var deviceClassDurationSettings = new List<DeviceClassDurationSettings>();
                     deviceClassDurationSettings.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForGlucose());
@@ -235,13 +235,13 @@ namespace MilaBex.Client.HelperClasses
                     patientService.UpdateGlucoseSettings(GlucosesSettings);
                     patientService.UpdateDeviceDurations(deviceClassDurationSettings);
                     break;
-                case ResetSettings.BloodPressure:
+                case ResetSettings.BPDurationSettings:
                     var deviceClassDurationSettings1 = new List<DeviceClassDurationSettings>();
                     deviceClassDurationSettings1.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForBloodPresure());
                     patientService.UpdateDeviceDurations(deviceClassDurationSettings1);
                     break;
-                // None resets both glucose and blood pressure defaults, not nothing.
-                case ResetSettings.None:
+                // AllSettings resets both glucose and blood pressure defaults.
+                case ResetSettings.AllSettings:
                     var glucosesSettings1 = GeneralMethods.CreateDefaultGlucoseSettings();
                     var deviceClassDurationSettings2 = new List<DeviceClassDurationSettings>();
                     deviceClassDurationSettings2.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForGlucose());
@@ -302,7 +302,7 @@ namespace MilaBex.Client.HelperClasses
         internal static string GetToolTipForOnilineStorage(string onlineStorage, string Emailid)
         {
             string toolTipText = Application.Current.Resources["MainWindow_TT_HealthVault"].ToString();
-            if (onlineStorage == OnlineStorage.Health_Vault.ToString())
+            if (onlineStorage == OnlineStorage.HealthVault.ToString())
             {
                 var Tooltiptext = "";
                 if (!string.IsNullOrEmpty(GeneralDeclaration.currentPatientDetails.HV_Email))
@@ -695,10 +695,10 @@ namespace MilaBex.Client.HelperClasses
                         if (loginAccessToken != null)
                         {
                             objClient.userStatus = loginAccessToken.UserStatus;
-                            // Only a status matching Active, compared case-insensitively, counts
+                            // Only a status matching Valid, compared case-insensitively, counts
                             // as valid for auto sync; any other status or any failed call returns
                             // false.
-                            if (objClient.userStatus.Equals(UserStatus.Active.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                            if (objClient.userStatus.Equals(UserStatus.Valid.ToString(), StringComparison.CurrentCultureIgnoreCase))
                             {
                                 return true;
                             }
@@ -709,7 +709,7 @@ namespace MilaBex.Client.HelperClasses
                         }
                         else
                         {
-                            objClient.userStatus = UserStatus.Inactive.ToString();
+                            objClient.userStatus = UserStatus.None.ToString();
                             objClient.CurrentAccessToken = Guid.Empty;
                         }
                     }
@@ -774,13 +774,13 @@ namespace MilaBex.Client.HelperClasses
                         }
                         else
                         {
-                            objClient.userStatus = UserStatus.Inactive.ToString();
+                            objClient.userStatus = UserStatus.None.ToString();
                             objClient.CurrentAccessToken = Guid.Empty;
                         }
                     }
                     else
                     {
-                        objClient.userStatus = UserStatus.Inactive.ToString();
+                        objClient.userStatus = UserStatus.None.ToString();
                         objClient.CurrentAccessToken = Guid.Empty;
                     }
                 }
@@ -896,9 +896,9 @@ namespace MilaBex.Client.HelperClasses
                 }
                 else
                 {
-                    // Only a non-success status fills in an APIerror result; a success with an
+                    // Only a non-success status fills in a Failure result; a success with an
                     // empty body returns the empty result object, and an exception returns null.
-                    result.UpdateResult = Core.Enums.UpdateCheckStatus.APIerror;
+                    result.UpdateResult = Core.Enums.UpdateCheckStatus.Failure;
                     result.ErrorString = "API Call failed ";
                     result.DownloadUrl = "";
                 }

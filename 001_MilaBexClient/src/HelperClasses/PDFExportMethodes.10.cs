@@ -229,7 +229,7 @@ namespace MilaBex.Client.HelperClasses
             section.Blocks.Add(table);
 
             // isUserLevel1 is false when no patient details are loaded.
-            bool isUserLevel1 = (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Level1.ToString(), StringComparison.InvariantCultureIgnoreCase));
+            bool isUserLevel1 = (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase));
 
             if (isShowColumnHeaders)
             {

@@ -44,7 +44,7 @@ namespace MilaBex.Client.HelperClasses
             // isDoctorLogin is computed from the current patient's UserLevel, compared
             // case-insensitively against the Doctor enum name, but no row or cell below depends on
             // it.
-            bool isDoctorLogin = GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Doctor.ToString(), StringComparison.InvariantCultureIgnoreCase);
+            bool isDoctorLogin = GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase);
 
             TableRow row;
             TableCell cell;

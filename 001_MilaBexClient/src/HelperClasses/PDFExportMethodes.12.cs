@@ -36,7 +36,7 @@ namespace MilaBex.Client.HelperClasses
             // Only reads the current patient's user level, compared without regard to case; a null
             // patient record yields false instead of throwing.
             bool isPatientUserType = (GeneralDeclaration.currentPatientDetails != null &&
-                GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.PATIENT.ToString(), StringComparison.InvariantCultureIgnoreCase));
+                GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase));
             // When headers are off, the table holds data rows only, and an empty PulseMeasurement
             // then leaves an empty table in the section.
             if (isShowColumnHeaders)

@@ -87,9 +87,9 @@ namespace MilaBex.Client.HelperClasses
                         userInfo.headerAndValues.Add(string.Empty);
                     }
                     userInfo.headerAndValues.Add((System.Windows.Application.Current.Resources["User_TB_Height"]).ToString());
-                    // The height unit follows the global metric setting: inch shows feet and
+                    // The height unit follows the global metric setting: Imperial shows feet and
                     // inches as 5'11", any other unit shows the centimetre value as stored.
-                    if (MilaBex.Core.GeneralDeclaration.settings.MetricFormat1 == MilaBex.Core.Enums.Unit.Inch)
+                    if (MilaBex.Core.GeneralDeclaration.settings.MetricFormat1 == MilaBex.Core.Enums.Unit.Imperial)
                     {
                         userInfo.headerAndValues.Add(patient.HeightFeet.ToString() + "'" + patient.HeightInch.ToString() + "\"");
                     }
@@ -108,7 +108,7 @@ namespace MilaBex.Client.HelperClasses
                     userInfo.headerAndValues.Add((System.Windows.Application.Current.Resources["User_TB_UserLevel"]).ToString());
                     // The stored user level is a string compared to the enum name ignoring case;
                     // anything other than Advance prints as the basic level.
-                    if (patient.UserLevel.Equals(MilaBex.Core.Enums.UserLevel.Advance.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                    if (patient.UserLevel.Equals(MilaBex.Core.Enums.UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     {                     
                         userInfo.headerAndValues.Add((System.Windows.Application.Current.Resources["User_RB_AdvanceLevel"]).ToString());
                     }
@@ -235,13 +235,13 @@ namespace MilaBex.Client.HelperClasses
                     // type falls back to steps.
                     switch (asType)
                     {
-                        case MilaBex.Core.Enums.ASType.Steps:
+                        case MilaBex.Core.Enums.ASType.Step:
                             activityGraphObj.rbStepChart.IsChecked = true;
                             break;
                         case MilaBex.Core.Enums.ASType.Distance:
                             activityGraphObj.rbDistanceChart.IsChecked = true;
                             break;
-                        case MilaBex.Core.Enums.ASType.Duration:
+                        case MilaBex.Core.Enums.ASType.Duretion:
                             activityGraphObj.rbDuretionChart.IsChecked = true;
                             break;
                         case MilaBex.Core.Enums.ASType.Calories:

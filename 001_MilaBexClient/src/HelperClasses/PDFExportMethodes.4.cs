@@ -44,7 +44,7 @@ namespace MilaBex.Client.HelperClasses
             // header and every data row agree on the column count. With no current patient details
             // the flag is false and only the basic columns are written. The level match ignores
             // case.
-            var isDesignGroup = MilaBex.Core.GeneralDeclaration.currentPatientDetails != null && MilaBex.Core.GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.DesignGroup.ToString(), StringComparison.InvariantCultureIgnoreCase);
+            var isDesignGroup = MilaBex.Core.GeneralDeclaration.currentPatientDetails != null && MilaBex.Core.GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase);
 
             // When headers are off, only data rows are written, which lets a table continue an
             // earlier one without repeating the header. In that case Comment_Header is not

@@ -33,7 +33,7 @@ namespace MilaBex.Client.HelperClasses
             table.Borders = new TableBorders(new Border(1, BorderStyle.Dotted, Color.FromRgb(150, 150, 150)));
             section.Blocks.Add(table);
 
-            bool IsForAssitant = GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(Enums.UserLevel.User.ToString(),StringComparison.InvariantCultureIgnoreCase);
+            bool IsForAssitant = GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(Enums.UserLevel.Advanced.ToString(),StringComparison.InvariantCultureIgnoreCase);
 
             #region Show Column Headers
             // The header row is optional, so that a table split across calls can repeat or leave

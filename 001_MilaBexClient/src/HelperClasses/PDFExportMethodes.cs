@@ -45,7 +45,7 @@ namespace MilaBex.Client.HelperClasses
 
             ////Check the User Level
             var ifUserIsNormal = GeneralDeclaration.currentPatientDetails != null
-                                && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(((int)UserLevel.ADVANCED).ToString(), StringComparison.InvariantCultureIgnoreCase);
+                                && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase);
 
             // The resting indicator column needs both the advanced level and the global show flag,
             // so it can only appear alongside the heart disorder column, and always after it.
@@ -183,7 +183,7 @@ namespace MilaBex.Client.HelperClasses
                 // Unlike ifUserIsNormal, this check does not test currentPatientDetails for null,
                 // so it throws when no patient is set while headers are on. It picks the advanced
                 // or the basic comment header text.
-                if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(((int)UserLevel.ADVANCED).ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     // Resource lookups by key return object; a missing key gives null and ToString
                     // would then throw.

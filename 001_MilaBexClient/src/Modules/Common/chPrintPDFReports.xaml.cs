@@ -47,7 +47,7 @@ namespace MilaBex.Client.Modules.Common
         /// the user never opens the chart sub-options.
         /// </summary>
         public ScaleToolTip scaleType = ScaleToolTip.BodyFat;
-        public ASType asType = ASType.Steps;
+        public ASType asType = ASType.Step;
         public bool showMAD = false; // Added for Move Average
         public bool showMedication = false;// Added for reprint Medication Data
 
@@ -112,7 +112,7 @@ namespace MilaBex.Client.Modules.Common
                 brdAnalysis.Visibility = Visibility.Collapsed;
             // The medication row is offered only to Professional users. The comparison ignores
             // case because UserLevel is stored as a string.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Professional.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 brdMedicationData.Visibility = Visibility.Visible;
             else
                 brdMedicationData.Visibility = Visibility.Collapsed;
@@ -238,7 +238,7 @@ namespace MilaBex.Client.Modules.Common
         {
             // The scale sub-options (BF, water, muscle) appear only for Professional users. The
             // BPM and activity sub-options appear for every user level.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Professional.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 if (deviceName.Equals(DeviceClassName.DiagnosticScaleMonitor.ToString()))
                     stkScaleType.Visibility = Visibility.Visible;
@@ -365,14 +365,14 @@ namespace MilaBex.Client.Modules.Common
         /// <param name="e">e</param>
         private void radioAsType_Checked(object sender, RoutedEventArgs e)
         {
-            // Any tag other than Distance, Duration or Steps falls through to Calories. This
+            // Any tag other than Distance, Duretion or Step falls through to Calories. This
             // includes a misspelled tag, so renaming an enum member silently selects Calories.
             if (((RadioButton)sender).Tag.ToString().Equals(ASType.Distance.ToString()))
                 asType = ASType.Distance;
-            else if (((RadioButton)sender).Tag.ToString().Equals(ASType.Duration.ToString()))
-                asType = ASType.Duration;
-            else if (((RadioButton)sender).Tag.ToString().Equals(ASType.Steps.ToString()))
-                asType = ASType.Steps;
+            else if (((RadioButton)sender).Tag.ToString().Equals(ASType.Duretion.ToString()))
+                asType = ASType.Duretion;
+            else if (((RadioButton)sender).Tag.ToString().Equals(ASType.Step.ToString()))
+                asType = ASType.Step;
             else
                 asType = ASType.Calories;
         }

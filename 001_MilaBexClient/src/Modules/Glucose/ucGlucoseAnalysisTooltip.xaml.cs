@@ -23,7 +23,7 @@ namespace MilaBex.Client.Modules.Glucose
         {
             // Users at the Self level get a different comment header text. The level is compared
             // as a string against the enum name, ignoring case.
-            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Self.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 dgComment.Header = Application.Current.Resources["Glucose_DG_Comment"].ToString();
             }

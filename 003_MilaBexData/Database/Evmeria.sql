@@ -1,15 +1,15 @@
 -- The template database (the installer's Evmeria.mdb) as SQL for the SQLite-backed OleDb stand-in
 -- (stubs/OleDb), which runs this script when the data file named in the connection string does not exist.
 -- Declared types give the .NET column types: INT int, SMALLINT short, BIT bool, DATETIME DateTime,
--- DECIMAL decimal, DOUBLE double, IMAGE byte[], TEXT string. Seed rows are those the code only reads.
+-- DECIMAL decimal, DOUBLE double, IMAGE byte[], TEXT string (COLLATE NOCASE: Jet compared text without case). Seed rows are those the code only reads.
 CREATE TABLE ASMeasurementDetails (
   ASMeasurementDetailID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, ASMeasurementID INT DEFAULT 0,
   MeasurementDate DATETIME, MeasurementTime DATETIME, NormalDuration INT DEFAULT 0, IntensiveDuration INT DEFAULT 0,
-  StepWalked INT DEFAULT 0, StepRun INT DEFAULT 0, Comment TEXT, IncludeInGraph BIT NOT NULL DEFAULT 0,
+  StepWalked INT DEFAULT 0, StepRun INT DEFAULT 0, Comment TEXT COLLATE NOCASE, IncludeInGraph BIT NOT NULL DEFAULT 0,
   IsAddedManually BIT NOT NULL DEFAULT 0, IsUpdatedManually BIT NOT NULL DEFAULT 0, DeviceId INT DEFAULT 0,
   CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
   IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
-  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT, UpdatedSource TEXT);
+  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE ASMeasurements (
   ASMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MeasurementDate DATETIME,
   TotalDuration INT DEFAULT 0, DeviceId INT, TotalNormalDuration INT DEFAULT 0, TotalIntensiveDuration INT DEFAULT 0,
@@ -21,122 +21,122 @@ CREATE TABLE ASMeasurements (
   FatBurntOunce DECIMAL DEFAULT 0, BMR INT DEFAULT 0, Goal INT DEFAULT 0, GoalUnit INT DEFAULT 0,
   CalorieGoal INT DEFAULT 0, IsPartiallyTransferData BIT NOT NULL DEFAULT 0, CreatedDate DATETIME, UpdatedDate DATETIME,
   Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0,
-  GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT, UpdatedSource TEXT);
+  GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE ASSettings (
   ASSettingsID INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT, GoalSteps INT, WeightPound DECIMAL, WeightKg DECIMAL,
   StrideWalkCm INT, StrideWalkFt INT, StrideWalkInch INT, StrideRunCm INT, StrideRunFt INT, StrideRunInch INT,
-  GoalUnit INT, GoalSleep INT, AlarmStatus BIT NOT NULL DEFAULT 0, AlarmMinute INT, AlarmHour INT, MACAddress TEXT,
-  UDID TEXT, Over100PctGoal BIT NOT NULL DEFAULT 0, ActiveMode INT, CalorieBurnedPerStep DECIMAL DEFAULT 0, BMR INT,
+  GoalUnit INT, GoalSleep INT, AlarmStatus BIT NOT NULL DEFAULT 0, AlarmMinute INT, AlarmHour INT, MACAddress TEXT COLLATE NOCASE,
+  UDID TEXT COLLATE NOCASE, Over100PctGoal BIT NOT NULL DEFAULT 0, ActiveMode INT, CalorieBurnedPerStep DECIMAL DEFAULT 0, BMR INT,
   CalorieGoal INT DEFAULT 0, IsGoalReached BIT NOT NULL DEFAULT 0, CreatedDate DATETIME, UpdatedDate DATETIME,
   Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0,
-  GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT, UpdatedSource TEXT);
+  GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE DeviceClassDurationSettings (
   DeviceClassDurationSettingId INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT DEFAULT 0, DeviceClassId INT DEFAULT 0,
-  Duration TEXT, StartTime DATETIME, EndTime DATETIME, CreatedDate DATETIME, UpdatedDate DATETIME,
+  Duration TEXT COLLATE NOCASE, StartTime DATETIME, EndTime DATETIME, CreatedDate DATETIME, UpdatedDate DATETIME,
   Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0,
-  GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT, UpdatedSource TEXT);
+  GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE DeviceClasses (
-  DeviceClassID INT PRIMARY KEY, Name TEXT, ImageName TEXT, Sequence INT DEFAULT 0, IsDeleted BIT NOT NULL DEFAULT 0);
+  DeviceClassID INT PRIMARY KEY, Name TEXT COLLATE NOCASE, ImageName TEXT COLLATE NOCASE, Sequence INT DEFAULT 0, IsDeleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE Devices (
-  DeviceId INT PRIMARY KEY, DeviceClassId INT DEFAULT 0, DeviceName TEXT, Unit TEXT, NoOfUserSupported INT DEFAULT 0,
-  ImageName TEXT, Sequence INT, IsShowDevice BIT NOT NULL DEFAULT 0, CreatedDate DATETIME,
+  DeviceId INT PRIMARY KEY, DeviceClassId INT DEFAULT 0, DeviceName TEXT COLLATE NOCASE, Unit TEXT COLLATE NOCASE, NoOfUserSupported INT DEFAULT 0,
+  ImageName TEXT COLLATE NOCASE, Sequence INT, IsShowDevice BIT NOT NULL DEFAULT 0, CreatedDate DATETIME,
   IsDeleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE DiaryFilter (
-  ID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, FilterData TEXT);
+  ID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, FilterData TEXT COLLATE NOCASE);
 CREATE TABLE GlucoseMeasurement (
   GlucoseMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MeasurementDate DATETIME,
   MeasurementTime DATETIME, SugarLevel_mgdl DECIMAL DEFAULT 0, SugarLevel_mmol DECIMAL DEFAULT 0,
   hBA1c DECIMAL DEFAULT 0, BreadUnits DECIMAL DEFAULT 0, InsulinLong DECIMAL DEFAULT 0, Insulin DECIMAL DEFAULT 0,
-  Comment TEXT, IncludeInGraph BIT NOT NULL DEFAULT 0, StressLevel INT, IsAddedManually BIT NOT NULL DEFAULT 0,
-  IsUpdatedManually BIT NOT NULL DEFAULT 0, DeviceId INT, Unit TEXT, DeviceClassDurationSettingId INT DEFAULT 0,
-  Marking SMALLINT DEFAULT 0, Sports TEXT, IsInvalidData BIT NOT NULL DEFAULT 0, SerialNumber TEXT,
+  Comment TEXT COLLATE NOCASE, IncludeInGraph BIT NOT NULL DEFAULT 0, StressLevel INT, IsAddedManually BIT NOT NULL DEFAULT 0,
+  IsUpdatedManually BIT NOT NULL DEFAULT 0, DeviceId INT, Unit TEXT COLLATE NOCASE, DeviceClassDurationSettingId INT DEFAULT 0,
+  Marking SMALLINT DEFAULT 0, Sports TEXT COLLATE NOCASE, IsInvalidData BIT NOT NULL DEFAULT 0, SerialNumber TEXT COLLATE NOCASE,
   CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
   IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
-  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT, UpdatedSource TEXT);
+  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE GlucoseSettings (
-  GlucoseSettingId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, DisplayUnit TEXT,
+  GlucoseSettingId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, DisplayUnit TEXT COLLATE NOCASE,
   TargetStartValue_mmol DECIMAL, TargetEndValue_mmol DECIMAL, TargetStartValue_mgdl DECIMAL,
   TargetEndValue_mgdl DECIMAL, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
   IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
-  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT, UpdatedSource TEXT);
+  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE LastUsedIdentity (
-  LastUsedIdentityId INTEGER PRIMARY KEY AUTOINCREMENT, TableName TEXT, Counter INT DEFAULT 0, UserId INT DEFAULT 0);
+  LastUsedIdentityId INTEGER PRIMARY KEY AUTOINCREMENT, TableName TEXT COLLATE NOCASE, Counter INT DEFAULT 0, UserId INT DEFAULT 0);
 CREATE TABLE LookupDetails (
-  LookupDetailsId INTEGER PRIMARY KEY AUTOINCREMENT, LookupMasterId INT DEFAULT 0, Culture TEXT, Description TEXT,
-  Value TEXT, DisplayText TEXT, PrintText TEXT, Sequence INT, IsDefault BIT NOT NULL DEFAULT 0, CreatedDate DATETIME,
+  LookupDetailsId INTEGER PRIMARY KEY AUTOINCREMENT, LookupMasterId INT DEFAULT 0, Culture TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE,
+  Value TEXT COLLATE NOCASE, DisplayText TEXT COLLATE NOCASE, PrintText TEXT COLLATE NOCASE, Sequence INT, IsDefault BIT NOT NULL DEFAULT 0, CreatedDate DATETIME,
   UpdatedDate DATETIME, Revision INT, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE LookupMaster (
-  LookupMasterId INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT, Description TEXT, ValueFormat TEXT, CreatedDate DATETIME,
+  LookupMasterId INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE, ValueFormat TEXT COLLATE NOCASE, CreatedDate DATETIME,
   UpdatedDate DATETIME, Revision INT, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE MeasurementMedicationRef (
   MeasurementMedicationId INTEGER PRIMARY KEY AUTOINCREMENT, MedicationId INT DEFAULT 0, GlucoseMeasurementId INT,
   MeasurementID INT, ScaleMeasurementID INT, ASMeasurementDetailID INT, SleepMasterId INT, POMeasurementID INT,
-  PulseMeasurementID INT, TemperatureMeasurementID INT, PatientId INT DEFAULT 0, Dose DECIMAL DEFAULT 0, DoseUnit TEXT,
-  HowOftenTaken TEXT, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
+  PulseMeasurementID INT, TemperatureMeasurementID INT, PatientId INT DEFAULT 0, Dose DECIMAL DEFAULT 0, DoseUnit TEXT COLLATE NOCASE,
+  HowOftenTaken TEXT COLLATE NOCASE, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
   IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
-  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT, UpdatedSource TEXT);
+  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE Measurements (
   MeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, Systolic INT, Diastolic INT, Pulse INT,
-  HeartRhythmDisorder BIT, RestingIndicator BIT, MeasurementDate DATETIME, MeasurementTime DATETIME, Comment TEXT,
+  HeartRhythmDisorder BIT, RestingIndicator BIT, MeasurementDate DATETIME, MeasurementTime DATETIME, Comment TEXT COLLATE NOCASE,
   IncludeInGraph BIT NOT NULL DEFAULT 0, StressLevel DOUBLE, IsAddedManually BIT NOT NULL DEFAULT 0,
   IsUpdatedManually BIT NOT NULL DEFAULT 0, DeviceId INT, DeviceClassDurationSettingId INT, CreatedDate DATETIME,
   UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0,
-  RevisionCount INT DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT,
-  UpdatedSource TEXT);
+  RevisionCount INT DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE,
+  UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE Medication (
-  MedicationId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MedicationName TEXT,
-  Strength DECIMAL DEFAULT 0, StrengthUnit TEXT, Dose DECIMAL DEFAULT 0, DoseUnit TEXT, HowTaken TEXT,
-  HowOftenTaken TEXT, ReasonForTaking TEXT, Note TEXT, IsAutocomplete BIT NOT NULL DEFAULT 0, MedicationMasterId INT,
+  MedicationId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MedicationName TEXT COLLATE NOCASE,
+  Strength DECIMAL DEFAULT 0, StrengthUnit TEXT COLLATE NOCASE, Dose DECIMAL DEFAULT 0, DoseUnit TEXT COLLATE NOCASE, HowTaken TEXT COLLATE NOCASE,
+  HowOftenTaken TEXT COLLATE NOCASE, ReasonForTaking TEXT COLLATE NOCASE, Note TEXT COLLATE NOCASE, IsAutocomplete BIT NOT NULL DEFAULT 0, MedicationMasterId INT,
   CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
   IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
-  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT, UpdatedSource TEXT);
+  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE MedicationMaster (
-  MedicationId INTEGER PRIMARY KEY AUTOINCREMENT, MedicationName TEXT, IsUpdated BIT, CreatedDate DATETIME,
+  MedicationId INTEGER PRIMARY KEY AUTOINCREMENT, MedicationName TEXT COLLATE NOCASE, IsUpdated BIT, CreatedDate DATETIME,
   UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0,
   RevisionCount INT DEFAULT 0, GlobalTime DATETIME);
 CREATE TABLE MedicationTaken (
-  MedicationTakenId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MedicationName TEXT,
-  Strength DECIMAL DEFAULT 0, StrengthUnit TEXT, DoseUnit TEXT, HowTaken TEXT, HowOftenTaken TEXT, ReasonForTaking TEXT,
-  Note TEXT, MedicationId INT DEFAULT 0, MedicationTakenDate DATETIME, MedicationTakenTime DATETIME,
-  MedicationSource TEXT, Dose DECIMAL DEFAULT 0, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0,
+  MedicationTakenId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MedicationName TEXT COLLATE NOCASE,
+  Strength DECIMAL DEFAULT 0, StrengthUnit TEXT COLLATE NOCASE, DoseUnit TEXT COLLATE NOCASE, HowTaken TEXT COLLATE NOCASE, HowOftenTaken TEXT COLLATE NOCASE, ReasonForTaking TEXT COLLATE NOCASE,
+  Note TEXT COLLATE NOCASE, MedicationId INT DEFAULT 0, MedicationTakenDate DATETIME, MedicationTakenTime DATETIME,
+  MedicationSource TEXT COLLATE NOCASE, Dose DECIMAL DEFAULT 0, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0,
   DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
-  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT, UpdatedSource TEXT);
+  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE OnlineStorage (
-  ApplicationId TEXT, ShellURL TEXT, HealthServiceURL TEXT);
+  ApplicationId TEXT COLLATE NOCASE, ShellURL TEXT COLLATE NOCASE, HealthServiceURL TEXT COLLATE NOCASE);
 CREATE TABLE POMeasurements (
   POMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, StartDate DATETIME, StartTime DATETIME,
   EndDate DATETIME, EndTime DATETIME, PulseMaxVal INT DEFAULT 0, PulseMinVal INT DEFAULT 0, PulseAvgVal INT DEFAULT 0,
-  SPO2MaxVal INT DEFAULT 0, SPO2MinVal INT DEFAULT 0, SPO2AvgVal INT DEFAULT 0, Duration INT DEFAULT 0, Comment TEXT,
+  SPO2MaxVal INT DEFAULT 0, SPO2MinVal INT DEFAULT 0, SPO2AvgVal INT DEFAULT 0, Duration INT DEFAULT 0, Comment TEXT COLLATE NOCASE,
   IncludeInGraph BIT NOT NULL DEFAULT 0, IsAddedManually BIT NOT NULL DEFAULT 0,
   IsUpdatedManually BIT NOT NULL DEFAULT 0, DeviceId INT DEFAULT 0, DeviceClientRelationshipId INT DEFAULT 0,
   CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
-  IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT,
-  UpdatedSource TEXT);
+  IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE,
+  UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE Patient (
-  PatientID INTEGER PRIMARY KEY AUTOINCREMENT, PatientNo TEXT, FirstName TEXT, LastName TEXT, DOB DATETIME,
-  HouseNumber TEXT, Street TEXT, City TEXT, State TEXT, Country TEXT, Telephone1 TEXT, Telephone2 TEXT, HeightCm INT,
-  HeightFeet INT, HeightInch INT, Gender SMALLINT, Zipcode TEXT, Password TEXT, UserLevel TEXT,
-  OnlineStorageMedium TEXT, EmailId TEXT, CloudPassword TEXT, DeviceId TEXT, UpgradedFromVersion TEXT,
-  IsInsertedInSyncQueue BIT, ProfileImage IMAGE, HV_ApplicationID TEXT, HV_PersonID TEXT, HV_RecoedID TEXT,
-  HV_IsProvisioned BIT NOT NULL DEFAULT 0, HV_Email TEXT, FinalIdentifier TEXT, TargetSystolic INT, TargetDiastolic INT,
-  Unit SMALLINT, WeightKg DECIMAL, WeightPound DECIMAL, BMI DECIMAL, AssociatedEmails TEXT,
+  PatientID INTEGER PRIMARY KEY AUTOINCREMENT, PatientNo TEXT COLLATE NOCASE, FirstName TEXT COLLATE NOCASE, LastName TEXT COLLATE NOCASE, DOB DATETIME,
+  HouseNumber TEXT COLLATE NOCASE, Street TEXT COLLATE NOCASE, City TEXT COLLATE NOCASE, State TEXT COLLATE NOCASE, Country TEXT COLLATE NOCASE, Telephone1 TEXT COLLATE NOCASE, Telephone2 TEXT COLLATE NOCASE, HeightCm INT,
+  HeightFeet INT, HeightInch INT, Gender SMALLINT, Zipcode TEXT COLLATE NOCASE, Password TEXT COLLATE NOCASE, UserLevel TEXT COLLATE NOCASE,
+  OnlineStorageMedium TEXT COLLATE NOCASE, EmailId TEXT COLLATE NOCASE, CloudPassword TEXT COLLATE NOCASE, DeviceId TEXT COLLATE NOCASE, UpgradedFromVersion TEXT COLLATE NOCASE,
+  IsInsertedInSyncQueue BIT, ProfileImage IMAGE, HV_ApplicationID TEXT COLLATE NOCASE, HV_PersonID TEXT COLLATE NOCASE, HV_RecoedID TEXT COLLATE NOCASE,
+  HV_IsProvisioned BIT NOT NULL DEFAULT 0, HV_Email TEXT COLLATE NOCASE, FinalIdentifier TEXT COLLATE NOCASE, TargetSystolic INT, TargetDiastolic INT,
+  Unit SMALLINT, WeightKg DECIMAL, WeightPound DECIMAL, BMI DECIMAL, AssociatedEmails TEXT COLLATE NOCASE,
   HasLastAccessed BIT NOT NULL DEFAULT 0, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0,
   DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
-  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT, UpdatedSource TEXT);
+  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE PulseMeasurements (
   PulseMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MeasurementDate DATETIME,
   StartTime DATETIME, EndTime DATETIME, PulseMin INT DEFAULT 0, PulseMax INT DEFAULT 0, PulseAverage INT DEFAULT 0,
-  RestingHeartRate INT DEFAULT 0, Type INT DEFAULT 0, PulseRawData TEXT, Duration INT DEFAULT 0, Comment TEXT,
+  RestingHeartRate INT DEFAULT 0, Type INT DEFAULT 0, PulseRawData TEXT COLLATE NOCASE, Duration INT DEFAULT 0, Comment TEXT COLLATE NOCASE,
   IncludeInGraph BIT NOT NULL DEFAULT 0, IsAddedManually BIT NOT NULL DEFAULT 0,
   IsUpdatedManually BIT NOT NULL DEFAULT 0, DeviceId INT DEFAULT 0, DeviceClientRelationshipId INT DEFAULT 0,
   CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
-  IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT,
-  UpdatedSource TEXT);
+  IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE,
+  UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE ReleaseVersionMaster (
-  ID INT PRIMARY KEY, SyncVersion TEXT, VersionNr SMALLINT DEFAULT 0, Application TEXT, OriginalVersion TEXT,
+  ID INT PRIMARY KEY, SyncVersion TEXT COLLATE NOCASE, VersionNr SMALLINT DEFAULT 0, Application TEXT COLLATE NOCASE, OriginalVersion TEXT COLLATE NOCASE,
   ReleaseDate DATETIME);
 CREATE TABLE RoleMaster (
-  RoleId INT PRIMARY KEY, RoleName TEXT, IsDeleted BIT NOT NULL DEFAULT 0);
+  RoleId INT PRIMARY KEY, RoleName TEXT COLLATE NOCASE, IsDeleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE ScaleDeviceProfileInfo (
   ScaleDeviceProfileInfoId INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT DEFAULT 0, HeightCm DECIMAL DEFAULT 0,
   DOB DATETIME, Gender SMALLINT DEFAULT 0, ActivityLevel INT DEFAULT 0, TargetWeight DECIMAL DEFAULT 0,
@@ -146,94 +146,94 @@ CREATE TABLE ScaleMeasurement (
   MeasurementTime DATETIME, WeightKg DECIMAL, WeightPound DECIMAL, BodyFatPct DECIMAL, BodyFatPctUpper DECIMAL,
   BodyFatPctLower DECIMAL, WaterPct DECIMAL, MusclePct DECIMAL, MusclePctUpper DECIMAL, MusclePctLower DECIMAL,
   BoneMassKg DECIMAL, BoneMassPound DECIMAL, BMI DECIMAL, BMRKCal INT DEFAULT 0, AMRKCal INT DEFAULT 0,
-  ActivityGrade INT DEFAULT 0, WaistCircumferenceCm DECIMAL, HipCircumferenceCm DECIMAL, WHR DECIMAL, Comment TEXT,
+  ActivityGrade INT DEFAULT 0, WaistCircumferenceCm DECIMAL, HipCircumferenceCm DECIMAL, WHR DECIMAL, Comment TEXT COLLATE NOCASE,
   IncludeInGraph BIT NOT NULL DEFAULT 0, StressLevel INT DEFAULT 0, IsAddedManually BIT NOT NULL DEFAULT 0,
   IsUpdatedManually BIT NOT NULL DEFAULT 0, DeviceId INT DEFAULT 0, Impedance INT, CreatedDate DATETIME,
   UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0,
-  RevisionCount INT DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT,
-  UpdatedSource TEXT);
+  RevisionCount INT DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE,
+  UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE Settings (
-  SettingID INTEGER PRIMARY KEY AUTOINCREMENT, DateFormat TEXT, TimeFormat TEXT, MetricFormat TEXT, Language TEXT,
-  Vesrion TEXT, UpdateCheck BIT NOT NULL DEFAULT 0, FirstDayofWeek INT DEFAULT 0, DataUploadEnvironment TEXT,
-  InterimVersion TEXT, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT, DeletedDate DATETIME,
+  SettingID INTEGER PRIMARY KEY AUTOINCREMENT, DateFormat TEXT COLLATE NOCASE, TimeFormat TEXT COLLATE NOCASE, MetricFormat TEXT COLLATE NOCASE, Language TEXT COLLATE NOCASE,
+  Vesrion TEXT COLLATE NOCASE, UpdateCheck BIT NOT NULL DEFAULT 0, FirstDayofWeek INT DEFAULT 0, DataUploadEnvironment TEXT COLLATE NOCASE,
+  InterimVersion TEXT COLLATE NOCASE, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT, DeletedDate DATETIME,
   IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
-  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT, UpdatedSource TEXT);
+  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE SleepDetails (
   SleepDetailId INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT DEFAULT 0, SleepMasterId INT DEFAULT 0,
   DateTime DATETIME, ByteValue INT, SleepMode INT, DeviceId INT, CreatedDate DATETIME, UpdatedDate DATETIME,
-  DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, Source TEXT, UpdatedSource TEXT);
+  DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE SleepMaster (
   SleepMasterId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, TotalSleep INT DEFAULT 0,
   DeepSleep INT DEFAULT 0, LightSleep INT DEFAULT 0, Awake INT DEFAULT 0, GoalSleep INT DEFAULT 0, Date DATETIME,
-  Comment TEXT, IncludeInGraph BIT NOT NULL DEFAULT 0, IsAddedManually BIT NOT NULL DEFAULT 0,
+  Comment TEXT COLLATE NOCASE, IncludeInGraph BIT NOT NULL DEFAULT 0, IsAddedManually BIT NOT NULL DEFAULT 0,
   IsUpdatedManually BIT NOT NULL DEFAULT 0, DeviceId INT DEFAULT 0, CreatedDate DATETIME, UpdatedDate DATETIME,
-  Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, Source TEXT,
-  UpdatedSource TEXT);
+  Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, Source TEXT COLLATE NOCASE,
+  UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE SyncRecordHistory (
-  ID INTEGER PRIMARY KEY AUTOINCREMENT, TableName TEXT, LastsyncHistoryID INT DEFAULT 0, UserId INT);
+  ID INTEGER PRIMARY KEY AUTOINCREMENT, TableName TEXT COLLATE NOCASE, LastsyncHistoryID INT DEFAULT 0, UserId INT);
 CREATE TABLE SynchronizationHistory (
   SynchronizationHistoryID INTEGER PRIMARY KEY AUTOINCREMENT, StartTime DATETIME, GlobalStartTime DATETIME,
-  EndTime DATETIME, GlobalEndTime DATETIME, PatientID INT, Status INT, Source TEXT);
+  EndTime DATETIME, GlobalEndTime DATETIME, PatientID INT, Status INT, Source TEXT COLLATE NOCASE);
 CREATE TABLE SynchronizationHistoryDetail (
   SynchronizationHistoryDetailID INTEGER PRIMARY KEY AUTOINCREMENT, SynchronizationHistoryID INT DEFAULT 0,
-  UploadStartTime DATETIME, UploadEndTime DATETIME, TableName TEXT, UploadedRecords INT, UploadStatus INT DEFAULT 0,
+  UploadStartTime DATETIME, UploadEndTime DATETIME, TableName TEXT COLLATE NOCASE, UploadedRecords INT, UploadStatus INT DEFAULT 0,
   DownloadStartTime DATETIME, DownloadEndTime DATETIME, DownloadedRecords INT, DownloadStatus INT, EndTime DATETIME,
-  Status INT, Source TEXT);
+  Status INT, Source TEXT COLLATE NOCASE);
 CREATE TABLE SynchronizationQueue (
-  ID INTEGER PRIMARY KEY AUTOINCREMENT, UserId INT, TableName TEXT, RecordData TEXT);
+  ID INTEGER PRIMARY KEY AUTOINCREMENT, UserId INT, TableName TEXT COLLATE NOCASE, RecordData TEXT COLLATE NOCASE);
 CREATE TABLE TemperatureMeasurements (
   TemperatureMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MeasurementDate DATETIME,
   MeasurementTime DATETIME, Fahrenheit DECIMAL DEFAULT 0, Celsius DECIMAL DEFAULT 0, HasFever BIT NOT NULL DEFAULT 0,
-  MeasurementType INT DEFAULT 0, Comment TEXT, IncludeInGraph BIT NOT NULL DEFAULT 0,
+  MeasurementType INT DEFAULT 0, Comment TEXT COLLATE NOCASE, IncludeInGraph BIT NOT NULL DEFAULT 0,
   IsAddedManually BIT NOT NULL DEFAULT 0, IsUpdatedManually BIT NOT NULL DEFAULT 0, DeviceId INT DEFAULT 0,
-  DeviceClientRelationshipId TEXT, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0,
+  DeviceClientRelationshipId TEXT COLLATE NOCASE, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0,
   DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1,
-  Source TEXT, UpdatedSource TEXT);
+  Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE TemperatureSettings (
   TemperatureSettingsID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, TemperatureUnit INT DEFAULT 0,
   CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
-  IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT,
-  UpdatedSource TEXT);
+  IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE,
+  UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE UserDevices (
   UserDeviceID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, IsSelected BIT NOT NULL DEFAULT 0,
   IsDefault BIT NOT NULL DEFAULT 0, DeviceId INT DEFAULT 0, UserOnDevice INT DEFAULT 0, UserDetectionLimits INT,
-  ScaleName TEXT, PowerSavingMode BIT, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0,
+  ScaleName TEXT COLLATE NOCASE, PowerSavingMode BIT, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0,
   DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
-  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT, UpdatedSource TEXT);
+  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE UserMedication (
-  MeasurementMedicationId INTEGER PRIMARY KEY AUTOINCREMENT, MeasurementRecordIdentifier TEXT,
-  UserRecordIdentifier TEXT, JsonData TEXT, IsDeleted BIT NOT NULL DEFAULT 0);
+  MeasurementMedicationId INTEGER PRIMARY KEY AUTOINCREMENT, MeasurementRecordIdentifier TEXT COLLATE NOCASE,
+  UserRecordIdentifier TEXT COLLATE NOCASE, JsonData TEXT COLLATE NOCASE, IsDeleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE UserProfilePicture (
   UserProfilePictureId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, ImageData IMAGE,
   IsDeleted BIT NOT NULL DEFAULT 0, CreatedDate DATETIME, UpdatedDate DATETIME, DeletedDate DATETIME,
-  GlobalTime DATETIME, Source TEXT, UpdatedSource TEXT);
+  GlobalTime DATETIME, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE UsersInRole (
   UserInRoleId INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT DEFAULT 0, RoleId INT DEFAULT 0,
   IsSelected BIT NOT NULL DEFAULT 0);
 CREATE TABLE UserSyncSettings (
   SyncSettingsId INTEGER PRIMARY KEY AUTOINCREMENT, UserId INT DEFAULT 0, IsAutoSync BIT NOT NULL DEFAULT 0,
-  SyncTimeInterval INT DEFAULT 0, AccessToken TEXT, AccessTokenExpirationDateTime DATETIME, Revision INT DEFAULT 0,
-  IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, Source TEXT, UpdatedSource TEXT);
+  SyncTimeInterval INT DEFAULT 0, AccessToken TEXT COLLATE NOCASE, AccessTokenExpirationDateTime DATETIME, Revision INT DEFAULT 0,
+  IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE UserTargetWeight (
   TargetWeightId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, TargetStartDate DATETIME,
   CurrentWeight DECIMAL DEFAULT 0, CurrentWeightPound DECIMAL DEFAULT 0, TargetDate DATETIME,
-  TargetWeightKg DECIMAL DEFAULT 0, TargetWeightPound DECIMAL DEFAULT 0, Comment TEXT, CreatedDate DATETIME,
+  TargetWeightKg DECIMAL DEFAULT 0, TargetWeightPound DECIMAL DEFAULT 0, Comment TEXT COLLATE NOCASE, CreatedDate DATETIME,
   UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0,
-  RevisionCount INT DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT,
-  UpdatedSource TEXT);
+  RevisionCount INT DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE,
+  UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE UserWHRManagement (
   UserWHRId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MeasurementDate DATETIME,
   MeasurementTime DATETIME, WaistCircumferenceCm DECIMAL DEFAULT 0, HipCircumferenceCm DECIMAL DEFAULT 0,
-  WaistCircumferenceInch DECIMAL DEFAULT 0, HipCircumferenceInch DECIMAL DEFAULT 0, WHR DECIMAL DEFAULT 0, Comment TEXT,
+  WaistCircumferenceInch DECIMAL DEFAULT 0, HipCircumferenceInch DECIMAL DEFAULT 0, WHR DECIMAL DEFAULT 0, Comment TEXT COLLATE NOCASE,
   CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
   IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
-  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT, UpdatedSource TEXT);
+  IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE ASMeasurementDetails_History (
   ASMeasurementDetailID INT, PatientId INT, ASMeasurementID INT, MeasurementDate DATETIME, MeasurementTime DATETIME,
-  NormalDuration INT, IntensiveDuration INT, StepWalked INT, StepRun INT, Comment TEXT, IncludeInGraph BIT,
+  NormalDuration INT, IntensiveDuration INT, StepWalked INT, StepRun INT, Comment TEXT COLLATE NOCASE, IncludeInGraph BIT,
   IsAddedManually BIT, IsUpdatedManually BIT, DeviceId INT, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT,
-  DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT,
-  UpdatedSource TEXT);
+  DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT COLLATE NOCASE,
+  UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE ASMeasurements_History (
   ASMeasurementID INT, PatientId INT, MeasurementDate DATETIME, TotalDuration INT, DeviceId INT,
   TotalNormalDuration INT, TotalIntensiveDuration INT, TotalSteps INT, TotalStepsWalked INT, TotalStepsRun INT,
@@ -241,86 +241,86 @@ CREATE TABLE ASMeasurements_History (
   TotalNormalDistanceMiles DECIMAL, TotalIntensiveDistanceMiles DECIMAL, StrideWalkCm INT, StrideRunCm INT,
   SmileLevel INT, DailyCalConsumption DECIMAL, FatBurntGram DECIMAL, FatBurntOunce DECIMAL, BMR INT, Goal INT,
   GoalUnit INT, CalorieGoal INT, IsPartiallyTransferData BIT, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT,
-  DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT,
-  UpdatedSource TEXT);
+  DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT COLLATE NOCASE,
+  UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE ASSettings_History (
   ASSettingsID INT, PatientID INT, GoalSteps INT, WeightPound DECIMAL, WeightKg DECIMAL, StrideWalkCm INT,
   StrideWalkFt INT, StrideWalkInch INT, StrideRunCm INT, StrideRunFt INT, StrideRunInch INT, GoalUnit INT,
-  GoalSleep INT, AlarmStatus BIT, AlarmMinute INT, AlarmHour INT, MACAddress TEXT, UDID TEXT, Over100PctGoal BIT,
+  GoalSleep INT, AlarmStatus BIT, AlarmMinute INT, AlarmHour INT, MACAddress TEXT COLLATE NOCASE, UDID TEXT COLLATE NOCASE, Over100PctGoal BIT,
   ActiveMode INT, CalorieBurnedPerStep DECIMAL, BMR INT, CalorieGoal INT, IsGoalReached BIT, CreatedDate DATETIME,
   UpdatedDate DATETIME, Revision INT, DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME,
-  IsNewRecord BIT, Source TEXT, UpdatedSource TEXT);
+  IsNewRecord BIT, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE DeviceClassDurationSettings_History (
-  DeviceClassDurationSettingId INT, PatientID INT, DeviceClassId INT, Duration TEXT, StartTime DATETIME,
+  DeviceClassDurationSettingId INT, PatientID INT, DeviceClassId INT, Duration TEXT COLLATE NOCASE, StartTime DATETIME,
   EndTime DATETIME, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT, DeletedDate DATETIME, IsDeleted BIT,
-  RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT, UpdatedSource TEXT);
+  RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE GlucoseMeasurement_History (
   GlucoseMeasurementID INT, PatientId INT, MeasurementDate DATETIME, MeasurementTime DATETIME, SugarLevel_mgdl DECIMAL,
-  SugarLevel_mmol DECIMAL, hBA1c DECIMAL, BreadUnits DECIMAL, InsulinLong DECIMAL, Insulin DECIMAL, Comment TEXT,
-  IncludeInGraph BIT, StressLevel INT, IsAddedManually BIT, IsUpdatedManually BIT, DeviceId INT, Unit TEXT,
-  DeviceClassDurationSettingId INT, Marking SMALLINT, Sports TEXT, IsInvalidData BIT, SerialNumber TEXT,
+  SugarLevel_mmol DECIMAL, hBA1c DECIMAL, BreadUnits DECIMAL, InsulinLong DECIMAL, Insulin DECIMAL, Comment TEXT COLLATE NOCASE,
+  IncludeInGraph BIT, StressLevel INT, IsAddedManually BIT, IsUpdatedManually BIT, DeviceId INT, Unit TEXT COLLATE NOCASE,
+  DeviceClassDurationSettingId INT, Marking SMALLINT, Sports TEXT COLLATE NOCASE, IsInvalidData BIT, SerialNumber TEXT COLLATE NOCASE,
   CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT, DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT,
-  GlobalTime DATETIME, IsNewRecord BIT, Source TEXT, UpdatedSource TEXT);
+  GlobalTime DATETIME, IsNewRecord BIT, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE GlucoseSettings_History (
-  GlucoseSettingId INT, PatientId INT, DisplayUnit TEXT, TargetStartValue_mmol DECIMAL, TargetEndValue_mmol DECIMAL,
+  GlucoseSettingId INT, PatientId INT, DisplayUnit TEXT COLLATE NOCASE, TargetStartValue_mmol DECIMAL, TargetEndValue_mmol DECIMAL,
   TargetStartValue_mgdl DECIMAL, TargetEndValue_mgdl DECIMAL, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT,
-  DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT,
-  UpdatedSource TEXT);
+  DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT COLLATE NOCASE,
+  UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE MeasurementMedicationRef_History (
   MeasurementMedicationId INT, MedicationId INT, GlucoseMeasurementId INT, MeasurementID INT, ScaleMeasurementID INT,
   ASMeasurementDetailID INT, SleepMasterId INT, POMeasurementID INT, PulseMeasurementID INT,
-  TemperatureMeasurementID INT, PatientId INT, Dose DECIMAL, DoseUnit TEXT, HowOftenTaken TEXT, CreatedDate DATETIME,
+  TemperatureMeasurementID INT, PatientId INT, Dose DECIMAL, DoseUnit TEXT COLLATE NOCASE, HowOftenTaken TEXT COLLATE NOCASE, CreatedDate DATETIME,
   UpdatedDate DATETIME, Revision INT, DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME,
-  IsNewRecord BIT, Source TEXT, UpdatedSource TEXT);
+  IsNewRecord BIT, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE Measurements_History (
   MeasurementID INT, PatientId INT, Systolic INT, Diastolic INT, Pulse INT, HeartRhythmDisorder BIT,
-  RestingIndicator BIT, MeasurementDate DATETIME, MeasurementTime DATETIME, Comment TEXT, IncludeInGraph BIT,
+  RestingIndicator BIT, MeasurementDate DATETIME, MeasurementTime DATETIME, Comment TEXT COLLATE NOCASE, IncludeInGraph BIT,
   StressLevel DOUBLE, IsAddedManually BIT, IsUpdatedManually BIT, DeviceId INT, DeviceClassDurationSettingId INT,
   CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT, DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT,
-  GlobalTime DATETIME, IsNewRecord BIT, Source TEXT, UpdatedSource TEXT);
+  GlobalTime DATETIME, IsNewRecord BIT, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE Medication_History (
-  MedicationId INT, PatientId INT, MedicationName TEXT, Strength DECIMAL, StrengthUnit TEXT, Dose DECIMAL,
-  DoseUnit TEXT, HowTaken TEXT, HowOftenTaken TEXT, ReasonForTaking TEXT, Note TEXT, IsAutocomplete BIT,
+  MedicationId INT, PatientId INT, MedicationName TEXT COLLATE NOCASE, Strength DECIMAL, StrengthUnit TEXT COLLATE NOCASE, Dose DECIMAL,
+  DoseUnit TEXT COLLATE NOCASE, HowTaken TEXT COLLATE NOCASE, HowOftenTaken TEXT COLLATE NOCASE, ReasonForTaking TEXT COLLATE NOCASE, Note TEXT COLLATE NOCASE, IsAutocomplete BIT,
   MedicationMasterId INT, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT, DeletedDate DATETIME, IsDeleted BIT,
-  RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT, UpdatedSource TEXT);
+  RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE Patient_History (
-  PatientID INT, PatientNo TEXT, FirstName TEXT, LastName TEXT, DOB DATETIME, HouseNumber TEXT, Street TEXT, City TEXT,
-  State TEXT, Country TEXT, Telephone1 TEXT, Telephone2 TEXT, HeightCm INT, HeightFeet INT, HeightInch INT,
-  Gender SMALLINT, Zipcode TEXT, Password TEXT, UserLevel TEXT, OnlineStorageMedium TEXT, EmailId TEXT,
-  CloudPassword TEXT, DeviceId TEXT, UpgradedFromVersion TEXT, IsInsertedInSyncQueue BIT, ProfileImage IMAGE,
-  HV_ApplicationID TEXT, HV_PersonID TEXT, HV_RecoedID TEXT, HV_IsProvisioned BIT, HV_Email TEXT, FinalIdentifier TEXT,
+  PatientID INT, PatientNo TEXT COLLATE NOCASE, FirstName TEXT COLLATE NOCASE, LastName TEXT COLLATE NOCASE, DOB DATETIME, HouseNumber TEXT COLLATE NOCASE, Street TEXT COLLATE NOCASE, City TEXT COLLATE NOCASE,
+  State TEXT COLLATE NOCASE, Country TEXT COLLATE NOCASE, Telephone1 TEXT COLLATE NOCASE, Telephone2 TEXT COLLATE NOCASE, HeightCm INT, HeightFeet INT, HeightInch INT,
+  Gender SMALLINT, Zipcode TEXT COLLATE NOCASE, Password TEXT COLLATE NOCASE, UserLevel TEXT COLLATE NOCASE, OnlineStorageMedium TEXT COLLATE NOCASE, EmailId TEXT COLLATE NOCASE,
+  CloudPassword TEXT COLLATE NOCASE, DeviceId TEXT COLLATE NOCASE, UpgradedFromVersion TEXT COLLATE NOCASE, IsInsertedInSyncQueue BIT, ProfileImage IMAGE,
+  HV_ApplicationID TEXT COLLATE NOCASE, HV_PersonID TEXT COLLATE NOCASE, HV_RecoedID TEXT COLLATE NOCASE, HV_IsProvisioned BIT, HV_Email TEXT COLLATE NOCASE, FinalIdentifier TEXT COLLATE NOCASE,
   TargetSystolic INT, TargetDiastolic INT, Unit SMALLINT, WeightKg DECIMAL, WeightPound DECIMAL, BMI DECIMAL,
-  AssociatedEmails TEXT, HasLastAccessed BIT, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT,
-  DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT,
-  UpdatedSource TEXT);
+  AssociatedEmails TEXT COLLATE NOCASE, HasLastAccessed BIT, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT,
+  DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT COLLATE NOCASE,
+  UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE ScaleMeasurement_History (
   ScaleMeasurementID INT, PatientId INT, MeasurementDate DATETIME, MeasurementTime DATETIME, WeightKg DECIMAL,
   WeightPound DECIMAL, BodyFatPct DECIMAL, BodyFatPctUpper DECIMAL, BodyFatPctLower DECIMAL, WaterPct DECIMAL,
   MusclePct DECIMAL, MusclePctUpper DECIMAL, MusclePctLower DECIMAL, BoneMassKg DECIMAL, BoneMassPound DECIMAL,
   BMI DECIMAL, BMRKCal INT, AMRKCal INT, ActivityGrade INT, WaistCircumferenceCm DECIMAL, HipCircumferenceCm DECIMAL,
-  WHR DECIMAL, Comment TEXT, IncludeInGraph BIT, StressLevel INT, IsAddedManually BIT, IsUpdatedManually BIT,
+  WHR DECIMAL, Comment TEXT COLLATE NOCASE, IncludeInGraph BIT, StressLevel INT, IsAddedManually BIT, IsUpdatedManually BIT,
   DeviceId INT, Impedance INT, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT, DeletedDate DATETIME,
-  IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT, UpdatedSource TEXT);
+  IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE Settings_History (
-  SettingID INT, DateFormat TEXT, TimeFormat TEXT, MetricFormat TEXT, Language TEXT, Vesrion TEXT, UpdateCheck BIT,
-  FirstDayofWeek INT, DataUploadEnvironment TEXT, InterimVersion TEXT, CreatedDate DATETIME, UpdatedDate DATETIME,
+  SettingID INT, DateFormat TEXT COLLATE NOCASE, TimeFormat TEXT COLLATE NOCASE, MetricFormat TEXT COLLATE NOCASE, Language TEXT COLLATE NOCASE, Vesrion TEXT COLLATE NOCASE, UpdateCheck BIT,
+  FirstDayofWeek INT, DataUploadEnvironment TEXT COLLATE NOCASE, InterimVersion TEXT COLLATE NOCASE, CreatedDate DATETIME, UpdatedDate DATETIME,
   Revision INT, DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT,
-  Source TEXT, UpdatedSource TEXT);
+  Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE UserDevices_History (
   UserDeviceID INT, PatientId INT, IsSelected BIT, IsDefault BIT, DeviceId INT, UserOnDevice INT,
-  UserDetectionLimits INT, ScaleName TEXT, PowerSavingMode BIT, CreatedDate DATETIME, UpdatedDate DATETIME,
+  UserDetectionLimits INT, ScaleName TEXT COLLATE NOCASE, PowerSavingMode BIT, CreatedDate DATETIME, UpdatedDate DATETIME,
   Revision INT, DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME, IsNewRecord BIT,
-  Source TEXT, UpdatedSource TEXT);
+  Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE UserTargetWeight_History (
   TargetWeightId INT, PatientId INT, TargetStartDate DATETIME, CurrentWeight DECIMAL, CurrentWeightPound DECIMAL,
-  TargetDate DATETIME, TargetWeightKg DECIMAL, TargetWeightPound DECIMAL, Comment TEXT, CreatedDate DATETIME,
+  TargetDate DATETIME, TargetWeightKg DECIMAL, TargetWeightPound DECIMAL, Comment TEXT COLLATE NOCASE, CreatedDate DATETIME,
   UpdatedDate DATETIME, Revision INT, DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT, GlobalTime DATETIME,
-  IsNewRecord BIT, Source TEXT, UpdatedSource TEXT);
+  IsNewRecord BIT, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE UserWHRManagement_History (
   UserWHRId INT, PatientId INT, MeasurementDate DATETIME, MeasurementTime DATETIME, WaistCircumferenceCm DECIMAL,
-  HipCircumferenceCm DECIMAL, WaistCircumferenceInch DECIMAL, HipCircumferenceInch DECIMAL, WHR DECIMAL, Comment TEXT,
+  HipCircumferenceCm DECIMAL, WaistCircumferenceInch DECIMAL, HipCircumferenceInch DECIMAL, WHR DECIMAL, Comment TEXT COLLATE NOCASE,
   CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT, DeletedDate DATETIME, IsDeleted BIT, RevisionCount INT,
-  GlobalTime DATETIME, IsNewRecord BIT, Source TEXT, UpdatedSource TEXT);
+  GlobalTime DATETIME, IsNewRecord BIT, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 INSERT INTO Settings (SettingID, DateFormat, TimeFormat, MetricFormat, [Language], Vesrion, UpdateCheck, FirstDayofWeek)
   VALUES (1, 'dd.MM.yyyy', '24-hours', 'Metric', 'en-US', '3.14', 1, 1);
 INSERT INTO ReleaseVersionMaster (ID, Application, VersionNr, OriginalVersion, ReleaseDate, SyncVersion)

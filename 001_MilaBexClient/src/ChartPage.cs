@@ -161,14 +161,14 @@ namespace MilaBex.Client
         }
 
         /// <summary>
-        /// Shows the chart parts when there is data, else the "no data" message, and ends the busy
-        /// indicator of an on-screen load.
+        /// Shows the chart parts when there are points, else the "no data" message, and ends the
+        /// busy indicator of an on-screen load.
         /// </summary>
-        protected void ShowChartOrMessage(bool hasData, UIElement lblMsg, params UIElement[] chartParts)
+        protected void ShowChartOrMessage(UIElement lblMsg, params UIElement[] chartParts)
         {
             foreach (UIElement part in chartParts)
-                part.Visibility = hasData ? Visibility.Visible : Visibility.Collapsed;
-            lblMsg.Visibility = hasData ? Visibility.Collapsed : Visibility.Visible;
+                part.Visibility = chartDataCount > 0 ? Visibility.Visible : Visibility.Collapsed;
+            lblMsg.Visibility = chartDataCount > 0 ? Visibility.Collapsed : Visibility.Visible;
             if (!isPrintLayout)
                 App.ShowHideBusyIndicator(false);
         }

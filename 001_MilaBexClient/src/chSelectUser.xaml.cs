@@ -48,19 +48,23 @@ namespace MilaBex.Client
         void chSelectUser_Loaded(object sender, RoutedEventArgs e)
         {
             // No profiles opens the profile editor and exactly one is selected at once. In both
-            // cases the grid stays empty and the window is not closed here.
+            // cases there is nothing to choose, so the window closes at once and keeps that page.
             patientService = new PatientService();
             List<Patient> lstPatient = patientService.SelectPatientFullName();
             if (lstPatient == null || lstPatient.Count == 0)
             {
                 ucUserProfileTabControl nextPage = new ucUserProfileTabControl();
                 NavigateToPage(nextPage);
+                this.Closing -= chSelectUser_Closing;
+                this.Close();
             }
             else if (lstPatient.Count == 1)
             {
                 GeneralDeclaration.currentSelectedPatientId  = lstPatient.ElementAt(0).PatientID;
                 ucHomePage homePage = new ucHomePage();
                 NavigateToPage(homePage);
+                this.Closing -= chSelectUser_Closing;
+                this.Close();
             }
             else
             {

@@ -128,7 +128,7 @@ namespace MilaBex.Client
             }
             else
                 RadChart1.DataContext = null;
-            ShowChartOrMessage(chartDataCount > 0, lblMsg, grdChartGridMain, stkChart1Info);
+            ShowChartOrMessage(lblMsg, grdChartGridMain, stkChart1Info);
         }
 
         #endregion Public Methods

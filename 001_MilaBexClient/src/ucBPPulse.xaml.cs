@@ -94,19 +94,19 @@ namespace MilaBex.Client
             return new MeasurementsService().SelectMeasurementsByPatientIdAndFiltersForChart(GeneralDeclaration.currentSelectedPatientId, fromDate, toDate);
         }
 
-        public override void UpdateChartDataSource(List<ChartData> chartData)
+        public override void UpdateChartDataSource(List<ChartData> list)
         {
-            if (SetChartData(chartData))
+            if (SetChartData(list))
             {
                 // The Y range runs from the lowest diastolic or pulse to the highest systolic.
-                App.SetYAxes(RadChart1, chartData.Min(c => Math.Min(c.Diastolic, c.Pulse)), chartData.Max(c => Math.Max(c.Systolic, c.MAD)), DeviceClassName.BloodPressureMonitor);
-                RadChart1.DataContext = chartData;
+                App.SetYAxes(RadChart1, list.Min(c => Math.Min(c.Diastolic, c.Pulse)), list.Max(c => Math.Max(c.Systolic, c.MAD)), DeviceClassName.BloodPressureMonitor);
+                RadChart1.DataContext = list;
                 SetDayLabelFormat(RadChart1);
                 Layoutroot_LayoutUpdated(null, null);
             }
             else
                 RadChart1.DataContext = null;
-            ShowChartOrMessage(chartDataCount > 0, lblMsg, grdChartGridMain, stkChartInfo);
+            ShowChartOrMessage(lblMsg, grdChartGridMain, stkChartInfo);
         }
 
         #endregion Public Methods

@@ -72,19 +72,19 @@ namespace MilaBex.Client
             return new GlucoseMeasurementService().SelectGlucoseMeasurementsByPatientIdAndFiltersForChart(GeneralDeclaration.currentSelectedPatientId, fromDate, toDate);
         }
 
-        public override void UpdateChartDataSource(List<GlucoseChartData> chartData)
+        public override void UpdateChartDataSource(List<GlucoseChartData> list)
         {
-            if (SetChartData(chartData))
+            if (SetChartData(list))
             {
-                App.SetYAxes(RadChart1, (int)chartData.Min(c => c.SugarLevel), (int)Math.Ceiling(chartData.Max(c => c.SugarLevel)), DeviceClassName.BloodGlucoseMonitor);
-                RadChart1.DataContext = chartData;
+                App.SetYAxes(RadChart1, (int)list.Min(c => c.SugarLevel), (int)Math.Ceiling(list.Max(c => c.SugarLevel)), DeviceClassName.BloodGlucoseMonitor);
+                RadChart1.DataContext = list;
                 SetDayLabelFormat(RadChart1);
                 seriesGlucose.ItemToolTipFormat = "#Y{0.0} " + GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Replace("_", "/");
                 Layoutroot_LayoutUpdated(null, null);
             }
             else
                 RadChart1.DataContext = null;
-            ShowChartOrMessage(chartDataCount > 0, lblMsg, grdChartGridMain, stkChartInfo);
+            ShowChartOrMessage(lblMsg, grdChartGridMain, stkChartInfo);
         }
 
         #endregion Public Methods

@@ -93,18 +93,18 @@ namespace MilaBex.Client
             return new PulseOximeterService().SelectPOMeasurementsByPatientIdAndFiltersForChart(GeneralDeclaration.currentSelectedPatientId, fromDate, toDate);
         }
 
-        public override void UpdateChartDataSource(List<PulseOximeter> chartData)
+        public override void UpdateChartDataSource(List<PulseOximeter> list)
         {
-            if (SetChartData(chartData))
+            if (SetChartData(list))
             {
-                App.SetYAxes(RadChart1, chartData.Min(c => Math.Min(c.SPO2AvgVal, c.PulseAvgVal)), chartData.Max(c => Math.Max(c.SPO2AvgVal, c.PulseAvgVal)), DeviceClassName.PulseOximeter);
-                RadChart1.DataContext = chartData;
+                App.SetYAxes(RadChart1, list.Min(c => Math.Min(c.SPO2AvgVal, c.PulseAvgVal)), list.Max(c => Math.Max(c.SPO2AvgVal, c.PulseAvgVal)), DeviceClassName.PulseOximeter);
+                RadChart1.DataContext = list;
                 SetDayLabelFormat(RadChart1);
                 Layoutroot_LayoutUpdated(null, null);
             }
             else
                 RadChart1.DataContext = null;
-            ShowChartOrMessage(chartDataCount > 0, lblMsg, grdChartGridMain, stkChartInfo);
+            ShowChartOrMessage(lblMsg, grdChartGridMain, stkChartInfo);
         }
 
         #endregion Public Methods

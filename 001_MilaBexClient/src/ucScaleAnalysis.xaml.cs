@@ -89,7 +89,7 @@ namespace MilaBex.Client
             }
             else
                 RadChart1.DataContext = null;
-            ShowChartOrMessage(chartDataCount > 0, lblMsg, grdChartGridMain, Group2);
+            ShowChartOrMessage(lblMsg, grdChartGridMain, Group2);
         }
 
         #endregion

@@ -126,7 +126,7 @@ namespace MilaBex.Client
             }
             else
                 RadChartWeight.DataContext = RadChartPct.DataContext = null;
-            ShowChartOrMessage(chartDataCount > 0, lblMsg, grdChartGridMain);
+            ShowChartOrMessage(lblMsg, grdChartGridMain);
         }
 
         #endregion Public Methods

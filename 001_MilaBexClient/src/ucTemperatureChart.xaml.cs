@@ -101,7 +101,7 @@ namespace MilaBex.Client
             }
             else
                 RadChart1.DataContext = null;
-            ShowChartOrMessage(chartDataCount > 0, lblMsg, grdChartGridMain, stkChartInfo);
+            ShowChartOrMessage(lblMsg, grdChartGridMain, stkChartInfo);
         }
 
         #endregion Public Methods

@@ -49,9 +49,7 @@ namespace MilaBex.Core
             /// Imperial is 1 and Metric is 2. A zero or unset value is not a named unit.
             /// </summary>
             Imperial = 1,
-            Metric = 2,
-            // Names the other parts use, numbered after the members above.
-            Inch
+            Metric = 2
         }
         /// <summary>
         /// Enum for the glucose units
@@ -85,7 +83,7 @@ namespace MilaBex.Core
             DataTransfer,
             ExcelExport,
             // Names the other parts use, numbered after the members above.
-            GlossoMX101, deviceSync
+            GlossoMX101
         }
 
 
@@ -153,10 +151,10 @@ namespace MilaBex.Core
             BF105 = 44,	/* BF_105 */ 
             // Names the other parts use, numbered after the members above.
             ACCTIV_Schrittzähler, AS150, AS500, BC80Fi, BCT200, BF800, BF915, BF950, BLE_BCG,
-            BLE_BCG_750, BLE_BCG_WOW, BLM_9000, BM380, BM400BT, BM47, BM96, BPM200AND220, BPM25, BPM45, BUABOVE,
+            BLE_BCG_750, BLE_BCG_WOW, BLM_9000, BM380, BM400BT, BM96, BPM200AND220, BPM25, BPM45, BUABOVE,
             BUC_019, BodyAnalysisScale, DESKTOP, EAR45, EM49, EM59, EvmeriaHealthManager, Evmeria_BC54, Evmeria_BC57,
             Evmeria_BC57_AFIB_FW21x, Evmeria_BC57_AFIB_FW22x, HomeDiagnostics, PO30, PO40, PO60, PO80,
-            PROX100, PROX110, PROX350, SLEEP1, SLEEP2, SLEEP3, SLEEP4, ActivitySensor, Activity_Sensor
+            PROX100, PROX110, PROX350, SLEEP1, SLEEP2, SLEEP3, SLEEP4
         }
 
         /// <summary>
@@ -231,9 +229,7 @@ namespace MilaBex.Core
             WE,
             WI,
             // Names the other parts use, numbered after the members above.
-            A, BDH, BHM, BM, CM, CPM, C, CommunityApp, DMS, DM, EvmeriaHealthManager,
-            EvmeriaMC, Evmeria, HDM, HM, HPM, Manual, MilaBex, PO, P, SCL, S,
-            Sys, TMW, WPFClient, Web, WinPCManager
+            BDH, CPM, DM, EvmeriaMC, HM, HPM, Manual, PO, Sys, TMW, Web
         }
         /// <summary>
         /// Gets the WHO Grade
@@ -293,9 +289,7 @@ namespace MilaBex.Core
             /// <summary>
             /// None comes last, so it is 4, not 0. An unset field of this type reads as Breakfast.
             /// </summary>
-            None,
-            // Names the other parts use, numbered after the members above.
-            Error
+            None
         }
 
         /// <summary>
@@ -359,8 +353,7 @@ namespace MilaBex.Core
             FormateDataError,
             DeviceNeedsToReset,
             // Names the other parts use, numbered after the members above.
-            AppCouldNotConnect, DataTransferCanceled, DriverInformation, NoDeviceDriver, NoDevice, PressReset,
-            TransferFailed, TryAgain, WrongDeviceName
+            WrongDeviceName
         }
 
         /// <summary>
@@ -375,9 +368,7 @@ namespace MilaBex.Core
             Blackberry,
             Windows,
             UpdateSite,
-            IPad,
-            // Names the other parts use, numbered after the members above.
-            Client, CloudServer, Desktop, PCManager, Server
+            IPad
         }
 
         /// <summary>
@@ -422,16 +413,7 @@ namespace MilaBex.Core
             MedicationTaken,
             TemperatureMeasurements,
             TemperatureSettings,
-            UserProfilePicture,
-            // Names the other parts use, numbered after the members above.
-            CMMEDICATION, Device, LookupDetails, MEDICIN, MRP, ManualMedication, MedicationDetails, MedicationPatterns,
-            MedicationRefOutbox, MedicationsMaster, POMeasurement, SynchronizationHistoryDetails,
-            TemperatureMeasurement, USRSETTINGS, UserWHRManagementLastCount, User,
-            as_measurements_details_table, as_measurements_table, as_settings_table,
-            device_class_duration_settings_table, device_table, glucose_settings_table, lookup_table,
-            measurement_medication_ref_table, medication_master_table, medication_table, scale_measurement_table,
-            settings_table, tblPulseAlert, temp_bp_measurements_table, temp_glucose_measurements_table, usedevices,
-            user_devices_table, user_table, user_targetweight_goal_table, user_whr_management_table
+            UserProfilePicture
         }
         /// <summary>
         /// Gets the lookup types
@@ -444,9 +426,7 @@ namespace MilaBex.Core
             DateFormat,
             TimeFormat,
             MetricFormat,
-            Language,
-            // Names the other parts use, numbered after the members above.
-            Dose, Strength, dateFormat, lookup_language, metricFormat, timeFormat
+            Language
         }
         /// <summary>
         /// Gets the Weight Group
@@ -508,10 +488,7 @@ namespace MilaBex.Core
             GLM, GLS, MMR, MEA, MED, MDM, PRO, PRD, SCI, SCM, SET, USE, USD, UTW, UWM, SYH, SHD, USS, SLM, SLD, POM, PUM, USM,
             MET, TEM, TMS, UPP,
             // Names the other parts use, numbered after the members above.
-            ASMEASUREMENTS, ASSettings, DeviceClassDurationSettings, GM, GlucoseSettings,
-            Measurement, MedicationMeasurementRef, Medication, Patient, SET_TEMPERATURE, SET_USERPROFILEPICTURE,
-            SET_USERSYNCSETTINGS, Scale, TemperatureSettings, Thermometer, UD,
-            USR, US, UWMI, WS
+            ASSettings, DeviceClassDurationSettings, GM, GlucoseSettings, Medication, Patient, TemperatureSettings
         }
         ///<summary>
         /// Gets the Time Block
@@ -549,7 +526,7 @@ namespace MilaBex.Core
             Day = 5,
             RESTOFTHEDAY = 6,
             // Names the other parts use, numbered after the members above.
-            AllDay, NONE, None, Other, Time, Whole
+            Other, Time, None = 0
         }
         public enum TimePeriodGerman
         {
@@ -699,9 +676,7 @@ namespace MilaBex.Core
         {
             DataMigrationMode,
             RestoreApplication,
-            SingleUserApplication,
-            // Names the other parts use, numbered after the members above.
-            SingleUserRestore, SystemRestore
+            SingleUserApplication
         }
 
         /// <summary>
@@ -710,9 +685,7 @@ namespace MilaBex.Core
         public enum SecurityMode
         {
             Add,
-            Update,
-            // Names the other parts use, numbered after the members above.
-            AddPassword, ChangeSecurityPassword, SetSecurityMode, UpdatePassword
+            Update
         }
 
         /// <summary>
@@ -729,8 +702,7 @@ namespace MilaBex.Core
             Locked,
             None,
             // Names the other parts use, numbered after the members above.
-            Active, CEASED, CanceledDataSyncWithEmail, Couple, EntertPassword, Failed, Inactive, LoginSuccess, New,
-            NotExists, PasswordAttemptExceeds, SELFREGISTERED, Success
+            CanceledDataSyncWithEmail, SELFREGISTERED
         }
         /// <summary>
         /// Gets the user level
@@ -738,11 +710,7 @@ namespace MilaBex.Core
         public enum UserLevel
         {
             Basic,
-            Advanced,
-            // Names the other parts use, numbered after the members above.
-            ADVANCED, A, Admin, Administrator, Advance, AdvancedLevel, BasicLevel, DesignGroup, Doctor, FeatureUser,
-            FreeUser, Full, High, Hospital, Intermediate, Level1, Manager, Member, Normal, PATIENT, PROF, Premium,
-            Self, Standard, professional
+            Advanced
         }
         /// <summary>
         /// Gets the Operation mode
@@ -757,8 +725,7 @@ namespace MilaBex.Core
             Edit,
             MemoryEdit,
             // Names the other parts use, numbered after the members above.
-            AddNewPatient, AddNewandSupport, DataTransfer, Login, MultiAdd, MultiEdit, New, Update, View, add, read,
-            edit
+            AddNewandSupport, Login
         }
 
         /// <summary>
@@ -784,9 +751,7 @@ namespace MilaBex.Core
         public enum OnlineStorage
         {
             None,
-            HealthVault,
-            // Names the other parts use, numbered after the members above.
-            Health_Vault
+            HealthVault
         }
 
         /// <summary>
@@ -812,9 +777,7 @@ namespace MilaBex.Core
             GlucoseSettings,
             AllSettings,
             TemperatureSettings,
-            UserProfilePicture,
-            // Names the other parts use, numbered after the members above.
-            BloodPressure, DefaultSettings, Glucose, None
+            UserProfilePicture
         }
 
         /// <summary>
@@ -857,7 +820,7 @@ namespace MilaBex.Core
             Medication,
             Diary,
             // Names the other parts use, numbered after the members above.
-            Feedback, NONE, SensorBox, Settings, UploadData, UserDevice
+            NONE
         }
 
         /// <summary>
@@ -886,8 +849,6 @@ namespace MilaBex.Core
             Distance,
             Duretion,
             Calories,
-            // Names the other parts use, numbered after the members above.
-            Duration, Steps
         }
         /// <summary>
         /// Gets the DataTransferDateStatus
@@ -960,9 +921,7 @@ namespace MilaBex.Core
             /// </summary>
             Failure = 1,
             NoUpdate,
-            Success,
-            // Names the other parts use, numbered after the members above.
-            APIerror, NewUpdateAvailable, NoNewUpdate
+            Success
         }
 
         /// <summary>

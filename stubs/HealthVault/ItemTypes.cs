@@ -104,12 +104,9 @@ namespace Microsoft.Health.ItemTypes
         Normal
     }
 
-    /// <summary>
-    /// Year, month and day, as both date types hold them.
-    /// </summary>
-    public abstract class CalendarDay
+    public class HealthServiceDate
     {
-        protected CalendarDay(int year, int month, int day)
+        public HealthServiceDate(int year, int month, int day)
         {
             this.Year = year;
             this.Month = month;
@@ -121,13 +118,6 @@ namespace Microsoft.Health.ItemTypes
         public int Month { get; set; }
 
         public int Day { get; set; }
-    }
-
-    public class HealthServiceDate : CalendarDay
-    {
-        public HealthServiceDate(int year, int month, int day) : base(year, month, day)
-        {
-        }
     }
 
     public class HealthServiceDateTime
@@ -147,11 +137,20 @@ namespace Microsoft.Health.ItemTypes
         public ApproximateTime Time { get; set; }
     }
 
-    public class ApproximateDate : CalendarDay
+    public class ApproximateDate
     {
-        public ApproximateDate(int year, int month, int day) : base(year, month, day)
+        public ApproximateDate(int year, int month, int day)
         {
+            this.Year = year;
+            this.Month = month;
+            this.Day = day;
         }
+
+        public int Year { get; set; }
+
+        public int Month { get; set; }
+
+        public int Day { get; set; }
     }
 
     /// <summary>

@@ -79,7 +79,7 @@ namespace MilaBex.Client.HelperClasses
         /// <summary>
         /// Create Activity Document; asType chooses the chart's series.
         /// </summary>
-        public static RadDocument CreateActivityDocument(Boolean showUserData = true, Boolean showMedicationData = true, Boolean showDataGrid = true, Boolean showChart = true, ASType asType = ASType.Steps)
+        public static RadDocument CreateActivityDocument(Boolean showUserData = true, Boolean showMedicationData = true, Boolean showDataGrid = true, Boolean showChart = true, ASType asType = ASType.Step)
         {
             RadDocument radDocument = new RadDocument();
             if (showUserData)

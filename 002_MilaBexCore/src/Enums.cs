@@ -488,7 +488,7 @@ namespace MilaBex.Core
             GLM, GLS, MMR, MEA, MED, MDM, PRO, PRD, SCI, SCM, SET, USE, USD, UTW, UWM, SYH, SHD, USS, SLM, SLD, POM, PUM, USM,
             MET, TEM, TMS, UPP,
             // Names the other parts use, numbered after the members above.
-            ASSettings, DeviceClassDurationSettings, GM, GlucoseSettings, Medication, Patient, TemperatureSettings
+            ASSettings, DeviceClassDurationSettings, GM, GlucoseSettings, Patient, TemperatureSettings
         }
         ///<summary>
         /// Gets the Time Block

@@ -345,9 +345,8 @@ INSERT INTO Devices (DeviceId, DeviceClassId, DeviceName, Unit, NoOfUserSupporte
   (36, 2, 'GL43_mgdL', 'mg_dL', 1, 'GL43', 36, 1), (37, 1, 'BM77', NULL, 2, 'BM77', 37, 1), (38, 4, 'AS95', NULL, 1, 'AS95', 38, 1),
   (39, 3, 'BF600', 'kg_lb', 10, 'BF600', 39, 1), (40, 4, 'AS87', NULL, 1, 'AS87', 40, 1), (41, 3, 'BF850', 'kg_lb', 10, 'BF850', 41, 1),
   (42, 3, 'BF713', 'kg_lb', 10, 'BF713', 42, 1), (43, 4, 'AS97', NULL, 1, 'AS97', 43, 1), (44, 3, 'BF105', 'kg_lb', 10, 'BF105', 44, 1);
-INSERT INTO LookupMaster (LookupMasterId, Name) VALUES (1, 'lookup_language'), (2, 'dateFormat'), (3, 'timeFormat'),
-  (4, 'metricFormat'), (5, 'Dose'), (6, 'MedicationDoseUnit'), (7, 'MedicationUnits'), (8, 'DoseUnit'), (9, 'Strength'),
-  (10, 'MedicationStrengthUnit'), (11, 'StrengthUnits'), (12, 'StrengthUnit'), (13, 'HowTaken'), (14, 'HowMedicationTaken');
+INSERT INTO LookupMaster (LookupMasterId, Name) VALUES (1, 'Language'), (2, 'DateFormat'), (3, 'TimeFormat'),
+  (4, 'MetricFormat'), (5, 'DoseUnit'), (6, 'StrengthUnit'), (7, 'HowTaken');
 INSERT INTO LookupDetails (LookupMasterId, Culture, [Value], DisplayText, Sequence, IsDefault) VALUES
   (1, 'en-US', 'en-US', 'English', 1, 1),
   (2, 'en-US', 'dd.MM.yyyy', 'DD.MM.YYYY', 1, 1), (2, 'en-US', 'dd/MM/yyyy', 'DD/MM/YYYY', 2, 0),
@@ -370,13 +369,9 @@ INSERT INTO LookupDetails (LookupMasterId, Culture, [Value], DisplayText, Sequen
   (5, 'en-US', 'Syringe', 'Syringe', 23, 0), (5, 'en-US', 'Tablets', 'Tablets', 24, 0),
   (5, 'en-US', 'Tablespoons', 'Tablespoons (tbsp)', 25, 0),
   (5, 'en-US', 'Teaspoons', 'Teaspoons (tsp)', 26, 0), (5, 'en-US', 'Units', 'Units (U)', 27, 0),
-  (9, 'en-US', 'Grams', 'g', 1, 0), (9, 'en-US', 'Micrograms', 'mcg', 2, 0), (9, 'en-US', 'Milligrams', 'mg', 3, 0),
-  (9, 'en-US', 'Milliliters', 'ml', 4, 0), (9, 'en-US', 'Units', 'U', 5, 0), (9, 'en-US', 'DosePer', '%', 6, 0),
-  (13, 'en-US', 'Oral', 'Oral', 1, 0), (13, 'en-US', 'Sublingual', 'Sublingual', 2, 0),
-  (13, 'en-US', 'Inhaled', 'Inhaled', 3, 0), (13, 'en-US', 'Injected', 'Injected', 4, 0),
-  (13, 'en-US', 'Topical', 'Topical', 5, 0), (13, 'en-US', 'Rectal', 'Rectal', 6, 0),
-  (13, 'en-US', 'Other', 'Other', 7, 0);
-INSERT INTO LookupDetails (LookupMasterId, Culture, [Value], DisplayText, Sequence, IsDefault)
-  SELECT m.LookupMasterId, d.Culture, d.[Value], d.DisplayText, d.Sequence, d.IsDefault FROM LookupDetails d, LookupMaster m
-  WHERE (d.LookupMasterId = 5 AND m.LookupMasterId IN (6, 7, 8)) OR (d.LookupMasterId = 9 AND m.LookupMasterId IN (10, 11, 12))
-  OR (d.LookupMasterId = 13 AND m.LookupMasterId = 14);
+  (6, 'en-US', 'Grams', 'g', 1, 0), (6, 'en-US', 'Micrograms', 'mcg', 2, 0), (6, 'en-US', 'Milligrams', 'mg', 3, 0),
+  (6, 'en-US', 'Milliliters', 'ml', 4, 0), (6, 'en-US', 'Units', 'U', 5, 0), (6, 'en-US', 'DosePer', '%', 6, 0),
+  (7, 'en-US', 'Oral', 'Oral', 1, 0), (7, 'en-US', 'Sublingual', 'Sublingual', 2, 0),
+  (7, 'en-US', 'Inhaled', 'Inhaled', 3, 0), (7, 'en-US', 'Injected', 'Injected', 4, 0),
+  (7, 'en-US', 'Topical', 'Topical', 5, 0), (7, 'en-US', 'Rectal', 'Rectal', 6, 0),
+  (7, 'en-US', 'Other', 'Other', 7, 0);

@@ -201,12 +201,12 @@ namespace CloudApi
             DateTime expiry = DateTime.UtcNow;
             Tuple<User, DateTime> held;
             if (user == null)
-                status = id != Guid.Empty ? "NotExists" : "Failed";
+                status = id != Guid.Empty ? "Deleted" : "None";
             else if (!Check(user, password))
-                status = "EntertPassword";
+                status = "InValid";
             else
             {
-                status = "LoginSuccess";
+                status = "Valid";
                 if (tokens.TryGetValue(sent, out held) && held.Item1 == user && held.Item2 > expiry)
                     token = sent;
                 else
@@ -388,7 +388,7 @@ namespace CloudApi
             Version offered, current;
             bool newer = UpdateVersion != null && Version.TryParse(UpdateVersion, out offered)
                 && (!Version.TryParse(currentVersion ?? "", out current) || offered > current);
-            return new JObject { ["UpdateResult"] = newer ? "NewUpdateAvailable" : "NoNewUpdate", ["ErrorString"] = "", ["DownloadUrl"] = newer ? UpdateUrl ?? "" : "" };
+            return new JObject { ["UpdateResult"] = newer ? "Success" : "NoUpdate", ["ErrorString"] = "", ["DownloadUrl"] = newer ? UpdateUrl ?? "" : "" };
         }
         #endregion
     }

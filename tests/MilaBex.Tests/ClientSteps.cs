@@ -18,7 +18,7 @@ namespace MilaBex.Tests
         public static void StartApp()
         {
             GeneralDeclaration.CurrentReleaseVersion = new CommonService().GetVersionDetail();
-            GeneralDeclaration.bloodPresureSearchTimeSlots = new List<TimePeriod> { TimePeriod.Time };
+            GeneralDeclaration.bloodPresureSearchTimeSlots = new List<TimePeriod> { TimePeriod.RESTOFTHEDAY };
             GeneralDeclaration.currentSelectedPatientId = 0;
             GeneralDeclaration.currentPatientDetails = new Patient();
             LoadSettingsForAllUsers();
@@ -52,22 +52,22 @@ namespace MilaBex.Tests
             string version = GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString();
             patient.LocalProfileImage = picture;
             patient.DeviceId = "******";
-            patient.Source = GeneralMethods.GenerateSource(SoftwarePrefix.EvmeriaMC.ToString(), version, patient.DeviceId, TablePrefix.Patient.ToString(), 0);
+            patient.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), version, patient.DeviceId, TablePrefix.USE.ToString(), 0);
 
             GlucoseSettings glucoseSettings = GeneralMethods.CreateDefaultGlucoseSettings();
-            glucoseSettings.Source = GeneralMethods.GenerateSource(SoftwarePrefix.EvmeriaMC.ToString(), version, patient.DeviceId, TablePrefix.GlucoseSettings.ToString(), 0);
+            glucoseSettings.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), version, patient.DeviceId, TablePrefix.GLS.ToString(), 0);
             var durations = new List<DeviceClassDurationSettings>();
             durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForBloodPresure());
             durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForGlucose());
             for (int i = 0; i < durations.Count; i++)
-                durations[i].Source = GeneralMethods.GenerateSource(SoftwarePrefix.EvmeriaMC.ToString(), version, patient.DeviceId, TablePrefix.DeviceClassDurationSettings.ToString(), i);
+                durations[i].Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), version, patient.DeviceId, TablePrefix.DDS.ToString(), i);
             TemperatureSettings temperatureSettings = GeneralMethods.CreateDefaultTemperatureSettings();
-            temperatureSettings.Source = GeneralMethods.GenerateSource(SoftwarePrefix.EvmeriaMC.ToString(), version, patient.DeviceId, TablePrefix.TemperatureSettings.ToString(), 0);
+            temperatureSettings.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), version, patient.DeviceId, TablePrefix.TMS.ToString(), 0);
             GeneralMethods.height = patient.HeightCm.Value;
             GeneralMethods.age = (DateTime.Today - patient.DOB.Value).Days / 365;
             GeneralMethods.gender = Gender.Male;
             ASSettings asSettings = GeneralMethods.CreateDefaultASSettings();
-            asSettings.Source = GeneralMethods.GenerateSource(SoftwarePrefix.EvmeriaMC.ToString(), version, patient.DeviceId, TablePrefix.ASSettings.ToString(), 0);
+            asSettings.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), version, patient.DeviceId, TablePrefix.ASS.ToString(), 0);
             patient.UpgradedFromVersion = GeneralDeclaration.version;
             patient.IsInsertedInSyncQueue = true;
 
@@ -92,8 +92,7 @@ namespace MilaBex.Tests
         }
 
         /// <summary>
-        /// chBPEditData.GetValuesFromUserControl in add mode, with the source btnSave_Click gives it. The source
-        /// counter is read from the readings' own LastUsedIdentity row (btnSave_Click names MEDICIN, which has none).
+        /// chBPEditData.GetValuesFromUserControl in add mode, with the source btnSave_Click gives it.
         /// </summary>
         public static Measurements ReadingByHand(DateTime date, TimeSpan time, int systolic, int diastolic, int pulse, string comment = "")
         {
@@ -116,7 +115,7 @@ namespace MilaBex.Tests
                 RevisionCount = 1
             };
             measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, Convert.ToInt32(DeviceClassName.BloodPressureMonitor), measurement.PatientId);
-            measurement.Source = GeneralMethods.GenerateSource(SoftwarePrefix.DM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MED.ToString(), new CommonService().GetLastUsedIdentity(measurement.PatientId, MedicationTableList.Measurements.ToString()).Counter);
+            measurement.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MEA.ToString(), new CommonService().GetLastUsedIdentity(measurement.PatientId, MedicationTableList.Measurements.ToString()).Counter);
             return measurement;
         }
 

@@ -211,21 +211,21 @@ namespace MilaBex.Tests
             // The defaults come from the selected patient's settings once one is selected.
             GeneralDeclaration.currentSelectedPatientId = 0;
             string version = GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString();
-            patient.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.EvmeriaMC.ToString(), version, patient.DeviceId, Enums.TablePrefix.Patient.ToString(), 0);
+            patient.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), version, patient.DeviceId, Enums.TablePrefix.USE.ToString(), 0);
             GlucoseSettings glucoseSettings = GeneralMethods.CreateDefaultGlucoseSettings();
-            glucoseSettings.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.EvmeriaMC.ToString(), version, patient.DeviceId, Enums.TablePrefix.GlucoseSettings.ToString(), 0);
+            glucoseSettings.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), version, patient.DeviceId, Enums.TablePrefix.GLS.ToString(), 0);
             var durations = new List<DeviceClassDurationSettings>();
             durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForBloodPresure());
             durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForGlucose());
             for (int i = 0; i < durations.Count; i++)
-                durations[i].Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.EvmeriaMC.ToString(), version, patient.DeviceId, Enums.TablePrefix.DeviceClassDurationSettings.ToString(), i);
+                durations[i].Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), version, patient.DeviceId, Enums.TablePrefix.DDS.ToString(), i);
             TemperatureSettings temperatureSettings = GeneralMethods.CreateDefaultTemperatureSettings();
-            temperatureSettings.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.EvmeriaMC.ToString(), version, patient.DeviceId, Enums.TablePrefix.TemperatureSettings.ToString(), 0);
+            temperatureSettings.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), version, patient.DeviceId, Enums.TablePrefix.TMS.ToString(), 0);
             GeneralMethods.height = 170;
             GeneralMethods.age = 50;
             GeneralMethods.gender = Enums.Gender.Female;
             ASSettings asSettings = GeneralMethods.CreateDefaultASSettings();
-            asSettings.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.EvmeriaMC.ToString(), version, patient.DeviceId, Enums.TablePrefix.ASSettings.ToString(), 0);
+            asSettings.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), version, patient.DeviceId, Enums.TablePrefix.ASS.ToString(), 0);
 
             int patientId = new PatientService().InsertPatient(patient, glucoseSettings, durations, asSettings, new HVOnlineStorage(), new DiaryFilter(), temperatureSettings);
             Assert.NotEqual(0, patientId);

@@ -58,7 +58,7 @@ namespace MilaBex.Tests
             Patient edited = ClientSteps.PatientFromForm("Jörg", "Brandt");
             edited.PatientID = patientId;
             edited.City = "Neu-Ulm";
-            edited.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.EvmeriaMC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), stored.DeviceId, stored.Source);
+            edited.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), stored.DeviceId, stored.Source);
             edited.DeviceId = stored.DeviceId;
             edited.UpdatedDate = DateTime.Now;
             Assert.Equal(1, patientService.UpdatePatient(edited));
@@ -90,7 +90,7 @@ namespace MilaBex.Tests
             edit.IsAddedManually = loaded.IsAddedManually;
             edit.RevisionCount = loaded.RevisionCount + 1;
             edit.Source = loaded.Source;
-            edit.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.DM.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, loaded.Source);
+            edit.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, loaded.Source);
             Assert.Equal("1", service.UpdateMeasurements(edit));
             edit.MeasurementTime = new DateTime().Add(new TimeSpan(19, 0, 0));
             edit.Systolic = 128; edit.Diastolic = 80; edit.Pulse = 64;

@@ -227,9 +227,7 @@ namespace MilaBex.Core
             AN,
             PC,
             WE,
-            WI,
-            // Names the other parts use, numbered after the members above.
-            BDH, CPM, DM, EvmeriaMC, HM, HPM, Manual, PO, Sys, TMW, Web
+            WI
         }
         /// <summary>
         /// Gets the WHO Grade
@@ -486,9 +484,7 @@ namespace MilaBex.Core
             /// </summary>
             ASD, ASM, ASS, BPI, CLM, CLD, DDS, DEV, GLI,
             GLM, GLS, MMR, MEA, MED, MDM, PRO, PRD, SCI, SCM, SET, USE, USD, UTW, UWM, SYH, SHD, USS, SLM, SLD, POM, PUM, USM,
-            MET, TEM, TMS, UPP,
-            // Names the other parts use, numbered after the members above.
-            ASSettings, DeviceClassDurationSettings, GM, GlucoseSettings, Patient, TemperatureSettings
+            MET, TEM, TMS, UPP
         }
         ///<summary>
         /// Gets the Time Block
@@ -526,7 +522,7 @@ namespace MilaBex.Core
             Day = 5,
             RESTOFTHEDAY = 6,
             // Names the other parts use, numbered after the members above.
-            Other, Time, None = 0
+            Other, None = 0
         }
         public enum TimePeriodGerman
         {
@@ -934,9 +930,7 @@ namespace MilaBex.Core
             /// </summary>
             FOREHEAD = 1,
             INNER_EAR,
-            OBJECT_MEASUREMENT,
-            // Names the other parts use, numbered after the members above.
-            TemperaturePeriod
+            OBJECT_MEASUREMENT
         }
 
         /// <summary>

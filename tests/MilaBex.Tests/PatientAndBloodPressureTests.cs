@@ -123,7 +123,9 @@ namespace MilaBex.Tests
                 Assert.Equal("1", service.InsertMeasurementsSingle(reading, true));
             DateTime from = new DateTime(2024, 3, 1), to = new DateTime(2024, 3, 7);
 
-            // ucBPAnalysis: morning, evening and the readings outside the user's durations, averaged by day.
+            // ucBPAnalysis with Morning and Evening ticked (ucSearchFilter.chkTimePeriod_Click): morning, evening
+            // and the readings outside the user's durations, averaged by day.
+            GeneralDeclaration.bloodPresureSearchTimeSlots = new List<TimePeriod> { TimePeriod.Morning, TimePeriod.Evening };
             List<List<Measurements>> averages = service.SelectMeasurementsByPatientIdAndFiltersForAverage(patientId, from, to, true, true, true, true);
             Assert.Equal(3, averages.Count);
             Assert.Equal(new[] { "1 140 90 68", "2 118 76 60", "3 165 101 80" },

@@ -119,13 +119,13 @@ namespace MilaBex.Tests
             measurement.RevisionCount = measure.RevisionCount + 1;
             measurement.DeviceId = measure.DeviceId;
             measurement.Source = measure.Source;
-            measurement.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.Sys, measurement.Source);
+            measurement.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, measurement.Source);
             Assert.Equal("1", oximeterService.UpdatePOMeasurementsManual(measurement));
             PulseOximeter edited = OximeterReadings().Single();
             Assert.Equal(new object[] { 95, 93, 98, "after a cold" }, new object[] { edited.SPO2AvgVal, edited.SPO2MinVal, edited.SPO2MaxVal, edited.Comment });
 
             // ucPulseOximeterData deletes the ticked rows and reports how many went.
-            var ticked = new PulseOximeter { POMeasurementId = edited.POMeasurementId, UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PO, edited.Source) };
+            var ticked = new PulseOximeter { POMeasurementId = edited.POMeasurementId, UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, edited.Source) };
             Assert.Equal("1", oximeterService.DeleteSelectedPOMeasurements(new List<PulseOximeter> { ticked }).ToString());
             Assert.Empty(OximeterReadings());
         }
@@ -159,13 +159,13 @@ namespace MilaBex.Tests
             measurement.RevisionCount = measure.RevisionCount + 1;
             measurement.DeviceId = measure.DeviceId;
             measurement.Source = measure.Source;
-            measurement.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.BDH, measurement.Source);
+            measurement.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, measurement.Source);
             Assert.Equal("1", pulseService.UpdatePUMeasurementsManual(measurement));
             PulseMeasurements edited = PulseReadings().Single();
             Assert.Equal(new object[] { day.AddHours(19), 30, 92, "cycling" }, new object[] { edited.StartTime, edited.Duration, edited.PulseAverage, edited.Comment });
 
             // ucPulseData deletes the ticked rows and reports how many went.
-            var ticked = new PulseMeasurements { PulseMeasurementID = edited.PulseMeasurementID, UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.HM, edited.Source) };
+            var ticked = new PulseMeasurements { PulseMeasurementID = edited.PulseMeasurementID, UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, edited.Source) };
             Assert.Equal("1", pulseService.DeleteSelectedPUMeasurements(new List<PulseMeasurements> { ticked }).ToString());
             Assert.Empty(PulseReadings());
         }

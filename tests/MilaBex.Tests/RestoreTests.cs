@@ -25,7 +25,7 @@ namespace MilaBex.Tests
             string backup = MakeBackup(() => AddUserWithReadings("Ann", "Lee"));
             new PatientService().SelectPatient(); // the program's database, made from the template
 
-            new DataMigration.DataMigrationRepository().ExportAccessData(GeneralDeclaration.UserMachineCultureInfo, backup, DatabasePath, string.Empty, "SystemRestore");
+            new DataMigration.DataMigrationRepository().ExportAccessData(GeneralDeclaration.UserMachineCultureInfo, backup, DatabasePath, string.Empty, Enums.MigrationMode.RestoreApplication.ToString());
 
             Patient ann = new PatientService().SelectPatient().Single();
             Assert.Equal("Lee", ann.LastName);
@@ -48,7 +48,7 @@ namespace MilaBex.Tests
             File.Copy(backup, backup + ".single");
             new PatientService().DeleteDataForBackUp(annId, backup + ".single");
             Assert.Equal(string.Empty, new PatientService().GetBackUpDataOfSingleUser(backup + ".single"));
-            new DataMigration.DataMigrationRepository().ExportAccessData(GeneralDeclaration.UserMachineCultureInfo, backup + ".single", DatabasePath, string.Empty, "SingleUserRestore");
+            new DataMigration.DataMigrationRepository().ExportAccessData(GeneralDeclaration.UserMachineCultureInfo, backup + ".single", DatabasePath, string.Empty, Enums.MigrationMode.SingleUserApplication.ToString());
 
             List<Patient> patients = new PatientService().SelectPatient();
             Assert.Equal(new[] { "User", "Lee" }, patients.Select(patient => patient.LastName));
@@ -100,8 +100,6 @@ namespace MilaBex.Tests
             ClientSteps.StartApp();
             int patientId = ClientSteps.CreateAndSelectUser(firstName, lastName);
             Medication medication = new Medication { PatientId = patientId, MedicationName = "Ramipril", Strength = 5, StrengthUnit = "mg", DoseUnit = string.Empty, HowTaken = string.Empty, HowOftenTaken = "1", ReasonForTaking = string.Empty, Note = string.Empty, RevisionCount = 1 };
-            // chAddEditMedication names TablePrefix.Medication, whose long name InsertMedication
-            // cannot read its counter back from; the three-letter prefix keeps the Source layout.
             medication.Source = Source(Enums.SoftwarePrefix.PC, Enums.TablePrefix.MED, patientId, Enums.MedicationTableList.Medication);
             Assert.Equal("1", new MedicationService().InsertMedication(medication));
             int medicationId = new MedicationService().SelectMedicationByPatientId(patientId).Single().MedicationId;
@@ -110,7 +108,7 @@ namespace MilaBex.Tests
 
             GlucoseMeasurement glucose = new GlucoseMeasurement { PatientId = patientId, MeasurementDate = GlucoseDate, MeasurementTime = new DateTime().Add(GlucoseTime), Unit = Enums.GlucoseUnit.mg_dL.ToString(), SugarLevelMgDL = 112m, SugarLevelMMOLL = GeneralMethods.ConvertMGDLtoMMOL(112m), IncludeInGraph = true, Marking = (short)Enums.GlucoseMealTiming.Pre, Comment = string.Empty, IsAddedManually = true, RevisionCount = 1 };
             glucose.DeviceClassDurationSettingId = GeneralDeclaration.DurationSettingsForAllUsers.First(duration => duration.PatientId == patientId && duration.Duration == Enums.SettingsGlucoseTimeBlocks.Dinner.ToString()).DeviceClassDurationSettingID;
-            glucose.Source = Source(Enums.SoftwarePrefix.CPM, Enums.TablePrefix.GM, patientId, Enums.MedicationTableList.GlucoseMeasurement);
+            glucose.Source = Source(Enums.SoftwarePrefix.PC, Enums.TablePrefix.GLM, patientId, Enums.MedicationTableList.GlucoseMeasurement);
             glucose.MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef> { new MeasurementMedicationRef { MedicationId = medicationId, MedicationName = "Ramipril", Dose = 1, HowOftenTaken = "1", PatientId = patientId } };
             Assert.Equal("1", new GlucoseMeasurementService().InsertManualGlucoseMeasurement(glucose));
             return patientId;

@@ -73,13 +73,13 @@ namespace MilaBex.Tests
                 Revision = measure.Revision + 1,
                 Source = measure.Source
             };
-            measurement.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.TMW, measurement.Source);
+            measurement.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, measurement.Source);
             Assert.Equal("1", service.UpdateMeasurements(measurement, (measurement.Date.Value - measure.Date.Value).TotalDays));
             SleepMaster edited = List().Single();
             Assert.Equal(new object[] { DateTime.Today.AddDays(-2), 480, 30, "restless", 2 }, new object[] { edited.Date, edited.TotalSleep, edited.Awake, edited.Comment, edited.Revision });
 
             // ucSleepData deletes the ticked rows and reports how many went.
-            var ticked = new SleepMaster { SleepMasterId = edited.SleepMasterId, UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.HPM, edited.Source) };
+            var ticked = new SleepMaster { SleepMasterId = edited.SleepMasterId, UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, edited.Source) };
             Assert.Equal(1, service.DeleteSelectedMeasurements(new List<SleepMaster> { ticked }));
             Assert.Empty(List());
         }
@@ -128,21 +128,21 @@ namespace MilaBex.Tests
                 Password = "", Unit = 0, Zipcode = "", DeviceId = "******",
                 UpgradedFromVersion = GeneralDeclaration.version.ToString(), IsInsertedInSyncQueue = true
             };
-            patient.Source = SettingSource(Enums.TablePrefix.Patient, 0);
+            patient.Source = SettingSource(Enums.TablePrefix.USE, 0);
             GlucoseSettings glucoseSettings = GeneralMethods.CreateDefaultGlucoseSettings();
-            glucoseSettings.Source = SettingSource(Enums.TablePrefix.GlucoseSettings, 0);
+            glucoseSettings.Source = SettingSource(Enums.TablePrefix.GLS, 0);
             var durations = new List<DeviceClassDurationSettings>();
             durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForBloodPresure());
             durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForGlucose());
             for (int i = 0; i < durations.Count; i++)
-                durations[i].Source = SettingSource(Enums.TablePrefix.DeviceClassDurationSettings, i);
+                durations[i].Source = SettingSource(Enums.TablePrefix.DDS, i);
             TemperatureSettings temperatureSettings = GeneralMethods.CreateDefaultTemperatureSettings();
-            temperatureSettings.Source = SettingSource(Enums.TablePrefix.TemperatureSettings, 0);
+            temperatureSettings.Source = SettingSource(Enums.TablePrefix.TMS, 0);
             GeneralMethods.height = 170;
             GeneralMethods.age = 44;
             GeneralMethods.gender = Enums.Gender.Female;
             ASSettings asSettings = GeneralMethods.CreateDefaultASSettings();
-            asSettings.Source = SettingSource(Enums.TablePrefix.ASSettings, 0);
+            asSettings.Source = SettingSource(Enums.TablePrefix.ASS, 0);
             var patientService = new PatientService();
             int id = patientService.InsertPatient(patient, glucoseSettings, durations, asSettings, new HVOnlineStorage(), new DiaryFilter(), temperatureSettings);
             Assert.True(id > 0);
@@ -162,7 +162,7 @@ namespace MilaBex.Tests
 
         private static string SettingSource(Enums.TablePrefix tablePrefix, int index)
         {
-            return GeneralMethods.GenerateSource(Enums.SoftwarePrefix.EvmeriaMC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), "******", tablePrefix.ToString(), index);
+            return GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), "******", tablePrefix.ToString(), index);
         }
 
         internal static string UpdatedSource(Enums.SoftwarePrefix softwarePrefix, string source)

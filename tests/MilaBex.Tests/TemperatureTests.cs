@@ -32,7 +32,7 @@ namespace MilaBex.Tests
                 Comment = "",
                 IncludeInGraph = true,
                 IsAddedManually = true,
-                MeasurementType = (int)Enums.TemperatureMeasurementType.TemperaturePeriod,
+                MeasurementType = (int)Enums.TemperatureMeasurementType.FOREHEAD,
                 IsNewRecord = true,
                 Fahrenheit = fahrenheit,
                 Celsius = Math.Round(((fahrenheit - 32) * 5) / 9, 2),
@@ -84,7 +84,7 @@ namespace MilaBex.Tests
                 IncludeInGraph = true,
                 IsAddedManually = measure.IsAddedManually,
                 IsUpdatedManually = false,
-                MeasurementType = (int)Enums.TemperatureMeasurementType.TemperaturePeriod,
+                MeasurementType = (int)Enums.TemperatureMeasurementType.FOREHEAD,
                 IsNewRecord = true,
                 Fahrenheit = 99.5m,
                 Celsius = Math.Round(((99.5m - 32) * 5) / 9, 2),
@@ -96,13 +96,13 @@ namespace MilaBex.Tests
                 DeviceId = measure.DeviceId,
                 MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef>()
             };
-            edited.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.Manual, edited.Source);
+            edited.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, edited.Source);
             Assert.Equal("1", service.UpdateTemperatureMeasurementById(edited));
             measure = List().Single();
             Assert.Equal(new object[] { day.AddHours(8), 37.50m, "99.5 °F", "after paracetamol" }, new object[] { measure.MeasurementTime, measure.Celsius, measure.AvgValueAndAvgValueSemi, measure.Comment });
 
             // ucTemperatureData deletes the ticked rows and reports how many went.
-            var ticked = new TemperatureMeasurement { TemperatureMeasurementID = measure.TemperatureMeasurementID, UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.Web, measure.Source) };
+            var ticked = new TemperatureMeasurement { TemperatureMeasurementID = measure.TemperatureMeasurementID, UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, measure.Source) };
             Assert.Equal(1, service.DeleteSelectedTemperatureMeasurement(new List<TemperatureMeasurement> { ticked }));
             Assert.Empty(List());
         }

@@ -166,9 +166,7 @@ namespace MilaBex.Data
                             insertquery.Append("'" + EscapeSqlLiteral(scaleMeasurementData.UpdatedSource) + "',");
                             // An Impedance of 0 is stored as NULL, the same as a missing value.
                             insertquery.Append((scaleMeasurementData.Impedance != null && scaleMeasurementData.Impedance != 0 ? scaleMeasurementData.Impedance.ToString() : "Null") + ",");
-                            // A null GlobalTime is written as the quoted text 'Null', not as a SQL
-                            // NULL.
-                            insertquery.Append("'" + (scaleMeasurementData.GlobalTime != null ? scaleMeasurementData.GlobalTime.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) : "Null").ToString() + "')");
+                            insertquery.Append((scaleMeasurementData.GlobalTime != null ? "'" + scaleMeasurementData.GlobalTime.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "'" : "Null") + ")");
 
                             // Statements are only collected here and run after the loop. The
                             // lookups for later readings therefore do not see rows queued for

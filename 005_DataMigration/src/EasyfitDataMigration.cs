@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.IO;
 
 namespace DataMigration
 {
@@ -14,8 +13,6 @@ namespace DataMigration
         /// </summary>
         public void EasyfitMigartion(CultureInfo cultureInfo, string easyfitDatabasePath, string tempDatabasePath, string dataBasePath)
         {
-            if (string.IsNullOrWhiteSpace(easyfitDatabasePath) || !File.Exists(easyfitDatabasePath))
-                return;
             new DataMigrationRepository().ExportAccessData(cultureInfo, easyfitDatabasePath, dataBasePath, tempDatabasePath, Enums1.MigrationMode.DataMigrationMode.ToString());
         }
     }

@@ -110,7 +110,7 @@ namespace Evmeria.Excel9
         /// </summary>
         public _Workbook Add(object template)
         {
-            var workbook = new _Workbook(this, null);
+            var workbook = new _Workbook(this);
             this.workbooks.Add(workbook);
             return workbook;
         }
@@ -125,7 +125,7 @@ namespace Evmeria.Excel9
             {
                 throw new System.IO.FileNotFoundException(filename);
             }
-            var workbook = new _Workbook(this, filename);
+            var workbook = new _Workbook(this);
             this.workbooks.Add(workbook);
             return workbook;
         }
@@ -151,15 +151,12 @@ namespace Evmeria.Excel9
     {
         private readonly Workbooks workbooks;
 
-        internal _Workbook(Workbooks workbooks, string fullName)
+        internal _Workbook(Workbooks workbooks)
         {
             this.workbooks = workbooks;
-            this.FullName = fullName;
             this.Worksheets = new Sheets(workbooks.Application);
             this.Worksheets.Add(null, null, 1, null);
         }
-
-        public string FullName { get; private set; }
 
         public Sheets Worksheets { get; private set; }
 
@@ -170,7 +167,6 @@ namespace Evmeria.Excel9
 
         public void SaveAs(object filename, object fileFormat, object password, object writeResPassword, object readOnlyRecommended, object createBackup, XlSaveAsAccessMode accessMode, object conflictResolution, object addToMru, object textCodepage, object textVisualLayout)
         {
-            this.FullName = filename as string;
         }
     }
 

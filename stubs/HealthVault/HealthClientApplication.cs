@@ -12,27 +12,24 @@ namespace Microsoft.Health
     /// </summary>
     public class HealthClientApplication
     {
-        private HealthClientApplication(Guid applicationId)
+        private HealthClientApplication()
         {
-            this.ApplicationId = applicationId;
             this.ApplicationConnection = new ApplicationConnection();
         }
-
-        public Guid ApplicationId { get; private set; }
 
         public ApplicationConnection ApplicationConnection { get; private set; }
 
         /// <summary>
-        /// The service addresses lead nowhere, so only the application's id is kept.
+        /// The service addresses lead nowhere.
         /// </summary>
         public static HealthClientApplication Create(Guid applicationId, Guid masterApplicationId, Uri shellUrl, Uri healthServiceUrl)
         {
-            return new HealthClientApplication(applicationId);
+            return new HealthClientApplication();
         }
 
         public ApplicationInfo GetApplicationInfo()
         {
-            return new ApplicationInfo(this.ApplicationId);
+            return new ApplicationInfo();
         }
 
         /// <summary>
@@ -57,12 +54,6 @@ namespace Microsoft.Health
 
     public class ApplicationInfo
     {
-        public ApplicationInfo(Guid id)
-        {
-            this.Id = id;
-        }
-
-        public Guid Id { get; private set; }
     }
 
     public class ApplicationConnection
@@ -80,10 +71,7 @@ namespace Microsoft.Health
     {
         public HealthClientAuthorizedConnection(Guid personId)
         {
-            this.PersonId = personId;
         }
-
-        public Guid PersonId { get; private set; }
     }
 
     public class PersonInfo
@@ -112,10 +100,7 @@ namespace Microsoft.Health
     {
         public HealthRecordAccessor(HealthClientAuthorizedConnection connection, Guid id)
         {
-            this.Id = id;
         }
-
-        public Guid Id { get; private set; }
 
         public HealthRecordSearcher CreateSearcher()
         {
@@ -148,10 +133,7 @@ namespace Microsoft.Health
     {
         public HealthRecordFilter(Guid typeId)
         {
-            this.TypeId = typeId;
         }
-
-        public Guid TypeId { get; private set; }
     }
 
     public class HealthRecordSearcher

@@ -207,7 +207,7 @@ namespace Microsoft.Health.ItemTypes
     }
 
     /// <summary>
-    /// Free text, with a code when one is given.
+    /// Free text.
     /// </summary>
     public class CodableValue
     {
@@ -218,12 +218,9 @@ namespace Microsoft.Health.ItemTypes
 
         public CodableValue(string text, CodedValue code) : this(text)
         {
-            this.Code = code;
         }
 
         public string Text { get; set; }
-
-        public CodedValue Code { get; set; }
 
         public override string ToString()
         {
@@ -304,17 +301,14 @@ namespace Microsoft.Health.ItemTypes
     }
 
     /// <summary>
-    /// A measurement as free text, with its structured values.
+    /// A measurement's structured values.
     /// </summary>
     public class GeneralMeasurement
     {
         public GeneralMeasurement(string display)
         {
-            this.Display = display;
             this.Structured = new List<StructuredMeasurement>();
         }
-
-        public string Display { get; set; }
 
         public List<StructuredMeasurement> Structured { get; private set; }
     }

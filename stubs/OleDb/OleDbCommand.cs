@@ -5,7 +5,7 @@ using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
 {
-    public class OleDbCommand : IDisposable
+    public class OleDbCommand
     {
         public OleDbCommand()
         {
@@ -40,15 +40,11 @@ namespace System.Data.OleDb
         }
 
         /// <summary>
-        /// The rows are read at once; the reader then walks them.
+        /// The rows are read at once.
         /// </summary>
         public OleDbDataReader ExecuteReader(CommandBehavior behavior)
         {
             return new OleDbDataReader(this.Load());
-        }
-
-        public void Dispose()
-        {
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace System.Data.OleDb
     /// A connection to the data file named by "Data Source". A missing file is made from the
     /// schema script Database/Evmeria.sql, as the installer's template database was.
     /// </summary>
-    public class OleDbConnection : IDisposable
+    public class OleDbConnection
     {
         // Jet read date text with the machine's settings: the culture the program started in.
         internal static readonly CultureInfo MachineCulture = CultureInfo.CurrentCulture;
@@ -75,11 +75,6 @@ namespace System.Data.OleDb
             if (this.Sqlite != null)
                 this.Sqlite.Dispose();
             this.Sqlite = null;
-        }
-
-        public void Dispose()
-        {
-            this.Close();
         }
 
         /// <summary>

@@ -2,7 +2,7 @@
 // hand on to SQLite through Mono.Data.Sqlite and give columns the .NET types Jet gave.
 namespace System.Data.OleDb
 {
-    public class OleDbDataAdapter : IDisposable
+    public class OleDbDataAdapter
     {
         private readonly OleDbCommand selectCommand;
 
@@ -33,35 +33,15 @@ namespace System.Data.OleDb
                     connection.Close();
             }
         }
-
-        public void Dispose()
-        {
-        }
     }
 
-    public class OleDbDataReader : IDisposable
+    public class OleDbDataReader
     {
         private readonly DataTable table;
-        private int row = -1;
 
         internal OleDbDataReader(DataTable table)
         {
             this.table = table;
-        }
-
-        public object this[int ordinal]
-        {
-            get { return this.table.Rows[this.row][ordinal]; }
-        }
-
-        public object this[string name]
-        {
-            get { return this.table.Rows[this.row][name]; }
-        }
-
-        public bool Read()
-        {
-            return ++this.row < this.table.Rows.Count;
         }
 
         /// <summary>
@@ -75,14 +55,6 @@ namespace System.Data.OleDb
             foreach (DataColumn column in this.table.Columns)
                 schema.Rows.Add(column.ColumnName, column.DataType);
             return schema;
-        }
-
-        public void Close()
-        {
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

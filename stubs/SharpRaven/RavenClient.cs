@@ -11,10 +11,7 @@ namespace SharpRaven
     {
         public RavenClient(string dsn)
         {
-            this.Dsn = dsn;
         }
-
-        public string Dsn { get; private set; }
 
         /// <summary>
         /// Sends nothing: there is no server to send the event to.

@@ -10,9 +10,6 @@ namespace SharpRaven.Data
     {
         public SentryEvent(Exception exception)
         {
-            this.Exception = exception;
         }
-
-        public Exception Exception { get; private set; }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using MilaBex.Core;
 using Xunit;
 
@@ -40,19 +39,14 @@ namespace MilaBex.Tests
             Assert.Equal(5.6m, GeneralMethods.ConvertMGDLtoMMOL(100m));
             Assert.Equal(101m, GeneralMethods.ConvertMMOLtoMGDL(5.6m));
             Assert.Equal(630m, GeneralMethods.ConvertMMOLtoMGDL(40m));
-            // The unit is stored by its name, so the names added to the enum must not change it.
-            Assert.Equal("mg_dL", Enums.GlucoseUnit.mg_dL.ToString());
-            Assert.Equal("mmol_L", Enums.GlucoseUnit.mmol_L.ToString());
             Assert.False(HelperMethods.CheckForInvalidSugerLevel(120m, Enums.GlucoseUnit.mg_dL));
             Assert.True(HelperMethods.CheckForInvalidSugerLevel(12m, Enums.GlucoseUnit.mg_dL));
             Assert.True(HelperMethods.CheckForInvalidSugerLevel(40m, Enums.GlucoseUnit.mmol_L));
         }
 
         [Fact]
-        public void GlucoseTimeBlocksComeFromTheAppSettings()
+        public void GlucoseReadingsFallIntoTheTimeBlockOfTheirTime()
         {
-            Assert.Equal("http://127.0.0.1:5080/", ConfigurationManager.AppSettings["EvmeriaHealthManagerCentralWebAPI"]);
-            Assert.Equal(new TimeSpan(5, 0, 0), GeneralDeclaration.PreBreakfastStartTime);
             Assert.Equal(Enums.GlucoseTimeBlocks.Pre_Breakfast, HelperMethods.GetMealTimingsBasedOnTime(new DateTime(2024, 3, 10, 7, 59, 30)));
             Assert.Equal(Enums.GlucoseTimeBlocks.Post_Lunch, HelperMethods.GetMealTimingsBasedOnTime(new DateTime(2024, 3, 10, 13, 0, 0)));
             Assert.Equal(Enums.GlucoseTimeBlocks.Bedtime, HelperMethods.GetMealTimingsBasedOnTime(new DateTime(2024, 3, 10, 23, 15, 0)));

@@ -1,12 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using MilaBex.Core;
-using MilaBex.Core.Entity;
-using MilaBex.Service;
-using Xunit;
-using DC = Evmeria.DeviceCommunicator.SupportLib.Measure;
-
 namespace MilaBex.Tests
 {
     /// <summary>
@@ -14,28 +5,9 @@ namespace MilaBex.Tests
     /// ucASData and ucASDataGrid list and delete them, the day chart (ucActivitySensorBarChart) and a
     /// sensor's transfer (ucHeader, chShowASDataTransfer).
     /// </summary>
-    public class ActivitySensorTests : TestDatabase
+    public class ActivitySensorTests : ClientUserDatabase
     {
         private readonly ASMeasurementService service = new ASMeasurementService();
-
-        public ActivitySensorTests()
-        {
-            ManualReadingPatient.Create();
-        }
-
-        // chAddEditASMeasurement.GetValuesToSave in add mode, completed as btnSave_Click does.
-        private string AddByHand(DateTime date, int hour, int walked, int run, int normalMinutes, int intensiveMinutes)
-        {
-            var entry = new ASMeasurementDetails
-            {
-                MeasurementDate = date, MeasurementTime = new DateTime().Date.AddHours(hour),
-                NormalDuration = normalMinutes * 60, IntensiveDuration = intensiveMinutes * 60, StepWalked = walked, StepRun = run,
-                Comment = "", PatientID = GeneralDeclaration.currentSelectedPatientId, IncludeInGraph = true,
-                IsAddedManually = true, RevisionCount = 1, MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef>()
-            };
-            entry.Source = ManualReadingPatient.Source(Enums.TablePrefix.ASD, Enums.MedicationTableList.ASMeasurementDetails);
-            return service.InsertManualASMeasurement(entry);
-        }
 
         private List<ASMeasurements> Masters()
         {
@@ -45,7 +17,7 @@ namespace MilaBex.Tests
         // ucASData in the detail view: the ticked details with an updated source.
         private int Delete(ASMeasurementDetails detail)
         {
-            var toDelete = new List<ASMeasurementDetails> { new ASMeasurementDetails { ASMeasurementId = detail.ASMeasurementId, ASMeasurementDetailID = detail.ASMeasurementDetailID, CheckAll = true, UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, detail.Source) } };
+            var toDelete = new List<ASMeasurementDetails> { new ASMeasurementDetails { ASMeasurementId = detail.ASMeasurementId, ASMeasurementDetailID = detail.ASMeasurementDetailID, CheckAll = true, UpdatedSource = UpdatedSource(detail.Source) } };
             return service.DeleteSelectedASMeausrements(toDelete, true);
         }
 
@@ -53,8 +25,8 @@ namespace MilaBex.Tests
         public void EntryMakesTheDaysMasterAndAnEditMovesItToAnotherDay()
         {
             DateTime day = DateTime.Today.AddDays(-2);
-            Assert.Equal("1", AddByHand(day, 8, 3000, 500, 30, 10));
-            Assert.Equal("Duplicate record found.", AddByHand(day, 8, 1000, 0, 10, 0));
+            Assert.Equal("1", AddActivity(day, 8, 3000, 500, 30, 10));
+            Assert.Equal("Duplicate record found.", AddActivity(day, 8, 1000, 0, 10, 0));
 
             ASMeasurements master = Masters().Single();
             Assert.Equal(day, master.MeasurementDate);
@@ -70,7 +42,7 @@ namespace MilaBex.Tests
                 MeasurementDate = date, MeasurementTime = new DateTime().Date.AddHours(8), NormalDuration = 1800, IntensiveDuration = 600,
                 StepWalked = walked, StepRun = 500, Comment = "", PatientID = GeneralDeclaration.currentSelectedPatientId, IncludeInGraph = true,
                 RevisionCount = entry.RevisionCount + 1, Source = entry.Source, IsAddedManually = true,
-                UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, entry.Source)
+                UpdatedSource = UpdatedSource(entry.Source)
             };
             Assert.Equal("1", service.UpdateManualASMeasurementDetails(edited(day, 4000), false));
             Assert.Equal(4500, Masters().Single().TotalSteps);
@@ -88,8 +60,8 @@ namespace MilaBex.Tests
         public void DayChartShowsEachDaysStepsDistanceAndCalories()
         {
             DateTime day = DateTime.Today.AddDays(-2);
-            AddByHand(day, 8, 3000, 500, 30, 10);
-            AddByHand(day.AddDays(1), 9, 4000, 0, 40, 0);
+            AddActivity(day, 8, 3000, 500, 30, 10);
+            AddActivity(day.AddDays(1), 9, 4000, 0, 40, 0);
 
             List<ASChartData> chart = service.GetActivitySensorChartData(GeneralDeclaration.currentSelectedPatientId, DateTime.Today.AddDays(-6), DateTime.Today);
             Assert.Equal(2, chart.Count);

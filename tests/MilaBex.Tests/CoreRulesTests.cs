@@ -1,7 +1,3 @@
-using System;
-using MilaBex.Core;
-using Xunit;
-
 namespace MilaBex.Tests
 {
     /// <summary>

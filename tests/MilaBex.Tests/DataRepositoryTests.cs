@@ -1,10 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using MilaBex.Core;
-using MilaBex.Core.Entity;
 using MilaBex.Data;
-using Xunit;
 
 namespace MilaBex.Tests
 {
@@ -12,21 +6,20 @@ namespace MilaBex.Tests
     /// Issue 3: readings and a profile picture written and read back through the repositories on a
     /// fresh database made from the shipped schema.
     /// </summary>
-    public class DataRepositoryTests : TestDatabase
+    public class DataRepositoryTests : ClientDatabase
     {
         private readonly int patientId;
 
         public DataRepositoryTests()
         {
-            ClientSteps.StartApp();
-            patientId = ClientSteps.CreateAndSelectUser("Anna", "Berger");
+            patientId = CreateAndSelectUser();
         }
 
         [Fact]
         public void ManualReadingIsReadBackByPatientAndDateRange()
         {
             var repository = new MeasurementsRepository();
-            Measurements reading = ClientSteps.ReadingByHand(new DateTime(2024, 3, 5), new TimeSpan(13, 7, 42), 142, 91, 77, "after 'lunch'");
+            Measurements reading = ReadingByHand(new DateTime(2024, 3, 5), new TimeSpan(13, 7, 42), 142, 91, 77, "after 'lunch'");
 
             Assert.Equal("1", repository.InsertMeasurementsManual(reading, true));
 
@@ -44,8 +37,8 @@ namespace MilaBex.Tests
         {
             var repository = new MeasurementsRepository();
             foreach (var day in new[] { 12, 3, 28, 9 })
-                Assert.Equal("1", repository.InsertMeasurementsManual(ClientSteps.ReadingByHand(new DateTime(2024, 2, day), new TimeSpan(day % 2 == 0 ? 21 : 7, 30, 0), 120 + day, 80, 60), true));
-            Assert.Equal("1", repository.InsertMeasurementsManual(ClientSteps.ReadingByHand(new DateTime(2024, 2, 9), new TimeSpan(6, 15, 0), 150, 95, 70), true));
+                Assert.Equal("1", repository.InsertMeasurementsManual(ReadingByHand(new DateTime(2024, 2, day), new TimeSpan(day % 2 == 0 ? 21 : 7, 30, 0), 120 + day, 80, 60), true));
+            Assert.Equal("1", repository.InsertMeasurementsManual(ReadingByHand(new DateTime(2024, 2, 9), new TimeSpan(6, 15, 0), 150, 95, 70), true));
 
             List<Measurements> all = repository.SelectMeasurementsByPatientIdWithDateRange(patientId, new DateTime(2024, 2, 1), new DateTime(2024, 2, 29));
             Assert.Equal(new[] { 3, 9, 9, 12, 28 }, all.Select(m => m.MeasurementDate.Value.Day));

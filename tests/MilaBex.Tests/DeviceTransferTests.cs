@@ -1,26 +1,16 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using MilaBex.Core;
-using MilaBex.Core.Entity;
-using MilaBex.Service;
-using Xunit;
-using DC = Evmeria.DeviceCommunicator.SupportLib.Measure;
-
 namespace MilaBex.Tests
 {
     /// <summary>
     /// Issue 4: blood pressure readings from a device, handed on as ucHeader.ProcessBloodPressureData and
     /// chBPShowDataTransfer.SaveMeasurements hand them on.
     /// </summary>
-    public class DeviceTransferTests : TestDatabase
+    public class DeviceTransferTests : ClientDatabase
     {
         private readonly int patientId;
 
         public DeviceTransferTests()
         {
-            ClientSteps.StartApp();
-            patientId = ClientSteps.CreateAndSelectUser("Anna", "Berger");
+            patientId = CreateAndSelectUser();
         }
 
         [Fact]

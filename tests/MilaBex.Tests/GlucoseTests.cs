@@ -1,12 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using MilaBex.Core;
-using MilaBex.Core.Entity;
-using MilaBex.Service;
-using Xunit;
-using DC = Evmeria.DeviceCommunicator.SupportLib.Measure;
-
 namespace MilaBex.Tests
 {
     /// <summary>
@@ -14,32 +5,9 @@ namespace MilaBex.Tests
     /// unit chosen on ucGlucoseSetting and deleted there, graded by ucGlucoseDistributedAnalysis, and a
     /// meter's transfer (ucHeader, chShowGlucoseDataTransfer).
     /// </summary>
-    public class GlucoseTests : TestDatabase
+    public class GlucoseTests : ClientUserDatabase
     {
         private readonly GlucoseMeasurementService service = new GlucoseMeasurementService();
-
-        public GlucoseTests()
-        {
-            ManualReadingPatient.Create();
-            // App.InitializeSearchCriteriaForGlucoseMeasurements: every time slot is searched.
-            GeneralDeclaration.glucoseSearchTimeSlots = Enum.GetValues(typeof(Enums.GlucoseTimeBlocks)).Cast<Enums.GlucoseTimeBlocks>().ToList();
-        }
-
-        // chAddEditGlucoseMeasurements.GetValuesFromUserControl in add mode with mg/dL ticked, completed as
-        // btnSave_Click does.
-        private string AddInMgDl(DateTime date, TimeSpan time, decimal mgdl, Enums.SettingsGlucoseTimeBlocks block, Enums.GlucoseMealTiming marking)
-        {
-            var measure = new GlucoseMeasurement
-            {
-                PatientId = GeneralDeclaration.currentSelectedPatientId, MeasurementDate = date, MeasurementTime = new DateTime() + time,
-                Unit = Enums.GlucoseUnit.mg_dL.ToString(), SugarLevelMgDL = mgdl, SugarLevelMMOLL = GeneralMethods.ConvertMGDLtoMMOL(mgdl),
-                IncludeInGraph = true, Marking = Convert.ToInt16(marking), Comment = "", IsAddedManually = true, RevisionCount = 1,
-                DeviceClassDurationSettingId = GeneralDeclaration.DurationSettingsForCurrentUser.Single(d => d.Duration == block.ToString()).DeviceClassDurationSettingID,
-                MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef>()
-            };
-            measure.Source = ManualReadingPatient.Source(Enums.TablePrefix.GLM, Enums.MedicationTableList.GlucoseMeasurement);
-            return service.InsertManualGlucoseMeasurement(measure);
-        }
 
         private List<GlucoseMeasurement> List()
         {
@@ -67,7 +35,7 @@ namespace MilaBex.Tests
                 UpdatedDate = DateTime.Now, Revision = 1, RevisionCount = 1, IsAddedManually = true,
                 GlucoseMeasurementID = stored.GlucoseMeasurementID, Source = stored.Source
             };
-            edited.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, stored.Source);
+            edited.UpdatedSource = UpdatedSource(stored.Source);
             Assert.Equal("1", service.UpdateManualGlucoseMeasurement(edited));
 
             // ucGlucoseSetting.SaveData with mmol/L ticked, then the settings reloaded for the user.
@@ -95,12 +63,12 @@ namespace MilaBex.Tests
         {
             // The default targets are 70 to 160 mg/dL.
             DateTime day = DateTime.Today.AddDays(-2);
-            AddInMgDl(day, new TimeSpan(6, 30, 0), 60m, Enums.SettingsGlucoseTimeBlocks.Breakfast, Enums.GlucoseMealTiming.Pre);
-            AddInMgDl(day, new TimeSpan(12, 0, 0), 120m, Enums.SettingsGlucoseTimeBlocks.Lunch, Enums.GlucoseMealTiming.Pre);
+            AddInMgDl(day, new TimeSpan(6, 30, 0), 60m);
+            AddInMgDl(day, new TimeSpan(12, 0, 0), 120m, Enums.SettingsGlucoseTimeBlocks.Lunch);
             AddInMgDl(day, new TimeSpan(19, 30, 0), 200m, Enums.SettingsGlucoseTimeBlocks.Dinner, Enums.GlucoseMealTiming.Post);
             AddInMgDl(day, new TimeSpan(20, 0, 0), 180m, Enums.SettingsGlucoseTimeBlocks.Dinner, Enums.GlucoseMealTiming.Post);
             // 12 mg/dL is below what a meter can read: stored, but flagged invalid.
-            AddInMgDl(day.AddDays(1), new TimeSpan(12, 0, 0), 12m, Enums.SettingsGlucoseTimeBlocks.Lunch, Enums.GlucoseMealTiming.Pre);
+            AddInMgDl(day.AddDays(1), new TimeSpan(12, 0, 0), 12m, Enums.SettingsGlucoseTimeBlocks.Lunch);
             Assert.True(List().Single(m => m.SugarLevelMgDL == 12m).IsInvalidData);
 
             List<GlucoseChartData> groups = service.SelectGlucoseMeasurementsByPatientIdAndFiltersForDistributedChart(GeneralDeclaration.currentSelectedPatientId, DateTime.Today.AddDays(-6), DateTime.Today);

@@ -1,38 +1,26 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using MilaBex.Core;
-using MilaBex.Core.Entity;
-using MilaBex.Service;
-using Xunit;
-
 namespace MilaBex.Tests
 {
     /// <summary>
     /// The medication list (chAddEditMedication, ucMedicationData), its links to readings
     /// (chMeasurementMedicationRef) and the intakes (DiaryMedicationOverview, chAddEditMedicationTaken).
     /// </summary>
-    public class MedicationTests : ClientPatientDatabase
+    public class MedicationTests : ClientDatabase
     {
-        /// <summary>
-        /// A medication as chAddEditMedication.GetValuesFromUserControl builds it in Add mode.
-        /// </summary>
-        private static Medication NewMedication(int patientId, string name)
+        private readonly MedicationService service = new MedicationService();
+
+        // A new user with Aspirin and Ramipril on the list.
+        private int UserWithTwoMedications()
         {
-            return new Medication
-            {
-                PatientId = patientId, MedicationName = name, Strength = 500m, StrengthUnit = "Milligrams", Dose = 2m, DoseUnit = "Tablets",
-                HowTaken = "Oral", HowOftenTaken = "twice a day", ReasonForTaking = "pain", Note = string.Empty, RevisionCount = 1,
-                Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId,
-                    Enums.TablePrefix.MED.ToString(), new CommonService().GetLastUsedIdentity(patientId, Enums.MedicationTableList.Medication.ToString()).Counter)
-            };
+            int patientId = CreateAndSelectUser();
+            service.InsertMedication(NewMedication(patientId, "Aspirin"));
+            service.InsertMedication(NewMedication(patientId, "Ramipril"));
+            return patientId;
         }
 
         [Fact]
         public void MedicationIsAddedEditedAndDeleted()
         {
-            int patientId = CreatePatient("Anna", "Berg");
-            var service = new MedicationService();
+            int patientId = CreateAndSelectUser();
 
             Assert.Equal("1", service.InsertMedication(NewMedication(patientId, "Ibuprofen")));
             Medication saved = Assert.Single(service.SelectMedicationByPatientId(patientId));
@@ -47,7 +35,7 @@ namespace MilaBex.Tests
             edited.Dose = 1m;
             edited.RevisionCount = saved.RevisionCount + 1;
             edited.Source = saved.Source;
-            edited.UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, saved.Source);
+            edited.UpdatedSource = UpdatedSource(saved.Source);
             Assert.True(saved.CheckIfMedicationChanged(edited, Enums.OperationMode.Edit.ToString()));
             Assert.Equal("1", service.UpdateMedication(edited));
             Medication reread = Assert.Single(service.SelectMedicationByPatientId(patientId));
@@ -62,9 +50,8 @@ namespace MilaBex.Tests
         [Fact]
         public void MedicationNameMayBeUsedOnceAPatientAndAgainAfterDeleting()
         {
-            int patientId = CreatePatient("Anna", "Berg");
-            int otherId = CreatePatient("Ben", "Cole");
-            var service = new MedicationService();
+            int patientId = CreateAndSelectUser();
+            int otherId = CreateAndSelectUser("Ben", "Cole");
 
             Assert.Equal("1", service.InsertMedication(NewMedication(patientId, "Aspirin")));
             Assert.Equal("Duplicate record found.", service.InsertMedication(NewMedication(patientId, "Aspirin")));
@@ -81,27 +68,12 @@ namespace MilaBex.Tests
             Assert.Equal("1", service.InsertMedication(NewMedication(patientId, "Aspirin")));
         }
 
-        /// <summary>
-        /// chMeasurementMedicationRef.GetSelectedMedication: the checked rows of the patient's medications.
-        /// </summary>
-        private static List<MeasurementMedicationRef> Checked(IEnumerable<Medication> medications, int? bpMeasurementId)
-        {
-            return medications.Select(m => new MeasurementMedicationRef
-            {
-                MedicationId = m.MedicationId, DoseDisplayValueOnly = m.DoseDisplayValueOnly, Dose = HelperMethods.ConvertToDecimal(m.DoseDisplayValueOnly),
-                DoseUnit = m.DoseUnit, HowOftenTaken = m.HowOftenTaken, PatientId = GeneralDeclaration.currentSelectedPatientId, BPMeasurementId = bpMeasurementId
-            }).ToList();
-        }
-
         [Fact]
         public void MedicationIsLinkedToReadingsAndShownWithThem()
         {
-            int patientId = CreatePatient("Anna", "Berg");
-            var service = new MedicationService();
-            service.InsertMedication(NewMedication(patientId, "Aspirin"));
-            service.InsertMedication(NewMedication(patientId, "Ramipril"));
-            ClientReadings.BloodPressure(patientId, DateTime.Today.AddHours(8), 120);
-            ClientReadings.BloodPressure(patientId, DateTime.Today.AddHours(9), 130);
+            int patientId = UserWithTwoMedications();
+            AddBloodPressure(DateTime.Today.AddHours(8), 120);
+            AddBloodPressure(DateTime.Today.AddHours(9), 130);
             List<int> readings = new MeasurementsService().SelectMeasurementsByPatientId(patientId).Select(m => m.MeasurementID).OrderBy(id => id).ToList();
             List<Medication> medications = service.SelectMedicationByPatientId(patientId);
 
@@ -126,10 +98,7 @@ namespace MilaBex.Tests
         [Fact]
         public void MedicationTakenIsSavedShownInTheDiaryAndEdited()
         {
-            int patientId = CreatePatient("Anna", "Berg");
-            var service = new MedicationService();
-            service.InsertMedication(NewMedication(patientId, "Aspirin"));
-            service.InsertMedication(NewMedication(patientId, "Ramipril"));
+            int patientId = UserWithTwoMedications();
             DateTime day = DateTime.Today.AddDays(-1);
 
             // DiaryMedicationOverview.btnSave_Click_1 for the two checked medications at 08:30.
@@ -139,7 +108,7 @@ namespace MilaBex.Tests
                 MedicationName = m.MedicationName, MedicationSource = m.Source, MedicationId = m.MedicationId, PatientId = patientId, MedicationTakenDate = day,
                 MedicationTakenTime = new DateTime().Add(new TimeSpan(8, 30, 0)), Dose = m.Dose, DoseUnit = m.DoseUnit, Strength = m.Strength, StrengthUnit = m.StrengthUnit,
                 HowTaken = m.HowTaken, HowOftenTaken = m.HowOftenTaken, ReasonForTaking = m.ReasonForTaking, Note = m.Note, CreatedDate = DateTime.Now, GlobalTime = DateTime.UtcNow,
-                Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.MET.ToString(), counter + i)
+                Source = Source(Enums.TablePrefix.MET, counter + i)
             }).ToList();
             var takenService = new MedicationTakenService();
             Assert.Equal(new[] { 0, 0 }, takenService.InsertMedicationTaken(taken));
@@ -158,7 +127,7 @@ namespace MilaBex.Tests
             MedicationTaken edited = shown[0];
             edited.MedicationTakenTime = new DateTime().Add(new TimeSpan(9, 15, 0));
             edited.Dose = 1m;
-            edited.UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, edited.Source);
+            edited.UpdatedSource = UpdatedSource(edited.Source);
             Assert.Equal("1", takenService.UpdateMedicationTaken(edited));
             MedicationTaken reread = diaryService.GetDiaryData(patientId, day, day, filter).Single().DayWiseData.Cast<MedicationTaken>().Single(m => m.MedicationName == "Aspirin");
             Assert.Equal(new TimeSpan(9, 15, 0), reread.MedicationTakenTime.TimeOfDay);
@@ -176,71 +145,6 @@ namespace MilaBex.Tests
             Assert.False(loaded.CheckIfMedicationChanged(empty, Enums.OperationMode.Add.ToString()));
             empty.Note = "x";
             Assert.True(loaded.CheckIfMedicationChanged(empty, Enums.OperationMode.Add.ToString()));
-        }
-    }
-
-    /// <summary>
-    /// A fresh database with the statics App.OnStartup sets, and patients made as ucUser.Save makes them.
-    /// </summary>
-    public abstract class ClientPatientDatabase : TestDatabase
-    {
-        protected ClientPatientDatabase()
-        {
-            var commonService = new CommonService();
-            GeneralDeclaration.settings = new SettingsService().SelectSettings();
-            GeneralDeclaration.lstLookupDetails = commonService.GetAllLookupDetails(GeneralDeclaration.CurrentAppCulture);
-            GeneralDeclaration.CurrentReleaseVersion = commonService.GetVersionDetail();
-            GeneralDeclaration.AllDevices = new PatientService().GetAllDevices();
-        }
-
-        /// <summary>
-        /// The patient ucUser.GetPatientDetailsFromUserControl and Save build, saved with its default
-        /// settings; it becomes the selected patient.
-        /// </summary>
-        protected static int CreatePatient(string firstName, string lastName)
-        {
-            var patient = new Patient
-            {
-                PatientNo = "0", FirstName = firstName, LastName = lastName, DOB = new DateTime(1970, 5, 1), HouseNumber = string.Empty,
-                Street = string.Empty, City = string.Empty, State = string.Empty, Country = string.Empty, Telephone1 = string.Empty,
-                Telephone2 = string.Empty, Email = string.Empty, CloudPassword = string.Empty, Gender = (short)Enums.Gender.Female,
-                HeightCm = 170, HeightFeet = 5, HeightInch = 7, UserLevel = Enums.UserLevel.Advanced.ToString(),
-                OnlineStorageMedium = Enums.OnlineStorage.None.ToString(), Password = string.Empty, Unit = 0, Zipcode = string.Empty,
-                UserRoles = new List<UserInRole>(), DeviceId = "******", UpgradedFromVersion = GeneralDeclaration.version, IsInsertedInSyncQueue = true
-            };
-            // The defaults come from the selected patient's settings once one is selected.
-            GeneralDeclaration.currentSelectedPatientId = 0;
-            string version = GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString();
-            patient.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), version, patient.DeviceId, Enums.TablePrefix.USE.ToString(), 0);
-            GlucoseSettings glucoseSettings = GeneralMethods.CreateDefaultGlucoseSettings();
-            glucoseSettings.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), version, patient.DeviceId, Enums.TablePrefix.GLS.ToString(), 0);
-            var durations = new List<DeviceClassDurationSettings>();
-            durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForBloodPresure());
-            durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForGlucose());
-            for (int i = 0; i < durations.Count; i++)
-                durations[i].Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), version, patient.DeviceId, Enums.TablePrefix.DDS.ToString(), i);
-            TemperatureSettings temperatureSettings = GeneralMethods.CreateDefaultTemperatureSettings();
-            temperatureSettings.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), version, patient.DeviceId, Enums.TablePrefix.TMS.ToString(), 0);
-            GeneralMethods.height = 170;
-            GeneralMethods.age = 50;
-            GeneralMethods.gender = Enums.Gender.Female;
-            ASSettings asSettings = GeneralMethods.CreateDefaultASSettings();
-            asSettings.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), version, patient.DeviceId, Enums.TablePrefix.ASS.ToString(), 0);
-
-            int patientId = new PatientService().InsertPatient(patient, glucoseSettings, durations, asSettings, new HVOnlineStorage(), new DiaryFilter(), temperatureSettings);
-            Assert.NotEqual(0, patientId);
-            // HelperClass.SelectSettingsForAllUsers after the save.
-            var patientService = new PatientService();
-            GeneralDeclaration.GlucoseSettingsForAllUsers = patientService.SelectAllGlucoseSettings();
-            GeneralDeclaration.DurationSettingsForAllUsers = patientService.GetAllDeviceDurationSettings();
-            GeneralDeclaration.ASSettingsForAllUsers = patientService.SelectAllActivitySensorSettings();
-            GeneralDeclaration.TemperatureSettingsForAllUsers = new TemperatureService().SelectAllTemperatureSettings();
-            GeneralDeclaration.UserProfilePictureForAllUsers = patientService.SelectAllUserProfilePicture();
-            GeneralDeclaration.AllUserDevices = patientService.GetAllUserDevices();
-            GeneralMethods.GetSettingsAndDevicesForCurrentUser(patientId);
-            GeneralDeclaration.currentSelectedPatientId = patientId;
-            GeneralDeclaration.currentPatientDetails = new PatientService().SelectPatientByID(patientId);
-            return patientId;
         }
     }
 }

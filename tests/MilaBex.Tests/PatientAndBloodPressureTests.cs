@@ -1,10 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using MilaBex.Core;
-using MilaBex.Core.Entity;
-using MilaBex.Service;
-using Xunit;
 using static MilaBex.Core.Enums;
 
 namespace MilaBex.Tests
@@ -13,17 +6,12 @@ namespace MilaBex.Tests
     /// Issue 4: user profiles and blood pressure by hand, through the services as ucUser, chBPEditData,
     /// ucBPData, ucBPDataGrid and ucBPAnalysis call them.
     /// </summary>
-    public class PatientAndBloodPressureTests : TestDatabase
+    public class PatientAndBloodPressureTests : ClientDatabase
     {
-        public PatientAndBloodPressureTests()
-        {
-            ClientSteps.StartApp();
-        }
-
         [Fact]
         public void NewUserIsListedWithTheDefaultsItNeeds()
         {
-            int patientId = ClientSteps.CreateUser(ClientSteps.PatientFromForm("Jörg", "O'Neill"));
+            int patientId = CreateUser(PatientFromForm("Jörg", "O'Neill", Gender.Male));
 
             Assert.True(patientId > 0);
             var patientService = new PatientService();
@@ -39,7 +27,7 @@ namespace MilaBex.Tests
         [Fact]
         public void UserWithTheSameNameIsCaughtUnlessItIsTheOneBeingEdited()
         {
-            int patientId = ClientSteps.CreateUser(ClientSteps.PatientFromForm("Jörg", "O'Neill"));
+            int patientId = CreateUser(PatientFromForm("Jörg", "O'Neill", Gender.Male));
             var patientService = new PatientService();
 
             Assert.True(patientService.CheckIfPatientIsDuplicate("Jörg", "O'Neill"));
@@ -50,15 +38,15 @@ namespace MilaBex.Tests
         [Fact]
         public void UserIsEditedAndDeleted()
         {
-            int patientId = ClientSteps.CreateAndSelectUser("Jörg", "O'Neill");
+            int patientId = CreateAndSelectUser("Jörg", "O'Neill", Gender.Male);
             Patient stored = GeneralDeclaration.currentPatientDetails;
             var patientService = new PatientService();
 
             // ucUser.Update: the form's values with the stored id, device and an updated source.
-            Patient edited = ClientSteps.PatientFromForm("Jörg", "Brandt");
+            Patient edited = PatientFromForm("Jörg", "Brandt", Gender.Male);
             edited.PatientID = patientId;
             edited.City = "Neu-Ulm";
-            edited.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), stored.DeviceId, stored.Source);
+            edited.UpdatedSource = UpdatedSource(stored.Source);
             edited.DeviceId = stored.DeviceId;
             edited.UpdatedDate = DateTime.Now;
             Assert.Equal(1, patientService.UpdatePatient(edited));
@@ -75,22 +63,22 @@ namespace MilaBex.Tests
         [Fact]
         public void BloodPressureByHandIsAddedEditedAndDeleted()
         {
-            int patientId = ClientSteps.CreateAndSelectUser("Jörg", "O'Neill");
+            int patientId = CreateAndSelectUser("Jörg", "O'Neill", Gender.Male);
             var service = new MeasurementsService();
             var day = new DateTime(2024, 3, 5);
 
-            Assert.Equal("1", service.InsertMeasurementsSingle(ClientSteps.ReadingByHand(day, new TimeSpan(12, 30, 0), 135, 85, 72), true));
-            Assert.Equal("Duplicate record found.", service.InsertMeasurementsSingle(ClientSteps.ReadingByHand(day, new TimeSpan(12, 30, 0), 135, 85, 72), true));
-            Assert.Equal("1", service.InsertMeasurementsSingle(ClientSteps.ReadingByHand(day, new TimeSpan(19, 0, 0), 128, 80, 64), true));
+            Assert.Equal("1", service.InsertMeasurementsSingle(ReadingByHand(day, new TimeSpan(12, 30, 0), 135, 85, 72), true));
+            Assert.Equal("Duplicate record found.", service.InsertMeasurementsSingle(ReadingByHand(day, new TimeSpan(12, 30, 0), 135, 85, 72), true));
+            Assert.Equal("1", service.InsertMeasurementsSingle(ReadingByHand(day, new TimeSpan(19, 0, 0), 128, 80, 64), true));
 
             // chBPEditData in edit mode: the grid row is the loaded reading, the form gives the new values.
             Measurements loaded = service.SelectMeasurementsByPatientIdWithDateRange(patientId, day, day).First();
-            Measurements edit = ClientSteps.ReadingByHand(day, new TimeSpan(12, 45, 0), 138, 86, 70, "edited");
+            Measurements edit = ReadingByHand(day, new TimeSpan(12, 45, 0), 138, 86, 70, "edited");
             edit.MeasurementID = loaded.MeasurementID;
             edit.IsAddedManually = loaded.IsAddedManually;
             edit.RevisionCount = loaded.RevisionCount + 1;
             edit.Source = loaded.Source;
-            edit.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, loaded.Source);
+            edit.UpdatedSource = UpdatedSource(loaded.Source);
             Assert.Equal("1", service.UpdateMeasurements(edit));
             edit.MeasurementTime = new DateTime().Add(new TimeSpan(19, 0, 0));
             edit.Systolic = 128; edit.Diastolic = 80; edit.Pulse = 64;
@@ -101,7 +89,7 @@ namespace MilaBex.Tests
                 new object[] { grid[0].Systolic, grid[0].Diastolic, grid[0].Pulse, grid[0].Comment, grid[0].MeasurementTime.Value.TimeOfDay, grid[0].RevisionCount });
 
             // ucBPData: the ticked rows, each with its id and an updated source.
-            var ticked = new List<Measurements> { new Measurements { MeasurementID = grid[0].MeasurementID, UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, grid[0].Source) } };
+            var ticked = new List<Measurements> { new Measurements { MeasurementID = grid[0].MeasurementID, UpdatedSource = UpdatedSource(grid[0].Source) } };
             Assert.Equal(1, service.DeleteSelectedMeasurements(ticked));
             Assert.Equal(new int?[] { 128 }, service.SelectMeasurementsByPatientIdWithDateRange(patientId, day.AddDays(-6), day).Select(m => m.Systolic));
         }
@@ -109,15 +97,15 @@ namespace MilaBex.Tests
         [Fact]
         public void AnalysisAveragesAndWhoPieBucketsCoverSeveralDays()
         {
-            int patientId = ClientSteps.CreateAndSelectUser("Jörg", "O'Neill");
+            int patientId = CreateAndSelectUser("Jörg", "O'Neill", Gender.Male);
             var service = new MeasurementsService();
             var readings = new[]
             {
-                ClientSteps.ReadingByHand(new DateTime(2024, 3, 1), new TimeSpan(12, 30, 0), 145, 92, 70),
-                ClientSteps.ReadingByHand(new DateTime(2024, 3, 1), new TimeSpan(14, 0, 0), 135, 88, 66),
-                ClientSteps.ReadingByHand(new DateTime(2024, 3, 2), new TimeSpan(13, 0, 0), 118, 76, 60),
-                ClientSteps.ReadingByHand(new DateTime(2024, 3, 3), new TimeSpan(12, 0, 0), 165, 101, 80),
-                ClientSteps.ReadingByHand(new DateTime(2024, 3, 4), new TimeSpan(7, 0, 0), 182, 112, 75)
+                ReadingByHand(new DateTime(2024, 3, 1), new TimeSpan(12, 30, 0), 145, 92, 70),
+                ReadingByHand(new DateTime(2024, 3, 1), new TimeSpan(14, 0, 0), 135, 88, 66),
+                ReadingByHand(new DateTime(2024, 3, 2), new TimeSpan(13, 0, 0), 118, 76, 60),
+                ReadingByHand(new DateTime(2024, 3, 3), new TimeSpan(12, 0, 0), 165, 101, 80),
+                ReadingByHand(new DateTime(2024, 3, 4), new TimeSpan(7, 0, 0), 182, 112, 75)
             };
             foreach (var reading in readings)
                 Assert.Equal("1", service.InsertMeasurementsSingle(reading, true));

@@ -1,95 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using MilaBex.Core;
-using MilaBex.Core.Entity;
-using MilaBex.Service;
-using Xunit;
-
 namespace MilaBex.Tests
 {
     /// <summary>
     /// Pulse oximeter readings as chPulseOximeterEditData saves them and pulse readings as chAddEditPulse
     /// saves them; their grids list them and their pages delete the ticked rows.
     /// </summary>
-    public class PulseOximeterAndPulseTests : TestDatabase
+    public class PulseOximeterAndPulseTests : ClientUserDatabase
     {
         private readonly PulseOximeterService oximeterService = new PulseOximeterService();
         private readonly PulseService pulseService = new PulseService();
-
-        public PulseOximeterAndPulseTests()
-        {
-            ManualReadingPatient.Create();
-        }
-
-        // chPulseOximeterEditData.GetValuesFromUserControl in add mode; the edit test changes what differs.
-        private PulseOximeter OximeterReading(DateTime date, TimeSpan start, TimeSpan end, int spo2Average, int pulseAverage)
-        {
-            return new PulseOximeter
-            {
-                PatientId = GeneralDeclaration.currentSelectedPatientId,
-                MeasurementDate = date,
-                MeasurementTime = new DateTime().Add(start),
-                StartDate = date,
-                EndDate = date,
-                StartTime = new DateTime().Add(start),
-                EndTime = new DateTime().Add(end),
-                Duration = oximeterService.convertHourMinuteToMinutes((end - start).Hours, (end - start).Minutes),
-                SPO2MaxVal = spo2Average + 1,
-                SPO2MinVal = spo2Average - 2,
-                SPO2AvgVal = spo2Average,
-                PulseAvgVal = pulseAverage,
-                Comment = "",
-                IncludeInGraph = true,
-                MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef>(),
-                IsAddedManually = true,
-                IsUpdatedManually = false,
-                RevisionCount = 1
-            };
-        }
-
-        // chPulseOximeterEditData.btnSave_Click in add mode.
-        private string AddOximeterReading(DateTime date, TimeSpan start, TimeSpan end, int spo2Average, int pulseAverage)
-        {
-            PulseOximeter measurement = OximeterReading(date, start, end, spo2Average, pulseAverage);
-            measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, (int)Enums.DeviceClassName.PulseOximeter, measurement.PatientId);
-            measurement.Source = ManualReadingPatient.Source(Enums.TablePrefix.POM, Enums.MedicationTableList.POMeasurements);
-            return oximeterService.InsertPulseOximeterManual(measurement, true);
-        }
-
-        // chAddEditPulse.GetValuesFromUserControl in add mode (activity pulse, no resting rate); the edit test
-        // changes what differs.
-        private PulseMeasurements PulseReading(DateTime date, TimeSpan start, TimeSpan end, int average)
-        {
-            return new PulseMeasurements
-            {
-                PatientId = GeneralDeclaration.currentSelectedPatientId,
-                MeasurementDate = date,
-                StartTime = date.Add(start),
-                EndTime = date.Add(end),
-                Duration = pulseService.convertHourMinuteToMinutes((end - start).Hours, (end - start).Minutes),
-                PulseMin = average - 10,
-                PulseMax = average + 15,
-                PulseAverage = average,
-                RestingHeartRate = 0,
-                Type = 1,
-                Comment = "",
-                IncludeInGraph = true,
-                MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef>(),
-                IsAddedManually = true,
-                IsUpdatedManually = false,
-                RevisionCount = 1
-            };
-        }
-
-        // chAddEditPulse.btnSave_Click in add mode.
-        private string AddPulseReading(DateTime date, TimeSpan start, TimeSpan end, int average)
-        {
-            PulseMeasurements measurement = PulseReading(date, start, end, average);
-            measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, (int)Enums.DeviceClassName.Pulse, measurement.PatientId);
-            measurement.Source = ManualReadingPatient.Source(Enums.TablePrefix.PUM, Enums.MedicationTableList.PulseMeasurements);
-            return pulseService.InsertPulseManual(measurement, true);
-        }
 
         private List<PulseOximeter> OximeterReadings()
         {
@@ -119,13 +37,13 @@ namespace MilaBex.Tests
             measurement.RevisionCount = measure.RevisionCount + 1;
             measurement.DeviceId = measure.DeviceId;
             measurement.Source = measure.Source;
-            measurement.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, measurement.Source);
+            measurement.UpdatedSource = UpdatedSource(measurement.Source);
             Assert.Equal("1", oximeterService.UpdatePOMeasurementsManual(measurement));
             PulseOximeter edited = OximeterReadings().Single();
             Assert.Equal(new object[] { 95, 93, 98, "after a cold" }, new object[] { edited.SPO2AvgVal, edited.SPO2MinVal, edited.SPO2MaxVal, edited.Comment });
 
             // ucPulseOximeterData deletes the ticked rows and reports how many went.
-            var ticked = new PulseOximeter { POMeasurementId = edited.POMeasurementId, UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, edited.Source) };
+            var ticked = new PulseOximeter { POMeasurementId = edited.POMeasurementId, UpdatedSource = UpdatedSource(edited.Source) };
             Assert.Equal("1", oximeterService.DeleteSelectedPOMeasurements(new List<PulseOximeter> { ticked }).ToString());
             Assert.Empty(OximeterReadings());
         }
@@ -159,13 +77,13 @@ namespace MilaBex.Tests
             measurement.RevisionCount = measure.RevisionCount + 1;
             measurement.DeviceId = measure.DeviceId;
             measurement.Source = measure.Source;
-            measurement.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, measurement.Source);
+            measurement.UpdatedSource = UpdatedSource(measurement.Source);
             Assert.Equal("1", pulseService.UpdatePUMeasurementsManual(measurement));
             PulseMeasurements edited = PulseReadings().Single();
             Assert.Equal(new object[] { day.AddHours(19), 30, 92, "cycling" }, new object[] { edited.StartTime, edited.Duration, edited.PulseAverage, edited.Comment });
 
             // ucPulseData deletes the ticked rows and reports how many went.
-            var ticked = new PulseMeasurements { PulseMeasurementID = edited.PulseMeasurementID, UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, edited.Source) };
+            var ticked = new PulseMeasurements { PulseMeasurementID = edited.PulseMeasurementID, UpdatedSource = UpdatedSource(edited.Source) };
             Assert.Equal("1", pulseService.DeleteSelectedPUMeasurements(new List<PulseMeasurements> { ticked }).ToString());
             Assert.Empty(PulseReadings());
         }

@@ -1,12 +1,5 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using MilaBex.Core;
-using MilaBex.Core.Entity;
 using MilaBex.Data;
-using MilaBex.Service;
-using Xunit;
 
 namespace MilaBex.Tests
 {
@@ -97,26 +90,12 @@ namespace MilaBex.Tests
         private static int AddUserWithReadings(string firstName, string lastName)
         {
             // Each user as the first of a fresh start: with one selected, the defaults are that user's.
-            ClientSteps.StartApp();
-            int patientId = ClientSteps.CreateAndSelectUser(firstName, lastName);
-            Medication medication = new Medication { PatientId = patientId, MedicationName = "Ramipril", Strength = 5, StrengthUnit = "mg", DoseUnit = string.Empty, HowTaken = string.Empty, HowOftenTaken = "1", ReasonForTaking = string.Empty, Note = string.Empty, RevisionCount = 1 };
-            medication.Source = Source(Enums.SoftwarePrefix.PC, Enums.TablePrefix.MED, patientId, Enums.MedicationTableList.Medication);
-            Assert.Equal("1", new MedicationService().InsertMedication(medication));
-            int medicationId = new MedicationService().SelectMedicationByPatientId(patientId).Single().MedicationId;
-
-            Assert.Equal("1", new MeasurementsService().InsertMeasurementsSingle(ClientSteps.ReadingByHand(BPDate, BPTime, 131, 85, 70), true));
-
-            GlucoseMeasurement glucose = new GlucoseMeasurement { PatientId = patientId, MeasurementDate = GlucoseDate, MeasurementTime = new DateTime().Add(GlucoseTime), Unit = Enums.GlucoseUnit.mg_dL.ToString(), SugarLevelMgDL = 112m, SugarLevelMMOLL = GeneralMethods.ConvertMGDLtoMMOL(112m), IncludeInGraph = true, Marking = (short)Enums.GlucoseMealTiming.Pre, Comment = string.Empty, IsAddedManually = true, RevisionCount = 1 };
-            glucose.DeviceClassDurationSettingId = GeneralDeclaration.DurationSettingsForAllUsers.First(duration => duration.PatientId == patientId && duration.Duration == Enums.SettingsGlucoseTimeBlocks.Dinner.ToString()).DeviceClassDurationSettingID;
-            glucose.Source = Source(Enums.SoftwarePrefix.PC, Enums.TablePrefix.GLM, patientId, Enums.MedicationTableList.GlucoseMeasurement);
-            glucose.MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef> { new MeasurementMedicationRef { MedicationId = medicationId, MedicationName = "Ramipril", Dose = 1, HowOftenTaken = "1", PatientId = patientId } };
-            Assert.Equal("1", new GlucoseMeasurementService().InsertManualGlucoseMeasurement(glucose));
+            StartApp();
+            int patientId = CreateAndSelectUser(firstName, lastName);
+            Assert.Equal("1", new MedicationService().InsertMedication(NewMedication(patientId, "Ramipril")));
+            Assert.Equal("1", AddBloodPressure(BPDate + BPTime, 131, 85));
+            Assert.Equal("1", AddInMgDl(GlucoseDate, GlucoseTime, 112m, Enums.SettingsGlucoseTimeBlocks.Dinner, Enums.GlucoseMealTiming.Pre, Checked(new MedicationService().SelectMedicationByPatientId(patientId), null)));
             return patientId;
-        }
-
-        private static string Source(Enums.SoftwarePrefix software, Enums.TablePrefix table, int patientId, Enums.MedicationTableList counter)
-        {
-            return GeneralMethods.GenerateSource(software.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, table.ToString(), new CommonService().GetLastUsedIdentity(patientId, counter.ToString()).Counter);
         }
     }
 }

@@ -1,12 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using MilaBex.Core;
-using MilaBex.Core.Entity;
-using MilaBex.Service;
-using Xunit;
-using DC = Evmeria.DeviceCommunicator.SupportLib.Measure;
-
 namespace MilaBex.Tests
 {
     /// <summary>
@@ -14,33 +5,9 @@ namespace MilaBex.Tests
     /// ucScaleData and shown by ucOverviewOfScale; target weights (chAddEditTargetWeight, chShowTargetWeight),
     /// waist-to-hip ratios (chAddEditWHR, ChShowWHR) and a scale's transfer (ucHeader, ChScaleShowDataTransfer).
     /// </summary>
-    public class ScaleTests : TestDatabase
+    public class ScaleTests : ClientUserDatabase
     {
         private readonly ScaleMeasurementService service = new ScaleMeasurementService();
-
-        public ScaleTests()
-        {
-            ManualReadingPatient.Create();
-        }
-
-        // chAddEditScaleMeasurement.GetValuesFromUserControl (metric, weight and body fat typed), completed as
-        // btnSave_Click does in add mode.
-        private static ScaleMeasurement ByHand(DateTime date, TimeSpan time, decimal kg, decimal bodyFat)
-        {
-            var measure = new ScaleMeasurement
-            {
-                MeasurementDate = date, MeasurementTime = new DateTime().Add(time), Comment = "", IncludeInGraph = true,
-                WeightKg = kg, WeightPound = HelperMethods.ConvertToDecimal(GeneralMethods.ConvertKgToPound((double)kg, true)),
-                BoneMassKg = 0, BoneMassPound = 0, BodyFatPct = bodyFat, BodyFatPctLower = 0, BodyFatPctUpper = 0, WaterPct = 0,
-                MusclePct = 0, MusclePctUpper = 0, MusclePctLower = 0,
-                BMI = Math.Round(GeneralMethods.CalculateBMIOnMetricMeasurement(kg, GeneralDeclaration.currentPatientDetails.HeightCm), 1),
-                IsAddMode = true, UpdatedDate = DateTime.Now, PatientId = GeneralDeclaration.currentSelectedPatientId,
-                MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef>(),
-                IsAddedManually = true, IsUpdatedManually = false, RevisionCount = 1
-            };
-            measure.Source = ManualReadingPatient.Source(Enums.TablePrefix.SCM, Enums.MedicationTableList.ScaleMeasurement);
-            return measure;
-        }
 
         private List<ScaleMeasurement> List()
         {
@@ -51,9 +18,9 @@ namespace MilaBex.Tests
         public void ReadingIsAddedEditedListedShownLastAndDeleted()
         {
             DateTime day = DateTime.Today.AddDays(-2);
-            Assert.Equal("1", service.InsertManualScaleMeasurement(ByHand(day, new TimeSpan(7, 30, 0), 72.5m, 21.4m)));
-            Assert.Equal("Duplicate record found.", service.InsertManualScaleMeasurement(ByHand(day, new TimeSpan(7, 30, 0), 72.5m, 21.4m)));
-            Assert.Equal("1", service.InsertManualScaleMeasurement(ByHand(day.AddDays(-3), new TimeSpan(7, 0, 0), 73m, 22m)));
+            Assert.Equal("1", service.InsertManualScaleMeasurement(ScaleByHand(day, new TimeSpan(7, 30, 0), 72.5m, 21.4m)));
+            Assert.Equal("Duplicate record found.", service.InsertManualScaleMeasurement(ScaleByHand(day, new TimeSpan(7, 30, 0), 72.5m, 21.4m)));
+            Assert.Equal("1", service.InsertManualScaleMeasurement(ScaleByHand(day.AddDays(-3), new TimeSpan(7, 0, 0), 73m, 22m)));
 
             ScaleMeasurement stored = List().Single(m => m.MeasurementDate.Date == day);
             Assert.Equal(72.5m, stored.WeightKg);
@@ -61,13 +28,13 @@ namespace MilaBex.Tests
             Assert.True(stored.IsAddedManually);
 
             // Edit: the weight is typed anew; GetValuesFromUserControl keeps the stored identity and source.
-            ScaleMeasurement edited = ByHand(day, new TimeSpan(7, 30, 0), 71.8m, 21.4m);
+            ScaleMeasurement edited = ScaleByHand(day, new TimeSpan(7, 30, 0), 71.8m, 21.4m);
             edited.IsAddMode = false;
             edited.ScaleMeasurementID = stored.ScaleMeasurementID;
             edited.Source = stored.Source;
             edited.Revision = stored.Revision;
             edited.RevisionCount = 1;
-            edited.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, stored.Source);
+            edited.UpdatedSource = UpdatedSource(stored.Source);
             Assert.Equal("1", service.UpdateManualScaleMeasurement(edited));
 
             // ucOverviewOfScale: the latest reading.
@@ -75,7 +42,7 @@ namespace MilaBex.Tests
             Assert.Equal(71.8m, last.WeightKg);
 
             // ucScaleData: only the id and an updated source travel to the delete.
-            var toDelete = List().Select(m => new ScaleMeasurement { ScaleMeasurementID = m.ScaleMeasurementID, UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, m.Source) }).ToList();
+            var toDelete = List().Select(m => new ScaleMeasurement { ScaleMeasurementID = m.ScaleMeasurementID, UpdatedSource = UpdatedSource(m.Source) }).ToList();
             Assert.Equal(2, service.DeleteScaleMeasurementList(toDelete));
             Assert.Empty(List());
         }
@@ -93,7 +60,7 @@ namespace MilaBex.Tests
                     TargetWeightKg = 75m, TargetWeightPound = HelperMethods.ConvertToDecimal(GeneralMethods.ConvertKgToPound(75, true)),
                     Comment = "summer", CreatedDate = DateTime.Now, RevisionCount = 1
                 };
-                t.Source = ManualReadingPatient.Source(Enums.TablePrefix.UTW, Enums.MedicationTableList.UserTargetWeight);
+                t.Source = Source(Enums.TablePrefix.UTW, Enums.MedicationTableList.UserTargetWeight);
                 return t;
             };
             Assert.True(service.InsertUserTargetWeight(target(DateTime.Today, DateTime.Today.AddDays(60))).InsertResult > 0);
@@ -106,7 +73,7 @@ namespace MilaBex.Tests
             Assert.Equal(75m, stored.TargetWeightKg);
             stored.Comment = "by July";
             stored.RevisionCount++;
-            stored.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, stored.Source);
+            stored.UpdatedSource = UpdatedSource(stored.Source);
             Assert.True(service.UpdateUserTargetWeight(stored) > 0);
             Assert.Equal("by July", service.GetUsertargetWeightByPatientId(GeneralDeclaration.currentSelectedPatientId).Single().Comment);
 
@@ -128,7 +95,7 @@ namespace MilaBex.Tests
                     HipCircumferenceCm = 100m, HipCircumferenceInches = Math.Round(100m / 2.54m, 0),
                     RevisionCount = 1, WHR = 0.85m, Comment = "", MeasurementTime = new DateTime().Add(new TimeSpan(8, 15, 0))
                 };
-                w.Source = ManualReadingPatient.Source(Enums.TablePrefix.UWM, Enums.MedicationTableList.UserWHRManagement);
+                w.Source = Source(Enums.TablePrefix.UWM, Enums.MedicationTableList.UserWHRManagement);
                 return w;
             };
             Assert.True(service.InsertUserWHR(whr()) > 0);
@@ -139,7 +106,7 @@ namespace MilaBex.Tests
             Assert.Equal(0.85m, stored.WHR);
             Assert.Equal(33m, stored.WaistCircumferenceInches);
             stored.Comment = "after run";
-            stored.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, stored.Source);
+            stored.UpdatedSource = UpdatedSource(stored.Source);
             Assert.True(service.UpdateUserWHR(stored) > 0);
             Assert.Equal("after run", service.GetUserWHRByPatientId(GeneralDeclaration.currentSelectedPatientId).Single().Comment);
 

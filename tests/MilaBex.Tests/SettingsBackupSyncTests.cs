@@ -1,13 +1,6 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using MilaBex.Core;
-using MilaBex.Core.Entity;
 using MilaBex.Data;
-using MilaBex.Service;
 using Newtonsoft.Json;
-using Xunit;
 
 namespace MilaBex.Tests
 {
@@ -16,12 +9,12 @@ namespace MilaBex.Tests
     /// ucGlucoseSetting, ucASSetting), the backup of one user (chBackupRestoreData) and the data
     /// handed to and taken from the cloud synchronization.
     /// </summary>
-    public class SettingsBackupSyncTests : ClientPatientDatabase
+    public class SettingsBackupSyncTests : ClientDatabase
     {
         [Fact]
         public void ProgramSettingsAreSaved()
         {
-            CreatePatient("Anna", "Berg");
+            CreateAndSelectUser();
             var service = new SettingsService();
             Settings stored = service.SelectSettings();
             Assert.Equal(Enums.Unit.Metric, stored.MetricFormat1);
@@ -45,14 +38,14 @@ namespace MilaBex.Tests
         [Fact]
         public void DeviceSettingsAreSaved()
         {
-            int patientId = CreatePatient("Anna", "Berg");
+            int patientId = CreateAndSelectUser();
             var patientService = new PatientService();
 
             // ucUserDeviceSetting: BM58 (user 2 on the device) chosen and default, the other devices not.
             List<UserDevices> devices = patientService.GetAllDevices().OrderBy(d => d.DeviceClassId).Select(d => new UserDevices
             {
                 PatientId = patientId, DeviceId = d.DeviceId, IsSelected = d.DeviceId == 1, IsDefault = d.DeviceId == 1, UserOnDevice = d.DeviceId == 1 ? 2 : 0,
-                Source = ClientReadings.Source(Enums.TablePrefix.USD), UpdatedDate = DateTime.Now
+                Source = Source(Enums.TablePrefix.USD, Enums.MedicationTableList.UserDevices), UpdatedDate = DateTime.Now
             }).ToList();
             patientService.UserDevicesInsertUpdate(devices);
             UserDevices bm58 = patientService.GetDefaultUserDeviceByPatientIDForDeviceClasses(patientId, (int)Enums.DeviceClassName.BloodPressureMonitor);
@@ -82,7 +75,7 @@ namespace MilaBex.Tests
             glucose.TargetStartValue_mmol = GeneralMethods.ConvertMGDLtoMMOL(80m);
             glucose.TargetEndValue_mgdl = 140m;
             glucose.TargetEndValue_mmol = GeneralMethods.ConvertMGDLtoMMOL(140m);
-            glucose.UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, glucose.Source);
+            glucose.UpdatedSource = UpdatedSource(glucose.Source);
             Assert.Equal(1, patientService.UpdateGlucoseSettings(glucose));
             GlucoseSettings savedGlucose = patientService.SelectGlucoseSettingsByPatientID(patientId);
             Assert.Equal(Enums.GlucoseUnit.mmol_L.ToString(), savedGlucose.DisplayUnit);
@@ -101,10 +94,10 @@ namespace MilaBex.Tests
         [Fact]
         public void BackupOfOneUserKeepsOnlyThatUser()
         {
-            int annaId = CreatePatient("Anna", "Berg");
-            ClientReadings.BloodPressure(annaId, DateTime.Today.AddHours(8), 120);
-            int benId = CreatePatient("Ben", "Cole");
-            ClientReadings.BloodPressure(benId, DateTime.Today.AddHours(9), 140);
+            int annaId = CreateAndSelectUser();
+            AddBloodPressure(DateTime.Today.AddHours(8), 120);
+            CreateAndSelectUser("Ben", "Cole");
+            AddBloodPressure(DateTime.Today.AddHours(9), 140);
 
             // hypbkpSingleData_Click: the whole database is copied, then the copy is trimmed.
             string copy = Path.Combine(DatabaseFolder, "Anna Berg.evmeria");
@@ -121,20 +114,16 @@ namespace MilaBex.Tests
         [Fact]
         public void ChangesAreHandedToTheSynchronizationAndCloudRecordsAreStored()
         {
-            int patientId = CreatePatient("Anna", "Berg");
+            int patientId = CreateAndSelectUser();
             var medicationService = new MedicationService();
             var syncService = new SynchronizationService();
             // The new user's own records wait in the queue.
             int queued = syncService.GetJsonDataRecordsListByUserID(patientId).Count;
             Assert.True(syncService.IsSynchronizationQueueHasdata(patientId));
 
-            var medication = new Medication
-            {
-                PatientId = patientId, MedicationName = "Aspirin", Strength = 100m, StrengthUnit = "Milligrams", Dose = 1m, DoseUnit = "Tablets", HowTaken = "Oral",
-                HowOftenTaken = string.Empty, ReasonForTaking = string.Empty, Note = string.Empty, RevisionCount = 1, Source = ClientReadings.Source(Enums.TablePrefix.MED)
-            };
+            Medication medication = NewMedication(patientId, "Aspirin");
             Assert.Equal("1", medicationService.InsertMedication(medication));
-            ClientReadings.BloodPressure(patientId, DateTime.Today.AddHours(8), 120);
+            AddBloodPressure(DateTime.Today.AddHours(8), 120);
 
             List<JsonDataRecordsList> records = syncService.GetJsonDataRecordsListByUserID(patientId);
             Assert.Equal(queued + 2, records.Count);

@@ -1,49 +1,12 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using MilaBex.Core;
-using MilaBex.Core.Entity;
-using MilaBex.Service;
-using Xunit;
-
 namespace MilaBex.Tests
 {
     /// <summary>
     /// Temperature readings as chAddEditTemperatureMeasurement saves them in the unit chosen on
     /// ucTemperatureSetting, listed by ucTemperatureDataGrid and deleted by ucTemperatureData.
     /// </summary>
-    public class TemperatureTests : TestDatabase
+    public class TemperatureTests : ClientUserDatabase
     {
         private readonly TemperatureService service = new TemperatureService();
-
-        public TemperatureTests()
-        {
-            ManualReadingPatient.Create();
-        }
-
-        // chAddEditTemperatureMeasurement.GetValuesFromUserControl with Fahrenheit ticked, as btnSave_Click
-        // then completes it in add mode.
-        private string AddInFahrenheit(DateTime date, TimeSpan time, decimal fahrenheit)
-        {
-            var measure = new TemperatureMeasurement
-            {
-                MeasurementDate = date,
-                MeasurementTime = date.Add(time),
-                Comment = "",
-                IncludeInGraph = true,
-                IsAddedManually = true,
-                MeasurementType = (int)Enums.TemperatureMeasurementType.FOREHEAD,
-                IsNewRecord = true,
-                Fahrenheit = fahrenheit,
-                Celsius = Math.Round(((fahrenheit - 32) * 5) / 9, 2),
-                IsAddMode = true,
-                UpdatedDate = DateTime.Now,
-                PatientId = GeneralDeclaration.currentSelectedPatientId,
-                MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef>()
-            };
-            measure.Source = ManualReadingPatient.Source(Enums.TablePrefix.TEM, Enums.MedicationTableList.TemperatureMeasurements);
-            return service.InsertTemperatureMeasurementSingle(measure);
-        }
 
         private List<TemperatureMeasurement> List()
         {
@@ -62,7 +25,7 @@ namespace MilaBex.Tests
                 PatientId = current.PatientId,
                 TemperatureUnit = (int)Enums.TemperatureUnit.Fahrenheit,
                 GlobalTime = current.GlobalTime,
-                UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, current.Source)
+                UpdatedSource = UpdatedSource(current.Source)
             };
             Assert.Equal(1, service.UpdateTemperatureSettings(settings));
             GeneralDeclaration.TemperatureSettingsForAllUsers = service.SelectAllTemperatureSettings();
@@ -76,33 +39,21 @@ namespace MilaBex.Tests
 
             // chAddEditTemperatureMeasurement in edit mode: a later time and a lower value.
             measure.IsAddMode = false;
-            var edited = new TemperatureMeasurement
-            {
-                MeasurementDate = day,
-                MeasurementTime = day.Add(new TimeSpan(8, 0, 0)),
-                Comment = "after paracetamol",
-                IncludeInGraph = true,
-                IsAddedManually = measure.IsAddedManually,
-                IsUpdatedManually = false,
-                MeasurementType = (int)Enums.TemperatureMeasurementType.FOREHEAD,
-                IsNewRecord = true,
-                Fahrenheit = 99.5m,
-                Celsius = Math.Round(((99.5m - 32) * 5) / 9, 2),
-                IsAddMode = false,
-                UpdatedDate = DateTime.Now,
-                PatientId = GeneralDeclaration.currentSelectedPatientId,
-                TemperatureMeasurementID = measure.TemperatureMeasurementID,
-                Source = measure.Source,
-                DeviceId = measure.DeviceId,
-                MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef>()
-            };
-            edited.UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, edited.Source);
+            TemperatureMeasurement edited = InFahrenheit(day, new TimeSpan(8, 0, 0), 99.5m);
+            edited.Comment = "after paracetamol";
+            edited.IsAddedManually = measure.IsAddedManually;
+            edited.IsUpdatedManually = false;
+            edited.IsAddMode = false;
+            edited.TemperatureMeasurementID = measure.TemperatureMeasurementID;
+            edited.Source = measure.Source;
+            edited.DeviceId = measure.DeviceId;
+            edited.UpdatedSource = UpdatedSource(edited.Source);
             Assert.Equal("1", service.UpdateTemperatureMeasurementById(edited));
             measure = List().Single();
             Assert.Equal(new object[] { day.AddHours(8), 37.50m, "99.5 °F", "after paracetamol" }, new object[] { measure.MeasurementTime, measure.Celsius, measure.AvgValueAndAvgValueSemi, measure.Comment });
 
             // ucTemperatureData deletes the ticked rows and reports how many went.
-            var ticked = new TemperatureMeasurement { TemperatureMeasurementID = measure.TemperatureMeasurementID, UpdatedSource = ManualReadingPatient.UpdatedSource(Enums.SoftwarePrefix.PC, measure.Source) };
+            var ticked = new TemperatureMeasurement { TemperatureMeasurementID = measure.TemperatureMeasurementID, UpdatedSource = UpdatedSource(measure.Source) };
             Assert.Equal(1, service.DeleteSelectedTemperatureMeasurement(new List<TemperatureMeasurement> { ticked }));
             Assert.Empty(List());
         }

@@ -293,19 +293,7 @@ namespace DataMigration
         /// </summary>
         public int ExecuteNonQueryWithConnectionString(string strQuery, OleDbConnection oleDbConnection)
         {
-            OleDbCommand cmd = new OleDbCommand(strQuery);
-            try
-            {
-                cmd.Connection = oleDbConnection;
-                cmd.CommandText = strQuery;
-                cmd.CommandType = CommandType.Text;
-                return cmd.ExecuteNonQuery();
-            }
-            catch (Exception ex)
-            {
-                DataMigrationDefaultValues.ApplicationErrorLog(errorLogPath, "Data Migration.txt", ex);
-                return 0;
-            }
+            return ExecuteNonQueryWithConnectionStringForPatientTable(strQuery, oleDbConnection, null);
         }
 
         /// <summary>
@@ -314,16 +302,12 @@ namespace DataMigration
         /// </summary>
         public int ExecuteNonQueryWithConnectionString(List<string> strQuery, OleDbConnection oleDbConnection)
         {
-            OleDbCommand cmd = new OleDbCommand();
             int counter = 0;
             try
             {
-                for (int i = 0; i < strQuery.Count; i++)
+                foreach (string query in strQuery)
                 {
-                    cmd.Connection = oleDbConnection;
-                    cmd.CommandText = strQuery[i];
-                    cmd.CommandType = CommandType.Text;
-                    cmd.ExecuteNonQuery();
+                    new OleDbCommand(query, oleDbConnection).ExecuteNonQuery();
                     counter++;
                 }
                 return counter;
@@ -340,13 +324,9 @@ namespace DataMigration
         /// </summary>
         public DataTable ExecuteQueryWithConnectionString(string strQuery, OleDbConnection oleDbConnection)
         {
-            OleDbCommand cmd = new OleDbCommand(strQuery);
             try
             {
-                cmd.Connection = oleDbConnection;
-                cmd.CommandText = strQuery;
-                cmd.CommandType = CommandType.Text;
-                OleDbDataAdapter sda = new OleDbDataAdapter(cmd);
+                OleDbDataAdapter sda = new OleDbDataAdapter(new OleDbCommand(strQuery, oleDbConnection));
                 DataSet ds = new DataSet();
                 sda.Fill(ds);
                 return ds.Tables[0];
@@ -364,12 +344,9 @@ namespace DataMigration
         /// </summary>
         public int ExecuteNonQueryWithConnectionStringForPatientTable(string strQuery, OleDbConnection oleDbConnection, byte[] image)
         {
-            OleDbCommand cmd = new OleDbCommand(strQuery);
             try
             {
-                cmd.Connection = oleDbConnection;
-                cmd.CommandText = strQuery;
-                cmd.CommandType = CommandType.Text;
+                OleDbCommand cmd = new OleDbCommand(strQuery, oleDbConnection);
                 if (image != null && image.Length > 0)
                     cmd.Parameters.Add("@Pic", OleDbType.Binary).Value = image;
                 return cmd.ExecuteNonQuery();

@@ -40,8 +40,7 @@ namespace MilaBex.Data
                 GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.BloodPressureMonitor) ||
                 GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.ActivitySensor) ||
                 GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.Sleep) ||
-                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.DiagnosticScaleMonitor) ||
-                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.BloodPressureMonitor))
+                GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.DiagnosticScaleMonitor))
                     GeneralDeclaration.IsRecordInsertedOrUpdated = true;
 
                 // The connection is closed only on the success path; when an exception is thrown

@@ -195,7 +195,7 @@ namespace MilaBex.Data
             {
                 HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, Ex);
             }
-            return count == 0 && duplicates > 0 && duplicates == scaleMeasurements.Count ? 999 : count;
+            return duplicates > 0 && duplicates == scaleMeasurements.Count ? 999 : count;
         }
         #endregion
 

@@ -40,20 +40,20 @@ namespace System.Data.OleDb
         }
 
         /// <summary>
-        /// The rows are read at once.
+        /// Only the columns are read: the reader serves no more than GetSchemaTable.
         /// </summary>
         public OleDbDataReader ExecuteReader(CommandBehavior behavior)
         {
-            return new OleDbDataReader(this.Load());
+            return new OleDbDataReader(this.Load(CommandBehavior.SchemaOnly));
         }
 
         /// <summary>
         /// Runs the query into a table whose columns have the .NET types Jet gave.
         /// </summary>
-        internal DataTable Load()
+        internal DataTable Load(CommandBehavior behavior = CommandBehavior.Default)
         {
             using (SqliteCommand command = this.ToSqlite())
-            using (SqliteDataReader reader = command.ExecuteReader())
+            using (SqliteDataReader reader = command.ExecuteReader(behavior))
                 return JetSql.Load(reader, this.CommandText, this.Connection.Sqlite);
         }
 

@@ -39,6 +39,7 @@ namespace MilaBex.Core
         {
             Fahrenheit,
             Celsius
+
         }
         /// <summary>
         /// Enum for the measurement unit - Metric
@@ -178,7 +179,7 @@ namespace MilaBex.Core
             Underweight,
             Normalweight,
             Overweight,
-            Obesity
+            Obesity,
         }
         public enum WaterRange
         {
@@ -325,6 +326,7 @@ namespace MilaBex.Core
             /// </summary>
             Fail = 4,
             Success = 5
+
         }
 
         //Using these enumaration for TransferData.cs
@@ -609,7 +611,7 @@ namespace MilaBex.Core
             /// Starts at 1, so 0 is not a named gender.
             /// </summary>
             Male = 1,
-            Female = 2
+            Female = 2,
         }
 
         /// <summary>

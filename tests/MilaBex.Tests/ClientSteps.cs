@@ -28,9 +28,11 @@ namespace MilaBex.Tests
     /// </summary>
     public abstract class ClientUserDatabase : ClientDatabase
     {
+        protected readonly int SelectedPatientId;
+
         protected ClientUserDatabase()
         {
-            CreateAndSelectUser();
+            SelectedPatientId = CreateAndSelectUser();
         }
     }
 

@@ -4,15 +4,8 @@ namespace MilaBex.Tests
     /// Issue 4: blood pressure readings from a device, handed on as ucHeader.ProcessBloodPressureData and
     /// chBPShowDataTransfer.SaveMeasurements hand them on.
     /// </summary>
-    public class DeviceTransferTests : ClientDatabase
+    public class DeviceTransferTests : ClientUserDatabase
     {
-        private readonly int patientId;
-
-        public DeviceTransferTests()
-        {
-            patientId = CreateAndSelectUser();
-        }
-
         [Fact]
         public void TransferredReadingsAreSavedOnceAndNotAgainOnTheNextTransfer()
         {
@@ -25,7 +18,7 @@ namespace MilaBex.Tests
 
             Assert.Equal(3, SaveTransfer(fromDevice));
 
-            List<Measurements> stored = new MeasurementsService().SelectMeasurementsByPatientIdWithDateRange(patientId, new DateTime(2024, 3, 1), new DateTime(2024, 3, 3));
+            List<Measurements> stored = new MeasurementsService().SelectMeasurementsByPatientIdWithDateRange(SelectedPatientId, new DateTime(2024, 3, 1), new DateTime(2024, 3, 3));
             Assert.Equal(new[] { "2 07:12:05 131 84 66", "2 19:40:00 152 97 81", "3 13:05:30 118 77 59" },
                 stored.Select(m => m.MeasurementDate.Value.Day + " " + m.MeasurementTime.Value.ToString("HH:mm:ss") + " " + m.Systolic + " " + m.Diastolic + " " + m.Pulse));
             Assert.All(stored, m => Assert.Equal((int)Enums.Devices.BM55, m.DeviceId));
@@ -34,12 +27,12 @@ namespace MilaBex.Tests
 
             // 999: every reading of the second transfer was already stored.
             Assert.Equal(999, SaveTransfer(fromDevice));
-            Assert.Equal(3, new MeasurementsService().SelectMeasurementsByPatientId(patientId).Count);
+            Assert.Equal(3, new MeasurementsService().SelectMeasurementsByPatientId(SelectedPatientId).Count);
 
             // A later transfer saves only its new reading, under a source not used before.
             fromDevice.Add(new DC.BloodPressure { Date = new DateTime(2024, 3, 4), Time = new DateTime(2024, 3, 4, 8, 0, 0), Systolic = 125, Diastolic = 82, Pulse = 63, IsRegularHeartbitDetacted = true, IsValidSittingPossition = true });
             Assert.Equal(1, SaveTransfer(fromDevice));
-            Assert.Equal(4, new MeasurementsService().SelectMeasurementsByPatientIdWithDateRange(patientId, new DateTime(2024, 3, 1), new DateTime(2024, 3, 4)).Select(m => m.Source).Distinct().Count());
+            Assert.Equal(4, new MeasurementsService().SelectMeasurementsByPatientIdWithDateRange(SelectedPatientId, new DateTime(2024, 3, 1), new DateTime(2024, 3, 4)).Select(m => m.Source).Distinct().Count());
         }
 
         /// <summary>

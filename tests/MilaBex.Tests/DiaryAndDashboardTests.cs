@@ -5,12 +5,11 @@ namespace MilaBex.Tests
     /// <summary>
     /// The diary (DiaryDataView) and the dashboard's last readings (ucDashBoard).
     /// </summary>
-    public class DiaryAndDashboardTests : ClientDatabase
+    public class DiaryAndDashboardTests : ClientUserDatabase
     {
         [Fact]
         public void DiaryListsTheDaysNewestFirstAndHonoursTheSavedFilter()
         {
-            int patientId = CreateAndSelectUser();
             DateTime today = DateTime.Today;
             Assert.Equal("1", AddBloodPressure(today.AddDays(-3).AddHours(8), 120));
             Assert.Equal("1", AddInMgDl(today.AddDays(-1), TimeSpan.FromHours(7), 100m));
@@ -19,11 +18,11 @@ namespace MilaBex.Tests
 
             // DiaryDataView.LoadComponents: the filter saved with the patient, read back from its JSON.
             var diaryService = new DiaryService();
-            DiaryFilterJsonData saved = diaryService.GetDiaryFilterJsonData(patientId);
+            DiaryFilterJsonData saved = diaryService.GetDiaryFilterJsonData(SelectedPatientId);
             DiaryFilter filter = JsonConvert.DeserializeObject<DiaryFilter>(saved.FilterData);
-            List<DateTime> dates = diaryService.GetAllMeasurementDate(patientId, filter);
+            List<DateTime> dates = diaryService.GetAllMeasurementDate(SelectedPatientId, filter);
             Assert.Equal(new[] { today, today.AddDays(-1), today.AddDays(-3) }, dates.Select(d => d.Date).Distinct());
-            List<DiaryData> days = diaryService.GetDiaryData(patientId, dates.First(), dates.Last(), filter);
+            List<DiaryData> days = diaryService.GetDiaryData(SelectedPatientId, dates.First(), dates.Last(), filter);
             Assert.Equal(new[] { today, today.AddDays(-1), today.AddDays(-3) }, days.Select(d => d.MeasurementDate.Date));
             Assert.Equal(2, days[1].DayWiseData.Count);
             Assert.Contains(days[1].DayWiseData, o => o is GlucoseMeasurement);
@@ -31,19 +30,18 @@ namespace MilaBex.Tests
 
             // DiaryDataView_Unloaded saves the check boxes; blood pressure unticked.
             filter.IsBloodPressureChecked = false;
-            Assert.Equal("1", diaryService.UpdateDiaryFilterData(new DiaryFilterJsonData { PatientId = patientId, UserFilterData = filter, FilterData = JsonConvert.SerializeObject(filter) }));
-            filter = JsonConvert.DeserializeObject<DiaryFilter>(diaryService.GetDiaryFilterJsonData(patientId).FilterData);
+            Assert.Equal("1", diaryService.UpdateDiaryFilterData(new DiaryFilterJsonData { PatientId = SelectedPatientId, UserFilterData = filter, FilterData = JsonConvert.SerializeObject(filter) }));
+            filter = JsonConvert.DeserializeObject<DiaryFilter>(diaryService.GetDiaryFilterJsonData(SelectedPatientId).FilterData);
             Assert.False(filter.IsBloodPressureChecked);
-            dates = diaryService.GetAllMeasurementDate(patientId, filter);
+            dates = diaryService.GetAllMeasurementDate(SelectedPatientId, filter);
             Assert.Equal(new[] { today, today.AddDays(-1) }, dates.Select(d => d.Date).Distinct());
-            days = diaryService.GetDiaryData(patientId, dates.First(), dates.Last(), filter);
+            days = diaryService.GetDiaryData(SelectedPatientId, dates.First(), dates.Last(), filter);
             Assert.IsType<GlucoseMeasurement>(Assert.Single(days[1].DayWiseData));
         }
 
         [Fact]
         public void DashboardShowsTheLastReadingOfEachKind()
         {
-            int patientId = CreateAndSelectUser();
             DateTime today = DateTime.Today;
             foreach (DateTime day in new[] { today.AddDays(-2), today.AddDays(-1) })
             {
@@ -58,24 +56,23 @@ namespace MilaBex.Tests
                 Assert.Equal("1", AddInFahrenheit(day, TimeSpan.FromHours(6), 97.7m + value * 1.8m));
             }
 
-            Assert.Equal(121, new MeasurementsService().SelectLastMeasurementsByPatientId(patientId).Systolic);
-            Assert.Equal(101m, new GlucoseMeasurementService().GetLastGlucoseMeasurementByPatientId(patientId).Single().SugarLevelMgDL);
-            Assert.Equal(71m, new ScaleMeasurementService().SelectLastScaleMeasurementByPatientId(patientId).WeightKg);
-            Assert.Equal(1001, new ASMeasurementService().SelectLastASMeasurementByPatientID(patientId).TotalStepsWalked);
-            Assert.Equal(401, new SleepMeasurementsService().SelectLastSleepMeasurementByPatientID(patientId).TotalSleep);
-            Assert.Equal(96, new PulseOximeterService().SelectLastPOMeasurementsByPatientId(patientId).SPO2AvgVal);
-            Assert.Equal(61, new PulseService().SelectLastPUMeasurementsByPatientId(patientId).PulseAverage);
-            Assert.Equal(37.5m, new TemperatureService().SelectLastTemperatureMeasurementByPatientId(patientId).Celsius);
+            Assert.Equal(121, new MeasurementsService().SelectLastMeasurementsByPatientId(SelectedPatientId).Systolic);
+            Assert.Equal(101m, new GlucoseMeasurementService().GetLastGlucoseMeasurementByPatientId(SelectedPatientId).Single().SugarLevelMgDL);
+            Assert.Equal(71m, new ScaleMeasurementService().SelectLastScaleMeasurementByPatientId(SelectedPatientId).WeightKg);
+            Assert.Equal(1001, new ASMeasurementService().SelectLastASMeasurementByPatientID(SelectedPatientId).TotalStepsWalked);
+            Assert.Equal(401, new SleepMeasurementsService().SelectLastSleepMeasurementByPatientID(SelectedPatientId).TotalSleep);
+            Assert.Equal(96, new PulseOximeterService().SelectLastPOMeasurementsByPatientId(SelectedPatientId).SPO2AvgVal);
+            Assert.Equal(61, new PulseService().SelectLastPUMeasurementsByPatientId(SelectedPatientId).PulseAverage);
+            Assert.Equal(37.5m, new TemperatureService().SelectLastTemperatureMeasurementByPatientId(SelectedPatientId).Celsius);
         }
 
         [Fact]
         public void DashboardOfAPatientWithoutReadingsIsEmpty()
         {
-            int patientId = CreateAndSelectUser();
-            Assert.Null(new MeasurementsService().SelectLastMeasurementsByPatientId(patientId));
-            Assert.Empty(new GlucoseMeasurementService().GetLastGlucoseMeasurementByPatientId(patientId));
-            Assert.Null(new ScaleMeasurementService().SelectLastScaleMeasurementByPatientId(patientId));
-            Assert.Null(new TemperatureService().SelectLastTemperatureMeasurementByPatientId(patientId));
+            Assert.Null(new MeasurementsService().SelectLastMeasurementsByPatientId(SelectedPatientId));
+            Assert.Empty(new GlucoseMeasurementService().GetLastGlucoseMeasurementByPatientId(SelectedPatientId));
+            Assert.Null(new ScaleMeasurementService().SelectLastScaleMeasurementByPatientId(SelectedPatientId));
+            Assert.Null(new TemperatureService().SelectLastTemperatureMeasurementByPatientId(SelectedPatientId));
         }
     }
 }

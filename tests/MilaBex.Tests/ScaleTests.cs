@@ -126,13 +126,13 @@ namespace MilaBex.Tests
                 new DC.DiagnosticScale { Date = day, Time = day.AddHours(6.5), WeightInKG = 68.4m, WeightInLb = 150.8m, BodyFat = 24.1m, Water = 55.2m, Muscles = 38.3m, BonesInKG = 3.1m, BonesInLb = 6.8m, AMR = 2400, BMR = 1500 },
                 new DC.DiagnosticScale { Date = day, Time = day.AddHours(7), WeightInKG = 160m, WeightInLb = 352.7m }
             };
-            int patientId = GeneralDeclaration.currentSelectedPatientId;
-            List<ScaleMeasurement> prepared = new DataTransferService().PrepareMeasurementsFromRecivedDiagnosticScaleData(readings, Evmeria.DeviceCommunicator.SupportLib.Entity.General.Unit.Kg, 3, patientId, (int)Enums.Devices.BF100);
+            Func<List<ScaleMeasurement>> prepare = () => new DataTransferService().PrepareMeasurementsFromRecivedDiagnosticScaleData(readings, Evmeria.DeviceCommunicator.SupportLib.Entity.General.Unit.Kg, 3, SelectedPatientId, (int)Enums.Devices.BF100);
+            List<ScaleMeasurement> prepared = prepare();
             Assert.Equal(68.4m, prepared.Single().WeightKg);
             Assert.Equal(Math.Round(68.4m / (1.70m * 1.70m), 1), Math.Round(prepared.Single().BMI.Value, 1));
 
             // ChScaleShowDataTransfer.SaveScaleMeasurements: saved with the scale user's profile.
-            var user = new UserDetailsFromDevice { UserID = patientId, ActivityLevel = 3, Gender = 2, Height = 170, Birthday = new DateTime(1980, 5, 1) };
+            var user = new UserDetailsFromDevice { UserID = SelectedPatientId, ActivityLevel = 3, Gender = 2, Height = 170, Birthday = new DateTime(1980, 5, 1) };
             prepared.ForEach(m => m.RevisionCount = 1);
             Assert.Equal(1, service.InsertScaleMeasurement(prepared, user));
             ScaleMeasurement stored = List().Single();
@@ -141,8 +141,7 @@ namespace MilaBex.Tests
             Assert.False(stored.IsAddedManually);
 
             // The same transfer again stores nothing (999: every reading was there).
-            List<ScaleMeasurement> again = new DataTransferService().PrepareMeasurementsFromRecivedDiagnosticScaleData(readings, Evmeria.DeviceCommunicator.SupportLib.Entity.General.Unit.Kg, 3, patientId, (int)Enums.Devices.BF100);
-            Assert.Equal(999, service.InsertScaleMeasurement(again, user));
+            Assert.Equal(999, service.InsertScaleMeasurement(prepare(), user));
             Assert.Single(List());
         }
     }

@@ -9,12 +9,11 @@ namespace MilaBex.Tests
     /// ucGlucoseSetting, ucASSetting), the backup of one user (chBackupRestoreData) and the data
     /// handed to and taken from the cloud synchronization.
     /// </summary>
-    public class SettingsBackupSyncTests : ClientDatabase
+    public class SettingsBackupSyncTests : ClientUserDatabase
     {
         [Fact]
         public void ProgramSettingsAreSaved()
         {
-            CreateAndSelectUser();
             var service = new SettingsService();
             Settings stored = service.SelectSettings();
             Assert.Equal(Enums.Unit.Metric, stored.MetricFormat1);
@@ -38,38 +37,37 @@ namespace MilaBex.Tests
         [Fact]
         public void DeviceSettingsAreSaved()
         {
-            int patientId = CreateAndSelectUser();
             var patientService = new PatientService();
 
             // ucUserDeviceSetting: BM58 (user 2 on the device) chosen and default, the other devices not.
             List<UserDevices> devices = patientService.GetAllDevices().OrderBy(d => d.DeviceClassId).Select(d => new UserDevices
             {
-                PatientId = patientId, DeviceId = d.DeviceId, IsSelected = d.DeviceId == 1, IsDefault = d.DeviceId == 1, UserOnDevice = d.DeviceId == 1 ? 2 : 0,
+                PatientId = SelectedPatientId, DeviceId = d.DeviceId, IsSelected = d.DeviceId == 1, IsDefault = d.DeviceId == 1, UserOnDevice = d.DeviceId == 1 ? 2 : 0,
                 Source = Source(Enums.TablePrefix.USD, Enums.MedicationTableList.UserDevices), UpdatedDate = DateTime.Now
             }).ToList();
             patientService.UserDevicesInsertUpdate(devices);
-            UserDevices bm58 = patientService.GetDefaultUserDeviceByPatientIDForDeviceClasses(patientId, (int)Enums.DeviceClassName.BloodPressureMonitor);
+            UserDevices bm58 = patientService.GetDefaultUserDeviceByPatientIDForDeviceClasses(SelectedPatientId, (int)Enums.DeviceClassName.BloodPressureMonitor);
             Assert.Equal(new int?[] { 1, 2 }, new[] { bm58.DeviceId, bm58.UserOnDevice });
 
             // ucBPSetting: BM70 chosen as well, as user 1; the morning ends at 10:00.
-            List<UserDevices> stored = patientService.GetUserDevicesByPatientIDWithoutDefault(patientId);
+            List<UserDevices> stored = patientService.GetUserDevicesByPatientIDWithoutDefault(SelectedPatientId);
             List<UserDevices> bpDevices = GeneralDeclaration.AllDevices.Where(d => d.DeviceClassId == (int)Enums.DeviceClassName.BloodPressureMonitor).Select(d => new UserDevices
             {
-                PatientId = patientId, DeviceId = d.DeviceId, IsSelected = d.DeviceId <= 2, IsDefault = d.DeviceId == 1, UserOnDevice = d.DeviceId == 1 ? 2 : d.DeviceId == 2 ? 1 : 0,
+                PatientId = SelectedPatientId, DeviceId = d.DeviceId, IsSelected = d.DeviceId <= 2, IsDefault = d.DeviceId == 1, UserOnDevice = d.DeviceId == 1 ? 2 : d.DeviceId == 2 ? 1 : 0,
                 Source = stored.Single(s => s.DeviceId == d.DeviceId).Source, UpdatedDate = DateTime.Now
             }).ToList();
-            List<DeviceClassDurationSettings> durations = patientService.GetDeviceDurationSettingsByPatientIDAndDeviceClassId(patientId, (int)Enums.DeviceClassName.BloodPressureMonitor);
+            List<DeviceClassDurationSettings> durations = patientService.GetDeviceDurationSettingsByPatientIDAndDeviceClassId(SelectedPatientId, (int)Enums.DeviceClassName.BloodPressureMonitor);
             DeviceClassDurationSettings morning = durations.Single(d => d.Duration == Enums.TimePeriod.Morning.ToString());
             morning.EndTime = morning.EndTime.Value.Date.AddHours(10);
             durations.ForEach(d => d.RevisionCount++);
             Assert.Equal(1, patientService.UpdateDeviceDurations(durations));
             patientService.UserDevicesInsertUpdate(bpDevices);
-            Assert.Equal(new TimeSpan(10, 0, 0), patientService.GetDeviceDurationSettingsByPatientIDAndDeviceClassId(patientId, (int)Enums.DeviceClassName.BloodPressureMonitor)
+            Assert.Equal(new TimeSpan(10, 0, 0), patientService.GetDeviceDurationSettingsByPatientIDAndDeviceClassId(SelectedPatientId, (int)Enums.DeviceClassName.BloodPressureMonitor)
                 .Single(d => d.Duration == Enums.TimePeriod.Morning.ToString()).EndTime.Value.TimeOfDay);
-            Assert.Equal(new int?[] { 1, 2 }, patientService.GetUserDevicesByDeviceClass(patientId, (int)Enums.DeviceClassName.BloodPressureMonitor).Where(d => d.IsSelected).Select(d => d.DeviceId).OrderBy(id => id));
+            Assert.Equal(new int?[] { 1, 2 }, patientService.GetUserDevicesByDeviceClass(SelectedPatientId, (int)Enums.DeviceClassName.BloodPressureMonitor).Where(d => d.IsSelected).Select(d => d.DeviceId).OrderBy(id => id));
 
             // ucGlucoseSetting: display in mmol/L with a target of 80 to 140 mg/dL.
-            GlucoseSettings glucose = patientService.SelectGlucoseSettingsByPatientID(patientId);
+            GlucoseSettings glucose = patientService.SelectGlucoseSettingsByPatientID(SelectedPatientId);
             glucose.DisplayUnit = Enums.GlucoseUnit.mmol_L.ToString();
             glucose.TargetStartValue_mgdl = 80m;
             glucose.TargetStartValue_mmol = GeneralMethods.ConvertMGDLtoMMOL(80m);
@@ -77,24 +75,23 @@ namespace MilaBex.Tests
             glucose.TargetEndValue_mmol = GeneralMethods.ConvertMGDLtoMMOL(140m);
             glucose.UpdatedSource = UpdatedSource(glucose.Source);
             Assert.Equal(1, patientService.UpdateGlucoseSettings(glucose));
-            GlucoseSettings savedGlucose = patientService.SelectGlucoseSettingsByPatientID(patientId);
+            GlucoseSettings savedGlucose = patientService.SelectGlucoseSettingsByPatientID(SelectedPatientId);
             Assert.Equal(Enums.GlucoseUnit.mmol_L.ToString(), savedGlucose.DisplayUnit);
             Assert.Equal(new decimal?[] { 80m, 140m }, new[] { savedGlucose.TargetStartValue_mgdl, savedGlucose.TargetEndValue_mgdl });
 
             // ucASSetting: a goal of 8000 steps and a walking stride of 70 cm.
-            ASSettings activity = patientService.SelectASSettingsByPatientID(patientId);
+            ASSettings activity = patientService.SelectASSettingsByPatientID(SelectedPatientId);
             activity.GoalSteps = 8000;
             activity.StrideWalkCM = 70;
             activity.RevisionCount++;
             Assert.Equal(1, patientService.UpdateActivitySensorSettings(activity));
-            ASSettings savedActivity = patientService.SelectASSettingsByPatientID(patientId);
+            ASSettings savedActivity = patientService.SelectASSettingsByPatientID(SelectedPatientId);
             Assert.Equal(new int?[] { 8000, 70 }, new[] { savedActivity.GoalSteps, savedActivity.StrideWalkCM });
         }
 
         [Fact]
         public void BackupOfOneUserKeepsOnlyThatUser()
         {
-            int annaId = CreateAndSelectUser();
             AddBloodPressure(DateTime.Today.AddHours(8), 120);
             CreateAndSelectUser("Ben", "Cole");
             AddBloodPressure(DateTime.Today.AddHours(9), 140);
@@ -102,47 +99,46 @@ namespace MilaBex.Tests
             // hypbkpSingleData_Click: the whole database is copied, then the copy is trimmed.
             string copy = Path.Combine(DatabaseFolder, "Anna Berg.evmeria");
             File.Copy(DatabasePath, copy);
-            Assert.Equal(0, new PatientService().DeleteDataForBackUp(annaId, copy));
+            Assert.Equal(0, new PatientService().DeleteDataForBackUp(SelectedPatientId, copy));
 
             Assert.Equal(2, new PatientService().SelectPatient().Count);
             ConnectionClass.strConnectionString = ConnectionStringFor(copy);
             Patient anna = Assert.Single(new PatientService().SelectPatient());
-            Assert.Equal(annaId, anna.PatientID);
-            Assert.Equal(120, Assert.Single(new MeasurementsService().SelectMeasurementsByPatientId(annaId)).Systolic);
+            Assert.Equal(SelectedPatientId, anna.PatientID);
+            Assert.Equal(120, Assert.Single(new MeasurementsService().SelectMeasurementsByPatientId(SelectedPatientId)).Systolic);
         }
 
         [Fact]
         public void ChangesAreHandedToTheSynchronizationAndCloudRecordsAreStored()
         {
-            int patientId = CreateAndSelectUser();
             var medicationService = new MedicationService();
             var syncService = new SynchronizationService();
             // The new user's own records wait in the queue.
-            int queued = syncService.GetJsonDataRecordsListByUserID(patientId).Count;
-            Assert.True(syncService.IsSynchronizationQueueHasdata(patientId));
+            int queued = syncService.GetJsonDataRecordsListByUserID(SelectedPatientId).Count;
+            Assert.True(syncService.IsSynchronizationQueueHasdata(SelectedPatientId));
 
-            Medication medication = NewMedication(patientId, "Aspirin");
+            Medication medication = NewMedication(SelectedPatientId, "Aspirin");
             Assert.Equal("1", medicationService.InsertMedication(medication));
             AddBloodPressure(DateTime.Today.AddHours(8), 120);
 
-            List<JsonDataRecordsList> records = syncService.GetJsonDataRecordsListByUserID(patientId);
+            List<JsonDataRecordsList> records = syncService.GetJsonDataRecordsListByUserID(SelectedPatientId);
             Assert.Equal(queued + 2, records.Count);
             Medication sent = JsonConvert.DeserializeObject<Medication>(records.Single(r => r.TableName == Enums.MedicationTableList.Medication.ToString()).RecordData);
             Assert.Equal(new object[] { "Aspirin", medication.Source }, new object[] { sent.MedicationName, sent.Source });
             Assert.Equal(1, GeneralDeclaration.objUserSyncDownload.MedicationLastCount);
             Assert.Equal(1, GeneralDeclaration.objUserSyncDownload.MeasurementsLastCount);
-            Assert.NotNull(medicationService.SelectMedicationsforsynchronization(patientId));
-            Assert.NotNull(new MeasurementsService().SelectMeasurementsforsynchronization(patientId));
+            Assert.NotNull(medicationService.SelectMedicationsforsynchronization(SelectedPatientId));
+            Assert.NotNull(new MeasurementsService().SelectMeasurementsforsynchronization(SelectedPatientId));
 
             // ucUser.6 download: a medication made on another device, then a later change of it.
             var fromCloud = new Medication
             {
-                PatientId = patientId, MedicationName = "Ramipril", Strength = 5m, StrengthUnit = "Milligrams", Dose = 1m, DoseUnit = "Tablets", HowTaken = "Oral",
+                PatientId = SelectedPatientId, MedicationName = "Ramipril", Strength = 5m, StrengthUnit = "Milligrams", Dose = 1m, DoseUnit = "Tablets", HowTaken = "Oral",
                 HowOftenTaken = string.Empty, ReasonForTaking = string.Empty, Note = string.Empty, RevisionCount = 1, CreatedDate = DateTime.Now.AddDays(-1),
                 GlobalTime = DateTime.UtcNow.AddDays(-1), Source = "IO314ABCDEFMED000001"
             };
             Assert.Equal(new[] { 1 }, medicationService.InsertUpdateSyncResponceforMedications(new List<Medication> { fromCloud }));
-            Assert.Equal(5m, medicationService.SelectMedicationByPatientId(patientId).Single(m => m.MedicationName == "Ramipril").Strength);
+            Assert.Equal(5m, medicationService.SelectMedicationByPatientId(SelectedPatientId).Single(m => m.MedicationName == "Ramipril").Strength);
             fromCloud.Strength = 10m;
             fromCloud.RevisionCount = 2;
             fromCloud.GlobalTime = DateTime.UtcNow;
@@ -151,9 +147,9 @@ namespace MilaBex.Tests
             fromCloud.Strength = 20m;
             fromCloud.GlobalTime = DateTime.UtcNow.AddDays(-2);
             Assert.Empty(medicationService.InsertUpdateSyncResponceforMedications(new List<Medication> { fromCloud }));
-            Assert.Equal(10m, medicationService.SelectMedicationByPatientId(patientId).Single(m => m.MedicationName == "Ramipril").Strength);
+            Assert.Equal(10m, medicationService.SelectMedicationByPatientId(SelectedPatientId).Single(m => m.MedicationName == "Ramipril").Strength);
             // What came from the cloud is not queued to be sent back.
-            Assert.Equal(queued + 2, syncService.GetJsonDataRecordsListByUserID(patientId).Count);
+            Assert.Equal(queued + 2, syncService.GetJsonDataRecordsListByUserID(SelectedPatientId).Count);
         }
     }
 }

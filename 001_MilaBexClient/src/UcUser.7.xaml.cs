@@ -54,8 +54,7 @@ namespace MilaBex.Client
                 }
                 HttpClient httpClient = objHelperClass.GetHttpClientObject(GeneralDeclaration.IsTokenRequired, Token);
                 // The raw token is sent as the Authorization header value with no scheme prefix.
-                // This header is added in addition to whatever GetHttpClientObject sets up from
-                // the token.
+                // It is added only when GetHttpClientObject has not already set it from the token.
                 if (GeneralDeclaration.IsTokenAuthorised && !GeneralDeclaration.IsTokenRequired)
                     httpClient.DefaultRequestHeaders.Add("Authorization", Token);
                 // Ten minutes, because the whole payload is sent in a single request and the call

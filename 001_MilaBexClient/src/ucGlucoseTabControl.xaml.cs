@@ -14,8 +14,6 @@ namespace MilaBex.Client
     /// </summary>
     public partial class ucGlucoseTabControl : UserControl
     {
-        public int currentTab = 0;
-
         public ucGlucoseTabControl()
         {
             InitializeComponent();

@@ -67,7 +67,6 @@ namespace MilaBex.Client
         public ucHeader()
         {
             InitializeComponent();
-            App.ucHeader = this;
             patientService = new PatientService();
 
             dataTransferWorker = new BackgroundWorker();
@@ -258,9 +257,7 @@ namespace MilaBex.Client
                 DeviceClasses deviceClass = cmbUserDevices.SelectedItem as DeviceClasses;
                 if (deviceClass == null)
                     return;
-                Image imgDeviceIcon = App.GetChildOfType<Image>(cmbUserDevices);
-                if (imgDeviceIcon != null)
-                    imgDeviceIcon.Source = App.GetBitmapImage(deviceClass.Image);
+                CheckForDefaultImageInCombox(cmbUserDevices, deviceClass.Image);
                 if (!cmbUserDevices.IsDropDownOpen)
                     return;
 
@@ -478,8 +475,8 @@ namespace MilaBex.Client
         }
 
         /// <summary>
-        /// Puts the given image on the face of an image combo (the device combo) when no page of a
-        /// device class is open.
+        /// Puts the given image on the face of an image combo (the device combo): the selected
+        /// device class, or the default image when no page of a device class is open.
         /// </summary>
         public void CheckForDefaultImageInCombox(ComboBox comboBox, string imagePath)
         {

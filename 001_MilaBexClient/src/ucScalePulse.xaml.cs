@@ -50,12 +50,13 @@ namespace MilaBex.Client
 
         #region Events
 
+        /// <summary>
+        /// Both charts fill the width; no day width is kept.
+        /// </summary>
         public void Layoutroot_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            double available = isPrintLayout ? Width : Layoutroot.ActualWidth;
-            if (double.IsNaN(available) || available <= 10)
-                return;
-            RadChartWeight.Width = RadChartPct.Width = available - 10;
+            SetChartWidth(RadChartWeight, Layoutroot, 0);
+            SetChartWidth(RadChartPct, Layoutroot, 0);
         }
 
         /// <summary>

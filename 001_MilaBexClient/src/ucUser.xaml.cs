@@ -580,7 +580,7 @@ namespace MilaBex.Client
                 App.ShowWarningMsg(validationMessage);
                 return false;
             }
-            if (patient == null || operationMode == OperationMode.Add || operationMode == OperationMode.Add)
+            if (patient == null || operationMode == OperationMode.Add)
                 Save(showSuccessmsg);
             else
                 Update(showSuccessmsg);

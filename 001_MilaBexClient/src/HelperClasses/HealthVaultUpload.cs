@@ -26,44 +26,28 @@ namespace MilaBex.Client.HelperClasses
             bool isUploaded = true;
             int uploadedCount = 0;
 
-            List<Measurements> bloodPressureList = healthVaultService.RemoveDuplicateData(healthVaultService.FetchHealthVaultData(), new MeasurementsService().SelectMeasurementsByPatientId(patientId));
-            if (bloodPressureList.Any())
-            {
-                isUploaded &= healthVaultService.InsertBloodPressureDataToHealthVault(bloodPressureList);
-                uploadedCount += bloodPressureList.Count;
-            }
-
-            List<ScaleMeasurement> scaleList = healthVaultService.RemoveScaleDuplicateData(healthVaultService.FetchScaleHealthVaultData(), new ScaleMeasurementService().GetAllScaleMeasurementByPatientId(patientId));
-            if (scaleList.Any())
-            {
-                isUploaded &= healthVaultService.InsertScaleDataToHealthVault(scaleList);
-                uploadedCount += scaleList.Count;
-            }
-
-            List<GlucoseMeasurement> glucoseList = healthVaultService.RemoveGlucoseDuplicateData(healthVaultService.FetchGlcoseHealthVaultData(), new GlucoseMeasurementService().GetAllGlucoseMeasurementByPatientId(patientId));
-            if (glucoseList.Any())
-            {
-                isUploaded &= healthVaultService.InsertGlcoseDataToHealthVault(glucoseList);
-                uploadedCount += glucoseList.Count;
-            }
-
-            List<ASMeasurements> activityList = healthVaultService.RemoveASDuplicateData(healthVaultService.FetchASHealthVaultData(), new ASMeasurementService().GetASMeasurementByPatientID(patientId));
-            if (activityList.Any())
-            {
-                isUploaded &= healthVaultService.InsertASDataToHealthVault(activityList);
-                uploadedCount += activityList.Count;
-            }
-
-            List<Medication> medicationList = healthVaultService.RemoveMedicationDuplicateData(healthVaultService.FetchMedicationHealthVaultData(), new MedicationService().SelectMedicationByPatientId(patientId));
-            if (medicationList.Any())
-            {
-                isUploaded &= healthVaultService.InsertMedicationDataToHealthVault(medicationList);
-                uploadedCount += medicationList.Count;
-            }
+            isUploaded &= Upload(healthVaultService.RemoveDuplicateData(healthVaultService.FetchHealthVaultData(), new MeasurementsService().SelectMeasurementsByPatientId(patientId)), healthVaultService.InsertBloodPressureDataToHealthVault, ref uploadedCount);
+            isUploaded &= Upload(healthVaultService.RemoveScaleDuplicateData(healthVaultService.FetchScaleHealthVaultData(), new ScaleMeasurementService().GetAllScaleMeasurementByPatientId(patientId)), healthVaultService.InsertScaleDataToHealthVault, ref uploadedCount);
+            isUploaded &= Upload(healthVaultService.RemoveGlucoseDuplicateData(healthVaultService.FetchGlcoseHealthVaultData(), new GlucoseMeasurementService().GetAllGlucoseMeasurementByPatientId(patientId)), healthVaultService.InsertGlcoseDataToHealthVault, ref uploadedCount);
+            isUploaded &= Upload(healthVaultService.RemoveASDuplicateData(healthVaultService.FetchASHealthVaultData(), new ASMeasurementService().GetASMeasurementByPatientID(patientId)), healthVaultService.InsertASDataToHealthVault, ref uploadedCount);
+            isUploaded &= Upload(healthVaultService.RemoveMedicationDuplicateData(healthVaultService.FetchMedicationHealthVaultData(), new MedicationService().SelectMedicationByPatientId(patientId)), healthVaultService.InsertMedicationDataToHealthVault, ref uploadedCount);
 
             if (!isUploaded)
                 return Application.Current.Resources["ServerRequest_Msg_Failed"].ToString();
             return Application.Current.Resources["Header_HealthVaultUploadSuccess"].ToString().Replace("[VAL1]", Convert.ToString(uploadedCount));
+        }
+
+        /// <summary>
+        /// Sends a list of readings that HealthVault does not hold yet, when there are any, and
+        /// adds them to the count sent. An empty list counts as sent.
+        /// </summary>
+        private static bool Upload<T>(List<T> readings, Func<List<T>, bool> insert, ref int uploadedCount)
+        {
+            if (!readings.Any())
+                return true;
+            bool isUploaded = insert(readings);
+            uploadedCount += readings.Count;
+            return isUploaded;
         }
     }
 }

@@ -312,8 +312,10 @@ namespace CloudApi
             if (!lists.TryGetValue(list, out rows))
                 lists[list] = rows = new List<JToken>();
             rows.Add(row);
+            if (list != "userDetails" || !(row is JObject))
+                return;
             User user = users.FirstOrDefault(u => u.Id.ToString() == owner);
-            if (list == "userDetails" && user != null && row is JObject)
+            if (user != null)
                 SetProfile(user, (JObject)row);
         }
 

@@ -125,9 +125,7 @@ namespace Evmeria.Excel9
             {
                 throw new System.IO.FileNotFoundException(filename);
             }
-            var workbook = new _Workbook(this);
-            this.workbooks.Add(workbook);
-            return workbook;
+            return this.Add(null);
         }
 
         public void Close()

@@ -204,6 +204,14 @@ namespace Telerik.Windows.Documents.Model
         public FontWeight FontWeight { get; set; }
 
         public Color ForeColor { get; set; }
+
+        /// <summary>
+        /// The text split at its line breaks.
+        /// </summary>
+        internal string[] TextLines()
+        {
+            return (Text ?? string.Empty).Replace("\r\n", "\n").Split('\n');
+        }
     }
 
     /// <summary>
@@ -286,6 +294,14 @@ namespace Telerik.Windows.Documents.Model
         public Collection<TableRow> Rows { get; }
 
         public TableBorders Borders { get; set; }
+
+        /// <summary>
+        /// The cell's own border, else the table's.
+        /// </summary>
+        internal Border BorderOf(TableCell cell)
+        {
+            return cell.Borders != null ? cell.Borders.All : Borders != null ? Borders.All : null;
+        }
 
         /// <summary>
         /// The column widths: each column takes the first preferred width given for it, columns

@@ -207,7 +207,7 @@ namespace Telerik.Windows.Documents.FormatProviders.Pdf
                     foreach (Line line in c.Item4)
                         DrawLine(line, c.Item2 + cell.Padding.Left, c.Item3 - cell.Padding.Left - cell.Padding.Right, cell.TextAlignment);
                     y = top;
-                    Border border = cell.Borders != null ? cell.Borders.All : table.Borders != null ? table.Borders.All : null;
+                    Border border = table.BorderOf(cell);
                     if (border != null && border.Style != BorderStyle.None && border.Thickness > 0)
                     {
                         XPen pen = new XPen(ToXColor(border.Color), border.Thickness);
@@ -246,7 +246,7 @@ namespace Telerik.Windows.Documents.FormatProviders.Pdf
                     XFont font = new XFont(span.FontFamily == null ? "Arial" : span.FontFamily.Source, span.FontSize,
                         span.FontWeight >= FontWeights.Bold ? XFontStyleEx.Bold : XFontStyleEx.Regular);
                     XBrush brush = new XSolidBrush(ToXColor(span.ForeColor));
-                    string[] parts = (span.Text ?? string.Empty).Replace("\r\n", "\n").Split('\n');
+                    string[] parts = span.TextLines();
                     for (int i = 0; i < parts.Length; i++)
                     {
                         if (i > 0)

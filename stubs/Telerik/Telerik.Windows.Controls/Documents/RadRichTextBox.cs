@@ -88,7 +88,7 @@ namespace Telerik.Windows.Controls
                 rows.Rows.Add(resultRow);
                 foreach (M.TableCell cell in row.Cells)
                 {
-                    M.Border border = cell.Borders != null ? cell.Borders.All : table.Borders != null ? table.Borders.All : null;
+                    M.Border border = table.BorderOf(cell);
                     TableCell resultCell = new TableCell
                     {
                         ColumnSpan = cell.ColumnSpan,
@@ -121,7 +121,7 @@ namespace Telerik.Windows.Controls
                 if (inline is M.Span)
                 {
                     M.Span span = (M.Span)inline;
-                    string[] parts = (span.Text ?? string.Empty).Replace("\r\n", "\n").Split('\n');
+                    string[] parts = span.TextLines();
                     for (int i = 0; i < parts.Length; i++)
                     {
                         if (i > 0)

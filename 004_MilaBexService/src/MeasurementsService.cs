@@ -343,18 +343,19 @@ namespace MilaBex.Service
             }
 
             // Six fixed buckets, one per WHO grade, always appear even when their count is zero,
-            // so the pie chart keeps a stable legend. Grades 4 to 6 share one colour. The colours
-            // are ARGB hex strings with the same alpha for all.
+            // so the pie chart keeps a stable legend. Each takes its grade's colour from
+            // GetChartAreaColor, where grades 4 to 6 share one colour.
             List<ChartData> objChartData = new List<ChartData>();
-            objChartData.Add(new ChartData { Grade = WHOGrade.Grade1, SeriesColor = "#aaff0000" });
-            objChartData.Add(new ChartData { Grade = WHOGrade.Grade2, SeriesColor = "#aaffc000" });
-            objChartData.Add(new ChartData { Grade = WHOGrade.Grade3, SeriesColor = "#aaffff00" });
-            objChartData.Add(new ChartData { Grade = WHOGrade.HighNormal, SeriesColor = "#aa00b050" });
-            objChartData.Add(new ChartData { Grade = WHOGrade.Normal, SeriesColor = "#aa00b050" });
-            objChartData.Add(new ChartData { Grade = WHOGrade.Optimum, SeriesColor = "#aa00b050" });
+            objChartData.Add(new ChartData { Grade = WHOGrade.Grade1 });
+            objChartData.Add(new ChartData { Grade = WHOGrade.Grade2 });
+            objChartData.Add(new ChartData { Grade = WHOGrade.Grade3 });
+            objChartData.Add(new ChartData { Grade = WHOGrade.HighNormal });
+            objChartData.Add(new ChartData { Grade = WHOGrade.Normal });
+            objChartData.Add(new ChartData { Grade = WHOGrade.Optimum });
 
             foreach (var item in objChartData)
             {
+                item.SeriesColor = HelperMethods.GetChartAreaColor(item.Grade);
                 // Only readings with positive systolic, diastolic and pulse values are counted, so
                 // placeholder or incomplete days with zeros are left out of the slice sizes.
                 item.AllData = source.Where(a => a.Grade == item.Grade && a.Systolic > 0 && a.Diastolic > 0 && a.Pulse > 0).ToList();

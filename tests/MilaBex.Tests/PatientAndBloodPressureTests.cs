@@ -123,7 +123,8 @@ namespace MilaBex.Tests
             GeneralDeclaration.bloodPresureSearchTimeSlots = new List<TimePeriod> { TimePeriod.RESTOFTHEDAY };
             List<ChartData> pie = service.PrepareDataForPieChart(service.SelectMeasurementsByPatientIdForDistributedAnalysis(patientId, from, to).Single());
             Assert.Equal(new[] { "Grade3 1", "Grade2 1", "Grade1 1", "HighNormal 0", "Normal 0", "Optimum 1" }, pie.Select(b => b.Grade + " " + b.SeriesCount));
-            Assert.Equal("#aaff0000", pie.Single(b => b.Grade == WHOGrade.Grade1).SeriesColor);
+            // Each slice takes the colour the program gives its grade everywhere else.
+            Assert.All(pie, b => Assert.Equal(HelperMethods.GetChartAreaColor(b.Grade), b.SeriesColor));
         }
     }
 }

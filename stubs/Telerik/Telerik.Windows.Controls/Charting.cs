@@ -92,6 +92,8 @@ namespace Telerik.Windows.Controls.Charting
 
         public string ItemToolTipFormat { get; set; }
 
+        public Style ItemStyle { get; set; }
+
         public SeriesVisibility Visibility { get; set; }
     }
 

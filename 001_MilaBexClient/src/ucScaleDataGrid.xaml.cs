@@ -73,8 +73,8 @@ namespace MilaBex.Client
                 chkSelectAll.Visibility = Visibility.Hidden;
                 txtblkDataCount.Text = Application.Current.Resources["Analysis_TB_DataCountForDataTransfer"].ToString();
             }
-            // Only the headers change with the unit format; the weight and circumference columns
-            // stay bound to the kilogram and centimetre properties.
+            // The headers follow the unit format, as the DisplayString properties the weight and
+            // circumference columns bind do.
             if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
             {
                 dgWeight.Header = SetGridHeader("/Images\\icon_scaleWeight_PDF.png", Application.Current.Resources["Scale_DG_Pound"].ToString(), Application.Current.Resources["ScaleAddEdit_TB_Weight1"].ToString());

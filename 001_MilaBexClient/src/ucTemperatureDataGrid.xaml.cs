@@ -102,6 +102,7 @@ namespace MilaBex.Client
                 chkSelectAll.Visibility = System.Windows.Visibility.Hidden;
                 txtblkDataCount.Text = Application.Current.Resources["Analysis_TB_DataCountForDataTransfer"].ToString();
             }
+            dgWeight.Header = SetGridHeader("/Images/Devices/Temperature_Thumbnail.png", Application.Current.Resources["Temperature"].ToString(), Application.Current.Resources["Temperature_Value"].ToString());
         }
 
         /// <summary>

@@ -53,6 +53,8 @@ namespace MilaBex.Client
             LstAddedEmailId.ItemsSource = GeneralDeclaration.currentPatientDetails.AssociatedEmails.Where(t => t.IsDeleted == false).Select(t => t).ToList();
             txtNewEmail.Text = string.Empty;
             lblEmailCount.Text = LstAddedEmailId.Items.Count + " email addresses";
+            LstAddedEmailId.Visibility = Visibility.Visible;
+            lblNoEmail.Visibility = Visibility.Collapsed;
         }
 
         void ucEmailCommunication_Loaded(object sender, RoutedEventArgs e)
@@ -67,8 +69,6 @@ namespace MilaBex.Client
             else
             {
                 this.LoadData();
-                LstAddedEmailId.Visibility = Visibility.Visible;
-                lblNoEmail.Visibility = Visibility.Collapsed;
             }
         }
 

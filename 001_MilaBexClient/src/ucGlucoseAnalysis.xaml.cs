@@ -622,7 +622,7 @@ namespace MilaBex.Client
 
             // A new tooltip control is created on every refresh; its grid lists the tied readings.
             ucGlucoseAnalysisTooltip ucGlucoseAnalysisTooltip = new ucGlucoseAnalysisTooltip();
-            ucGlucoseAnalysisTooltip.dgDataArea.ItemsSource = glucoseMeasurement;
+            ucGlucoseAnalysisTooltip.DataContext = glucoseMeasurement;
             // This assumes the date TextBlock sits directly in a StackPanel, as in the XAML; any
             // other parent makes the cast throw. 999999 ms keeps the tooltip open for about 16.7
             // minutes.

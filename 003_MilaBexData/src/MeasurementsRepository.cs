@@ -982,10 +982,8 @@ namespace MilaBex.Data
                 {
                     foreach (Measurements item in measurements)
                     {
-                        // Morning and Evening durations are deliberately not copied into
-                        // TimePeriod. Empty durations are skipped so Enum.Parse is not fed an
-                        // empty string.
-                        if (!string.IsNullOrEmpty(item.Duration) && item.Duration != TimePeriod.Evening.ToString() && item.Duration != TimePeriod.Morning.ToString())
+                        // Empty durations are skipped so Enum.Parse is not fed an empty string.
+                        if (!string.IsNullOrEmpty(item.Duration))
                             item.TimePeriod = (TimePeriod)Enum.Parse(typeof(TimePeriod), item.Duration, true);
                     }
                 }
@@ -1034,7 +1032,7 @@ namespace MilaBex.Data
                     sqlQuery += " And ";
 
                 string selectCommand = "select TimeValue(Measurements.MeasurementTime) as MeasurementTime, Measurements.*, DeviceClassDurationSettings.Duration FROM (Measurements LEFT JOIN DeviceClassDurationSettings ON Measurements.DeviceClassDurationSettingId = DeviceClassDurationSettings.DeviceClassDurationSettingId) where " +
-                    " Measurements.PatientId = " + patientId + " And " + sqlQuery + " Measurements.IsDeleted = false order by MeasurementDate, TimeValue(MeasurementTime)";
+                    " Measurements.PatientId = " + patientId + " And " + sqlQuery + " Measurements.IsDeleted = false order by Format(MeasurementDate,'yyyyMMdd'), TimeValue(MeasurementTime)";
 
                 DataTable returnDataTable = connectionClass.ExecuteQuery(selectCommand).Tables[0];
 
@@ -1070,7 +1068,7 @@ namespace MilaBex.Data
 
                 foreach (Measurements item in measurements)
                 {
-                    if (!string.IsNullOrEmpty(item.Duration) && item.Duration != TimePeriod.Evening.ToString() && item.Duration != TimePeriod.Morning.ToString())
+                    if (!string.IsNullOrEmpty(item.Duration))
                         item.TimePeriod = (TimePeriod)Enum.Parse(typeof(TimePeriod), item.Duration, true);
                 }
 
@@ -1160,8 +1158,6 @@ namespace MilaBex.Data
 
                 foreach (Measurements item in measurements)
                 {
-                    // All durations are parsed here, including Morning and Evening, unlike the
-                    // list methods.
                     if (!string.IsNullOrEmpty(item.Duration))
                         item.TimePeriod = (TimePeriod)Enum.Parse(typeof(TimePeriod), item.Duration, true);
                 }

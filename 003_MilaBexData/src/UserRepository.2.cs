@@ -156,6 +156,7 @@ namespace MilaBex.Data
                         PatientNo = data.Field<string>("PatientNo"),
                         FirstName = data.Field<string>("FirstName"),
                         LastName = data.Field<string>("LastName"),
+                        FullName = data.Field<string>("FirstName") + " " + data.Field<string>("LastName"),
                         Gender = data.Field<short?>("Gender"),
                         DOB = data.Field<DateTime?>("DOB"),
                         HouseNumber = data.Field<string>("HouseNumber"),

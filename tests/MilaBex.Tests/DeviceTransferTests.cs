@@ -35,6 +35,21 @@ namespace MilaBex.Tests
             Assert.Equal(4, new MeasurementsService().SelectMeasurementsByPatientIdWithDateRange(SelectedPatientId, new DateTime(2024, 3, 1), new DateTime(2024, 3, 4)).Select(m => m.Source).Distinct().Count());
         }
 
+        [Fact]
+        public void ReadingsOfADayFromTheDeviceAndByHandAreListedInTimeOrder()
+        {
+            var day = new DateTime(2024, 3, 2);
+            SaveTransfer(new List<DC.BloodPressure>
+            {
+                new DC.BloodPressure { Date = day, Time = day.AddHours(6.5), Systolic = 131, Diastolic = 84, Pulse = 66 },
+                new DC.BloodPressure { Date = day, Time = day.AddHours(18.75), Systolic = 152, Diastolic = 97, Pulse = 81 }
+            });
+            AddBloodPressure(day.AddHours(13).AddMinutes(5), 125);
+
+            // The list of ucBPDataGrid and the PDF.
+            Assert.Equal(new[] { "06:30", "13:05", "18:45" }, new MeasurementsService().SelectMeasurementsByPatientIdWithDateRange(SelectedPatientId, day, day).Select(m => m.MeasurementTime.Value.ToString("HH:mm")));
+        }
+
         /// <summary>
         /// ucHeader.ProcessBloodPressureData for a one-user device (BM55 reports rhythm and posture), then
         /// chBPShowDataTransfer.SaveMeasurements with the reviewed list.

@@ -52,7 +52,7 @@ namespace MilaBex.Tests
             Assert.Equal(1, patientService.UpdatePatient(edited));
 
             Patient reread = patientService.SelectPatientByID(patientId);
-            Assert.Equal(new[] { "Brandt", "Neu-Ulm" }, new[] { reread.LastName, reread.City });
+            Assert.Equal(new[] { "Brandt", "Neu-Ulm", "Jörg Brandt" }, new[] { reread.LastName, reread.City, reread.FullName });
             Assert.Equal("Jörg Brandt", patientService.SelectPatientFullName().Single(p => p.PatientID == patientId).FullName);
 
             Assert.Equal(1, patientService.DeletePatient(patientId));
@@ -116,6 +116,7 @@ namespace MilaBex.Tests
             GeneralDeclaration.bloodPresureSearchTimeSlots = new List<TimePeriod> { TimePeriod.Morning, TimePeriod.Evening };
             List<List<Measurements>> averages = service.SelectMeasurementsByPatientIdAndFiltersForAverage(patientId, from, to, true, true, true, true);
             Assert.Equal(3, averages.Count);
+            Assert.Equal(new[] { "4 182 112 75" }, averages[0].Select(a => a.MeasurementDate.Value.Day + " " + a.AvgSystolic + " " + a.AvgDiastolic + " " + a.AvgPulse));
             Assert.Equal(new[] { "1 140 90 68", "2 118 76 60", "3 165 101 80" },
                 averages[2].Select(a => a.MeasurementDate.Value.Day + " " + a.AvgSystolic + " " + a.AvgDiastolic + " " + a.AvgPulse));
 

@@ -73,12 +73,21 @@ namespace MilaBex.Core.Entity
             get { return MeasurementTime.HasValue ? MeasurementTime.Value.ToString(GeneralMethods.TimeFormat(), GeneralDeclaration.englishCultureInfo) : string.Empty; }
         }
         /// <summary>
-        /// The time period name in German when the application runs in German (TimePeriodGerman
-        /// has the same numbers), otherwise the TimePeriod name.
+        /// The time period's text from the resources (PatientDetail_CHK_&lt;period&gt;), empty for none.
         /// </summary>
         public string TimePeriodCultured
         {
-            get { return GeneralDeclaration.CurrentAppCulture == GeneralDeclaration.germanCulture ? ((Enums.TimePeriodGerman)TimePeriod).ToString() : TimePeriod.ToString(); }
+            get
+            {
+                switch (TimePeriod)
+                {
+                    case Enums.TimePeriod.Morning: return GeneralDeclaration.DisplayStringForMorning;
+                    case Enums.TimePeriod.Daytime: return GeneralDeclaration.DisplayStringForDayTime;
+                    case Enums.TimePeriod.Evening: return GeneralDeclaration.DisplayStringForEvening;
+                    case Enums.TimePeriod.Night: return GeneralDeclaration.DisplayStringForNight;
+                    default: return string.Empty;
+                }
+            }
         }
     }
 }

@@ -106,11 +106,11 @@ namespace MilaBex.Client
                     datatableMeasurements = measurementService.SelectMeasurementsByPatientId(data.PatientId);
                     Int32 tempMeasurementCounter = 1;
                     // This loops over a copy of the list, and BPMeasurements is replaced after the
-                    // loop. A reading counts as already stored only when its MeasurementTime
-                    // exactly equals a stored one for this patient.
+                    // loop. A reading counts as already stored when its date and time of day
+                    // equal a stored one's for this patient.
                     foreach (Measurements measurement in data.BPMeasurements.ToArray())
                     {
-                        var rowToDelete = datatableMeasurements.Where(c => c.MeasurementTime == measurement.MeasurementTime).FirstOrDefault();
+                        var rowToDelete = datatableMeasurements.Where(c => c.MeasurementDate.Value.Date == measurement.MeasurementDate.Value.Date && c.MeasurementTime.Value.TimeOfDay == measurement.MeasurementTime.Value.TimeOfDay).FirstOrDefault();
 
                         if (rowToDelete == null)
                         {
@@ -182,8 +182,8 @@ namespace MilaBex.Client
             {
                 if (data.PatientId > 0)
                 {
-                    // This follows the same rules as the blood pressure version: exact
-                    // MeasurementTime match, test-mode enrichment, and password handling.
+                    // This follows the blood pressure version's test-mode enrichment and password
+                    // handling; a reading counts as stored on an exact MeasurementTime match.
                     newTransferedScaleMeasurements = new List<ScaleMeasurement>();
                     datatableMeasurements = new List<ScaleMeasurement>();
                     scaleMeasurementService = new ScaleMeasurementService();

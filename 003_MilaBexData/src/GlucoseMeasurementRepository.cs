@@ -203,10 +203,8 @@ namespace MilaBex.Data
                 // get a '.' decimal separator. The quoted values in the INSERT use the machine
                 // culture instead.
                 stbSelect.Append(" SugarLevel_mgdl = " + ManualGlucoseMeasurement.SugarLevelMgDL.ToString(GeneralDeclaration.englishCultureInfo) + " And ");
-                stbSelect.Append(" SugarLevel_mmol = " + ManualGlucoseMeasurement.SugarLevelMMOLL.ToString(GeneralDeclaration.englishCultureInfo));
+                stbSelect.Append(" SugarLevel_mmol = " + ManualGlucoseMeasurement.SugarLevelMMOLL.ToString(GeneralDeclaration.englishCultureInfo) + " And IsDeleted = false");
                 DataSet ds = oConnectionClass.ExecuteQuery(stbSelect.ToString());
-                // This check has no IsDeleted condition, so a soft-deleted row with the same
-                // values also counts as a duplicate.
                 if (ds.Tables[0].Rows.Count > 0)
                 {
                     return "Duplicate record found.";
@@ -307,8 +305,7 @@ namespace MilaBex.Data
                 stbSelect.Append(" SugarLevel_mgdl = " + GlucoseMeasurement.SugarLevelMgDL.ToString(GeneralDeclaration.englishCultureInfo) + " And ");
                 stbSelect.Append(" SugarLevel_mmol = " + GlucoseMeasurement.SugarLevelMMOLL.ToString(GeneralDeclaration.englishCultureInfo) + " And ");
                 // The reading being edited is excluded, so saving it unchanged is not reported as
-                // a duplicate. Unit and IsDeleted narrow the check further than the insert check
-                // does.
+                // a duplicate. Unit narrows the check further than the insert check does.
                 stbSelect.Append(" GlucoseMeasurementID <> " + GlucoseMeasurement.GlucoseMeasurementID + " And ");
                 stbSelect.Append(" Unit =  '" + EscapeSqlValue(GlucoseMeasurement.Unit) + "' And ");
                 stbSelect.Append(" IsDeleted = false ");

@@ -56,6 +56,8 @@ namespace MilaBex.Tests
             var toDelete = new List<GlucoseMeasurement> { new GlucoseMeasurement { GlucoseMeasurementID = stored.GlucoseMeasurementID, UpdatedSource = stored.UpdatedSource } };
             Assert.Equal(1, service.DeleteGlucoseMeasurementList(toDelete));
             Assert.Empty(List());
+            // The deleted reading may be entered again.
+            Assert.Equal("1", AddInMgDl(day, new TimeSpan(9, 0, 0), 140m, Enums.SettingsGlucoseTimeBlocks.Breakfast, Enums.GlucoseMealTiming.Post));
         }
 
         [Fact]

@@ -663,7 +663,7 @@ namespace MilaBex.Client
                 {
                     measurement.IsAddedManually = true;
                     measurement.IsUpdatedManually = false;
-                    measurement.RevisionCount = 1;
+                    measurement.Revision = 1;
                 }
                 else
                 {
@@ -694,7 +694,7 @@ namespace MilaBex.Client
                     measurement.POMeasurementId = measure.POMeasurementId;
                     // Each edit raises the revision count by one from the stored value; new
                     // readings always start at 1.
-                    measurement.RevisionCount = measure.RevisionCount + 1;
+                    measurement.Revision = measure.Revision + 1;
                     measurement.DeviceId = measure.DeviceId;
                 }
 

@@ -754,7 +754,7 @@ namespace MilaBex.Client
 
                     pulsemeasurement.IsUpdatedManually = false;
 
-                    pulsemeasurement.RevisionCount = 1;
+                    pulsemeasurement.Revision = 1;
                 }
                 else
                 {
@@ -786,7 +786,7 @@ namespace MilaBex.Client
 
                     pulsemeasurement.PulseMeasurementID = measure.PulseMeasurementID;
                     // Every saved edit raises the revision by one over the loaded reading.
-                    pulsemeasurement.RevisionCount = measure.RevisionCount + 1;
+                    pulsemeasurement.Revision = measure.Revision + 1;
                     if (measure.DeviceId != null)
                         pulsemeasurement.DeviceId = measure.DeviceId;
                 }

@@ -487,7 +487,6 @@ namespace MilaBex.Data
                 sbQuery.Append(" IsAddedManually = " + poMeasurements.IsAddedManually + ",");
                 sbQuery.Append(" IsUpdatedManually =" + poMeasurements.IsUpdatedManually + ",");
                 sbQuery.Append(" DeviceId =" + poMeasurements.DeviceId + ",");
-                sbQuery.Append(" CreatedDate ='" + poMeasurements.CreatedDate.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                 // A null UpdatedDate is written as SQL NULL. When a value is present, it is
                 // written in the current thread culture, not UserMachineCultureInfo.
                 if (poMeasurements.UpdatedDate == null || poMeasurements.UpdatedDate.ToString() == "")

@@ -190,15 +190,15 @@ namespace MilaBex.Service
             PulseOximeterRepository pomeasurements = new PulseOximeterRepository();
             List<PulseOximeter> source = pomeasurements.SelectPOMeasurementsByPatientIdWithDateRange(patientId, startDate, endDate);
 
-            // Returns null when there is no data or no row has IncludeInGraph set; otherwise every
-            // fetched row goes to the daily averaging helper.
+            // Returns null when there is no data or no row has IncludeInGraph set; otherwise the
+            // rows with IncludeInGraph set go to the daily averaging helper.
             if (source == null || source.Count(m => m.IncludeInGraph) == 0)
             {
                 return null;
             }
             List<PulseOximeter> averageValues = new List<PulseOximeter>();
 
-            averageValues = HelperMethods.GetAveragePOMeasurementsByDay(source);
+            averageValues = HelperMethods.GetAveragePOMeasurementsByDay(source.Where(m => m.IncludeInGraph).ToList());
 
             return averageValues;
         }

@@ -196,15 +196,15 @@ namespace MilaBex.Service
             List<PulseMeasurements> source = pumeasurements.SelectPUMeasurementsByPatientIdWithDateRange(patientId, startDate, endDate);
 
             // Null is returned both when nothing is fetched and when no row is marked
-            // IncludeInGraph, so callers must check for null before charting; excluded rows are
-            // still passed on to the averaging helper.
+            // IncludeInGraph, so callers must check for null before charting; excluded rows and
+            // resting rates (type 2, no min, average or max) are left out of the averages.
             if (source == null || source.Count(m => m.IncludeInGraph) == 0)
             {
                 return null;
             }
             List<PulseMeasurements> averageValues = new List<PulseMeasurements>();
 
-            averageValues = HelperMethods.GetAveragePUMeasurementsByDay(source);
+            averageValues = HelperMethods.GetAveragePUMeasurementsByDay(source.Where(m => m.IncludeInGraph && m.Type != 2).ToList());
 
             return averageValues;
         }

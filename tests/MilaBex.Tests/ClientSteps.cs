@@ -315,22 +315,24 @@ namespace MilaBex.Tests
                 MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef>(),
                 IsAddedManually = true,
                 IsUpdatedManually = false,
-                RevisionCount = 1
+                Revision = 1
             };
         }
 
         /// <summary>chPulseOximeterEditData.btnSave_Click in add mode.</summary>
-        public static string AddOximeterReading(DateTime date, TimeSpan start, TimeSpan end, int spo2Average, int pulseAverage)
+        public static string AddOximeterReading(DateTime date, TimeSpan start, TimeSpan end, int spo2Average, int pulseAverage, bool includeInGraph = true)
         {
             PulseOximeter measurement = OximeterReading(date, start, end, spo2Average, pulseAverage);
+            measurement.IncludeInGraph = includeInGraph;
             measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, (int)DeviceClassName.PulseOximeter, measurement.PatientId);
             measurement.Source = Source(TablePrefix.POM, MedicationTableList.POMeasurements);
             return new PulseOximeterService().InsertPulseOximeterManual(measurement, true);
         }
 
-        /// <summary>chAddEditPulse.GetValuesFromUserControl in add mode (activity pulse, no resting rate).</summary>
+        /// <summary>chAddEditPulse.GetValuesFromUserControl in add mode (activity pulse; type 2 a resting rate of average).</summary>
         public static PulseMeasurements PulseReading(DateTime date, TimeSpan start, TimeSpan end, int average, int type = 1)
         {
+            bool resting = type == 2;
             return new PulseMeasurements
             {
                 PatientId = GeneralDeclaration.currentSelectedPatientId,
@@ -338,24 +340,25 @@ namespace MilaBex.Tests
                 StartTime = date.Add(start),
                 EndTime = date.Add(end),
                 Duration = new PulseService().convertHourMinuteToMinutes((end - start).Hours, (end - start).Minutes),
-                PulseMin = average - 10,
-                PulseMax = average + 15,
-                PulseAverage = average,
-                RestingHeartRate = 0,
+                PulseMin = resting ? 0 : average - 10,
+                PulseMax = resting ? 0 : average + 15,
+                PulseAverage = resting ? 0 : average,
+                RestingHeartRate = resting ? average : 0,
                 Type = type,
                 Comment = "",
                 IncludeInGraph = true,
                 MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef>(),
                 IsAddedManually = true,
                 IsUpdatedManually = false,
-                RevisionCount = 1
+                Revision = 1
             };
         }
 
         /// <summary>chAddEditPulse.btnSave_Click in add mode.</summary>
-        public static string AddPulseReading(DateTime date, TimeSpan start, TimeSpan end, int average, int type = 1)
+        public static string AddPulseReading(DateTime date, TimeSpan start, TimeSpan end, int average, int type = 1, bool includeInGraph = true)
         {
             PulseMeasurements measurement = PulseReading(date, start, end, average, type);
+            measurement.IncludeInGraph = includeInGraph;
             measurement.DeviceClassDurationSettingId = HelperMethods.GetDeviceClassDurationSettingId(measurement.MeasurementTime, (int)DeviceClassName.Pulse, measurement.PatientId);
             measurement.Source = Source(TablePrefix.PUM, MedicationTableList.PulseMeasurements);
             return new PulseService().InsertPulseManual(measurement, true);

@@ -25,7 +25,7 @@ namespace MilaBex.Tests
             DateTime day = DateTime.Today.AddDays(-1);
             Assert.Equal("1", AddOximeterReading(day, new TimeSpan(22, 0, 0), new TimeSpan(23, 30, 0), 96, 62));
             PulseOximeter measure = OximeterReadings().Single();
-            Assert.Equal(new object[] { day, day.AddHours(22), day.AddHours(23.5), 90, 96, 62 }, new object[] { measure.StartDate, measure.StartTime, measure.EndTime, measure.Duration, measure.SPO2AvgVal, measure.PulseAvgVal });
+            Assert.Equal(new object[] { day, day.AddHours(22), day.AddHours(23.5), 90, 96, 62, 1 }, new object[] { measure.StartDate, measure.StartTime, measure.EndTime, measure.Duration, measure.SPO2AvgVal, measure.PulseAvgVal, measure.Revision });
 
             // chPulseOximeterEditData in edit mode: the average oxygen is corrected and a comment added.
             measure.IsAddMode = false;
@@ -34,13 +34,13 @@ namespace MilaBex.Tests
             measurement.Comment = "after a cold";
             measurement.IsAddedManually = measure.IsAddedManually;
             measurement.POMeasurementId = measure.POMeasurementId;
-            measurement.RevisionCount = measure.RevisionCount + 1;
+            measurement.Revision = measure.Revision + 1;
             measurement.DeviceId = measure.DeviceId;
             measurement.Source = measure.Source;
             measurement.UpdatedSource = UpdatedSource(measurement.Source);
             Assert.Equal("1", oximeterService.UpdatePOMeasurementsManual(measurement));
             PulseOximeter edited = OximeterReadings().Single();
-            Assert.Equal(new object[] { 95, 93, 98, "after a cold" }, new object[] { edited.SPO2AvgVal, edited.SPO2MinVal, edited.SPO2MaxVal, edited.Comment });
+            Assert.Equal(new object[] { 95, 93, 98, "after a cold", 2, measure.CreatedDate }, new object[] { edited.SPO2AvgVal, edited.SPO2MinVal, edited.SPO2MaxVal, edited.Comment, edited.Revision, edited.CreatedDate });
 
             // ucPulseOximeterData deletes the ticked rows and reports how many went.
             var ticked = new PulseOximeter { POMeasurementId = edited.POMeasurementId, UpdatedSource = UpdatedSource(edited.Source) };
@@ -59,12 +59,29 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void ChartsAverageTheTickedReadingsOfADayAndLeaveOutRestingRates()
+        {
+            DateTime day = DateTime.Today.AddDays(-1);
+            AddOximeterReading(day, new TimeSpan(8, 0, 0), new TimeSpan(8, 30, 0), 96, 72);
+            AddOximeterReading(day, new TimeSpan(20, 0, 0), new TimeSpan(20, 30, 0), 92, 80, false);
+            PulseOximeter oximeterDay = Assert.Single(oximeterService.SelectPOMeasurementsByPatientIdAndFiltersForChart(SelectedPatientId, day, day));
+            Assert.Equal(new[] { 96, 72 }, new[] { oximeterDay.SPO2AvgVal, oximeterDay.PulseAvgVal });
+
+            // A resting rate (type 2) has no min, average or max.
+            AddPulseReading(day, new TimeSpan(7, 0, 0), new TimeSpan(7, 40, 0), 88);
+            AddPulseReading(day, new TimeSpan(19, 0, 0), new TimeSpan(19, 30, 0), 120, 1, false);
+            AddPulseReading(day, new TimeSpan(6, 0, 0), new TimeSpan(6, 5, 0), 58, 2);
+            PulseMeasurements pulseDay = Assert.Single(pulseService.SelectPUMeasurementsByPatientIdAndFiltersForChart(SelectedPatientId, day, day));
+            Assert.Equal(new[] { 78, 88, 103 }, new[] { pulseDay.PulseMin, pulseDay.PulseAverage, pulseDay.PulseMax });
+        }
+
+        [Fact]
         public void PulseReadingIsAddedEditedListedAndDeleted()
         {
             DateTime day = DateTime.Today.AddDays(-1);
             Assert.Equal("1", AddPulseReading(day, new TimeSpan(7, 0, 0), new TimeSpan(7, 40, 0), 88));
             PulseMeasurements measure = PulseReadings().Single();
-            Assert.Equal(new object[] { day, day.AddHours(7), day.AddMinutes(460), 40, 78, 103, 88, 1 }, new object[] { measure.MeasurementDate, measure.StartTime, measure.EndTime, measure.Duration, measure.PulseMin, measure.PulseMax, measure.PulseAverage, measure.Type });
+            Assert.Equal(new object[] { day, day.AddHours(7), day.AddMinutes(460), 40, 78, 103, 88, 1, 1 }, new object[] { measure.MeasurementDate, measure.StartTime, measure.EndTime, measure.Duration, measure.PulseMin, measure.PulseMax, measure.PulseAverage, measure.Type, measure.Revision });
 
             // chAddEditPulse in edit mode: the reading is moved to the evening with a new average.
             measure.IsAddMode = false;
@@ -74,13 +91,13 @@ namespace MilaBex.Tests
             measurement.Comment = "cycling";
             measurement.IsAddedManually = measure.IsAddedManually;
             measurement.PulseMeasurementID = measure.PulseMeasurementID;
-            measurement.RevisionCount = measure.RevisionCount + 1;
+            measurement.Revision = measure.Revision + 1;
             measurement.DeviceId = measure.DeviceId;
             measurement.Source = measure.Source;
             measurement.UpdatedSource = UpdatedSource(measurement.Source);
             Assert.Equal("1", pulseService.UpdatePUMeasurementsManual(measurement));
             PulseMeasurements edited = PulseReadings().Single();
-            Assert.Equal(new object[] { day.AddHours(19), 30, 92, "cycling" }, new object[] { edited.StartTime, edited.Duration, edited.PulseAverage, edited.Comment });
+            Assert.Equal(new object[] { day.AddHours(19), 30, 92, "cycling", 2 }, new object[] { edited.StartTime, edited.Duration, edited.PulseAverage, edited.Comment, edited.Revision });
 
             // ucPulseData deletes the ticked rows and reports how many went.
             var ticked = new PulseMeasurements { PulseMeasurementID = edited.PulseMeasurementID, UpdatedSource = UpdatedSource(edited.Source) };

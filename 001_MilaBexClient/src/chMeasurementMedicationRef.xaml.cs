@@ -163,7 +163,7 @@ namespace MilaBex.Client
 
                     // After the write, the cached medication lists are reloaded so that other
                     // views see the new links.
-                    helperClass.SelectMedicationForAllUsers(MedicationDataType.Medication);
+                    helperClass.SelectMedicationForAllUsers(MedicationDataType.All);
 
                     helperClass.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
                     // OnInsert is invoked without a null check, so the caller must subscribe
@@ -189,7 +189,7 @@ namespace MilaBex.Client
                         // GetSelectedMedication leaves the per-measurement ids unset in these
                         // modes.
                         medicationService.InsertMultipleMeasurementMedicationRef(measurementMedication, parentDeviceClass, measurementIds);
-                        helperClass.SelectMedicationForAllUsers(MedicationDataType.Medication);
+                        helperClass.SelectMedicationForAllUsers(MedicationDataType.All);
                         helperClass.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
                         OnInsert(null, null);
                     }

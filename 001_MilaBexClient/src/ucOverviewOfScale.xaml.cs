@@ -228,6 +228,7 @@ namespace MilaBex.Client
             // The WHR dial is fixed at 0 to 10 whatever the band limits are.
             radialWHRScale.Min = 0;
             radialWHRScale.Max = 10;
+            radialWHRScale.Ranges.Clear();
             // Runs before the bands are read, because the bands below come from
             // GeneralDeclaration.WHRRangeDictionary.
             WHRRules.GetWHRValue();
@@ -282,6 +283,7 @@ namespace MilaBex.Client
             // -1 means "no band seen yet". If none of the four weight bands exists, the scale
             // keeps Min = Max = -1.
             double yMin = -1, yMax = -1;
+            radialWeightScale.Ranges.Clear();
 
             // Requires the patient's HeightCm to have a value, because .Value on an empty nullable
             // throws. The weight bands read below come from
@@ -409,6 +411,7 @@ namespace MilaBex.Client
             // The BMI dial is fixed at 0 to 60.
             radialBMIScale.Min = 0;
             radialBMIScale.Max = 60;
+            radialBMIScale.Ranges.Clear();
 
             #region RANGE 1
             // The four bands come from BMIRangeDictionary entries 0 to 3. A missing entry throws
@@ -483,6 +486,7 @@ namespace MilaBex.Client
             // The body-fat dial runs from 3 to 80. The needle clamping below uses the same limits.
             radialBFScale.Min = 3;
             radialBFScale.Max = 80;
+            radialBFScale.Ranges.Clear();
 
             // When GetBodyFatValues returns a dictionary, it must contain Low, Normal,
             // High and VeryHigh. Any missing key throws. Bounds are ints,
@@ -549,9 +553,7 @@ namespace MilaBex.Client
             else
             {
 
-                // With no body-fat ranges, earlier bands are removed. One transparent band then
-                // outlines the whole 3–80 dial.
-                radialBFScale.Ranges.Clear();
+                // With no body-fat ranges, one transparent band outlines the whole 3–80 dial.
 
                 #region RANGE 4
                 radialBFScale.Ranges.Add(new RadialRange()
@@ -586,6 +588,7 @@ namespace MilaBex.Client
             // outside this span still come from the dictionary unchanged.
             decimal minMinLimit = 25;
             decimal maxMaxLimit = 75;
+            radialWaterScale.Ranges.Clear();
 
             WaterRules.GetWaterRangeValues();
 
@@ -644,9 +647,6 @@ namespace MilaBex.Client
             else
             {
 
-                // Removes bands from any earlier load before drawing the neutral 25–75 band.
-                radialWaterScale.Ranges.Clear();
-
                 #region RANGE 4
                 radialWaterScale.Ranges.Add(new RadialRange()
                 {
@@ -677,6 +677,7 @@ namespace MilaBex.Client
         {
             decimal minMinLimit = 25;
             decimal maxMaxLimit = 80;
+            radialMuscleScale.Ranges.Clear();
 
             // Both calls run before the dictionary is read, because the bands below come from
             // GeneralDeclaration.MuscleRangeDictionary.
@@ -733,8 +734,6 @@ namespace MilaBex.Client
             }
             else
             {
-                // Removes bands from any earlier load before drawing the neutral 25–80 band.
-                radialMuscleScale.Ranges.Clear();
 
                 #region RANGE 4
                 radialMuscleScale.Ranges.Add(new RadialRange()

@@ -277,7 +277,7 @@ namespace MilaBex.Client
                         // with the links already stored for that reading.
                         int measurementID = measurementIds.FirstOrDefault();
                         measurementMedicationRef.operationMode = chMeasurementMedicationRef.OperationMode.Edit;
-                        measurementMedicationRef.selectedMedications = MilaBex.Core.GeneralDeclaration.measurementMedicationRefForCurrentUser.Where(t => t.POMeasurementID == measurementID).ToList();
+                        measurementMedicationRef.selectedMedications = MilaBex.Core.GeneralDeclaration.measurementMedicationRefForCurrentUser.Where(t => t.PulseMeasurementID == measurementID).ToList();
                         measurementMedicationRef.measurementID = measurementID;
                         measurementMedicationRef.parentDeviceClass = DeviceClassName.Pulse;
                         measurementMedicationRef.OnInsert += new RoutedEventHandler(addBloodPressureMeasurement_OnInsert);

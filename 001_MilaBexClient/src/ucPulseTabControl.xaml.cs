@@ -116,7 +116,7 @@ namespace MilaBex.Client
             {
                 if (loadGraph)
                 {
-
+                    App.pulseGraph.DoPageLoad();
                 }
             }
             else if (currentTab == 1 && App.pulseData != null)

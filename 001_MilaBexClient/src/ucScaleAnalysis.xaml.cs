@@ -76,6 +76,7 @@ namespace MilaBex.Client
 
         public override List<ScaleChartData> PrepareDataForChart()
         {
+            HelperClasses.BMIRules.GetBMIValues();
             ScaleMeasurementService service = new ScaleMeasurementService();
             return service.SelectScaleMeasurementsByPatientIdForDistributedAnalysis(GeneralDeclaration.currentSelectedPatientId, GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
         }

@@ -303,6 +303,7 @@ namespace MilaBex.Client
                 HelperClass helperClass = new HelperClass();
                 // The medication lists are loaded before the filtered rows are fetched, so they
                 // are refreshed on every grid fill.
+                helperClass.SelectMedicationForAllUsers(MedicationDataType.All);
                 helperClass.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
                 e.Result = ucScaleDataGrid.GetFilteredData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
             }

@@ -153,6 +153,7 @@ namespace MilaBex.Client
             editAnalysis.measure = new SleepMaster();
             editAnalysis.measure.IsAddedManually = true;
             editAnalysis.measure.IsAddMode = true;
+            editAnalysis.operationMode = "Add";
             editAnalysis.measure.PatientId = GeneralDeclaration.currentSelectedPatientId;
             editAnalysis.OnUpdate += new RoutedEventHandler(editAnalysis_OnUpdate);
             editAnalysis.ShowDialog();

@@ -246,6 +246,7 @@ namespace MilaBex.Client
                 HelperClass objLocal = new HelperClass();
                 // Medication links are loaded before the grid data, which can use
                 // GeneralDeclaration.measurementMedicationRefForCurrentUser.
+                objLocal.SelectMedicationForAllUsers(MedicationDataType.All);
                 objLocal.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
 
                  // On an exception Result is never set, so the completed handler passes null to

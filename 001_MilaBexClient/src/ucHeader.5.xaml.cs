@@ -256,7 +256,7 @@ namespace MilaBex.Client
             Int32 tempMeasurementCounter = 1;
             foreach (GlucoseMeasurement measurement in transferedMeasurements)
             {
-                var rowToDelete = datatableMeasurements.Where(c => c.MeasurementTime == measurement.MeasurementTime).FirstOrDefault();
+                var rowToDelete = datatableMeasurements.Where(c => c.MeasurementDate.Date == measurement.MeasurementDate.Date && c.MeasurementTime.GetValueOrDefault().TimeOfDay == measurement.MeasurementTime.GetValueOrDefault().TimeOfDay).FirstOrDefault();
                 if (rowToDelete == null)
                 {
                     if (GeneralDeclaration.testMode)

@@ -227,8 +227,8 @@ namespace MilaBex.Client
                 GlucoseSettingsToUpdate.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patientobj.DeviceId, TablePrefix.GLS.ToString(), 0);
 
                 List<DeviceClassDurationSettings> DevicedurationSettingsToUpdate = new List<DeviceClassDurationSettings>();
-                DevicedurationSettingsToUpdate.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForBloodPresure());
-                DevicedurationSettingsToUpdate.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForGlucose());
+                DevicedurationSettingsToUpdate.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForBloodPresure(true));
+                DevicedurationSettingsToUpdate.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForGlucose(true));
                 // Each duration-setting row gets its own running index in its source string, 0, 1,
                 // 2 and so on, across the blood-pressure rows followed by the glucose rows. This
                 // keeps the sources distinct within one table prefix.

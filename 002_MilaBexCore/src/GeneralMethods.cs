@@ -549,10 +549,10 @@ namespace MilaBex.Core
         /// Create Default Device Class Duration For BloodPresure
         /// </summary>
         /// <returns></returns>
-        public static List<DeviceClassDurationSettings> CreateDefaultDeviceClassDurationForBloodPresure()
+        public static List<DeviceClassDurationSettings> CreateDefaultDeviceClassDurationForBloodPresure(bool forNewUser = false)
         {
             List<DeviceClassDurationSettings> deviceClassDuration = new List<DeviceClassDurationSettings>();
-            if (GeneralDeclaration.currentSelectedPatientId > 0)
+            if (!forNewUser && GeneralDeclaration.currentSelectedPatientId > 0)
             {
                 foreach (var durationSettings in GeneralDeclaration.DurationSettingsForCurrentUser)
                 {
@@ -632,11 +632,11 @@ namespace MilaBex.Core
                 return string.Empty;
             }
         }
-        public static List<DeviceClassDurationSettings> CreateDefaultDeviceClassDurationForGlucose()
+        public static List<DeviceClassDurationSettings> CreateDefaultDeviceClassDurationForGlucose(bool forNewUser = false)
         {
             List<DeviceClassDurationSettings> deviceClassDuration = new List<DeviceClassDurationSettings>();
 
-            if (GeneralDeclaration.currentSelectedPatientId > 0)
+            if (!forNewUser && GeneralDeclaration.currentSelectedPatientId > 0)
             {
                 foreach (var durationSettings in GeneralDeclaration.DurationSettingsForCurrentUser)
                 {

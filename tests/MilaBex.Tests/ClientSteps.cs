@@ -57,6 +57,7 @@ namespace MilaBex.Tests
             GeneralDeclaration.lstLookupDetails = commonService.GetAllLookupDetails(GeneralDeclaration.CurrentAppCulture);
             GeneralDeclaration.CurrentReleaseVersion = commonService.GetVersionDetail();
             GeneralDeclaration.currentPatientDetails = new Patient();
+            GeneralDeclaration.currentSelectedPatientId = 0;
         }
 
         /// <summary>HelperClass.SelectSettingsForAllUsers and GetUserDevicesForAllUsers.</summary>
@@ -95,16 +96,14 @@ namespace MilaBex.Tests
         /// </summary>
         public static int CreateUser(Patient patient)
         {
-            // The defaults come from the selected user's settings once one is selected.
-            GeneralDeclaration.currentSelectedPatientId = 0;
             patient.DeviceId = "******";
             Func<TablePrefix, int, string> source = (table, i) => GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patient.DeviceId, table.ToString(), i);
             patient.Source = source(TablePrefix.USE, 0);
             GlucoseSettings glucoseSettings = GeneralMethods.CreateDefaultGlucoseSettings();
             glucoseSettings.Source = source(TablePrefix.GLS, 0);
             var durations = new List<DeviceClassDurationSettings>();
-            durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForBloodPresure());
-            durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForGlucose());
+            durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForBloodPresure(true));
+            durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForGlucose(true));
             for (int i = 0; i < durations.Count; i++)
                 durations[i].Source = source(TablePrefix.DDS, i);
             TemperatureSettings temperatureSettings = GeneralMethods.CreateDefaultTemperatureSettings();

@@ -25,6 +25,20 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void UserAddedWhileAnotherIsSelectedGetsTheDefaultTimeWindows()
+        {
+            CreateAndSelectUser();
+            string[] selectedWindows = GeneralDeclaration.DurationSettingsForCurrentUser.Select(d => d.PatientId + d.Source).ToArray();
+
+            // ucUser.Save with Anna selected (the profile page's Add).
+            int patientId = CreateUser(PatientFromForm("Jörg", "O'Neill", Gender.Male));
+
+            Assert.Equal(new[] { "Morning", "Evening", "Breakfast", "Lunch", "Dinner", "Bedtime" },
+                new PatientService().GetAllDeviceDurationSettings().Where(d => d.PatientId == patientId).Select(d => d.Duration));
+            Assert.Equal(selectedWindows, GeneralDeclaration.DurationSettingsForCurrentUser.Select(d => d.PatientId + d.Source));
+        }
+
+        [Fact]
         public void UserWithTheSameNameIsCaughtUnlessItIsTheOneBeingEdited()
         {
             int patientId = CreateUser(PatientFromForm("Jörg", "O'Neill", Gender.Male));

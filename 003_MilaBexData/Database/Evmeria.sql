@@ -325,7 +325,7 @@ INSERT INTO Settings (SettingID, DateFormat, TimeFormat, MetricFormat, [Language
   VALUES (1, 'dd.MM.yyyy', '24-hours', 'Metric', 'en-US', '3.14', 1, 1);
 INSERT INTO ReleaseVersionMaster (ID, Application, VersionNr, OriginalVersion, ReleaseDate, SyncVersion)
   VALUES (1, 'HealthManager', 314, '3.14', '2020-01-01 00:00:00', '1');
-INSERT INTO OnlineStorage (ApplicationId, ShellURL, HealthServiceURL) VALUES (NULL, 'http://127.0.0.1/', 'http://127.0.0.1/');
+INSERT INTO OnlineStorage (ApplicationId, ShellURL, HealthServiceURL) VALUES (NULL, '', '');
 INSERT INTO RoleMaster (RoleId, RoleName) VALUES (1, 'Admin'), (2, 'Normal');
 INSERT INTO DeviceClasses (DeviceClassID, Name, ImageName, Sequence) VALUES (1, 'BloodPressureMonitor', 'BloodPressure', 1),
   (3, 'DiagnosticScaleMonitor', 'Scale', 2), (2, 'BloodGlucoseMonitor', 'Glucose', 3), (4, 'ActivitySensor', 'ActivitySensor', 4),

@@ -92,9 +92,9 @@ namespace MilaBex.Tests
 
         /// <summary>
         /// ucUser.Save for a new user: default settings with their sources, then PatientService.InsertPatient
-        /// and the settings of all users reloaded. Returns the new id.
+        /// and the settings of all users reloaded, with the region chosen in chHealthvaultRegionSelect. Returns the new id.
         /// </summary>
-        public static int CreateUser(Patient patient)
+        public static int CreateUser(Patient patient, HVOnlineStorage region = null)
         {
             patient.DeviceId = "******";
             Func<TablePrefix, int, string> source = (table, i) => GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patient.DeviceId, table.ToString(), i);
@@ -116,7 +116,7 @@ namespace MilaBex.Tests
             patient.UpgradedFromVersion = GeneralDeclaration.version;
             patient.IsInsertedInSyncQueue = true;
 
-            int patientId = new PatientService().InsertPatient(patient, glucoseSettings, durations, asSettings, new HVOnlineStorage(), new DiaryFilter(), temperatureSettings);
+            int patientId = new PatientService().InsertPatient(patient, glucoseSettings, durations, asSettings, region ?? new HVOnlineStorage(), new DiaryFilter(), temperatureSettings);
             Assert.True(patientId > 0);
             LoadSettingsForAllUsers();
             return patientId;

@@ -11,9 +11,13 @@ namespace MilaBex.Tests
         [Fact]
         public void NewUserIsListedWithTheDefaultsItNeeds()
         {
-            int patientId = CreateUser(PatientFromForm("Jörg", "O'Neill", Gender.Male));
+            // ucHeader: no HealthVault region is stored yet, so chHealthvaultRegionSelect asks for one.
+            Assert.Equal("", new SettingsService().GetHealthVaultURLsOfSelectedRegion().ShellURL);
+            var region = new HVOnlineStorage { ShellURL = GeneralDeclaration.healthVaultUKShellUrl, HealthServiceURL = GeneralDeclaration.healthVaultUKHealthServiceUrl };
+            int patientId = CreateUser(PatientFromForm("Jörg", "O'Neill", Gender.Male), region);
 
             Assert.True(patientId > 0);
+            Assert.Equal(region.ShellURL, new SettingsService().GetHealthVaultURLsOfSelectedRegion().ShellURL);
             var patientService = new PatientService();
             Assert.Equal("Jörg O'Neill", patientService.SelectPatientFullName().Single(p => p.PatientID == patientId).FullName);
             Assert.Equal(GlucoseUnit.mg_dL.ToString(), patientService.SelectGlucoseSettingsByPatientID(patientId).DisplayUnit);

@@ -622,9 +622,8 @@ namespace MilaBex.Data
                 commandText.Append("AccessToken = '" + EscapeSql(userSyncSettingData.AccessToken.ConvertToString()) + "',");
                 commandText.Append("UpdatedSource = '" + EscapeSql(userSyncSettingData.UpdatedSource.ConvertToString()) + "',");
                 commandText.Append("[GlobalTime] = '" + DateTime.Now.ToUniversalTime().ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
-                // The expiration time must be set. A null value throws before the update runs, and
-                // the method returns 0.
-                commandText.Append("[AccessTokenExpirationDateTime] = '" + userSyncSettingData.AccessTokenExpirationDateTime.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "'");
+                // A user without a cloud account has no expiration time: it is written as Null.
+                commandText.Append("[AccessTokenExpirationDateTime] = " + (userSyncSettingData.AccessTokenExpirationDateTime.HasValue ? "'" + userSyncSettingData.AccessTokenExpirationDateTime.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "'" : "Null"));
                 // Only the patient's current undeleted row is updated. A soft-deleted row is never
                 // revived here.
                 commandText.Append(" Where IsDeleted = false AND UserId = " + userSyncSettingData.UserId.ConvertToInt32());

@@ -68,6 +68,13 @@ namespace MilaBex.Tests
             edited.DeviceId = stored.DeviceId;
             edited.UpdatedDate = DateTime.Now;
             Assert.Equal(1, patientService.UpdatePatient(edited));
+            // ucUser.InsertUpdateUserSyncSetting after Save, then after the edit: a user without a cloud account.
+            var settingsService = new SettingsService();
+            var sync = new UserSyncSettings { UserId = patientId, IsAutoSync = false, AccessToken = "", Revision = 1, Source = Source(TablePrefix.USS, 0) };
+            Assert.Equal(1, settingsService.InsertUserSyncSettings(sync));
+            sync.Revision++;
+            sync.UpdatedSource = UpdatedSource(sync.Source);
+            Assert.Equal(1, settingsService.UpdateUserSyncSettings(sync));
 
             Patient reread = patientService.SelectPatientByID(patientId);
             Assert.Equal(new[] { "Brandt", "Neu-Ulm" }, new[] { reread.LastName, reread.City });

@@ -5,7 +5,8 @@ namespace MilaBex.Tests
 {
     /// <summary>
     /// Restore of a backup through 005 as chBackupRestoreData.DoMigration calls it: the backup is
-    /// a database filled through the services, the target the program's own database.
+    /// a database filled through the services, the target the program's own database. The startup
+    /// migration's Easyfit import (HelperClass.DataMigrationForCurrentUser) goes through 005 the same way.
     /// </summary>
     public class RestoreTests : TestDatabase
     {
@@ -48,6 +49,19 @@ namespace MilaBex.Tests
             Assert.NotEqual(annId, patients[1].PatientID);
             AssertReadingsOf(patients[1].PatientID);
             AssertReadingsOf(ownId);
+        }
+
+        [Fact]
+        public void EasyfitUsersAreImportedOnlyIntoADatabaseWithoutUsers()
+        {
+            string easyfit = MakeBackup(() => AddUserWithReadings("Piet", "Jansen"));
+            new PatientService().SelectPatient(); // the template that HelperClass.DataMigrationForCurrentUser copies to Temp
+
+            // The first start imports Easyfit's users; a later upgrade finds them among the migrated ones.
+            new DataMigration.EasyfitDataMigration().EasyfitMigartion(GeneralDeclaration.UserMachineCultureInfo, easyfit, DatabasePath, DatabasePath);
+            new DataMigration.EasyfitDataMigration().EasyfitMigartion(GeneralDeclaration.UserMachineCultureInfo, easyfit, DatabasePath, DatabasePath);
+
+            Assert.Equal(new[] { "Jansen" }, new PatientService().SelectPatient().Select(patient => patient.LastName));
         }
 
         /// <summary>

@@ -150,8 +150,8 @@ namespace DataMigration
                             patientIds = PatientIDs[Convert.ToInt32(dtResult.Rows[j]["PatientId"])];
                         else if (UserIdExist && PatientIDs.ContainsKey(Convert.ToInt32(dtResult.Rows[j]["UserId"])))
                             patientIds = PatientIDs[Convert.ToInt32(dtResult.Rows[j]["UserId"])];
-                        // Rows of a user who was not copied stay behind: a single-user backup
-                        // deletes only the other users' Patient rows.
+                        // Rows of no copied user (id 0, or a user the backup no longer holds)
+                        // stay behind.
                         else if (PatientIdExist || UserIdExist)
                             continue;
                         // The next per-user counter for this table comes from LastUsedIdentity in

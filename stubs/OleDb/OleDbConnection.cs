@@ -8,7 +8,8 @@ namespace System.Data.OleDb
 {
     /// <summary>
     /// A connection to the data file named by "Data Source". A missing file is made from the
-    /// schema script Database/Evmeria.sql, as the installer's template database was.
+    /// schema script Database/Evmeria.sql, as the installer's template database was. The schema's
+    /// relationships are enforced, as Jet enforced the Access database's.
     /// </summary>
     public class OleDbConnection
     {
@@ -57,6 +58,8 @@ namespace System.Data.OleDb
 
             SqliteConnection connection = new SqliteConnection("Data Source=" + path);
             connection.Open();
+            using (SqliteCommand command = new SqliteCommand("PRAGMA foreign_keys = ON", connection))
+                command.ExecuteNonQuery();
             if (script != null)
             {
                 using (SqliteTransaction transaction = connection.BeginTransaction())

@@ -52,6 +52,21 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void SingleUserRestoreReplacesTheUserOfTheSameName()
+        {
+            int ownId = AddUserWithReadings("Ann", "Lee");
+            string backup = MakeBackup(() => AddUserWithReadings("Ann", "Lee"));
+
+            // hyprstSingleData_Click finds Ann Lee here too; DoMigration deletes her before the import.
+            Assert.Equal("Ann#Lee", new PatientService().GetBackUpDataOfSingleUser(backup));
+            new PatientService().DeletePatientForRestoreData("Ann", "Lee");
+            new DataMigration.DataMigrationRepository().ExportAccessData(GeneralDeclaration.UserMachineCultureInfo, backup, DatabasePath, string.Empty, Enums.MigrationMode.SingleUserApplication.ToString());
+
+            AssertReadingsOf(new PatientService().SelectPatient().Single().PatientID);
+            Assert.Empty(new MeasurementsService().SelectMeasurementsByPatientId(ownId));
+        }
+
+        [Fact]
         public void EasyfitUsersAreImportedOnlyIntoADatabaseWithoutUsers()
         {
             string easyfit = MakeBackup(() => AddUserWithReadings("Piet", "Jansen"));
@@ -103,7 +118,7 @@ namespace MilaBex.Tests
         /// </summary>
         private static int AddUserWithReadings(string firstName, string lastName)
         {
-            // Each user as the first of a fresh start: with one selected, the defaults are that user's.
+            // Each user after a fresh start of the program on that database.
             StartApp();
             int patientId = CreateAndSelectUser(firstName, lastName);
             Assert.Equal("1", new MedicationService().InsertMedication(NewMedication(patientId, "Ramipril")));

@@ -93,7 +93,7 @@ namespace MilaBex.Tests
         public void BackupOfOneUserKeepsOnlyThatUser()
         {
             AddBloodPressure(DateTime.Today.AddHours(8), 120);
-            CreateAndSelectUser("Ben", "Cole");
+            int benId = CreateAndSelectUser("Ben", "Cole");
             AddBloodPressure(DateTime.Today.AddHours(9), 140);
 
             // hypbkpSingleData_Click: the whole database is copied, then the copy is trimmed.
@@ -106,6 +106,7 @@ namespace MilaBex.Tests
             Patient anna = Assert.Single(new PatientService().SelectPatient());
             Assert.Equal(SelectedPatientId, anna.PatientID);
             Assert.Equal(120, Assert.Single(new MeasurementsService().SelectMeasurementsByPatientId(SelectedPatientId)).Systolic);
+            Assert.Empty(new MeasurementsService().SelectMeasurementsByPatientId(benId));
         }
 
         [Fact]

@@ -48,12 +48,12 @@ namespace MilaBex.Client
 
         private void ucBPSetting_Loaded(object sender, RoutedEventArgs e)
         {
+            if (sender != null)
+                App.bpSettings = sender as ucBPSetting;
             if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.BPSetting)
                 DoPageLoad();
             else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == 2)
                 DoPageLoad();
-            if (sender != null)
-                App.bpSettings = sender as ucBPSetting;
             stkBloodPresureDeviceClassInfo.SizeChanged += new SizeChangedEventHandler(stkBloodPresureDeviceClassInfo_SizeChanged);
         }
 

@@ -48,6 +48,10 @@ namespace MilaBex.Client
 
         private void ucGlucoseSetting_Loaded(object sender, RoutedEventArgs e)
         {
+            if (sender != null)
+            {
+                App.glucoseSettings = sender as ucGlucoseSetting; 
+            }
             if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.GlucoseSetting)
             {
                 this.DoPageLoad();
@@ -57,10 +61,6 @@ namespace MilaBex.Client
                 this.DoPageLoad();
             }
 
-            if (sender != null)
-            {
-                App.glucoseSettings = sender as ucGlucoseSetting; 
-            }
             stkGlucoseDeviceClassInfo.SizeChanged += stkGlucoseDeviceClassInfo_SizeChanged;
         }
 

@@ -116,24 +116,24 @@ namespace MilaBex.Client
             }
 
             // Only the page matching currentTab is reloaded, and only if its settings object
-            // exists. Index 5 reloads nothing here.
+            // exists. Index 1 (e-mail) reloads nothing here.
             if (App.user != null && currentTab == 0)
             {
                 App.user.DoPageLoad();
             }
-            if (App.bpSettings != null && currentTab == 1)
+            if (App.bpSettings != null && currentTab == 2)
             {
                 App.bpSettings.DoPageLoad();
             }
-            if (App.scaleSettings != null && currentTab == 2)
+            if (App.scaleSettings != null && currentTab == 3)
             {
                 App.scaleSettings.DoPageLoad();
             }
-            if (App.glucoseSettings != null && currentTab == 3)
+            if (App.glucoseSettings != null && currentTab == 4)
             {
                 App.glucoseSettings.DoPageLoad();
             }
-            if (App.ASSetting != null && currentTab == 4)
+            if (App.ASSetting != null && currentTab == 5)
             {
                 App.ASSetting.DoPageLoad();
             }

@@ -189,7 +189,7 @@ namespace MilaBex.Client
         /// <summary>
         /// Runs for every change of the selected user, also when code changes the selection. A
         /// user with a password is asked for it unless alreadySavedPassword says it was just given;
-        /// a wrong or cancelled password goes back to the previous user.
+        /// a wrong or cancelled password goes back to the previous user, or to none.
         /// </summary>
         private void cmbPatientName_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -206,6 +206,7 @@ namespace MilaBex.Client
                         credentials.ShowDialog();
                         if (!credentials.validPassword)
                         {
+                            GeneralDeclaration.currentSelectedPatientId = 0;
                             GeneralDeclaration.alreadySavedPassword = true;
                             cmbPatientName.SelectedIndex = GeneralDeclaration.currentPatientSelectedIndex;
                             GeneralDeclaration.alreadySavedPassword = false;

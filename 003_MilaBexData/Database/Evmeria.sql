@@ -2,8 +2,10 @@
 -- (stubs/OleDb), which runs this script when the data file named in the connection string does not exist.
 -- Declared types give the .NET column types: INT int, SMALLINT short, BIT bool, DATETIME DateTime,
 -- DECIMAL decimal, DOUBLE double, IMAGE byte[], TEXT string (COLLATE NOCASE: Jet compared text without case). Seed rows are those the code only reads.
+-- The Access database's relationships: a user's rows in the per-user tables go with its Patient row (ON DELETE CASCADE);
+-- LastUsedIdentity and SynchronizationQueue also hold user id 0 and have none.
 CREATE TABLE ASMeasurementDetails (
-  ASMeasurementDetailID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, ASMeasurementID INT DEFAULT 0,
+  ASMeasurementDetailID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, ASMeasurementID INT DEFAULT 0,
   MeasurementDate DATETIME, MeasurementTime DATETIME, NormalDuration INT DEFAULT 0, IntensiveDuration INT DEFAULT 0,
   StepWalked INT DEFAULT 0, StepRun INT DEFAULT 0, Comment TEXT COLLATE NOCASE, IncludeInGraph BIT NOT NULL DEFAULT 0,
   IsAddedManually BIT NOT NULL DEFAULT 0, IsUpdatedManually BIT NOT NULL DEFAULT 0, DeviceId INT DEFAULT 0,
@@ -11,7 +13,7 @@ CREATE TABLE ASMeasurementDetails (
   IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
   IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE ASMeasurements (
-  ASMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MeasurementDate DATETIME,
+  ASMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, MeasurementDate DATETIME,
   TotalDuration INT DEFAULT 0, DeviceId INT, TotalNormalDuration INT DEFAULT 0, TotalIntensiveDuration INT DEFAULT 0,
   TotalSteps INT DEFAULT 0, TotalStepsWalked INT DEFAULT 0, TotalStepsRun INT DEFAULT 0,
   TotalDistanceKm DECIMAL DEFAULT 0, TotalNormalDistanceKm DECIMAL DEFAULT 0,
@@ -23,7 +25,7 @@ CREATE TABLE ASMeasurements (
   Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0,
   GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE ASSettings (
-  ASSettingsID INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT, GoalSteps INT, WeightPound DECIMAL, WeightKg DECIMAL,
+  ASSettingsID INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT REFERENCES Patient ON DELETE CASCADE, GoalSteps INT, WeightPound DECIMAL, WeightKg DECIMAL,
   StrideWalkCm INT, StrideWalkFt INT, StrideWalkInch INT, StrideRunCm INT, StrideRunFt INT, StrideRunInch INT,
   GoalUnit INT, GoalSleep INT, AlarmStatus BIT NOT NULL DEFAULT 0, AlarmMinute INT, AlarmHour INT, MACAddress TEXT COLLATE NOCASE,
   UDID TEXT COLLATE NOCASE, Over100PctGoal BIT NOT NULL DEFAULT 0, ActiveMode INT, CalorieBurnedPerStep DECIMAL DEFAULT 0, BMR INT,
@@ -31,7 +33,7 @@ CREATE TABLE ASSettings (
   Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0,
   GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE DeviceClassDurationSettings (
-  DeviceClassDurationSettingId INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT DEFAULT 0, DeviceClassId INT DEFAULT 0,
+  DeviceClassDurationSettingId INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, DeviceClassId INT DEFAULT 0,
   Duration TEXT COLLATE NOCASE, StartTime DATETIME, EndTime DATETIME, CreatedDate DATETIME, UpdatedDate DATETIME,
   Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0,
   GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
@@ -42,9 +44,9 @@ CREATE TABLE Devices (
   ImageName TEXT COLLATE NOCASE, Sequence INT, IsShowDevice BIT NOT NULL DEFAULT 0, CreatedDate DATETIME,
   IsDeleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE DiaryFilter (
-  ID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, FilterData TEXT COLLATE NOCASE);
+  ID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, FilterData TEXT COLLATE NOCASE);
 CREATE TABLE GlucoseMeasurement (
-  GlucoseMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MeasurementDate DATETIME,
+  GlucoseMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, MeasurementDate DATETIME,
   MeasurementTime DATETIME, SugarLevel_mgdl DECIMAL DEFAULT 0, SugarLevel_mmol DECIMAL DEFAULT 0,
   hBA1c DECIMAL DEFAULT 0, BreadUnits DECIMAL DEFAULT 0, InsulinLong DECIMAL DEFAULT 0, Insulin DECIMAL DEFAULT 0,
   Comment TEXT COLLATE NOCASE, IncludeInGraph BIT NOT NULL DEFAULT 0, StressLevel INT, IsAddedManually BIT NOT NULL DEFAULT 0,
@@ -54,7 +56,7 @@ CREATE TABLE GlucoseMeasurement (
   IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
   IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE GlucoseSettings (
-  GlucoseSettingId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, DisplayUnit TEXT COLLATE NOCASE,
+  GlucoseSettingId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, DisplayUnit TEXT COLLATE NOCASE,
   TargetStartValue_mmol DECIMAL, TargetEndValue_mmol DECIMAL, TargetStartValue_mgdl DECIMAL,
   TargetEndValue_mgdl DECIMAL, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
   IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
@@ -71,12 +73,12 @@ CREATE TABLE LookupMaster (
 CREATE TABLE MeasurementMedicationRef (
   MeasurementMedicationId INTEGER PRIMARY KEY AUTOINCREMENT, MedicationId INT DEFAULT 0, GlucoseMeasurementId INT,
   MeasurementID INT, ScaleMeasurementID INT, ASMeasurementDetailID INT, SleepMasterId INT, POMeasurementID INT,
-  PulseMeasurementID INT, TemperatureMeasurementID INT, PatientId INT DEFAULT 0, Dose DECIMAL DEFAULT 0, DoseUnit TEXT COLLATE NOCASE,
+  PulseMeasurementID INT, TemperatureMeasurementID INT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, Dose DECIMAL DEFAULT 0, DoseUnit TEXT COLLATE NOCASE,
   HowOftenTaken TEXT COLLATE NOCASE, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
   IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
   IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE Measurements (
-  MeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, Systolic INT, Diastolic INT, Pulse INT,
+  MeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, Systolic INT, Diastolic INT, Pulse INT,
   HeartRhythmDisorder BIT, RestingIndicator BIT, MeasurementDate DATETIME, MeasurementTime DATETIME, Comment TEXT COLLATE NOCASE,
   IncludeInGraph BIT NOT NULL DEFAULT 0, StressLevel DOUBLE, IsAddedManually BIT NOT NULL DEFAULT 0,
   IsUpdatedManually BIT NOT NULL DEFAULT 0, DeviceId INT, DeviceClassDurationSettingId INT, CreatedDate DATETIME,
@@ -84,7 +86,7 @@ CREATE TABLE Measurements (
   RevisionCount INT DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE,
   UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE Medication (
-  MedicationId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MedicationName TEXT COLLATE NOCASE,
+  MedicationId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, MedicationName TEXT COLLATE NOCASE,
   Strength DECIMAL DEFAULT 0, StrengthUnit TEXT COLLATE NOCASE, Dose DECIMAL DEFAULT 0, DoseUnit TEXT COLLATE NOCASE, HowTaken TEXT COLLATE NOCASE,
   HowOftenTaken TEXT COLLATE NOCASE, ReasonForTaking TEXT COLLATE NOCASE, Note TEXT COLLATE NOCASE, IsAutocomplete BIT NOT NULL DEFAULT 0, MedicationMasterId INT,
   CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
@@ -95,7 +97,7 @@ CREATE TABLE MedicationMaster (
   UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0,
   RevisionCount INT DEFAULT 0, GlobalTime DATETIME);
 CREATE TABLE MedicationTaken (
-  MedicationTakenId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MedicationName TEXT COLLATE NOCASE,
+  MedicationTakenId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, MedicationName TEXT COLLATE NOCASE,
   Strength DECIMAL DEFAULT 0, StrengthUnit TEXT COLLATE NOCASE, DoseUnit TEXT COLLATE NOCASE, HowTaken TEXT COLLATE NOCASE, HowOftenTaken TEXT COLLATE NOCASE, ReasonForTaking TEXT COLLATE NOCASE,
   Note TEXT COLLATE NOCASE, MedicationId INT DEFAULT 0, MedicationTakenDate DATETIME, MedicationTakenTime DATETIME,
   MedicationSource TEXT COLLATE NOCASE, Dose DECIMAL DEFAULT 0, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0,
@@ -104,7 +106,7 @@ CREATE TABLE MedicationTaken (
 CREATE TABLE OnlineStorage (
   ApplicationId TEXT COLLATE NOCASE, ShellURL TEXT COLLATE NOCASE, HealthServiceURL TEXT COLLATE NOCASE);
 CREATE TABLE POMeasurements (
-  POMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, StartDate DATETIME, StartTime DATETIME,
+  POMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, StartDate DATETIME, StartTime DATETIME,
   EndDate DATETIME, EndTime DATETIME, PulseMaxVal INT DEFAULT 0, PulseMinVal INT DEFAULT 0, PulseAvgVal INT DEFAULT 0,
   SPO2MaxVal INT DEFAULT 0, SPO2MinVal INT DEFAULT 0, SPO2AvgVal INT DEFAULT 0, Duration INT DEFAULT 0, Comment TEXT COLLATE NOCASE,
   IncludeInGraph BIT NOT NULL DEFAULT 0, IsAddedManually BIT NOT NULL DEFAULT 0,
@@ -124,7 +126,7 @@ CREATE TABLE Patient (
   DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
   IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE PulseMeasurements (
-  PulseMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MeasurementDate DATETIME,
+  PulseMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, MeasurementDate DATETIME,
   StartTime DATETIME, EndTime DATETIME, PulseMin INT DEFAULT 0, PulseMax INT DEFAULT 0, PulseAverage INT DEFAULT 0,
   RestingHeartRate INT DEFAULT 0, Type INT DEFAULT 0, PulseRawData TEXT COLLATE NOCASE, Duration INT DEFAULT 0, Comment TEXT COLLATE NOCASE,
   IncludeInGraph BIT NOT NULL DEFAULT 0, IsAddedManually BIT NOT NULL DEFAULT 0,
@@ -138,11 +140,11 @@ CREATE TABLE ReleaseVersionMaster (
 CREATE TABLE RoleMaster (
   RoleId INT PRIMARY KEY, RoleName TEXT COLLATE NOCASE, IsDeleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE ScaleDeviceProfileInfo (
-  ScaleDeviceProfileInfoId INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT DEFAULT 0, HeightCm DECIMAL DEFAULT 0,
+  ScaleDeviceProfileInfoId INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, HeightCm DECIMAL DEFAULT 0,
   DOB DATETIME, Gender SMALLINT DEFAULT 0, ActivityLevel INT DEFAULT 0, TargetWeight DECIMAL DEFAULT 0,
   CreatedDate DATETIME);
 CREATE TABLE ScaleMeasurement (
-  ScaleMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MeasurementDate DATETIME,
+  ScaleMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, MeasurementDate DATETIME,
   MeasurementTime DATETIME, WeightKg DECIMAL, WeightPound DECIMAL, BodyFatPct DECIMAL, BodyFatPctUpper DECIMAL,
   BodyFatPctLower DECIMAL, WaterPct DECIMAL, MusclePct DECIMAL, MusclePctUpper DECIMAL, MusclePctLower DECIMAL,
   BoneMassKg DECIMAL, BoneMassPound DECIMAL, BMI DECIMAL, BMRKCal INT DEFAULT 0, AMRKCal INT DEFAULT 0,
@@ -159,21 +161,21 @@ CREATE TABLE Settings (
   IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
   IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE SleepDetails (
-  SleepDetailId INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT DEFAULT 0, SleepMasterId INT DEFAULT 0,
+  SleepDetailId INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, SleepMasterId INT DEFAULT 0,
   DateTime DATETIME, ByteValue INT, SleepMode INT, DeviceId INT, CreatedDate DATETIME, UpdatedDate DATETIME,
   DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE SleepMaster (
-  SleepMasterId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, TotalSleep INT DEFAULT 0,
+  SleepMasterId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, TotalSleep INT DEFAULT 0,
   DeepSleep INT DEFAULT 0, LightSleep INT DEFAULT 0, Awake INT DEFAULT 0, GoalSleep INT DEFAULT 0, Date DATETIME,
   Comment TEXT COLLATE NOCASE, IncludeInGraph BIT NOT NULL DEFAULT 0, IsAddedManually BIT NOT NULL DEFAULT 0,
   IsUpdatedManually BIT NOT NULL DEFAULT 0, DeviceId INT DEFAULT 0, CreatedDate DATETIME, UpdatedDate DATETIME,
   Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, Source TEXT COLLATE NOCASE,
   UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE SyncRecordHistory (
-  ID INTEGER PRIMARY KEY AUTOINCREMENT, TableName TEXT COLLATE NOCASE, LastsyncHistoryID INT DEFAULT 0, UserId INT);
+  ID INTEGER PRIMARY KEY AUTOINCREMENT, TableName TEXT COLLATE NOCASE, LastsyncHistoryID INT DEFAULT 0, UserId INT REFERENCES Patient ON DELETE CASCADE);
 CREATE TABLE SynchronizationHistory (
   SynchronizationHistoryID INTEGER PRIMARY KEY AUTOINCREMENT, StartTime DATETIME, GlobalStartTime DATETIME,
-  EndTime DATETIME, GlobalEndTime DATETIME, PatientID INT, Status INT, Source TEXT COLLATE NOCASE);
+  EndTime DATETIME, GlobalEndTime DATETIME, PatientID INT REFERENCES Patient ON DELETE CASCADE, Status INT, Source TEXT COLLATE NOCASE);
 CREATE TABLE SynchronizationHistoryDetail (
   SynchronizationHistoryDetailID INTEGER PRIMARY KEY AUTOINCREMENT, SynchronizationHistoryID INT DEFAULT 0,
   UploadStartTime DATETIME, UploadEndTime DATETIME, TableName TEXT COLLATE NOCASE, UploadedRecords INT, UploadStatus INT DEFAULT 0,
@@ -182,7 +184,7 @@ CREATE TABLE SynchronizationHistoryDetail (
 CREATE TABLE SynchronizationQueue (
   ID INTEGER PRIMARY KEY AUTOINCREMENT, UserId INT, TableName TEXT COLLATE NOCASE, RecordData TEXT COLLATE NOCASE);
 CREATE TABLE TemperatureMeasurements (
-  TemperatureMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MeasurementDate DATETIME,
+  TemperatureMeasurementID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, MeasurementDate DATETIME,
   MeasurementTime DATETIME, Fahrenheit DECIMAL DEFAULT 0, Celsius DECIMAL DEFAULT 0, HasFever BIT NOT NULL DEFAULT 0,
   MeasurementType INT DEFAULT 0, Comment TEXT COLLATE NOCASE, IncludeInGraph BIT NOT NULL DEFAULT 0,
   IsAddedManually BIT NOT NULL DEFAULT 0, IsUpdatedManually BIT NOT NULL DEFAULT 0, DeviceId INT DEFAULT 0,
@@ -190,12 +192,12 @@ CREATE TABLE TemperatureMeasurements (
   DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1,
   Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE TemperatureSettings (
-  TemperatureSettingsID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, TemperatureUnit INT DEFAULT 0,
+  TemperatureSettingsID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, TemperatureUnit INT DEFAULT 0,
   CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
   IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE,
   UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE UserDevices (
-  UserDeviceID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, IsSelected BIT NOT NULL DEFAULT 0,
+  UserDeviceID INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, IsSelected BIT NOT NULL DEFAULT 0,
   IsDefault BIT NOT NULL DEFAULT 0, DeviceId INT DEFAULT 0, UserOnDevice INT DEFAULT 0, UserDetectionLimits INT,
   ScaleName TEXT COLLATE NOCASE, PowerSavingMode BIT, CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0,
   DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0, RevisionCount INT DEFAULT 0, GlobalTime DATETIME,
@@ -204,25 +206,25 @@ CREATE TABLE UserMedication (
   MeasurementMedicationId INTEGER PRIMARY KEY AUTOINCREMENT, MeasurementRecordIdentifier TEXT COLLATE NOCASE,
   UserRecordIdentifier TEXT COLLATE NOCASE, JsonData TEXT COLLATE NOCASE, IsDeleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE UserProfilePicture (
-  UserProfilePictureId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, ImageData IMAGE,
+  UserProfilePictureId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, ImageData IMAGE,
   IsDeleted BIT NOT NULL DEFAULT 0, CreatedDate DATETIME, UpdatedDate DATETIME, DeletedDate DATETIME,
   GlobalTime DATETIME, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE UsersInRole (
-  UserInRoleId INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT DEFAULT 0, RoleId INT DEFAULT 0,
+  UserInRoleId INTEGER PRIMARY KEY AUTOINCREMENT, PatientID INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, RoleId INT DEFAULT 0,
   IsSelected BIT NOT NULL DEFAULT 0);
 CREATE TABLE UserSyncSettings (
-  SyncSettingsId INTEGER PRIMARY KEY AUTOINCREMENT, UserId INT DEFAULT 0, IsAutoSync BIT NOT NULL DEFAULT 0,
+  SyncSettingsId INTEGER PRIMARY KEY AUTOINCREMENT, UserId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, IsAutoSync BIT NOT NULL DEFAULT 0,
   SyncTimeInterval INT DEFAULT 0, AccessToken TEXT COLLATE NOCASE, AccessTokenExpirationDateTime DATETIME, Revision INT DEFAULT 0,
   IsDeleted BIT NOT NULL DEFAULT 0, GlobalTime DATETIME, Source TEXT COLLATE NOCASE, UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE UserTargetWeight (
-  TargetWeightId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, TargetStartDate DATETIME,
+  TargetWeightId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, TargetStartDate DATETIME,
   CurrentWeight DECIMAL DEFAULT 0, CurrentWeightPound DECIMAL DEFAULT 0, TargetDate DATETIME,
   TargetWeightKg DECIMAL DEFAULT 0, TargetWeightPound DECIMAL DEFAULT 0, Comment TEXT COLLATE NOCASE, CreatedDate DATETIME,
   UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME, IsDeleted BIT NOT NULL DEFAULT 0,
   RevisionCount INT DEFAULT 0, GlobalTime DATETIME, IsNewRecord BIT NOT NULL DEFAULT 1, Source TEXT COLLATE NOCASE,
   UpdatedSource TEXT COLLATE NOCASE);
 CREATE TABLE UserWHRManagement (
-  UserWHRId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0, MeasurementDate DATETIME,
+  UserWHRId INTEGER PRIMARY KEY AUTOINCREMENT, PatientId INT DEFAULT 0 REFERENCES Patient ON DELETE CASCADE, MeasurementDate DATETIME,
   MeasurementTime DATETIME, WaistCircumferenceCm DECIMAL DEFAULT 0, HipCircumferenceCm DECIMAL DEFAULT 0,
   WaistCircumferenceInch DECIMAL DEFAULT 0, HipCircumferenceInch DECIMAL DEFAULT 0, WHR DECIMAL DEFAULT 0, Comment TEXT COLLATE NOCASE,
   CreatedDate DATETIME, UpdatedDate DATETIME, Revision INT DEFAULT 0, DeletedDate DATETIME,
@@ -325,7 +327,7 @@ INSERT INTO Settings (SettingID, DateFormat, TimeFormat, MetricFormat, [Language
   VALUES (1, 'dd.MM.yyyy', '24-hours', 'Metric', 'en-US', '3.14', 1, 1);
 INSERT INTO ReleaseVersionMaster (ID, Application, VersionNr, OriginalVersion, ReleaseDate, SyncVersion)
   VALUES (1, 'HealthManager', 314, '3.14', '2020-01-01 00:00:00', '1');
-INSERT INTO OnlineStorage (ApplicationId, ShellURL, HealthServiceURL) VALUES (NULL, 'http://127.0.0.1/', 'http://127.0.0.1/');
+INSERT INTO OnlineStorage (ApplicationId, ShellURL, HealthServiceURL) VALUES (NULL, '', '');
 INSERT INTO RoleMaster (RoleId, RoleName) VALUES (1, 'Admin'), (2, 'Normal');
 INSERT INTO DeviceClasses (DeviceClassID, Name, ImageName, Sequence) VALUES (1, 'BloodPressureMonitor', 'BloodPressure', 1),
   (3, 'DiagnosticScaleMonitor', 'Scale', 2), (2, 'BloodGlucoseMonitor', 'Glucose', 3), (4, 'ActivitySensor', 'ActivitySensor', 4),

@@ -57,6 +57,7 @@ namespace MilaBex.Tests
             GeneralDeclaration.lstLookupDetails = commonService.GetAllLookupDetails(GeneralDeclaration.CurrentAppCulture);
             GeneralDeclaration.CurrentReleaseVersion = commonService.GetVersionDetail();
             GeneralDeclaration.currentPatientDetails = new Patient();
+            GeneralDeclaration.currentSelectedPatientId = 0;
         }
 
         /// <summary>HelperClass.SelectSettingsForAllUsers and GetUserDevicesForAllUsers.</summary>
@@ -91,20 +92,18 @@ namespace MilaBex.Tests
 
         /// <summary>
         /// ucUser.Save for a new user: default settings with their sources, then PatientService.InsertPatient
-        /// and the settings of all users reloaded. Returns the new id.
+        /// and the settings of all users reloaded, with the region chosen in chHealthvaultRegionSelect. Returns the new id.
         /// </summary>
-        public static int CreateUser(Patient patient)
+        public static int CreateUser(Patient patient, HVOnlineStorage region = null)
         {
-            // The defaults come from the selected user's settings once one is selected.
-            GeneralDeclaration.currentSelectedPatientId = 0;
             patient.DeviceId = "******";
             Func<TablePrefix, int, string> source = (table, i) => GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patient.DeviceId, table.ToString(), i);
             patient.Source = source(TablePrefix.USE, 0);
             GlucoseSettings glucoseSettings = GeneralMethods.CreateDefaultGlucoseSettings();
             glucoseSettings.Source = source(TablePrefix.GLS, 0);
             var durations = new List<DeviceClassDurationSettings>();
-            durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForBloodPresure());
-            durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForGlucose());
+            durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForBloodPresure(true));
+            durations.AddRange(GeneralMethods.CreateDefaultDeviceClassDurationForGlucose(true));
             for (int i = 0; i < durations.Count; i++)
                 durations[i].Source = source(TablePrefix.DDS, i);
             TemperatureSettings temperatureSettings = GeneralMethods.CreateDefaultTemperatureSettings();
@@ -117,7 +116,7 @@ namespace MilaBex.Tests
             patient.UpgradedFromVersion = GeneralDeclaration.version;
             patient.IsInsertedInSyncQueue = true;
 
-            int patientId = new PatientService().InsertPatient(patient, glucoseSettings, durations, asSettings, new HVOnlineStorage(), new DiaryFilter(), temperatureSettings);
+            int patientId = new PatientService().InsertPatient(patient, glucoseSettings, durations, asSettings, region ?? new HVOnlineStorage(), new DiaryFilter(), temperatureSettings);
             Assert.True(patientId > 0);
             LoadSettingsForAllUsers();
             return patientId;

@@ -11,9 +11,13 @@ namespace MilaBex.Tests
         [Fact]
         public void NewUserIsListedWithTheDefaultsItNeeds()
         {
-            int patientId = CreateUser(PatientFromForm("Jörg", "O'Neill", Gender.Male));
+            // ucHeader: no HealthVault region is stored yet, so chHealthvaultRegionSelect asks for one.
+            Assert.Equal("", new SettingsService().GetHealthVaultURLsOfSelectedRegion().ShellURL);
+            var region = new HVOnlineStorage { ShellURL = GeneralDeclaration.healthVaultUKShellUrl, HealthServiceURL = GeneralDeclaration.healthVaultUKHealthServiceUrl };
+            int patientId = CreateUser(PatientFromForm("Jörg", "O'Neill", Gender.Male), region);
 
             Assert.True(patientId > 0);
+            Assert.Equal(region.ShellURL, new SettingsService().GetHealthVaultURLsOfSelectedRegion().ShellURL);
             var patientService = new PatientService();
             Assert.Equal("Jörg O'Neill", patientService.SelectPatientFullName().Single(p => p.PatientID == patientId).FullName);
             Assert.Equal(GlucoseUnit.mg_dL.ToString(), patientService.SelectGlucoseSettingsByPatientID(patientId).DisplayUnit);
@@ -22,6 +26,20 @@ namespace MilaBex.Tests
                 patientService.GetAllDeviceDurationSettings().Where(d => d.PatientId == patientId).Select(d => d.Duration));
             Assert.Equal(patientId, patientService.SelectASSettingsByPatientID(patientId).PatientID);
             Assert.NotNull(new DiaryService().GetDiaryFilterJsonData(patientId).FilterData);
+        }
+
+        [Fact]
+        public void UserAddedWhileAnotherIsSelectedGetsTheDefaultTimeWindows()
+        {
+            CreateAndSelectUser();
+            string[] selectedWindows = GeneralDeclaration.DurationSettingsForCurrentUser.Select(d => d.PatientId + d.Source).ToArray();
+
+            // ucUser.Save with Anna selected (the profile page's Add).
+            int patientId = CreateUser(PatientFromForm("Jörg", "O'Neill", Gender.Male));
+
+            Assert.Equal(new[] { "Morning", "Evening", "Breakfast", "Lunch", "Dinner", "Bedtime" },
+                new PatientService().GetAllDeviceDurationSettings().Where(d => d.PatientId == patientId).Select(d => d.Duration));
+            Assert.Equal(selectedWindows, GeneralDeclaration.DurationSettingsForCurrentUser.Select(d => d.PatientId + d.Source));
         }
 
         [Fact]
@@ -50,6 +68,13 @@ namespace MilaBex.Tests
             edited.DeviceId = stored.DeviceId;
             edited.UpdatedDate = DateTime.Now;
             Assert.Equal(1, patientService.UpdatePatient(edited));
+            // ucUser.InsertUpdateUserSyncSetting after Save, then after the edit: a user without a cloud account.
+            var settingsService = new SettingsService();
+            var sync = new UserSyncSettings { UserId = patientId, IsAutoSync = false, AccessToken = "", Revision = 1, Source = Source(TablePrefix.USS, 0) };
+            Assert.Equal(1, settingsService.InsertUserSyncSettings(sync));
+            sync.Revision++;
+            sync.UpdatedSource = UpdatedSource(sync.Source);
+            Assert.Equal(1, settingsService.UpdateUserSyncSettings(sync));
 
             Patient reread = patientService.SelectPatientByID(patientId);
             Assert.Equal(new[] { "Brandt", "Neu-Ulm", "Jörg Brandt" }, new[] { reread.LastName, reread.City, reread.FullName });

@@ -5,7 +5,8 @@ namespace MilaBex.Tests
 {
     /// <summary>
     /// Restore of a backup through 005 as chBackupRestoreData.DoMigration calls it: the backup is
-    /// a database filled through the services, the target the program's own database.
+    /// a database filled through the services, the target the program's own database. The startup
+    /// migration's Easyfit import (HelperClass.DataMigrationForCurrentUser) goes through 005 the same way.
     /// </summary>
     public class RestoreTests : TestDatabase
     {
@@ -50,6 +51,34 @@ namespace MilaBex.Tests
             AssertReadingsOf(ownId);
         }
 
+        [Fact]
+        public void SingleUserRestoreReplacesTheUserOfTheSameName()
+        {
+            int ownId = AddUserWithReadings("Ann", "Lee");
+            string backup = MakeBackup(() => AddUserWithReadings("Ann", "Lee"));
+
+            // hyprstSingleData_Click finds Ann Lee here too; DoMigration deletes her before the import.
+            Assert.Equal("Ann#Lee", new PatientService().GetBackUpDataOfSingleUser(backup));
+            new PatientService().DeletePatientForRestoreData("Ann", "Lee");
+            new DataMigration.DataMigrationRepository().ExportAccessData(GeneralDeclaration.UserMachineCultureInfo, backup, DatabasePath, string.Empty, Enums.MigrationMode.SingleUserApplication.ToString());
+
+            AssertReadingsOf(new PatientService().SelectPatient().Single().PatientID);
+            Assert.Empty(new MeasurementsService().SelectMeasurementsByPatientId(ownId));
+        }
+
+        [Fact]
+        public void EasyfitUsersAreImportedOnlyIntoADatabaseWithoutUsers()
+        {
+            string easyfit = MakeBackup(() => AddUserWithReadings("Piet", "Jansen"));
+            new PatientService().SelectPatient(); // the template that HelperClass.DataMigrationForCurrentUser copies to Temp
+
+            // The first start imports Easyfit's users; a later upgrade finds them among the migrated ones.
+            new DataMigration.EasyfitDataMigration().EasyfitMigartion(GeneralDeclaration.UserMachineCultureInfo, easyfit, DatabasePath, DatabasePath);
+            new DataMigration.EasyfitDataMigration().EasyfitMigartion(GeneralDeclaration.UserMachineCultureInfo, easyfit, DatabasePath, DatabasePath);
+
+            Assert.Equal(new[] { "Jansen" }, new PatientService().SelectPatient().Select(patient => patient.LastName));
+        }
+
         /// <summary>
         /// Fills a fresh database file beside the target through the services, then points the
         /// program back at the target.
@@ -89,7 +118,7 @@ namespace MilaBex.Tests
         /// </summary>
         private static int AddUserWithReadings(string firstName, string lastName)
         {
-            // Each user as the first of a fresh start: with one selected, the defaults are that user's.
+            // Each user after a fresh start of the program on that database.
             StartApp();
             int patientId = CreateAndSelectUser(firstName, lastName);
             Assert.Equal("1", new MedicationService().InsertMedication(NewMedication(patientId, "Ramipril")));

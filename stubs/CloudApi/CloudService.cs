@@ -74,6 +74,8 @@ namespace CloudApi
             { "measurementmedicationref", "measurementMedicationRef" },
         };
 
+        /// <summary>The base address the listener answers on.</summary>
+        public string Address;
         public string SyncVersion = "1";
         public string UpdateVersion;
         public string UpdateUrl;
@@ -197,7 +199,7 @@ namespace CloudApi
             if (user == null && id == Guid.Empty && !string.IsNullOrEmpty(email) && !string.IsNullOrEmpty(password))
                 user = Register(email, password);
             string status;
-            Guid token = Guid.Empty;
+            Guid token = Guid.Empty, final = Guid.Empty;
             DateTime expiry = DateTime.UtcNow;
             Tuple<User, DateTime> held;
             if (user == null)
@@ -207,13 +209,14 @@ namespace CloudApi
             else
             {
                 status = "Valid";
+                final = user.Id;
                 if (tokens.TryGetValue(sent, out held) && held.Item1 == user && held.Item2 > expiry)
                     token = sent;
                 else
                     tokens[token = Guid.NewGuid()] = held = Tuple.Create(user, expiry.AddDays(1));
                 expiry = held.Item2;
             }
-            return new JObject { ["AccessToken"] = token, ["UserStatus"] = status, ["SyncIntervalTime"] = body["SyncIntervalTime"] ?? 0, ["AccessTokenExpirationDateTime"] = expiry };
+            return new JObject { ["AccessToken"] = token, ["UserStatus"] = status, ["FinalIdentifier"] = final, ["SyncIntervalTime"] = body["SyncIntervalTime"] ?? 0, ["AccessTokenExpirationDateTime"] = expiry };
         }
 
         private JToken Logout(JObject body)

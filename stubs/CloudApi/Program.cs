@@ -5,6 +5,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -45,13 +46,23 @@ namespace CloudApi
                 else
                     port = int.Parse(args[i]);
             }
+            Start(service, port).Join();
+        }
+
+        /// <summary>
+        /// Listens on the loopback port and answers on a background thread of its own.
+        /// </summary>
+        public static Thread Start(CloudService service, int port)
+        {
             var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            service.Address = "http://127.0.0.1:" + port + "/";
+            listener.Prefixes.Add(service.Address);
             listener.Start();
-            Console.WriteLine("Cloud Web API stand-in on http://127.0.0.1:" + port + "/ (sync version " + service.SyncVersion + ")");
+            Console.WriteLine("Cloud Web API stand-in on " + service.Address + " (sync version " + service.SyncVersion + ")");
             // One request at a time, so the in-memory state needs no locks.
-            while (true)
-                Handle(service, listener.GetContext());
+            var thread = new Thread(() => { while (true) Handle(service, listener.GetContext()); }) { IsBackground = true };
+            thread.Start();
+            return thread;
         }
 
         private static void Handle(CloudService service, HttpListenerContext context)

@@ -8,6 +8,12 @@ global using MilaBex.Service;
 global using Xunit;
 global using static MilaBex.Tests.ClientSteps;
 global using DC = Evmeria.DeviceCommunicator.SupportLib.Measure;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Net.Sockets;
+using System.Text;
+using Newtonsoft.Json;
 using static MilaBex.Core.Enums;
 
 namespace MilaBex.Tests
@@ -126,11 +132,79 @@ namespace MilaBex.Tests
         /// <summary>A new user, created and then chosen as ucHeader.ChangeUser chooses it.</summary>
         public static int CreateAndSelectUser(string firstName = "Anna", string lastName = "Berg", Gender gender = Gender.Female)
         {
-            int patientId = CreateUser(PatientFromForm(firstName, lastName, gender));
+            return SelectUser(CreateUser(PatientFromForm(firstName, lastName, gender)));
+        }
+
+        /// <summary>A new cloud user (ucUser.Save with the e-mail and cloud password typed), chosen.</summary>
+        public static int CreateCloudUser(string email, string password)
+        {
+            Patient patient = PatientFromForm("Anna", "Berg");
+            patient.Email = email;
+            patient.CloudPassword = password;
+            return SelectUser(CreateUser(patient));
+        }
+
+        /// <summary>ucHeader.ChangeUser: the user chosen, with its settings and devices.</summary>
+        public static int SelectUser(int patientId)
+        {
             GeneralDeclaration.currentSelectedPatientId = patientId;
             GeneralDeclaration.currentPatientDetails = new PatientService().SelectPatientByID(patientId);
             GeneralMethods.GetSettingsAndDevicesForCurrentUser(patientId);
             return patientId;
+        }
+
+        /// <summary>
+        /// The cloud stand-in, started in this process on a free loopback port, with the setting the
+        /// client reads (EvmeriaHealthManagerCentralWebAPI) pointed at it.
+        /// </summary>
+        public static void StartCloud()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var service = new CloudApi.CloudService();
+            CloudApi.Program.Start(service, port);
+            GeneralDeclaration.EvmeriaHealthManagerCentralWebAPI = service.Address;
+        }
+
+        /// <summary>HelperClass.GetHttpClientObject, with the Authorization header when a token is given.</summary>
+        public static HttpClient Cloud(string token = null)
+        {
+            var client = new HttpClient { BaseAddress = new Uri(GeneralDeclaration.EvmeriaHealthManagerCentralWebAPI) };
+            client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+            if (token != null)
+                client.DefaultRequestHeaders.Add("Authorization", token);
+            return client;
+        }
+
+        /// <summary>PostAsJsonAsync, the answer read as the handlers read it.</summary>
+        public static T Post<T>(string path, object body, string token = null)
+        {
+            HttpResponseMessage response = Cloud(token).PostAsync(path, new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json")).Result;
+            Assert.True(response.IsSuccessStatusCode);
+            return JsonConvert.DeserializeObject<T>(response.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>
+        /// HelperClass.LogINToAPI for the chosen user, with its stored e-mail, cloud password and
+        /// identifier; a login that brings the account's identifier keeps it. Returns the
+        /// Authorization value the handlers build from it.
+        /// </summary>
+        public static string LogIn()
+        {
+            var patientService = new PatientService();
+            ClientCallDetails client = patientService.GetWEBAPIAccessDetailsByPatientID(GeneralDeclaration.currentSelectedPatientId);
+            LoginAccessToken answer = Post<LoginAccessToken>("Common/LoginToAPI/", client);
+            Assert.Equal(UserStatus.Valid.ToString(), answer.UserStatus);
+            if (client.FinalIdentifier == Guid.Empty && answer.FinalIdentifier != Guid.Empty)
+            {
+                Patient patient = patientService.SelectPatientByID(GeneralDeclaration.currentSelectedPatientId);
+                patient.FinalIdentifier = client.FinalIdentifier = answer.FinalIdentifier;
+                patient.Settings = GeneralDeclaration.settings;
+                patientService.UpdateSourceForDefaultSettings(patient);
+            }
+            return client.LoginPlatform + "#" + client.FinalIdentifier + "#" + answer.AccessToken;
         }
 
         /// <summary>

@@ -771,6 +771,16 @@ namespace MilaBex.Client.HelperClasses
                             // then logs it and the whole login returns null.
                             objClient.AccessTokenExpirationDateTime = loginAccessToken.AccessTokenExpirationDateTime.Value;
                             objClient.SyncIntervalTime = loginAccessToken.SyncIntervalTime;
+                            // A profile signed up on this PC learns its account's identifier from
+                            // its first valid login and keeps it.
+                            if (objClient.FinalIdentifier == Guid.Empty && loginAccessToken.FinalIdentifier != Guid.Empty)
+                            {
+                                var patientService = new PatientService();
+                                Patient patient = patientService.SelectPatientByID(GeneralDeclaration.currentSelectedPatientId);
+                                patient.FinalIdentifier = objClient.FinalIdentifier = loginAccessToken.FinalIdentifier;
+                                patient.Settings = GeneralDeclaration.settings;
+                                patientService.UpdateSourceForDefaultSettings(patient);
+                            }
                         }
                         else
                         {

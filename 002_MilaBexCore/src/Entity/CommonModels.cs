@@ -320,8 +320,8 @@ namespace MilaBex.Core.Entity
 
     #region LoginAccessToken
     /// <summary>
-    /// Holds the same four token fields as ClientCallDetails; nothing in either class copies values
-    /// between them.
+    /// Holds the same four token fields as ClientCallDetails, and the account's FinalIdentifier;
+    /// nothing in either class copies values between them.
     /// </summary>
     public class LoginAccessToken
     {
@@ -329,7 +329,9 @@ namespace MilaBex.Core.Entity
         private string _UserStatus;
         private int _SyncIntervalTime;
         private DateTime? _AccessTokenExpirationDateTime;
+        private Guid _FinalIdentifier;
         public Guid AccessToken { get { return _AccessToken; } set { _AccessToken = value; } }
+        public Guid FinalIdentifier { get { return _FinalIdentifier; } set { _FinalIdentifier = value; } }
         public string UserStatus { get { return _UserStatus; } set { _UserStatus = value; } }
         public int SyncIntervalTime { get { return _SyncIntervalTime; } set { _SyncIntervalTime = value; } }
         public DateTime? AccessTokenExpirationDateTime

@@ -1,6 +1,7 @@
 // Stand-in for the central cloud Web API: the routes the client calls, answered from users,
-// tokens and synchronized records kept in memory. No mail is sent; the listener (Program.cs)
-// takes requests on the loopback address only.
+// tokens and synchronized records kept in memory. No mail can be sent: the confirmation link a
+// mail would carry is written to the console. The listener (Program.cs) takes requests on the
+// loopback address only.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -84,6 +85,8 @@ namespace CloudApi
         private readonly Dictionary<Guid, Tuple<User, DateTime>> tokens = new Dictionary<Guid, Tuple<User, DateTime>>();
         // final identifier -> Synchronization list name -> rows in the order they arrived
         private readonly Dictionary<string, Dictionary<string, List<JToken>>> records = new Dictionary<string, Dictionary<string, List<JToken>>>();
+        // confirmation link code -> the address it confirms
+        private readonly Dictionary<Guid, JObject> confirmations = new Dictionary<Guid, JObject>();
         private int lastDeviceId;
 
         public JToken Dispatch(string path, NameValueCollection query, string authorization, JObject body)
@@ -100,8 +103,9 @@ namespace CloudApi
                 case "common/logintoapi": return Login(body);
                 case "common/logoutfromapi": return Logout(body);
                 case "user/getvalidateuser": return ValidateLogin(body);
-                case "user/isemailverified": return EmailState(body, true);
-                case "user/resenduserconfirmationlink": return EmailState(body, false);
+                case "user/isemailverified": return EmailState(body, false);
+                case "user/resenduserconfirmationlink": return EmailState(body, true);
+                case "user/confirmemail": return ConfirmEmail(query["code"]);
                 case "user/addnewassociatedemail": return AddEmail(Authorize(authorization), body);
                 case "user/updateprimaryemail": return ChangeEmail(Authorize(authorization), body, false);
                 case "user/removeassociatedemail": return ChangeEmail(Authorize(authorization), body, true);
@@ -124,9 +128,35 @@ namespace CloudApi
             return password != null && (password == user.Secret || Hash(password) == user.Secret);
         }
 
-        private static JObject NewEmail(string email, bool primary)
+        private JObject NewEmail(string email, bool primary)
         {
-            return new JObject { ["Email"] = email, ["IsEmailVerified"] = false, ["IsDeleted"] = false, ["IsPrimary"] = primary, ["CreatedDate"] = DateTime.UtcNow, ["IsRegistrationCompleted"] = true };
+            var entry = new JObject { ["Email"] = email, ["IsEmailVerified"] = false, ["IsDeleted"] = false, ["IsPrimary"] = primary, ["CreatedDate"] = DateTime.UtcNow, ["IsRegistrationCompleted"] = true };
+            SendConfirmation(entry);
+            return entry;
+        }
+
+        /// <summary>
+        /// The confirmation mail of an address: no mail can be sent, so the link it would carry is
+        /// written to the console.
+        /// </summary>
+        private void SendConfirmation(JObject entry)
+        {
+            Guid code = Guid.NewGuid();
+            confirmations[code] = entry;
+            Console.WriteLine("Mail to " + entry["Email"] + ": confirm the address at " + Address + "user/confirmemail?code=" + code);
+        }
+
+        /// <summary>
+        /// The page the confirmation link opens: the address counts as confirmed from then on.
+        /// </summary>
+        private JToken ConfirmEmail(string code)
+        {
+            Guid id;
+            JObject entry;
+            if (!Guid.TryParse(code, out id) || !confirmations.TryGetValue(id, out entry))
+                throw new ApiException(404, 404);
+            entry["IsEmailVerified"] = true;
+            return "Confirmed: " + entry["Email"];
         }
 
         private static JObject EntryOf(User user, string email)
@@ -237,18 +267,18 @@ namespace CloudApi
         }
 
         /// <summary>
-        /// IsEmailVerified counts the address as confirmed (no mail is sent); the resend call only
-        /// reports its state.
+        /// Reports whether the address has been confirmed by its link; the resend call mails the
+        /// link again.
         /// </summary>
-        private JToken EmailState(JObject body, bool verify)
+        private JToken EmailState(JObject body, bool resend)
         {
             string email = (string)body["Email"];
             User user = FindByEmail(email);
             if (user == null)
                 throw new ApiException(400, 4011);
             JObject entry = EntryOf(user, email);
-            if (verify)
-                entry["IsEmailVerified"] = true;
+            if (resend)
+                SendConfirmation(entry);
             return new JObject
             {
                 ["Email"] = entry["Email"],

@@ -420,6 +420,9 @@ namespace MilaBex.Client
 
         private void registrationConfirmation_Closed(object sender, EventArgs e)
         {
+            // A valid login to the existing account brings its profile in as this PC's user.
+            if (registrationConfirmation.DialogResult == true && GeneralDeclaration.IsAlreadyCloudUser && registrationConfirmation.objPatient != null)
+                ProcessExistingCloudUser(registrationConfirmation.objPatient);
         }
 
         private void chSignupToCloudWindow_Closed(object sender, EventArgs e)

@@ -581,7 +581,17 @@ namespace MilaBex.Client
                 return false;
             }
             if (patient == null || operationMode == OperationMode.Add)
-                Save(showSuccessmsg);
+            {
+                // An existing cloud user logs in to the account, whose profile is then brought in.
+                if (GeneralDeclaration.IsAlreadyCloudUser && txtEmail.Visibility == Visibility.Visible)
+                {
+                    registrationConfirmation = new chRegistrationConfirmation();
+                    registrationConfirmation.Closed += registrationConfirmation_Closed;
+                    registrationConfirmation.ShowDialog();
+                }
+                else
+                    Save(showSuccessmsg);
+            }
             else
                 Update(showSuccessmsg);
             return true;

@@ -75,6 +75,16 @@ namespace CloudApi
             { "measurementmedicationref", "measurementMedicationRef" },
         };
 
+        /// <summary>
+        /// The Patient members that carry the account's settings, and the Synchronization lists
+        /// they are kept in.
+        /// </summary>
+        private static readonly string[][] AccountSettings =
+        {
+            new[] { "GlucoseSettings", "glucoseSettings" }, new[] { "ActivitySensorSettings", "asSettings" },
+            new[] { "TemperatureSettings", "TemperatureSettings" }, new[] { "DeviceClassDurationSetting", "deviceClassDurationSettings" },
+        };
+
         /// <summary>The base address the listener answers on.</summary>
         public string Address;
         public string SyncVersion = "1";
@@ -99,7 +109,7 @@ namespace CloudApi
                 case "synchronization/getserverutctime": return DateTime.UtcNow;
                 case "synchronization/getchecksyncversion": return query["deviceSyncVersion"] == SyncVersion;
                 case "common/getcheckpcupdate": return CheckPcUpdate(query["CurrentApplicationVersion"]);
-                case "user/getdeviceidfordevice": Authorize(authorization); return (++lastDeviceId).ToString();
+                case "user/getdeviceidfordevice": Authorize(authorization); return NewDeviceId();
                 case "common/logintoapi": return Login(body);
                 case "common/logoutfromapi": return Logout(body);
                 case "user/getvalidateuser": return ValidateLogin(body);
@@ -159,6 +169,18 @@ namespace CloudApi
             return "Confirmed: " + entry["Email"];
         }
 
+        /// <summary>
+        /// Each device that asks gets an id of its own: six letters (AAAAAB, AAAAAC, ...), as a
+        /// record's Source carries six characters of it and its counter is digits.
+        /// </summary>
+        private string NewDeviceId()
+        {
+            var id = new char[6];
+            for (int i = 5, n = ++lastDeviceId; i >= 0; i--, n /= 26)
+                id[i] = (char)('A' + n % 26);
+            return new string(id);
+        }
+
         private static JObject EntryOf(User user, string email)
         {
             return user.Emails.FirstOrDefault(e => string.Equals((string)e["Email"], email, StringComparison.OrdinalIgnoreCase));
@@ -186,10 +208,11 @@ namespace CloudApi
         }
 
         /// <summary>
-        /// The account as the client's Patient. A profile without a birth date is reported as an
-        /// update-site user, whom the client asks to finish the registration.
+        /// The account as the client's Patient, with its settings as last synchronized. A profile
+        /// without a birth date is reported as an update-site user, whom the client asks to finish
+        /// the registration.
         /// </summary>
-        private static JObject PatientOf(User user)
+        private JObject PatientOf(User user)
         {
             var patient = (JObject)user.Profile.DeepClone();
             JObject primary = user.Emails.First(e => (bool)e["IsPrimary"]);
@@ -202,7 +225,24 @@ namespace CloudApi
             patient["sendMaxFailedPasswordAttemptEmail"] = false;
             patient["IsEmailVarified"] = primary["IsEmailVerified"];
             patient["AssociatedEmails"] = new JArray(user.Emails.Select(e => e.DeepClone()));
+            foreach (string[] member in AccountSettings)
+            {
+                var rows = new JArray(LatestRows(user, member[1]));
+                patient[member[0]] = member[0] == "DeviceClassDurationSetting" ? rows : rows.LastOrDefault();
+            }
             return patient;
+        }
+
+        /// <summary>
+        /// The last copy stored of each record (by Source) of one of the account's lists.
+        /// </summary>
+        private IEnumerable<JToken> LatestRows(User user, string list)
+        {
+            Dictionary<string, List<JToken>> lists;
+            List<JToken> rows;
+            if (!records.TryGetValue(user.Id.ToString(), out lists) || !lists.TryGetValue(list, out rows))
+                return new JToken[0];
+            return rows.GroupBy(r => (string)r["Source"]).Select(g => g.Last().DeepClone());
         }
 
         private User Authorize(string authorization)

@@ -207,6 +207,40 @@ namespace MilaBex.Tests
             return client.LoginPlatform + "#" + client.FinalIdentifier + "#" + answer.AccessToken;
         }
 
+        /// <summary>ucUser.SetDataForSynchronizationProcess and UploadRequest: the chosen user's queue sent.</summary>
+        public static void Upload(string token)
+        {
+            int patientId = GeneralDeclaration.currentSelectedPatientId;
+            var upload = new SynchronizationByJsonObject
+            {
+                FinalIdentifier = new PatientService().Selectfinalidentifierforcurrentuser(patientId),
+                jsonDataRecordsList = new SynchronizationService().GetJsonDataRecordsListByUserID(patientId)
+            };
+            Post<SyncDownload>("Synchronization/PostUploadDataFromCloud/", upload, token);
+        }
+
+        /// <summary>
+        /// chRegistrationConfirmation.LoginWithExistingUser (User/GetValidateUser), then
+        /// ucUser.ProcessExistingCloudUser with the account's patient: inserted with its settings, its
+        /// identifier stored and this PC's device id fetched (GenerateDeviceId). The new user is chosen.
+        /// </summary>
+        public static Patient JoinExistingAccount(string email, string password)
+        {
+            var patientService = new PatientService();
+            Patient patient = Post<Patient>("User/GetValidateUser", new Login { userName = email, password = password });
+            patient.CloudPassword = patient.EncryptedPassword;
+            patient.UpgradedFromVersion = GeneralDeclaration.version;
+            patient.IsInsertedInSyncQueue = true;
+            patient.PatientID = patientService.InsertPatient(patient, patient.GlucoseSettings, patient.DeviceClassDurationSetting, patient.ActivitySensorSettings, new HVOnlineStorage(), new DiaryFilter(), patient.TemperatureSettings);
+            patientService.UpdateSourceForDefaultSettings(patient);
+            GeneralDeclaration.currentSelectedPatientId = patient.PatientID;
+            string api = "User/GetDeviceIdForDevice?FinalIdentifier=" + patient.FinalIdentifier + "&SoftwareType=" + SoftwarePrefix.PC + "&ReleaseVersion=" + GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString().PadLeft(3, '0');
+            string deviceId = JsonConvert.DeserializeObject<string>(Cloud(LogIn()).GetAsync(api).Result.Content.ReadAsStringAsync().Result);
+            patientService.UpdatePatientForDeviceId(patient.PatientID, deviceId);
+            SelectUser(patient.PatientID);
+            return GeneralDeclaration.currentPatientDetails;
+        }
+
         /// <summary>
         /// A new record's Source as the dialogs build it: software prefix, version, the current user's device
         /// id, table prefix and a counter.

@@ -1,11 +1,13 @@
 using System.IO;
 using System.Text.RegularExpressions;
+using MilaBex.Data;
 
 namespace MilaBex.Tests
 {
     /// <summary>
-    /// Cloud accounts against the cloud stand-in: signing up (chSignupToCloud, ucUser), the
-    /// addresses of an account (ucEmailCommunication).
+    /// Cloud accounts against the cloud stand-in: signing up (chSignupToCloud, ucUser), joining an
+    /// existing account on other PCs (chRegistrationConfirmation, ucUser.ProcessExistingCloudUser),
+    /// the addresses of an account (ucEmailCommunication).
     /// </summary>
     public class CloudAccountTests : ClientDatabase
     {
@@ -23,6 +25,30 @@ namespace MilaBex.Tests
             LogIn();
             Patient account = Post<Patient>("User/GetValidateUser", new Login { userName = Email, password = Password });
             Assert.Equal(account.FinalIdentifier, new PatientService().GetWEBAPIAccessDetailsByPatientID(patientId).FinalIdentifier);
+        }
+
+        [Fact]
+        public void AnExistingAccountIsJoinedOnOtherPcsEachWithADeviceIdOfItsOwn()
+        {
+            CreateCloudUser(Email, Password);
+            string token = LogIn();
+            AddBloodPressure(DateTime.Today.AddHours(8), 128, 84);
+            Upload(token);
+            Guid account = new PatientService().Selectfinalidentifierforcurrentuser(GeneralDeclaration.currentSelectedPatientId);
+
+            var deviceIds = new List<string>();
+            foreach (string pc in new[] { "PC2", "PC3" })
+            {
+                // Another PC: a database of its own after App.OnStartup.
+                ConnectionClass.strConnectionString = ConnectionStringFor(Path.Combine(DatabaseFolder, pc + ".mdb"));
+                StartApp();
+                Patient joined = JoinExistingAccount(Email, Password);
+                Assert.Equal(new object[] { "Anna", account }, new object[] { joined.FirstName, joined.FinalIdentifier });
+                // Not the "******" of a profile made on this PC: six characters of its own.
+                Assert.Matches("^[^*]{6}$", joined.DeviceId);
+                deviceIds.Add(joined.DeviceId);
+            }
+            Assert.NotEqual(deviceIds[0], deviceIds[1]);
         }
 
         [Fact]

@@ -522,6 +522,10 @@ namespace MilaBex.Data
                 // The value replaces the stored AssociatedEmails text entirely. Nothing is
                 // appended.
                 strUpdate.Append("AssociatedEmails = '" + EscapeSqlText(associatedEmail) + "'");
+                // The login address (EmailId) stays on the list's primary address.
+                AssociatedEmails primary = JsonConvert.DeserializeObject<List<AssociatedEmails>>(associatedEmail)?.FirstOrDefault(e => e.IsPrimary);
+                if (primary != null)
+                    strUpdate.Append(", EmailId = '" + EscapeSqlText(primary.Email) + "'");
                 strUpdate.Append(" where PatientID = " + patientId);
                 var result = oConnectionClass.ExecuteNonQuery(strUpdate.ToString());
             }

@@ -1,13 +1,14 @@
 using System.IO;
 using System.Text.RegularExpressions;
 using MilaBex.Data;
+using Newtonsoft.Json;
 
 namespace MilaBex.Tests
 {
     /// <summary>
     /// Cloud accounts against the cloud stand-in: signing up (chSignupToCloud, ucUser), joining an
     /// existing account on other PCs (chRegistrationConfirmation, ucUser.ProcessExistingCloudUser),
-    /// the addresses of an account (ucEmailCommunication).
+    /// the addresses of an account (ucEmailCommunication, chEmailPassword).
     /// </summary>
     public class CloudAccountTests : ClientDatabase
     {
@@ -49,6 +50,21 @@ namespace MilaBex.Tests
                 deviceIds.Add(joined.DeviceId);
             }
             Assert.NotEqual(deviceIds[0], deviceIds[1]);
+        }
+
+        [Fact]
+        public void TheLoginAddressFollowsThePrimaryAddress()
+        {
+            const string other = "anna.berg@example.org";
+            int patientId = CreateCloudUser(Email, Password);
+            Post<Patient>("user/addNewAssociatedEmail/", new AssociatedEmails { Email = other }, LogIn());
+            // chEmailPassword: "make primary" for the new address, then "remove" for the first.
+            foreach (var change in new[] { Tuple.Create("user/updatePrimaryEmail/", other), Tuple.Create("user/removeAssociatedEmail/", Email) })
+            {
+                Patient answer = Post<Patient>(change.Item1, new ValidateUser { Email = change.Item2, Password = Password }, LogIn());
+                new PatientService().UpdatePatientAssociatedEmail(JsonConvert.SerializeObject(answer.AssociatedEmails), patientId);
+            }
+            Assert.Equal(other, new PatientService().GetWEBAPIAccessDetailsByPatientID(patientId).Username);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for the central cloud Web API: the routes the client calls, answered from users,
-// tokens and synchronized records kept in memory. No mail is sent; the listener (Program.cs)
-// takes requests on the loopback address only.
+// tokens and synchronized records kept in memory. No mail can be sent: the confirmation link a
+// mail would carry is written to the console. The listener (Program.cs) takes requests on the
+// loopback address only.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -74,6 +75,18 @@ namespace CloudApi
             { "measurementmedicationref", "measurementMedicationRef" },
         };
 
+        /// <summary>
+        /// The Patient members that carry the account's settings, and the Synchronization lists
+        /// they are kept in.
+        /// </summary>
+        private static readonly string[][] AccountSettings =
+        {
+            new[] { "GlucoseSettings", "glucoseSettings" }, new[] { "ActivitySensorSettings", "asSettings" },
+            new[] { "TemperatureSettings", "TemperatureSettings" }, new[] { "DeviceClassDurationSetting", "deviceClassDurationSettings" },
+        };
+
+        /// <summary>The base address the listener answers on.</summary>
+        public string Address;
         public string SyncVersion = "1";
         public string UpdateVersion;
         public string UpdateUrl;
@@ -82,6 +95,8 @@ namespace CloudApi
         private readonly Dictionary<Guid, Tuple<User, DateTime>> tokens = new Dictionary<Guid, Tuple<User, DateTime>>();
         // final identifier -> Synchronization list name -> rows in the order they arrived
         private readonly Dictionary<string, Dictionary<string, List<JToken>>> records = new Dictionary<string, Dictionary<string, List<JToken>>>();
+        // confirmation link code -> the address it confirms
+        private readonly Dictionary<Guid, JObject> confirmations = new Dictionary<Guid, JObject>();
         private int lastDeviceId;
 
         public JToken Dispatch(string path, NameValueCollection query, string authorization, JObject body)
@@ -94,12 +109,13 @@ namespace CloudApi
                 case "synchronization/getserverutctime": return DateTime.UtcNow;
                 case "synchronization/getchecksyncversion": return query["deviceSyncVersion"] == SyncVersion;
                 case "common/getcheckpcupdate": return CheckPcUpdate(query["CurrentApplicationVersion"]);
-                case "user/getdeviceidfordevice": Authorize(authorization); return (++lastDeviceId).ToString();
+                case "user/getdeviceidfordevice": Authorize(authorization); return NewDeviceId();
                 case "common/logintoapi": return Login(body);
                 case "common/logoutfromapi": return Logout(body);
                 case "user/getvalidateuser": return ValidateLogin(body);
-                case "user/isemailverified": return EmailState(body, true);
-                case "user/resenduserconfirmationlink": return EmailState(body, false);
+                case "user/isemailverified": return EmailState(body, false);
+                case "user/resenduserconfirmationlink": return EmailState(body, true);
+                case "user/confirmemail": return ConfirmEmail(query["code"]);
                 case "user/addnewassociatedemail": return AddEmail(Authorize(authorization), body);
                 case "user/updateprimaryemail": return ChangeEmail(Authorize(authorization), body, false);
                 case "user/removeassociatedemail": return ChangeEmail(Authorize(authorization), body, true);
@@ -122,9 +138,47 @@ namespace CloudApi
             return password != null && (password == user.Secret || Hash(password) == user.Secret);
         }
 
-        private static JObject NewEmail(string email, bool primary)
+        private JObject NewEmail(string email, bool primary)
         {
-            return new JObject { ["Email"] = email, ["IsEmailVerified"] = false, ["IsDeleted"] = false, ["IsPrimary"] = primary, ["CreatedDate"] = DateTime.UtcNow, ["IsRegistrationCompleted"] = true };
+            var entry = new JObject { ["Email"] = email, ["IsEmailVerified"] = false, ["IsDeleted"] = false, ["IsPrimary"] = primary, ["CreatedDate"] = DateTime.UtcNow, ["IsRegistrationCompleted"] = true };
+            SendConfirmation(entry);
+            return entry;
+        }
+
+        /// <summary>
+        /// The confirmation mail of an address: no mail can be sent, so the link it would carry is
+        /// written to the console.
+        /// </summary>
+        private void SendConfirmation(JObject entry)
+        {
+            Guid code = Guid.NewGuid();
+            confirmations[code] = entry;
+            Console.WriteLine("Mail to " + entry["Email"] + ": confirm the address at " + Address + "user/confirmemail?code=" + code);
+        }
+
+        /// <summary>
+        /// The page the confirmation link opens: the address counts as confirmed from then on.
+        /// </summary>
+        private JToken ConfirmEmail(string code)
+        {
+            Guid id;
+            JObject entry;
+            if (!Guid.TryParse(code, out id) || !confirmations.TryGetValue(id, out entry))
+                throw new ApiException(404, 404);
+            entry["IsEmailVerified"] = true;
+            return "Confirmed: " + entry["Email"];
+        }
+
+        /// <summary>
+        /// Each device that asks gets an id of its own: six letters (AAAAAB, AAAAAC, ...), as a
+        /// record's Source carries six characters of it and its counter is digits.
+        /// </summary>
+        private string NewDeviceId()
+        {
+            var id = new char[6];
+            for (int i = 5, n = ++lastDeviceId; i >= 0; i--, n /= 26)
+                id[i] = (char)('A' + n % 26);
+            return new string(id);
         }
 
         private static JObject EntryOf(User user, string email)
@@ -154,10 +208,11 @@ namespace CloudApi
         }
 
         /// <summary>
-        /// The account as the client's Patient. A profile without a birth date is reported as an
-        /// update-site user, whom the client asks to finish the registration.
+        /// The account as the client's Patient, with its settings as last synchronized. A profile
+        /// without a birth date is reported as an update-site user, whom the client asks to finish
+        /// the registration.
         /// </summary>
-        private static JObject PatientOf(User user)
+        private JObject PatientOf(User user)
         {
             var patient = (JObject)user.Profile.DeepClone();
             JObject primary = user.Emails.First(e => (bool)e["IsPrimary"]);
@@ -170,7 +225,24 @@ namespace CloudApi
             patient["sendMaxFailedPasswordAttemptEmail"] = false;
             patient["IsEmailVarified"] = primary["IsEmailVerified"];
             patient["AssociatedEmails"] = new JArray(user.Emails.Select(e => e.DeepClone()));
+            foreach (string[] member in AccountSettings)
+            {
+                var rows = new JArray(LatestRows(user, member[1]));
+                patient[member[0]] = member[0] == "DeviceClassDurationSetting" ? rows : rows.LastOrDefault();
+            }
             return patient;
+        }
+
+        /// <summary>
+        /// The last copy stored of each record (by Source) of one of the account's lists.
+        /// </summary>
+        private IEnumerable<JToken> LatestRows(User user, string list)
+        {
+            Dictionary<string, List<JToken>> lists;
+            List<JToken> rows;
+            if (!records.TryGetValue(user.Id.ToString(), out lists) || !lists.TryGetValue(list, out rows))
+                return new JToken[0];
+            return rows.GroupBy(r => (string)r["Source"]).Select(g => g.Last().DeepClone());
         }
 
         private User Authorize(string authorization)
@@ -197,7 +269,7 @@ namespace CloudApi
             if (user == null && id == Guid.Empty && !string.IsNullOrEmpty(email) && !string.IsNullOrEmpty(password))
                 user = Register(email, password);
             string status;
-            Guid token = Guid.Empty;
+            Guid token = Guid.Empty, final = Guid.Empty;
             DateTime expiry = DateTime.UtcNow;
             Tuple<User, DateTime> held;
             if (user == null)
@@ -207,13 +279,14 @@ namespace CloudApi
             else
             {
                 status = "Valid";
+                final = user.Id;
                 if (tokens.TryGetValue(sent, out held) && held.Item1 == user && held.Item2 > expiry)
                     token = sent;
                 else
                     tokens[token = Guid.NewGuid()] = held = Tuple.Create(user, expiry.AddDays(1));
                 expiry = held.Item2;
             }
-            return new JObject { ["AccessToken"] = token, ["UserStatus"] = status, ["SyncIntervalTime"] = body["SyncIntervalTime"] ?? 0, ["AccessTokenExpirationDateTime"] = expiry };
+            return new JObject { ["AccessToken"] = token, ["UserStatus"] = status, ["FinalIdentifier"] = final, ["SyncIntervalTime"] = body["SyncIntervalTime"] ?? 0, ["AccessTokenExpirationDateTime"] = expiry };
         }
 
         private JToken Logout(JObject body)
@@ -234,18 +307,18 @@ namespace CloudApi
         }
 
         /// <summary>
-        /// IsEmailVerified counts the address as confirmed (no mail is sent); the resend call only
-        /// reports its state.
+        /// Reports whether the address has been confirmed by its link; the resend call mails the
+        /// link again.
         /// </summary>
-        private JToken EmailState(JObject body, bool verify)
+        private JToken EmailState(JObject body, bool resend)
         {
             string email = (string)body["Email"];
             User user = FindByEmail(email);
             if (user == null)
                 throw new ApiException(400, 4011);
             JObject entry = EntryOf(user, email);
-            if (verify)
-                entry["IsEmailVerified"] = true;
+            if (resend)
+                SendConfirmation(entry);
             return new JObject
             {
                 ["Email"] = entry["Email"],

@@ -420,9 +420,12 @@ namespace MilaBex.Client
 
         private void registrationConfirmation_Closed(object sender, EventArgs e)
         {
-            // A valid login to the existing account brings its profile in as this PC's user.
+            // A valid login to the existing account brings its profile in as this PC's user; Proceed
+            // as local user or the Register link saves the form as a new profile.
             if (registrationConfirmation.DialogResult == true && GeneralDeclaration.IsAlreadyCloudUser && registrationConfirmation.objPatient != null)
                 ProcessExistingCloudUser(registrationConfirmation.objPatient);
+            else if (registrationConfirmation.DialogResult == true && !GeneralDeclaration.IsAlreadyCloudUser)
+                Save();
         }
 
         private void chSignupToCloudWindow_Closed(object sender, EventArgs e)

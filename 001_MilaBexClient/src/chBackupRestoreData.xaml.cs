@@ -229,7 +229,7 @@ namespace MilaBex.Client
                                 dataMigrationWorker.RunWorkerAsync();
                             }
                         }
-                        else if (!string.IsNullOrEmpty(userName))
+                        else if (!userName.Equals("-1"))
                         {
                             // A backup holding the currently selected patient is matched by
                             // comparing "First Last" with the stored name, whose '#' separator is
@@ -315,7 +315,7 @@ namespace MilaBex.Client
                             dataMigrationWorker.RunWorkerAsync();
                         }
                     }
-                    else if (!string.IsNullOrEmpty(userName))
+                    else if (!userName.Equals("-1"))
                     {
                         if ((GeneralDeclaration.currentPatientDetails.FirstName + " " + GeneralDeclaration.currentPatientDetails.LastName).Equals(userName.Replace("#", " "), StringComparison.InvariantCultureIgnoreCase))
                         {

@@ -106,5 +106,16 @@ namespace MilaBex.Tests
             Assert.Equal(0, service.InsertGlucoseMeasurement(prepare()));
             Assert.Equal(2, List().Count);
         }
+
+        [Fact]
+        public void SwitchingAMetersUnitFindsTheMeterInTheOtherUnit()
+        {
+            // ucGlucoseSetting.ChangeGlucoseDevicesByUnit for a mg/dL user turning GL50 to mmol/L: the
+            // row of the same DeviceName is shown.
+            int deviceIdToHide = (int)Enums.Devices.GL50_mgdL;
+            string deviceName = GeneralDeclaration.AllDevices.Where(data => data.DeviceId == deviceIdToHide).Select(data => data.DeviceName).FirstOrDefault();
+            int deviceIdToShow = GeneralDeclaration.AllDevices.Where(data => data.DeviceName == deviceName && data.DeviceId != deviceIdToHide).Select(data => data.DeviceId).FirstOrDefault();
+            Assert.Equal((int)Enums.Devices.GL50, deviceIdToShow);
+        }
     }
 }

@@ -341,12 +341,12 @@ INSERT INTO Devices (DeviceId, DeviceClassId, DeviceName, Unit, NoOfUserSupporte
   (13, 2, 'GL44', 'mg_dL', 1, 'GL44', 13, 1), (14, 1, 'BC58', NULL, 2, 'BC58', 14, 1), (15, 4, 'AS50', NULL, 1, 'AS50', 15, 1),
   (16, 1, 'BM47Connect', NULL, 2, 'BM47Connect', 16, 1), (17, 3, 'BF480', 'kg_lb', 10, 'BF480', 17, 1),
   (19, 1, 'BM85', NULL, 2, 'BM85', 19, 1), (20, 1, 'BM55', NULL, 2, 'BM55', 20, 1), (21, 1, 'BM75', NULL, 2, 'BM75', 21, 1),
-  (22, 3, 'BF700', 'kg_lb', 10, 'BF700', 22, 1), (23, 4, 'AS80', NULL, 1, 'AS80', 23, 1),
+  (22, 3, 'BF700', 'kg_lb', 10, 'BF700', 22, 0), (23, 4, 'AS80', NULL, 1, 'AS80', 23, 0),
   (24, 2, 'GL50EVO', 'mg_dL', 1, 'GL50EVO', 24, 1), (25, 2, 'GL50EVO', 'mmol_L', 1, 'GL50EVO', 25, 1),
-  (26, 3, 'GS485', 'kg_lb', 10, 'GS485', 26, 1), (27, 1, 'BC80', NULL, 2, 'BC80', 27, 1), (35, 2, 'GL43', 'mmol_L', 1, 'GL43', 35, 1),
-  (36, 2, 'GL43', 'mg_dL', 1, 'GL43', 36, 1), (37, 1, 'BM77', NULL, 2, 'BM77', 37, 1), (38, 4, 'AS95', NULL, 1, 'AS95', 38, 1),
-  (39, 3, 'BF600', 'kg_lb', 10, 'BF600', 39, 1), (40, 4, 'AS87', NULL, 1, 'AS87', 40, 1), (41, 3, 'BF850', 'kg_lb', 10, 'BF850', 41, 1),
-  (42, 3, 'BF713', 'kg_lb', 10, 'BF713', 42, 1), (43, 4, 'AS97', NULL, 1, 'AS97', 43, 1), (44, 3, 'BF105', 'kg_lb', 10, 'BF105', 44, 1);
+  (26, 3, 'GS485', 'kg_lb', 10, 'GS485', 26, 0), (27, 1, 'BC80', NULL, 2, 'BC80', 27, 1), (35, 2, 'GL43', 'mmol_L', 1, 'GL43', 35, 1),
+  (36, 2, 'GL43', 'mg_dL', 1, 'GL43', 36, 1), (37, 1, 'BM77', NULL, 2, 'BM77', 37, 0), (38, 4, 'AS95', NULL, 1, 'AS95', 38, 0),
+  (39, 3, 'BF600', 'kg_lb', 10, 'BF600', 39, 0), (40, 4, 'AS87', NULL, 1, 'AS87', 40, 0), (41, 3, 'BF850', 'kg_lb', 10, 'BF850', 41, 0),
+  (42, 3, 'BF713', 'kg_lb', 10, 'BF713', 42, 0), (43, 4, 'AS97', NULL, 1, 'AS97', 43, 0), (44, 3, 'BF105', 'kg_lb', 10, 'BF105', 44, 1);
 INSERT INTO LookupMaster (LookupMasterId, Name) VALUES (1, 'Language'), (2, 'DateFormat'), (3, 'TimeFormat'),
   (4, 'MetricFormat'), (5, 'DoseUnit'), (6, 'StrengthUnit'), (7, 'HowTaken');
 INSERT INTO LookupDetails (LookupMasterId, Culture, [Value], DisplayText, Sequence, IsDefault) VALUES

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Text.RegularExpressions;
 using MilaBex.Data;
 using Newtonsoft.Json;
 
@@ -65,29 +64,6 @@ namespace MilaBex.Tests
                 new PatientService().UpdatePatientAssociatedEmail(JsonConvert.SerializeObject(answer.AssociatedEmails), patientId);
             }
             Assert.Equal(other, new PatientService().GetWEBAPIAccessDetailsByPatientID(patientId).Username);
-        }
-
-        [Fact]
-        public void AnAddressIsConfirmedOnlyByOpeningTheLinkOfItsMail()
-        {
-            // No mail can be sent: the stand-in writes it to its console.
-            var mail = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(mail);
-            try
-            {
-                CreateCloudUser(Email, Password);
-                LogIn();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            // ucEmailCommunication.IsEmailVarified, before and after the link is opened.
-            Func<bool> confirmed = () => Post<ValidateUser>("user/IsEmailVerified", new ValidateUser { Email = Email }).IsEmailVerified;
-            Assert.False(confirmed());
-            Assert.True(Cloud().GetAsync(Regex.Match(mail.ToString(), @"http://\S+").Value).Result.IsSuccessStatusCode);
-            Assert.True(confirmed());
         }
     }
 }

@@ -187,6 +187,7 @@ namespace MilaBex.Data
                                                                    new Guid(data.Field<string>("FinalIdentifier")),
                         UserRoles = new List<UserInRole>(),
                         DeviceId = data.Field<string>("DeviceId"),
+                        Source = data.Field<string>("Source"),
                         Email = data.Field<string>("EmailId"),
                         AssociatedEmails = data.Field<string>("AssociatedEmails") == string.Empty || data.Field<string>("AssociatedEmails") == null ? null : JsonConvert.DeserializeObject<List<AssociatedEmails>>(data.Field<string>("AssociatedEmails")),
                     }).FirstOrDefault();
@@ -415,6 +416,7 @@ namespace MilaBex.Data
                     HV_Email = data.Field<string>("HV_Email"),
                     Password = data.Field<string>("Password"),
                     CloudPassword = data.Field<string>("CloudPassword"),
+                    Source = data.Field<string>("Source"),
                     LocalProfileImage = dataImage,
                     OnlineStorageMedium = data.Field<string>("OnlineStorageMedium"),
                     FinalIdentifier = string.IsNullOrEmpty(data.Field<string>("FinalIdentifier")) || string.IsNullOrEmpty(data.Field<string>("FinalIdentifier")) ? Guid.Empty :

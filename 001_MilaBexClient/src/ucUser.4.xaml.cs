@@ -217,8 +217,10 @@ namespace MilaBex.Client
             {
                 patientobj.LocalProfileImage = UserImageData;
                 patientobj.DeviceId = deviceId;
+                // Every profile made on this PC has the same device id, so its number (after the
+                // highest profile id) keeps its Source apart: statements find a profile by Source.
                 if (string.IsNullOrEmpty(source))
-                    patientobj.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patientobj.DeviceId, TablePrefix.USE.ToString(), 0);
+                    patientobj.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patientobj.DeviceId, TablePrefix.USE.ToString(), patientService.SelectPatientFullName().Select(p => p.PatientID).DefaultIfEmpty().Max());
                 else
                     patientobj.Source = source;
 

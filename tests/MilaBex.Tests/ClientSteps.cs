@@ -104,7 +104,7 @@ namespace MilaBex.Tests
         {
             patient.DeviceId = "******";
             Func<TablePrefix, int, string> source = (table, i) => GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), patient.DeviceId, table.ToString(), i);
-            patient.Source = source(TablePrefix.USE, 0);
+            patient.Source = source(TablePrefix.USE, new PatientService().SelectPatientFullName().Select(p => p.PatientID).DefaultIfEmpty().Max());
             GlucoseSettings glucoseSettings = GeneralMethods.CreateDefaultGlucoseSettings();
             glucoseSettings.Source = source(TablePrefix.GLS, 0);
             var durations = new List<DeviceClassDurationSettings>();
@@ -135,9 +135,9 @@ namespace MilaBex.Tests
         }
 
         /// <summary>A new cloud user (ucUser.Save with the e-mail and cloud password typed), chosen.</summary>
-        public static int CreateCloudUser(string email, string password)
+        public static int CreateCloudUser(string email, string password, string firstName = "Anna")
         {
-            Patient patient = PatientFromForm("Anna", "Berg");
+            Patient patient = PatientFromForm(firstName, "Berg");
             patient.Email = email;
             patient.CloudPassword = password;
             return SelectUser(CreateUser(patient));

@@ -52,6 +52,31 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void TwoAccountsJoinedOnOnePcKeepTheirOwnSourcesAndAddresses()
+        {
+            var names = new[] { "Lena", "Jonas" };
+            var sources = new List<string>();
+            foreach (string name in names)
+            {
+                int patientId = CreateCloudUser(name.ToLower() + ".weber@example.net", Password, name);
+                sources.Add(new PatientService().SelectPatientByID(patientId).Source);
+                // The first valid login stores the account's identifier and keeps the Source of the sign-up.
+                Upload(LogIn());
+                Assert.False(string.IsNullOrEmpty(sources.Last()));
+                Assert.Equal(sources.Last(), new PatientService().SelectPatientByID(patientId).Source);
+            }
+
+            ConnectionClass.strConnectionString = ConnectionStringFor(Path.Combine(DatabaseFolder, "PC2.mdb"));
+            StartApp();
+            List<int> joined = names.Select(name => JoinExistingAccount(name.ToLower() + ".weber@example.net", Password).PatientID).ToList();
+            for (int i = 0; i < names.Length; i++)
+            {
+                Patient patient = new PatientService().SelectPatientByID(joined[i]);
+                Assert.Equal(new object[] { sources[i], names[i].ToLower() + ".weber@example.net" }, new object[] { patient.Source, patient.AssociatedEmails.Single().Email });
+            }
+        }
+
+        [Fact]
         public void TheLoginAddressFollowsThePrimaryAddress()
         {
             const string other = "anna.berg@example.org";

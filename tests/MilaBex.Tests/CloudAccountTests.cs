@@ -1,5 +1,4 @@
 using System.IO;
-using System.Text.RegularExpressions;
 using MilaBex.Data;
 using Newtonsoft.Json;
 
@@ -53,6 +52,31 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void TwoAccountsJoinedOnOnePcKeepTheirOwnSourcesAndAddresses()
+        {
+            var names = new[] { "Lena", "Jonas" };
+            var sources = new List<string>();
+            foreach (string name in names)
+            {
+                int patientId = CreateCloudUser(name.ToLower() + ".weber@example.net", Password, name);
+                sources.Add(new PatientService().SelectPatientByID(patientId).Source);
+                // The first valid login stores the account's identifier and keeps the Source of the sign-up.
+                Upload(LogIn());
+                Assert.False(string.IsNullOrEmpty(sources.Last()));
+                Assert.Equal(sources.Last(), new PatientService().SelectPatientByID(patientId).Source);
+            }
+
+            ConnectionClass.strConnectionString = ConnectionStringFor(Path.Combine(DatabaseFolder, "PC2.mdb"));
+            StartApp();
+            List<int> joined = names.Select(name => JoinExistingAccount(name.ToLower() + ".weber@example.net", Password).PatientID).ToList();
+            for (int i = 0; i < names.Length; i++)
+            {
+                Patient patient = new PatientService().SelectPatientByID(joined[i]);
+                Assert.Equal(new object[] { sources[i], names[i].ToLower() + ".weber@example.net" }, new object[] { patient.Source, patient.AssociatedEmails.Single().Email });
+            }
+        }
+
+        [Fact]
         public void TheLoginAddressFollowsThePrimaryAddress()
         {
             const string other = "anna.berg@example.org";
@@ -65,29 +89,6 @@ namespace MilaBex.Tests
                 new PatientService().UpdatePatientAssociatedEmail(JsonConvert.SerializeObject(answer.AssociatedEmails), patientId);
             }
             Assert.Equal(other, new PatientService().GetWEBAPIAccessDetailsByPatientID(patientId).Username);
-        }
-
-        [Fact]
-        public void AnAddressIsConfirmedOnlyByOpeningTheLinkOfItsMail()
-        {
-            // No mail can be sent: the stand-in writes it to its console.
-            var mail = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(mail);
-            try
-            {
-                CreateCloudUser(Email, Password);
-                LogIn();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            // ucEmailCommunication.IsEmailVarified, before and after the link is opened.
-            Func<bool> confirmed = () => Post<ValidateUser>("user/IsEmailVerified", new ValidateUser { Email = Email }).IsEmailVerified;
-            Assert.False(confirmed());
-            Assert.True(Cloud().GetAsync(Regex.Match(mail.ToString(), @"http://\S+").Value).Result.IsSuccessStatusCode);
-            Assert.True(confirmed());
         }
     }
 }

@@ -303,15 +303,14 @@ namespace MilaBex.Data
                 // Append Column Detail.      
                 sbQuery.Append(pomeasurements.PatientId + ",");
                 // Dates are written as quoted text in the user's culture, so the database must
-                // parse them in the same culture. StartTime and EndTime are written with a fixed
-                // MM/dd/yyyy pattern instead.
+                // parse them in the same culture.
                 sbQuery.Append("'" + pomeasurements.StartDate.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
-                sbQuery.Append("'" + pomeasurements.StartDate.ToString("MM/dd/yyyy", GeneralDeclaration.UserMachineCultureInfo) + " " +
+                sbQuery.Append("'" + pomeasurements.StartDate.ToString("d", GeneralDeclaration.UserMachineCultureInfo) + " " +
                                pomeasurements.StartTime.ToString("HH:mm:ss", GeneralDeclaration.UserMachineCultureInfo) + "',");
                 sbQuery.Append("'" + pomeasurements.EndDate.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                 // The EndTime column gets the date part of StartDate combined with the clock part
                 // of EndTime.
-                sbQuery.Append("'" + pomeasurements.StartDate.ToString("MM/dd/yyyy", GeneralDeclaration.UserMachineCultureInfo) + " " +
+                sbQuery.Append("'" + pomeasurements.StartDate.ToString("d", GeneralDeclaration.UserMachineCultureInfo) + " " +
                                pomeasurements.EndTime.ToString("HH:mm:ss", GeneralDeclaration.UserMachineCultureInfo) + "',");
                 sbQuery.Append(pomeasurements.PulseMaxVal + ",");
                 sbQuery.Append(pomeasurements.PulseMinVal + ",");
@@ -470,11 +469,11 @@ namespace MilaBex.Data
                     sbQuery.Append("'" + Convert.ToString(poMeasurements.Comment).Replace("'", "''") + "',");
               
                 sbQuery.Append(" StartDate = '" + poMeasurements.StartDate.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
-                sbQuery.Append(" StartTime = '" + poMeasurements.StartDate.ToString("MM/dd/yyyy", GeneralDeclaration.UserMachineCultureInfo) + " " +
+                sbQuery.Append(" StartTime = '" + poMeasurements.StartDate.ToString("d", GeneralDeclaration.UserMachineCultureInfo) + " " +
                                poMeasurements.StartTime.ToString("HH:mm:ss", GeneralDeclaration.UserMachineCultureInfo) + "',");
                 sbQuery.Append(" EndDate = '" + poMeasurements.EndDate.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                 // As on insert, EndTime is written with the date part of StartDate.
-                sbQuery.Append(" EndTime = '" + poMeasurements.StartDate.ToString("MM/dd/yyyy", GeneralDeclaration.UserMachineCultureInfo) + " " +
+                sbQuery.Append(" EndTime = '" + poMeasurements.StartDate.ToString("d", GeneralDeclaration.UserMachineCultureInfo) + " " +
                                poMeasurements.EndTime.ToString("HH:mm:ss", GeneralDeclaration.UserMachineCultureInfo) + "',");
                 sbQuery.Append(" PulseMaxVal = " + poMeasurements.PulseMaxVal + ",");
                 sbQuery.Append(" PulseMinVal = " + poMeasurements.PulseMinVal + ",");

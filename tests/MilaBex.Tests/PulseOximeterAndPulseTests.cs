@@ -59,6 +59,32 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void PulseOximeterReadingKeepsItsDayOnADayFirstMachine()
+        {
+            // App.OnStartup on a German machine: dates are written and read day first.
+            var started = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            GeneralDeclaration.UserMachineCultureInfo = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                DateTime day = new DateTime(2026, 12, 11);
+                Assert.Equal("1", AddOximeterReading(day, new TimeSpan(8, 10, 0), new TimeSpan(8, 40, 0), 96, 70));
+                PulseOximeter measure = OximeterReadings().Single();
+                Assert.Equal(new[] { day.AddMinutes(490), day.AddMinutes(520) }, new[] { measure.StartTime, measure.EndTime });
+                Assert.Equal("Duplicate record found.", AddOximeterReading(day, new TimeSpan(8, 10, 0), new TimeSpan(8, 40, 0), 96, 70));
+
+                measure.Comment = "after a walk";
+                measure.UpdatedSource = UpdatedSource(measure.Source);
+                Assert.Equal("1", oximeterService.UpdatePOMeasurementsManual(measure));
+                Assert.Equal(day.AddMinutes(490), OximeterReadings().Single().StartTime);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = started;
+            }
+        }
+
+        [Fact]
         public void ChartsAverageTheTickedReadingsOfADayAndLeaveOutRestingRates()
         {
             DateTime day = DateTime.Today.AddDays(-1);

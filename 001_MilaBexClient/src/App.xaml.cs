@@ -1119,8 +1119,8 @@ namespace MilaBex.Client
             double Step = 0;
             int n = 0;
             // When all values are equal there is no span to round, so a window with half steps is
-            // built around the value. The upper end comes from maxValue, not from max: min = max =
-            // 80 with maxValue = 80 gives 79 to 82 in steps of 0.5.
+            // built around the value. The upper end comes from maxValue when it is given, else from
+            // max: min = max = 80 with maxValue = 80 gives 79 to 82 in steps of 0.5.
             if (max == min)
             {
                 Start = min - 1;
@@ -1128,7 +1128,7 @@ namespace MilaBex.Client
                 // or the bounds are touched. The chart keeps its previous axis settings.
                 if (max == 0 && maxValue == 0)
                     return;
-                max = (int)maxValue + 1;
+                max = (maxValue != 0 ? (int)maxValue : max) + 1;
                 End = max + 1;
                 Step = 0.5;
             }

@@ -148,7 +148,7 @@ namespace MilaBex.Client
         {
             // Queues ShowResult on the dispatcher; the boxed int from e.Result is passed to
             // Action<int>.
-            this.Dispatcher.BeginInvoke(new Action<int>(ShowResult), e.Result);
+            this.Dispatcher.BeginInvoke(new Action<int>(ShowResult), e.Error != null ? 0 : e.Result);
         }
 
         /// <summary>
@@ -230,7 +230,7 @@ namespace MilaBex.Client
             int result = 0;
             // Reads the list back from the grid, so edits made there are saved. If the source is
             // not a List<ScaleMeasurement>, the cast gives null and the result stays 0.
-            newScaleMeasurementList = scaleDataGrid.dgDataArea.ItemsSource as List<ScaleMeasurement>;
+            newScaleMeasurementList = this.Dispatcher.Invoke(new Func<object>(() => scaleDataGrid.dgDataArea.ItemsSource)) as List<ScaleMeasurement>;
             if (newScaleMeasurementList != null && newScaleMeasurementList.Count > 0)
             {
                 //*** Unique fields are added to particular object

@@ -339,6 +339,11 @@ namespace MilaBex.Client
         private void deleteTargetWeightWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             App.ShowHideBusyIndicator(false);
+            if (e.Error != null)
+            {
+                GeneralMethods.HandleError(e.Error);
+                return;
+            }
             // whrToDelete is the snapshot built when delete was confirmed. It is only used to pick
             // the singular or plural message; e.Result holds the count the service reports.
             if (whrToDelete.Count == 1)
@@ -402,11 +407,10 @@ namespace MilaBex.Client
                 {
 
                     target.MeasurementDateString = target.MeasurementDate.ToShortDateString();
-                    // MeasurementTime.Value throws if any record has no time. Inside the worker,
-                    // HandleError catches it and the whole list comes back empty. The time is
+                    // A record with no time gets an empty time string. The time is
                     // always formatted with the English culture, while the sizes use the app
                     // culture.
-                    target.MeasurementTimeString = target.MeasurementTime.Value.ToString(GeneralMethods.TimeFormat(), GeneralDeclaration.englishCultureInfo);
+                    target.MeasurementTimeString = target.MeasurementTime.HasValue ? target.MeasurementTime.Value.ToString(GeneralMethods.TimeFormat(), GeneralDeclaration.englishCultureInfo) : string.Empty;
                     if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
                     {
                         // "N0" rounds to whole units. For example, 33.6 inches displays as "34".

@@ -12,7 +12,7 @@ namespace MilaBex.Client.Converters
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string changeMileOrKmString = value.ToString();
+            string changeMileOrKmString = value != null ? value.ToString() : null;
             if (changeMileOrKmString != null && changeMileOrKmString != string.Empty)
             {
                 if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))

@@ -12,8 +12,8 @@ namespace MilaBex.Client.Converters
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // A null value throws here before the empty check is reached.
-            string unit = value.ToString();
+            // A null value yields a null unit, which the empty check handles.
+            string unit = value == null ? null : value.ToString();
             if (unit != null && unit != string.Empty)
                 return Application.Current.Resources["DoseUnitValue_" + unit].ToString();
             else return string.Empty;

@@ -11,7 +11,8 @@ namespace MilaBex.Client.Converters
     {
         public object Convert(object[] value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Both casts throw if a binding supplies a non-bool, such as an unset value.
+            // A binding may supply a non-bool, such as an unset value; that yields Collapsed.
+            if (!(value[0] is bool) || !(value[1] is bool)) return Visibility.Collapsed;
             bool stateOfTraining = (bool)value[0];
             bool isValidDuration = (bool)value[1];
 

@@ -11,7 +11,8 @@ namespace MilaBex.Client.Converters
     {
         public object Convert(object[] value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Both casts throw on a non-bool input.
+            // A non-bool input (unset or null) yields Collapsed.
+            if (!(value[0] is bool) || !(value[1] is bool)) return Visibility.Collapsed;
             bool isValidUnPassword = (bool)value[0];
             bool isCustomerVerified = (bool)value[1];
 

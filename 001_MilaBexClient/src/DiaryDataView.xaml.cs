@@ -608,11 +608,12 @@ namespace MilaBex.Client
                             {
                                 if (!fillListWorker.IsBusy)
                                 {
-                                    // Moving up, the old start plus one becomes the new end, and
-                                    // the start drops by a batch. Example: start 10 gives the
-                                    // window 1..11. A start of 7 gives -2, which is clamped to the
-                                    // window 0..9 when there are more than 10 dates.
-                                    endIndex = startIndex + 1;
+                                    // Moving up, the old start plus one, capped at the last date,
+                                    // becomes the new end, and the start drops by a batch.
+                                    // Example: start 10 gives the window 1..11. A start of 7 gives
+                                    // -2, which is clamped to the window 0..9 when there are more
+                                    // than 10 dates.
+                                    endIndex = Math.Min(startIndex + 1, allMeasurementDate.Count - 1);
                                     startIndex -= batchSize;
                                     if (startIndex < 0)
                                     {
@@ -759,6 +760,7 @@ namespace MilaBex.Client
             {
                 // Reattaches the calendar handler, since AssaignDateToCalender may have run during
                 // this load. The list is rebound on the dispatcher.
+                DiaryCalender.SelectedDatesChanged -= new EventHandler<SelectionChangedEventArgs>(DiaryCalender_SelectedDatesChanged);
                 DiaryCalender.SelectedDatesChanged += new EventHandler<SelectionChangedEventArgs>(DiaryCalender_SelectedDatesChanged);
                 IsScrolled = true;
                 this.Dispatcher.BeginInvoke(new Action<List<DiaryData>>(UpdateDiaryList), e.Result);
@@ -800,6 +802,7 @@ namespace MilaBex.Client
         {
             try
             {
+                DiaryCalender.SelectedDatesChanged -= new EventHandler<SelectionChangedEventArgs>(DiaryCalender_SelectedDatesChanged);
                 DiaryCalender.SelectedDatesChanged += new EventHandler<SelectionChangedEventArgs>(DiaryCalender_SelectedDatesChanged);
                 IsScrolled = true;
                 this.Dispatcher.BeginInvoke(new Action<List<DiaryData>>(UpdateDiaryList), e.Result);
@@ -857,6 +860,7 @@ namespace MilaBex.Client
         {
             try
             {
+                DiaryCalender.SelectedDatesChanged -= new EventHandler<SelectionChangedEventArgs>(DiaryCalender_SelectedDatesChanged);
                 DiaryCalender.SelectedDatesChanged += new EventHandler<SelectionChangedEventArgs>(DiaryCalender_SelectedDatesChanged);
                 IsScrolled = true;
                 this.Dispatcher.BeginInvoke(new Action<List<DiaryData>>(UpdateDiaryList), e.Result);

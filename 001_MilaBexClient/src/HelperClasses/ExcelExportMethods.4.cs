@@ -369,6 +369,8 @@ namespace MilaBex.Client.HelperClasses
                 oExcel.WriteCell(subRow++, 1, Application.Current.Resources["Analysis_Excel_Male"].ToString());
             else if (oPatient.Gender == Convert.ToInt16(Core.Enums.Gender.Female))
                 oExcel.WriteCell(subRow++, 1, Application.Current.Resources["Analysis_Excel_Female"].ToString());
+            else
+                subRow++;
             oExcel.WriteCell(subRow++, 1, oPatient.FirstName);
             oExcel.WriteCell(subRow++, 1, oPatient.LastName);
             if (oPatient.DOB != null)

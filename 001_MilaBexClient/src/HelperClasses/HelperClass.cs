@@ -667,6 +667,8 @@ namespace MilaBex.Client.HelperClasses
             {
                 HelperClass helperClass = new HelperClass();
                 ClientCallDetails objClient = helperClass.GetClientCallDetails();
+                if (objClient == null)
+                    return false;
                 deviceIdentifier = Guid.Empty.ToString();
                 // The Authorization header is built as platform, identifier and device identifier
                 // joined by '#'; the device identifier here is always the empty GUID.

@@ -211,6 +211,7 @@ namespace MilaBex.Client.HelperClasses
                             count = measurement.scaleMeasurement.Where(deviceId => deviceId.MeasurementDate >= startDate && deviceId.MeasurementDate <= endDate).Count();
                             if (count > 0)
                             {
+                                graphEndDate = endDate;
                                 break;
                             }
                             else if (endDate.Date >= GeneralDeclaration.ToDate.Date)

@@ -420,7 +420,7 @@ namespace MilaBex.Client.HelperClasses
                         // The comment text comes from CommentWithMedication. Null prints as an
                         // empty cell.
                         AddCellValue(tableCell, detaildata.CommentWithMedication != null ? detaildata.CommentWithMedication.ToString() : string.Empty, false);
-                        tableCell.PreferredWidth = new TableWidthUnit((int)measurmen.Comment_SubAlignment);
+                        tableCell.PreferredWidth = new TableWidthUnit(measurmen.SmileLevel_Size);
                         detailRow.Cells.Add(tableCell);
                     }
 

@@ -62,6 +62,7 @@ namespace MilaBex.Client.Modules.Common
             // dialog over the main window.
             Owner = App.Current.MainWindow;
             InitializeComponent();
+            chkUserDetails.Unchecked += new RoutedEventHandler(chkUserDetails_Checked);
             // These values repeat the field initializers. Any flag the caller sets before showing
             // the dialog must be set after construction, or it is overwritten here.
             showUserData = false;
@@ -118,8 +119,8 @@ namespace MilaBex.Client.Modules.Common
                 brdMedicationData.Visibility = Visibility.Collapsed;
            
 
-            // chkUserDetails has no Unchecked handler, so this picks up its initial state. After
-            // load, unchecking it leaves showUserData unchanged.
+            // This picks up the initial state of chkUserDetails. After load, its Checked and
+            // Unchecked events keep showUserData in step.
             showUserData = chkUserDetails.IsChecked.Value;
             //reports based on date
             string dateInformations = txtblkDatePeriod.Text;

@@ -17,9 +17,9 @@ namespace Ralvovan
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // The year is compared as text against "1900", so any date in that year, not only one
+            // The year is compared against 1900, so any date in that year, not only one
             // fixed placeholder, shows as empty.
-            if (System.Convert.ToDateTime(value, GeneralDeclaration.CurrentAppCultureInfo).Year.ToString(GeneralDeclaration.CurrentAppCulture, GeneralDeclaration.CurrentAppCultureInfo).Equals("1900"))
+            if (System.Convert.ToDateTime(value, GeneralDeclaration.CurrentAppCultureInfo).Year == 1900)
                 return string.Empty;
             else if (System.Convert.ToDateTime(value, GeneralDeclaration.CurrentAppCultureInfo).CompareTo(DateTime.MinValue) == 0)
                 return string.Empty;

@@ -19,7 +19,7 @@ namespace Ralvovan
         {
             // The year is compared as text against "1900", so every date in that year shows as
             // empty.
-            if (System.Convert.ToDateTime(value, GeneralDeclaration.CurrentAppCultureInfo).Year.ToString(GeneralDeclaration.CurrentAppCulture, GeneralDeclaration.CurrentAppCultureInfo).Equals("1900"))
+            if (System.Convert.ToDateTime(value, GeneralDeclaration.CurrentAppCultureInfo).Year.ToString(System.Globalization.CultureInfo.InvariantCulture).Equals("1900"))
                 return string.Empty;
             else if (System.Convert.ToDateTime(value, GeneralDeclaration.CurrentAppCultureInfo).CompareTo(DateTime.MinValue) == 0)
                 return string.Empty;

@@ -837,7 +837,7 @@ namespace MilaBex.Client
             };
 
             // Device readings keep their stored sugar values and unit. The extra fields are still
-            // taken from the form. Convert throws on text that validation did not check.
+            // taken from the form. Text that validation did not check is kept only if it parses.
             if (operationMode != OperationMode.Add && !glucoseMeasurementToInsert.IsAddedManually)
             {
 
@@ -845,21 +845,23 @@ namespace MilaBex.Client
                 glucoseMeasurement.SugarLevelMMOLL = glucoseMeasurementToInsert.SugarLevelMMOLL;
                 glucoseMeasurement.Unit = glucoseMeasurementToInsert.Unit;
 
-                if (txthBA1c.Text.Trim() != "")
+                decimal parsedValue;
+                int parsedUnits;
+                if (txthBA1c.Text.Trim() != "" && decimal.TryParse(txthBA1c.Text.Trim(), out parsedValue))
                 {
-                    glucoseMeasurement.hBA1c = Convert.ToDecimal(txthBA1c.Text.Trim());
+                    glucoseMeasurement.hBA1c = parsedValue;
                 }
-                if (txtBreadUnits.Text.Trim() != "")
+                if (txtBreadUnits.Text.Trim() != "" && int.TryParse(txtBreadUnits.Text.Trim(), out parsedUnits))
                 {
-                    glucoseMeasurement.BreadUnits = Convert.ToInt32(txtBreadUnits.Text.Trim());
+                    glucoseMeasurement.BreadUnits = parsedUnits;
                 }
-                if (txtInsulin.Text.Trim() != "")
+                if (txtInsulin.Text.Trim() != "" && decimal.TryParse(txtInsulin.Text.Trim(), out parsedValue))
                 {
-                    glucoseMeasurement.Insulin = Convert.ToDecimal(txtInsulin.Text.Trim());
+                    glucoseMeasurement.Insulin = parsedValue;
                 }
-                if (txtInsulinLong.Text.Trim() != "")
+                if (txtInsulinLong.Text.Trim() != "" && decimal.TryParse(txtInsulinLong.Text.Trim(), out parsedValue))
                 {
-                    glucoseMeasurement.InsulinLong = Convert.ToDecimal(txtInsulinLong.Text.Trim());
+                    glucoseMeasurement.InsulinLong = parsedValue;
                 }
 
             }
@@ -975,10 +977,9 @@ namespace MilaBex.Client
             else if (operationMode == OperationMode.Edit)
             {
                 glucoseMeasurement.UpdatedDate = DateTime.Now;
-                // Revision and RevisionCount start from the new object's defaults, not the
-                // original's. The stored revision is not carried over here.
-                glucoseMeasurement.Revision = glucoseMeasurement.Revision + 1;
-                glucoseMeasurement.RevisionCount = glucoseMeasurement.RevisionCount + 1;
+                // Revision and RevisionCount continue from the original's stored values.
+                glucoseMeasurement.Revision = glucoseMeasurementToInsert.Revision + 1;
+                glucoseMeasurement.RevisionCount = glucoseMeasurementToInsert.RevisionCount + 1;
                 glucoseMeasurement.IsAddedManually = glucoseMeasurementToInsert.IsAddedManually;
                 glucoseMeasurement.GlucoseMeasurementID = glucoseMeasurementToInsert.GlucoseMeasurementID;
                 glucoseMeasurement.Source = glucoseMeasurementToInsert.Source;
@@ -1009,7 +1010,7 @@ namespace MilaBex.Client
                 glucoseMeasurement.RevisionCount = 1;
             }
             
-            if (glucoseMeasurement.DeviceId != null)
+            if (glucoseMeasurementToInsert != null && glucoseMeasurementToInsert.DeviceId != null)
                 glucoseMeasurement.DeviceId = glucoseMeasurementToInsert.DeviceId;
 
             return glucoseMeasurement;

@@ -413,7 +413,11 @@ namespace MilaBex.Client
                 if (txtBMR.Text.Trim() != string.Empty && txtActivityLevel.Text.Trim() != string.Empty)
                 {
                     Gender gender = GeneralDeclaration.currentPatientDetails.Gender == (short)1 ? Gender.Male : Gender.Female;
-                    txtAMR.Text = GeneralMethods.CalculateAMR(gender, Convert.ToInt32(txtBMR.Text), Convert.ToInt32(txtActivityLevel.Text)).ToString();
+                    int activityLevel;
+                    if (int.TryParse(txtActivityLevel.Text, out activityLevel))
+                        txtAMR.Text = GeneralMethods.CalculateAMR(gender, Convert.ToInt32(txtBMR.Text), activityLevel).ToString();
+                    else
+                        txtAMR.Text = string.Empty;
                 }
                 else
                     txtAMR.Text = string.Empty;
@@ -947,7 +951,7 @@ namespace MilaBex.Client
                     // are filtered to decimal input.
                     if (txtActivityLevel.Text.Trim() != string.Empty)
                     {
-                        if (Convert.ToDouble(txtActivityLevel.Text) < 1 || Convert.ToDouble(txtActivityLevel.Text) > 5)
+                        if (!double.TryParse(txtActivityLevel.Text, out val) || val < 1 || val > 5)
                         {
                             dateWarning = dateWarning + "\n" + Application.Current.Resources["ScaleAddEdit_DG_ActivityLevel"].ToString() + " "
                                             + Application.Current.Resources["Range"];

@@ -412,6 +412,7 @@ namespace MilaBex.Client
             {
                 Medication medication = measurementMedication;
                 UserMedication userMedication = new UserMedication();
+                userMedication.UserJsonData = new UserMedicationJsonData();
                 userMedication.UserJsonData.UserRecordIdentifier = GeneralDeclaration.currentPatientDetails.Source;
                 userMedication.UserJsonData.MedicationRecordIdentifier = medication.Source;
                 userMedication.UserJsonData.Dose = medication.Dose;
@@ -526,7 +527,7 @@ namespace MilaBex.Client
                         rbCelsius.IsChecked = true;
                         txtValue.Text = measure.Celsius.ToString("F1");
                         txtValue.MaxLength = 4;
-                        if (txtValue.Text == "0")
+                        if (measure.Celsius == 0)
                             txtValue.Text = "";
                     }
                     else if (GeneralDeclaration.TemperatureSettingsForCurrentUser.TemperatureUnit == (int)TemperatureConverstion.Fahrenheit)
@@ -534,7 +535,7 @@ namespace MilaBex.Client
                         rbFahrenheit.IsChecked = true;
                         txtValue.Text = measure.Fahrenheit.ToString("F1");
                         txtValue.MaxLength = 5;
-                        if (txtValue.Text == "0")
+                        if (measure.Fahrenheit == 0)
                             txtValue.Text = "";
                     }
                     // The displayed text is recorded as the last accepted value, so the first

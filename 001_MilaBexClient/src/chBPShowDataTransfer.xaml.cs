@@ -152,6 +152,13 @@ namespace MilaBex.Client
 
         private void dataTransferWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                App.ShowHideBusyIndicator(false);
+                this.Cursor = Cursors.Arrow;
+                GeneralMethods.HandleError(e.Error);
+                return;
+            }
             // Posts the result to the dialog's dispatcher so the UI is updated from the UI thread.
             this.Dispatcher.BeginInvoke(new Action<int>(ShowResult), e.Result);
         }
@@ -228,7 +235,7 @@ namespace MilaBex.Client
             {
                 measurementService = new MeasurementsService();
                 measurementsToInsert = new List<Measurements>();
-                measurementsToInsert = this.BPDataGrid.dgDataArea.ItemsSource as List<Measurements>;
+                measurementsToInsert = this.Dispatcher.Invoke(new Func<object>(() => this.BPDataGrid.dgDataArea.ItemsSource)) as List<Measurements>;
 
                 if (measurementsToInsert != null && measurementsToInsert.Count > 0)
                 {

@@ -146,8 +146,9 @@ namespace MilaBex.Client {
                 catch (Exception ex)
                 {
                     // Any failure, including a null response body or a null token object, is
-                    // logged and swallowed.
+                    // logged and reported to the user.
                     HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, ex);
+                    App.ShowErrorMsg(Application.Current.Resources["ServerRequest_Msg_Failed"].ToString(), "");
                 }
             }
             else

@@ -146,6 +146,9 @@ namespace MilaBex.Client
 
             List<MeasurementMedicationRef> measurementMedication = new List<MeasurementMedicationRef>();
 
+            if (medication == null)
+                return;
+
             var isValid = ValidateDoseValue(medication);
 
             if (isValid)

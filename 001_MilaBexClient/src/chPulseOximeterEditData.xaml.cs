@@ -464,11 +464,11 @@ namespace MilaBex.Client
             {
                 validationMessage += "\n" + lblDate.Text;
             }
-            if (txtStartTime.SelectedTime.ToString().Trim() == string.Empty)
+            if (txtStartTime.SelectedTime == TimeSpan.Zero)
             {
                 validationMessage += "\n" + lblStartTime.Text;
             }
-            if (txtEndTime.SelectedTime.ToString().Trim() == string.Empty)
+            if (txtEndTime.SelectedTime == TimeSpan.Zero)
             {
                 validationMessage += "\n" + lblEndTime.Text;
             }

@@ -230,17 +230,24 @@ namespace MilaBex.Client
                     // The e-mail is trimmed but the password is sent exactly as typed, including
                     // any leading or trailing spaces.
                     objUser.userName = txtEmail.Text.Trim().ToString(); objUser.password = txtPassword.Password.ToString();
-                    responseObject = client.PostAsJsonAsync("User/GetValidateUser", objUser).Result;
-                    if (responseObject.IsSuccessStatusCode)
+                    try
                     {
-                        var responseString = responseObject.Content.ReadAsStringAsync().Result;
-                        System.IO.StringReader sr = new System.IO.StringReader(responseString);
-                        Newtonsoft.Json.JsonTextReader reader = new Newtonsoft.Json.JsonTextReader(sr);
-                        Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
-                        Patient patientResponse = serializer.Deserialize<Patient>(reader);
-                        return patientResponse;
+                        responseObject = client.PostAsJsonAsync("User/GetValidateUser", objUser).Result;
+                        if (responseObject.IsSuccessStatusCode)
+                        {
+                            var responseString = responseObject.Content.ReadAsStringAsync().Result;
+                            System.IO.StringReader sr = new System.IO.StringReader(responseString);
+                            Newtonsoft.Json.JsonTextReader reader = new Newtonsoft.Json.JsonTextReader(sr);
+                            Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
+                            Patient patientResponse = serializer.Deserialize<Patient>(reader);
+                            return patientResponse;
+                        }
+                        else
+                        {
+                            App.ShowOkMsg(Application.Current.Resources["ServerRequest_Msg_Failed"].ToString());
+                        }
                     }
-                    else
+                    catch (Exception)
                     {
                         App.ShowOkMsg(Application.Current.Resources["ServerRequest_Msg_Failed"].ToString());
                     }

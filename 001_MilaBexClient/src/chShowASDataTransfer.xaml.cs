@@ -143,6 +143,8 @@ namespace MilaBex.Client
                                     IsAddedManually = detailsData.IsAddedManually,
                                     IsUpdatedManually = detailsData.IsUpdatedManually,
                                     Comment = detailsData.Comment,
+                                    CommentWithMedication = detailsData.CommentWithMedication,
+                                    MeasurementMedicationRefToInsert = detailsData.MeasurementMedicationRefToInsert,
                                     IsChecked = false
                                 }).ToList()
                             }).FirstOrDefault();
@@ -173,10 +175,10 @@ namespace MilaBex.Client
                             else
                             {
                                 // No day exists for the new date, so a new one is made from this
-                                // single detail. The new ID is one more than the list count, and
-                                // that ID also marks it for the swap after the loop.
+                                // single detail. The new ID is one more than the highest ID in the
+                                // list, and that ID also marks it for the swap after the loop.
                                 asmUpdate = new ASMeasurements();
-                                asmUpdate.ASMeasurementId = lstASMeasurements.Count + 1;
+                                asmUpdate.ASMeasurementId = lstASMeasurements.Max(m => m.ASMeasurementId) + 1;
                                 asmUpdate.PatientID = details.PatientID;
                                 asmUpdate.MeasurementDate = ASDataGrid.addEditASMeasurement.asMeasurementUpdate.MeasurementDate;
                                 asmUpdate.TotalStepsRun = details.StepRun;
@@ -318,6 +320,13 @@ namespace MilaBex.Client
         {
             // Sends the stored count back through the dispatcher so the message and DialogResult
             // are handled on the UI thread.
+            if (e.Error != null)
+            {
+                App.ShowHideBusyIndicator(false);
+                Cursor = Cursors.Arrow;
+                GeneralMethods.HandleError(e.Error);
+                return;
+            }
             Dispatcher.BeginInvoke(new Action<int>(showResult), e.Result);
         }
         #endregion

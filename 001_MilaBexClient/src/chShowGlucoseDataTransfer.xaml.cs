@@ -233,6 +233,12 @@ namespace MilaBex.Client
 
         private void dataTransferWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                App.ShowHideBusyIndicator(false);
+                GeneralMethods.HandleError(e.Error);
+                return;
+            }
             // showResult is queued on the window's dispatcher with the inserted count.
             this.Dispatcher.BeginInvoke(new Action<int>(showResult), e.Result);
         }
@@ -294,7 +300,7 @@ namespace MilaBex.Client
                 // The save uses the grid's current ItemsSource, so edits made through
                 // OnGlucoseUpdate are included. If ItemsSource is not a List<GlucoseMeasurement>,
                 // nothing is inserted and 0 is returned.
-                glucoseMeasurementsToInsert = glucoseDataGrid.dgGlucoseMeasurement.ItemsSource as List<GlucoseMeasurement>;
+                glucoseMeasurementsToInsert = this.Dispatcher.Invoke(new Func<List<GlucoseMeasurement>>(() => glucoseDataGrid.dgGlucoseMeasurement.ItemsSource as List<GlucoseMeasurement>)) as List<GlucoseMeasurement>;
 
                 if (glucoseMeasurementsToInsert != null)
                 {

@@ -55,7 +55,9 @@ namespace MilaBex.Client
             App.ShowHideBusyIndicator(false);
             // Picks the singular or plural message from the size of the list that was sent to the
             // service. Result holds the service's return value as text.
-            if (targetWeightsToDelete.Count == 1)
+            if (e.Error != null)
+                GeneralMethods.HandleError(e.Error);
+            else if (targetWeightsToDelete.Count == 1)
                 App.ShowOkMsg(e.Result + " " + Application.Current.Resources["SingleMeasurementDelete"].ToString());
             else
                 App.ShowOkMsg(e.Result + " " + Application.Current.Resources["MultipleMeasurementDelete"].ToString());

@@ -115,7 +115,11 @@ namespace MilaBex.Client
             MemoryStream stream = new MemoryStream();
             encoder.Save((Stream)stream);
 
-            var gdiBitmap = new System.Drawing.Bitmap(stream);
+            System.Drawing.Bitmap gdiBitmap;
+            using (var loaded = new System.Drawing.Bitmap(stream))
+            {
+                gdiBitmap = new System.Drawing.Bitmap(loaded);
+            }
 
             // dispose of the MS
             stream.Close();

@@ -105,6 +105,12 @@ namespace MilaBex.Client
             // BeginInvoke only queues ShowResult behind pending UI work. e.Result is unboxed to
             // int, so DoWork must always set it; a device class other than SCALE or BLOODPRESSURE
             // leaves it null.
+            if (e.Error != null)
+            {
+                App.ShowHideBusyIndicator(false);
+                GeneralMethods.HandleError(e.Error);
+                return;
+            }
             this.Dispatcher.BeginInvoke(new Action<int>(ShowResult), e.Result);
         }
         #endregion
@@ -118,10 +124,8 @@ namespace MilaBex.Client
                 if ((sender as CheckBox).IsChecked == true)
                 {
                     AllUsersScaleTransferedData Users = new AllUsersScaleTransferedData();
-                    Users = dgDataArea.SelectedItem as AllUsersScaleTransferedData;
-                    // Reads the grid's SelectedItem rather than the clicked row's data. This
-                    // relies on the click having selected the row first, since the grid allows one
-                    // selected row at a time.
+                    Users = (sender as CheckBox).DataContext as AllUsersScaleTransferedData;
+                    // Reads the clicked row's data from the checkbox's DataContext.
                     if (Users.AskForPassword)
                     {
                         userCredentials = new chUserCredentials();
@@ -391,14 +395,15 @@ namespace MilaBex.Client
         int SaveScaleMeasurements()
         {
             int result = 0;
-            // Runs on the BackgroundWorker thread yet reads dgDataArea.ItemsSource, so it depends
-            // on the grid's list being set before Save is clicked. When every row's checkbox is
+            // Runs on the BackgroundWorker thread, so dgDataArea.ItemsSource is read through the
+            // Dispatcher and must be set before Save is clicked. When every row's checkbox is
             // disabled the method returns -2 without touching the database; otherwise it goes on
             // to the checked rows.
-            int UnchangeablecheckboxCount = (dgDataArea.ItemsSource as List<AllUsersScaleTransferedData>).Where(d => d.IsCheckBoxEnabled == false).ToList().Count;
-            if (UnchangeablecheckboxCount != (dgDataArea.ItemsSource as List<AllUsersScaleTransferedData>).ToList().Count)
+            List<AllUsersScaleTransferedData> gridItems = Dispatcher.Invoke(new Func<object>(() => dgDataArea.ItemsSource)) as List<AllUsersScaleTransferedData>;
+            int UnchangeablecheckboxCount = gridItems.Where(d => d.IsCheckBoxEnabled == false).ToList().Count;
+            if (UnchangeablecheckboxCount != gridItems.ToList().Count)
             {
-                scaleTransferedMeasurementsToSave = (dgDataArea.ItemsSource as List<AllUsersScaleTransferedData>)
+                scaleTransferedMeasurementsToSave = gridItems
                                                             .Where(d => d.IsChecked == true).ToList();
                 // -1 means no row was ticked. If rows were ticked but none had measurements,
                 // result stays 0 and ShowResult shows the general warning.
@@ -412,11 +417,12 @@ namespace MilaBex.Client
                                 item.RevisionCount = 1;
 
                             scaleMeasurementService = new ScaleMeasurementService();
-                            // Each checked user is inserted separately and result is overwritten
-                            // each time, so the value reported to ShowResult is the one from the
-                            // last user that had measurements. Earlier users' results are not
-                            // combined into it.
+                            // Each checked user is inserted separately; the loop stops at the first
+                            // insert that does not succeed, so ShowResult reports that result
+                            // rather than a later user's success.
                             result = scaleMeasurementService.InsertScaleMeasurement(singleuser.ScaleMeasurements, singleuser.UserDetails);
+                            if (result <= 0)
+                                break;
                         }
                     }
                 }
@@ -454,10 +460,11 @@ namespace MilaBex.Client
         int SaveBPMeasurements()
         {
             int result = 0;
-            int UnchangeablecheckboxCount = (dgDataArea.ItemsSource as List<AllUsersBloodPresureTransferedData>).Where(d => d.IsCheckBoxEnabled == false).ToList().Count;
-            if (UnchangeablecheckboxCount != (dgDataArea.ItemsSource as List<AllUsersBloodPresureTransferedData>).ToList().Count)
+            List<AllUsersBloodPresureTransferedData> gridItems = Dispatcher.Invoke(new Func<object>(() => dgDataArea.ItemsSource)) as List<AllUsersBloodPresureTransferedData>;
+            int UnchangeablecheckboxCount = gridItems.Where(d => d.IsCheckBoxEnabled == false).ToList().Count;
+            if (UnchangeablecheckboxCount != gridItems.ToList().Count)
             {
-                BPTransferedMeasurementsToSave = (dgDataArea.ItemsSource as List<AllUsersBloodPresureTransferedData>)
+                BPTransferedMeasurementsToSave = gridItems
                                                             .Where(d => d.IsChecked == true).ToList();
                 if (BPTransferedMeasurementsToSave != null && BPTransferedMeasurementsToSave.Count > 0)
                 {

@@ -211,6 +211,11 @@ namespace MilaBex.Client
         private void deleteASDataWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             App.ShowHideBusyIndicator(false);
+            if (e.Error != null)
+            {
+                GeneralMethods.HandleError(e.Error);
+                return;
+            }
             var deleteRestultMessag = "";
             // The count of the selection list, not the number the service returns, picks the
             // singular or plural text. e.Result holds the service's count as a string and is
@@ -610,9 +615,9 @@ namespace MilaBex.Client
             saveFileDialog = new SaveFileDialog();
             saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
             // Takes the first and second space-separated words of the patient's full name. A name
-            // with fewer than two words makes index 1 out of range.
+            // with fewer than two words gives an empty second word.
             saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(),
-                                                                    GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(),
+                                                                    (GeneralDeclaration.currentPatientDetails.FullName.Split(' ').ElementAtOrDefault(1) ?? string.Empty),
                                                                     ExcelExportPageName.ActivityMeasurement.ToString(),
                                                                     excelVersion);
 

@@ -670,14 +670,14 @@ namespace MilaBex.Client
                 objUserDevices.PatientId = GeneralDeclaration.currentSelectedPatientId;
                 
                 // A device counts as selected only when it is both in selectedDeviceIds and in
-                // dictionaryComboBox; the checkbox handlers add and remove both together. Every
-                // selected device is written with IsDefault true, regardless of the isDefault
-                // list.
+                // dictionaryComboBox; the checkbox handlers add and remove both together. A
+                // selected device is default when it is in the isDefault list or is the only
+                // selected device.
                 if (dictionaryComboBox.ContainsKey(item.DeviceId) && selectedDeviceIds.Contains(item.DeviceId))
                 {
                     objUserDevices.UserOnDevice = dictionaryComboBox[item.DeviceId];
                     objUserDevices.IsSelected = true;
-                    objUserDevices.IsDefault = true;
+                    objUserDevices.IsDefault = isDefault.Contains(item.DeviceId) || selectedDeviceIds.Count(id => dictionaryComboBox.ContainsKey(id)) == 1;
                 }
                 else
                 {

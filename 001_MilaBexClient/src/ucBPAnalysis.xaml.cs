@@ -414,11 +414,12 @@ namespace MilaBex.Client
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                GeneralMethods.HandleError(ex);
             }
 
-            // This runs after the try block even when an exception was swallowed, so the busy
+            // This runs after the try block even when an exception was handled, so the busy
             // indicator and the tabs are always restored.
             App.ShowHideBusyIndicator(false);
             EnableLoadControls();

@@ -354,6 +354,7 @@ namespace MilaBex.Client
                 catch (Exception excelEx)
                 {
                     HelperMethods.ExcelErrorLog(GeneralDeclaration.excelErrorLogFileName.ToString(), excelEx, "");
+                    throw;
                 }
             }
         }
@@ -376,6 +377,11 @@ namespace MilaBex.Client
             try
             {
                 dataTransferProgressWindow.Close();
+                if (e.Error != null)
+                {
+                    App.ShowErrorMsg(App.Current.Resources["ErrorOccurForExcel"].ToString(), "");
+                    return;
+                }
                 try
                 {
                     // If opening the workbook fails, the user is told where it was saved instead.
@@ -400,7 +406,9 @@ namespace MilaBex.Client
             App.ShowHideBusyIndicator(false);
             // The singular or plural text depends on how many rows were selected. e.Result holds
             // the count the service returned, which is shown in front of it.
-            if (measurementsToDelete.Count == 1)
+            if (e.Error != null)
+                GeneralMethods.HandleError(e.Error);
+            else if (measurementsToDelete.Count == 1)
                 App.ShowOkMsg(e.Result + " " + App.Current.Resources["SingleMeasurementDelete"].ToString());
             else
                 App.ShowOkMsg(e.Result + " " + App.Current.Resources["MultipleMeasurementDelete"].ToString());

@@ -174,13 +174,14 @@ namespace MilaBex.Client
 
         #region Public Methods
         /// <summary>
-        /// Tabs are disabled first and enabled again in SetVisibility once the chart update
-        /// finishes.
+        /// Unless another load holds the busy indicator, tabs are disabled first and enabled again
+        /// in SetVisibility once the chart update finishes.
         /// </summary>
         public void DoPageLoad()
         {
 
-            DisableLoadControls();
+            if (App.busyIndicator.IsBusy == false)
+                DisableLoadControls();
             searchFilter.DoPageLoad();
             FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
         }

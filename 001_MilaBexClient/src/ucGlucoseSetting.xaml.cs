@@ -622,7 +622,9 @@ namespace MilaBex.Client
             int currentDeviceClassId = Convert.ToInt16(DeviceClassName.BloodGlucoseMonitor);
             var lstCurrentUserDevice = new List<DeviceClassDurationSettings>();
             lstCurrentUserDevice = GeneralDeclaration.DurationSettingsForCurrentUser.Where(d => d.DeviceClassId == currentDeviceClassId).ToList();
-            var isSettingsUpdated = HelperMethods.CheckIfGlucoseSettingChanged(
+            decimal targetValue;
+            var isTargetValid = decimal.TryParse(this.txtTargetZoneStart.Text, out targetValue) && decimal.TryParse(this.txtTargetZoneEnd.Text, out targetValue);
+            var isSettingsUpdated = !isTargetValid || HelperMethods.CheckIfGlucoseSettingChanged(
   GeneralDeclaration.UserDevicesForCurrentUser.Where(
   ud => ud.IsSelected && ud.DeviceClassId == Convert.ToInt32(DeviceClassName.BloodGlucoseMonitor)).ToList(),
 GetUserDevicesToSave().Where(ud => ud.IsSelected == true).ToList(), this.selectedDeviceIds,

@@ -376,7 +376,8 @@ namespace MilaBex.Client
                         cmbUserDevices.SelectedIndex = 6;
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Temperature)
                         cmbUserDevices.SelectedIndex = 7;
-                    App.profileTabControl.LoadUserControl(App.profileTabControl.tbUserProfileMainControl.SelectedIndex);
+                    if (App.profileTabControl != null)
+                        App.profileTabControl.LoadUserControl(App.profileTabControl.tbUserProfileMainControl.SelectedIndex);
                 }
                 else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.HomePage)
                 {

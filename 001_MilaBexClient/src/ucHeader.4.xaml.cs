@@ -326,6 +326,7 @@ namespace MilaBex.Client
                             foreach (var patientId in patientIds)
                             {
                                 AllUsersScaleTransferedData = new AllUsersScaleTransferedData();
+                                AllUsersScaleTransferedData.UserDetails = new UserDetailsFromDevice();
                                 AllUsersScaleTransferedData.PatientId = patientId.Value;
                                 AllUsersScaleTransferedData.PatientFullName = GeneralDeclaration.patientList.Where(t => t.PatientID == patientId).Select(t => t.FullName).FirstOrDefault();
                                 AllUsersScaleTransferedData.UserOnDevice = item.Key;

@@ -46,7 +46,7 @@ namespace MilaBex.Client
                 // stays empty.
                 if (bloodGlucoseReponse.AllObservations != null && bloodGlucoseReponse.AllObservations.Count == 1)
                     bloodGlucoseDetail = bloodGlucoseReponse.AllObservations.FirstOrDefault().Value;
-                else
+                else if (bloodGlucoseReponse.AllObservations != null)
                 {
                     foreach (var observation in bloodGlucoseReponse.AllObservations)
                     {

@@ -263,7 +263,9 @@ namespace MilaBex.Client
             // medicationToDelete is shared with the worker and is only reassigned by the delete
             // handler, so the count matches the batch just deleted. e.Result is the service's
             // return value as text.
-            if (medicationToDelete.Count == 1)
+            if (e.Error != null)
+                GeneralMethods.HandleError(e.Error);
+            else if (medicationToDelete.Count == 1)
                 App.ShowOkMsg(e.Result + " " + Application.Current.Resources["SingleMedicationDelete"].ToString());
             else
                 App.ShowOkMsg(e.Result + " " + Application.Current.Resources["MultipleMedicationDelete"].ToString());

@@ -81,11 +81,9 @@ namespace MilaBex.Client
             if (!this.Patient.DOB.HasValue && this.dpDOB.SelectedDate.HasValue)
                 this.Patient.DOB = this.dpDOB.SelectedDate;
 
-            // Any missing or zero height part, even one set to 0 in the stored record, sends the
-            // height back through the visible text boxes, so a stored height can be replaced by
-            // what was typed.
-            if (this.Patient.HeightCm == 0 || this.Patient.HeightFeet == 0 || this.Patient.HeightInch == 0 ||
-                !this.Patient.HeightCm.HasValue || !this.Patient.HeightFeet.HasValue || !this.Patient.HeightInch.HasValue)
+            // The height is read from the text boxes only when no stored height part is positive,
+            // which is when the height row is shown.
+            if (!(this.Patient.HeightCm > 0 || this.Patient.HeightFeet > 0 || this.Patient.HeightInch > 0))
             {
                 if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
                 {
@@ -253,8 +251,9 @@ namespace MilaBex.Client
         private void txtInch_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Inches above 11 raise a warning but the text is kept; the box has no digit filter,
-            // so non-numeric text makes Convert throw.
-            if (txtInch.Text.Trim() != string.Empty && Convert.ToInt32(txtInch.Text.Trim()) > 11)
+            // so non-numeric text raises no warning here.
+            int inches;
+            if (txtInch.Text.Trim() != string.Empty && int.TryParse(txtInch.Text.Trim(), out inches) && inches > 11)
             {
                 App.ShowWarningMsg(Application.Current.Resources["InputValidation_InchesInvalid"].ToString());
             }

@@ -96,7 +96,9 @@ namespace MilaBex.Client
             App.ShowHideBusyIndicator(false);
             
             //success msg
-            if (measurementsToDelete.Count == 1)
+            if (e.Error != null)
+                GeneralMethods.HandleError(e.Error);
+            else if (measurementsToDelete.Count == 1)
                 App.ShowOkMsg(e.Result + " " + Application.Current.Resources["SinglePOMeasurementDelete"].ToString());
             else
                 App.ShowOkMsg(e.Result + " " + Application.Current.Resources["MultiplePOMeasurementDelete"].ToString());

@@ -272,7 +272,7 @@ namespace MilaBex.Client
             }
             else
             {
-                updateRecord.Comment = string.Empty;
+                updateRecord.Comment = editData.measurement.Comment;
             }
 
             #endregion

@@ -111,7 +111,9 @@ namespace MilaBex.Client
             App.ShowHideBusyIndicator(false);
             // The message reads the selection count, not the number the service reports deleted,
             // which is shown as the leading number.
-            if (measurementsToDelete.Count == 1)
+            if (e.Error != null)
+                GeneralMethods.HandleError(e.Error);
+            else if (measurementsToDelete.Count == 1)
                 App.ShowOkMsg(e.Result + " " + Application.Current.Resources["SinglePOMeasurementDelete"].ToString());
             else
                 App.ShowOkMsg(e.Result + " " + Application.Current.Resources["MultiplePOMeasurementDelete"].ToString());
@@ -433,6 +435,7 @@ namespace MilaBex.Client
                 catch (Exception excepObj)
                 {
                     HelperMethods.ExcelErrorLog(GeneralDeclaration.excelErrorLogFileName, excepObj, "");
+                    throw;
                 }
             }
         }
@@ -469,6 +472,11 @@ namespace MilaBex.Client
                 this.dataTransferProgressWindow.Close();
 
                 // File path
+                if (e.Error != null)
+                {
+                    App.ShowErrorMsg(Application.Current.Resources["ErrorOccurForExcel"].ToString(), "");
+                }
+                else
                 {
                     try
                     {
@@ -535,10 +543,10 @@ namespace MilaBex.Client
         {
             saveFileDialog = new SaveFileDialog();
             saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
-            // The full name is split at spaces; a name with no space has no second part and throws
-            // here.
+            // The full name is split at spaces; a name with no space has no second part and gets
+            // an empty last name.
             string firstName = GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString();
-            string lastName = GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString();
+            string lastName = GeneralDeclaration.currentPatientDetails.FullName.Split(' ').ElementAtOrDefault(1) ?? string.Empty;
             saveFileDialog.FileName = ExcelExportMethods.GetFileName(firstName, lastName, ExcelExportPageName.PulseOximeterMeasurement.ToString(), excelVersion);
 
             // Versions newer than the configured limit get .xlsx; that limit and older, including

@@ -265,7 +265,7 @@ namespace MilaBex.Client
 
             // Medication names are joined with "; " and put after any existing comment with " / ".
             // Medications "A" and "B" with comment "x" give "x / A; B", and with no comment just
-            // "A; B". With no medications the comment is set to empty.
+            // "A; B". With no medications the comment is kept as entered.
             if (editData.measurement.MeasurementMedicationRefToInsert != null && editData.measurement.MeasurementMedicationRefToInsert.Any())
             {
                 var medications = editData.measurement.MeasurementMedicationRefToInsert.Select(t => t.MedicationName).ToList();
@@ -286,7 +286,7 @@ namespace MilaBex.Client
                 item.Comment = commentToSet; //if original comment contains something that needs to be kept
             }
             else
-                item.Comment = string.Empty;
+                item.Comment = editData.measurement.Comment;
 
             // Rebinding makes the grid show the edited values, and the flag tells the owner that
             // rows differ from what was loaded.

@@ -373,7 +373,7 @@ namespace MilaBex.Client
             int colNum = 0;
             // One label column per calendar day from fromDate to toDate inclusive, whether or not
             // a night was measured; a day with no entry passes null data.
-            for (DateTime dt = fromDate; dt <= toDate.Date;dt = dt.AddDays(1))
+            for (DateTime dt = fromDate.Date; dt <= toDate.Date;dt = dt.AddDays(1))
             {
                int colNum1 = colNum;
                 colNum = colNum + 1;

@@ -303,7 +303,7 @@ namespace MilaBex.Client
                 objMeasurement.Comment = commentMedications;
             }
             else
-                objMeasurement.Comment = string.Empty;
+                objMeasurement.Comment = editData.measurement.Comment;
 
             // Reloading the source resets the select-all box and applies the saved sort to the
             // edited list.

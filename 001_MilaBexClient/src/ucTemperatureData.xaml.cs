@@ -367,7 +367,9 @@ namespace MilaBex.Client
             // measurementsToDelete still holds the list sent to the service, so the single/plural
             // wording follows the number selected, while e.Result is the count string from the
             // service.
-            if (measurementsToDelete.Count == 1)
+            if (e.Error != null)
+                GeneralMethods.HandleError(e.Error);
+            else if (measurementsToDelete.Count == 1)
                 App.ShowOkMsg(e.Result + " " + Application.Current.Resources["SingleMeasurementDelete"].ToString());
             else
                 App.ShowOkMsg(e.Result + " " + Application.Current.Resources["MultipleMeasurementDelete"].ToString());

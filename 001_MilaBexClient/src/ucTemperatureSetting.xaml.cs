@@ -40,7 +40,7 @@ namespace MilaBex.Client
         {
             // The page only loads its data when it is the active settings item or the selected
             // profile tab, so hidden instances do not read settings.
-            if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.GlucoseSetting)
+            if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.TemperatureSetting)
                 DoPageLoad();
             else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == 6)//temperature setting tabitem
             {

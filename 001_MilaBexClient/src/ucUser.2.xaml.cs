@@ -105,6 +105,13 @@ namespace MilaBex.Client
                                         datauplodWorker.RunWorkerAsync();
                                         datadownloadWorker.RunWorkerAsync();
                                     }
+                                    else
+                                    {
+                                        patientService.UpdatesynchronizationHistory(4, syncHistoryId);
+                                        // enable sync icon again.
+                                        btnSynchronization.IsEnabled = true;
+                                        GeneralDeclaration.IsAnySyncIsWorking = false;
+                                    }
                                 }
                                 else
                                 {

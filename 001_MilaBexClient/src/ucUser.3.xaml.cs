@@ -102,7 +102,8 @@ namespace MilaBex.Client
 
             //Validate Inch
 
-            if (txtInch.Text.Trim() != string.Empty && Convert.ToInt32(txtInch.Text.Trim()) > 11)
+            int inchCheck;
+            if (txtInch.Text.Trim() != string.Empty && (!int.TryParse(txtInch.Text.Trim(), out inchCheck) || inchCheck > 11))
             {
                 validationMessage = validationMessage + "\n" + App.Current.Resources["InputValidation_InchesInvalid"].ToString();
                 invalidInput = true;
@@ -199,9 +200,9 @@ namespace MilaBex.Client
                 {
                     if (txtFeetOrCm.Text.Trim() == string.Empty)
                         feetValue = 0;
-                    else
-                        feetValue = Convert.ToInt16(txtFeetOrCm.Text.Trim());
-                    if (!txtInch.Text.Trim().Equals(string.Empty)) inchValue = Convert.ToInt32(txtInch.Text);
+                    else if (!int.TryParse(txtFeetOrCm.Text.Trim(), out feetValue))
+                        feetValue = -1;
+                    if (!txtInch.Text.Trim().Equals(string.Empty)) int.TryParse(txtInch.Text.Trim(), out inchValue);
                     else inchValue = 0;
                     // The value is computed but not read inside this method.
                     totalControlHeightInCentimeters = ConvertFeetAndInchesToCentimeters(feetValue, inchValue);
@@ -223,7 +224,8 @@ namespace MilaBex.Client
                 {
                     // In metric the single box holds centimeters; only 40 to 220 inclusive passes,
                     // for example 175 passes and 230 fails.
-                    if (!(Convert.ToInt32(txtFeetOrCm.Text) >= 40 && Convert.ToInt32(txtFeetOrCm.Text) <= 220))
+                    int cmValue;
+                    if (!(int.TryParse(txtFeetOrCm.Text.Trim(), out cmValue) && cmValue >= 40 && cmValue <= 220))
                     {
                         finalValidationMessage = finalValidationMessage + "\n" + txtblkHeight.Text + " " + App.Current.Resources["Range"];
                         finalValidationMessage = finalValidationMessage.Replace("[val1]", App.Current.Resources["validHeightRangeInCentimeter"].ToString());

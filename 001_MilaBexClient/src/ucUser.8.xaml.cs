@@ -84,10 +84,8 @@ namespace MilaBex.Client
                     List<int> ListErrorCode = patientSrvObj.InsertUpdateSyncResponceforpatient(patients);
                 }
 
-                // When the reply's userDetails is null, the left side becomes 0, so success then
-                // needs TotalProcessRecordsCounts to be 0. Otherwise the local count sent is
-                // compared with the count the server reports as processed.
-                if ((synchowner.userDetails == null ? 0 : unsyncedUserDetails.userDetails.Count) == synchowner.TotalProcessRecordsCounts)
+                // The local count sent is compared with the count the server reports as processed.
+                if (unsyncedUserDetails.userDetails.Count == synchowner.TotalProcessRecordsCounts)
                 {
                     status = (int)MilaBex.Core.Enums.SyncStatus.success;
                     // The patient history is cleared only when every sent record was counted as

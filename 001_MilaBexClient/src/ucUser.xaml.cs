@@ -207,9 +207,10 @@ namespace MilaBex.Client
 
         private void txtInch_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Only warns; it does not clear the field. Convert.ToInt32 throws on text it can't
-            // parse, and nothing in this handler catches it.
-            if (txtInch.Text.Trim() != string.Empty && Convert.ToInt32(txtInch.Text.Trim()) > 11)
+            // Only warns; it does not clear the field. Text that can't be parsed as a whole
+            // number is ignored here.
+            int inchValue;
+            if (txtInch.Text.Trim() != string.Empty && int.TryParse(txtInch.Text.Trim(), out inchValue) && inchValue > 11)
             {
                 App.ShowWarningMsg(Application.Current.Resources["InputValidation_InchesInvalid"].ToString());
             }
@@ -303,8 +304,8 @@ namespace MilaBex.Client
                             // rebuilt from the two checkboxes, and a null IsChecked leaves
                             // IsSelected at its default.
                             Patient patient = serializer.Deserialize<Patient>(reader);
-                            // This dereferences patient, so the later null check can't stop a null
-                            // reply from throwing here.
+                            if (patient == null) return;
+                            // An empty reply has already returned above, so patient is set here.
                             patient.UserRoles = new List<MilaBex.Core.Entity.UserInRole>();
                             MilaBex.Core.Entity.UserInRole usRole = new MilaBex.Core.Entity.UserInRole();
                             if (chkAdminRole.IsChecked.HasValue)

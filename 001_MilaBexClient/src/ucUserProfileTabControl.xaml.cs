@@ -81,7 +81,7 @@ namespace MilaBex.Client
                     // Puts the tab being left back as the selection, so the user stays on the page
                     // whose changes were not allowed to be dropped.
                     tbUserProfileMainControl.SelectedItem = e.RemovedItems[0];
-                    e.Handled = false;
+                    e.Handled = true;
                 }                
             }            
         }

@@ -584,6 +584,7 @@ namespace MilaBex.Client
                         comboBox.Visibility = Visibility.Visible;
                         // A newly checked scale starts with no slot, so ValidateControls blocks
                         // saving until one is picked.
+                        dictionaryComboBox.Remove(Convert.ToInt32(comboBox.Tag));
                         comboBox.SelectedIndex = -1;
                     }
                     else

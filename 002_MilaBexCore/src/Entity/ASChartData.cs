@@ -174,9 +174,9 @@ namespace MilaBex.Core.Entity
                     // Formats and parses with the same app culture; formatting in one culture and
                     // parsing in another would misread the group and decimal separators.
                     if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
-                        return Convert.ToDecimal((Convert.ToDecimal(this.TotalDistanceMiles)).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo));
+                        return Convert.ToDecimal((Convert.ToDecimal(this.TotalDistanceMiles)).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo), GeneralDeclaration.CurrentAppCultureInfo);
                     else
-                        return Convert.ToDecimal((Convert.ToDecimal(this.TotalDistanceKm)).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo));
+                        return Convert.ToDecimal((Convert.ToDecimal(this.TotalDistanceKm)).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo), GeneralDeclaration.CurrentAppCultureInfo);
                 }
                     
                 else
@@ -194,9 +194,9 @@ namespace MilaBex.Core.Entity
                 if (this.NormalDistanceKm != null && this.NormalDistanceKm > 0)
                 {
                     if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
-                        return Convert.ToDecimal((Convert.ToDecimal(this.NormalDistanceMiles)).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo));
+                        return Convert.ToDecimal((Convert.ToDecimal(this.NormalDistanceMiles)).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo), GeneralDeclaration.CurrentAppCultureInfo);
                     else
-                        return Convert.ToDecimal((Convert.ToDecimal(this.NormalDistanceKm)).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo));
+                        return Convert.ToDecimal((Convert.ToDecimal(this.NormalDistanceKm)).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo), GeneralDeclaration.CurrentAppCultureInfo);
                 }
                     
                 else
@@ -213,9 +213,9 @@ namespace MilaBex.Core.Entity
                 if (this.IntensiveDistanceKm != null && this.IntensiveDistanceKm > 0)
                 {
                     if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
-                        return Convert.ToDecimal((Convert.ToDecimal(this.IntensiveDistanceMiles)).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo));
+                        return Convert.ToDecimal((Convert.ToDecimal(this.IntensiveDistanceMiles)).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo), GeneralDeclaration.CurrentAppCultureInfo);
                     else
-                        return Convert.ToDecimal((Convert.ToDecimal(this.IntensiveDistanceKm)).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo));
+                        return Convert.ToDecimal((Convert.ToDecimal(this.IntensiveDistanceKm)).ToString("N1", GeneralDeclaration.CurrentAppCultureInfo), GeneralDeclaration.CurrentAppCultureInfo);
                 }   
                 else
                     return null;

@@ -294,10 +294,14 @@ namespace MilaBex.Core.Entity
         }
 
         /// <summary>
-        /// Calls GetValues without checking IsProvisioned, unlike the activity read below.
+        /// Checks IsProvisioned before calling GetValues, like the activity read below.
         /// </summary>
         public List<Microsoft.Health.ItemTypes.Medication> GetMedicationFromHealthVault()
         {
+            if (!IsProvisioned)
+            {
+                return null;
+            }
             return GetValues<Microsoft.Health.ItemTypes.Medication>(Microsoft.Health.ItemTypes.Medication.TypeId);
         }
 

@@ -510,7 +510,7 @@ namespace MilaBex.Core.Entity
         {
             get
             {
-                return EndTime.ToShortDateString();
+                return EndDate.ToShortDateString();
             }
 
         }

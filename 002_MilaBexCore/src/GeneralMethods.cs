@@ -618,12 +618,11 @@ namespace MilaBex.Core
             {
                 // These steps assume a fixed layout: 2 characters of software type at offset 0, 3
                 // of version at offset 2 and 6 of device id at offset 5. The source must be at
-                // least 11 characters long or Substring throws. string.Replace swaps every
-                // occurrence of the cut text anywhere in the string, not only the one at that
-                // offset.
-                source = source.Replace(source.Substring(0, 2), softwareType);
-                source = source.Replace(source.Substring(2, 3), version.PadLeft(3, '0'));
-                source = source.Replace(source.Substring(5, 6), deviceId);
+                // least 11 characters long or Substring throws. Each part is replaced only at its
+                // own offset.
+                source = softwareType + source.Substring(2);
+                source = source.Substring(0, 2) + version.PadLeft(3, '0') + source.Substring(5);
+                source = source.Substring(0, 5) + deviceId + source.Substring(11);
                 return source;
             }
             else
@@ -1268,8 +1267,8 @@ namespace MilaBex.Core
             DateTime currentDateTime = DateTime.Now;
             // A row is added only for tables whose last count is above 0, and all rows share the
             // same start time. GenerateSource adds 1, so the first row gets counter + 1. From
-            // UserWHRManagement on, the calls pass counter without ++, so those rows share one
-            // number. The temperature and profile picture rows increment it again.
+            // POMeasurements to MedicationTaken, the calls pass counter without ++, so those rows
+            // share one number under their own prefixes. The other rows increment it.
             int uploadStatus = Utility.ExtensionMethods.ConvertToInt(Enums.SynchronizationStatus.InProcess);
             List<SynchronizationHistoryDetails> synchronizationHistoryDetail = new List<SynchronizationHistoryDetails>();
             if (Utility.ExtensionMethods.ConvertToInt32(GeneralDeclaration.objUserSyncDownload.ASMeasurementDetailsLastCount) > 0)
@@ -1313,13 +1312,13 @@ namespace MilaBex.Core
                 synchronizationHistoryDetail.Add(new SynchronizationHistoryDetails() { SynchronizationHistoryID = syncHistoryId, TableName = Enums.MedicationTableList.Patient.ToString(), UploadStartTime = currentDateTime, UploadedRecords = Utility.ExtensionMethods.ConvertToInt32(GeneralDeclaration.objUserSyncDownload.UserLastCount), UploadStatus = uploadStatus, Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.SHD.ToString(), counter++) });
 
             if (Utility.ExtensionMethods.ConvertToInt32(GeneralDeclaration.objUserSyncDownload.UserWHRManagementLastCount) > 0)
-                synchronizationHistoryDetail.Add(new SynchronizationHistoryDetails() { SynchronizationHistoryID = syncHistoryId, TableName = Enums.MedicationTableList.UserWHRManagement.ToString(), UploadStartTime = currentDateTime, UploadedRecords = Utility.ExtensionMethods.ConvertToInt32(GeneralDeclaration.objUserSyncDownload.UserWHRManagementLastCount), UploadStatus = uploadStatus, Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.SHD.ToString(), counter) });
+                synchronizationHistoryDetail.Add(new SynchronizationHistoryDetails() { SynchronizationHistoryID = syncHistoryId, TableName = Enums.MedicationTableList.UserWHRManagement.ToString(), UploadStartTime = currentDateTime, UploadedRecords = Utility.ExtensionMethods.ConvertToInt32(GeneralDeclaration.objUserSyncDownload.UserWHRManagementLastCount), UploadStatus = uploadStatus, Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.SHD.ToString(), counter++) });
 
             if (Utility.ExtensionMethods.ConvertToInt32(GeneralDeclaration.objUserSyncDownload.SleepMasterLastCount) > 0)
-                synchronizationHistoryDetail.Add(new SynchronizationHistoryDetails() { SynchronizationHistoryID = syncHistoryId, TableName = Enums.MedicationTableList.SleepMaster.ToString(), UploadStartTime = currentDateTime, UploadedRecords = Utility.ExtensionMethods.ConvertToInt32(GeneralDeclaration.objUserSyncDownload.SleepMasterLastCount), UploadStatus = uploadStatus, Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.SHD.ToString(), counter) });
+                synchronizationHistoryDetail.Add(new SynchronizationHistoryDetails() { SynchronizationHistoryID = syncHistoryId, TableName = Enums.MedicationTableList.SleepMaster.ToString(), UploadStartTime = currentDateTime, UploadedRecords = Utility.ExtensionMethods.ConvertToInt32(GeneralDeclaration.objUserSyncDownload.SleepMasterLastCount), UploadStatus = uploadStatus, Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.SHD.ToString(), counter++) });
 
             if (Utility.ExtensionMethods.ConvertToInt32(GeneralDeclaration.objUserSyncDownload.SleepDetailsLastCount) > 0)
-                synchronizationHistoryDetail.Add(new SynchronizationHistoryDetails() { SynchronizationHistoryID = syncHistoryId, TableName = Enums.MedicationTableList.SleepDetails.ToString(), UploadStartTime = currentDateTime, UploadedRecords = Utility.ExtensionMethods.ConvertToInt32(GeneralDeclaration.objUserSyncDownload.SleepDetailsLastCount), UploadStatus = uploadStatus, Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.SHD.ToString(), counter) });
+                synchronizationHistoryDetail.Add(new SynchronizationHistoryDetails() { SynchronizationHistoryID = syncHistoryId, TableName = Enums.MedicationTableList.SleepDetails.ToString(), UploadStartTime = currentDateTime, UploadedRecords = Utility.ExtensionMethods.ConvertToInt32(GeneralDeclaration.objUserSyncDownload.SleepDetailsLastCount), UploadStatus = uploadStatus, Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.SHD.ToString(), counter++) });
 
             if (Utility.ExtensionMethods.ConvertToInt32(GeneralDeclaration.objUserSyncDownload.POMeasurementLastCount) > 0)
                 synchronizationHistoryDetail.Add(new SynchronizationHistoryDetails() { SynchronizationHistoryID = syncHistoryId, TableName = Enums.MedicationTableList.POMeasurements.ToString(), UploadStartTime = currentDateTime, UploadedRecords = Utility.ExtensionMethods.ConvertToInt32(GeneralDeclaration.objUserSyncDownload.POMeasurementLastCount), UploadStatus = uploadStatus, Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.POM.ToString(), counter) });
@@ -1411,6 +1410,11 @@ namespace MilaBex.Core
             if (GeneralDeclaration.currentSelectedPatientId > 0)
             {
                 temperatureSettings = GeneralDeclaration.TemperatureSettingsForCurrentUser;
+                if (temperatureSettings == null)
+                {
+                    temperatureSettings = new TemperatureSettings();
+                    temperatureSettings.TemperatureUnit = GetDefaultTemperatureUnit();
+                }
                 
             }
             else

@@ -267,7 +267,7 @@ namespace MilaBex.Core.Utility
                 return Guid.Empty;
             else if (value == DBNull.Value)
                 return Guid.Empty;
-            else if (value.ToString().Equals(string.Empty))
+            else if (value.ToString().Trim().Equals(string.Empty))
                 return Guid.Empty;
             else
                 return new Guid(value.ToString().Trim());

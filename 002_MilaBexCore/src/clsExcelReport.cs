@@ -43,7 +43,7 @@ namespace MilaBex.Core
         public enum ExcelColor
         {
             Black = 0,
-            White = 1677215,
+            White = 16777215,
             Red = 255,
             Yellow = 65535,
             Blue = 16711680,
@@ -917,14 +917,14 @@ namespace MilaBex.Core
         }
 
         /// <summary>
-        /// The format "0,00" and the decimal-point swap follow a comma-decimal format: "12.5" is
+        /// The format "0.00" shows two decimals, and the decimal-point swap follows a comma-decimal format: "12.5" is
         /// written as "12,5". Null or empty input is written as "0".
         /// </summary>
         public void WriteNumberDataToCell(string Data)
         {
             if (this.oExcelRange != null)
             {
-                this.oExcelRange.NumberFormat = "0,00";
+                this.oExcelRange.NumberFormat = "0.00";
                 if (string.IsNullOrEmpty(Data))
                 {
                     this.oExcelRange.Value2 = "0";

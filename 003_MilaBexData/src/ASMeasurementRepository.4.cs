@@ -77,21 +77,20 @@ namespace MilaBex.Data
                 if (dataTable != null)
                 {
                     // Each summary runs one more query to load its details, so a range of N days
-                    // costs N + 1 round trips. Field<int> on TotalSteps, TotalDuration,
-                    // StrideWalkCm and the other non-nullable columns throws if the column is
-                    // NULL, and the catch below turns that into a null result for the whole range.
+                    // costs N + 1 round trips. The duration, step and stride columns are read as
+                    // nullable, so a NULL there is kept as null on the item.
                     asMeasurementMaster = dataTable.AsEnumerable()
                         .Select(data => new ASMeasurements
                         {
                             ASMeasurementId = data.Field<int>("ASMeasurementID"),
                             PatientID = data.Field<int>("PatientId"),
                             MeasurementDate = data.Field<DateTime>("MeasurementDate"),
-                            TotalDuration = data.Field<int>("TotalDuration"),
-                            TotalIntensiveDuration = data.Field<int>("TotalIntensiveDuration"),
-                            TotalNormalDuration = data.Field<int>("TotalNormalDuration"),
-                            TotalSteps = data.Field<int>("TotalSteps"),
-                            TotalStepsRun = data.Field<int>("TotalStepsRun"),
-                            TotalStepsWalked = data.Field<int>("TotalStepsWalked"),
+                            TotalDuration = data.Field<int?>("TotalDuration"),
+                            TotalIntensiveDuration = data.Field<int?>("TotalIntensiveDuration"),
+                            TotalNormalDuration = data.Field<int?>("TotalNormalDuration"),
+                            TotalSteps = data.Field<int?>("TotalSteps"),
+                            TotalStepsRun = data.Field<int?>("TotalStepsRun"),
+                            TotalStepsWalked = data.Field<int?>("TotalStepsWalked"),
                             SmileLevel = data.Field<int?>("SmileLevel"),
                             TotalDistanceKm = data.Field<decimal?>("TotalDistanceKm"),
                             TotalNormalDistanceKm = data.Field<decimal?>("TotalNormalDistanceKm"),
@@ -99,8 +98,8 @@ namespace MilaBex.Data
                             TotalDistanceMile = data.Field<decimal?>("TotalDistanceMiles"),
                             TotalNormalDistanceMile = data.Field<decimal?>("TotalNormalDistanceMiles"),
                             TotalIntensiveDistanceMile = data.Field<decimal?>("TotalIntensiveDistanceMiles"),
-                            StrideWalkCm = data.Field<int>("StrideWalkCm"),
-                            StrideRunCm = data.Field<int>("StrideRunCm"),
+                            StrideWalkCm = data.Field<int?>("StrideWalkCm"),
+                            StrideRunCm = data.Field<int?>("StrideRunCm"),
                             DeviceId = data.Field<int?>("DeviceId"),
                             DailyKKcal = data.Field<decimal>("DailyCalConsumption"),
                             FatBurntGram = data.Field<decimal?>("FatBurntGram"),

@@ -107,7 +107,7 @@ namespace MilaBex.Data
                     // This looks up the single detail row named by ASDetailId, limited to the same
                     // patient and to rows not deleted. The lookup runs once for every entry in the
                     // loop.
-                    string queryAS = "select ASMeasurementDetails.MeasurementDate from ASMeasurementDetails,ASMeasurements where ASMeasurementDetails.ASMeasurementID = ASMeasurements.ASMeasurementID and ASMeasurementDetails.PatientId = " + patientId + " And  ASMeasurementDetails.IsDeleted = false And ASMeasurementDetails.ASMeasurementDetailID = " + ASDetailId;
+                    string queryAS = "select ASMeasurementDetails.MeasurementDate,ASMeasurements.DeviceId from ASMeasurementDetails,ASMeasurements where ASMeasurementDetails.ASMeasurementID = ASMeasurements.ASMeasurementID and ASMeasurementDetails.PatientId = " + patientId + " And  ASMeasurementDetails.IsDeleted = false And ASMeasurementDetails.ASMeasurementDetailID = " + ASDetailId;
                     DataTable dtresult = this.connectionClass.ExecuteQuery(queryAS).Tables[0];
                     // When the detail row named by ASDetailId exists and either condition below
                     // holds, the current entry is returned alone and the loop ends.

@@ -44,7 +44,7 @@ namespace MilaBex.Data
                 // field is overwritten on every call.
                 oConnectionClass = new ConnectionClass();
 
-                string selectQuery = "select LookupMasterId,Name,Description,ValueFormat from LookupMaster where  IsDeleted = false and lookupName = '" + EscapeSql(lookupName) + "' ";
+                string selectQuery = "select LookupMasterId,Name,Description,ValueFormat from LookupMaster where  IsDeleted = false and Name = '" + EscapeSql(lookupName) + "' ";
 
                 DataTable dt = new DataTable();
                 dt = oConnectionClass.ExecuteQuery(selectQuery).Tables[0];

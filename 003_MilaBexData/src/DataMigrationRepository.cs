@@ -331,15 +331,16 @@ namespace MilaBex.Data
                     // Patient rows are inserted one at a time, so GetMaxID right after each insert
                     // returns the autonumber just given to that row. Rows of other tables are
                     // collected and run as one batch after the loop.
+                    int inserted = 0;
                     if (strTableName.Equals(MilaBex.Core.Enums.tableName.Patient.ToString(), StringComparison.InvariantCultureIgnoreCase))
-                        ExecuteNonQueryWithConnectionString(queryValue.ToString(), oleDbNewConnection);
+                        inserted = ExecuteNonQueryWithConnectionString(queryValue.ToString(), oleDbNewConnection);
                     else
                         queries.Add(queryValue.ToString());
 
                     // For example, old PatientID 7 inserted into an empty table makes
                     // Max(PatientID) 1, which records PatientIDs[7] = 1. An empty result gives 0
                     // and no mapping is stored.
-                    if (strTableName.Equals(MilaBex.Core.Enums.tableName.Patient.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                    if (strTableName.Equals(MilaBex.Core.Enums.tableName.Patient.ToString(), StringComparison.InvariantCultureIgnoreCase) && inserted > 0)
                         newId = GetMaxID(MilaBex.Core.Enums.tableName.Patient.ToString(), MilaBex.Core.Enums.ColumnName.PatientID.ToString(), oleDbNewConnection);
                     // Old ids come from the Patient autonumber key, so each appears once. Add
                     // throws on a repeated key, which ends this table through the catch below.

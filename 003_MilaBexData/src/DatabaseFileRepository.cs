@@ -84,10 +84,11 @@ namespace MilaBex.Data
                             // The result of the recursive call is dropped, but matches still
                             // collect in the shared databasePaths field.
                             Search_For_Registry_Keys(registryKey.OpenSubKey(subkeyName), searchValue);
+                            Search_For_Registry_Value(registryKey.OpenSubKey(subkeyName), searchValue);
                         }
                         else
                         {
-                            // Only leaf keys, those with no subkeys, have their values searched.
+                            // Leaf keys, those with no subkeys, have their values searched here.
                             databasePaths = Search_For_Registry_Value(registryKey.OpenSubKey(subkeyName), searchValue);
                         }
                     }

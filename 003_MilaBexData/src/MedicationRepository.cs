@@ -1272,8 +1272,8 @@ namespace MilaBex.Data
         }
 
         /// <summary>
-        /// Merges master medication records. The existence check reads the whole table, so inserts
-        /// happen only while MedicationMaster is empty. Otherwise every item becomes an update by
+        /// Merges master medication records. The existence check looks up the item's MedicationId,
+        /// so an item whose id is not present is inserted. Otherwise it becomes an update by
         /// MedicationId.
         /// </summary>
         public List<int> InsertUpdateSyncResponceforMedicationMaster(List<MedicationMaster> medicationData)
@@ -1292,7 +1292,7 @@ namespace MilaBex.Data
                     var ifExistsQuery = "select MedicationId as result from [MedicationMaster] ";
                     DataTable ifExistsQueryResult = new DataTable();
                     ifExistsQueryResult = oConnectionClass.ExecuteQuery(ifExistsQuery).Tables[0];
-                    if (ifExistsQueryResult == null || ifExistsQueryResult.Rows.Count == 0)
+                    if (ifExistsQueryResult == null || !ifExistsQueryResult.AsEnumerable().Any(row => Convert.ToInt32(row["result"]) == medication.MedicationId))
                     {
                         var query = new StringBuilder();
                         query.Append("Insert Into [MedicationMaster](MedicationName,CreatedDate,UpdatedDate,DeletedDate,RevisionCount,Revision,IsDeleted,IsUpdated,GlobalTime) ");
@@ -1711,6 +1711,10 @@ namespace MilaBex.Data
                 else if (deviceClassName == DeviceClassName.ActivitySensor)
                 {
                     query = query + " and ASMeasurementDetailID = " + MeasurementId;
+                }
+                else if (deviceClassName == DeviceClassName.Sleep)
+                {
+                    query = query + " and SleepMasterId = " + MeasurementId;
                 }
                 else if (deviceClassName == DeviceClassName.PulseOximeter)
                 {

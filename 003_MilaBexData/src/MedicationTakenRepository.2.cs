@@ -76,7 +76,7 @@ namespace MilaBex.Data
                     sbMedicationTaken.Append("INSERT INTO MedicationTaken");
                     sbMedicationTaken.Append("(PatientId,MedicationId, MedicationTakenDate, MedicationTakenTime,MedicationName,Strength,StrengthUnit,Dose,DoseUnit,HowTaken,HowOftenTaken,ReasonForTaking,[Note],CreatedDate,GlobalTime,Source,MedicationSource,IsDeleted)");
                     sbMedicationTaken.Append("VALUES(");
-                    // Numeric values are added with the current thread culture. Dates use the user
+                    // Ids are added with the current thread culture. Dates use the user
                     // machine culture, so both must produce text the database accepts.
                     sbMedicationTaken.Append(item.PatientId + ",");
                     sbMedicationTaken.Append(item.MedicationId + ",'");
@@ -85,13 +85,13 @@ namespace MilaBex.Data
                     sbMedicationTaken.Append((item.MedicationName ?? string.Empty).Replace("'", "''") + "',");
                     // Strength and Dose are left unquoted, so these values must format as plain
                     // numeric literals.
-                    sbMedicationTaken.Append(item.Strength + ",'");
+                    sbMedicationTaken.Append(item.Strength.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",'");
                     if (item.StrengthUnit != null)
                         sbMedicationTaken.Append(item.StrengthUnit.Replace("'", "''") + "',");
                     else
                         sbMedicationTaken.Append("'',");
 
-                    sbMedicationTaken.Append(item.Dose + ",");
+                    sbMedicationTaken.Append(item.Dose.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",");
                     if (item.DoseUnit != null)
                         sbMedicationTaken.Append("'" + item.DoseUnit.Replace("'", "''") + "',");
                     else

@@ -42,12 +42,15 @@ namespace MilaBex.Data
                 var lookup = new CommonRepository().GetLookupDetailsByLookupName(Lookup.DoseUnit.ToString(), GeneralDeclaration.CurrentAppCulture);
                 
                 // Convert.ToString turns a DBNull text column into an empty string.
-                // Convert.ToDecimal, ToInt32 and ToDateTime throw on DBNull, so one row with a
-                // null Strength, Dose or GlobalTime ends in the catch block and the whole list
+                // Convert.ToDecimal and ToInt32 throw on DBNull, so one row with a
+                // null Strength or Dose ends in the catch block and the whole list
                 // comes back as null.
                 var retValue = dtMedication.AsEnumerable().Select(data => new Medication
                 {
                     MedicationId = Convert.ToInt32(data["MedicationId"]),
+                    PatientId = Convert.ToInt32(data["PatientID"]),
+                    IsAutoComplete = data["IsAutocomplete"] != DBNull.Value && Convert.ToBoolean(data["IsAutocomplete"]),
+                    MedicationMasterId = data["MedicationMasterId"] == DBNull.Value ? (int?)null : Convert.ToInt32(data["MedicationMasterId"]),
                     MedicationName = Convert.ToString(data["MedicationName"]),
                     Strength = Convert.ToDecimal(data["Strength"]),
                     StrengthUnit = Convert.ToString(data["StrengthUnit"]),
@@ -58,7 +61,7 @@ namespace MilaBex.Data
                     ReasonForTaking = Convert.ToString(data["ReasonForTaking"]),
                     Note = Convert.ToString(data["Note"]),
                     RevisionCount = Convert.ToInt32(data["RevisionCount"]),
-                    GlobalTime = Convert.ToDateTime(data["GlobalTime"]),
+                    GlobalTime = data["GlobalTime"] == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(data["GlobalTime"]),
                     Source = Convert.ToString(data["Source"])
                     
                 }).ToList();

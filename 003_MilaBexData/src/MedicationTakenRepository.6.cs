@@ -291,27 +291,27 @@ namespace MilaBex.Data
                 string MeasurementMedicationQuery = "SELECT MedicationId,HowOftenTaken,Dose,DoseUnit,GlucoseMeasurementId,MeasurementID,ScaleMeasurementID,ASMeasurementDetailID,POMeasurementID,PulseMeasurementID,PatientID,Source FROM MeasurementMedicationRef where IsDeleted = 0";
                 if (deviceClassName == Core.Enums.DeviceClassName.BloodGlucoseMonitor)
                 {
-                    MeasurementMedicationQuery = MeasurementMedicationQuery + " and GlucoseMeasurementId <> null";
+                    MeasurementMedicationQuery = MeasurementMedicationQuery + " and GlucoseMeasurementId IS NOT NULL";
                 }
                 else if (deviceClassName == Core.Enums.DeviceClassName.BloodPressureMonitor)
                 {
-                    MeasurementMedicationQuery = MeasurementMedicationQuery + " and MeasurementID <> null";
+                    MeasurementMedicationQuery = MeasurementMedicationQuery + " and MeasurementID IS NOT NULL";
                 }
                 else if (deviceClassName == Core.Enums.DeviceClassName.DiagnosticScaleMonitor)
                 {
-                    MeasurementMedicationQuery = MeasurementMedicationQuery + " and ScaleMeasurementID <> null";
+                    MeasurementMedicationQuery = MeasurementMedicationQuery + " and ScaleMeasurementID IS NOT NULL";
                 }
                 else if (deviceClassName == Core.Enums.DeviceClassName.ActivitySensor)
                 {
-                    MeasurementMedicationQuery = MeasurementMedicationQuery + " and ASMeasurementDetailID <> null";
+                    MeasurementMedicationQuery = MeasurementMedicationQuery + " and ASMeasurementDetailID IS NOT NULL";
                 }
                 else if (deviceClassName == Core.Enums.DeviceClassName.PulseOximeter)
                 {
-                    MeasurementMedicationQuery = MeasurementMedicationQuery + " and POMeasurementID <> null";
+                    MeasurementMedicationQuery = MeasurementMedicationQuery + " and POMeasurementID IS NOT NULL";
                 }
                 else if (deviceClassName == Core.Enums.DeviceClassName.Pulse)
                 {
-                    MeasurementMedicationQuery = MeasurementMedicationQuery + " and PulseMeasurementID <> null";
+                    MeasurementMedicationQuery = MeasurementMedicationQuery + " and PulseMeasurementID IS NOT NULL";
                 }
                 // The patient filter is always appended last, after any device filter.
                 MeasurementMedicationQuery = MeasurementMedicationQuery + " and PatientId=" + patientId;

@@ -221,7 +221,7 @@ namespace MilaBex.Data
                             query.Append("'" + mTaken.HowTaken.Replace("'", "''") + "',");
                             query.Append("'" + mTaken.HowOftenTaken.Replace("'", "''") + "',");
                             query.Append("'" + mTaken.ReasonForTaking.Replace("'", "''") + "',");
-                            query.Append("'" + mTaken.Note.Replace("'", "''") + "',");
+                            query.Append("'" + (mTaken.Note == null ? null : mTaken.Note.Replace("'", "''")) + "',");
                             query.Append("'" + mTaken.CreatedDate.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
                             if (mTaken.UpdatedDate == null)
                                 query.Append("NULL,");
@@ -260,7 +260,7 @@ namespace MilaBex.Data
                             com.Append("HowTaken = '" + mTaken.HowTaken.Replace("'", "''") + "', ");
                             com.Append("HowOftenTaken = '" + mTaken.HowOftenTaken.Replace("'", "''") + "', ");
                             com.Append("ReasonForTaking = '" + mTaken.ReasonForTaking.Replace("'", "''") + "', ");
-                            com.Append("[Note] = '" + mTaken.Note.Replace("'", "''") + "', ");
+                            com.Append("[Note] = '" + (mTaken.Note == null ? null : mTaken.Note.Replace("'", "''")) + "', ");
                             com.Append("CreatedDate = '" + mTaken.CreatedDate.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
                             if (mTaken.UpdatedDate == null)
                                 com.Append("UpdatedDate = Null,");
@@ -309,7 +309,7 @@ namespace MilaBex.Data
                 foreach (MedicationTaken mTaken in measurementsToTaken)
                 {
                     objconn = new ConnectionClass();
-                    string selectSql = "select MedicationTakenId as result from [MedicationTaken] ";
+                    string selectSql = "select MedicationTakenId as result from [MedicationTaken] where Source = '" + (mTaken.Source == null ? null : mTaken.Source.Replace("'", "''")) + "'";
                     DataTable dataTable = new DataTable();
                     dataTable = objconn.ExecuteQuery(selectSql).Tables[0];
                     if (dataTable == null || dataTable.Rows.Count == 0)

@@ -3,6 +3,7 @@ namespace MilaBex.Data
     using System;
     using System.Collections.Generic;
     using System.Data;
+    using System.Globalization;
     using System.Linq;
     using System.Text;
     using MilaBex.Core;
@@ -17,6 +18,7 @@ namespace MilaBex.Data
             // Holds one 1 per queued insert or update. Skipped items add nothing, so positions in
             // result do not line up with positions in the input list.
             List<int> result = new List<int>();
+            List<MedicationTaken> pendingDeletes = new List<MedicationTaken>();
 
             List<string> insertStringList = new List<string>();
             List<string> updateStringList = new List<string>();
@@ -46,14 +48,14 @@ namespace MilaBex.Data
                         querystrIschkingDuplicate = "select * from MedicationTaken where Patientid = " + item.PatientId + " And Format(MedicationTakenDate,'yyyyMMdd') = '" + item.MedicationTakenDate.ToString("yyyyMMdd", GeneralDeclaration.UserMachineCultureInfo) + "' And Format(MedicationTakenTime,'hh:nn:ss') = '" + item.MedicationTakenTime.ToString("HH:mm:ss", GeneralDeclaration.UserMachineCultureInfo) + "' And MedicationSource = '" + EscapeSqlText(item.MedicationSource) + "' And Isdeleted = false";
                         dtCheckDuplicate = objDL.ExecuteQuery(querystrIschkingDuplicate).Tables[0];
                         // Only the first duplicate row is compared. If its GlobalTime is older
-                        // than the incoming one, it is soft-deleted before the incoming entry is
-                        // inserted, so the newer copy replaces it.
+                        // than the incoming one, it is soft-deleted after the queued inserts
+                        // have run, so the newer copy replaces it.
                         if (dtCheckDuplicate != null && dtCheckDuplicate.Rows.Count > 0 && Convert.ToDateTime(dtCheckDuplicate.Rows[0]["GlobalTime"]) < item.GlobalTime)
                         {
                             var objMedicationtaken = new List<MedicationTaken>();
                             objMedicationtaken.Add(new MedicationTaken() { MedicationTakenId = Convert.ToInt32(dtCheckDuplicate.Rows[0]["MedicationTakenId"]), UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(dtCheckDuplicate.Rows[0]["Source"])) });
 
-                            this.DeleteSelectedMeasurements(objMedicationtaken);
+                            pendingDeletes.AddRange(objMedicationtaken);
                         }
                         // The insert happens when there is no duplicate or the duplicate is older.
                         // If the stored duplicate has an equal or newer GlobalTime, the item is
@@ -71,7 +73,7 @@ namespace MilaBex.Data
                             queryString.Append(item.MedicationTakenDate.ToString(GeneralDeclaration.UserMachineCultureInfo) + "','");
                             queryString.Append(item.MedicationTakenTime.ToString(GeneralDeclaration.UserMachineCultureInfo) + "','");
                             queryString.Append(EscapeSqlText(item.MedicationName) + "',");
-                            queryString.Append(item.Strength + ",'");
+                            queryString.Append(Convert.ToString(item.Strength, CultureInfo.InvariantCulture) + ",'");
                             // On insert, a null StrengthUnit and the other optional texts are
                             // stored as empty strings. The update path below stores NULL for the
                             // same nulls.
@@ -80,7 +82,7 @@ namespace MilaBex.Data
                             else
                                 queryString.Append("',");
 
-                            queryString.Append(item.Dose + ",");
+                            queryString.Append(Convert.ToString(item.Dose, CultureInfo.InvariantCulture) + ",");
 
                             if (item.DoseUnit != null)
                                 queryString.Append("'" + EscapeSqlText(item.DoseUnit) + "',");
@@ -195,8 +197,10 @@ namespace MilaBex.Data
 
                 // All statements run only after every item has been checked, with inserts before
                 // updates. The select queries in the loop therefore see the table as it was before
-                // this batch, apart from duplicates already soft-deleted at line 49.
+                // this batch. Older duplicates are soft-deleted once the inserts have run.
                 objDL.ExecuteNonQueryList(insertStringList);
+                if (pendingDeletes.Count > 0)
+                    this.DeleteSelectedMeasurements(pendingDeletes);
                 objDL.ExecuteNonQueryList(updateStringList);
             }
             catch (Exception ex)

@@ -27,12 +27,13 @@ namespace MilaBex.Data
                 foreach (MedicationTaken medicationItem in medication)
                 {
                     sbInsertMedicationTaken = new StringBuilder();
-                    sbInsertMedicationTaken.Append("Insert Into [MedicationTaken](PatientId,MedicationName,Strength,StrengthUnit,DoseUnit,HowTaken,HowOftenTaken,ReasonForTaking,[Note],CreatedDate,GlobalTime,MedicationDate,MedicationTime,MedicationId,UpdatedDate,Revision,DeletedDate,IsDeleted,IsNewRecord,UpdatedSource,Source) ");
+                    sbInsertMedicationTaken.Append("Insert Into [MedicationTaken](PatientId,MedicationName,Strength,StrengthUnit,Dose,DoseUnit,HowTaken,HowOftenTaken,ReasonForTaking,[Note],CreatedDate,GlobalTime,MedicationTakenDate,MedicationTakenTime,MedicationId,UpdatedDate,Revision,DeletedDate,IsDeleted,IsNewRecord,UpdatedSource,Source) ");
                     sbInsertMedicationTaken.Append("values( ");
                     sbInsertMedicationTaken.Append(medicationItem.PatientId + ", ");
                     sbInsertMedicationTaken.Append("'" + medicationItem.MedicationName.Replace("'", "''") + "', ");
                     sbInsertMedicationTaken.Append("'" + medicationItem.Strength.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
                     sbInsertMedicationTaken.Append("'" + medicationItem.StrengthUnit.Replace("'", "''") + "', ");
+                    sbInsertMedicationTaken.Append("'" + medicationItem.Dose.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
                     sbInsertMedicationTaken.Append("'" + medicationItem.DoseUnit.Replace("'", "''") + "',");
                     sbInsertMedicationTaken.Append("'" + medicationItem.HowTaken.Replace("'", "''") + "',");
                     sbInsertMedicationTaken.Append("'" + medicationItem.HowOftenTaken.Replace("'", "''") + "',");

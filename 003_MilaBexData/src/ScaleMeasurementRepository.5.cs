@@ -253,7 +253,7 @@ namespace MilaBex.Data
                                 targetDate.ToString("yyyyMMdd", GeneralDeclaration.UserMachineCultureInfo) +
                                 "' and         Format(TargetDate,'yyyyMMdd')  >= '" +
                                 startDate.ToString("yyyyMMdd", GeneralDeclaration.UserMachineCultureInfo) +
-                                 "' and  IsDeleted = false))";
+                                 "' and  IsDeleted = false)) and PatientId = " + patientId + " and IsDeleted = false";
 
                 DataTable dtWeightChair = new DataTable();
                 dtWeightChair = oConnectionClass.ExecuteQuery(query).Tables[0];
@@ -457,9 +457,8 @@ namespace MilaBex.Data
                 sbUpdatetargetWeight.Append(" WaistCircumferenceInch = '" + userWHR.WaistCircumferenceInches.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
                 sbUpdatetargetWeight.Append(" HipCircumferenceInch = '" + userWHR.HipCircumferenceInches.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
                 sbUpdatetargetWeight.Append(" WHR = '" + userWHR.WHR.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
-                // Comment is not null-checked here, unlike in the insert. A null comment throws,
-                // and the method returns 0.
-                sbUpdatetargetWeight.Append(" Comment = '" + userWHR.Comment.ToString(GeneralDeclaration.UserMachineCultureInfo).Replace("'", "''") + "', ");
+                // As in the insert, a null comment is stored as empty text.
+                sbUpdatetargetWeight.Append(" Comment = '" + (userWHR.Comment ?? string.Empty).ToString(GeneralDeclaration.UserMachineCultureInfo).Replace("'", "''") + "', ");
                 sbUpdatetargetWeight.Append(" UpdatedDate = '" + DateTime.Now.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                 // Revision and RevisionCount come from the caller and overwrite the stored values.
                 // The update does not increment them, unlike the deletes.

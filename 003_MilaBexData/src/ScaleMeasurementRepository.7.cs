@@ -126,8 +126,9 @@ namespace MilaBex.Data
                         ds = connection.ExecuteQuery(str.ToString());
                         // Only the first matching row is looked at. It is deleted only when its
                         // GlobalTime is strictly older than the incoming one. The delete runs at
-                        // once rather than with the batched statements, so it stays done even if
-                        // the later inserts fail.
+                        // once rather than with the batched statements, so its replacement insert
+                        // is run at once as well.
+                        bool replaced = false;
                         if (ds != null && ds.Tables[0].Rows.Count > 0 && Convert.ToDateTime(ds.Tables[0].Rows[0]["GlobalTime"]) < userWhrItem.GlobalTime)
                         {
                             List<UserWHRManagement> hist = new List<UserWHRManagement>();
@@ -137,6 +138,7 @@ namespace MilaBex.Data
                                 UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(ds.Tables[0].Rows[0]["Source"]))
                             });
                             DeleteUserWHRList(hist);
+                            replaced = true;
                         }
                         #endregion 
 
@@ -182,7 +184,8 @@ insertQuery.Append(userWhrItem.IsNewRecord + ")");
                             // executed. A failure during execution appends -1 after these entries
                             // rather than replacing them.
                             returnValue.Add(1);
-                            insertList.Add(insertQuery.ToString());
+                            if (replaced) connection.ExecuteNonQueryList(new List<string> { insertQuery.ToString() });
+                            else insertList.Add(insertQuery.ToString());
                         }
                     }
                     else if (Convert.ToDateTime(Dtsource.Rows[0]["GlobalTime"]) < userWhrItem.GlobalTime)
@@ -216,8 +219,8 @@ insertQuery.Append(userWhrItem.IsNewRecord + ")");
                         returnValue.Add(1);
                     }
                 }
-                // All inserts and updates are queued during the loop and executed only here,
-                // inserts first. The lookups inside the loop therefore never see rows queued
+                // Inserts that replace no entry, and all updates, are queued during the loop and
+                // executed only here, inserts first. The lookups inside the loop therefore never see rows queued
                 // earlier in the same call.
                 connection.ExecuteNonQueryList(insertList);
                 connection.ExecuteNonQueryList(UpdateList);

@@ -20,6 +20,7 @@ namespace MilaBex.Data
             List<int> response = new List<int>();
             List<string> insertquerys = new List<string>();
             List<string> Updatequerys = new List<string>();
+            List<MilaBex.Core.Entity.UserTargetWeight> deleteList = new List<MilaBex.Core.Entity.UserTargetWeight>();
             ConnectionClass connObj = new ConnectionClass();
             try
             {
@@ -67,8 +68,8 @@ namespace MilaBex.Data
                         {
                             List<MilaBex.Core.Entity.UserTargetWeight> list = new List<MilaBex.Core.Entity.UserTargetWeight>();
 
-                            // The overlapping row is marked deleted right away, before the queued
-                            // insert runs, and is stamped with this PC client's UpdatedSource
+                            // The overlapping row is queued to be marked deleted once every item
+                            // has been examined, and is stamped with this PC client's UpdatedSource
                             // built from the row's old Source.
                             list.Add(new MilaBex.Core.Entity.UserTargetWeight()
 
@@ -77,7 +78,7 @@ namespace MilaBex.Data
                                 UpdatedSource = GeneralMethods.UpdateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Convert.ToString(dbData.Tables[0].Rows[0]["Source"]))
 
                             });
-                            DeleteUsertargetWeightList(list);
+                            deleteList.AddRange(list);
 
                         }
 
@@ -192,6 +193,8 @@ namespace MilaBex.Data
                 // All inserts run before any update, and both run only after every item has been
                 // examined, so an exception on any item leaves nothing written by this call.
                 connObj.ExecuteNonQueryList(insertquerys);
+                if (deleteList.Count > 0)
+                    DeleteUsertargetWeightList(deleteList);
                 connObj.ExecuteNonQueryList(Updatequerys);
 
             }

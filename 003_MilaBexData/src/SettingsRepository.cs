@@ -359,10 +359,11 @@ namespace MilaBex.Data
                 {
                     connectionClass = new ConnectionClass();
                     // A server record counts as already applied when a local row has the same date
-                    // format, time format, units and language. In that case the record is skipped
-                    // with result 0.
+                    // format, time format, units, language, first day of week, update check and
+                    // deleted flag. In that case the record is skipped with result 0.
                     var query = "select * from Settings where [DateFormat] = '" + EscapeSql(setting.DateFormat.ConvertToString()) + "' and [TimeFormat] = '" + EscapeSql(setting.TimeFormat.ConvertToString()) + "' " +
-                        "and  [MetricFormat] = '" + EscapeSql(setting.MetricFormat.ConvertToString()) + "' and [Language] = '" + EscapeSql(setting.Language.ConvertToString()) + "'";
+                        "and  [MetricFormat] = '" + EscapeSql(setting.MetricFormat.ConvertToString()) + "' and [Language] = '" + EscapeSql(setting.Language.ConvertToString()) + "'" +
+                        " and [FirstDayofWeek] = " + setting.FirstDayofWeek + " and [UpdateCheck] = " + setting.IsAutomaticUpdateCheck + " and IsDeleted = " + (setting.IsDeleted ?? false);
                     var dataTable1 = new DataTable();
                     dataTable1 = connectionClass.ExecuteQuery(query).Tables[0];
                     if (dataTable1 == null || dataTable1.Rows.Count == 0)

@@ -65,6 +65,7 @@ namespace MilaBex.Data
                 // three new records give counters 7, 8 and 9, and 10 is saved at the end.
                 int lastUsedCounter = new CommonRepository()
                           .GetLastUsedIdentity(patientId, MedicationTableList.SleepMaster.ToString()).Counter;
+                int? nextRefCounter = null;
 
                 foreach (var data in oMeasurementstoAdd)
                 {
@@ -135,10 +136,10 @@ namespace MilaBex.Data
                             InsertSleepMeasurementHistory(SelectMeasurementsByMeasurementId(id));
                         }
                         int lastUsedCounters = 0;
-                        // The medication reference counter is read only when there are references,
-                        // using the patient of the first reference.
+                        // The medication reference counter is read once, at the first measurement
+                        // with references, using the patient of that first reference.
                         if (data.MeasurementMedicationRefToInsert != null && data.MeasurementMedicationRefToInsert.Count > 0)
-                            lastUsedCounters = new CommonRepository()
+                            lastUsedCounters = nextRefCounter ?? new CommonRepository()
                            .GetLastUsedIdentity(data.MeasurementMedicationRefToInsert[0].PatientId, MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
                         if (data.MeasurementMedicationRefToInsert != null && data.MeasurementMedicationRefToInsert.Count > 0)
                         {
@@ -155,6 +156,7 @@ namespace MilaBex.Data
                                 lastUsedCounters++;
                                 oRefMedicationToAdd.Add(measurement);
                             }
+                            nextRefCounter = lastUsedCounters;
                         }
                     }
                     // The same builder is reused for every record, so it must be cleared.
@@ -729,7 +731,7 @@ namespace MilaBex.Data
                     TotalSleep = data.Field<int>("TotalSleep"),
                     DeepSleep = data.Field<int>("DeepSleep"),
                     LightSleep = data.Field<int>("LightSleep"),
-                    Awake = data.Field<int>("Awake"),
+                    Awake = data.Field<int?>("Awake"),
                     Date = data.Field<DateTime>("Date"),
                     Comment = data.Field<string>("Comment"),
                     GoalSleep = data.Field<int>("GoalSleep"),
@@ -833,7 +835,7 @@ namespace MilaBex.Data
                     TotalSleep = data.Field<int>("TotalSleep"),
                     DeepSleep = data.Field<int>("DeepSleep"),
                     LightSleep = data.Field<int>("LightSleep"),
-                    Awake = data.Field<int>("Awake"),
+                    Awake = data.Field<int?>("Awake"),
                     GoalSleep = data.Field<int>("GoalSleep"),
                     Date = data.Field<DateTime>("Date"),
                     Comment = data.Field<string>("Comment"),
@@ -871,13 +873,13 @@ namespace MilaBex.Data
                 DataTable dt = con.ExecuteQuery("SELECT * from SleepMaster").Tables[0];
                 var result = dt.AsEnumerable().Select(data => new SleepMaster
                 {
-                    SleepMasterId = data.Field<int>("MeasurementID"),
+                    SleepMasterId = data.Field<int>("SleepMasterId"),
                     PatientId = data.Field<int>("PatientId"),
                     Date = data.Field<DateTime>("Date"),
                     TotalSleep = data.Field<int>("TotalSleep"),
                     DeepSleep = data.Field<int>("DeepSleep"),
                     LightSleep = data.Field<int>("LightSleep"),
-                    Awake = data.Field<int>("Awake"),
+                    Awake = data.Field<int?>("Awake"),
                     GoalSleep = data.Field<int>("GoalSleep"),
                     Revision = data.Field<int>("Revision"),
                     Comment = data.Field<string>("Comment"),
@@ -917,13 +919,13 @@ namespace MilaBex.Data
                 DataTable dt = con.ExecuteQuery(sqlQuery).Tables[0];
                 var result = dt.AsEnumerable().Select(data => new SleepMaster
                 {
-                    SleepMasterId = data.Field<int>("MeasurementID"),
+                    SleepMasterId = data.Field<int>("SleepMasterId"),
                     PatientId = data.Field<int>("PatientId"),
                     Date = data.Field<DateTime>("Date"),
                     TotalSleep = data.Field<int>("TotalSleep"),
                     DeepSleep = data.Field<int>("DeepSleep"),
                     LightSleep = data.Field<int>("LightSleep"),
-                    Awake = data.Field<int>("Awake"),
+                    Awake = data.Field<int?>("Awake"),
                     GoalSleep = data.Field<int>("GoalSleep"),
                     Revision = data.Field<int>("Revision"),
                     Comment = data.Field<string>("Comment"),
@@ -985,7 +987,7 @@ namespace MilaBex.Data
                     TotalSleep = data.Field<int>("TotalSleep"),
                     DeepSleep = data.Field<int>("DeepSleep"),
                     LightSleep = data.Field<int>("LightSleep"),
-                    Awake = data.Field<int>("Awake"),
+                    Awake = data.Field<int?>("Awake"),
                     GoalSleep = data.Field<int>("GoalSleep"),
                     Date = data.Field<DateTime>("Date"),
                     Revision = data.Field<int>("Revision"),
@@ -1077,7 +1079,7 @@ namespace MilaBex.Data
                     TotalSleep = data.Field<int>("TotalSleep"),
                     DeepSleep = data.Field<int>("DeepSleep"),
                     LightSleep = data.Field<int>("LightSleep"),
-                    Awake = data.Field<int>("Awake"),
+                    Awake = data.Field<int?>("Awake"),
                     GoalSleep = data.Field<int>("GoalSleep"),
                     DeviceId = data.Field<int?>("DeviceId"),
 
@@ -1386,10 +1388,19 @@ namespace MilaBex.Data
 
                             con.ExecuteNonQuery(str.ToString());
 
-                            // On update, the whole sleepDetail list is passed on without filtering
-                            // by master id. The detail method matches each row by its own Source.
+                            // On update, only the details of this master are passed on, re-pointed
+                            // to its local id. The detail method matches each row by its own Source.
                             if (sleepDetail != null && sleepDetail.Count > 0)
-                                InsertUpdateSleepDetailForSync(sleepDetail);
+                            {
+                                int oldsleepId = item.SleepMasterId;
+                                var details = sleepDetail.Where(data => data.SleepMasterId == oldsleepId).ToList();
+                                foreach (var det in details)
+                                {
+                                    det.SleepMasterId = Convert.ToInt32(dt.Rows[0]["SleepMasterId"]);
+                                }
+                                if (details.Count > 0)
+                                    InsertUpdateSleepDetailForSync(details);
+                            }
 
                             res.Add(1);
                             queryListupdate.Add(str.ToString());

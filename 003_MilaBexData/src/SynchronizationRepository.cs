@@ -359,16 +359,16 @@ namespace MilaBex.Data
 
                 dtRecords = oConnectionClass.ExecuteQuery(sqlString).Tables[0];
 
-                // Field<int> and Field<DateTime> throw when UploadStatus, UploadStartTime or
-                // either id is NULL. The catch below then returns null, so null means the read
-                // failed, while an empty list means no rows exist.
+                // Field<int> throws when UploadStatus or either id is NULL, while a NULL
+                // UploadStartTime reads as the default DateTime. The catch below then returns null,
+                // so null means the read failed, while an empty list means no rows exist.
                 List<SynchronizationHistoryDetails> ObjDataRecords = dtRecords.AsEnumerable().Select(data =>
                          new SynchronizationHistoryDetails
                          {
                              SynchronizationHistoryDetailsID = data.Field<int>("SynchronizationHistoryDetailID"),
                              SynchronizationHistoryID = data.Field<int>("SynchronizationHistoryID"),
                              TableName = data.Field<string>("TableName"),
-                             UploadStartTime = data.Field<DateTime>("UploadStartTime"),
+                             UploadStartTime = data.Field<DateTime?>("UploadStartTime") ?? default(DateTime),
                              Source = data.Field<string>("Source"),
                              UploadStatus = data.Field<int>("UploadStatus")
                          }).ToList();

@@ -495,9 +495,9 @@ namespace MilaBex.Data
                                 updateBuilder.Append("UpdatedDate=Null");
                             else
                                 updateBuilder.Append(" UpdatedDate='" + _UserProfilePictureData.UpdatedDate.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "' ");
-                            // The WHERE clause filters on Source alone, not on PatientId. Every
-                            // row with this Source is updated, whichever patient it belongs to.
-                            updateBuilder.Append(" where Source = '" + EscapeSqlValue(_UserProfilePictureData.Source.ToString()) + "' ");
+                            // The WHERE clause filters on Source and PatientId, so only this
+                            // patient's row with this Source is updated.
+                            updateBuilder.Append(" where Source = '" + EscapeSqlValue(_UserProfilePictureData.Source.ToString()) + "' AND PatientId = " + _UserProfilePictureData.PatientId);
 
                             _InsertUpdateQueries.Add(updateBuilder.ToString());
                             // _InsertUpdateQueries is never cleared, so each call resends every

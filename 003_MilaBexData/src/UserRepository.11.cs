@@ -26,19 +26,26 @@ namespace MilaBex.Data
                    OleDbCommand myCommand = null;
                    var picParam = new OleDbParameter();
                    conn = new OleDbConnection(ConnectionClass.strConnectionString);
-                   conn.Open();
+                   try
+                   {
+                       conn.Open();
 
-                   myCommand = new OleDbCommand("Update UserProfilePicture set [ImageData]=@file where PatientId =@PatientId", conn);
-                   // OLE DB binds parameters by position, not name, so @file must be added before
-                   // @PatientId to match the order in the SQL.
-                   picParam = myCommand.Parameters.Add("@file", OleDbType.Binary);
+                       myCommand = new OleDbCommand("Update UserProfilePicture set [ImageData]=@file where PatientId =@PatientId", conn);
+                       // OLE DB binds parameters by position, not name, so @file must be added before
+                       // @PatientId to match the order in the SQL.
+                       picParam = myCommand.Parameters.Add("@file", OleDbType.Binary);
 
-                   // A deleted picture may carry null ImageData, so an empty array is stored
-                   // instead, which clears the image rather than writing DBNull.
-                   picParam.Value = UserProfilePic.ImageData != null ? UserProfilePic.ImageData : new byte[0];
-                   myCommand.Parameters.AddWithValue("@PatientId", UserProfilePic.PatientId);
-                   myCommand.ExecuteNonQuery();
-                   conn.Close();
+                       // A deleted picture may carry null ImageData, so an empty array is stored
+                       // instead, which clears the image rather than writing DBNull.
+                       picParam.Value = UserProfilePic.ImageData != null ? UserProfilePic.ImageData : new byte[0];
+                       myCommand.Parameters.AddWithValue("@PatientId", UserProfilePic.PatientId);
+                       myCommand.ExecuteNonQuery();
+                   }
+                   finally
+                   {
+                       // The connection is closed on success and on failure alike.
+                       conn.Close();
+                   }
                    return 1;
                }
                else
@@ -48,7 +55,6 @@ namespace MilaBex.Data
            }
            catch (Exception ex)
            {
-               // On failure the connection is not closed here.
                HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, ex);
                return -1;
            }

@@ -80,11 +80,11 @@ namespace MilaBex.Data
                             }
                             else
                             {
-                                // When no usable stored picture exists, the values already mapped
-                                // from the row are kept unchanged.
+                                // When no usable stored picture exists, the image mapped from the
+                                // row is kept and the flags follow it.
                                 patient.LocalProfileImage = patient.LocalProfileImage;
-                                patient.ProfilePicture = patient.ProfilePicture;
-                                patient.DefaultPicture = patient.DefaultPicture;
+                                patient.ProfilePicture = patient.LocalProfileImage != null ? (patient.LocalProfileImage.Length > 0) ? true : false : false;
+                                patient.DefaultPicture = patient.LocalProfileImage == null ? true : (patient.LocalProfileImage.Length > 0) ? false : true;
                             }
 
                         }
@@ -211,8 +211,8 @@ namespace MilaBex.Data
                             else
                             {
                                 record.LocalProfileImage = record.LocalProfileImage;
-                                record.ProfilePicture = record.ProfilePicture;
-                                record.DefaultPicture = record.DefaultPicture;
+                                record.ProfilePicture = record.LocalProfileImage != null ? (record.LocalProfileImage.Length > 0) ? true : false : false;
+                                record.DefaultPicture = record.LocalProfileImage == null ? true : (record.LocalProfileImage.Length > 0) ? false : true;
                             }
 
                         }

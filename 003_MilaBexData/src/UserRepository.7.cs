@@ -399,8 +399,8 @@ namespace MilaBex.Data
                 // null or converted-empty when no device entry matches.
                 foreach (var item in finalDataList)
                 {
-                    item.DeviceName = (deviceList.Where(t => t.DeviceName == item.DeviceId.ToString()).Select(t => t.DeviceName).FirstOrDefault());
-                    item.DeviceUnit = (deviceList.Where(t => t.Unit == item.DeviceId.ToString()).Select(t => t.Unit).FirstOrDefault()).ConvertToString();
+                    item.DeviceName = (deviceList.Where(t => t.DeviceId == item.DeviceId).Select(t => t.DeviceName).FirstOrDefault());
+                    item.DeviceUnit = (deviceList.Where(t => t.DeviceId == item.DeviceId).Select(t => t.Unit).FirstOrDefault()).ConvertToString();
                 }
 
                 return finalDataList;

@@ -90,7 +90,7 @@ namespace MilaBex.Data
                             // from the synced copy.
                             strUpdate.Append("IsNewRecord = false, ");
                             strUpdate.Append("DeviceId = " + item.DeviceId);
-                            strUpdate.Append(" where Source = '" + EscapeSqlText(item.Source) + "' ");
+                            strUpdate.Append(" where Source = '" + EscapeSqlText(item.Source) + "' AND PatientID = " + GeneralDeclaration.currentSelectedPatientId);
                             suerdeviceList.Add(strUpdate.ToString());
                         }
                     }
@@ -180,11 +180,11 @@ namespace MilaBex.Data
         }
         public int InsertPatientHistory(Patient patient)
         {
-            patient.IsNewRecord = false;
             try
             {
                 if (patient != null)
                 {
+                    patient.IsNewRecord = false;
                     SynchronizationQueue syncQ = new SynchronizationQueue()
                     {
                         TableName = MedicationTableList.Patient.ToString(),

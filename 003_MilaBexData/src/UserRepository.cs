@@ -158,13 +158,13 @@ namespace MilaBex.Data
                 {
                     builder.Append("DOB = Null, ");
                 }
-                builder.Append("HouseNumber = '" + patient.HouseNumber.Replace("'", "''") + "', ");
-                builder.Append("Street = '" + patient.Street.Replace("'", "''") + "', ");
-                builder.Append("City = '" + patient.City.Replace("'", "''") + "', ");
-                builder.Append("State = '" + patient.State.Replace("'", "''") + "', ");
-                builder.Append("Country = '" + patient.Country.Replace("'", "''") + "', ");
-                builder.Append("Telephone1 = '" + patient.Telephone1.Replace("'", "''") + "', ");
-                builder.Append("Telephone2 = '" + patient.Telephone2.Replace("'", "''") + "', ");
+                builder.Append("HouseNumber = " + (patient.HouseNumber == null ? "Null" : "'" + patient.HouseNumber.Replace("'", "''") + "'") + ", ");
+                builder.Append("Street = " + (patient.Street == null ? "Null" : "'" + patient.Street.Replace("'", "''") + "'") + ", ");
+                builder.Append("City = " + (patient.City == null ? "Null" : "'" + patient.City.Replace("'", "''") + "'") + ", ");
+                builder.Append("State = " + (patient.State == null ? "Null" : "'" + patient.State.Replace("'", "''") + "'") + ", ");
+                builder.Append("Country = " + (patient.Country == null ? "Null" : "'" + patient.Country.Replace("'", "''") + "'") + ", ");
+                builder.Append("Telephone1 = '" + EscapeSql(patient.Telephone1) + "', ");
+                builder.Append("Telephone2 = '" + EscapeSql(patient.Telephone2) + "', ");
                 builder.Append("HeightCm = " + patient.HeightCm.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + ", ");
                 builder.Append("HeightFeet = " + patient.HeightFeet.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + ", ");
                 builder.Append("HeightInch = " + patient.HeightInch.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + ", ");
@@ -198,7 +198,7 @@ namespace MilaBex.Data
                     }
                 }
                 builder.Append("GlobalTime='" + DateTime.Now.ToUniversalTime().ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
-                builder.Append("OnlineStorageMedium = '" + patient.OnlineStorageMedium.Replace("'", "''") + "', ");
+                builder.Append("OnlineStorageMedium = '" + EscapeSql(patient.OnlineStorageMedium) + "', ");
                 builder.Append("DeviceId = '" + EscapeSql(patient.DeviceId) + "', ");
                 builder.Append("UpdatedSource = '" + EscapeSql(patient.UpdatedSource) + "' ");
                 builder.Append("where PatientID = " + patient.PatientID);

@@ -80,7 +80,7 @@ namespace MilaBex.Service
                                     // The day's calorie value comes from the master row with the
                                     // same date; totalcal keeps its value from one outer iteration
                                     // to the next.
-                                    totalcal = itemdetails.DailyCalConsumption.Value;
+                                    totalcal = itemdetails.DailyCalConsumption.GetValueOrDefault();
                                 }
                                 filteredData.Add(itemdetails);
                             }
@@ -204,8 +204,8 @@ namespace MilaBex.Service
                         mListOfASMeasurementMasterIDs.Add(new ASMeasurements() { ASMeasurementId = item.ASMeasurementId, UpdatedSource = item.ASMeasurementSource });
                 }
                 // The remaining-row check below looks only at the master of the first deleted
-                // item. Queued masters are deleted only when that master has no undeleted details
-                // left. An empty input list makes First throw.
+                // item. Queued masters, which have no undeleted details left, are all deleted.
+                // An empty input list makes First throw.
                 ASMeasurementDetails mResultItem = aSMeasurementDetailsList.First();
                 List<ASMeasurementDetails> mRemainingData = new List<ASMeasurementDetails>();
                 ConnectionClass mConnectionClass = new ConnectionClass();
@@ -213,7 +213,7 @@ namespace MilaBex.Service
                 System.Data.DataTable mDt = new System.Data.DataTable();
                 mDt = mConnectionClass.ExecuteQuery(mSelectQuery).Tables[0];
                 int mRemainingCount = mDt.Rows.Count;
-                if (mRemainingCount == 0)
+                if (mRemainingCount == 0 || mListOfASMeasurementMasterIDs.Count > 0)
                 {
                     aSMeasurementRepository.DeleteASMeasurementMasterData(mListOfASMeasurementMasterIDs);
                 }

@@ -90,8 +90,8 @@ namespace MilaBex.Service
     public List<ScaleMeasurement> PrepareMeasurementsFromRecivedDiagnosticScaleData(List<DC.DiagnosticScale> dsResponse, Evmeria.DeviceCommunicator.SupportLib.Entity.General.Unit unit, int activityLevel, int patientId, int deviceId)
 		{
 			var scaleMeasurements = new List<ScaleMeasurement>();
-			// This lookup can be null when the patient is missing from the list. BMI then fails,
-			// because userData is read without a check.
+			// This lookup can be null when the patient is missing from the list. BMI is then left
+			// unset.
 			var userData = GeneralDeclaration.patientList.Where(d => d.PatientID == patientId).FirstOrDefault();
 			int i = 1;
 			foreach (var measurements in dsResponse)
@@ -135,7 +135,7 @@ namespace MilaBex.Service
 				measurementsObj.TempScaleMeasurementId = i;
 				measurementsObj.DataTransferUnit = unit.ToString();
 				measurementsObj.ActivityGrade = activityLevel;
-				if (patientId > 0)
+				if (patientId > 0 && userData != null)
 				{
 				  // Imperial users get BMI from pounds and feet/inches; everyone else gets it from
 				  // kg and cm. Heights are truncated to whole units by Convert.ToInt32.

@@ -234,10 +234,9 @@ namespace MilaBex.Service
 			        }
 			        foreach (MedicationTaken p in MedicationTaken)
 			        {
-				        // MedicationTakenDate is compared without taking its Date part, so only
-				        // values stored at midnight match a day. A medication recorded at 14:30 on
-				        // 3 May never appears under 3 May.
-				        if (date.Date == p.MedicationTakenDate)
+				        // MedicationTakenDate is compared by its Date part, so a medication recorded
+				        // at any time of day appears under that day.
+				        if (date.Date == p.MedicationTakenDate.Date)
 				        {
 					        objectOfList.Add(p);
 				        }

@@ -179,9 +179,11 @@ namespace MilaBex.Service
                 }
                 else
                 {
-                    // When the units match, the mg/dL field is used regardless of which unit
-                    // matched.
-                    item.SugarLevelForSettingsUnit = item.SugarLevelMgDL;
+                    // When the units match, the field for the matched unit is used.
+                    if (item.Unit.Equals(GlucoseUnit.mmol_L.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                        item.SugarLevelForSettingsUnit = item.SugarLevelMMOLL;
+                    else
+                        item.SugarLevelForSettingsUnit = item.SugarLevelMgDL;
                 }
 
                 // Throws if Unit is null; the earlier Equals call on Unit has the same
@@ -191,7 +193,7 @@ namespace MilaBex.Service
                    item.UnitDisplayText = GeneralDeclaration.GlucoseMeasurementUnit;
                 }
 
-                item.GlucoseTargetImage = GeneralMethods.GetGlucoseTargetImage(item.SugarLevelForSettingsUnit, item.Unit);
+                item.GlucoseTargetImage = GeneralMethods.GetGlucoseTargetImage(item.SugarLevelForSettingsUnit, GeneralDeclaration.GlucoseMeasurementUnit);
             }
 
             return glucoseMeasurements;

@@ -172,9 +172,9 @@ namespace MilaBex.Service
                     item.CommentWithMedication = GeneralMethods.GetCommentWithMedication(item.POMeasurementId, item.Comment);
                 }
             }
-            // Sorted by StartDate, not a measurement date as in the pulse service, and this line
-            // runs even when the repository returns null.
-            List<PulseOximeter> results = fitleredList.OrderBy(a => a.StartDate).ToList();
+            // Sorted by StartDate, not a measurement date as in the pulse service; a null
+            // repository result gives an empty list.
+            List<PulseOximeter> results = (fitleredList ?? new List<PulseOximeter>()).OrderBy(a => a.StartDate).ToList();
             return results;
         }
 

@@ -176,10 +176,10 @@ namespace MilaBex.Service
                     item.CommentWithMedication = GeneralMethods.GetCommentWithMedication(item.PulseMeasurementID, item.Comment);
                 }
             }
-            // Runs even when the repository returns null, unlike the guarded loop above, and sorts
+            // Treats a null repository result as an empty list, and sorts
             // by MeasurementDate ascending; OrderBy keeps rows with equal dates in their fetched
             // order.
-            List<PulseMeasurements> results = fitleredList.OrderBy(a => a.MeasurementDate).ToList();
+            List<PulseMeasurements> results = (fitleredList ?? new List<PulseMeasurements>()).OrderBy(a => a.MeasurementDate).ToList();
             return results;
         }
 

@@ -314,8 +314,13 @@ namespace MilaBex.Service
                     MeasurementDate = grm.Key.Date
                 }).ToList();
 
-            // This throws if the current patient has no HeightCm.
-            decimal normalWeight = HelperMethods.GetIdealWeightFromHeight(GeneralDeclaration.currentPatientDetails.HeightCm.Value);
+            // This also fills the weight bands that GetWeightColor reads below. Without a HeightCm
+            // the current patient has no bands, rather than those of an earlier patient.
+            decimal normalWeight = 0;
+            if (GeneralDeclaration.currentPatientDetails.HeightCm.HasValue)
+                normalWeight = HelperMethods.GetIdealWeightFromHeight(GeneralDeclaration.currentPatientDetails.HeightCm.Value);
+            else
+                GeneralDeclaration.idealWeightDictionary = new Dictionary<Enums.WeightType, List<double>>();
 
             returnValue = returnValue.GroupBy(s => new { s.PatientId, s.Weight }).OrderBy(grm => grm.Key.Weight)
                 .Select(grm => new ScaleChartData

@@ -206,9 +206,8 @@ namespace MilaBex.Service
                 }
 
             }
-            // OrderBy is called without a null check, so a null repository result throws
-            // ArgumentNullException here instead of returning null.
-            var Measuremnetreport = sleepDatatoReport.OrderBy(a => a.Date).ToList();
+            // A null repository result is returned as null; otherwise records are ordered by date.
+            var Measuremnetreport = sleepDatatoReport == null ? null : sleepDatatoReport.OrderBy(a => a.Date).ToList();
             return Measuremnetreport;
         }
 

@@ -176,14 +176,13 @@ namespace DataMigration
             if (!string.IsNullOrEmpty(source))
             {
                 // This relies on the layout built by GenerateSource: characters 0-1 are the
-                // software prefix, 2-4 the version and 5-10 the device id. Each Replace call swaps
-                // every occurrence of that substring in the whole string, not only the one at the
-                // stated position.
-                source = source.Replace(source.Substring(0, 2), Enums1.SoftwarePrefix.PC.ToString());
-                source = source.Replace(source.Substring(2, 3), VersionNr.PadLeft(3, '0'));
+                // software prefix, 2-4 the version and 5-10 the device id. Each part is replaced
+                // only at its stated position.
+                source = Enums1.SoftwarePrefix.PC.ToString() + source.Substring(2);
+                source = source.Substring(0, 2) + VersionNr.PadLeft(3, '0') + source.Substring(5);
                 // The deviceId passed here should be six characters long, or the table prefix and
                 // record number after it no longer start at fixed offsets.
-                source = source.Replace(source.Substring(5, 6), deviceId);
+                source = source.Substring(0, 5) + deviceId + source.Substring(11);
                 return source;
             }
             else

@@ -508,12 +508,12 @@ namespace DataMigration
                             // this returns. It is overwritten for every row that has a Byte[]
                             // column.
                             LocalProfileImage = (dr[i] == System.DBNull.Value) ? null : (Byte[])dr[i];
-                            // With no image or a zero-length image, nothing is appended for this
-                            // column. The value list then has one fewer entry than a row that has
-                            // a picture.
-                            if (LocalProfileImage != null)
-                                if (LocalProfileImage.Length > 0)
-                                    sbQueryValues.Append("@Pic,");
+                            // With no image or a zero-length image, Null is written for this
+                            // column, so the value list keeps one entry per column.
+                            if (LocalProfileImage != null && LocalProfileImage.Length > 0)
+                                sbQueryValues.Append("@Pic,");
+                            else
+                                sbQueryValues.Append("Null,");
                         }
                         else
                         {

@@ -84,7 +84,7 @@ namespace DataMigration
                     query.Append("Select * from  SynchronizationQueue " +
                         " where " + " UserId = " + patientID);
                     DataTable dtt = ExecuteQueryWithConnectionString(query.ToString(),oleDbConnection);
-                    if (dtt != null && dtt.Rows.Count > 0)
+                    if (dtt == null || dtt.Rows.Count > 0)
                     {
                         isSyncDataPending = true;
                     }

@@ -248,8 +248,8 @@ namespace MilaBex.Client.HelperClasses
                             graphEndDate = GeneralDeclaration.ToDate.Date;
                             break;
                         }
+                        endDate = endDate.AddDays(1).AddMonths(1).AddDays(-endDate.AddDays(1).AddMonths(1).Day);
                         graphEndDate = endDate;
-                        endDate = graphEndDate.AddDays(1).AddMonths(1).AddDays(-graphEndDate.AddDays(1).AddMonths(1).Day);
                     }
                 }
 

@@ -356,6 +356,7 @@ namespace MilaBex.Client
 
                             // A stored gender of 1 maps to male; every other value maps to female.
                             Gender gender = GeneralDeclaration.currentPatientDetails.Gender == (short)1 ? Gender.Male : Gender.Female;
+                            int activityLevel;
                             if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
                             {
                                 // BMI is rounded to one decimal place for display ("N1").
@@ -363,17 +364,17 @@ namespace MilaBex.Client
                                 // the saved BMI carries only one decimal.
                                 txtBMI.Text = GeneralMethods.CalculateBMIOnImperialMeasurement(Convert.ToDecimal(txtWeight.Text, GeneralDeclaration.CurrentAppCultureInfo), Convert.ToInt32(GeneralDeclaration.currentPatientDetails.HeightFeet), Convert.ToInt32(GeneralDeclaration.currentPatientDetails.HeightInch)).ToString("N1");
                                 txtBMR.Text = GeneralMethods.CalculateBMROnImperialMeasurement(gender, YearDiff, (int)GeneralDeclaration.currentPatientDetails.HeightCm, Convert.ToDouble(txtWeight.Text)).ToString();
-                                // AMR needs both a BMR and an activity grade. Without a grade, the
-                                // previous AMR text stays in place.
-                                if (txtBMR.Text.Trim() != string.Empty && txtActivityLevel.Text.Trim() != string.Empty)
-                                    txtAMR.Text = GeneralMethods.CalculateAMR(gender, Convert.ToInt32(txtBMR.Text), Convert.ToInt32(txtActivityLevel.Text)).ToString();
+                                // AMR needs both a BMR and a whole-number activity grade. Without
+                                // one, the previous AMR text stays in place.
+                                if (txtBMR.Text.Trim() != string.Empty && int.TryParse(txtActivityLevel.Text, out activityLevel))
+                                    txtAMR.Text = GeneralMethods.CalculateAMR(gender, Convert.ToInt32(txtBMR.Text), activityLevel).ToString();
                             }
                             else
                             {
                                 txtBMI.Text = GeneralMethods.CalculateBMIOnMetricMeasurement(Convert.ToDecimal(txtWeight.Text, GeneralDeclaration.CurrentAppCultureInfo), Convert.ToInt32(GeneralDeclaration.currentPatientDetails.HeightCm)).ToString("N1");
                                 txtBMR.Text = GeneralMethods.CalculateBMROnMetricMeasurement(gender, YearDiff, (int)GeneralDeclaration.currentPatientDetails.HeightCm, Convert.ToDouble(txtWeight.Text)).ToString();
-                                if (txtBMR.Text.Trim() != string.Empty && txtActivityLevel.Text.Trim() != string.Empty)
-                                    txtAMR.Text = GeneralMethods.CalculateAMR(gender, Convert.ToInt32(txtBMR.Text), Convert.ToInt32(txtActivityLevel.Text)).ToString();
+                                if (txtBMR.Text.Trim() != string.Empty && int.TryParse(txtActivityLevel.Text, out activityLevel))
+                                    txtAMR.Text = GeneralMethods.CalculateAMR(gender, Convert.ToInt32(txtBMR.Text), activityLevel).ToString();
                             }
                         }
                     }

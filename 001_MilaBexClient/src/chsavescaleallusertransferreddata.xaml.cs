@@ -159,7 +159,7 @@ namespace MilaBex.Client
                 if ((sender as CheckBox).IsChecked == true)
                 {
                     AllUsersBloodPresureTransferedData Users = new AllUsersBloodPresureTransferedData();
-                    Users = dgDataArea.SelectedItem as AllUsersBloodPresureTransferedData;
+                    Users = (sender as CheckBox).DataContext as AllUsersBloodPresureTransferedData;
 
                     if (Users.AskForPassword)
                     {

@@ -476,10 +476,12 @@ namespace MilaBex.Client
                             foreach (var item in singleuser.BPMeasurements)
                                 item.RevisionCount = 1;
 
-                            // Each checked user is inserted separately and result is overwritten
-                            // each time, so ShowResult sees only the last user's insert result. A
+                            // Each checked user is inserted separately; the loop stops at the first
+                            // insert that does not succeed, so ShowResult reports that result. A
                             // user whose BPMeasurements is null or empty leaves result unchanged.
                             result = measurementService.InsertMeasurements(singleuser.BPMeasurements);
+                            if (result <= 0)
+                                break;
                         }
                     }
 

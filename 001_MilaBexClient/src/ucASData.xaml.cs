@@ -290,6 +290,7 @@ namespace MilaBex.Client
                 catch (Exception ex)
                 {
                     HelperMethods.ExcelErrorLog(GeneralDeclaration.excelErrorLogFileName.ToString(), ex, "");
+                    throw;
                 }
             }
         }
@@ -313,6 +314,11 @@ namespace MilaBex.Client
                 // The progress window is closed before the file is opened, so it never stays on
                 // top of Excel.
                 dataTransferProgressWindow.Close();
+                if (e.Error != null)
+                {
+                    App.ShowErrorMsg(Application.Current.Resources["ErrorOccurForExcel"].ToString(), "");
+                    return;
+                }
 
                 try
                 {

@@ -163,7 +163,8 @@ namespace MilaBex.Client
         /// </summary>
         public void DoPageLoad()
         {
-            DisableLoadControls();
+            if (App.busyIndicator.IsBusy == false)
+                DisableLoadControls();
             this.searchFilter.DoPageLoad();
             FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
         }

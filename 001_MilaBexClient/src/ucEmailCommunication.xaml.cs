@@ -148,9 +148,10 @@ namespace MilaBex.Client
                 }
                 catch (Exception ex)
                 {
-                    // Exceptions are only logged to the application error file. The user sees no
-                    // message when the add request or parsing fails.
+                    // Exceptions are logged to the application error file and reported to the
+                    // user, for example when the add request or parsing fails.
                     HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, ex);
+                    App.ShowErrorMsg(Application.Current.Resources["ServerRequest_Msg_Failed"].ToString(), "");
                 }
             }
             else

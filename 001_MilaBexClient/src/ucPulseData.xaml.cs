@@ -419,6 +419,7 @@ namespace MilaBex.Client
                 catch (Exception ex)
                 {
                     MilaBex.Core.HelperMethods.ExcelErrorLog(MilaBex.Core.GeneralDeclaration.excelErrorLogFileName.ToString(), ex, "");
+                    throw;
                 }
             }
         }
@@ -442,6 +443,11 @@ namespace MilaBex.Client
                 // The progress window is closed first, so a failure to open the file still leaves
                 // no window behind.
                 dataTransferProgressWindow.Close();
+                if (e.Error != null)
+                {
+                    App.ShowErrorMsg(Application.Current.Resources["ErrorOccurForExcel"].ToString(), "");
+                    return;
+                }
                 try
                 {
                     objExcelReport.OpenExcelFile(excelFileName);
@@ -526,9 +532,9 @@ namespace MilaBex.Client
             saveFileDialog = new SaveFileDialog();
 
             saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
-            // The patient's full name is split at spaces into first and last name, so it must
-            // contain at least two words.
-            saveFileDialog.FileName = HelperClasses.ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.PulseMeasurement.ToString(), excelVersion);
+            // The patient's full name is split at spaces into first and last name; a name with no
+            // space gets an empty last name.
+            saveFileDialog.FileName = HelperClasses.ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ').ElementAtOrDefault(1) ?? string.Empty, ExcelExportPageName.PulseMeasurement.ToString(), excelVersion);
 
             // Versions above the configured threshold get .xlsx, and all others, including 0 for
             // no Excel, get .xls.

@@ -441,9 +441,9 @@ namespace MilaBex.Client
         {
             saveFileDialog = new SaveFileDialog();
             saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
-            // FullName is split on a space and parts 0 and 1 are used, so a name with no space
-            // throws IndexOutOfRangeException before the dialog opens.
-            saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.TemperatureMeasurement.ToString(), excelVersion);
+            // FullName is split on a space and parts 0 and 1 are used; a name with no space gets
+            // an empty last name.
+            saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ').ElementAtOrDefault(1) ?? string.Empty, ExcelExportPageName.TemperatureMeasurement.ToString(), excelVersion);
             // excelVersion must be set before SaveDialog runs, because the extension and filter
             // follow it: above GeneralDeclaration.ExcelVersion gives .xlsx, otherwise .xls, and 0
             // always gives .xls.

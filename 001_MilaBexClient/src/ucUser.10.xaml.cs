@@ -59,8 +59,8 @@ namespace MilaBex.Client
 
                                 // Sync runs only when GenerateToken left a non-empty access token
                                 // and the server reports the user as Valid. Otherwise neither
-                                // worker starts, while the sync button stays disabled and
-                                // IsAnySyncIsWorking stays true.
+                                // worker starts, the history row is marked failed and the sync
+                                // button and IsAnySyncIsWorking are released.
                                 if (objClientCallDownload != null && objClientCallDownload.CurrentAccessToken != Guid.Empty
                                     && objClientCallDownload.userStatus.Equals(UserStatus.Valid.ToString(), StringComparison.CurrentCultureIgnoreCase))
                                 {
@@ -80,6 +80,12 @@ namespace MilaBex.Client
                                     GeneralDeclaration.IsAutoSyncIsWorking = true;
                                     datauplodWorker.RunWorkerAsync();
                                     datadownloadWorker.RunWorkerAsync();
+                                }
+                                else
+                                {
+                                    patientService.UpdatesynchronizationHistory(4, syncHistoryId);
+                                    btnSynchronization.IsEnabled = true;
+                                    GeneralDeclaration.IsAnySyncIsWorking = false;
                                 }
                             }
                             else

@@ -220,13 +220,14 @@ namespace MilaBex.Client
                         if (!this.txtFeet.Text.Equals(string.Empty))
                             feet = Convert.ToInt32(this.txtFeet.Text);
 
-                        if (!this.txtInch.Text.Equals(string.Empty))
-                            inch = Convert.ToInt32(this.txtInch.Text);
+                        // The inch box has no digit filter, so text that is not a whole number
+                        // is flagged like an out-of-range height.
+                        bool inchIsNumber = this.txtInch.Text.Equals(string.Empty) || int.TryParse(this.txtInch.Text, out inch);
 
                         // Feet must lie between 1 and 7; 1 ft needs at least 4 in and 7 ft allows
                         // at most 3 in, so the accepted span is 1 ft 4 in to 7 ft 3 in. A zero
                         // feet entry is always flagged, even when inches are given.
-                        if ((feet < 0 || feet > 7) || (feet == 1 && inch < 4) || (feet == 7 && inch > 3) || (feet == 0))
+                        if (!inchIsNumber || (feet < 0 || feet > 7) || (feet == 1 && inch < 4) || (feet == 7 && inch > 3) || (feet == 0))
                             GeneralDeclaration.InvalidHeightForUsers = GeneralDeclaration.InvalidHeightForUsers + this.Patient.FullName + "\n";
                     }
                 }

@@ -546,6 +546,7 @@ namespace MilaBex.Client
                         comboBoxItem.Visibility = Visibility.Visible;
                         // Checking a device clears its slot, so the user has to pick one again
                         // before save passes validation.
+                        dictionaryComboBox.Remove(Convert.ToInt32(comboBoxItem.Tag));
                         comboBoxItem.SelectedIndex = -1;
                     }
                     else

@@ -89,7 +89,9 @@ namespace MilaBex.Client
             App.ShowHideBusyIndicator(false);
             // The message picks the singular or plural text from the number of rows sent for
             // deletion. The count in e.Result comes from the service.
-            if (measurementsToDelete.Count == 1)
+            if (e.Error != null)
+                GeneralMethods.HandleError(e.Error);
+            else if (measurementsToDelete.Count == 1)
                 App.ShowOkMsg(e.Result + " " + Application.Current.Resources["SingleMeasurementDelete"].ToString());
             else
                 App.ShowOkMsg(e.Result + " " + Application.Current.Resources["MultipleMeasurementDelete"].ToString());
@@ -474,8 +476,8 @@ namespace MilaBex.Client
             saveFileDialog = new Microsoft.Win32.SaveFileDialog();
             saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
             // The default file name is built from the first two space-separated words of the
-            // patient's full name. A name with only one word makes the [1] index throw.
-            saveFileDialog.FileName = HelperClasses.ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.SleepMeasurement.ToString(), excelVersion);
+            // patient's full name. A name with only one word gets an empty last name.
+            saveFileDialog.FileName = HelperClasses.ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ').ElementAtOrDefault(1) ?? string.Empty, ExcelExportPageName.SleepMeasurement.ToString(), excelVersion);
             // Versions above GeneralDeclaration.ExcelVersion get .xlsx. All others get .xls, and
             // that includes 0, the value used when Excel is missing.
             if (excelVersion > GeneralDeclaration.ExcelVersion) saveFileDialog.DefaultExt = ".xlsx";

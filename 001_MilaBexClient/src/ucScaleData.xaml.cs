@@ -416,7 +416,11 @@ namespace MilaBex.Client
             // measurementsToDelete still holds the list built in the click handler, so its count
             // chooses between the singular and plural message; e.Result is the count returned by
             // the service, as text.
-            if (this.measurementsToDelete.Count == 1)
+            if (e.Error != null)
+            {
+                GeneralMethods.HandleError(e.Error);
+            }
+            else if (this.measurementsToDelete.Count == 1)
             {
                 App.ShowOkMsg(e.Result + " " + Application.Current.Resources["SingleMeasurementDelete"].ToString());
             }
@@ -481,10 +485,9 @@ namespace MilaBex.Client
         {
             this.saveFileDialog = new SaveFileDialog();
             this.saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
-            // The first two space-separated parts of the patient's full name form the file name,
-            // so a name with no space throws an index error that the caller's catch turns into the
-            // Excel error message.
-            this.saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.ScaleMeasurement.ToString(), excelVersion);
+            // The first two space-separated parts of the patient's full name form the file name;
+            // a name with no space gets an empty last name.
+            this.saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ').ElementAtOrDefault(1) ?? string.Empty, ExcelExportPageName.ScaleMeasurement.ToString(), excelVersion);
 
             // Only a version strictly above the configured threshold gets .xlsx; an equal version
             // or 0 (no Excel found) gets .xls.

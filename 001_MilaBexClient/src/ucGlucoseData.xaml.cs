@@ -689,8 +689,8 @@ namespace MilaBex.Client
             saveFileDialog.InitialDirectory = Environment.GetFolderPath
            (Environment.SpecialFolder.DesktopDirectory);
             // The file name is built from the first two space-separated words of the patient's
-            // full name.
-            saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[1].ToString(), ExcelExportPageName.GlucoseMeasurement.ToString(), excelVersion);
+            // full name; a name with one word gets an empty last name.
+            saveFileDialog.FileName = ExcelExportMethods.GetFileName(GeneralDeclaration.currentPatientDetails.FullName.Split(' ')[0].ToString(), GeneralDeclaration.currentPatientDetails.FullName.Split(' ').ElementAtOrDefault(1) ?? string.Empty, ExcelExportPageName.GlucoseMeasurement.ToString(), excelVersion);
 
             // Versions above GeneralDeclaration.ExcelVersion get .xlsx and every other version
             // gets .xls. A version of 0 therefore always gets .xls.

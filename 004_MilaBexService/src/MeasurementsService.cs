@@ -180,8 +180,8 @@ namespace MilaBex.Service
             MeasurementsRepository measurementManager = new MeasurementsRepository();
             List<Measurements> measurements = measurementManager.SelectMeasurementsByPatientIdWithDateRange(patientId, startDate, endDate);
             // Ordered by measurement date for display. The filter parameters are accepted but not
-            // applied here. A null result from the repository would throw at this call.
-            return measurements.OrderBy(a => a.MeasurementDate).ToList();
+            // applied here. A null result from the repository gives an empty list.
+            return (measurements ?? new List<Measurements>()).OrderBy(a => a.MeasurementDate).ToList();
         }
 
         /// <summary>

@@ -30,6 +30,13 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void AnEditsSourceTakesTheCurrentReleaseAndDeviceAndKeepsTheRecordNumber()
+        {
+            // The sixth glucose reading, saved under release 6 before the device id was known, edited under release 7.
+            Assert.Equal("PC007000123GLM000006", GeneralMethods.UpdateSource("PC", "7", "000123", "PC006******GLM000006"));
+        }
+
+        [Fact]
         public void GlucoseIsConvertedBetweenUnitsAndCheckedInMgPerDl()
         {
             Assert.Equal(5.6m, GeneralMethods.ConvertMGDLtoMMOL(100m));

@@ -138,6 +138,25 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void MedicationTakenWithItsTimeInTheDateIsShownUnderThatDay()
+        {
+            int patientId = UserWithTwoMedications();
+            DateTime day = DateTime.Today.AddDays(-1);
+            Medication aspirin = service.SelectMedicationByPatientId(patientId).Single(m => m.MedicationName == "Aspirin");
+            var taken = new MedicationTaken
+            {
+                MedicationName = aspirin.MedicationName, MedicationSource = aspirin.Source, MedicationId = aspirin.MedicationId, PatientId = patientId,
+                MedicationTakenDate = day.AddHours(14.5), MedicationTakenTime = new DateTime().AddHours(14.5), Dose = aspirin.Dose, DoseUnit = aspirin.DoseUnit,
+                Strength = aspirin.Strength, StrengthUnit = aspirin.StrengthUnit, HowTaken = aspirin.HowTaken, CreatedDate = DateTime.Now, GlobalTime = DateTime.UtcNow,
+                Source = Source(Enums.TablePrefix.MET, Enums.MedicationTableList.MedicationTaken, patientId)
+            };
+            Assert.Equal(new[] { 0 }, new MedicationTakenService().InsertMedicationTaken(new List<MedicationTaken> { taken }));
+
+            DiaryData diaryDay = Assert.Single(new DiaryService().GetDiaryData(patientId, day, day, new DiaryFilter()));
+            Assert.Equal("Aspirin", Assert.IsType<MedicationTaken>(Assert.Single(diaryDay.DayWiseData)).MedicationName);
+        }
+
+        [Fact]
         public void AddFormCountsAsChangedOnceAnythingIsEntered()
         {
             var loaded = new Medication();

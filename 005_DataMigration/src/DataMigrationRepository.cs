@@ -161,19 +161,21 @@ namespace DataMigration
                         sbValue.Append(BindInsertQueryValues(dtOld, strTableName, drRow, smSourceExist, smGlobalTimeExist, latestCounterId));
                     }
 
+                    int inserted = 0;
                     // This is a substring match, so any table whose name contains "patient" uses
                     // the patient insert path, which also takes the profile image.
                     if (strTableName.ToLower().Contains("patient"))
-                        ExecuteNonQueryWithConnectionStringForPatientTable(sbValue.ToString(), oleDbNewConnection, LocalProfileImage);
+                        inserted = ExecuteNonQueryWithConnectionStringForPatientTable(sbValue.ToString(), oleDbNewConnection, LocalProfileImage);
                     else if (strTableName.ToLower().Contains("userprofilepicture"))
                         ExecuteNonQueryWithConnectionStringForUserProfilePicTable(sbValue.ToString(), oleDbNewConnection, LocalProfileImage);
                     else
                         ExecuteNonQueryWithConnectionString(sbValue.ToString(), oleDbNewConnection);
 
                     // After the insert, the new id is read as the largest value in the table's key
-                    // column. This assumes the row just inserted holds the highest id.
+                    // column. This assumes the row just inserted holds the highest id. A patient
+                    // whose insert failed gets no new id.
                     if (strTableName.Equals(Enums.tableName.Patient.ToString(), StringComparison.InvariantCultureIgnoreCase))
-                        newId = GetMaxID(Enums.tableName.Patient.ToString(), Enums.ColumnName.PatientID.ToString(), oleDbNewConnection);
+                        newId = inserted > 0 ? GetMaxID(Enums.tableName.Patient.ToString(), Enums.ColumnName.PatientID.ToString(), oleDbNewConnection) : 0;
 
                     else if (strTableName.Equals(Enums.tableName.Measurements.ToString(), StringComparison.InvariantCultureIgnoreCase))
                         newId = GetMaxID(Enums.tableName.Measurements.ToString(), Enums.ColumnName.MeasurementID.ToString(), oleDbNewConnection);

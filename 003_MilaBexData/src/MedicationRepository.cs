@@ -1184,7 +1184,7 @@ namespace MilaBex.Data
                             query.Append("'" + medication.HowTaken.Replace("'", "''") + "',");
                             query.Append("'" + medication.HowOftenTaken.Replace("'", "''") + "',");
                             query.Append("'" + medication.ReasonForTaking.Replace("'", "''") + "',");
-                            query.Append("'" + medication.Note.Replace("'", "''") + "',");
+                            query.Append("'" + EscapeSql(medication.Note) + "',");
                             query.Append("'" + medication.CreatedDate.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
                             if (medication.UpdatedDate == null)
                                 query.Append("NULL,");
@@ -1227,7 +1227,7 @@ namespace MilaBex.Data
                             query.Append("HowTaken = '" + medication.HowTaken.Replace("'", "''") + "', ");
                             query.Append("HowOftenTaken = '" + medication.HowOftenTaken.Replace("'", "''") + "', ");
                             query.Append("ReasonForTaking = '" + medication.ReasonForTaking.Replace("'", "''") + "', ");
-                            query.Append("[Note] = '" + medication.Note.Replace("'", "''") + "', ");
+                            query.Append("[Note] = '" + EscapeSql(medication.Note) + "', ");
                             query.Append("CreatedDate = '" + medication.CreatedDate.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
                             if (medication.UpdatedDate == null)
                                 query.Append("UpdatedDate = Null,");

@@ -81,19 +81,19 @@ namespace MilaBex.Data
 
                     // Each row triggers its own detail query by ASMeasurementID, so n summary rows
                     // mean n + 1 database round trips. Columns read as non-nullable types, such as
-                    // TotalSteps, StrideWalkCm and DailyCalConsumption, throw if the column holds
-                    // DBNull, and the catch below then turns the whole call into null.
+                    // DailyCalConsumption, throw if the column holds DBNull, and the catch below
+                    // then turns the whole call into null.
                     lstASMeasurement = dr.Select(data => new ASMeasurements
                     {
                         ASMeasurementId = data.Field<int>("ASMeasurementID"),
                         PatientID = data.Field<int>("PatientId"),
                         MeasurementDate = data.Field<DateTime>("MeasurementDate"),
-                        TotalDuration = data.Field<int>("TotalDuration"),
-                        TotalIntensiveDuration = data.Field<int>("TotalIntensiveDuration"),
-                        TotalNormalDuration = data.Field<int>("TotalNormalDuration"),
-                        TotalSteps = data.Field<int>("TotalSteps"),
-                        TotalStepsRun = data.Field<int>("TotalStepsRun"),
-                        TotalStepsWalked = data.Field<int>("TotalStepsWalked"),
+                        TotalDuration = data.Field<int?>("TotalDuration"),
+                        TotalIntensiveDuration = data.Field<int?>("TotalIntensiveDuration"),
+                        TotalNormalDuration = data.Field<int?>("TotalNormalDuration"),
+                        TotalSteps = data.Field<int?>("TotalSteps"),
+                        TotalStepsRun = data.Field<int?>("TotalStepsRun"),
+                        TotalStepsWalked = data.Field<int?>("TotalStepsWalked"),
                         SmileLevel = data.Field<int?>("SmileLevel"),
                         TotalDistanceKm = data.Field<decimal?>("TotalDistanceKm"),
                         TotalNormalDistanceKm = data.Field<decimal?>("TotalNormalDistanceKm"),
@@ -101,8 +101,8 @@ namespace MilaBex.Data
                         TotalDistanceMile = data.Field<decimal?>("TotalDistanceMiles"),
                         TotalNormalDistanceMile = data.Field<decimal?>("TotalNormalDistanceMiles"),
                         TotalIntensiveDistanceMile = data.Field<decimal?>("TotalIntensiveDistanceMiles"),
-                        StrideWalkCm = data.Field<int>("StrideWalkCm"),
-                        StrideRunCm = data.Field<int>("StrideRunCm"),
+                        StrideWalkCm = data.Field<int?>("StrideWalkCm"),
+                        StrideRunCm = data.Field<int?>("StrideRunCm"),
                         DeviceId = data.Field<int?>("DeviceId"),
                         DailyKKcal = data.Field<decimal>("DailyCalConsumption"),
                         FatBurntGram = data.Field<decimal?>("FatBurntGram"),

@@ -60,6 +60,19 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void NightFromTheDeviceWithoutAwakeTimeIsStoredAndListed()
+        {
+            var night = new SleepMaster
+            {
+                PatientId = GeneralDeclaration.currentSelectedPatientId, Date = DateTime.Today.AddDays(-1), TotalSleep = 420, DeepSleep = 300,
+                LightSleep = 120, GoalSleep = GeneralDeclaration.GoalSleep, IncludeInGraph = true, MeasurementMedicationRefToInsert = new List<MeasurementMedicationRef>()
+            };
+            Assert.Equal(1, service.InsertMeasurements(new List<SleepMaster> { night }));
+            SleepMaster stored = List().Single();
+            Assert.Equal(new object[] { 420, 300, null }, new object[] { stored.TotalSleep, stored.DeepSleep, stored.Awake });
+        }
+
+        [Fact]
         public void SecondNightOnTheSameDayIsADuplicate()
         {
             AddSleep(DateTime.Today.AddDays(-1), 7, 20);

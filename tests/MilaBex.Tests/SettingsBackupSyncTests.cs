@@ -152,5 +152,33 @@ namespace MilaBex.Tests
             // What came from the cloud is not queued to be sent back.
             Assert.Equal(queued + 2, syncService.GetJsonDataRecordsListByUserID(SelectedPatientId).Count);
         }
+
+        [Fact]
+        public void CloudMedicationWithoutNoteIsStoredAndUpdated()
+        {
+            var medicationService = new MedicationService();
+            var fromCloud = new Medication
+            {
+                PatientId = SelectedPatientId, MedicationName = "Ramipril", Strength = 5m, StrengthUnit = "Milligrams", Dose = 1m, DoseUnit = "Tablets", HowTaken = "Oral",
+                HowOftenTaken = string.Empty, ReasonForTaking = string.Empty, RevisionCount = 1, CreatedDate = DateTime.Now.AddDays(-1),
+                GlobalTime = DateTime.UtcNow.AddDays(-1), Source = "IO314ABCDEFMED000001"
+            };
+            Assert.Equal(new[] { 1 }, medicationService.InsertUpdateSyncResponceforMedications(new List<Medication> { fromCloud }));
+            fromCloud.Strength = 10m;
+            fromCloud.GlobalTime = DateTime.UtcNow;
+            Assert.Equal(new[] { 1 }, medicationService.InsertUpdateSyncResponceforMedications(new List<Medication> { fromCloud }));
+            Assert.Equal(10m, medicationService.SelectMedicationByPatientId(SelectedPatientId).Single(m => m.MedicationName == "Ramipril").Strength);
+        }
+
+        [Fact]
+        public void CloudMasterMedicationIsStoredNextToExistingOnes()
+        {
+            var medicationService = new MedicationService();
+            var aspirin = new MedicationMaster { MedicationId = 1, MedicationName = "Aspirin", CreatedDate = DateTime.Now, GlobalTime = DateTime.UtcNow };
+            var ramipril = new MedicationMaster { MedicationId = 2, MedicationName = "Ramipril", CreatedDate = DateTime.Now, GlobalTime = DateTime.UtcNow };
+            Assert.Equal(new[] { 1 }, medicationService.InsertUpdateSyncResponceforMedicationMaster(new List<MedicationMaster> { aspirin }));
+            Assert.Equal(new[] { 1 }, medicationService.InsertUpdateSyncResponceforMedicationMaster(new List<MedicationMaster> { ramipril }));
+            Assert.Equal(new[] { "Aspirin", "Ramipril" }, medicationService.GetallmedicationMasterlist().Select(m => m.MedicationName).OrderBy(n => n));
+        }
     }
 }

@@ -141,7 +141,7 @@ namespace MilaBex.Data
                             q.Append("MedicationTakenDate = '" + item.MedicationTakenDate.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                             q.Append("MedicationTakenTime = '" + item.MedicationTakenTime.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                             q.Append("MedicationName = '" + EscapeSqlText(item.MedicationName) + "',");
-                            q.Append("Strength = " + item.Strength + ",");
+                            q.Append("Strength = " + Convert.ToString(item.Strength, CultureInfo.InvariantCulture) + ",");
                             if (item.StrengthUnit != null)
                             {
                                 q.Append("StrengthUnit = '" + EscapeSqlText(item.StrengthUnit) + "',");
@@ -150,7 +150,7 @@ namespace MilaBex.Data
                             {
                                 q.Append("StrengthUnit = NULL,");
                             }
-                            q.Append("Dose = " + item.Dose + ",");
+                            q.Append("Dose = " + Convert.ToString(item.Dose, CultureInfo.InvariantCulture) + ",");
                             if (item.DoseUnit != null)
                             {
                                 q.Append("DoseUnit = '" + EscapeSqlText(item.DoseUnit) + "',");

@@ -47,7 +47,7 @@ namespace MilaBex.Data
                     IsSelected = data.Field<bool>("IsSelected"),
                     DeviceName = data.Field<string>("DeviceName"),
                     ImageName = data.Field<string>("ImageName"),
-                    UserOnDevice = data.Field<int>("UserOnDevice"),
+                    UserOnDevice = data.Field<int?>("UserOnDevice"),
                     NoOfUserSupported = data.Field<int>("NoOfUserSupported"),
                     Revision = data.Field<int>("Revision"),
                     RevisionCount = data.Field<int>("RevisionCount"),

@@ -180,5 +180,71 @@ namespace MilaBex.Tests
             Assert.Equal(new[] { 1 }, medicationService.InsertUpdateSyncResponceforMedicationMaster(new List<MedicationMaster> { ramipril }));
             Assert.Equal(new[] { "Aspirin", "Ramipril" }, medicationService.GetallmedicationMasterlist().Select(m => m.MedicationName).OrderBy(n => n));
         }
+
+        [Fact]
+        public void CloudPictureOfOneUserLeavesAnotherUsersPictureAlone()
+        {
+            // ucUser.Save: two users made on this PC, each with a picture.
+            var patientService = new PatientService();
+            Patient ben = PatientFromForm("Ben", "Cole");
+            ben.LocalProfileImage = new byte[] { 1, 2, 3 };
+            int benId = CreateUser(ben);
+            Patient cara = PatientFromForm("Cara", "Dahl");
+            cara.LocalProfileImage = new byte[] { 4, 5, 6 };
+            int caraId = SelectUser(CreateUser(cara));
+
+            // ucUser.6 download for Cara: her picture was removed on another device.
+            UserProfilePicture removed = patientService.SelectAllUserProfilePicture().Single(p => p.PatientId == caraId);
+            removed.IsDeleted = true;
+            removed.ImageData = null;
+            removed.GlobalTime = DateTime.UtcNow.AddMinutes(1);
+            removed.UpdatedSource = "IO314ABCDEFUPP000001";
+            patientService.InsertUpdateSyncResponceforUserProfilePicture(new List<UserProfilePicture> { removed });
+
+            Assert.Null(patientService.SelectPatientByID(caraId).LocalProfileImage);
+            Assert.Equal(new byte[] { 1, 2, 3 }, patientService.SelectPatientByID(benId).LocalProfileImage);
+        }
+
+        [Fact]
+        public void CloudDeviceChoiceOfOneUserLeavesAnotherUsersDevicesAlone()
+        {
+            // ucUserDeviceSetting: Anna and Ben, both made on this PC, choose the BM58.
+            var patientService = new PatientService();
+            Func<int, List<UserDevices>> bm58Chosen = id => patientService.GetAllDevices().Select(d => new UserDevices
+            {
+                PatientId = id, DeviceId = d.DeviceId, IsSelected = d.DeviceId == 1, IsDefault = d.DeviceId == 1, UserOnDevice = 0, UpdatedDate = DateTime.Now
+            }).ToList();
+            patientService.UserDevicesInsertUpdate(bm58Chosen(SelectedPatientId));
+            int benId = CreateAndSelectUser("Ben", "Cole");
+            patientService.UserDevicesInsertUpdate(bm58Chosen(benId));
+
+            // ucUser.6 download for Ben: the BM58 given up on another device.
+            var givenUp = new UserDevices
+            {
+                PatientId = benId, DeviceId = 1, IsSelected = false, IsDefault = false, UserOnDevice = 0, PowerSavingMode = false, CreatedDate = DateTime.Now,
+                GlobalTime = DateTime.UtcNow.AddMinutes(1), Revision = 1, RevisionCount = 2, UpdatedSource = "IO314ABCDEFUSD000001",
+                Source = patientService.GetUserDevicesByPatientIDWithoutDefault(benId).Single(d => d.DeviceId == 1).Source
+            };
+            Assert.Equal(new[] { 1 }, patientService.InsertUpdateSyncResponceforuserDevices(new List<UserDevices> { givenUp }));
+
+            Assert.Null(patientService.GetDefaultUserDeviceByPatientIDForDeviceClasses(benId, (int)Enums.DeviceClassName.BloodPressureMonitor));
+            Assert.Equal(1, patientService.GetDefaultUserDeviceByPatientIDForDeviceClasses(SelectedPatientId, (int)Enums.DeviceClassName.BloodPressureMonitor)?.DeviceId);
+        }
+
+        [Fact]
+        public void TheNextUploadStartsAfterTheLastSuccessfulSynchronization()
+        {
+            // ucUser.8: with no finished synchronization the cut-off is the earliest date.
+            var patientService = new PatientService();
+            Assert.Equal(DateTime.MinValue, patientService.GetLastSyncdate());
+
+            // UcUser.7: a synchronization ends with success, a later one does not.
+            DateTime start = DateTime.UtcNow.AddSeconds(-1);
+            patientService.UpdatesynchronizationHistory((int)Enums.SynchronizationStatus.Success, patientService.InsertsynchronizationHistory(SelectedPatientId));
+            DateTime end = DateTime.UtcNow.AddSeconds(1);
+            patientService.UpdatesynchronizationHistory((int)Enums.SynchronizationStatus.Fail, patientService.InsertsynchronizationHistory(SelectedPatientId));
+
+            Assert.InRange(patientService.GetLastSyncdate(), start, end);
+        }
     }
 }

@@ -77,15 +77,15 @@ namespace MilaBex.Client
                 string jsonstring = postedResult.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.userDetails != null && synchowner.userDetails.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.userDetails != null && syncResponse.userDetails.Count > 0)
                 {
-                    List<Patient> patients = synchowner.userDetails.ToList();
+                    List<Patient> patients = syncResponse.userDetails.ToList();
                     List<int> ListErrorCode = patientSrvObj.InsertUpdateSyncResponceforpatient(patients);
                 }
 
                 // The local count sent is compared with the count the server reports as processed.
-                if (unsyncedUserDetails.userDetails.Count == synchowner.TotalProcessRecordsCounts)
+                if (unsyncedUserDetails.userDetails.Count == syncResponse.TotalProcessRecordsCounts)
                 {
                     status = (int)MilaBex.Core.Enums.SyncStatus.success;
                     // The patient history is cleared only when every sent record was counted as
@@ -131,10 +131,10 @@ namespace MilaBex.Client
                 string jsonstring = postedResult1.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.settings != null && synchowner.settings.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.settings != null && syncResponse.settings.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.Settings> settings = synchowner.settings.ToList();
+                    List<MilaBex.Core.Entity.Settings> settings = syncResponse.settings.ToList();
                     List<int> ListErrorCode = settingSrvObj.InsertUpdateSyncResponceforsettings(settings);
                     // isSystemSettingUpdate is raised only when the save returns at least one code
                     // and the first code is 1. Other codes leave it unchanged.
@@ -144,7 +144,7 @@ namespace MilaBex.Client
                 // The settings history is cleared only when the server's processed count equals
                 // the number of settings sent. An empty send with a zero count also counts as
                 // success.
-                if (synchowner.TotalProcessRecordsCounts == unsyncedsettings.settings.Count)
+                if (syncResponse.TotalProcessRecordsCounts == unsyncedsettings.settings.Count)
                 {
                     status1 = (int)MilaBex.Core.Enums.SyncStatus.success;
                     settingSrvObj.DeletefromSettingsHistoryTable(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);
@@ -186,10 +186,10 @@ namespace MilaBex.Client
                 string jsonstring = postedResult2.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.devices != null && synchowner.devices.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.devices != null && syncResponse.devices.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.Devices> devices = synchowner.devices.ToList();
+                    List<MilaBex.Core.Entity.Devices> devices = syncResponse.devices.ToList();
                     List<int> errorcode = patientSrvObj.InsertUpdateDevice(devices);
                 }
                 // Devices have no count check and no history deletion, so any successful HTTP
@@ -224,10 +224,10 @@ namespace MilaBex.Client
                 string jsonstring = postedResult3.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.userDevices != null && synchowner.userDevices.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.userDevices != null && syncResponse.userDevices.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.UserDevices> userdevices = synchowner.userDevices.ToList();
+                    List<MilaBex.Core.Entity.UserDevices> userdevices = syncResponse.userDevices.ToList();
                     foreach (MilaBex.Core.Entity.UserDevices userdevice in userdevices)
                     {
                         // Every record returned is stamped with the current patient before saving,
@@ -239,7 +239,7 @@ namespace MilaBex.Client
                 }
                 // Success compares the number of user devices sent with the server's processed
                 // count. Only a match clears the local user-devices history.
-                if (Userdevices.userDevices.Count == synchowner.TotalProcessRecordsCounts)
+                if (Userdevices.userDevices.Count == syncResponse.TotalProcessRecordsCounts)
                 {
                     status3 = (int)MilaBex.Core.Enums.SyncStatus.success;
                     patientSrvObj.DeletefromUserDevicesHistoryTable(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);
@@ -279,10 +279,10 @@ namespace MilaBex.Client
                 string jsonstring = postedResult4.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.userTargetWeight != null && synchowner.userTargetWeight.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.userTargetWeight != null && syncResponse.userTargetWeight.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.UserTargetWeight> user = synchowner.userTargetWeight.ToList();
+                    List<MilaBex.Core.Entity.UserTargetWeight> user = syncResponse.userTargetWeight.ToList();
                     foreach (MilaBex.Core.Entity.UserTargetWeight userdevice in user)
                     {
                         // The returned target-weight rows are reassigned to the current patient
@@ -293,7 +293,7 @@ namespace MilaBex.Client
                 }
                 // Equal counts clear the target-weight history for this patient. Any difference
                 // keeps the history and flags the run as failed.
-                if (unsyncedUserTargetWeight.userTargetWeight.Count == synchowner.TotalProcessRecordsCounts)
+                if (unsyncedUserTargetWeight.userTargetWeight.Count == syncResponse.TotalProcessRecordsCounts)
                 {
                     status4 = (int)MilaBex.Core.Enums.SyncStatus.success;
                     scaleSrvObj.DeletefromUserTargetWeightHistoryTable(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);
@@ -332,10 +332,10 @@ namespace MilaBex.Client
                 string jsonstring = postedResult6.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.userWHRManagements != null && synchowner.userWHRManagements.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.userWHRManagements != null && syncResponse.userWHRManagements.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.UserWHRManagement> user = synchowner.userWHRManagements.ToList();
+                    List<MilaBex.Core.Entity.UserWHRManagement> user = syncResponse.userWHRManagements.ToList();
                     foreach (MilaBex.Core.Entity.UserWHRManagement userdevice in user)
                     {
                         // The returned WHR rows get the current patient id before they are saved.
@@ -345,7 +345,7 @@ namespace MilaBex.Client
                 }
                 // The WHR history is deleted only when the server processed exactly as many rows
                 // as were sent.
-                if (unsyncedUserWHR.userWHRManagements.Count == synchowner.TotalProcessRecordsCounts)
+                if (unsyncedUserWHR.userWHRManagements.Count == syncResponse.TotalProcessRecordsCounts)
                 {
                     status6 = (int)MilaBex.Core.Enums.SyncStatus.success;
                     scaleSrvObj.DeletefromUserWHRManagementHistoryTable(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);
@@ -384,10 +384,10 @@ namespace MilaBex.Client
                 string jsonstring = postedResult7.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.asSettings != null && synchowner.asSettings.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.asSettings != null && syncResponse.asSettings.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.ASSettings> user = synchowner.asSettings.ToList();
+                    List<MilaBex.Core.Entity.ASSettings> user = syncResponse.asSettings.ToList();
                     foreach (MilaBex.Core.Entity.ASSettings userdevice in user)
                     {
                         // The entity uses PatientID here, not PatientId. The stamping has the same
@@ -398,7 +398,7 @@ namespace MilaBex.Client
                 }
                 // A count match clears the AS settings history. A mismatch leaves it to be resent
                 // next time.
-                if (synchowner.TotalProcessRecordsCounts == unsyncedASSettingDetails.asSettings.Count)
+                if (syncResponse.TotalProcessRecordsCounts == unsyncedASSettingDetails.asSettings.Count)
                 {
                     status7 = (int)MilaBex.Core.Enums.SyncStatus.success;
                     patientSrvObj.DeletefromAsSettingsHistoryTable(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);
@@ -437,10 +437,10 @@ namespace MilaBex.Client
                 string jsonstring = postedResult8.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.glucoseSettings != null && synchowner.glucoseSettings.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.glucoseSettings != null && syncResponse.glucoseSettings.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.GlucoseSettings> gluco = synchowner.glucoseSettings.ToList();
+                    List<MilaBex.Core.Entity.GlucoseSettings> gluco = syncResponse.glucoseSettings.ToList();
                     foreach (MilaBex.Core.Entity.GlucoseSettings glc in gluco)
                     {
                         // Glucose settings from the reply are tied to the current patient before
@@ -450,7 +450,7 @@ namespace MilaBex.Client
                     List<int> ListErrorCode = patientSrvObj.InsertUpdateSyncResponceforglucoseSettings(gluco);
                 }
                 // The glucose settings history is cleared only on an exact processed-count match.
-                if (synchowner.TotalProcessRecordsCounts == unsyncedGlucosesettings.glucoseSettings.Count)
+                if (syncResponse.TotalProcessRecordsCounts == unsyncedGlucosesettings.glucoseSettings.Count)
                 {
                     status8 = (int)MilaBex.Core.Enums.SyncStatus.success;
                     patientSrvObj.DeletefromGlucoseSettingsHistoryTable(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);
@@ -492,10 +492,10 @@ namespace MilaBex.Client
                 string jsonstring = postedResult5.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.deviceClassDurationSettings != null && synchowner.deviceClassDurationSettings.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.deviceClassDurationSettings != null && syncResponse.deviceClassDurationSettings.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.DeviceClassDurationSettings> dev = synchowner.deviceClassDurationSettings.ToList();
+                    List<MilaBex.Core.Entity.DeviceClassDurationSettings> dev = syncResponse.deviceClassDurationSettings.ToList();
                     foreach (MilaBex.Core.Entity.DeviceClassDurationSettings devde in dev)
                     {
                         // The duration settings returned are stamped with the current patient
@@ -506,7 +506,7 @@ namespace MilaBex.Client
                 }
                 // The device duration history is cleared only when the processed count equals the
                 // number sent.
-                if (synchowner.TotalProcessRecordsCounts == unsyncedDeviceDurationSettingDetails.deviceClassDurationSettings.Count)
+                if (syncResponse.TotalProcessRecordsCounts == unsyncedDeviceDurationSettingDetails.deviceClassDurationSettings.Count)
                 {
                     status5 = (int)MilaBex.Core.Enums.SyncStatus.success;
                     patientSrvObj.DeletefromDeviceDuartionSettingsHistoryTable(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);
@@ -546,10 +546,10 @@ namespace MilaBex.Client
                 string jsonstring = postedResult10.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.medicationsMaster != null && synchowner.medicationsMaster.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.medicationsMaster != null && syncResponse.medicationsMaster.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.MedicationMaster> meds = synchowner.medicationsMaster.ToList();
+                    List<MilaBex.Core.Entity.MedicationMaster> meds = syncResponse.medicationsMaster.ToList();
                     List<int> ListErrorCode = medicationSrvObj.InsertUpdateSyncResponceforMedicationMaster(meds);
                 }
                 // Like devices, medication master is marked success on any successful HTTP status,
@@ -583,10 +583,10 @@ namespace MilaBex.Client
                string jsonstring = postedResult11.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.glucoseMeasurement != null && synchowner.glucoseMeasurement.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.glucoseMeasurement != null && syncResponse.glucoseMeasurement.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.GlucoseMeasurement> glu = synchowner.glucoseMeasurement.ToList();
+                    List<MilaBex.Core.Entity.GlucoseMeasurement> glu = syncResponse.glucoseMeasurement.ToList();
                     foreach (MilaBex.Core.Entity.GlucoseMeasurement glus in glu)
                     {
                         // Glucose measurements from the reply are reassigned to the current
@@ -597,7 +597,7 @@ namespace MilaBex.Client
                 }
                 // The glucose measurement history is cleared only when every sent measurement was
                 // counted as processed.
-                if (synchowner.TotalProcessRecordsCounts == unsyncedglucoseMeasurements.glucoseMeasurement.Count)
+                if (syncResponse.TotalProcessRecordsCounts == unsyncedglucoseMeasurements.glucoseMeasurement.Count)
                 {
                     status11 = (int)MilaBex.Core.Enums.SyncStatus.success;
                     glucoseMeasurementSrvObj.DeletefromGlucoseMeasurementHistoryTable(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);
@@ -635,10 +635,10 @@ namespace MilaBex.Client
                 string jsonstring = postedResult17.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.bpMeasurement != null && synchowner.bpMeasurement.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.bpMeasurement != null && syncResponse.bpMeasurement.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.Measurements> all = synchowner.bpMeasurement.ToList();
+                    List<MilaBex.Core.Entity.Measurements> all = syncResponse.bpMeasurement.ToList();
                     foreach (MilaBex.Core.Entity.Measurements abc in all)
                     {
                         // The BP measurements returned are stamped with the current patient before
@@ -649,7 +649,7 @@ namespace MilaBex.Client
                 }
                 // A processed-count match clears the BP measurement history. Otherwise the run is
                 // flagged as failed and the history is kept.
-                if (synchowner.TotalProcessRecordsCounts == unsyncedBPMeasurementDetails.bpMeasurement.Count)
+                if (syncResponse.TotalProcessRecordsCounts == unsyncedBPMeasurementDetails.bpMeasurement.Count)
                 {
                     status17 = (int)MilaBex.Core.Enums.SyncStatus.success;
                     measurementSrvObj.DeletefromBPMeasurementHistoryTable(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);
@@ -687,10 +687,10 @@ namespace MilaBex.Client
                 string jsonstring = postedResultdodcumentweb.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.scaleMeasurement != null && synchowner.scaleMeasurement.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.scaleMeasurement != null && syncResponse.scaleMeasurement.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.ScaleMeasurement> all = synchowner.scaleMeasurement.ToList();
+                    List<MilaBex.Core.Entity.ScaleMeasurement> all = syncResponse.scaleMeasurement.ToList();
                     foreach (MilaBex.Core.Entity.ScaleMeasurement abc in all)
                     {
                         // Scale measurements from the reply get the current patient id before they
@@ -701,7 +701,7 @@ namespace MilaBex.Client
                 }
                 // The scale history is deleted only when the processed count equals the number of
                 // scale rows sent.
-                if (synchowner.TotalProcessRecordsCounts == unsyncedScaleMeasurementDetails.scaleMeasurement.Count)
+                if (syncResponse.TotalProcessRecordsCounts == unsyncedScaleMeasurementDetails.scaleMeasurement.Count)
                 {
                     statusdodcumentweb = (int)MilaBex.Core.Enums.SyncStatus.success;
                     scaleSrvObj.DeletefromScaleMeasurementHistoryTable(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);
@@ -748,13 +748,13 @@ namespace MilaBex.Client
                 string jsonstring = postedResult20.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
                 // The reply is saved only when both lists are present and non-empty. If either
                 // list is empty, nothing from the reply is stored locally.
-                if (synchowner.asMeasurement != null && synchowner.asMeasurementDetails != null && synchowner.asMeasurement.Count > 0 && synchowner.asMeasurementDetails.Count > 0)
+                if (syncResponse.asMeasurement != null && syncResponse.asMeasurementDetails != null && syncResponse.asMeasurement.Count > 0 && syncResponse.asMeasurementDetails.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.ASMeasurements> measurements = synchowner.asMeasurement.ToList();
-                    List<MilaBex.Core.Entity.ASMeasurementDetails> measurementdetails = synchowner.asMeasurementDetails.ToList();
+                    List<MilaBex.Core.Entity.ASMeasurements> measurements = syncResponse.asMeasurement.ToList();
+                    List<MilaBex.Core.Entity.ASMeasurementDetails> measurementdetails = syncResponse.asMeasurementDetails.ToList();
                     foreach (MilaBex.Core.Entity.ASMeasurements measurementssssss in measurements)
                     {
                         measurementssssss.PatientID = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
@@ -769,7 +769,7 @@ namespace MilaBex.Client
                 }
                 // Success is judged only on the number of measurements sent, not on the details. A
                 // match clears both history tables.
-                if (unsyncedasMeasurementdetails.asMeasurement.Count == synchowner.TotalProcessRecordsCounts)
+                if (unsyncedasMeasurementdetails.asMeasurement.Count == syncResponse.TotalProcessRecordsCounts)
                 {
                     status20 = (int)MilaBex.Core.Enums.SyncStatus.success;
                     // The details history is cleared before the measurements history, in the same
@@ -812,10 +812,10 @@ namespace MilaBex.Client
                 string jsonstring = postedResult9.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.medication != null && synchowner.medication.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.medication != null && syncResponse.medication.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.Medication> medss = synchowner.medication.ToList();
+                    List<MilaBex.Core.Entity.Medication> medss = syncResponse.medication.ToList();
                     foreach (MilaBex.Core.Entity.Medication med in medss)
                     {
                         // Medications returned are stamped with the current patient before the
@@ -826,7 +826,7 @@ namespace MilaBex.Client
                 }
                 // The medication history is cleared only when the processed count equals the
                 // number of medications sent.
-                if (unsyncedmedicationDetails.medication.Count == synchowner.TotalProcessRecordsCounts)
+                if (unsyncedmedicationDetails.medication.Count == syncResponse.TotalProcessRecordsCounts)
                 {
                     status9 = (int)MilaBex.Core.Enums.SyncStatus.success;
                     medicationSrvObj.DeletefromMedicationHistoryTable(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);
@@ -865,13 +865,13 @@ namespace MilaBex.Client
                 string jsonstring = postedResult19.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
                 // Lookups are saved only when both the details and the master lists are present
                 // and non-empty; one list alone is ignored.
-                if (synchowner.lookupDetails != null && synchowner.lookupMaster != null && synchowner.lookupDetails.Count > 0 && synchowner.lookupMaster.Count > 0)
+                if (syncResponse.lookupDetails != null && syncResponse.lookupMaster != null && syncResponse.lookupDetails.Count > 0 && syncResponse.lookupMaster.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.LookupDetails> lookupDetails = synchowner.lookupDetails.ToList();
-                    List<MilaBex.Core.Entity.LookupMaster> lookupMaster = synchowner.lookupMaster.ToList();
+                    List<MilaBex.Core.Entity.LookupDetails> lookupDetails = syncResponse.lookupDetails.ToList();
+                    List<MilaBex.Core.Entity.LookupMaster> lookupMaster = syncResponse.lookupMaster.ToList();
                     List<int> result = commonSrvObj.InsertUpdateSyncResponceforlookupdetails(lookupDetails, lookupMaster);
                 }
                 // Any successful HTTP status marks lookups as success. There is no count check and
@@ -908,10 +908,10 @@ namespace MilaBex.Client
                 string jsonstring = postedResult13.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
-                Synchronization synchowner = new JsonSerializer().Deserialize<Synchronization>(reader);
-                if (synchowner.measurementMedicationRef != null && synchowner.measurementMedicationRef.Count > 0)
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
+                if (syncResponse.measurementMedicationRef != null && syncResponse.measurementMedicationRef.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.MeasurementMedicationRef> medrefs = synchowner.measurementMedicationRef.ToList();
+                    List<MilaBex.Core.Entity.MeasurementMedicationRef> medrefs = syncResponse.measurementMedicationRef.ToList();
                     foreach (MilaBex.Core.Entity.MeasurementMedicationRef medrefss in medrefs)
                     {
                         // Returned references are tied to the current patient before they are
@@ -922,7 +922,7 @@ namespace MilaBex.Client
                 }
                 // The reference history is deleted only on an exact match between the number sent
                 // and the number processed.
-                if (unsyncedmedicationRefDetails.measurementMedicationRef.Count == synchowner.TotalProcessRecordsCounts)
+                if (unsyncedmedicationRefDetails.measurementMedicationRef.Count == syncResponse.TotalProcessRecordsCounts)
                 {
                     status13 = (int)MilaBex.Core.Enums.SyncStatus.success;
                     medicationSrvObj.DeletefromMeasurementMedicationRefHistoryTable(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);

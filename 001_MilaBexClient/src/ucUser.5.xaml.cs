@@ -88,16 +88,16 @@ namespace MilaBex.Client
                 JsonReader reader = new JsonTextReader(sr);
                 // The reply is deserialized into the same Synchronization type that was posted,
                 // and only this step's list and TotalProcessRecordsCounts are read from it.
-                Synchronization serverShippness = new JsonSerializer().Deserialize<Synchronization>(reader);
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
                 //First Update or insert Setting table
-                if (serverShippness.settings != null && serverShippness.settings.Count > 0)
+                if (syncResponse.settings != null && syncResponse.settings.Count > 0)
                 {
-                    List<Settings> SettingsList = serverShippness.settings.ToList();
+                    List<Settings> SettingsList = syncResponse.settings.ToList();
                     List<int> AddeduserIds = _settingservice.InsertUpdateSyncResponceforsettings(SettingsList);
 
                 }
                 //Delete from Setting History Table after sync done successfully if Total records count === Total Process COunt
-                if (serverShippness.TotalProcessRecordsCounts == _asSettings.settings.Count)
+                if (syncResponse.TotalProcessRecordsCounts == _asSettings.settings.Count)
                 {
                     eSynchistorydetailStatus = 5;
                     _settingservice.DeletefromSettingsHistoryTable(GeneralDeclaration.currentSelectedPatientId);
@@ -147,11 +147,11 @@ namespace MilaBex.Client
                 var AsSettings = response2.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(AsSettings);
                 JsonReader reader = new JsonTextReader(sr);
-                Synchronization serverShippness = new JsonSerializer().Deserialize<Synchronization>(reader);
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
                 //First Update or insert Setting table
-                if (serverShippness.asSettings != null && serverShippness.asSettings.Count > 0)
+                if (syncResponse.asSettings != null && syncResponse.asSettings.Count > 0)
                 {
-                    List<ASSettings> AsSettingsList = serverShippness.asSettings.ToList();
+                    List<ASSettings> AsSettingsList = syncResponse.asSettings.ToList();
                     foreach (ASSettings eAsSetting in AsSettingsList)
                     {
                         // Each returned row is stamped with the selected patient's id before it is
@@ -163,7 +163,7 @@ namespace MilaBex.Client
 
                 }
                 //Delete from Setting History Table after sync done successfully if Total records count === Total Process COunt
-                if (serverShippness.TotalProcessRecordsCounts == _assSettings.asSettings.Count)
+                if (syncResponse.TotalProcessRecordsCounts == _assSettings.asSettings.Count)
                 {
                     eSynchistorydetailStatus2 = 5;
                     _patientservice.DeletefromAsSettingsHistoryTable(GeneralDeclaration.currentSelectedPatientId);
@@ -211,11 +211,11 @@ namespace MilaBex.Client
                 var AsSettings = response3.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(AsSettings);
                 JsonReader reader = new JsonTextReader(sr);
-                Synchronization serverShippness = new JsonSerializer().Deserialize<Synchronization>(reader);
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
                 //First Update or insert Setting table
-                if (serverShippness.glucoseSettings != null && serverShippness.glucoseSettings.Count > 0)
+                if (syncResponse.glucoseSettings != null && syncResponse.glucoseSettings.Count > 0)
                 {
-                    List<GlucoseSettings> GlucoseSettingsList = serverShippness.glucoseSettings.ToList();
+                    List<GlucoseSettings> GlucoseSettingsList = syncResponse.glucoseSettings.ToList();
                     foreach (GlucoseSettings eGlucose in GlucoseSettingsList)
                     {
                         eGlucose.PatientId = GeneralDeclaration.currentSelectedPatientId;
@@ -224,7 +224,7 @@ namespace MilaBex.Client
 
                 }
                 //Delete from Setting History Table after sync done successfully if Total records count === Total Process COunt
-                if (serverShippness.TotalProcessRecordsCounts == _glucoseSettings.glucoseSettings.Count)
+                if (syncResponse.TotalProcessRecordsCounts == _glucoseSettings.glucoseSettings.Count)
                 {
                     eSynchistorydetailStatus3 = 5;
                     _patientservice.DeletefromGlucoseSettingsHistoryTable(GeneralDeclaration.currentSelectedPatientId);
@@ -272,11 +272,11 @@ namespace MilaBex.Client
                 var AsSettings = response4.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(AsSettings);
                 JsonReader reader = new JsonTextReader(sr);
-                Synchronization serverShippness = new JsonSerializer().Deserialize<Synchronization>(reader);
+                Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
                 //First Update or insert Setting table
-                if (serverShippness.deviceClassDurationSettings != null && serverShippness.deviceClassDurationSettings.Count > 0)
+                if (syncResponse.deviceClassDurationSettings != null && syncResponse.deviceClassDurationSettings.Count > 0)
                 {
-                    List<DeviceClassDurationSettings> deviceClassDurationSettingsList = serverShippness.deviceClassDurationSettings.ToList();
+                    List<DeviceClassDurationSettings> deviceClassDurationSettingsList = syncResponse.deviceClassDurationSettings.ToList();
                     foreach (DeviceClassDurationSettings iDeviceClass in deviceClassDurationSettingsList)
                     {
                         iDeviceClass.PatientId = GeneralDeclaration.currentSelectedPatientId;
@@ -285,7 +285,7 @@ namespace MilaBex.Client
 
                 }
                 //Delete from Setting History Table after sync done successfully if Total records count === Total Process COunt
-                if (serverShippness.TotalProcessRecordsCounts == _deviceClassSettings.deviceClassDurationSettings.Count)
+                if (syncResponse.TotalProcessRecordsCounts == _deviceClassSettings.deviceClassDurationSettings.Count)
                 {
                     eSynchistorydetailStatus4 = 5;
                     _patientservice.DeletefromGlucoseSettingsHistoryTable(GeneralDeclaration.currentSelectedPatientId);

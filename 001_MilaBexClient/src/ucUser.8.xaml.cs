@@ -678,13 +678,13 @@ namespace MilaBex.Client
             MilaBex.Core.Entity.SynchronizationHistoryDetails obj16 = new MilaBex.Core.Entity.SynchronizationHistoryDetails();
             obj16.SynchronizationHistoryID = syncHistoryId;
             obj16.TableName = MilaBex.Core.Enums.MedicationTableList.ScaleMeasurement.ToString();
-            int tableiddocalev = patientSrvObj.InsertsynchronizationHistoryDetail(obj16);
-            HttpResponseMessage postedResultdodcumentweb = null;
-            postedResultdodcumentweb = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForScaleMeasurementsTable/", unsyncedScaleMeasurementDetails).Result;
-            int statusdodcumentweb = (int)MilaBex.Core.Enums.SyncStatus.success;
-            if (postedResultdodcumentweb.IsSuccessStatusCode)
+            int tableid16 = patientSrvObj.InsertsynchronizationHistoryDetail(obj16);
+            HttpResponseMessage postedResult16 = null;
+            postedResult16 = clientobj.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForScaleMeasurementsTable/", unsyncedScaleMeasurementDetails).Result;
+            int status16 = (int)MilaBex.Core.Enums.SyncStatus.success;
+            if (postedResult16.IsSuccessStatusCode)
             {
-                string jsonstring = postedResultdodcumentweb.Content.ReadAsStringAsync().Result;
+                string jsonstring = postedResult16.Content.ReadAsStringAsync().Result;
                 StringReader sr = new StringReader(jsonstring);
                 JsonTextReader reader = new JsonTextReader(sr);
                 Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
@@ -703,22 +703,22 @@ namespace MilaBex.Client
                 // scale rows sent.
                 if (syncResponse.TotalProcessRecordsCounts == unsyncedScaleMeasurementDetails.scaleMeasurement.Count)
                 {
-                    statusdodcumentweb = (int)MilaBex.Core.Enums.SyncStatus.success;
+                    status16 = (int)MilaBex.Core.Enums.SyncStatus.success;
                     scaleSrvObj.DeletefromScaleMeasurementHistoryTable(MilaBex.Core.GeneralDeclaration.currentSelectedPatientId);
                 }
                 else
                 {
                     overallfailstatus = true;
-                    statusdodcumentweb = (int)MilaBex.Core.Enums.SyncStatus.TableError;
+                    status16 = (int)MilaBex.Core.Enums.SyncStatus.TableError;
                 }
             }
             else
             {
-                statusdodcumentweb = (int)MilaBex.Core.Enums.SyncStatus.TableError;
+                status16 = (int)MilaBex.Core.Enums.SyncStatus.TableError;
                 overallfailstatus = true;
-                MilaBex.Core.HelperMethods.ErrorLogforstring(MilaBex.Core.GeneralDeclaration.applicationErrorLogFileName, "Synchronization Fail in ScaleMeasurements " + postedResultdodcumentweb.Content.ReadAsStringAsync().Result);
+                MilaBex.Core.HelperMethods.ErrorLogforstring(MilaBex.Core.GeneralDeclaration.applicationErrorLogFileName, "Synchronization Fail in ScaleMeasurements " + postedResult16.Content.ReadAsStringAsync().Result);
             }
-            patientSrvObj.UpdatesynchronizationHistoryDetail(statusdodcumentweb, tableiddocalev);
+            patientSrvObj.UpdatesynchronizationHistoryDetail(status16, tableid16);
             // AS Measurements and details
             Synchronization unsyncedasMeasurementdetails = new Synchronization();
             unsyncedasMeasurementdetails.FinalIdentifier = FinalIdentifier;

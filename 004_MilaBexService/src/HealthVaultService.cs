@@ -717,8 +717,8 @@ namespace MilaBex.Service
             try
             {
                 // Each day's record can add zero, one or two Exercise items to this list.
-                IList<Exercise> activityBill = new List<Exercise>();
-                Exercise bloodGlucose; DisplayValue massForDisplay;
+                IList<Exercise> exerciseArgument = new List<Exercise>();
+                Exercise exercise; DisplayValue distanceForDisplay;
 
 
                 foreach (ASMeasurements measures in activityCensorList)
@@ -727,37 +727,37 @@ namespace MilaBex.Service
                     // normal and intensive walking produces two items, told apart by Title.
                     if (measures.TotalNormalDistanceKm > 0 && measures.TotalNormalDistanceKm != null)
                     {
-                        bloodGlucose = new Exercise();
-                        bloodGlucose.Activity = new CodableValue(ActivityType.Walking.ToString());
-                        bloodGlucose.Title = ActivityType.Walking.ToString();
+                        exercise = new Exercise();
+                        exercise.Activity = new CodableValue(ActivityType.Walking.ToString());
+                        exercise.Title = ActivityType.Walking.ToString();
                         // Distance is kept in kilometres locally and stored in metres, so 2.35 km
                         // is stored as 2350 meters.
-                        massForDisplay = new DisplayValue(Convert.ToDouble(measures.TotalNormalDistanceKm * 1000), "meters");
-                        bloodGlucose.Distance = new Length(Convert.ToDouble(measures.TotalNormalDistanceKm * 1000), massForDisplay);
-                        bloodGlucose.When = new ApproximateDateTime(
+                        distanceForDisplay = new DisplayValue(Convert.ToDouble(measures.TotalNormalDistanceKm * 1000), "meters");
+                        exercise.Distance = new Length(Convert.ToDouble(measures.TotalNormalDistanceKm * 1000), distanceForDisplay);
+                        exercise.When = new ApproximateDateTime(
                             new ApproximateDate(measures.MeasurementDate.Year, measures.MeasurementDate.Month, measures.MeasurementDate.Day));
                         // Duration is divided by 60 and rounded to two decimals, so a value of 95
                         // becomes 1.58. A null or zero duration leaves Duration unset.
                         if (measures.TotalNormalDuration != null && measures.TotalNormalDuration > 0)
-                            bloodGlucose.Duration = Convert.ToDouble(Math.Round(Convert.ToDecimal(measures.TotalNormalDuration / 60d), 2));
-                        activityBill.Add(bloodGlucose);
+                            exercise.Duration = Convert.ToDouble(Math.Round(Convert.ToDecimal(measures.TotalNormalDuration / 60d), 2));
+                        exerciseArgument.Add(exercise);
                     }
                     if (measures.TotalIntensiveDistanceKm > 0 && measures.TotalIntensiveDistanceKm != null)
                     {
-                        bloodGlucose = new Exercise();
-                        bloodGlucose.Activity = new CodableValue(ActivityType.Running.ToString());
-                        bloodGlucose.Title = ActivityType.Running.ToString();
-                        massForDisplay = new DisplayValue(Convert.ToDouble(measures.TotalIntensiveDistanceKm * 1000), "meters");
-                        bloodGlucose.Distance = new Length(Convert.ToDouble(measures.TotalIntensiveDistanceKm * 1000), massForDisplay);
-                        bloodGlucose.When = new ApproximateDateTime(
+                        exercise = new Exercise();
+                        exercise.Activity = new CodableValue(ActivityType.Running.ToString());
+                        exercise.Title = ActivityType.Running.ToString();
+                        distanceForDisplay = new DisplayValue(Convert.ToDouble(measures.TotalIntensiveDistanceKm * 1000), "meters");
+                        exercise.Distance = new Length(Convert.ToDouble(measures.TotalIntensiveDistanceKm * 1000), distanceForDisplay);
+                        exercise.When = new ApproximateDateTime(
                             new ApproximateDate(measures.MeasurementDate.Year, measures.MeasurementDate.Month, measures.MeasurementDate.Day));
                         if (measures.TotalIntensiveDuration != null && measures.TotalIntensiveDuration > 0)
-                            bloodGlucose.Duration = Convert.ToDouble(Math.Round(Convert.ToDecimal(measures.TotalIntensiveDuration / 60d), 2));
-                        activityBill.Add(bloodGlucose);
+                            exercise.Duration = Convert.ToDouble(Math.Round(Convert.ToDecimal(measures.TotalIntensiveDuration / 60d), 2));
+                        exerciseArgument.Add(exercise);
                     }
                 }
                 IList<HealthRecordItem> setData = new List<HealthRecordItem>();
-                foreach (Exercise item in activityBill)
+                foreach (Exercise item in exerciseArgument)
                 {
                     setData.Add(item);
                 }

@@ -18,7 +18,7 @@ namespace MilaBex.Client.HelperClasses
         /// Appends one bordered table of scale readings to the last section of the document,
         /// creating a section when the document has none. Header and data rows must produce the
         /// same columns in the same order, so any column added here has to be added in both the
-        /// header block and the row loop, under the same isDesignGroup condition.
+        /// header block and the row loop, under the same isAdvancedUser condition.
         /// </summary>
         public static void CreateGridDocumentScale(Telerik.Windows.Documents.Model.RadDocument document, PDFExportMesurmentScale measurmen, bool isShowColumnHeaders = true)
         {
@@ -44,7 +44,7 @@ namespace MilaBex.Client.HelperClasses
             // header and every data row agree on the column count. With no current patient details
             // the flag is false and only the basic columns are written. The level match ignores
             // case.
-            var isDesignGroup = MilaBex.Core.GeneralDeclaration.currentPatientDetails != null && MilaBex.Core.GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase);
+            var isAdvancedUser = MilaBex.Core.GeneralDeclaration.currentPatientDetails != null && MilaBex.Core.GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase);
 
             // When headers are off, only data rows are written, which lets a table continue an
             // earlier one without repeating the header. In that case Comment_Header is not
@@ -97,7 +97,7 @@ namespace MilaBex.Client.HelperClasses
 
                 // These seven columns sit between body fat and BMI, so their place in the order
                 // matters and must match the data row block further down.
-                if (isDesignGroup)
+                if (isAdvancedUser)
                 {
                     cell = new TableCell();
                     cell.TextAlignment = measurmen.BodyFatPctUpperString_Alignment;
@@ -176,7 +176,7 @@ namespace MilaBex.Client.HelperClasses
                 row.Cells.Add(cell);
 
                 // The second extended group follows BMI, in the same order as in the data rows.
-                if (isDesignGroup)
+                if (isAdvancedUser)
                 {
                     cell = new TableCell();
                     cell.TextAlignment = measurmen.BMRKCal_Alignment;
@@ -324,7 +324,7 @@ namespace MilaBex.Client.HelperClasses
                 cell.PreferredWidth = new TableWidthUnit(measurmen.BodyFatPctString_Size);
                 row.Cells.Add(cell);
 
-                if (isDesignGroup)
+                if (isAdvancedUser)
                 {
                     cell = new TableCell();
                     cell.TextAlignment = measurmen.BodyFatPctUpperString_Alignment;
@@ -386,7 +386,7 @@ namespace MilaBex.Client.HelperClasses
                 cell.PreferredWidth = new TableWidthUnit(measurmen.BMIString_Size);
                 row.Cells.Add(cell);
 
-                if (isDesignGroup)
+                if (isAdvancedUser)
                 {
                     cell = new TableCell();
                     cell.TextAlignment = measurmen.BMRKCal_Alignment;

@@ -20,7 +20,7 @@ namespace MilaBex.Data
         /// </summary>
         public int InsertMultipleASMeasurements(List<ASMeasurements> activitysensorMeasurements)
         {
-            bool isDeviceIdFifty = false;
+            bool skipDay = false;
             connectionClass = new ConnectionClass();
             List<string> logQuery = new List<string>();
             List<string> logListUpdate = new List<string>();
@@ -110,20 +110,20 @@ namespace MilaBex.Data
 
                     if (checkexistinbocholog.DeviceId == deviceid)
                     {
-                        isDeviceIdFifty = true;
+                        skipDay = true;
                     }
                     else
                     {
                         if (checkexistinbocholog.Source.ToString().StartsWith("AN") || checkexistinbocholog.Source.ToString().StartsWith("IO"))
                         {
-                            isDeviceIdFifty = true;
+                            skipDay = true;
                         }
                     }
                 }
 
                 // Runs for a new day, or for an existing day not excluded above. The same day
                 // query runs again here, so this branch reads the state fresh from the database.
-                if (!isDeviceIdFifty)
+                if (!skipDay)
                 {
                     selectQuerry = "select * from ASMeasurements where PatientId = " + dataLog.PatientID + " AND Format(MeasurementDate,'yyyyMMdd') = '" + dataLog.MeasurementDate.Date.ToString("yyyyMMdd", GeneralDeclaration.UserMachineCultureInfo) + "'  AND IsDeleted = false order by MeasurementDate desc";
                     DataTable dtasMeasurment = new DataTable();
@@ -344,7 +344,7 @@ namespace MilaBex.Data
 
                 // The skip flag is per day and must be reset before the next reading; otherwise
                 // one skipped day would skip every later day.
-                isDeviceIdFifty = false;
+                skipDay = false;
             }
 
             // Updates run before inserts, but their totals already include the queued new details,

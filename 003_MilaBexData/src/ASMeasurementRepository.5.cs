@@ -91,8 +91,8 @@ namespace MilaBex.Data
                 DataTable dataMasurement = new DataTable();
                 dataMasurement = connectionClass.ExecuteQuery(selectQuerry).Tables[0];
 
-                var checkexistinbocholog = new ASMeasurements();
-                checkexistinbocholog = (from data in dataMasurement.AsEnumerable()
+                var existingDayMeasurement = new ASMeasurements();
+                existingDayMeasurement = (from data in dataMasurement.AsEnumerable()
                                         select new ASMeasurements
                                         {
                                             ASMeasurementId = data.Field<int>("ASMeasurementID"),
@@ -104,17 +104,17 @@ namespace MilaBex.Data
                 // A day that already exists is skipped entirely when it came from the sensor
                 // device itself, or when its Source starts with "AN" or "IO". No totals, details
                 // or revision change for such a day.
-                if (checkexistinbocholog != null)
+                if (existingDayMeasurement != null)
                 {
                     int deviceid = Convert.ToInt32(Devices.AS50);
 
-                    if (checkexistinbocholog.DeviceId == deviceid)
+                    if (existingDayMeasurement.DeviceId == deviceid)
                     {
                         skipDay = true;
                     }
                     else
                     {
-                        if (checkexistinbocholog.Source.ToString().StartsWith("AN") || checkexistinbocholog.Source.ToString().StartsWith("IO"))
+                        if (existingDayMeasurement.Source.ToString().StartsWith("AN") || existingDayMeasurement.Source.ToString().StartsWith("IO"))
                         {
                             skipDay = true;
                         }

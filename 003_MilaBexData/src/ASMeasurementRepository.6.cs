@@ -88,7 +88,7 @@ namespace MilaBex.Data
             // The device list is loaded before the try block, so an exception thrown by
             // GetAllDevices is not logged here and reaches the caller instead of producing null.
             // The DeviceClassId != null test adds nothing, because a null never equals 4.
-            List<Devices> tensioMenterList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == 4 && t.DeviceClassId != null).ToList(); //get device list which  class id =4
+            List<Devices> activitySensorDeviceList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == 4 && t.DeviceClassId != null).ToList(); //get device list which  class id =4
             try
             {
                 ConnectionClass connectionClass = new ConnectionClass();
@@ -143,7 +143,7 @@ namespace MilaBex.Data
                     // Every record gets the same name: the first device of class 4 in the list,
                     // whatever DeviceId the record holds. When no such device exists,
                     // FirstOrDefault yields null and DeviceName stays null.
-                    data.DeviceName = (tensioMenterList.Select(t => t.DeviceName)).FirstOrDefault();
+                    data.DeviceName = (activitySensorDeviceList.Select(t => t.DeviceName)).FirstOrDefault();
                 }
                 return aSMeasurements;
             }
@@ -163,7 +163,7 @@ namespace MilaBex.Data
             var userRepository = new UserRepository();
             // The device lookup happens outside the try block, as in the summary sync method, so a
             // failure here goes to the caller instead of the error log.
-            List<Devices> tensioMenterList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == 4 && t.DeviceClassId != null).ToList(); //get device list which  class id =4
+            List<Devices> activitySensorDeviceList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == 4 && t.DeviceClassId != null).ToList(); //get device list which  class id =4
             try
             {
                 ConnectionClass connectionClass = new ConnectionClass();
@@ -203,7 +203,7 @@ namespace MilaBex.Data
                 {
                     // Every detail row gets the name of the first class-4 device, or null when
                     // there is none. The row's own DeviceId is not used.
-                    data.DeviceName = (tensioMenterList.Select(t => t.DeviceName)).FirstOrDefault();
+                    data.DeviceName = (activitySensorDeviceList.Select(t => t.DeviceName)).FirstOrDefault();
                 }
                 return activitySensorDetails;
             }

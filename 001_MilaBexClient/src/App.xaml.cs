@@ -584,7 +584,7 @@ namespace MilaBex.Client
         {
             // The default is true. With no current page, another page type, or a page lacking
             // AskUserToDiscardChange, nothing is asked and true is returned.
-            bool htmlWithImageAndVideoHasChanges = true;
+            bool canContinue = true;
             if (GeneralDeclaration.currentSelectedPage != null && GeneralDeclaration.currentSelectedPage.PageName != null)
             {
                 switch (GeneralDeclaration.currentSelectedPage.PageType)
@@ -599,7 +599,7 @@ namespace MilaBex.Client
                             // Invoke throw, and overloads of the name make GetMethod throw.
                             MethodInfo dynMethod = uControl.GetType().GetMethod("AskUserToDiscardChange");
                             if (dynMethod != null)
-                                htmlWithImageAndVideoHasChanges = HelperMethods.ConvertToBoolean(dynMethod.Invoke(uControl, new object[] { showConfirmationmsg }));
+                                canContinue = HelperMethods.ConvertToBoolean(dynMethod.Invoke(uControl, new object[] { showConfirmationmsg }));
                         }
                         break;
 
@@ -609,13 +609,13 @@ namespace MilaBex.Client
                         {
                             MethodInfo dynMethod = window.GetType().GetMethod("AskUserToDiscardChange");
                             if (dynMethod != null)
-                                htmlWithImageAndVideoHasChanges = HelperMethods.ConvertToBoolean(dynMethod.Invoke(window, new object[] { }));
+                                canContinue = HelperMethods.ConvertToBoolean(dynMethod.Invoke(window, new object[] { }));
                         }
                         break;
                 }
 
             }
-            return htmlWithImageAndVideoHasChanges;
+            return canContinue;
         }
 
         public static void SetCurrentPage(PageType pageType,
@@ -906,7 +906,7 @@ namespace MilaBex.Client
         /// <returns></returns>
         public static bool SaveUserDataOnCurrentPage()
         {
-            bool htmlWithImageAndVideoHasChanges = false;
+            bool isSaved = false;
 
             // Only UserControl pages are saved, by invoking their public SaveData(bool) with
             // false. Every other case returns false. currentSelectedPage must not be null.
@@ -918,12 +918,12 @@ namespace MilaBex.Client
                     {
                         MethodInfo dynMethod = uControl.GetType().GetMethod("SaveData");
                         if (dynMethod != null)
-                            htmlWithImageAndVideoHasChanges = HelperMethods.ConvertToBoolean(dynMethod.Invoke(uControl, new object[] { false }));
+                            isSaved = HelperMethods.ConvertToBoolean(dynMethod.Invoke(uControl, new object[] { false }));
                     }
                     break;
             }
 
-            return htmlWithImageAndVideoHasChanges;
+            return isSaved;
         }
         #endregion
         #endregion

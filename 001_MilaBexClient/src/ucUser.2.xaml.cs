@@ -169,8 +169,8 @@ namespace MilaBex.Client
         {
             try
             {
-                var IstrCancel = App.CheckForChanges(true);
-                if (IstrCancel)
+                var canContinue = App.CheckForChanges(true);
+                if (canContinue)
                 {
                     if (operationMode.Equals(OperationMode.Add) || operationMode.Equals(OperationMode.Login))
                     {

@@ -306,7 +306,7 @@ namespace MilaBex.Client
             List<ASMeasurementDetails> aSMeasurementDetails = new List<ASMeasurementDetails>();
             ASMeasurementService aSMeasurementService = new ASMeasurementService();
             aSMeasurementDetails = aSMeasurementService.GetAllMeasurementsByPatientID(GeneralDeclaration.currentSelectedPatientId);
-            List<ASMeasurements> sminaliseMeasurements = new List<ASMeasurements>();
+            List<ASMeasurements> newMeasurements = new List<ASMeasurements>();
             int tempMeasurementID = 1;
             int tempMeasurementDetailID = 1;
             foreach (ASMeasurements dailyMeasurements in transferedMeasurements)
@@ -381,13 +381,13 @@ namespace MilaBex.Client
                 // A day with no new hours is left out of the result.
                 if (dailyMeasurements.ASMeasurementDetails.Count > 0)
                 {
-                    sminaliseMeasurements.Add(dailyMeasurements);
+                    newMeasurements.Add(dailyMeasurements);
                     tempMeasurementID++;
                 }
 
             }
             // Kept days are returned ordered by calendar date.
-            return sminaliseMeasurements.OrderBy(t => t.MeasurementDate.Date).ToList();
+            return newMeasurements.OrderBy(t => t.MeasurementDate.Date).ToList();
         }
 
         private void BindImageWithSource(byte[] data, string PaitentImage)

@@ -28,7 +28,7 @@ namespace MilaBex.Client
         private bool isPrintLayout;
         private DateTime fromDate;        
         private DateTime toDate;        
-        private int internalDataSlab = 0;
+        private int widthPerDay = 0;
         public int chartDataCount = 0;
         BackgroundWorker fillChartDataWorker; 
         #endregion Private Members
@@ -427,22 +427,22 @@ namespace MilaBex.Client
                 double totalWidthPerDate;
                 if (Application.Current.Windows[0].Width >= 1024)
                 {
-                    internalDataSlab = 60;
+                    widthPerDay = 60;
                 }
                 else
                 {
                     if (Layoutroot.ActualWidth >= 1002)
                     {
-                        internalDataSlab = 60;
+                        widthPerDay = 60;
                     }
                     else
                     {
-                        internalDataSlab = 60;
+                        widthPerDay = 60;
                     }
                 }
                 // Width grows by a fixed 60 pixels per day, counting both ends; a 7-day range
                 // gives 8 × 60 = 480 when GetDateDiff returns 6.
-                totalWidthPerDate = ((HelperMethods.GetDateDiff(fromDate.Date, toDate.Date) + 1) * (internalDataSlab));
+                totalWidthPerDate = ((HelperMethods.GetDateDiff(fromDate.Date, toDate.Date) + 1) * (widthPerDay));
                 if (chartDataCount != 0)
                 {
                     // When every day fits, the chart fills the control less 60 pixels for the Y

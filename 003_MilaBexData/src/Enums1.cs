@@ -1,17 +1,17 @@
 namespace MilaBex.Data {
 
     public class ListofTables {
-        private string tableNameDummy;
-        private int priorityDummy;
+        private string tableName;
+        private int priority;
 
         public string TableName {
-            get { return tableNameDummy; }
-            set { tableNameDummy = value; }
+            get { return tableName; }
+            set { tableName = value; }
         }
 
         public int Priority {
-            get { return priorityDummy; }
-            set { priorityDummy = value; }
+            get { return priority; }
+            set { priority = value; }
         }
     }
 

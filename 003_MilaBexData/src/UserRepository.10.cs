@@ -71,14 +71,14 @@ namespace MilaBex.Data
             try
             {
                 oConnectionClass = new ConnectionClass();
-                StringBuilder _updateExpenceQuery = new StringBuilder();
-                _updateExpenceQuery.Append("Update Patient set ");
-                _updateExpenceQuery.Append("[FinalIdentifier] = '' , ");
+                StringBuilder updateQuery = new StringBuilder();
+                updateQuery.Append("Update Patient set ");
+                updateQuery.Append("[FinalIdentifier] = '' , ");
                 // Timestamps are written as text in the user machine's culture. Readers must parse
                 // them with the same culture.
-                _updateExpenceQuery.Append("UpdatedDate = '" + DateTime.Now.ToString(GeneralDeclaration.UserMachineCultureInfo) + "' ");
-                _updateExpenceQuery.Append("where PatientID = " + patientID);
-                int retVal = oConnectionClass.ExecuteNonQuery(_updateExpenceQuery.ToString());
+                updateQuery.Append("UpdatedDate = '" + DateTime.Now.ToString(GeneralDeclaration.UserMachineCultureInfo) + "' ");
+                updateQuery.Append("where PatientID = " + patientID);
+                int retVal = oConnectionClass.ExecuteNonQuery(updateQuery.ToString());
                 return retVal;
             }
             catch (Exception ex)
@@ -98,12 +98,12 @@ namespace MilaBex.Data
             try
             {
                 oConnectionClass = new ConnectionClass();
-                StringBuilder _updateExpenceQuery = new StringBuilder();
-                _updateExpenceQuery.Append("Update Patient set ");
-                _updateExpenceQuery.Append("CloudPassword = '" + EscapeSqlValue(cloudPassword) + "' ");
+                StringBuilder updateQuery = new StringBuilder();
+                updateQuery.Append("Update Patient set ");
+                updateQuery.Append("CloudPassword = '" + EscapeSqlValue(cloudPassword) + "' ");
                 // The password is stored exactly as passed in. Only quotes are escaped.
-                _updateExpenceQuery.Append("where PatientID = " + PatientID);
-                int retVal = oConnectionClass.ExecuteNonQuery(_updateExpenceQuery.ToString());
+                updateQuery.Append("where PatientID = " + PatientID);
+                int retVal = oConnectionClass.ExecuteNonQuery(updateQuery.ToString());
                 return retVal;
             }
             catch (Exception ex)

@@ -139,10 +139,10 @@ namespace MilaBex.Data
                     // Single quotes are doubled so the value stays a single SQL string literal.
                     sbCommand.Append("'" + (oMeasurements.Source ?? string.Empty).Replace("'", "''") + "')");
 
-     int insertedMeasurementsSynthesised = connectionClass.ExecuteNonQuery(sbCommand.ToString());
-                    count = count + insertedMeasurementsSynthesised;
+     int insertedCount = connectionClass.ExecuteNonQuery(sbCommand.ToString());
+                    count = count + insertedCount;
 
-                    if (insertedMeasurementsSynthesised != 0)
+                    if (insertedCount != 0)
                     {
                         ////    // Update Last used device Identity count
                         new CommonRepository().UpdateLastUsedIdentity(oMeasurements.PatientId, MedicationTableList.Measurements.ToString(), Convert.ToInt32(oMeasurements.Source.Substring(14, 6)));

@@ -201,16 +201,16 @@ namespace MilaBex.Client
             memoryUpdatedMedications = new List<MeasurementMedicationRef>();
             foreach (var item in measurementMedicationRef.memoryUpdatedMeasurements)
             {
-                MeasurementMedicationRef newofferdetailitem = new MeasurementMedicationRef();
-                newofferdetailitem.MedicationId = item.MedicationId;
-                newofferdetailitem.DoseDisplayValueOnly = item.DoseDisplayValueOnly;
-                newofferdetailitem.Dose = item.Dose;
-                newofferdetailitem.DoseUnit = item.DoseUnit;
-                newofferdetailitem.HowOftenTaken = item.HowOftenTaken;
-                newofferdetailitem.PatientId = GeneralDeclaration.currentSelectedPatientId;
-                newofferdetailitem.MedicationName = item.MedicationName;
+                MeasurementMedicationRef medicationRefCopy = new MeasurementMedicationRef();
+                medicationRefCopy.MedicationId = item.MedicationId;
+                medicationRefCopy.DoseDisplayValueOnly = item.DoseDisplayValueOnly;
+                medicationRefCopy.Dose = item.Dose;
+                medicationRefCopy.DoseUnit = item.DoseUnit;
+                medicationRefCopy.HowOftenTaken = item.HowOftenTaken;
+                medicationRefCopy.PatientId = GeneralDeclaration.currentSelectedPatientId;
+                medicationRefCopy.MedicationName = item.MedicationName;
 
-                memoryUpdatedMedications.Add(newofferdetailitem);
+                memoryUpdatedMedications.Add(medicationRefCopy);
             }
             UpdateMedicineNames();
         }
@@ -224,16 +224,16 @@ namespace MilaBex.Client
             memoryUpdatedMedications = new List<MeasurementMedicationRef>();
             foreach (var item in measurementMedicationRef.memoryUpdatedMeasurements)
             {
-                MeasurementMedicationRef newofferdetailitem = new MeasurementMedicationRef();
-                newofferdetailitem.MedicationId = item.MedicationId;
-                newofferdetailitem.DoseDisplayValueOnly = item.DoseDisplayValueOnly;
-                newofferdetailitem.Dose = item.Dose;
-                newofferdetailitem.DoseUnit = item.DoseUnit;
-                newofferdetailitem.HowOftenTaken = item.HowOftenTaken;
-                newofferdetailitem.PatientId = GeneralDeclaration.currentSelectedPatientId;
-                newofferdetailitem.MedicationName = item.MedicationName;
+                MeasurementMedicationRef medicationRefCopy = new MeasurementMedicationRef();
+                medicationRefCopy.MedicationId = item.MedicationId;
+                medicationRefCopy.DoseDisplayValueOnly = item.DoseDisplayValueOnly;
+                medicationRefCopy.Dose = item.Dose;
+                medicationRefCopy.DoseUnit = item.DoseUnit;
+                medicationRefCopy.HowOftenTaken = item.HowOftenTaken;
+                medicationRefCopy.PatientId = GeneralDeclaration.currentSelectedPatientId;
+                medicationRefCopy.MedicationName = item.MedicationName;
 
-                memoryUpdatedMedications.Add(newofferdetailitem);
+                memoryUpdatedMedications.Add(medicationRefCopy);
             }
             UpdateMedicineNames();
         }

@@ -67,7 +67,7 @@ namespace MilaBex.Client.HelperClasses
 
                 // The table is added after the count paragraph in the same last section, so this
                 // call must stay after paragraph1 is added to keep the count above the table.
-                CreateActivityGridDocument(document, medicationMeasurements, true);
+                CreateMedicationGridDocument(document, medicationMeasurements, true);
             }
             else
             {
@@ -115,7 +115,7 @@ namespace MilaBex.Client.HelperClasses
                 GeneralDeclaration.IsRestIndicatorShow = true;
             return masterMedication;
         }
-        public static void CreateActivityGridDocument(RadDocument document, PDFExportMedications medicationMeasurements, bool isShowColumnHeaders = true)
+        public static void CreateMedicationGridDocument(RadDocument document, PDFExportMedications medicationMeasurements, bool isShowColumnHeaders = true)
         {
             // The last-section lookup is repeated so this method also works when called on its own
             // with a document that has no sections.

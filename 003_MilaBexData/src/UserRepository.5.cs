@@ -184,7 +184,7 @@ namespace MilaBex.Data
 
                     DataTable dt = new DataTable();
                     dt = oConnectionClass.ExecuteQuery(query).Tables[0];
-                    var doctordata = (from data in dt.AsEnumerable()
+                    var lastInserted = (from data in dt.AsEnumerable()
                                       select new
                                       {
                                           result = data.Field<int>("result")
@@ -192,7 +192,7 @@ namespace MilaBex.Data
                     // History is recorded only outside synchronization, and it uses the stored row
                     // so that defaults set by the database are captured too.
                     if (!GeneralDeclaration.IsSynchronization)
-                        InsertGlucoseSettingsHistory(SelectGlucoseSettingsById(doctordata.result));
+                        InsertGlucoseSettingsHistory(SelectGlucoseSettingsById(lastInserted.result));
                 }
             }
             catch (Exception ex)

@@ -32,12 +32,12 @@ namespace MilaBex.Data
                 // DeletedDate are returned so the caller can tell.
                 string Query = "select * from UserTargetWeight where TargetWeightId = " + id + "";
 
-                DataTable dtUserChairHeightResult = new DataTable();
+                DataTable dtTargetWeight = new DataTable();
                 // The DataTable created on the line above is replaced at once by the first table
                 // of the result.
-                dtUserChairHeightResult = oConnectionClass.ExecuteQuery(Query).Tables[0];
+                dtTargetWeight = oConnectionClass.ExecuteQuery(Query).Tables[0];
 
-                UserTargetWeight userTargetWeight = (from data in dtUserChairHeightResult.AsEnumerable()
+                UserTargetWeight userTargetWeight = (from data in dtTargetWeight.AsEnumerable()
                                            select new UserTargetWeight
                                            {
                                                // Field<T> with a non-nullable type throws on
@@ -94,10 +94,10 @@ namespace MilaBex.Data
                 // failure, and an empty list when the patient has none.
                 string query = "select * from UserTargetWeight where PatientId = " + patientId + " and  IsDeleted = false";
 
-                DataTable dtWeightChair = new DataTable();
-                dtWeightChair = oConnectionClass.ExecuteQuery(query).Tables[0];
+                DataTable dtTargetWeight = new DataTable();
+                dtTargetWeight = oConnectionClass.ExecuteQuery(query).Tables[0];
 
-                List<UserTargetWeight> usertargetWeight = (from data in dtWeightChair.AsEnumerable()
+                List<UserTargetWeight> usertargetWeight = (from data in dtTargetWeight.AsEnumerable()
                                                  select new UserTargetWeight
                                                  {
                                                      TargetWeightId = data.Field<int>("TargetWeightId"),
@@ -142,12 +142,12 @@ namespace MilaBex.Data
                 // Unlike GetUserTargetWeightById, this returns null for a soft-deleted goal.
                 string query = "select * from UserTargetWeight where TargetWeightId = " + targetWeightId + " and  IsDeleted = false";
 
-                DataTable dtWeightChair = new DataTable();
-                dtWeightChair = oConnectionClass.ExecuteQuery(query).Tables[0];
+                DataTable dtTargetWeight = new DataTable();
+                dtTargetWeight = oConnectionClass.ExecuteQuery(query).Tables[0];
 
                 // This projection fills fewer fields than GetUserTargetWeightById. UpdatedDate,
                 // DeletedDate, IsDeleted, IsNewRecord and UpdatedSource keep their defaults.
-                UserTargetWeight usertargetWeight = (from data in dtWeightChair.AsEnumerable()
+                UserTargetWeight usertargetWeight = (from data in dtTargetWeight.AsEnumerable()
                                                      select new UserTargetWeight
                                                      {
                                                          TargetWeightId = data.Field<int>("TargetWeightId"),
@@ -196,12 +196,12 @@ namespace MilaBex.Data
                     targetDate.ToString("yyyyMMdd", GeneralDeclaration.UserMachineCultureInfo)+
                     "' and  IsDeleted = false  ";
 
-                DataTable dtWeightChair = new DataTable();
-                dtWeightChair = oConnectionClass.ExecuteQuery(query).Tables[0];
+                DataTable dtTargetWeight = new DataTable();
+                dtTargetWeight = oConnectionClass.ExecuteQuery(query).Tables[0];
 
                 // Only the first row is returned when several live goals share the same day. There
                 // is no ORDER BY, so which row comes first is not fixed by this query.
-                UserTargetWeight usertargetWeight = (from data in dtWeightChair.AsEnumerable()
+                UserTargetWeight usertargetWeight = (from data in dtTargetWeight.AsEnumerable()
                                                      select new UserTargetWeight
                                                      {
                                                          TargetWeightId = data.Field<int>("TargetWeightId"),
@@ -255,13 +255,13 @@ namespace MilaBex.Data
                                 startDate.ToString("yyyyMMdd", GeneralDeclaration.UserMachineCultureInfo) +
                                  "' and  IsDeleted = false)) and PatientId = " + patientId + " and IsDeleted = false";
 
-                DataTable dtWeightChair = new DataTable();
-                dtWeightChair = oConnectionClass.ExecuteQuery(query).Tables[0];
+                DataTable dtTargetWeight = new DataTable();
+                dtTargetWeight = oConnectionClass.ExecuteQuery(query).Tables[0];
 
                 // Returns 0 when there is no earlier goal in the window, so a caller cannot tell
                 // "none" from a stored value of 0. If several rows share the maximum date, the
                 // first row returned is used.
-                decimal previousTargetWeight = dtWeightChair.Rows.Count > 0 ? Convert.ToDecimal(dtWeightChair.Rows[0]["TargetWeightKg"]) : 0;
+                decimal previousTargetWeight = dtTargetWeight.Rows.Count > 0 ? Convert.ToDecimal(dtTargetWeight.Rows[0]["TargetWeightKg"]) : 0;
                 
                 return previousTargetWeight;
             }
@@ -294,13 +294,13 @@ namespace MilaBex.Data
                                "' and Format(TargetDate,'yyyyMMdd') <= '" + endDate.ToString("yyyyMMdd", GeneralDeclaration.UserMachineCultureInfo) +
                                "' and  IsDeleted = false";
 
-                DataTable dtWeightChair = new DataTable();
-                dtWeightChair = oConnectionClass.ExecuteQuery(query).Tables[0];
+                DataTable dtTargetWeight = new DataTable();
+                dtTargetWeight = oConnectionClass.ExecuteQuery(query).Tables[0];
 
                 // This projection leaves TargetWeightId, PatientId, Revision, CreatedDate and
                 // Source at their defaults. Callers cannot use these results to look records up
                 // again.
-                List<UserTargetWeight> userTargetWeight = (from data in dtWeightChair.AsEnumerable()
+                List<UserTargetWeight> userTargetWeight = (from data in dtTargetWeight.AsEnumerable()
                                                            select new UserTargetWeight
                                                            {
                                                                TargetStartDate = data.Field<DateTime>("TargetStartDate"),

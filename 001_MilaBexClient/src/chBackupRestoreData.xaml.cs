@@ -438,8 +438,7 @@ namespace MilaBex.Client
             openFileDialog.Filter = "(*.evmeria)|*.evmeria";
             openFileDialog.FilterIndex = 1;
             openFileDialog.RestoreDirectory = true;
-            var result = openFileDialog.ShowDialog();
-            return result;
+            return openFileDialog.ShowDialog();
         }
 
         /// <summary>
@@ -455,8 +454,7 @@ namespace MilaBex.Client
             saveFileDialog.Filter = "(*.evmeria)|*.evmeria";
             saveFileDialog.FilterIndex = 1;
             saveFileDialog.RestoreDirectory = true;
-            var result = saveFileDialog.ShowDialog();
-            return result;
+            return saveFileDialog.ShowDialog();
         }
 
         /// <summary>

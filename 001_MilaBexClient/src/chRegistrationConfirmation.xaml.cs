@@ -239,8 +239,7 @@ namespace MilaBex.Client
                             System.IO.StringReader sr = new System.IO.StringReader(responseString);
                             Newtonsoft.Json.JsonTextReader reader = new Newtonsoft.Json.JsonTextReader(sr);
                             Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
-                            Patient patientResponse = serializer.Deserialize<Patient>(reader);
-                            return patientResponse;
+                            return serializer.Deserialize<Patient>(reader);
                         }
                         else
                         {

@@ -366,8 +366,7 @@ namespace MilaBex.Client
             // That is only ordered because setAnalysis runs after the worker completes.
             lstMeasurement = objMeasurementService.SelectMeasurementsByPatientIdWithDateRange(GeneralDeclaration.currentSelectedPatientId, GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
             // The four true flags request every filter group for the averages.
-            List<List<Measurements>> listOfAverages = objMeasurementService.SelectMeasurementsByPatientIdAndFiltersForAverage(GeneralDeclaration.currentSelectedPatientId, GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, true, true, true, true);
-            return listOfAverages;
+            return objMeasurementService.SelectMeasurementsByPatientIdAndFiltersForAverage(GeneralDeclaration.currentSelectedPatientId, GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, true, true, true, true);
         }
 
         public void setAnalysis(List<List<Measurements>> listOfAverages)

@@ -499,8 +499,7 @@ namespace MilaBex.Client
                 saveFileDialog.Filter = "(*.xls)|*.xls|All files (*.*)|*.*";
             saveFileDialog.FilterIndex = 1;
             saveFileDialog.RestoreDirectory = true;
-            bool? result = saveFileDialog.ShowDialog();
-            return result;
+            return saveFileDialog.ShowDialog();
         }
         #endregion
     }

@@ -201,8 +201,7 @@ namespace MilaBex.Client
             objGlucoseService = new GlucoseMeasurementService();
             // The results depend on GeneralDeclaration.currentSelectedPatientId at the moment the
             // worker runs.
-            List<GlucoseMeasurement> listOfMeasurements = objGlucoseService.GetGlucoseMeasurementsByPatientIdWithDateRange(GeneralDeclaration.currentSelectedPatientId, GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, false, "");
-            return listOfMeasurements;
+            return objGlucoseService.GetGlucoseMeasurementsByPatientIdWithDateRange(GeneralDeclaration.currentSelectedPatientId, GeneralDeclaration.FromDate, GeneralDeclaration.ToDate, false, "");
         }
 
         /// <summary>
@@ -475,8 +474,7 @@ namespace MilaBex.Client
                 // The average is taken in decimal over SugarLevelForSettingsUnit. For example,
                 // 5.2, 6.0 and 7.1 mmol/L give 6.1, and "N1" shows "6.1".
                 decimal glucoseMeasurementAvg = listOfMeasurements.Select(breakfastData => breakfastData.SugarLevelForSettingsUnit).Average();
-                string avg = HelperMethods.GetEmptyStringForZeroOrNull(glucoseMeasurementAvg, noOfDecimalsToDisplay);
-                return avg;
+                return HelperMethods.GetEmptyStringForZeroOrNull(glucoseMeasurementAvg, noOfDecimalsToDisplay);
         }
 
         /// <summary>

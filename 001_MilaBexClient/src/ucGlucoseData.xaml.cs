@@ -707,8 +707,7 @@ namespace MilaBex.Client
             saveFileDialog.FilterIndex = 1;
             saveFileDialog.RestoreDirectory = true;
 
-            bool? result = saveFileDialog.ShowDialog();
-            return result;
+            return saveFileDialog.ShowDialog();
         }
         #endregion
     }

@@ -504,8 +504,7 @@ namespace MilaBex.Client
             this.saveFileDialog.FilterIndex = 1;
             this.saveFileDialog.RestoreDirectory = true;
 
-            bool? dialogResult = this.saveFileDialog.ShowDialog();
-            return dialogResult;
+            return this.saveFileDialog.ShowDialog();
         }
 
         #endregion

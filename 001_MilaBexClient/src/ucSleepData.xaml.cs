@@ -487,8 +487,7 @@ namespace MilaBex.Client
             saveFileDialog.FilterIndex = 1;
             // Puts the process's current directory back after the dialog closes.
             saveFileDialog.RestoreDirectory = true;
-            bool? result = saveFileDialog.ShowDialog();
-            return result;
+            return saveFileDialog.ShowDialog();
         }
     }
 }

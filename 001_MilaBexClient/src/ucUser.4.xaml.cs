@@ -559,8 +559,7 @@ namespace MilaBex.Client
             if (kg != 0)
             {
                 // 2.20462 pounds per kilogram. Worked example: 70 kg is about 154.32 lb.
-                double _lbs = 2.20462 * kg;
-                return _lbs;
+                return 2.20462 * kg;
             }
             else
                 return 0;
@@ -570,8 +569,7 @@ namespace MilaBex.Client
         {
             if (pound != 0)
             {
-                double _Kg = Convert.ToDouble(pound / 2.20462);
-                return _Kg;
+                return Convert.ToDouble(pound / 2.20462);
             }
             else
                 return 0;
@@ -650,8 +648,7 @@ namespace MilaBex.Client
             {
                 // double.Parse uses the current culture. Any parse failure, including null input,
                 // is logged and returns 0.
-                double _dblString = double.Parse(dblString);
-                return _dblString;
+                return double.Parse(dblString);
             }
             catch (Exception ex)
             {
@@ -666,8 +663,7 @@ namespace MilaBex.Client
             {
                 // Empty, non-numeric or overflowing input is logged and returns 0. So 0 also
                 // stands for "unparseable".
-                int _intString = int.Parse(intString);
-                return _intString;
+                return int.Parse(intString);
             }
             catch (Exception ex)
             {

@@ -635,8 +635,7 @@ namespace MilaBex.Client.HelperClasses
         {
             try
             {
-                ClientCallDetails objClient = new PatientService().GetWEBAPIAccessDetailsByPatientID(GeneralDeclaration.currentSelectedPatientId);
-                return objClient;
+                return new PatientService().GetWEBAPIAccessDetailsByPatientID(GeneralDeclaration.currentSelectedPatientId);
             }
             catch (Exception ex)
             {

@@ -238,8 +238,7 @@ namespace MilaBex.Core
             {
                 // Pounds are turned into kilograms with 2.20462 lb per kg before the shared metric
                 // formula is applied.
-                int BMR = CalculateBMR(gender, (weight / 2.20462), height, age);
-                return BMR;
+                return CalculateBMR(gender, (weight / 2.20462), height, age);
             }
             catch (Exception ex)
             {
@@ -260,8 +259,7 @@ namespace MilaBex.Core
         {
             try
             {
-                int BMR = CalculateBMR(gender, weight, height, age);
-                return BMR;
+                return CalculateBMR(gender, weight, height, age);
             }
             catch (Exception ex)
             {

@@ -478,8 +478,7 @@ namespace MilaBex.Core
                 MeasurementDate = m.MeasurementDate.Value.ToShortDateString(),
                 MeasurementDateView = m.MeasurementDate.Value.ToShortDateString().Substring(0, 6)
             }).ToList();
-            var sortedchartdata = chartdata.OrderBy(r => r.dtMeasurementDate).ToList();
-            return sortedchartdata;
+            return chartdata.OrderBy(r => r.dtMeasurementDate).ToList();
         }
         public static List<PulseOximeter> GetAveragePOMeasurementsByDay(List<PulseOximeter> sourceData)
         {
@@ -521,8 +520,7 @@ namespace MilaBex.Core
                 MeasurementDate = m.MeasurementDate.Value,
                 MeasurementDateView = m.MeasurementDate.Value.ToShortDateString().Substring(0, 6)
             }).ToList();
-            var sortedchartdata = results.OrderBy(r => r.MeasurementDate).ToList();
-            return sortedchartdata;
+            return results.OrderBy(r => r.MeasurementDate).ToList();
         }
 
         public static List<PulseMeasurements> GetAveragePUMeasurementsByDay(List<PulseMeasurements> sourceData)
@@ -564,8 +562,7 @@ namespace MilaBex.Core
                 EndTime = m.EndTime,
                 MeasurementDate = m.MeasurementDate
             }).ToList();
-            var sortedchartdata = results.OrderBy(r => r.MeasurementDate).ToList();
-            return sortedchartdata;
+            return results.OrderBy(r => r.MeasurementDate).ToList();
         }
 
         /// <summary>
@@ -630,8 +627,7 @@ namespace MilaBex.Core
                 Comment = m.Comment,
                 MeasurementDate = m.MeasurementDate
             }).ToList();
-            var sortedchartdata = results.OrderBy(r => r.MeasurementDate).ToList();
-            return sortedchartdata;
+            return results.OrderBy(r => r.MeasurementDate).ToList();
         }
 
         /// <summary>
@@ -779,8 +775,7 @@ namespace MilaBex.Core
         {
             var durationSettingID = GetDeviceClassDurationSettingId(measurementTime, deviceClassId, patientId);
 
-            var Duration = GeneralDeclaration.DurationSettingsForAllUsers.Where(durations => durations.DeviceClassDurationSettingID == durationSettingID).Select(durations => durations.Duration).FirstOrDefault();
-            return Duration;
+            return GeneralDeclaration.DurationSettingsForAllUsers.Where(durations => durations.DeviceClassDurationSettingID == durationSettingID).Select(durations => durations.Duration).FirstOrDefault();
         }
 
         public static int GetDeviceClassDurationSettingId(DateTime? measurementTime, int deviceClassId, int patientId)

@@ -69,8 +69,7 @@ namespace MilaBex.Core.Entity
                     TimeSpan result = TimeSpan.FromSeconds(Convert.ToDouble(NormalDuration));
                     // Seconds are dropped and days are not shown: 5459 gives "01:30", and 90000
                     // (one day one hour) gives "01:00".
-                    String str = result.ToString(@"hh\:mm");
-                    return str;
+                    return result.ToString(@"hh\:mm");
                 }
                 else
                 return "0";
@@ -86,8 +85,7 @@ namespace MilaBex.Core.Entity
                 if (IntensiveDuration != 0)
                 {
                     TimeSpan result = TimeSpan.FromSeconds(Convert.ToDouble(IntensiveDuration));
-                    String str = result.ToString(@"hh\:mm");
-                    return str;
+                    return result.ToString(@"hh\:mm");
                 }
                 else
                 return "0";

@@ -484,8 +484,7 @@ namespace MilaBex.Core.Entity {
                 // also keeps the cast below from reading a null value.
                 if (TotalNormalDuration.GetValueOrDefault() != 0) {
                     TimeSpan t = new TimeSpan(0, 0, (int)TotalNormalDuration);
-                    string tt = t.ToString(@"hh\:mm");
-                    return tt;
+                    return t.ToString(@"hh\:mm");
                 } else {
                     return "0";
                 }
@@ -499,8 +498,7 @@ namespace MilaBex.Core.Entity {
             get {
                 if (TotalIntensiveDuration.GetValueOrDefault() != 0) {
                     TimeSpan t = new TimeSpan(0, 0, (int)TotalIntensiveDuration);
-                    string tt = t.ToString(@"hh\:mm");
-                    return tt;
+                    return t.ToString(@"hh\:mm");
                 } else {
                     return "0";
                 }

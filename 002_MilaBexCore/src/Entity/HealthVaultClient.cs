@@ -264,8 +264,7 @@ namespace MilaBex.Core.Entity
 
                 // Exactly one filter was added, so GetMatchingItems returns one collection, and
                 // index 0 holds that filter's results.
-                HealthRecordItemCollection matches = (searcher.GetMatchingItems())[0];
-                return matches;
+                return (searcher.GetMatchingItems())[0];
             }
         }
 
@@ -288,8 +287,7 @@ namespace MilaBex.Core.Entity
                 HealthRecordFilter BPFilter = new HealthRecordFilter(Microsoft.Health.ItemTypes.BloodPressure.TypeId);
                 searcher.Filters.Add(BPFilter);
 
-                HealthRecordItemCollection matches = (searcher.GetMatchingItems())[0];
-                return matches;
+                return (searcher.GetMatchingItems())[0];
             }
         }
 
@@ -334,8 +332,7 @@ namespace MilaBex.Core.Entity
                 HealthRecordFilter scaleFilter = new HealthRecordFilter(Microsoft.Health.ItemTypes.BodyComposition.TypeId);
                 searcher.Filters.Add(scaleFilter);
 
-                HealthRecordItemCollection matches = (searcher.GetMatchingItems())[0];
-                return matches;
+                return (searcher.GetMatchingItems())[0];
             }
         }
 
@@ -358,8 +355,7 @@ namespace MilaBex.Core.Entity
                 HealthRecordFilter weightFilter = new HealthRecordFilter(Microsoft.Health.ItemTypes.BloodGlucose.TypeId);
                 searcher.Filters.Add(weightFilter);
 
-                HealthRecordItemCollection matches = (searcher.GetMatchingItems())[0];
-                return matches;
+                return (searcher.GetMatchingItems())[0];
             }
         }
 

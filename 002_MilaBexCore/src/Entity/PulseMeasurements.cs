@@ -130,8 +130,7 @@ namespace MilaBex.Core.Entity
                     // The hh specifier shows only the hours component and drops whole days: 90
                     // minutes gives "01:30", and 1500 minutes (25 hours) gives "01:00".
                     TimeSpan t = TimeSpan.FromMinutes(Duration);
-                    string minutesconverted = t.ToString(@"hh\:mm");
-                    return minutesconverted;
+                    return t.ToString(@"hh\:mm");
                 }
                 else
                 {

@@ -564,8 +564,7 @@ namespace MilaBex.Core.Entity
                     // gives "01:00". Custom TimeSpan formats print no sign, so -90 also gives
                     // "01:30".
                     TimeSpan time = TimeSpan.FromMinutes(Duration);
-                    string display = time.ToString(@"hh\:mm");
-                    return display;
+                    return time.ToString(@"hh\:mm");
                 }
                 else
                 {

@@ -262,8 +262,7 @@ namespace MilaBex.Core.Entity
                     // hh prints only the TimeSpan Hours component (0 to 23), so 1500 minutes
                     // becomes 1 day 1 hour and shows as "01:00". Example: 450 minutes gives 7 h 30
                     // min, "07:30". Custom TimeSpan format strings need .NET Framework 4 or later.
-                    string timeStringToSleep = timespanToSleep.ToString("hh':'mm");
-                    return timeStringToSleep;
+                    return timespanToSleep.ToString("hh':'mm");
                 }
 
                 
@@ -281,8 +280,7 @@ namespace MilaBex.Core.Entity
                 else { int hour_Toawake = (int)this.Awake / 60;
                 int remaingmins_Toawake = (int)(this.Awake - (hour_Toawake * 60));
                 TimeSpan timespanToAwake = new TimeSpan(hour_Toawake, remaingmins_Toawake, 0);
-                string timeStringToAwake = timespanToAwake.ToString("hh':'mm");
-                return timeStringToAwake; }
+                return timespanToAwake.ToString("hh':'mm"); }
             }
         }
         /// <summary>
@@ -300,8 +298,7 @@ namespace MilaBex.Core.Entity
                     int hour_deep = (int)this.DeepSleep / 60;
                     int remaingmins_deep = (int)(this.DeepSleep - (hour_deep * 60));
                     TimeSpan timespandeep = new TimeSpan(hour_deep, remaingmins_deep, 0);
-                    string timeStringdeep = timespandeep.ToString("hh':'mm");
-                    return timeStringdeep;
+                    return timespandeep.ToString("hh':'mm");
 
                 }
             }
@@ -317,8 +314,7 @@ namespace MilaBex.Core.Entity
                     int hour_light = (int)this.LightSleep / 60;
                     int remaingmins_light = (int)(this.LightSleep - (hour_light * 60));
                     TimeSpan timespanlight = new TimeSpan(hour_light, remaingmins_light, 0);
-                    string timeStringlight = timespanlight.ToString("hh':'mm");
-                    return timeStringlight;
+                    return timespanlight.ToString("hh':'mm");
                 }
             }
         }
@@ -337,8 +333,7 @@ namespace MilaBex.Core.Entity
                     int hour_goal = (int)this.GoalSleep / 60;
                     int remaingmins_goal = (int)(this.GoalSleep - (hour_goal * 60));
                     TimeSpan timespangoal = new TimeSpan(hour_goal, remaingmins_goal, 0);
-                    string timeStringgoal = timespangoal.ToString("hh':'mm");
-                    return timeStringgoal;
+                    return timespangoal.ToString("hh':'mm");
                 }
             }
         }
@@ -558,8 +553,7 @@ namespace MilaBex.Core.Entity
                     int hour_deep = DeepSleepInMinutes / 60;
                     int remaingmins_deep = (int)(DeepSleepInMinutes - (hour_deep * 60));
                     TimeSpan timespandeep = new TimeSpan(hour_deep, remaingmins_deep, 0);
-                    string timeStringdeep = timespandeep.ToString("hh':'mm");
-                    return timeStringdeep;
+                    return timespandeep.ToString("hh':'mm");
                 }
             }
         }
@@ -581,8 +575,7 @@ namespace MilaBex.Core.Entity
                     int hour_light = LightSleepInMinutes / 60;
                     int remaingmins_light = (int)(LightSleepInMinutes - (hour_light * 60));
                     TimeSpan timespanlight = new TimeSpan(hour_light, remaingmins_light, 0);
-                    string timeStringlight = timespanlight.ToString("hh':'mm");
-                    return timeStringlight;
+                    return timespanlight.ToString("hh':'mm");
 
                 }
             }
@@ -605,8 +598,7 @@ namespace MilaBex.Core.Entity
                     int hour_awake = AwakeInMinutes / 60;
                     int remaingmins_awake = (int)(AwakeInMinutes - (hour_awake * 60));
                     TimeSpan timespanawake = new TimeSpan(hour_awake, remaingmins_awake, 0);
-                    string timeStringawake = timespanawake.ToString("hh':'mm");
-                    return timeStringawake;
+                    return timespanawake.ToString("hh':'mm");
                 }
             }
         }

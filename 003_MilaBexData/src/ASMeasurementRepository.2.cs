@@ -209,8 +209,7 @@ namespace MilaBex.Data
             {
                 ConnectionClass connectionClass = new ConnectionClass();
                 string sb = "DELETE FROM ASMeasurements_History where PatientID = " + patientId;
-                int affectedRows = connectionClass.ExecuteNonQuery(sb.ToString());
-                return affectedRows;
+                return connectionClass.ExecuteNonQuery(sb.ToString());
             }
             catch (Exception Exc)
             {
@@ -228,8 +227,7 @@ namespace MilaBex.Data
             {
                 ConnectionClass connectionClass = new ConnectionClass();
                 string sb = "DELETE FROM ASMeasurementDetails_History where PatientID = " + patientId;
-                int affectedRows = connectionClass.ExecuteNonQuery(sb.ToString());
-                return affectedRows;
+                return connectionClass.ExecuteNonQuery(sb.ToString());
             }
             catch (Exception Exc)
             {

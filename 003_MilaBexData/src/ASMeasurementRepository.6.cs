@@ -65,8 +65,7 @@ namespace MilaBex.Data
                 // ToList forces the query to run inside the try block. If a deferred enumerable
                 // were returned instead, errors from mapping or from detail loading would surface
                 // at the caller, outside the logging.
-                var test = measurement.ToList();
-                return test;
+                return measurement.ToList();
 
 
             }

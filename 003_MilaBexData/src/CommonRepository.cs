@@ -484,8 +484,7 @@ namespace MilaBex.Data
                 // Only an existing counter row is changed. When no row matches the table and user,
                 // nothing is inserted and 0 is returned, the same value as on error.
                 string selectQuery = "Update [LastUsedIdentity] SET [Counter] = " + counter + " where TableName =  '" + EscapeSql(tableName) + "' and  UserId = "+ patientId +"";
-                int result = oConnectionClass.ExecuteNonQuery(selectQuery);
-                return result;
+                return oConnectionClass.ExecuteNonQuery(selectQuery);
             }
             catch (Exception ex)
             {
@@ -795,8 +794,7 @@ namespace MilaBex.Data
                 lastUsedIdentitySb.Append("'" + EscapeSql(objSynchronizationQueue.RecordData) + "')");
                 // Returns the affected row count, normally 1. It returns 0 when an error was
                 // logged.
-                int result = oConnectionClass.ExecuteNonQuery(lastUsedIdentitySb.ToString());
-                return result;
+                return oConnectionClass.ExecuteNonQuery(lastUsedIdentitySb.ToString());
             }
             catch (Exception ex)
             {

@@ -154,8 +154,7 @@ namespace MilaBex.Data
                 cmd.CommandText = strQuery;
                 cmd.CommandType = CommandType.Text;
                 conn.Open();
-                int val = cmd.ExecuteNonQuery();
-                return val;
+                return cmd.ExecuteNonQuery();
             }
             catch(Exception ex)
             {

@@ -1217,8 +1217,7 @@ namespace MilaBex.Data
                 cmd.Connection = oleDbConnection;
                 cmd.CommandText = strQuery;
                 cmd.CommandType = CommandType.Text;
-                int i = cmd.ExecuteNonQuery();
-                return i;
+                return cmd.ExecuteNonQuery();
             }
             catch (Exception ex)
             {

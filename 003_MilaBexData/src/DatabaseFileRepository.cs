@@ -157,8 +157,7 @@ namespace MilaBex.Data
         {
             // The newest file is chosen by creation time, not last write time; an empty list makes
             // FirstOrDefault return null and this line throw.
-            string latestDBPath = databaseList.OrderByDescending(data => data.CreatedDate).ToList().FirstOrDefault().DatabasePath.ToString();
-            return latestDBPath;
+            return databaseList.OrderByDescending(data => data.CreatedDate).ToList().FirstOrDefault().DatabasePath.ToString();
         }
     }
 }

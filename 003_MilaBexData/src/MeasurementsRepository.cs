@@ -502,8 +502,7 @@ namespace MilaBex.Data
                 // A hard delete of the patient's history rows. Unlike the other deletes, it is not
                 // a soft delete.
                 string sqlCommand = "DELETE FROM Measurements_History where PatientID = " + patientId;
-                int recordCount = connectionClass.ExecuteNonQuery(sqlCommand.ToString());
-                return recordCount;
+                return connectionClass.ExecuteNonQuery(sqlCommand.ToString());
             }
             catch (Exception ex)
             {

@@ -244,8 +244,7 @@ namespace MilaBex.Data
             {
                 ConnectionClass oConnectionClass = new ConnectionClass();
                 string query = "DELETE FROM Medication_History where PatientID = " + patientId;
-                int result = oConnectionClass.ExecuteNonQuery(query.ToString());
-                return result;
+                return oConnectionClass.ExecuteNonQuery(query.ToString());
             }
             catch (Exception exe)
             {
@@ -1012,8 +1011,7 @@ namespace MilaBex.Data
             {
                 ConnectionClass oConnectionClass = new ConnectionClass();
                 string query = "DELETE FROM MeasurementMedicationRef_History where PatientID = " + patientId;
-                int result = oConnectionClass.ExecuteNonQuery(query.ToString());
-                return result;
+                return oConnectionClass.ExecuteNonQuery(query.ToString());
             }
             catch (Exception exe)
             {

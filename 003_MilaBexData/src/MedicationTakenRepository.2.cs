@@ -415,8 +415,7 @@ namespace MilaBex.Data
             {
                 ConnectionClass oConnectionClass = new ConnectionClass();
                 string query = "DELETE FROM Medication_History where PatientID = " + patientId;
-                int RowsAffected = oConnectionClass.ExecuteNonQuery(query.ToString());
-                return RowsAffected;
+                return oConnectionClass.ExecuteNonQuery(query.ToString());
             }
             catch (Exception ex)
             {

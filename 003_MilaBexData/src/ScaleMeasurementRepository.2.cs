@@ -208,8 +208,7 @@ namespace MilaBex.Data
             {
                 var objConnectionClass = new ConnectionClass();
                 var querysb = string.Concat("DELETE FROM ScaleMeasurement_History where PatientID = ", patientId);
-                var result = objConnectionClass.ExecuteNonQuery(querysb.ToString());
-                return result;
+                return objConnectionClass.ExecuteNonQuery(querysb.ToString());
             }
             catch (Exception ex)
             {

@@ -440,8 +440,7 @@ namespace MilaBex.Data
                 string strDelete = "DELETE FROM UserTargetWeight_History where PatientID = " + patientId;
                 // The return value is the number of history rows removed. It is 0 for a patient
                 // with no history, and also 0 on failure.
-                int res = oConnectionClass.ExecuteNonQuery(strDelete.ToString());
-                return res;
+                return oConnectionClass.ExecuteNonQuery(strDelete.ToString());
             }
             catch (Exception ex)
             {

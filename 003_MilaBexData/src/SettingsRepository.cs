@@ -179,8 +179,7 @@ namespace MilaBex.Data
                 // Overwrites Source on every Settings row with the value taken from the restored
                 // database.
                 commandText.Append("Source = '" + EscapeSql(settings.Source) + "'");
-                int result = connectionClass.ExecuteNonQuery(commandText.ToString());
-                return result;
+                return connectionClass.ExecuteNonQuery(commandText.ToString());
             }
             catch (Exception ex)
             {
@@ -200,8 +199,7 @@ namespace MilaBex.Data
                 // Deletes every Settings_History row. The patientId parameter is not used in the
                 // query.
                 string commandText = "DELETE FROM Settings_History ";
-                int result = connectionClass.ExecuteNonQuery(commandText.ToString());
-                return result;
+                return connectionClass.ExecuteNonQuery(commandText.ToString());
             }
             catch (Exception ex)
             {
@@ -690,8 +688,7 @@ namespace MilaBex.Data
                 commandText.Append("Revision = Revision + 1,");
                 commandText.Append("GlobalTime = '" + DateTime.Now.ToUniversalTime().ToString(GeneralDeclaration.UserMachineCultureInfo) + "' ");
                 commandText.Append("where IsDeleted = false AND UserId = " + patientId);
-                var result = connectionClass.ExecuteNonQuery(commandText.ToString());
-                return result;
+                return connectionClass.ExecuteNonQuery(commandText.ToString());
             }
             catch (Exception ex)
             {

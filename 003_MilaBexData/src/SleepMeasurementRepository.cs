@@ -1124,8 +1124,7 @@ namespace MilaBex.Data
                 }
 
                 DataTable dt = con.ExecuteQuery(sqlQuery).Tables[0];
-                var result = dt.AsEnumerable().Select(data => new SleepMaster().Date = data.Field<DateTime>("Date")).ToList();
-                return result;
+                return dt.AsEnumerable().Select(data => new SleepMaster().Date = data.Field<DateTime>("Date")).ToList();
             }
             catch (Exception ex)
             {

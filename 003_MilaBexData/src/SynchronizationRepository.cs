@@ -206,8 +206,7 @@ namespace MilaBex.Data
                 // All the statements go to the connection in one call, and the result is whatever
                 // ExecuteNonQueryList reports. Because any exception also returns 0, a caller
                 // cannot tell a failure from zero rows affected.
-                int result = oConnectionClass.ExecuteNonQueryList(insertRecordHistoryList);
-                return result;
+                return oConnectionClass.ExecuteNonQueryList(insertRecordHistoryList);
             }
             catch (Exception ex)
             {
@@ -391,8 +390,7 @@ namespace MilaBex.Data
                 // This removes every queued row for the patient, whatever table it belongs to.
                 string sqlString = "DELETE FROM SynchronizationQueue where UserID = " + patientId;
 
-                int result = oConnectionClass.ExecuteNonQuery(sqlString.ToString());
-                return result;
+                return oConnectionClass.ExecuteNonQuery(sqlString.ToString());
             }
             catch (Exception ex)
             {
@@ -789,8 +787,7 @@ namespace MilaBex.Data
                 // all users.
                 if (patientId > 0)
                     sqlString += " where  UserId in (" + patientId + " ) ";
-                int result = oConnectionClass.ExecuteNonQuery(sqlString.ToString());
-                return result;
+                return oConnectionClass.ExecuteNonQuery(sqlString.ToString());
             }
             catch (Exception ex)
             {

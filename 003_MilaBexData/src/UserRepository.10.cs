@@ -78,8 +78,7 @@ namespace MilaBex.Data
                 // them with the same culture.
                 _updateExpenceQuery.Append("UpdatedDate = '" + DateTime.Now.ToString(GeneralDeclaration.UserMachineCultureInfo) + "' ");
                 _updateExpenceQuery.Append("where PatientID = " + patientID);
-                int retVal = oConnectionClass.ExecuteNonQuery(_updateExpenceQuery.ToString());
-                return retVal;
+                return oConnectionClass.ExecuteNonQuery(_updateExpenceQuery.ToString());
             }
             catch (Exception ex)
             {
@@ -103,8 +102,7 @@ namespace MilaBex.Data
                 _updateExpenceQuery.Append("CloudPassword = '" + EscapeSqlValue(cloudPassword) + "' ");
                 // The password is stored exactly as passed in. Only quotes are escaped.
                 _updateExpenceQuery.Append("where PatientID = " + PatientID);
-                int retVal = oConnectionClass.ExecuteNonQuery(_updateExpenceQuery.ToString());
-                return retVal;
+                return oConnectionClass.ExecuteNonQuery(_updateExpenceQuery.ToString());
             }
             catch (Exception ex)
             {
@@ -179,8 +177,7 @@ namespace MilaBex.Data
                 // No online patients yields null rather than an empty list.
                 if (dtResult != null && dtResult.Rows.Count > 0)
                 {
-                    var result = dtResult.AsEnumerable().Select(data => data.Field<int>("PatientID").ConvertToInt32()).ToList();
-                    return result;
+                    return dtResult.AsEnumerable().Select(data => data.Field<int>("PatientID").ConvertToInt32()).ToList();
                 }
                 else return null;
             }

@@ -74,8 +74,7 @@ namespace MilaBex.Data
                 // This deletes every history row for the patient and returns the count. A failure
                 // is logged and gives 0, the same as when no rows matched.
                 query = query.Append("DELETE FROM Patient_History where PatientID = " + patientId);
-                int result = oConnectionClass.ExecuteNonQuery(query.ToString());
-                return result;
+                return oConnectionClass.ExecuteNonQuery(query.ToString());
             }
             catch (Exception ex)
             {

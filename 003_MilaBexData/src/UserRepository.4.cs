@@ -84,8 +84,7 @@ namespace MilaBex.Data
                 // Returns the number of history rows removed, and also 0 when an error is logged.
                 string strquery1 = "DELETE FROM UserDevices_History where PatientID = " + patientId + "";
 
-                int result1 = connection.ExecuteNonQuery(strquery1.ToString());
-                return result1;
+                return connection.ExecuteNonQuery(strquery1.ToString());
             }
             catch (Exception ex) { HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, ex); return 0; }
         }

@@ -137,8 +137,7 @@ namespace MilaBex.Data
             {
                 var oConnectionClass = new ConnectionClass();
                 var deletePatient = "DELETE FROM DeviceClassDurationSettings_History where PatientID = " + patientId;
-                var patientDurationSetting = oConnectionClass.ExecuteNonQuery(deletePatient.ToString());
-                return patientDurationSetting;
+                return oConnectionClass.ExecuteNonQuery(deletePatient.ToString());
             }
             catch (Exception ex)
             {
@@ -405,8 +404,7 @@ namespace MilaBex.Data
             {
                 var oConnectionClass = new ConnectionClass();
                 var deletePatient = "DELETE FROM GlucoseSettings_History where PatientID = " + patientId;
-                var patientGlucoseSetting = oConnectionClass.ExecuteNonQuery(deletePatient.ToString());
-                return patientGlucoseSetting;
+                return oConnectionClass.ExecuteNonQuery(deletePatient.ToString());
             }
             catch (Exception ex)
             {

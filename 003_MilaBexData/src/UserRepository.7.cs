@@ -541,8 +541,7 @@ namespace MilaBex.Data
 
                 // The cast to int throws when max() yields DBNull. That exception lands in the
                 // catch block, which returns 0, the same value as a failed insert.
-                var finalResult = oDataTable.AsEnumerable().Select(data => data.Field<int>("result")).FirstOrDefault();
-                return finalResult;
+                return oDataTable.AsEnumerable().Select(data => data.Field<int>("result")).FirstOrDefault();
             }
             catch (Exception ex)
             {

@@ -240,8 +240,7 @@ namespace MilaBex.Data
                 string response = dtResult.AsEnumerable().Select(data => data.Field<string>("result")).FirstOrDefault();
                 if (response != null && response != string.Empty)
                 {
-                    Guid finalIdentifier = new Guid(response);
-                    return finalIdentifier;
+                    return new Guid(response);
                 }
                 else
                     return Guid.Empty;

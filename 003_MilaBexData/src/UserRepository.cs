@@ -287,8 +287,7 @@ namespace MilaBex.Data
                 builder.Append("UpdatedDate = '" + System.DateTime.Now.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
                 builder.Append("Revision = Revision + 1 ");
                 builder.Append("where PatientID = " + patient.PatientID);
-                int result = this.oConnectionClass.ExecuteNonQuery(builder.ToString());
-                return result;
+                return this.oConnectionClass.ExecuteNonQuery(builder.ToString());
             }
             catch (Exception exception)
             {
@@ -308,8 +307,7 @@ namespace MilaBex.Data
                 builder.Append("UpdatedDate = '" + System.DateTime.Now.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
                 builder.Append("Revision = Revision + 1 ");
                 builder.Append("where PatientID = " + patientId);
-                int result = this.oConnectionClass.ExecuteNonQuery(builder.ToString());
-                return result;
+                return this.oConnectionClass.ExecuteNonQuery(builder.ToString());
             }
             catch (Exception exception)
             {
@@ -362,8 +360,7 @@ namespace MilaBex.Data
                 builder.Append("Revision = Revision + 1,");
                 builder.Append("DeletedDate = '" + System.DateTime.Now.ToString(GeneralDeclaration.UserMachineCultureInfo) + "' ");
                 builder.Append("where PatientID = " + patientID);
-                int result = this.oConnectionClass.ExecuteNonQuery(builder.ToString());
-                return result;
+                return this.oConnectionClass.ExecuteNonQuery(builder.ToString());
             }
             catch (Exception exception)
             {

@@ -23,8 +23,7 @@ namespace MilaBex.Service
         /// <param name="id"></param>
         public List<ASMeasurementDetails> getDetails(int id)
         {
-            List<ASMeasurementDetails> aSMeasurementDetails = aSMeasurementRepository.getDetailsASRecords(id);
-            return aSMeasurementDetails;
+            return aSMeasurementRepository.getDetailsASRecords(id);
         }
 
         public List<ASChartData> GetActivitySensorChartData(int patientId, DateTime fromDate, DateTime toDate)

@@ -89,8 +89,7 @@ namespace MilaBex.Service
         {
             // The insert and its medicine option are left to the repository; its status string
             // comes back unchanged.
-            string result = pulseOximeterRepository.InsertPulseOximeterManual(pomeasurements, insertMedicine);
-            return result;
+            return pulseOximeterRepository.InsertPulseOximeterManual(pomeasurements, insertMedicine);
         }
 
         /// <summary>
@@ -100,8 +99,7 @@ namespace MilaBex.Service
         /// <returns>Returns updated record status.</returns>
         public string UpdatePOMeasurementsManual(PulseOximeter pomeasurements)
         {
-            string result = pulseOximeterRepository.UpdatePOMeasurementsManual(pomeasurements);
-            return result;
+            return pulseOximeterRepository.UpdatePOMeasurementsManual(pomeasurements);
         }
 
         /// <summary>
@@ -174,8 +172,7 @@ namespace MilaBex.Service
             }
             // Sorted by StartDate, not a measurement date as in the pulse service; a null
             // repository result gives an empty list.
-            List<PulseOximeter> results = (fitleredList ?? new List<PulseOximeter>()).OrderBy(a => a.StartDate).ToList();
-            return results;
+            return (fitleredList ?? new List<PulseOximeter>()).OrderBy(a => a.StartDate).ToList();
         }
 
         /// <summary>

@@ -90,8 +90,7 @@ namespace MilaBex.Service
         {
             // The insert and its medicine option are left entirely to the repository; the returned
             // string is passed back unchanged for the caller to read.
-            string result = pulseRepository.InsertPulseManual(pumeasurements, insertMedicine);
-            return result;
+            return pulseRepository.InsertPulseManual(pumeasurements, insertMedicine);
         }
 
         /// <summary>
@@ -101,8 +100,7 @@ namespace MilaBex.Service
         /// <returns>Returns updated record status.</returns>
         public string UpdatePUMeasurementsManual(PulseMeasurements pumeasurements)
         {
-            string result = pulseRepository.UpdatePUMeasurementsManual(pumeasurements);
-            return result;
+            return pulseRepository.UpdatePUMeasurementsManual(pumeasurements);
         }
 
         /// <summary>
@@ -179,8 +177,7 @@ namespace MilaBex.Service
             // Treats a null repository result as an empty list, and sorts
             // by MeasurementDate ascending; OrderBy keeps rows with equal dates in their fetched
             // order.
-            List<PulseMeasurements> results = (fitleredList ?? new List<PulseMeasurements>()).OrderBy(a => a.MeasurementDate).ToList();
-            return results;
+            return (fitleredList ?? new List<PulseMeasurements>()).OrderBy(a => a.MeasurementDate).ToList();
         }
 
         /// <summary>

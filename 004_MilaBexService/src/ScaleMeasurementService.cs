@@ -341,8 +341,7 @@ namespace MilaBex.Service
 
         public List<UserTargetWeight> GetUsertargetWeightByPatientIdAndDateRange(int patientId, DateTime startDate, DateTime endDate)
         {
-            List<UserTargetWeight> returnValue = scaleMeasurementRepository.GetUsertargetWeightByPatientIdAndDateRange(patientId, startDate, endDate);
-            return returnValue;
+            return scaleMeasurementRepository.GetUsertargetWeightByPatientIdAndDateRange(patientId, startDate, endDate);
         }
 
         public UserTargetWeight InsertUserTargetWeight(UserTargetWeight userTargetWeight)

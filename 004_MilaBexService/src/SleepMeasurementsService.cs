@@ -105,8 +105,7 @@ namespace MilaBex.Service
             Hour = minutes / 60;
             Minutes = minutes - (Hour * 60);
             TimeSpan ts = new TimeSpan(Hour, Minutes, 0);
-            string OutputTime = ts.ToString(@"hh\:mm");
-            return OutputTime;
+            return ts.ToString(@"hh\:mm");
         }
         /// <summary>
         /// The hh format covers only the hours part of the span, so totals of 24 hours or more
@@ -114,8 +113,7 @@ namespace MilaBex.Service
         /// </summary>
         public string convertMinuteToTime(int minute)
         {
-            string OutputTime = TimeSpan.FromMinutes(minute).ToString(@"hh\:mm");
-            return OutputTime;
+            return TimeSpan.FromMinutes(minute).ToString(@"hh\:mm");
         }
         /// <summary>
         /// Rounds to one decimal place: 95 minutes is 1.5833 hours, shown as 1.6. Math.Round uses
@@ -207,8 +205,7 @@ namespace MilaBex.Service
 
             }
             // A null repository result is returned as null; otherwise records are ordered by date.
-            var Measuremnetreport = sleepDatatoReport == null ? null : sleepDatatoReport.OrderBy(a => a.Date).ToList();
-            return Measuremnetreport;
+            return sleepDatatoReport == null ? null : sleepDatatoReport.OrderBy(a => a.Date).ToList();
         }
 
         public List<ChartData> SelectMeasurementsByPatientIdAndFiltersForChart(int patientId, DateTime startDate, DateTime endDate)

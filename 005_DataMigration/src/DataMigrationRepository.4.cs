@@ -263,8 +263,7 @@ namespace DataMigration
                 // Table name and patient id together identify one counter row. If no row matches,
                 // nothing is updated and the count returned is 0.
                 string strQuery = "Update [LastUsedIdentity] SET [Counter] = " + counter + " where TableName =  '" + EscapeSqlValue(tableName) + "' and  UserId = " + patientId;
-                int updateCount = ExecuteNonQueryWithConnectionString(strQuery, oleDbNewConnection);
-                return updateCount;
+                return ExecuteNonQueryWithConnectionString(strQuery, oleDbNewConnection);
             }
             catch (Exception)
             {

@@ -3,7 +3,7 @@ using MilaBex.Data;
 namespace MilaBex.Tests
 {
     /// <summary>
-    /// Issue 3: readings and a profile picture written and read back through the repositories on a
+    /// Readings and a profile picture written and read back through the repositories on a
     /// fresh database made from the shipped schema.
     /// </summary>
     public class DataRepositoryTests : ClientUserDatabase

@@ -1,7 +1,7 @@
 namespace MilaBex.Tests
 {
     /// <summary>
-    /// Issue 4: blood pressure readings from a device, handed on as ucHeader.ProcessBloodPressureData and
+    /// Blood pressure readings from a device, handed on as ucHeader.ProcessBloodPressureData and
     /// chBPShowDataTransfer.SaveMeasurements hand them on.
     /// </summary>
     public class DeviceTransferTests : ClientUserDatabase

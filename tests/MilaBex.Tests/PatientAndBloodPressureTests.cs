@@ -3,7 +3,7 @@ using static MilaBex.Core.Enums;
 namespace MilaBex.Tests
 {
     /// <summary>
-    /// Issue 4: user profiles and blood pressure by hand, through the services as ucUser, chBPEditData,
+    /// User profiles and blood pressure by hand, through the services as ucUser, chBPEditData,
     /// ucBPData, ucBPDataGrid and ucBPAnalysis call them.
     /// </summary>
     public class PatientAndBloodPressureTests : ClientDatabase

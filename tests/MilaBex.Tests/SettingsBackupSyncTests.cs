@@ -131,7 +131,7 @@ namespace MilaBex.Tests
             Assert.NotNull(medicationService.SelectMedicationsforsynchronization(SelectedPatientId));
             Assert.NotNull(new MeasurementsService().SelectMeasurementsforsynchronization(SelectedPatientId));
 
-            // ucUser.6 download: a medication made on another device, then a later change of it.
+            // ucUser.SetDownloadRequestObject download: a medication made on another device, then a later change of it.
             var fromCloud = new Medication
             {
                 PatientId = SelectedPatientId, MedicationName = "Ramipril", Strength = 5m, StrengthUnit = "Milligrams", Dose = 1m, DoseUnit = "Tablets", HowTaken = "Oral",
@@ -193,7 +193,7 @@ namespace MilaBex.Tests
             cara.LocalProfileImage = new byte[] { 4, 5, 6 };
             int caraId = SelectUser(CreateUser(cara));
 
-            // ucUser.6 download for Cara: her picture was removed on another device.
+            // ucUser.SetDownloadRequestObject download for Cara: her picture was removed on another device.
             UserProfilePicture removed = patientService.SelectAllUserProfilePicture().Single(p => p.PatientId == caraId);
             removed.IsDeleted = true;
             removed.ImageData = null;
@@ -218,7 +218,7 @@ namespace MilaBex.Tests
             int benId = CreateAndSelectUser("Ben", "Cole");
             patientService.UserDevicesInsertUpdate(bm58Chosen(benId));
 
-            // ucUser.6 download for Ben: the BM58 given up on another device.
+            // ucUser.SetDownloadRequestObject download for Ben: the BM58 given up on another device.
             var givenUp = new UserDevices
             {
                 PatientId = benId, DeviceId = 1, IsSelected = false, IsDefault = false, UserOnDevice = 0, PowerSavingMode = false, CreatedDate = DateTime.Now,
@@ -234,11 +234,11 @@ namespace MilaBex.Tests
         [Fact]
         public void TheNextUploadStartsAfterTheLastSuccessfulSynchronization()
         {
-            // ucUser.8: with no finished synchronization the cut-off is the earliest date.
+            // ucUser.SynchronizationProcess: with no finished synchronization the cut-off is the earliest date.
             var patientService = new PatientService();
             Assert.Equal(DateTime.MinValue, patientService.GetLastSyncdate());
 
-            // UcUser.7: a synchronization ends with success, a later one does not.
+            // ucUser.UploadRequest: a synchronization ends with success, a later one does not.
             DateTime start = DateTime.UtcNow.AddSeconds(-1);
             patientService.UpdatesynchronizationHistory((int)Enums.SynchronizationStatus.Success, patientService.InsertsynchronizationHistory(SelectedPatientId));
             DateTime end = DateTime.UtcNow.AddSeconds(1);

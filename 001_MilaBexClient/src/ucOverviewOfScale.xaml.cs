@@ -238,9 +238,9 @@ namespace MilaBex.Client
             // element [0] its upper bound. The tooltip shows them in that order, as "low - high".
             radialWHRScale.Ranges.Add(new RadialRange()
             {
-                ToolTip = GeneralDeclaration.WHRRangeDictionary[(WHR)0][1] + " - " + GeneralDeclaration.WHRRangeDictionary[(WHR)0][0],
-                Min = GeneralDeclaration.WHRRangeDictionary[(WHR)0][1],
-                Max = GeneralDeclaration.WHRRangeDictionary[(WHR)0][0],
+                ToolTip = GeneralDeclaration.WHRRangeDictionary[WHR.Normal][1] + " - " + GeneralDeclaration.WHRRangeDictionary[WHR.Normal][0],
+                Min = GeneralDeclaration.WHRRangeDictionary[WHR.Normal][1],
+                Max = GeneralDeclaration.WHRRangeDictionary[WHR.Normal][0],
                 StartWidth = 0.1,
                 EndWidth = 0.1,
                 Location = ScaleObjectLocation.Outside,
@@ -253,9 +253,9 @@ namespace MilaBex.Client
             radialWHRScale.Ranges.Add(new RadialRange()
             {
 
-                ToolTip = GeneralDeclaration.WHRRangeDictionary[(WHR)1][1] + " - " + GeneralDeclaration.WHRRangeDictionary[(WHR)1][0],
-                Min = GeneralDeclaration.WHRRangeDictionary[(WHR)1][1],
-                Max = GeneralDeclaration.WHRRangeDictionary[(WHR)1][0],
+                ToolTip = GeneralDeclaration.WHRRangeDictionary[WHR.High][1] + " - " + GeneralDeclaration.WHRRangeDictionary[WHR.High][0],
+                Min = GeneralDeclaration.WHRRangeDictionary[WHR.High][1],
+                Max = GeneralDeclaration.WHRRangeDictionary[WHR.High][0],
                 StartWidth = 0.1,
                 EndWidth = 0.1,
                 Location = ScaleObjectLocation.Outside,
@@ -418,9 +418,9 @@ namespace MilaBex.Client
             // KeyNotFoundException.
             radialBMIScale.Ranges.Add(new RadialRange()
             {
-                ToolTip = GeneralDeclaration.BMIRangeDictionary[(BMI)0][1] + " - " + GeneralDeclaration.BMIRangeDictionary[(BMI)0][0],
-                Min = GeneralDeclaration.BMIRangeDictionary[(BMI)0][1],
-                Max = GeneralDeclaration.BMIRangeDictionary[(BMI)0][0],
+                ToolTip = GeneralDeclaration.BMIRangeDictionary[BMI.Underweight][1] + " - " + GeneralDeclaration.BMIRangeDictionary[BMI.Underweight][0],
+                Min = GeneralDeclaration.BMIRangeDictionary[BMI.Underweight][1],
+                Max = GeneralDeclaration.BMIRangeDictionary[BMI.Underweight][0],
                 StartWidth = 0.1,
                 EndWidth = 0.1,
                 Location = ScaleObjectLocation.Outside,
@@ -432,9 +432,9 @@ namespace MilaBex.Client
             #region RANGE 2
             radialBMIScale.Ranges.Add(new RadialRange()
             {
-                ToolTip = GeneralDeclaration.BMIRangeDictionary[(BMI)1][1] + " - " + GeneralDeclaration.BMIRangeDictionary[(BMI)1][0],
-                Min = GeneralDeclaration.BMIRangeDictionary[(BMI)1][1],
-                Max = GeneralDeclaration.BMIRangeDictionary[(BMI)1][0],
+                ToolTip = GeneralDeclaration.BMIRangeDictionary[BMI.Normalweight][1] + " - " + GeneralDeclaration.BMIRangeDictionary[BMI.Normalweight][0],
+                Min = GeneralDeclaration.BMIRangeDictionary[BMI.Normalweight][1],
+                Max = GeneralDeclaration.BMIRangeDictionary[BMI.Normalweight][0],
                 StartWidth = 0.1,
                 EndWidth = 0.1,
                 Location = ScaleObjectLocation.Outside,
@@ -446,9 +446,9 @@ namespace MilaBex.Client
             #region RANGE 3
             radialBMIScale.Ranges.Add(new RadialRange()
             {
-                ToolTip = GeneralDeclaration.BMIRangeDictionary[(BMI)2][1] + " - " + GeneralDeclaration.BMIRangeDictionary[(BMI)2][0],
-                Min = GeneralDeclaration.BMIRangeDictionary[(BMI)2][1],
-                Max = GeneralDeclaration.BMIRangeDictionary[(BMI)2][0],
+                ToolTip = GeneralDeclaration.BMIRangeDictionary[BMI.Overweight][1] + " - " + GeneralDeclaration.BMIRangeDictionary[BMI.Overweight][0],
+                Min = GeneralDeclaration.BMIRangeDictionary[BMI.Overweight][1],
+                Max = GeneralDeclaration.BMIRangeDictionary[BMI.Overweight][0],
                 StartWidth = 0.1,
                 EndWidth = 0.1,
                 Location = ScaleObjectLocation.Outside,
@@ -460,9 +460,9 @@ namespace MilaBex.Client
             #region RANGE 4
             radialBMIScale.Ranges.Add(new RadialRange()
             {
-                ToolTip = GeneralDeclaration.BMIRangeDictionary[(BMI)3][1] + " - " + GeneralDeclaration.BMIRangeDictionary[(BMI)3][0],
-                Min = GeneralDeclaration.BMIRangeDictionary[(BMI)3][1],
-                Max = GeneralDeclaration.BMIRangeDictionary[(BMI)3][0],
+                ToolTip = GeneralDeclaration.BMIRangeDictionary[BMI.Obesity][1] + " - " + GeneralDeclaration.BMIRangeDictionary[BMI.Obesity][0],
+                Min = GeneralDeclaration.BMIRangeDictionary[BMI.Obesity][1],
+                Max = GeneralDeclaration.BMIRangeDictionary[BMI.Obesity][0],
                 StartWidth = 0.1,
                 EndWidth = 0.1,
                 Location = ScaleObjectLocation.Outside,

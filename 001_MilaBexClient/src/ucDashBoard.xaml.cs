@@ -153,7 +153,7 @@ namespace MilaBex.Client
                     break;
                 case DeviceClassName.Temperature:
                     page = new ucTemperatureTabControl();
-                    App.ucHeader.cmbUserDevices.SelectedIndex = 7;
+                    App.ucHeader.cmbUserDevices.SelectedIndex = (int)DeviceDropDownIndex.Temperature;
                     break;
                 // An unknown device class falls back to the blood pressure view but leaves the
                 // header combo selection unchanged.
@@ -973,7 +973,7 @@ namespace MilaBex.Client
         private void bdrTemperature_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             UserControl page = new ucTemperatureTabControl();
-            App.ucHeader.cmbUserDevices.SelectedIndex = 7;
+            App.ucHeader.cmbUserDevices.SelectedIndex = (int)DeviceDropDownIndex.Temperature;
             HelperClass.SetDate(GeneralDeclaration.CurrentSelectedDeviceClassName);
 
             GeneralDeclaration.currentSelectedTabCategory = TabControlCatagory.DeviceClassTab;

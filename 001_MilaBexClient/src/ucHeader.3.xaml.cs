@@ -352,7 +352,7 @@ namespace MilaBex.Client
                     }
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Temperature)
                     {
-                        cmbUserDevices.SelectedIndex = 7;
+                        cmbUserDevices.SelectedIndex = (int)DeviceDropDownIndex.Temperature;
                         App.temperatureTabControl.LoadUserControl(GeneralDeclaration.currentSelectedTabIndex);
                     }
                 }
@@ -375,7 +375,7 @@ namespace MilaBex.Client
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Pulse)
                         cmbUserDevices.SelectedIndex = 6;
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Temperature)
-                        cmbUserDevices.SelectedIndex = 7;
+                        cmbUserDevices.SelectedIndex = (int)DeviceDropDownIndex.Temperature;
                     if (App.profileTabControl != null)
                         App.profileTabControl.LoadUserControl(App.profileTabControl.tbUserProfileMainControl.SelectedIndex);
                 }
@@ -403,7 +403,7 @@ namespace MilaBex.Client
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Pulse)
                         cmbUserDevices.SelectedIndex = 6;
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Temperature)
-                        cmbUserDevices.SelectedIndex = 7;
+                        cmbUserDevices.SelectedIndex = (int)DeviceDropDownIndex.Temperature;
                 }
                 else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Medication)
                 {
@@ -424,7 +424,7 @@ namespace MilaBex.Client
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Pulse)
                         cmbUserDevices.SelectedIndex = 6;
                     else if (GeneralDeclaration.CurrentSelectedDeviceClassName == DeviceClassName.Temperature)
-                        cmbUserDevices.SelectedIndex = 7;
+                        cmbUserDevices.SelectedIndex = (int)DeviceDropDownIndex.Temperature;
                 }
                 else if (GeneralDeclaration.currentSelectedTabCategory == TabControlCatagory.Diary)
                 {

@@ -117,7 +117,7 @@ namespace MilaBex.Client
                     break;
                 case DeviceClassName.Temperature:
                     uc = new ucTemperatureTabControl();
-                    App.ucHeader.cmbUserDevices.SelectedIndex = 7;
+                    App.ucHeader.cmbUserDevices.SelectedIndex = (int)DeviceDropDownIndex.Temperature;
                     break;
                 // Unrecognized device classes fall back to the blood pressure view but leave the
                 // header combo selection unchanged.

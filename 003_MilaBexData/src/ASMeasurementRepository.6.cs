@@ -88,7 +88,7 @@ namespace MilaBex.Data
             // The device list is loaded before the try block, so an exception thrown by
             // GetAllDevices is not logged here and reaches the caller instead of producing null.
             // The DeviceClassId != null test adds nothing, because a null never equals 4.
-            List<Devices> tensioMenterList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == 4 && t.DeviceClassId != null).ToList(); //get device list which  class id =4
+            List<Devices> tensioMenterList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == (int)Enums.DeviceClassName.ActivitySensor && t.DeviceClassId != null).ToList(); //get device list which  class id =4
             try
             {
                 ConnectionClass connectionClass = new ConnectionClass();
@@ -163,7 +163,7 @@ namespace MilaBex.Data
             var userRepository = new UserRepository();
             // The device lookup happens outside the try block, as in the summary sync method, so a
             // failure here goes to the caller instead of the error log.
-            List<Devices> tensioMenterList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == 4 && t.DeviceClassId != null).ToList(); //get device list which  class id =4
+            List<Devices> tensioMenterList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == (int)Enums.DeviceClassName.ActivitySensor && t.DeviceClassId != null).ToList(); //get device list which  class id =4
             try
             {
                 ConnectionClass connectionClass = new ConnectionClass();

@@ -825,7 +825,7 @@ namespace MilaBex.Data
 
                 // Only devices of class 2 are loaded. DeviceName and DeviceUnit are taken from the
                 // first of them, not matched to the row's DeviceId.
-                List<Devices> objDevice = DeviceDataobjs.GetAllDevices().Where(t => t.DeviceClassId == 2 && t.DeviceClassId != null).ToList();
+                List<Devices> objDevice = DeviceDataobjs.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.BloodGlucoseMonitor && t.DeviceClassId != null).ToList();
 
                 oConnectionClass = new ConnectionClass();
                 string strquery = "select * from GlucoseMeasurement where GlucoseMeasurementID = " + Id;
@@ -895,7 +895,7 @@ namespace MilaBex.Data
                 List<DeviceClassDurationSettings> objDeviceclas = new List<DeviceClassDurationSettings>();
                 objDeviceclas = DeviceDataobjs.GetDurationnameforBPandGlucoseMeasurements(patientID);
 
-                List<Devices> objDevice = DeviceDataobjs.GetAllDevices().Where(t => t.DeviceClassId == 2 && t.DeviceClassId != null).ToList();
+                List<Devices> objDevice = DeviceDataobjs.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.BloodGlucoseMonitor && t.DeviceClassId != null).ToList();
 
                 oConnectionClass = new ConnectionClass();
                 string strquery = "select * from GlucoseMeasurement where GlucoseMeasurementID = " + Id;
@@ -1025,7 +1025,7 @@ namespace MilaBex.Data
             List<DeviceClassDurationSettings> objDeviceclas = new List<DeviceClassDurationSettings>();
             objDeviceclas = DeviceDataobjs.GetDurationnameforBPandGlucoseMeasurements(patientId);
 
-            List<Devices> objDevice = DeviceDataobjs.GetAllDevices().Where(t => t.DeviceClassId == 2 && t.DeviceClassId != null).ToList();
+            List<Devices> objDevice = DeviceDataobjs.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.BloodGlucoseMonitor && t.DeviceClassId != null).ToList();
             try
             {
                 ConnectionClass Conn = new ConnectionClass();
@@ -1101,7 +1101,7 @@ namespace MilaBex.Data
             List<DeviceClassDurationSettings> objDeviceclas = new List<DeviceClassDurationSettings>();
             objDeviceclas = DeviceDataobjs.GetDurationnameforBPandGlucoseMeasurements(GeneralDeclaration.currentSelectedPatientId);
 
-            List<Devices> objDevice = DeviceDataobjs.GetAllDevices().Where(t => t.DeviceClassId == 2 && t.DeviceClassId != null).ToList();
+            List<Devices> objDevice = DeviceDataobjs.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.BloodGlucoseMonitor && t.DeviceClassId != null).ToList();
 
             // The first pass only resolves local ids on the received items. No database rows
             // change until the insert and update lists run at the end.

@@ -695,7 +695,7 @@ namespace MilaBex.Data
 
                 // DeviceClassId 1 is used as the filter here; the != null test adds nothing once
                 // equality with 1 holds.
-                List<Devices> devicesList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == 1 && t.DeviceClassId != null).ToList();
+                List<Devices> devicesList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.BloodPressureMonitor && t.DeviceClassId != null).ToList();
 
                 string selectCommand = "Select * from Measurements WHERE MeasurementID = " + Id;
 
@@ -771,7 +771,7 @@ namespace MilaBex.Data
                 List<DeviceClassDurationSettings> deviceDurationList = new List<DeviceClassDurationSettings>();
                 deviceDurationList = userRepository.GetDurationnameforBPandGlucoseMeasurements(patientId);
 
-                List<Devices> devicesList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == 1 && t.DeviceClassId != null).ToList();
+                List<Devices> devicesList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.BloodPressureMonitor && t.DeviceClassId != null).ToList();
 
                 string selectCommand = "Select * from Measurements WHERE MeasurementID = " + Id;
 
@@ -1292,7 +1292,7 @@ namespace MilaBex.Data
 
             List<DeviceClassDurationSettings> deviceDurationList = new List<DeviceClassDurationSettings>();
             deviceDurationList = userRepository.GetDurationnameforBPandGlucoseMeasurements(patientId);
-            List<Devices> devicesList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == 1 && t.DeviceClassId != null).ToList();
+            List<Devices> devicesList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.BloodPressureMonitor && t.DeviceClassId != null).ToList();
 
             try
             {
@@ -1375,7 +1375,7 @@ namespace MilaBex.Data
             // Durations and device names are resolved for the globally selected patient for every
             // incoming record.
             deviceDurationList = userRepository.GetDurationnameforBPandGlucoseMeasurements(GeneralDeclaration.currentSelectedPatientId);
-            List<Devices> devicesList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == 1 && t.DeviceClassId != null).ToList();
+            List<Devices> devicesList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.BloodPressureMonitor && t.DeviceClassId != null).ToList();
 
             // Device-specific labels are turned back into local ids. Only Morning and
             // Evening map to a duration setting; every other value stores 0. A DeviceName

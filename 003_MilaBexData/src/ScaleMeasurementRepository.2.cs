@@ -287,7 +287,7 @@ namespace MilaBex.Data
                 var userRepository = new UserRepository();
                 // All devices are loaded before the query, even when the id matches no row, and
                 // filtered to class id 3 only for the name lookup below.
-                var deviceList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == 3).ToList();
+                var deviceList = userRepository.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.DiagnosticScaleMonitor).ToList();
                 var queryStr = "select * from ScaleMeasurement where  ScaleMeasurementID = " + id;
                 DataTable dt = new DataTable();
                 dt = oConnectionClass.ExecuteQuery(queryStr).Tables[0];

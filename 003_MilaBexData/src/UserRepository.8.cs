@@ -98,7 +98,7 @@ namespace MilaBex.Data
             try
             {
                 var connection = new ConnectionClass();
-                string query = "select top 1 GlobalEndTime from SynchronizationHistory where  EndTime IS NOT NULL and Status = " + 5 + " AND PatientId = "  + GeneralDeclaration.currentSelectedPatientId + " order by SynchronizationHistoryID  desc";
+                string query = "select top 1 GlobalEndTime from SynchronizationHistory where  EndTime IS NOT NULL and Status = " + (int)Enums.SynchronizationStatus.Success + " AND PatientId = "  + GeneralDeclaration.currentSelectedPatientId + " order by SynchronizationHistoryID  desc";
                 DataTable data = new DataTable();
                 data = connection.ExecuteQuery(query).Tables[0];
                 if (data != null && data.Rows.Count > 0 && !string.IsNullOrEmpty(Convert.ToString(data.Rows[0]["GlobalEndTime"])))

@@ -459,13 +459,13 @@ namespace MilaBex.Core.Entity {
                     if (ASMeasurementDetails.Count == 1) {
                         //Auto syn devices AS80
                         if (ASMeasurementDetails.First().DeviceId == Convert.ToInt32(Enums.Devices.AS80)) {
-                            StrComment = ((ASMeasurementDetails)ASMeasurementDetails.First()).CommentWithMedication.ToString();
-                        } else if (((ASMeasurementDetails)ASMeasurementDetails.First()).Source != null) {
+                            StrComment = ASMeasurementDetails.First().CommentWithMedication.ToString();
+                        } else if (ASMeasurementDetails.First().Source != null) {
                             // StartsWith without a comparison argument uses the current culture's
                             // rules.
-                            if (((ASMeasurementDetails)ASMeasurementDetails.First()).Source.StartsWith("IO") || ((ASMeasurementDetails)ASMeasurementDetails.First()).Source.StartsWith("AN")) {
+                            if (ASMeasurementDetails.First().Source.StartsWith("IO") || ASMeasurementDetails.First().Source.StartsWith("AN")) {
                                 //Auto syn devices AS80-AS81
-                                StrComment = ((ASMeasurementDetails)ASMeasurementDetails.First()).CommentWithMedication.ToString();
+                                StrComment = ASMeasurementDetails.First().CommentWithMedication.ToString();
                             }
                         }
                     }

@@ -297,8 +297,8 @@ namespace MilaBex.Core.Entity
                 { return ("0:00"); }
                 else
                 {
-                    int hour_deep = (int)this.DeepSleep / 60;
-                    int remaingmins_deep = (int)(this.DeepSleep - (hour_deep * 60));
+                    int hour_deep = this.DeepSleep / 60;
+                    int remaingmins_deep = this.DeepSleep - (hour_deep * 60);
                     TimeSpan timespandeep = new TimeSpan(hour_deep, remaingmins_deep, 0);
                     string timeStringdeep = timespandeep.ToString("hh':'mm");
                     return timeStringdeep;
@@ -314,8 +314,8 @@ namespace MilaBex.Core.Entity
                 { return ("0:00"); }
                 else
                 {
-                    int hour_light = (int)this.LightSleep / 60;
-                    int remaingmins_light = (int)(this.LightSleep - (hour_light * 60));
+                    int hour_light = this.LightSleep / 60;
+                    int remaingmins_light = this.LightSleep - (hour_light * 60);
                     TimeSpan timespanlight = new TimeSpan(hour_light, remaingmins_light, 0);
                     string timeStringlight = timespanlight.ToString("hh':'mm");
                     return timeStringlight;
@@ -334,8 +334,8 @@ namespace MilaBex.Core.Entity
                 { return ("0:00"); }
                 else
                 {
-                    int hour_goal = (int)this.GoalSleep / 60;
-                    int remaingmins_goal = (int)(this.GoalSleep - (hour_goal * 60));
+                    int hour_goal = this.GoalSleep / 60;
+                    int remaingmins_goal = this.GoalSleep - (hour_goal * 60);
                     TimeSpan timespangoal = new TimeSpan(hour_goal, remaingmins_goal, 0);
                     string timeStringgoal = timespangoal.ToString("hh':'mm");
                     return timeStringgoal;
@@ -556,7 +556,7 @@ namespace MilaBex.Core.Entity
                     // Integer division. For example, 135 minutes gives 2 hours and 15 minutes,
                     // "02:15". Hours of 24 or more wrap because hh shows only the Hours component.
                     int hour_deep = DeepSleepInMinutes / 60;
-                    int remaingmins_deep = (int)(DeepSleepInMinutes - (hour_deep * 60));
+                    int remaingmins_deep = DeepSleepInMinutes - (hour_deep * 60);
                     TimeSpan timespandeep = new TimeSpan(hour_deep, remaingmins_deep, 0);
                     string timeStringdeep = timespandeep.ToString("hh':'mm");
                     return timeStringdeep;
@@ -579,7 +579,7 @@ namespace MilaBex.Core.Entity
                 else
                 {
                     int hour_light = LightSleepInMinutes / 60;
-                    int remaingmins_light = (int)(LightSleepInMinutes - (hour_light * 60));
+                    int remaingmins_light = LightSleepInMinutes - (hour_light * 60);
                     TimeSpan timespanlight = new TimeSpan(hour_light, remaingmins_light, 0);
                     string timeStringlight = timespanlight.ToString("hh':'mm");
                     return timeStringlight;
@@ -603,7 +603,7 @@ namespace MilaBex.Core.Entity
                 else
                 {
                     int hour_awake = AwakeInMinutes / 60;
-                    int remaingmins_awake = (int)(AwakeInMinutes - (hour_awake * 60));
+                    int remaingmins_awake = AwakeInMinutes - (hour_awake * 60);
                     TimeSpan timespanawake = new TimeSpan(hour_awake, remaingmins_awake, 0);
                     string timeStringawake = timespanawake.ToString("hh':'mm");
                     return timeStringawake;

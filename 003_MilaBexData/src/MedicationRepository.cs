@@ -713,14 +713,14 @@ namespace MilaBex.Data
                         // Only the column belonging to currentTab receives the measurement id.
                         // Every other measurement column is NULL. For example, with PO and id 42,
                         // only POMeasurementID is 42.
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.BloodGlucoseMonitor) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.BloodPressureMonitor) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.DiagnosticScaleMonitor) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.ActivitySensor) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.Sleep) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.PulseOximeter) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.Pulse) ? MeasurementID.ToString() : "NULL") + ",");
-                        query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.Temperature) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((currentTab.Equals(DeviceClassName.BloodGlucoseMonitor) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((currentTab.Equals(DeviceClassName.BloodPressureMonitor) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((currentTab.Equals(DeviceClassName.DiagnosticScaleMonitor) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((currentTab.Equals(DeviceClassName.ActivitySensor) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((currentTab.Equals(DeviceClassName.Sleep) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((currentTab.Equals(DeviceClassName.PulseOximeter) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((currentTab.Equals(DeviceClassName.Pulse) ? MeasurementID.ToString() : "NULL") + ",");
+                        query.Append((currentTab.Equals(DeviceClassName.Temperature) ? MeasurementID.ToString() : "NULL") + ",");
                         query.Append(objSelectedMedicationData.PatientId + ",");
                         query.Append("'" + objSelectedMedicationData.Dose.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                         query.Append("'" + EscapeSql(objSelectedMedicationData.DoseUnit) + "',");
@@ -822,14 +822,14 @@ namespace MilaBex.Data
                             query.Append("(MedicationId, GlucoseMeasurementId, MeasurementID, ScaleMeasurementID, ASMeasurementDetailID,SleepMasterId, POMeasurementID, PulseMeasurementID,TemperatureMeasurementID, PatientId, Dose, DoseUnit, HowOftenTaken, CreatedDate,RevisionCount,GlobalTime, IsDeleted,Source)");
                             query.Append("VALUES(");
                             query.Append(objSelectedMedicationData.MedicationId.ToString() + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.BloodGlucoseMonitor) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.BloodPressureMonitor) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.DiagnosticScaleMonitor) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.ActivitySensor) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.Sleep) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.PulseOximeter) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.Pulse) ? mId.ToString() : "NULL") + ",");
-                            query.Append((((DeviceClassName)currentTab).Equals(DeviceClassName.Temperature) ? mId.ToString() : "NULL") + ",");
+                            query.Append((currentTab.Equals(DeviceClassName.BloodGlucoseMonitor) ? mId.ToString() : "NULL") + ",");
+                            query.Append((currentTab.Equals(DeviceClassName.BloodPressureMonitor) ? mId.ToString() : "NULL") + ",");
+                            query.Append((currentTab.Equals(DeviceClassName.DiagnosticScaleMonitor) ? mId.ToString() : "NULL") + ",");
+                            query.Append((currentTab.Equals(DeviceClassName.ActivitySensor) ? mId.ToString() : "NULL") + ",");
+                            query.Append((currentTab.Equals(DeviceClassName.Sleep) ? mId.ToString() : "NULL") + ",");
+                            query.Append((currentTab.Equals(DeviceClassName.PulseOximeter) ? mId.ToString() : "NULL") + ",");
+                            query.Append((currentTab.Equals(DeviceClassName.Pulse) ? mId.ToString() : "NULL") + ",");
+                            query.Append((currentTab.Equals(DeviceClassName.Temperature) ? mId.ToString() : "NULL") + ",");
                             query.Append(objSelectedMedicationData.PatientId + ",");
                             query.Append("'" + objSelectedMedicationData.Dose.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                             query.Append("'" + EscapeSql(objSelectedMedicationData.DoseUnit) + "',");

@@ -546,9 +546,7 @@ namespace MilaBex.Data
 
                 foreach (UserWHRManagement UserWHRManagement in userWHRManagementList)
                 {
-                    // The cast is to the element's own type, so userWHR is always the same object
-                    // as the loop variable.
-                    UserWHRManagement userWHR = UserWHRManagement as UserWHRManagement;
+                    UserWHRManagement userWHR = UserWHRManagement;
                     StringBuilder sbDeleteTargetWeight = new StringBuilder();
                     sbDeleteTargetWeight.Append("Update UserWHRManagement set ");
                     sbDeleteTargetWeight.Append("IsDeleted = true, ");
@@ -572,7 +570,7 @@ namespace MilaBex.Data
                 {
                     foreach (UserWHRManagement UserWHRManagement in userWHRManagementList)
                     {
-                        UserWHRManagement userWHR = UserWHRManagement as UserWHRManagement;
+                        UserWHRManagement userWHR = UserWHRManagement;
                         InsertUserWHRHistory(GetUserWHRById(userWHR.UserWHRId));
                     }
                 }

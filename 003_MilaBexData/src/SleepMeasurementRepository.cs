@@ -1375,7 +1375,7 @@ namespace MilaBex.Data
                                 str.Append("DeletedDate ='" + ((DateTime)item.DeletedDate).ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
 
                             str.Append(" IsDeleted = " + item.isDeleted + ",");
-                            str.Append(" CreatedDate = '" + ((DateTime)item.CreatedDate).ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
+                            str.Append(" CreatedDate = '" + item.CreatedDate.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
 
                             if (item.UpdatedDate == null)
                                 str.Append("UpdatedDate = Null");

@@ -785,7 +785,7 @@ namespace MilaBex.Client
                 DiaryService diaryService = new DiaryService();
                 // The worker thread gets the culture captured at startup, so date and number
                 // handling in the service matches the UI thread.
-                Thread.CurrentThread.CurrentCulture = (System.Globalization.CultureInfo)GeneralDeclaration.startupCultureInfo;
+                Thread.CurrentThread.CurrentCulture = GeneralDeclaration.startupCultureInfo;
                 List<DiaryData> tempListDiaryData = diaryService.GetDiaryData(GeneralDeclaration.currentSelectedPatientId, allMeasurementDate[startIndex], allMeasurementDate[endIndex], diaryMainData.UserFilterData);
                 e.Result = tempListDiaryData;
             }
@@ -824,7 +824,7 @@ namespace MilaBex.Client
                 IsScrolled = false;
                 DiaryService diaryService = new DiaryService();
                 // Same culture rule as the other workers, so the service sees the startup culture.
-                Thread.CurrentThread.CurrentCulture = (System.Globalization.CultureInfo)GeneralDeclaration.startupCultureInfo;
+                Thread.CurrentThread.CurrentCulture = GeneralDeclaration.startupCultureInfo;
                 List<DiaryData> tempListDiaryData = diaryService.GetDiaryData(GeneralDeclaration.currentSelectedPatientId, allMeasurementDate[startIndex], allMeasurementDate[endIndex], diaryMainData.UserFilterData);
                 e.Result = tempListDiaryData;
             }
@@ -845,7 +845,7 @@ namespace MilaBex.Client
                 IsScrolled = false;
                 DiaryService diaryService = new DiaryService();
                 // Same culture rule as the other workers, so the service sees the startup culture.
-                Thread.CurrentThread.CurrentCulture = (System.Globalization.CultureInfo)GeneralDeclaration.startupCultureInfo;
+                Thread.CurrentThread.CurrentCulture = GeneralDeclaration.startupCultureInfo;
                 List<DiaryData> tempListDiaryData = diaryService.GetDiaryData(GeneralDeclaration.currentSelectedPatientId, allMeasurementDate[startIndex], allMeasurementDate[endIndex], diaryMainData.UserFilterData);
 
                 e.Result = tempListDiaryData;

@@ -154,7 +154,7 @@ namespace MilaBex.Client
                             // the new sums.
                             if (asmUpdate != null && asmUpdate.ASMeasurementId > 0)
                             {
-                                details.ASMeasurementId = (int)asmUpdate.ASMeasurementId;
+                                details.ASMeasurementId = asmUpdate.ASMeasurementId;
                                 asmUpdate.ASMeasurementDetails.Add(details);
                                 asmUpdate.TotalStepsWalked = asmUpdate.TotalStepsWalked + details.StepWalked;
                                 asmUpdate.TotalStepsRun = asmUpdate.TotalStepsRun + details.StepRun;
@@ -206,7 +206,7 @@ namespace MilaBex.Client
                                 asmUpdate.FatBurntGram = 0;
 
                                 asmUpdate.FatBurntOunce = 0;
-                                details.ASMeasurementId = (int)asmUpdate.ASMeasurementId;
+                                details.ASMeasurementId = asmUpdate.ASMeasurementId;
                                 asmUpdate.ASMeasurementDetails.Add(details);
                                 lstNewMeasurements.Add(asmUpdate);
                                 

@@ -300,7 +300,7 @@ namespace MilaBex.Client
                 // The save uses the grid's current ItemsSource, so edits made through
                 // OnGlucoseUpdate are included. If ItemsSource is not a List<GlucoseMeasurement>,
                 // nothing is inserted and 0 is returned.
-                glucoseMeasurementsToInsert = this.Dispatcher.Invoke(new Func<List<GlucoseMeasurement>>(() => glucoseDataGrid.dgGlucoseMeasurement.ItemsSource as List<GlucoseMeasurement>)) as List<GlucoseMeasurement>;
+                glucoseMeasurementsToInsert = this.Dispatcher.Invoke(new Func<List<GlucoseMeasurement>>(() => glucoseDataGrid.dgGlucoseMeasurement.ItemsSource as List<GlucoseMeasurement>));
 
                 if (glucoseMeasurementsToInsert != null)
                 {

@@ -67,7 +67,7 @@ namespace MilaBex.Client
             // Restores the main window's busy indicator, which the constructor replaced with this
             // dialog's. App.ShowHideBusyIndicator goes through App.busyIndicator, so skipping this
             // would leave it pointing at a closed window.
-            App.busyIndicator = (App.mainWindow as MainWindow).busyIndicator;
+            App.busyIndicator = App.mainWindow.busyIndicator;
             if (datatransferDeviceClass == DataTransferDeviceClass.DiagnosticScale)
             {
                 //if datatransfer is done then raise event to redirect

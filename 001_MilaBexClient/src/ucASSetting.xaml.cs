@@ -291,7 +291,7 @@ namespace MilaBex.Client
             }
             // Convert.ToInt16 limits the device id to the short range; larger Tag values throw an
             // OverflowException.
-            isDefault.Add((short)Convert.ToInt16(radio.Tag));
+            isDefault.Add(Convert.ToInt16(radio.Tag));
         }
 
         /// <summary>

@@ -59,7 +59,7 @@ namespace MilaBex.Client
                 App.temperatureData = sender as ucTemperatureData;
             // The workers are created on Loaded, so FillData and the handlers throw
             // NullReferenceException if called before the control loads.
-            this.ucTemperatureDataGrid.gridOwner = (GridOwner)(GridOwner.DataTab);
+            this.ucTemperatureDataGrid.gridOwner = GridOwner.DataTab;
             this.fillGridWorker = new BackgroundWorker();
             this.fillGridWorker.DoWork += new DoWorkEventHandler(this.fillGridWorker_DoWork);
             this.fillGridWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.fillGridWorker_RunWorkerCompleted);

@@ -114,7 +114,7 @@ namespace MilaBex.Client
                 else if (patientObjToFill.OnlineStorageMedium == OnlineStorage.None.ToString())
                     rdNone.IsChecked = true;
                 UserImageData = patientObjToFill.LocalProfileImage;
-                BindImageWithSource((byte[])patientObjToFill.LocalProfileImage);
+                BindImageWithSource(patientObjToFill.LocalProfileImage);
                 // An empty or null password shows the unlocked state and hides the remove-security
                 // button. Otherwise only asterisks of the same length are displayed, and the
                 // password is kept in userPassword.

@@ -295,8 +295,8 @@ namespace MilaBex.Core.Entity
                 { return ("0:00"); }
                 else
                 {
-                    int hour_deep = (int)this.DeepSleep / 60;
-                    int remaingmins_deep = (int)(this.DeepSleep - (hour_deep * 60));
+                    int hour_deep = this.DeepSleep / 60;
+                    int remaingmins_deep = this.DeepSleep - (hour_deep * 60);
                     TimeSpan timespandeep = new TimeSpan(hour_deep, remaingmins_deep, 0);
                     return timespandeep.ToString("hh':'mm");
 
@@ -311,8 +311,8 @@ namespace MilaBex.Core.Entity
                 { return ("0:00"); }
                 else
                 {
-                    int hour_light = (int)this.LightSleep / 60;
-                    int remaingmins_light = (int)(this.LightSleep - (hour_light * 60));
+                    int hour_light = this.LightSleep / 60;
+                    int remaingmins_light = this.LightSleep - (hour_light * 60);
                     TimeSpan timespanlight = new TimeSpan(hour_light, remaingmins_light, 0);
                     return timespanlight.ToString("hh':'mm");
                 }
@@ -330,8 +330,8 @@ namespace MilaBex.Core.Entity
                 { return ("0:00"); }
                 else
                 {
-                    int hour_goal = (int)this.GoalSleep / 60;
-                    int remaingmins_goal = (int)(this.GoalSleep - (hour_goal * 60));
+                    int hour_goal = this.GoalSleep / 60;
+                    int remaingmins_goal = this.GoalSleep - (hour_goal * 60);
                     TimeSpan timespangoal = new TimeSpan(hour_goal, remaingmins_goal, 0);
                     return timespangoal.ToString("hh':'mm");
                 }
@@ -551,7 +551,7 @@ namespace MilaBex.Core.Entity
                     // Integer division. For example, 135 minutes gives 2 hours and 15 minutes,
                     // "02:15". Hours of 24 or more wrap because hh shows only the Hours component.
                     int hour_deep = DeepSleepInMinutes / 60;
-                    int remaingmins_deep = (int)(DeepSleepInMinutes - (hour_deep * 60));
+                    int remaingmins_deep = DeepSleepInMinutes - (hour_deep * 60);
                     TimeSpan timespandeep = new TimeSpan(hour_deep, remaingmins_deep, 0);
                     return timespandeep.ToString("hh':'mm");
                 }
@@ -573,7 +573,7 @@ namespace MilaBex.Core.Entity
                 else
                 {
                     int hour_light = LightSleepInMinutes / 60;
-                    int remaingmins_light = (int)(LightSleepInMinutes - (hour_light * 60));
+                    int remaingmins_light = LightSleepInMinutes - (hour_light * 60);
                     TimeSpan timespanlight = new TimeSpan(hour_light, remaingmins_light, 0);
                     return timespanlight.ToString("hh':'mm");
 
@@ -596,7 +596,7 @@ namespace MilaBex.Core.Entity
                 else
                 {
                     int hour_awake = AwakeInMinutes / 60;
-                    int remaingmins_awake = (int)(AwakeInMinutes - (hour_awake * 60));
+                    int remaingmins_awake = AwakeInMinutes - (hour_awake * 60);
                     TimeSpan timespanawake = new TimeSpan(hour_awake, remaingmins_awake, 0);
                     return timespanawake.ToString("hh':'mm");
                 }

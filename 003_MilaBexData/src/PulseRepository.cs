@@ -850,7 +850,7 @@ namespace MilaBex.Data
                 }
                 // Inserts run before updates, and both run only after every record has been
                 // examined. A failure in the loop therefore leaves both lists unexecuted, apart
-                // from the soft-deletes already done in step 752.
+                // from the soft-deletes already done in the loop above.
                 oConnectionClass.ExecuteNonQueryList(recordListInsert);
                 oConnectionClass.ExecuteNonQueryList(recordListUpdate);
             }

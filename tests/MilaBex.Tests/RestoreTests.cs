@@ -4,9 +4,9 @@ using MilaBex.Data;
 namespace MilaBex.Tests
 {
     /// <summary>
-    /// Restore of a backup through 005 as chBackupRestoreData.DoMigration calls it: the backup is
+    /// Restore of a backup through DataMigration as chBackupRestoreData.DoMigration calls it: the backup is
     /// a database filled through the services, the target the program's own database. The startup
-    /// migration's Easyfit import (HelperClass.DataMigrationForCurrentUser) goes through 005 the same way.
+    /// migration's Easyfit import (HelperClass.DataMigrationForCurrentUser) goes through DataMigration the same way.
     /// </summary>
     public class RestoreTests : TestDatabase
     {

@@ -194,7 +194,7 @@ namespace MilaBex.Data
                     {
                         StringBuilder quer = new StringBuilder();
                         quer.Append("Select * from [Medication] where ");
-                        quer.Append(" MedicationName = '" + (mTaken.MedicationName == null ? null : mTaken.MedicationName.Replace("'", "''")) + "' And PatientId = " + mTaken.PatientId + " And IsDeleted = false");
+                        quer.Append(" MedicationName = '" + EscapeSqlText(mTaken.MedicationName) + "' And PatientId = " + mTaken.PatientId + " And IsDeleted = false");
                         DataSet dsSameRecord = new DataSet();
                         dsSameRecord = objconn.ExecuteQuery(quer.ToString());
                         if (dsSameRecord != null && dsSameRecord.Tables[0].Rows.Count > 0 && (Convert.ToDateTime(dsSameRecord.Tables[0].Rows[0]["GlobalTime"]) < mTaken.GlobalTime))
@@ -221,7 +221,7 @@ namespace MilaBex.Data
                             query.Append("'" + mTaken.HowTaken.Replace("'", "''") + "',");
                             query.Append("'" + mTaken.HowOftenTaken.Replace("'", "''") + "',");
                             query.Append("'" + mTaken.ReasonForTaking.Replace("'", "''") + "',");
-                            query.Append("'" + (mTaken.Note == null ? null : mTaken.Note.Replace("'", "''")) + "',");
+                            query.Append("'" + EscapeSqlText(mTaken.Note) + "',");
                             query.Append("'" + mTaken.CreatedDate.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
                             if (mTaken.UpdatedDate == null)
                                 query.Append("NULL,");
@@ -238,8 +238,8 @@ namespace MilaBex.Data
                                 query.Append(0 + ",");
                             else
                                 query.Append(mTaken.MedicationMasterId + ",");
-                            query.Append("'" + (mTaken.Source == null ? null : mTaken.Source.Replace("'", "''")) + "',");
-                            query.Append("'" + (mTaken.UpdatedSource == null ? null : mTaken.UpdatedSource.Replace("'", "''")) + "',");
+                            query.Append("'" + EscapeSqlText(mTaken.Source) + "',");
+                            query.Append("'" + EscapeSqlText(mTaken.UpdatedSource) + "',");
                             query.Append("'" + mTaken.GlobalTime.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                             query.Append(mTaken.IsDeleted + ")");
                             insert.Add(query.ToString());
@@ -260,7 +260,7 @@ namespace MilaBex.Data
                             com.Append("HowTaken = '" + mTaken.HowTaken.Replace("'", "''") + "', ");
                             com.Append("HowOftenTaken = '" + mTaken.HowOftenTaken.Replace("'", "''") + "', ");
                             com.Append("ReasonForTaking = '" + mTaken.ReasonForTaking.Replace("'", "''") + "', ");
-                            com.Append("[Note] = '" + (mTaken.Note == null ? null : mTaken.Note.Replace("'", "''")) + "', ");
+                            com.Append("[Note] = '" + EscapeSqlText(mTaken.Note) + "', ");
                             com.Append("CreatedDate = '" + mTaken.CreatedDate.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
                             if (mTaken.UpdatedDate == null)
                                 com.Append("UpdatedDate = Null,");
@@ -278,7 +278,7 @@ namespace MilaBex.Data
                                 com.Append("MedicationMasterId=" + 0 + ",");
                             else
                                 com.Append("MedicationMasterId=" + mTaken.MedicationMasterId + ",");
-                            com.Append("UpdatedSource='" + (mTaken.UpdatedSource == null ? null : mTaken.UpdatedSource.Replace("'", "''")) + "',");
+                            com.Append("UpdatedSource='" + EscapeSqlText(mTaken.UpdatedSource) + "',");
                             com.Append("GlobalTime = '" + mTaken.GlobalTime.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                             com.Append("Revision = " + mTaken.Revision);
                             com.Append(" where Source = '" + mTaken.Source.ToString().Replace("'", "''") + "' ");
@@ -309,7 +309,7 @@ namespace MilaBex.Data
                 foreach (MedicationTaken mTaken in measurementsToTaken)
                 {
                     objconn = new ConnectionClass();
-                    string selectSql = "select MedicationTakenId as result from [MedicationTaken] where Source = '" + (mTaken.Source == null ? null : mTaken.Source.Replace("'", "''")) + "'";
+                    string selectSql = "select MedicationTakenId as result from [MedicationTaken] where Source = '" + EscapeSqlText(mTaken.Source) + "'";
                     DataTable dataTable = new DataTable();
                     dataTable = objconn.ExecuteQuery(selectSql).Tables[0];
                     if (dataTable == null || dataTable.Rows.Count == 0)
@@ -343,7 +343,7 @@ namespace MilaBex.Data
                         quer.Append("'" + mTaken.HowOftenTaken.Replace("'", "''") + "',");
                         quer.Append("'" + mTaken.ReasonForTaking.Replace("'", "''") + "',");
                         quer.Append("'" + mTaken.Note.Replace("'", "''") + "',");
-                        quer.Append("'" + (mTaken.Source == null ? null : mTaken.Source.Replace("'", "''")) + "')");
+                        quer.Append("'" + EscapeSqlText(mTaken.Source) + "')");
                         insert.Add(quer.ToString());
                     }
                     else

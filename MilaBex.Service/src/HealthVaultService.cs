@@ -214,7 +214,7 @@ namespace MilaBex.Service
                 foreach (ScaleMeasurement scaleMeasurement in scaleMeasurementList)
                 {
                     double weight;
-                    double bmi;
+                    double bodyFatFraction;
                     string units;
                     
                     // The unit setting decides which weight field is read. The number is passed
@@ -227,7 +227,7 @@ namespace MilaBex.Service
                     // Body fat arrives as a percentage and is stored as a fraction, so 23.5
                     // becomes 0.235. This value is parsed with the machine culture, while the
                     // weight above is parsed with the application culture.
-                    bmi = (Convert.ToDouble(scaleMeasurement.BodyFatPct, GeneralDeclaration.UserMachineCultureInfo)) / 100;                    
+                    bodyFatFraction = (Convert.ToDouble(scaleMeasurement.BodyFatPct, GeneralDeclaration.UserMachineCultureInfo)) / 100;                    
                     units = string.Empty;
                     if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
                         units = "lb";
@@ -243,7 +243,7 @@ namespace MilaBex.Service
                     massForDisplay.Value = weight;
                     massForDisplay.Units = units;
                     BodyCompositionValue bodyCompositionValue = new BodyCompositionValue();
-                    bodyCompositionValue.PercentValue = bmi;
+                    bodyCompositionValue.PercentValue = bodyFatFraction;
                     bodyCompositionValue.MassValue = new WeightValue(weight, massForDisplay);
 
                     CodedValue codedValue = new CodedValue();
@@ -399,7 +399,7 @@ namespace MilaBex.Service
             try
             {
                 IList<BloodGlucose> bloodGlucoseArgument = new List<BloodGlucose>();
-                BloodGlucose bloodGlucose; DisplayValue massForDisplay;
+                BloodGlucose bloodGlucose; DisplayValue sugarLevelForDisplay;
                 BloodGlucoseMeasurement measurement;
 
                 foreach (GlucoseMeasurement meas in glucoseMeasurementList)
@@ -410,13 +410,13 @@ namespace MilaBex.Service
                         meas.MeasurementTime.GetValueOrDefault().Hour, meas.MeasurementTime.GetValueOrDefault().Minute, meas.MeasurementTime.GetValueOrDefault().Second);
                     measurement = new BloodGlucoseMeasurement();
                     measurement.Value = Convert.ToDouble(meas.SugarLevelForSettingsUnit);
-                    massForDisplay = new DisplayValue(); 
-                    massForDisplay.Value = Convert.ToDouble(meas.SugarLevelForSettingsUnit);
-                    massForDisplay.Units = GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Replace("_","/"); 
+                    sugarLevelForDisplay = new DisplayValue(); 
+                    sugarLevelForDisplay.Value = Convert.ToDouble(meas.SugarLevelForSettingsUnit);
+                    sugarLevelForDisplay.Units = GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Replace("_","/"); 
                     // Any display unit other than mg/dL is tagged mmol-per-l. The displayed unit
                     // text is the setting name with an underscore replaced by a slash.
-                    massForDisplay.UnitsCode = GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.ToString() == GlucoseUnit.mg_dL.ToString() ? "mg-per-dl" : "mmol-per-l";
-                    measurement.DisplayValue = massForDisplay;
+                    sugarLevelForDisplay.UnitsCode = GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.ToString() == GlucoseUnit.mg_dL.ToString() ? "mg-per-dl" : "mmol-per-l";
+                    measurement.DisplayValue = sugarLevelForDisplay;
                     bloodGlucose.Value = measurement;
 
                     // Readings from these four meter types are stored as whole blood, and every
@@ -710,9 +710,9 @@ namespace MilaBex.Service
         /// <summary>
         /// Insert AS data to HealthVault
         /// </summary>
-        /// <param name="activityCensorList">List of AS measurements</param>
+        /// <param name="activitySensorList">List of AS measurements</param>
         /// <returns>returns boolean</returns>
-        public bool InsertASDataToHealthVault(List<ASMeasurements> activityCensorList)
+        public bool InsertASDataToHealthVault(List<ASMeasurements> activitySensorList)
         {
             try
             {
@@ -721,7 +721,7 @@ namespace MilaBex.Service
                 Exercise exercise; DisplayValue distanceForDisplay;
 
 
-                foreach (ASMeasurements measures in activityCensorList)
+                foreach (ASMeasurements measures in activitySensorList)
                 {
                     // One Exercise item is written for each non-zero distance, so a day with both
                     // normal and intensive walking produces two items, told apart by Title.

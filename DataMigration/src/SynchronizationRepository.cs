@@ -44,13 +44,13 @@ namespace DataMigration
             try
             {
                 string str = "Select PatientID,EmailId,FinalIdentifier,UpgradedFromVersion,IsInsertedInSyncQueue from Patient where IsDeleted = false and EmailId <> '' and FinalIdentifier <> '' ";
-                DataTable dterror = ExecuteQueryWithConnectionString(str, oleDbConnection);
+                DataTable dtOnlinePatients = ExecuteQueryWithConnectionString(str, oleDbConnection);
                 {
-                    if (dterror != null && dterror.Rows.Count > 0)
+                    if (dtOnlinePatients != null && dtOnlinePatients.Rows.Count > 0)
                     {
                         try
                         {
-                            foreach (DataRow dr in dterror.Rows)
+                            foreach (DataRow dr in dtOnlinePatients.Rows)
                             {
                                 {
                                     if (IsDataExistsInSynchronizationQueueForPatient(Convert.ToInt32(dr["PatientID"].ToString())))

@@ -881,12 +881,12 @@ namespace MilaBex.Core
         public string DataTabletoString(DataTable dtSource)
         {
             StringBuilder builder = new StringBuilder();
-            int count = dtSource.Columns.Count;
-            int num2 = dtSource.Rows.Count;
+            int columnCount = dtSource.Columns.Count;
+            int rowCount = dtSource.Rows.Count;
             string oValue = string.Empty;
-            for (int i = 0; i <= (num2 - 1); i++)
+            for (int i = 0; i <= (rowCount - 1); i++)
             {
-                for (int j = 0; j <= (count - 1); j++)
+                for (int j = 0; j <= (columnCount - 1); j++)
                 {
                     if (dtSource.Rows[i][j] is DBNull)
                     {
@@ -897,8 +897,8 @@ namespace MilaBex.Core
                         oValue = dtSource.Rows[i][j].ToString();
                         // Each double quote is replaced with four, so a"b becomes a""""b.
                         string oldValue = "\"";
-                        string str4 = "\"\"\"\"";
-                        oValue = oValue.Replace(oldValue, str4);
+                        string newValue = "\"\"\"\"";
+                        oValue = oValue.Replace(oldValue, newValue);
                     }
                     builder.Append(oValue);
                     builder.Append("\t");

@@ -337,7 +337,7 @@ namespace MilaBex.Core
             double physicalActivity = 1;
 
             // The gender code 1 is treated as male and every other value as female.
-            if (gender == 1)//male calculation
+            if (gender == (int)Enums.Gender.Male)//male calculation
             {
                 BMR = (10 * Convert.ToDouble(weightKG) + (6.25 * Convert.ToInt32(HeightCM) - 5 * age + 5));
             }
@@ -1077,7 +1077,7 @@ namespace MilaBex.Core
                 item.TotalDistanceMile = ConvertKmToMiles(Convert.ToDecimal(item.TotalDistanceKm));
                 item.StrideWalkCm = GeneralDeclaration.ASSettingForCurrentUser.StrideWalkCM.Value;
                 item.StrideRunCm = GeneralDeclaration.ASSettingForCurrentUser.StrideRunCM.Value;
-                item.BMR = GeneralMethods.CalculateBMROnMetricMeasurement(GeneralDeclaration.currentPatientDetails.Gender == 1 ? Enums.Gender.Male : Enums.Gender.Female, GeneralMethods.GetCurrentUserAge(), GeneralDeclaration.currentPatientDetails.HeightCm.Value, Convert.ToDouble(GeneralDeclaration.ASSettingForCurrentUser.WeightKg.Value));
+                item.BMR = GeneralMethods.CalculateBMROnMetricMeasurement(GeneralDeclaration.currentPatientDetails.Gender == (int)Enums.Gender.Male ? Enums.Gender.Male : Enums.Gender.Female, GeneralMethods.GetCurrentUserAge(), GeneralDeclaration.currentPatientDetails.HeightCm.Value, Convert.ToDouble(GeneralDeclaration.ASSettingForCurrentUser.WeightKg.Value));
                 item.GoalUnit = GeneralDeclaration.ASSettingForCurrentUser.GoalUnit.Value;
                 item.CalorieGoal = GeneralDeclaration.ASSettingForCurrentUser.CalorieGoal.Value;
                 item.MeasurementDate = measuremetDate;

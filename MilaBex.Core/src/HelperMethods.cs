@@ -1111,8 +1111,8 @@ namespace MilaBex.Core
                 if (operationMode == Enums.OperationMode.Add)
                 {
                     // A new profile counts as unchanged only while every field still holds its
-                    // form default. Gender 2 is taken as that default here.
-                    if (string.IsNullOrEmpty(patientDetail.FirstName) && string.IsNullOrEmpty(patientDetail.LastName) && patientDetail.Gender == 2 && string.IsNullOrEmpty(patientDetail.Street) && string.IsNullOrEmpty(patientDetail.City) && string.IsNullOrEmpty(patientDetail.Zipcode) 
+                    // form default. Female (2) is taken as the default gender here.
+                    if (string.IsNullOrEmpty(patientDetail.FirstName) && string.IsNullOrEmpty(patientDetail.LastName) && patientDetail.Gender == (int)Enums.Gender.Female && string.IsNullOrEmpty(patientDetail.Street) && string.IsNullOrEmpty(patientDetail.City) && string.IsNullOrEmpty(patientDetail.Zipcode) 
                     && HelperMethods.CheckStringEquality(patientDetail.OnlineStorageMedium, "None") && patientDetail.DOB == DateTime.MinValue 
                     && patientDetail.HeightFeet == 0 
                     && patientDetail.HeightInch == 0 

@@ -201,7 +201,7 @@ namespace MilaBex.Service
             }
             List<PulseMeasurements> averageValues = new List<PulseMeasurements>();
 
-            averageValues = HelperMethods.GetAveragePUMeasurementsByDay(source.Where(m => m.IncludeInGraph && m.Type != 2).ToList());
+            averageValues = HelperMethods.GetAveragePUMeasurementsByDay(source.Where(m => m.IncludeInGraph && m.Type != (int)Enums.PUMeasurementType.RHR).ToList());
 
             return averageValues;
         }

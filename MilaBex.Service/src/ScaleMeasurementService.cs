@@ -135,11 +135,11 @@ namespace MilaBex.Service
                 scaleMeasurementList = scaleMeasurementList.Where(s => s.IncludeInGraph == true).ToList();
 
                 // This sets the shared IsUpperLowerShow flag as a side effect. It is true only for
-                // Advanced-level patients who have a manual reading or one from device 4 in the range;
+                // Advanced-level patients who have a manual reading or one from the BF100 in the range;
                 // every other case clears it.
                 if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
-                    if (scaleMeasurementList.Where(m => m.IsAddedManually == true || m.DeviceId == 4).Count() > 0)
+                    if (scaleMeasurementList.Where(m => m.IsAddedManually == true || m.DeviceId == (int)Enums.Devices.BF100).Count() > 0)
                     {
                         GeneralDeclaration.IsUpperLowerShow = true;
                     }

@@ -147,11 +147,11 @@ namespace MilaBex.Core.Entity
         {
             get
             {
-                if (Type == 1)
+                if (Type == (int)Enums.PUMeasurementType.PulseAverage)
                 {
                     return PulseAverage;
                 }
-                else if (Type == 2)
+                else if (Type == (int)Enums.PUMeasurementType.RHR)
                 {
                     return RestingHeartRate;
 
@@ -170,11 +170,11 @@ namespace MilaBex.Core.Entity
         {
             get
             {
-                if (Type == 1)
+                if (Type == (int)Enums.PUMeasurementType.PulseAverage)
                 {
                     return "/Images\\pc_toggle_activity-pulse-grey.png";
                 }
-                else if (Type == 2)
+                else if (Type == (int)Enums.PUMeasurementType.RHR)
                 {
                     return "/Images\\pc_toggle_rhr-grey.png";
 

@@ -1963,9 +1963,7 @@ namespace MilaBex.Core
             int hour = Convert.ToInt32(value) / 60;
             int minute = Convert.ToInt32(value) % 60;
 
-            TimeSpan time = new TimeSpan(hour, minute, 0);
-
-            return time;
+            return new TimeSpan(hour, minute, 0);
         }
         public static double GetSliderValuesFromTimeSpan(TimeSpan time)
         {

@@ -216,9 +216,7 @@ namespace MilaBex.Service
             // the graph. Callers must check for null.
             if (sleepDatatoReport == null || sleepDatatoReport.Count(m => m.IncludeInGraph) == 0)
                 return null;
-            var lstchartdata = new List<ChartData>();
-            
-            return lstchartdata;
+            return new List<ChartData>();
         }
 
         public List<DateTime?> GetAllSleepMeasurementDatesByPatientId(int patientId, bool includeInGraph)

@@ -149,12 +149,11 @@ namespace MilaBex.Service
 
             if(patientDevice != null)
             {
-                // The default device is cast to Devices to read its unit, so the object returned
-                // for the patient must actually be a Devices instance when DeviceName is set.
+                // A named default device gives its own unit (UserDevices is a Devices).
                 // Without a named device the unit comes from the GlucoseMeasurementUnit app
                 // setting, and ToString throws if that key is absent.
                 if(!string.IsNullOrWhiteSpace(patientDevice.DeviceName))
-                    GeneralDeclaration.GlucoseMeasurementUnit = ((MilaBex.Core.Entity.Devices)patientDevice).Unit;
+                    GeneralDeclaration.GlucoseMeasurementUnit = patientDevice.Unit;
                 else
                     GeneralDeclaration.GlucoseMeasurementUnit = System.Configuration.ConfigurationManager.AppSettings["GlucoseMeasurementUnit"].ToString();
 

@@ -133,6 +133,8 @@ namespace MilaBex.Client
             // not at once load the previous batch.
             DiaryScroll.ScrollToVerticalOffset(10);
             // Reattaches the scroll handler that the scroll path detached before starting a batch.
+            // Other loads did not detach it, so it is removed first to keep a single subscription.
+            DiaryScroll.ScrollChanged -= new ScrollChangedEventHandler(DiaryScroll_ScrollChanged);
             DiaryScroll.ScrollChanged += new ScrollChangedEventHandler(DiaryScroll_ScrollChanged);
         }
 

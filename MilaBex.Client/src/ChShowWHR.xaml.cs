@@ -23,8 +23,8 @@ namespace MilaBex.Client
     {
         #region PRIVATE MEMBER DECLARATION
         private chAddEditWHR addWHR;
-        private BackgroundWorker fillTargetWeightWorker;
-        private BackgroundWorker deleteTargetWeightWorker;
+        private BackgroundWorker fillWHRWorker;
+        private BackgroundWorker deleteWHRWorker;
         private ScaleMeasurementService WHRService;
         private UserWHRManagement userWHRManagement;
         private RoutedEventHandler rd;
@@ -49,12 +49,12 @@ namespace MilaBex.Client
 
             }
             this.Loaded += chShowWHR_Loaded;
-            fillTargetWeightWorker = new BackgroundWorker();
-            fillTargetWeightWorker.DoWork += fillTargetWeightWorker_DoWork;
-            fillTargetWeightWorker.RunWorkerCompleted += fillTargetWeightWorker_RunWorkerCompleted;
-            deleteTargetWeightWorker = new BackgroundWorker();
-            deleteTargetWeightWorker.DoWork += deleteTargetWeightWorker_DoWork;
-            deleteTargetWeightWorker.RunWorkerCompleted += deleteTargetWeightWorker_RunWorkerCompleted;
+            fillWHRWorker = new BackgroundWorker();
+            fillWHRWorker.DoWork += fillWHRWorker_DoWork;
+            fillWHRWorker.RunWorkerCompleted += fillWHRWorker_RunWorkerCompleted;
+            deleteWHRWorker = new BackgroundWorker();
+            deleteWHRWorker.DoWork += deleteWHRWorker_DoWork;
+            deleteWHRWorker.RunWorkerCompleted += deleteWHRWorker_RunWorkerCompleted;
         }
         #endregion
 
@@ -176,7 +176,7 @@ namespace MilaBex.Client
                             // Both the busy indicator and the delete run are started only after
                             // the user confirms with Yes.
                             App.ShowHideBusyIndicator(true);
-                            deleteTargetWeightWorker.RunWorkerAsync();
+                            deleteWHRWorker.RunWorkerAsync();
                         }
                     }
                 }
@@ -219,18 +219,18 @@ namespace MilaBex.Client
         /// <param name="e"></param>
         private void chkSelectAll_Checked(object sender, RoutedEventArgs e)
         {
-            List<UserWHRManagement> targetWeightList = dgWHR.ItemsSource as List<UserWHRManagement>;
+            List<UserWHRManagement> whrList = dgWHR.ItemsSource as List<UserWHRManagement>;
             List<UserWHRManagement> finalList = new List<UserWHRManagement>();
             UserWHRManagement temp = null;
-            if (targetWeightList != null)
+            if (whrList != null)
             {
-                foreach (UserWHRManagement List in targetWeightList)
+                foreach (UserWHRManagement whr in whrList)
                 {
                     temp = new UserWHRManagement();
                     // The flag is set on the existing row objects. The new UserWHRManagement
                     // created just above is discarded.
-                    List.IsChecked = true;
-                    temp = List;
+                    whr.IsChecked = true;
+                    temp = whr;
                     finalList.Add(temp);
                 }
                 // Rows have no change notification here, so resetting ItemsSource is what makes
@@ -247,16 +247,16 @@ namespace MilaBex.Client
         /// <param name="e"></param>
         private void chkSelectAll_Unchecked(object sender, RoutedEventArgs e)
         {
-            List<UserWHRManagement> targetWeightList = dgWHR.ItemsSource as List<UserWHRManagement>;
+            List<UserWHRManagement> whrList = dgWHR.ItemsSource as List<UserWHRManagement>;
             List<UserWHRManagement> finalList = new List<UserWHRManagement>();
             UserWHRManagement temp = null;
-            if (targetWeightList != null)
+            if (whrList != null)
             {
-                foreach (UserWHRManagement List in targetWeightList)
+                foreach (UserWHRManagement whr in whrList)
                 {
                     temp = new UserWHRManagement();
-                    List.IsChecked = false;
-                    temp = List;
+                    whr.IsChecked = false;
+                    temp = whr;
                     finalList.Add(temp);
                 }
                 // Unchecking the header is done the same way as checking it: rebind after every
@@ -290,12 +290,12 @@ namespace MilaBex.Client
         }
 
         /// <summary>
-        /// To Handle RunWorkerCompleted event of fillTargetWeightWorker
+        /// To Handle RunWorkerCompleted event of fillWHRWorker
         /// In this worker setting the searched result to grid source
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void fillTargetWeightWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void fillWHRWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             try
             {
@@ -315,7 +315,7 @@ namespace MilaBex.Client
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void fillTargetWeightWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void fillWHRWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             try
             {
@@ -336,7 +336,7 @@ namespace MilaBex.Client
         /// </summary>
         /// <param name="sender">Linked control. In this case background worker currently in running state</param>
         /// <param name="e">Background worker event arguments</param>
-        private void deleteTargetWeightWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void deleteWHRWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             App.ShowHideBusyIndicator(false);
             if (e.Error != null)
@@ -360,7 +360,7 @@ namespace MilaBex.Client
         /// </summary>
         /// <param name="sender">Linked control. In this case background worker currently in running state</param>
         /// <param name="e">Background worker event arguments</param>
-        private void deleteTargetWeightWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void deleteWHRWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             Thread.CurrentThread.CurrentCulture = GeneralDeclaration.startupCultureInfo;
             WHRService = new ScaleMeasurementService();
@@ -388,7 +388,7 @@ namespace MilaBex.Client
                 // from acting on a list that is being replaced.
                 imgAdd.IsEnabled = false;
                 imgDelete.IsEnabled = false;
-                fillTargetWeightWorker.RunWorkerAsync();
+                fillWHRWorker.RunWorkerAsync();
             }
         }
 
@@ -398,39 +398,39 @@ namespace MilaBex.Client
         /// <returns>WHR list for the patient</returns>
         public List<UserWHRManagement> GetWHRValues()
         {
-            List<UserWHRManagement> targetWeight = new List<UserWHRManagement>();
+            List<UserWHRManagement> whrValues = new List<UserWHRManagement>();
             ScaleMeasurementService scaleMeasurementsService = new ScaleMeasurementService();
-            targetWeight = scaleMeasurementsService.GetUserWHRByPatientId(GeneralDeclaration.currentSelectedPatientId);
-            if (targetWeight != null && targetWeight.Count > 0)
+            whrValues = scaleMeasurementsService.GetUserWHRByPatientId(GeneralDeclaration.currentSelectedPatientId);
+            if (whrValues != null && whrValues.Count > 0)
             {
-                foreach (UserWHRManagement target in targetWeight)
+                foreach (UserWHRManagement whr in whrValues)
                 {
 
-                    target.MeasurementDateString = target.MeasurementDate.ToShortDateString();
+                    whr.MeasurementDateString = whr.MeasurementDate.ToShortDateString();
                     // A record with no time gets an empty time string. The time is
                     // always formatted with the English culture, while the sizes use the app
                     // culture.
-                    target.MeasurementTimeString = target.MeasurementTime.HasValue ? target.MeasurementTime.Value.ToString(GeneralMethods.TimeFormat(), GeneralDeclaration.englishCultureInfo) : string.Empty;
+                    whr.MeasurementTimeString = whr.MeasurementTime.HasValue ? whr.MeasurementTime.Value.ToString(GeneralMethods.TimeFormat(), GeneralDeclaration.englishCultureInfo) : string.Empty;
                     if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
                     {
                         // "N0" rounds to whole units. For example, 33.6 inches displays as "34".
                         // The ratio keeps two decimals ("N2"), so 0.8456 becomes "0.85".
-                        target.HipCircumferenceDisplayString = target.HipCircumferenceInches.ToString("N0", GeneralDeclaration.CurrentAppCultureInfo);
-                        target.WaistCircumferenceDisplayString = target.WaistCircumferenceInches.ToString("N0", GeneralDeclaration.CurrentAppCultureInfo);
+                        whr.HipCircumferenceDisplayString = whr.HipCircumferenceInches.ToString("N0", GeneralDeclaration.CurrentAppCultureInfo);
+                        whr.WaistCircumferenceDisplayString = whr.WaistCircumferenceInches.ToString("N0", GeneralDeclaration.CurrentAppCultureInfo);
                     }
                     else
                     {
-                        target.HipCircumferenceDisplayString = target.HipCircumferenceCm.ToString("N0", GeneralDeclaration.CurrentAppCultureInfo);
-                        target.WaistCircumferenceDisplayString = target.WaistCircumferenceCm.ToString("N0", GeneralDeclaration.CurrentAppCultureInfo);
+                        whr.HipCircumferenceDisplayString = whr.HipCircumferenceCm.ToString("N0", GeneralDeclaration.CurrentAppCultureInfo);
+                        whr.WaistCircumferenceDisplayString = whr.WaistCircumferenceCm.ToString("N0", GeneralDeclaration.CurrentAppCultureInfo);
                     }
                      
-                    target.WHRString = target.WHR.ToString("N2", GeneralDeclaration.CurrentAppCultureInfo);
+                    whr.WHRString = whr.WHR.ToString("N2", GeneralDeclaration.CurrentAppCultureInfo);
 
                     // Every reload clears the row checkboxes, so a selection does not survive a
                     // refresh.
-                    target.IsChecked = false;
+                    whr.IsChecked = false;
                 }
-                return targetWeight;
+                return whrValues;
             }
             else
                 return null;

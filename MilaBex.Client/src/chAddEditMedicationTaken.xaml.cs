@@ -136,14 +136,14 @@ namespace MilaBex.Client
                 string invalidDecimal = string.Empty;
                 if (!string.IsNullOrEmpty(txtStrength.Text.Trim()))
                 {
-                    bool isInvalidStrength = double.TryParse(txtStrength.Text, out dummy);
-                    if (!isInvalidStrength)
+                    bool isValidStrength = double.TryParse(txtStrength.Text, out dummy);
+                    if (!isValidStrength)
                         invalidDecimal = "\n" + lblStrength.Text;
                 }
                 if (!string.IsNullOrEmpty(txtDose.Text.Trim()))
                 {
-                    bool isInvalidDose = double.TryParse(txtDose.Text, out dummy);
-                    if (!isInvalidDose)
+                    bool isValidDose = double.TryParse(txtDose.Text, out dummy);
+                    if (!isValidDose)
                         invalidDecimal = invalidDecimal + "\n" + lblDose.Text;
                 }
                 // invalidDecimal collects one label per field that does not parse as a number. For
@@ -458,8 +458,8 @@ namespace MilaBex.Client
             {
                 if (!string.IsNullOrEmpty(txtStrength.Text.Trim()))
                 {
-                    bool isInvalidStrength = double.TryParse(txtStrength.Text, out dummy);
-                    if (isInvalidStrength)
+                    bool isValidStrength = double.TryParse(txtStrength.Text, out dummy);
+                    if (isValidStrength)
                     {
                         // A unit is required only for a positive number. Zero needs no unit,
                         // because zero is saved as "no strength".
@@ -479,8 +479,8 @@ namespace MilaBex.Client
                 }
                 if (!string.IsNullOrEmpty(txtDose.Text.Trim()))
                 {
-                    bool isInvalidDose = double.TryParse(txtDose.Text, out dummy);
-                    if (isInvalidDose)
+                    bool isValidDose = double.TryParse(txtDose.Text, out dummy);
+                    if (isValidDose)
                     {
                         if (txtDose.Text.Trim().ConvertToDecimal() > 0)
                             validationMessage += string.IsNullOrEmpty(cmbDose.SelectedValue.ConvertToString()) ? "\n" + Application.Current.Resources["Medication_DG_DoseUnit"] : string.Empty;

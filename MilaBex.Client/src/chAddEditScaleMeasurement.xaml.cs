@@ -461,7 +461,7 @@ namespace MilaBex.Client
 
             if (medicationExists)
             {
-                String isConver = String.Empty;
+                String medicineNames = String.Empty;
 
                 // A new picker is created on every click, and handlers are attached to that
                 // instance only. The callbacks below therefore read mmr, which always refers to
@@ -1276,7 +1276,7 @@ namespace MilaBex.Client
         /// </summary>
         private void UpdateMedicineNames()
         {
-            String isConver = String.Empty;
+            String medicineNames = String.Empty;
 
             if (GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
@@ -1312,16 +1312,16 @@ namespace MilaBex.Client
                     }
                 }
 
-                isConver = string.Empty;
+                medicineNames = string.Empty;
                 foreach (MeasurementMedicationRef mmr in selectedMedication)
                 {
-                    if (!string.IsNullOrEmpty(isConver))
-                        isConver += "; ";
+                    if (!string.IsNullOrEmpty(medicineNames))
+                        medicineNames += "; ";
 
-                    isConver += mmr.MedicationName;
+                    medicineNames += mmr.MedicationName;
                 }
 
-                this.txtMedicine.Text = isConver;
+                this.txtMedicine.Text = medicineNames;
             }
         }
 

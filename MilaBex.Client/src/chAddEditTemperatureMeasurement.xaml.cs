@@ -45,8 +45,8 @@ namespace MilaBex.Client
         TemperatureService measurementService;
         public bool isDataSaved;
         chMeasurementMedicationRef measurementMedicationRef;
-        decimal fav;
-        decimal cel;
+        decimal fahrenheit;
+        decimal celsius;
         public string oldTemperatureValue;
         public Medication medicationData = new Medication();
         bool isMedicationUpdated = false;
@@ -760,8 +760,8 @@ namespace MilaBex.Client
         {
             if (txtValue.Text != String.Empty)
             {
-                cel = ((Convert.ToDecimal(txtValue.Text) - 32) * 5) / 9;
-                txtValue.Text = cel.ToString("F1");
+                celsius = ((Convert.ToDecimal(txtValue.Text) - 32) * 5) / 9;
+                txtValue.Text = celsius.ToString("F1");
             }
             txtValue.MaxLength = 4;
             // The converted text becomes the new baseline for the input filter.
@@ -775,8 +775,8 @@ namespace MilaBex.Client
         {
             if (txtValue.Text != String.Empty)
             {
-                fav = Convert.ToDecimal(txtValue.Text) * 9 / 5 + 32;
-                txtValue.Text = fav.ToString("F1");
+                fahrenheit = Convert.ToDecimal(txtValue.Text) * 9 / 5 + 32;
+                txtValue.Text = fahrenheit.ToString("F1");
             }
             txtValue.MaxLength = 5;
             SetOldTemperatureValue();

@@ -107,14 +107,14 @@ namespace MilaBex.Client.HelperClasses
                 HbA1c.Background = Color.FromRgb(215, 215, 215);
                 headerRow.Cells.Add(HbA1c);
 
-                TableCell BroadUnit = new TableCell();
-                BroadUnit.TextAlignment = measurment.SugarLeval_Alignment;//Important
-                BroadUnit.Padding = new Padding(2, 5, 2, 0);
-                BroadUnit.VerticalAlignment = RadVerticalAlignment.Top;//Important
-                AddHeaderCellValue(BroadUnit, measurment.Bread_Header);//Important
-                BroadUnit.PreferredWidth = new TableWidthUnit((float)measurment.SugarLeval_Size);
-                BroadUnit.Background = Color.FromRgb(215, 215, 215);
-                headerRow.Cells.Add(BroadUnit);
+                TableCell BreadUnit = new TableCell();
+                BreadUnit.TextAlignment = measurment.SugarLeval_Alignment;//Important
+                BreadUnit.Padding = new Padding(2, 5, 2, 0);
+                BreadUnit.VerticalAlignment = RadVerticalAlignment.Top;//Important
+                AddHeaderCellValue(BreadUnit, measurment.Bread_Header);//Important
+                BreadUnit.PreferredWidth = new TableWidthUnit((float)measurment.SugarLeval_Size);
+                BreadUnit.Background = Color.FromRgb(215, 215, 215);
+                headerRow.Cells.Add(BreadUnit);
 
                 TableCell Insulin = new TableCell();
                 Insulin.TextAlignment = measurment.SugarLeval_Alignment;//Important
@@ -226,12 +226,12 @@ namespace MilaBex.Client.HelperClasses
                 HbA1c.PreferredWidth = new TableWidthUnit((float)measurment.SugarLeval_Size);
                 datarow.Cells.Add(HbA1c);
 
-                TableCell BroadUnit = new TableCell();
-                BroadUnit.TextAlignment = measurment.SugarLeval_Alignment;
-                BroadUnit.Padding = new Padding(2, 5, 2, 0);
-                AddCellValue(BroadUnit, item.BreadUnits != null ? item.BreadUnits.ToString() : string.Empty);//Important     
-                BroadUnit.PreferredWidth = new TableWidthUnit((float)measurment.SugarLeval_Size);
-                datarow.Cells.Add(BroadUnit);
+                TableCell BreadUnit = new TableCell();
+                BreadUnit.TextAlignment = measurment.SugarLeval_Alignment;
+                BreadUnit.Padding = new Padding(2, 5, 2, 0);
+                AddCellValue(BreadUnit, item.BreadUnits != null ? item.BreadUnits.ToString() : string.Empty);//Important     
+                BreadUnit.PreferredWidth = new TableWidthUnit((float)measurment.SugarLeval_Size);
+                datarow.Cells.Add(BreadUnit);
 
                 TableCell Insulin = new TableCell();
                 Insulin.TextAlignment = measurment.SugarLeval_Alignment;

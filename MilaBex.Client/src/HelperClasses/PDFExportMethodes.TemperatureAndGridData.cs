@@ -228,8 +228,8 @@ namespace MilaBex.Client.HelperClasses
                 new Border(1, BorderStyle.Single, Color.FromRgb(150, 150, 150)));
             section.Blocks.Add(table);
 
-            // isUserLevel1 is false when no patient details are loaded.
-            bool isUserLevel1 = (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase));
+            // isAdvancedUser is false when no patient details are loaded.
+            bool isAdvancedUser = (GeneralDeclaration.currentPatientDetails != null && GeneralDeclaration.currentPatientDetails.UserLevel.Equals(UserLevel.Advanced.ToString(), StringComparison.InvariantCultureIgnoreCase));
 
             if (isShowColumnHeaders)
             {

@@ -76,7 +76,7 @@ namespace MilaBex.Client
                 //*** Display device user details
                 stkUserDetails.Visibility = System.Windows.Visibility.Visible;
                 // Gender 1 shows the male label; any other value shows the female label.
-                txtblkGenderValue.Text = userDetail.Gender == 1 ? Application.Current.Resources["User_TB_Male"].ToString() : Application.Current.Resources["User_TB_Female"].ToString();
+                txtblkGenderValue.Text = userDetail.Gender == (int)Gender.Male ? Application.Current.Resources["User_TB_Male"].ToString() : Application.Current.Resources["User_TB_Female"].ToString();
                 txtblkBirthDateValue.Text = userDetail.Birthday.Value.ToShortDateString();
                 txtblkHeightValue.Text = (userDetail.Height).ToString();
                 //*** Display warning message for not matched details with device

@@ -355,7 +355,7 @@ namespace MilaBex.Client
                             int YearDiff = DayDiff / 365;
 
                             // A stored gender of 1 maps to male; every other value maps to female.
-                            Gender gender = GeneralDeclaration.currentPatientDetails.Gender == (short)1 ? Gender.Male : Gender.Female;
+                            Gender gender = GeneralDeclaration.currentPatientDetails.Gender == (short)Gender.Male ? Gender.Male : Gender.Female;
                             int activityLevel;
                             if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat, "Imperial"))
                             {
@@ -413,7 +413,7 @@ namespace MilaBex.Client
                 // box never holds a value computed from a removed grade.
                 if (txtBMR.Text.Trim() != string.Empty && txtActivityLevel.Text.Trim() != string.Empty)
                 {
-                    Gender gender = GeneralDeclaration.currentPatientDetails.Gender == (short)1 ? Gender.Male : Gender.Female;
+                    Gender gender = GeneralDeclaration.currentPatientDetails.Gender == (short)Gender.Male ? Gender.Male : Gender.Female;
                     int activityLevel;
                     if (int.TryParse(txtActivityLevel.Text, out activityLevel))
                         txtAMR.Text = GeneralMethods.CalculateAMR(gender, Convert.ToInt32(txtBMR.Text), activityLevel).ToString();

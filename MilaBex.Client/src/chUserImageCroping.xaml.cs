@@ -51,7 +51,7 @@ namespace MilaBex.Client
                 // have set it in the crop tool before saving; any failure here is swallowed and
                 // leaves datapic and blnImageCroped unchanged.
                 var result = ImageEditorUI.ImageEditor.Image.Crop(((CropCommandContext)rdEditorCorp.GetContext()).X, ((CropCommandContext)rdEditorCorp.GetContext()).Y, ((CropCommandContext)rdEditorCorp.GetContext()).Width, ((CropCommandContext)rdEditorCorp.GetContext()).Height);
-                RadBitmap radbit = (RadBitmap)result;
+                RadBitmap radbit = result;
 
                 BitmapSource bms = radbit.Bitmap;
                 Bitmap bm = GdiBitmapFromWpfBitmap(bms);

@@ -464,11 +464,13 @@ namespace MilaBex.Client
             {
                 validationMessage += "\n" + lblDate.Text;
             }
-            if (txtStartTime.SelectedTime == TimeSpan.Zero)
+            // The pickers have no empty state: a new reading starts at 00:00, which is taken as
+            // not chosen. An edited reading shows its stored times, so midnight is kept there.
+            if (measure.IsAddMode && txtStartTime.SelectedTime == TimeSpan.Zero)
             {
                 validationMessage += "\n" + lblStartTime.Text;
             }
-            if (txtEndTime.SelectedTime == TimeSpan.Zero)
+            if (measure.IsAddMode && txtEndTime.SelectedTime == TimeSpan.Zero)
             {
                 validationMessage += "\n" + lblEndTime.Text;
             }

@@ -202,7 +202,7 @@ namespace MilaBex.Client
                 catch (Exception ex)
                 {
                     HelperMethods.ExcelErrorLog(GeneralDeclaration.excelErrorLogFileName.ToString(), ex, excelVersionKey);
-                    App.ShowErrorMsg(Application.Current.Resources["ErrorOccurForExcel"].ToString(), "");
+                    throw;
                 }
             }
         }
@@ -225,6 +225,11 @@ namespace MilaBex.Client
             try
             {
                 dataTransferProgressWindow.Close();
+                if (e.Error != null)
+                {
+                    App.ShowErrorMsg(Application.Current.Resources["ErrorOccurForExcel"].ToString(), "");
+                    return;
+                }
                 try
                 {
                     objExcelReport.OpenExcelFile(excelFileName);

@@ -367,7 +367,7 @@ namespace MilaBex.Client
             catch (Exception ex)
             {
                 HelperMethods.ExcelErrorLog(GeneralDeclaration.excelErrorLogFileName.ToString(), ex, excelVersionKey);
-                App.ShowErrorMsg(Application.Current.Resources["ErrorOccurForExcel"].ToString(), "");
+                throw;
             }
         }
 
@@ -393,6 +393,11 @@ namespace MilaBex.Client
             try
             {
                 dataTransferProgressWindow.Close();
+                if (e.Error != null)
+                {
+                    App.ShowErrorMsg(Application.Current.Resources["ErrorOccurForExcel"].ToString(), "");
+                    return;
+                }
 
                 try
                 {

@@ -390,6 +390,7 @@ namespace MilaBex.Client
                 catch (Exception ex)
                 {
                     HelperMethods.ExcelErrorLog(GeneralDeclaration.excelErrorLogFileName.ToString(), ex, "");
+                    throw;
                 }
             }
         }
@@ -412,6 +413,11 @@ namespace MilaBex.Client
             {
                 // The progress window closes first, whatever the outcome of the export.
                 dataTransferProgressWindow.Close();
+                if (e.Error != null)
+                {
+                    App.ShowErrorMsg(Application.Current.Resources["ErrorOccurForExcel"].ToString(), "");
+                    return;
+                }
                 try
                 {
                     objExcelReport.OpenExcelFile(excelFileName);

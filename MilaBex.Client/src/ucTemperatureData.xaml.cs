@@ -316,7 +316,7 @@ namespace MilaBex.Client
             catch (Exception ex)
             {
                 HelperMethods.ExcelErrorLog(GeneralDeclaration.excelErrorLogFileName.ToString(), ex, excelVersionKey);
-                App.ShowErrorMsg(Application.Current.Resources["ErrorOccurForExcel"].ToString());
+                throw;
             }
         }
 
@@ -338,9 +338,13 @@ namespace MilaBex.Client
             try
             {
                 // The progress window is closed first, so it also closes when the export failed
-                // inside DoWork, because DoWork catches its own exceptions and the worker still
-                // completes.
+                // inside DoWork; that failure is reported here and no file is opened.
                 this.dataTransferProgressWindow.Close();
+                if (e.Error != null)
+                {
+                    App.ShowErrorMsg(Application.Current.Resources["ErrorOccurForExcel"].ToString());
+                    return;
+                }
                 try
                 {
                     // objExcelReport is created at the start of DoWork; if opening the file fails,

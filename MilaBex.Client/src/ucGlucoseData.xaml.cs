@@ -251,6 +251,13 @@ namespace MilaBex.Client
         private void DataDeleteWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             App.ShowHideBusyIndicator(false);
+            // A failed delete leaves no count; the worker has already reported the error, and the
+            // list is still reloaded.
+            if (e.Result == null)
+            {
+                btnSearch_Click(sender, null);
+                return;
+            }
             var result = e.Result.ToString();
 
             // A count of exactly one picks the singular message. Any other count picks the plural

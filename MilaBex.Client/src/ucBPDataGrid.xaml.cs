@@ -243,7 +243,7 @@ namespace MilaBex.Client
               
             // CommentWithMedication is rebuilt from the edited comment and medication names, for
             // example comment "after walk" with medications A and B gives "after walk / A; B".
-            // With no medications it is set to empty, not to the comment.
+            // With no medications it is the comment.
             if (this.editData.measurement.MeasurementMedicationRefToInsert != null && this.editData.measurement.MeasurementMedicationRefToInsert.Any())
             {
                 List<string> tempMedications = this.editData.measurement.MeasurementMedicationRefToInsert.Select(t => t.MedicationName).ToList();
@@ -263,7 +263,7 @@ namespace MilaBex.Client
                 updateRecord.CommentWithMedication = tempComments;
             }
             else
-                updateRecord.CommentWithMedication = string.Empty;
+                updateRecord.CommentWithMedication = updateRecord.Comment;
 
             // Rebinding the list makes the grid show the changed fields, and it also clears the
             // select-all box.

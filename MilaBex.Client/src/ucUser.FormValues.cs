@@ -181,9 +181,9 @@ namespace MilaBex.Client
             //Validate Age Range
             if (!txtAge.Text.Trim().Equals(string.Empty))
             {
-                // Accepts ages 0 to 100 inclusive. A non-numeric age makes Convert.ToInt32 throw
-                // here instead of producing a message.
-                if (!(Convert.ToInt32(txtAge.Text) >= 0 && Convert.ToInt32(txtAge.Text) <= 100))
+                // Accepts ages 0 to 100 inclusive. A non-numeric age gets the range message too.
+                int ageValue;
+                if (!(int.TryParse(txtAge.Text.Trim(), out ageValue) && ageValue >= 0 && ageValue <= 100))
                 {
                     finalValidationMessage = finalValidationMessage + "\n" + txtblkAge.Text + " " + App.Current.Resources["Range"];
                     finalValidationMessage = finalValidationMessage.Replace("[val1]", App.Current.Resources["validAgeRange"].ToString());

@@ -640,9 +640,7 @@ namespace MilaBex.Client
             // FilterIndex is 1-based, so 1 picks the Excel filter, not "All files".
             saveFileDialog.FilterIndex = 1;
             saveFileDialog.RestoreDirectory = true;
-            bool? userClickedOK = saveFileDialog.ShowDialog();
-
-            return userClickedOK;
+            return saveFileDialog.ShowDialog();
         }
 
         /// <summary>

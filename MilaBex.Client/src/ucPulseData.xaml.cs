@@ -554,9 +554,7 @@ namespace MilaBex.Client
             // RestoreDirectory puts the working directory back after the dialog closes.
             saveFileDialog.RestoreDirectory = true;
 
-            bool? userClickedSave = saveFileDialog.ShowDialog();
-
-            return userClickedSave;
+            return saveFileDialog.ShowDialog();
         }
         #endregion
     }

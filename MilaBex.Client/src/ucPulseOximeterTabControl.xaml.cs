@@ -150,7 +150,7 @@ namespace MilaBex.Client
             // header since load.
             ShowPulseOximeterDeviceDefaultImage();
             // Reload content for current Tab.
-            if (currentTab == 0 && App.pulseOximeterGraph != null)
+            if (currentTab == (int)Enums.AnalysisTab.Graph && App.pulseOximeterGraph != null)
             {
                 // The graph tab reloads only when asked to, so simply switching back to it keeps
                 // the chart as drawn; the data tab always reloads.
@@ -159,7 +159,7 @@ namespace MilaBex.Client
                     App.pulseOximeterGraph.DoPageLoad();
                 }
             }
-            else if (currentTab == 1 && App.pulseOximeterData != null)
+            else if (currentTab == (int)Enums.AnalysisTab.Data && App.pulseOximeterData != null)
             {
                 App.pulseOximeterData.DoPageLoad();
             }

@@ -112,14 +112,14 @@ namespace MilaBex.Client
         public void LoadUserControl(int currentTab, bool loadGraph = false)
         {
             ShowPulseDeviceDefaultImage();
-            if (currentTab == 0 && App.pulseGraph != null)
+            if (currentTab == (int)Enums.AnalysisTab.Graph && App.pulseGraph != null)
             {
                 if (loadGraph)
                 {
                     App.pulseGraph.DoPageLoad();
                 }
             }
-            else if (currentTab == 1 && App.pulseData != null)
+            else if (currentTab == (int)Enums.AnalysisTab.Data && App.pulseData != null)
             {
                 App.pulseData.DoPageLoad();
             }

@@ -42,7 +42,7 @@ namespace MilaBex.Client
             // profile tab, so hidden instances do not read settings.
             if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.TemperatureSetting)
                 DoPageLoad();
-            else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == 6)//temperature setting tabitem
+            else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == (int)SettingsSelectedTab.Temperature)//temperature setting tabitem
             {
                 DoPageLoad();
             }

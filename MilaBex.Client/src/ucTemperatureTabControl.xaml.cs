@@ -73,11 +73,11 @@ namespace MilaBex.Client
         public void LoadUserControl(int currentTab)
         {
             ShowTemperatureDefaultImage();
-            if (App.temperatureChart != null && currentTab == 0)
+            if (App.temperatureChart != null && currentTab == (int)AnalysisTab.Graph)
             {
                 App.temperatureChart.FillData(GeneralDeclaration.FromDate, GeneralDeclaration.ToDate);
             }
-            else if (App.temperatureData != null && currentTab == 1)
+            else if (App.temperatureData != null && currentTab == (int)AnalysisTab.Data)
             {
                 App.temperatureData.DoPageLoad();
             }

@@ -137,7 +137,7 @@ namespace MilaBex.Client
             {
                 App.ASSetting.DoPageLoad();
             }
-            if (App.temperatureSettings != null && currentTab == 6)
+            if (App.temperatureSettings != null && currentTab == (int)Enums.SettingsSelectedTab.Temperature)
             {
                 App.temperatureSettings.DoPageLoad();
             }

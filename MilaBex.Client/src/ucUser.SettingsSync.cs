@@ -52,12 +52,12 @@ namespace MilaBex.Client
             Boolean IsSyncFailed = false;
             //Step 1:
             //Table Name is Settings
-            Synchronization _asSettings = new Synchronization();
-            _asSettings.settings = _settingservice.SelectSettingsforsynchronization().ToList();
-            _asSettings.FinalIdentifier = TID;
-            _asSettings.SourcePlateform = synchronizationPlatform.PC.ToString();
-            _asSettings.DestinationPlateform = synchronizationPlatform.Cloud.ToString();
-            _asSettings.SourceSyncId = Convert.ToInt64(syncHistoryId);
+            Synchronization _settings = new Synchronization();
+            _settings.settings = _settingservice.SelectSettingsforsynchronization().ToList();
+            _settings.FinalIdentifier = TID;
+            _settings.SourcePlateform = synchronizationPlatform.PC.ToString();
+            _settings.DestinationPlateform = synchronizationPlatform.Cloud.ToString();
+            _settings.SourceSyncId = Convert.ToInt64(syncHistoryId);
 
 
             //Maintain History Details
@@ -75,16 +75,16 @@ namespace MilaBex.Client
             // The call blocks on .Result until the server answers. The steps run strictly one
             // after another, in the order Settings, ASSettings, GlucoseSettings,
             // DeviceClassDurationSettings.
-            response = _client.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForSettingsTable/", _asSettings).Result;
+            response = _client.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForSettingsTable/", _settings).Result;
 
-            // A status of 1 is overwritten on every path below with 5 (counts matched) or 4
-            // (mismatch or HTTP failure).
-            int eSynchistorydetailStatus = 1;
+            // The InProcess status is overwritten on every path below with success (counts
+            // matched) or TableError (mismatch or HTTP failure).
+            int eSynchistorydetailStatus = (int)SynchronizationStatus.InProcess;
 
             if (response.IsSuccessStatusCode)
             {
-                var AsSettings = response.Content.ReadAsStringAsync().Result;
-                StringReader sr = new StringReader(AsSettings);
+                var jsonstring = response.Content.ReadAsStringAsync().Result;
+                StringReader sr = new StringReader(jsonstring);
                 JsonReader reader = new JsonTextReader(sr);
                 // The reply is deserialized into the same Synchronization type that was posted,
                 // and only this step's list and TotalProcessRecordsCounts are read from it.
@@ -97,39 +97,39 @@ namespace MilaBex.Client
 
                 }
                 //Delete from Setting History Table after sync done successfully if Total records count === Total Process COunt
-                if (syncResponse.TotalProcessRecordsCounts == _asSettings.settings.Count)
+                if (syncResponse.TotalProcessRecordsCounts == _settings.settings.Count)
                 {
-                    eSynchistorydetailStatus = 5;
+                    eSynchistorydetailStatus = (int)SyncStatus.success;
                     _settingservice.DeletefromSettingsHistoryTable(GeneralDeclaration.currentSelectedPatientId);
                 }
                 else
                 {
-                    eSynchistorydetailStatus = 4;
+                    eSynchistorydetailStatus = (int)SyncStatus.TableError;
 
                     IsSyncFailed = true;
                 }
             }
             else
             {
-                eSynchistorydetailStatus = 4;
+                eSynchistorydetailStatus = (int)SyncStatus.TableError;
 
                 IsSyncFailed = true;
 
                 // On a non-success status the body is read only for the log message and the detail
-                // is marked 4. No local data changes.
+                // is marked TableError. No local data changes.
                 HelperMethods.ErrorLogforstring(GeneralDeclaration.applicationErrorLogFileName, "Synchronization Fail in Settings " + response.Content.ReadAsStringAsync().Result);
             }
             _patientservice.UpdatesynchronizationHistoryDetail(eSynchistorydetailStatus, InsertesynchronizationHistoryDetailID);
 
             //Step2
 
-            Synchronization _assSettings = new Synchronization();
+            Synchronization _asSettings = new Synchronization();
 
-            _assSettings.asSettings = _patientservice.SelectASSettingsforSynchronization(GeneralDeclaration.currentSelectedPatientId).ToList();
-            _assSettings.FinalIdentifier = TID;
-            _assSettings.SourcePlateform = synchronizationPlatform.PC.ToString();
-            _assSettings.DestinationPlateform = synchronizationPlatform.Cloud.ToString();
-            _assSettings.SourceSyncId = Convert.ToInt64(syncHistoryId);
+            _asSettings.asSettings = _patientservice.SelectASSettingsforSynchronization(GeneralDeclaration.currentSelectedPatientId).ToList();
+            _asSettings.FinalIdentifier = TID;
+            _asSettings.SourcePlateform = synchronizationPlatform.PC.ToString();
+            _asSettings.DestinationPlateform = synchronizationPlatform.Cloud.ToString();
+            _asSettings.SourceSyncId = Convert.ToInt64(syncHistoryId);
             SynchronizationHistoryDetails _syncHistoryDetails2 = new SynchronizationHistoryDetails();
             _syncHistoryDetails2.SynchronizationHistoryID = syncHistoryId;
             _syncHistoryDetails2.TableName = MedicationTableList.ASSettings.ToString();
@@ -138,14 +138,14 @@ namespace MilaBex.Client
 
             HttpResponseMessage response2 = null;
 
-            response2 = _client.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForASSettingsTable/", _assSettings).Result;
+            response2 = _client.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForASSettingsTable/", _asSettings).Result;
 
-            int eSynchistorydetailStatus2 = 1;
+            int eSynchistorydetailStatus2 = (int)SynchronizationStatus.InProcess;
 
             if (response2.IsSuccessStatusCode)
             {
-                var AsSettings = response2.Content.ReadAsStringAsync().Result;
-                StringReader sr = new StringReader(AsSettings);
+                var jsonstring = response2.Content.ReadAsStringAsync().Result;
+                StringReader sr = new StringReader(jsonstring);
                 JsonReader reader = new JsonTextReader(sr);
                 Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
                 //First Update or insert Setting table
@@ -163,23 +163,23 @@ namespace MilaBex.Client
 
                 }
                 //Delete from Setting History Table after sync done successfully if Total records count === Total Process COunt
-                if (syncResponse.TotalProcessRecordsCounts == _assSettings.asSettings.Count)
+                if (syncResponse.TotalProcessRecordsCounts == _asSettings.asSettings.Count)
                 {
-                    eSynchistorydetailStatus2 = 5;
+                    eSynchistorydetailStatus2 = (int)SyncStatus.success;
                     _patientservice.DeletefromAsSettingsHistoryTable(GeneralDeclaration.currentSelectedPatientId);
                 }
                 else
                 {
                     IsSyncFailed = true;
 
-                    eSynchistorydetailStatus2 = 4;
+                    eSynchistorydetailStatus2 = (int)SyncStatus.TableError;
 
                 }
             }
             else
             {
                 IsSyncFailed = true;
-                eSynchistorydetailStatus2 = 4;
+                eSynchistorydetailStatus2 = (int)SyncStatus.TableError;
 
                 HelperMethods.ErrorLogforstring(GeneralDeclaration.applicationErrorLogFileName, "Synchronization Fail in ASSettings " + response2.Content.ReadAsStringAsync().Result);
             }
@@ -204,12 +204,12 @@ namespace MilaBex.Client
 
             response3 = _client.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForGlucoseSettingsTable/", _glucoseSettings).Result;
 
-            int eSynchistorydetailStatus3 = 1;
+            int eSynchistorydetailStatus3 = (int)SynchronizationStatus.InProcess;
 
             if (response3.IsSuccessStatusCode)
             {
-                var AsSettings = response3.Content.ReadAsStringAsync().Result;
-                StringReader sr = new StringReader(AsSettings);
+                var jsonstring = response3.Content.ReadAsStringAsync().Result;
+                StringReader sr = new StringReader(jsonstring);
                 JsonReader reader = new JsonTextReader(sr);
                 Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
                 //First Update or insert Setting table
@@ -226,18 +226,18 @@ namespace MilaBex.Client
                 //Delete from Setting History Table after sync done successfully if Total records count === Total Process COunt
                 if (syncResponse.TotalProcessRecordsCounts == _glucoseSettings.glucoseSettings.Count)
                 {
-                    eSynchistorydetailStatus3 = 5;
+                    eSynchistorydetailStatus3 = (int)SyncStatus.success;
                     _patientservice.DeletefromGlucoseSettingsHistoryTable(GeneralDeclaration.currentSelectedPatientId);
                 }
                 else
                 {
-                    eSynchistorydetailStatus3 = 4;
+                    eSynchistorydetailStatus3 = (int)SyncStatus.TableError;
                     IsSyncFailed = true;
                 }
             }
             else
             {
-                eSynchistorydetailStatus3 = 4;
+                eSynchistorydetailStatus3 = (int)SyncStatus.TableError;
                 IsSyncFailed = true;
                 HelperMethods.ErrorLogforstring(GeneralDeclaration.applicationErrorLogFileName, "Synchronization Fail in GlucoseSettings " + response3.Content.ReadAsStringAsync().Result);
             }
@@ -265,12 +265,12 @@ namespace MilaBex.Client
 
             response4 = _client.PostAsJsonAsync("Synchronization/PostProcessSynchronizationForDeviceClassDurationSettingsTable/", _deviceClassSettings).Result;
 
-            int eSynchistorydetailStatus4 = 1;
+            int eSynchistorydetailStatus4 = (int)SynchronizationStatus.InProcess;
 
             if (response4.IsSuccessStatusCode)
             {
-                var AsSettings = response4.Content.ReadAsStringAsync().Result;
-                StringReader sr = new StringReader(AsSettings);
+                var jsonstring = response4.Content.ReadAsStringAsync().Result;
+                StringReader sr = new StringReader(jsonstring);
                 JsonReader reader = new JsonTextReader(sr);
                 Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
                 //First Update or insert Setting table
@@ -287,18 +287,18 @@ namespace MilaBex.Client
                 //Delete from Setting History Table after sync done successfully if Total records count === Total Process COunt
                 if (syncResponse.TotalProcessRecordsCounts == _deviceClassSettings.deviceClassDurationSettings.Count)
                 {
-                    eSynchistorydetailStatus4 = 5;
+                    eSynchistorydetailStatus4 = (int)SyncStatus.success;
                     _patientservice.DeletefromGlucoseSettingsHistoryTable(GeneralDeclaration.currentSelectedPatientId);
                 }
                 else
                 {
                     IsSyncFailed = true;
-                    eSynchistorydetailStatus4 = 4;
+                    eSynchistorydetailStatus4 = (int)SyncStatus.TableError;
                 }
             }
             else
             {
-                eSynchistorydetailStatus4 = 4;
+                eSynchistorydetailStatus4 = (int)SyncStatus.TableError;
 
                 IsSyncFailed = true;
 

@@ -142,8 +142,8 @@ namespace MilaBex.Client
             UserSyncSettings _userSyncSettings;
             if (GeneralDeclaration.currentSelectedPatientId > 0)
             {
-                HelperClass helpllClass = new HelperClass();
-                ClientCallDetails objClientCall = helpllClass.GetClientCallDetails();
+                HelperClass helperClass = new HelperClass();
+                ClientCallDetails objClientCall = helperClass.GetClientCallDetails();
                 SettingsService _settingsService = new SettingsService();
                 _userSyncSettings = _settingsService.SelectUserSyncSettingsByPatientID(GeneralDeclaration.currentSelectedPatientId);
                 // A patient with no sync settings row or a null token is treated as not

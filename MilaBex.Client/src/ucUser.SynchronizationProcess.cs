@@ -282,14 +282,14 @@ namespace MilaBex.Client
                 Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
                 if (syncResponse.userTargetWeight != null && syncResponse.userTargetWeight.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.UserTargetWeight> user = syncResponse.userTargetWeight.ToList();
-                    foreach (MilaBex.Core.Entity.UserTargetWeight userdevice in user)
+                    List<MilaBex.Core.Entity.UserTargetWeight> targetWeights = syncResponse.userTargetWeight.ToList();
+                    foreach (MilaBex.Core.Entity.UserTargetWeight targetWeight in targetWeights)
                     {
                         // The returned target-weight rows are reassigned to the current patient
                         // before the local insert or update.
-                        userdevice.PatientId = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
+                        targetWeight.PatientId = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
                     }
-                    List<int> ListErrorCode = scaleSrvObj.InsertUpdateSyncResponceforTargetweight(user);
+                    List<int> ListErrorCode = scaleSrvObj.InsertUpdateSyncResponceforTargetweight(targetWeights);
                 }
                 // Equal counts clear the target-weight history for this patient. Any difference
                 // keeps the history and flags the run as failed.
@@ -335,13 +335,13 @@ namespace MilaBex.Client
                 Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
                 if (syncResponse.userWHRManagements != null && syncResponse.userWHRManagements.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.UserWHRManagement> user = syncResponse.userWHRManagements.ToList();
-                    foreach (MilaBex.Core.Entity.UserWHRManagement userdevice in user)
+                    List<MilaBex.Core.Entity.UserWHRManagement> whrManagements = syncResponse.userWHRManagements.ToList();
+                    foreach (MilaBex.Core.Entity.UserWHRManagement whrManagement in whrManagements)
                     {
                         // The returned WHR rows get the current patient id before they are saved.
-                        userdevice.PatientId = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
+                        whrManagement.PatientId = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
                     }
-                    List<int> ListErrorCode = scaleSrvObj.InsertUpdateSyncResponceforWHR(user);
+                    List<int> ListErrorCode = scaleSrvObj.InsertUpdateSyncResponceforWHR(whrManagements);
                 }
                 // The WHR history is deleted only when the server processed exactly as many rows
                 // as were sent.
@@ -387,14 +387,14 @@ namespace MilaBex.Client
                 Synchronization syncResponse = new JsonSerializer().Deserialize<Synchronization>(reader);
                 if (syncResponse.asSettings != null && syncResponse.asSettings.Count > 0)
                 {
-                    List<MilaBex.Core.Entity.ASSettings> user = syncResponse.asSettings.ToList();
-                    foreach (MilaBex.Core.Entity.ASSettings userdevice in user)
+                    List<MilaBex.Core.Entity.ASSettings> asSettings = syncResponse.asSettings.ToList();
+                    foreach (MilaBex.Core.Entity.ASSettings asSetting in asSettings)
                     {
                         // The entity uses PatientID here, not PatientId. The stamping has the same
                         // effect as in the other tables.
-                        userdevice.PatientID = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
+                        asSetting.PatientID = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
                     }
-                    List<int> ListErrorCode = patientSrvObj.InsertUpdateSyncResponceforasSettings(user);
+                    List<int> ListErrorCode = patientSrvObj.InsertUpdateSyncResponceforasSettings(asSettings);
                 }
                 // A count match clears the AS settings history. A mismatch leaves it to be resent
                 // next time.
@@ -639,11 +639,11 @@ namespace MilaBex.Client
                 if (syncResponse.bpMeasurement != null && syncResponse.bpMeasurement.Count > 0)
                 {
                     List<MilaBex.Core.Entity.Measurements> all = syncResponse.bpMeasurement.ToList();
-                    foreach (MilaBex.Core.Entity.Measurements abc in all)
+                    foreach (MilaBex.Core.Entity.Measurements measurement in all)
                     {
                         // The BP measurements returned are stamped with the current patient before
                         // saving.
-                        abc.PatientId = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
+                        measurement.PatientId = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
                     }
                     List<int> ListErrorCode = measurementSrvObj.InsertUpdateSyncResponceforbp(all);
                 }
@@ -691,11 +691,11 @@ namespace MilaBex.Client
                 if (syncResponse.scaleMeasurement != null && syncResponse.scaleMeasurement.Count > 0)
                 {
                     List<MilaBex.Core.Entity.ScaleMeasurement> all = syncResponse.scaleMeasurement.ToList();
-                    foreach (MilaBex.Core.Entity.ScaleMeasurement abc in all)
+                    foreach (MilaBex.Core.Entity.ScaleMeasurement measurement in all)
                     {
                         // Scale measurements from the reply get the current patient id before they
                         // are stored.
-                        abc.PatientId = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
+                        measurement.PatientId = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
                     }
                     List<int> ListErrorCode = scaleSrvObj.InsertUpdateSyncResponceforscale(all);
                 }
@@ -755,13 +755,13 @@ namespace MilaBex.Client
                 {
                     List<MilaBex.Core.Entity.ASMeasurements> measurements = syncResponse.asMeasurement.ToList();
                     List<MilaBex.Core.Entity.ASMeasurementDetails> measurementdetails = syncResponse.asMeasurementDetails.ToList();
-                    foreach (MilaBex.Core.Entity.ASMeasurements measurementssssss in measurements)
+                    foreach (MilaBex.Core.Entity.ASMeasurements measurement in measurements)
                     {
-                        measurementssssss.PatientID = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
+                        measurement.PatientID = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
                     }
-                    foreach (MilaBex.Core.Entity.ASMeasurementDetails measurementsdetails in measurementdetails)
+                    foreach (MilaBex.Core.Entity.ASMeasurementDetails measurementDetail in measurementdetails)
                     {
-                        measurementsdetails.PatientID = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
+                        measurementDetail.PatientID = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
                     }
                     // Measurements and details are passed together in one call, so the service
                     // receives both sides at once.
@@ -912,11 +912,11 @@ namespace MilaBex.Client
                 if (syncResponse.measurementMedicationRef != null && syncResponse.measurementMedicationRef.Count > 0)
                 {
                     List<MilaBex.Core.Entity.MeasurementMedicationRef> medrefs = syncResponse.measurementMedicationRef.ToList();
-                    foreach (MilaBex.Core.Entity.MeasurementMedicationRef medrefss in medrefs)
+                    foreach (MilaBex.Core.Entity.MeasurementMedicationRef medref in medrefs)
                     {
                         // Returned references are tied to the current patient before they are
                         // saved.
-                        medrefss.PatientId = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
+                        medref.PatientId = MilaBex.Core.GeneralDeclaration.currentSelectedPatientId;
                     }
                     List<int> ListErrorCode = medicationSrvObj.InsertUpdateSyncResponceforMedicationsRef(medrefs);
                 }

@@ -410,10 +410,10 @@ namespace MilaBex.Client
             //Data Management AS grid selection
             if (dgASMeasurements.Visibility == Visibility.Visible)
             {
-                List<ASMeasurements> bpMeasurements = dgASMeasurements.ItemsSource as List<ASMeasurements>;
-                if (bpMeasurements != null)
+                List<ASMeasurements> asMeasurements = dgASMeasurements.ItemsSource as List<ASMeasurements>;
+                if (asMeasurements != null)
                 {
-                    foreach (ASMeasurements tmp in bpMeasurements)
+                    foreach (ASMeasurements tmp in asMeasurements)
                         tmp.CheckAll = true;
 
                     dgASMeasurements.Items.Refresh();
@@ -426,10 +426,10 @@ namespace MilaBex.Client
             // checked. The flag is reset here so the next header uncheck clears every row.
             if (!SingleRecordUnselected)
             {
-                List<ASMeasurements> bpMeasurements = dgASMeasurements.ItemsSource as List<ASMeasurements>;
-                if (bpMeasurements != null)
+                List<ASMeasurements> asMeasurements = dgASMeasurements.ItemsSource as List<ASMeasurements>;
+                if (asMeasurements != null)
                 {
-                    foreach (ASMeasurements tmp in bpMeasurements)
+                    foreach (ASMeasurements tmp in asMeasurements)
                         tmp.CheckAll = false;
                     dgASMeasurements.Items.Refresh();
                 }
@@ -439,10 +439,10 @@ namespace MilaBex.Client
         }
         private void chkSelectAllForDetails_Checked(object sender, RoutedEventArgs e)
         {
-            List<ASMeasurementDetails> bpMeasurements = dgASMeasurementDetails.ItemsSource as List<ASMeasurementDetails>;
-            if (bpMeasurements != null)
+            List<ASMeasurementDetails> asMeasurements = dgASMeasurementDetails.ItemsSource as List<ASMeasurementDetails>;
+            if (asMeasurements != null)
             {
-                foreach (ASMeasurementDetails tmp in bpMeasurements)
+                foreach (ASMeasurementDetails tmp in asMeasurements)
                     tmp.CheckAll = true;
 
                 dgASMeasurementDetails.Items.Refresh();
@@ -453,10 +453,10 @@ namespace MilaBex.Client
         {
             if (!SingleRecordUnselected)
             {
-                List<ASMeasurementDetails> bpMeasurements = dgASMeasurementDetails.ItemsSource as List<ASMeasurementDetails>;
-                if (bpMeasurements != null)
+                List<ASMeasurementDetails> asMeasurements = dgASMeasurementDetails.ItemsSource as List<ASMeasurementDetails>;
+                if (asMeasurements != null)
                 {
-                    foreach (ASMeasurementDetails tmp in bpMeasurements)
+                    foreach (ASMeasurementDetails tmp in asMeasurements)
                         tmp.CheckAll = false;
                     dgASMeasurementDetails.Items.Refresh();
                 }
@@ -508,15 +508,15 @@ namespace MilaBex.Client
         }
         public bool IsAllDataSelected()
         {
-            List<ASMeasurements> bpMeasurements = dgASMeasurements.ItemsSource as List<ASMeasurements>;
+            List<ASMeasurements> asMeasurements = dgASMeasurements.ItemsSource as List<ASMeasurements>;
             // True when no row has CheckAll false. It throws if ItemsSource is not a List of
             // ASMeasurements.
-            return ((bpMeasurements.Where(t => t.CheckAll == false).Select(t => t.ASMeasurementId).ToList().Count > 0) ? false : true);
+            return ((asMeasurements.Where(t => t.CheckAll == false).Select(t => t.ASMeasurementId).ToList().Count > 0) ? false : true);
         }
         public bool IsAllDataSelectedForDetails()
         {
-            List<ASMeasurementDetails> bpMeasurements = dgASMeasurementDetails.ItemsSource as List<ASMeasurementDetails>;
-            return ((bpMeasurements.Where(t => t.CheckAll == false).Select(t => t.ASMeasurementDetailID).ToList().Count > 0) ? false : true);
+            List<ASMeasurementDetails> asMeasurements = dgASMeasurementDetails.ItemsSource as List<ASMeasurementDetails>;
+            return ((asMeasurements.Where(t => t.CheckAll == false).Select(t => t.ASMeasurementDetailID).ToList().Count > 0) ? false : true);
         }
         /// <summary>
         /// Updating the values after selection of data from data source

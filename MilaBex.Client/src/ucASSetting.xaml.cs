@@ -47,7 +47,7 @@ namespace MilaBex.Client
              // profile tab at index 5 is selected.
              if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.ASSetting)
                  DoPageLoad();
-             else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == 5)
+             else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == (int)SettingsComboItems.ASSetting)
                  DoPageLoad();
 
              // The loaded control is registered on App so other pages can reach it.

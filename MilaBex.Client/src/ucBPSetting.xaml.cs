@@ -52,7 +52,7 @@ namespace MilaBex.Client
                 App.bpSettings = sender as ucBPSetting;
             if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.BPSetting)
                 DoPageLoad();
-            else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == 2)
+            else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == (int)SettingsComboItems.BPSetting)
                 DoPageLoad();
             stkBloodPresureDeviceClassInfo.SizeChanged += new SizeChangedEventHandler(stkBloodPresureDeviceClassInfo_SizeChanged);
         }

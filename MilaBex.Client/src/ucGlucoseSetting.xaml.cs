@@ -56,7 +56,7 @@ namespace MilaBex.Client
             {
                 this.DoPageLoad();
             }
-            else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == 4)
+            else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == (int)SettingsComboItems.GlucoseSetting)
             {
                 this.DoPageLoad();
             }

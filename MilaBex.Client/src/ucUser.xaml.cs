@@ -99,7 +99,7 @@ namespace MilaBex.Client
                 // profile tab is selected.
                 if (GeneralDeclaration.currentSelectedSettingsItem == SettingsComboItems.MyProfile)
                     DoPageLoad();
-                else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == 0)
+                else if (App.profileTabControl.tbUserProfileMainControl.SelectedIndex == (int)SettingsComboItems.MyProfile)
                     DoPageLoad();
                 // The App-wide reference is set to this control only when a sender is given.
                 if (sender != null)

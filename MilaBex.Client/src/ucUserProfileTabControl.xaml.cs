@@ -117,23 +117,23 @@ namespace MilaBex.Client
 
             // Only the page matching currentTab is reloaded, and only if its settings object
             // exists. Index 1 (e-mail) reloads nothing here.
-            if (App.user != null && currentTab == 0)
+            if (App.user != null && currentTab == (int)Enums.SettingsComboItems.MyProfile)
             {
                 App.user.DoPageLoad();
             }
-            if (App.bpSettings != null && currentTab == 2)
+            if (App.bpSettings != null && currentTab == (int)Enums.SettingsComboItems.BPSetting)
             {
                 App.bpSettings.DoPageLoad();
             }
-            if (App.scaleSettings != null && currentTab == 3)
+            if (App.scaleSettings != null && currentTab == (int)Enums.SettingsComboItems.ScaleSetting)
             {
                 App.scaleSettings.DoPageLoad();
             }
-            if (App.glucoseSettings != null && currentTab == 4)
+            if (App.glucoseSettings != null && currentTab == (int)Enums.SettingsComboItems.GlucoseSetting)
             {
                 App.glucoseSettings.DoPageLoad();
             }
-            if (App.ASSetting != null && currentTab == 5)
+            if (App.ASSetting != null && currentTab == (int)Enums.SettingsComboItems.ASSetting)
             {
                 App.ASSetting.DoPageLoad();
             }

@@ -202,7 +202,7 @@ namespace MilaBex.Client
                 catch (Exception ex)
                 {
                     HelperMethods.ExcelErrorLog(GeneralDeclaration.excelErrorLogFileName.ToString(), ex, excelVersionKey);
-                    App.ShowErrorMsg(Application.Current.Resources["ErrorOccurForExcel"].ToString(), "");
+                    throw;
                 }
             }
         }
@@ -225,6 +225,11 @@ namespace MilaBex.Client
             try
             {
                 dataTransferProgressWindow.Close();
+                if (e.Error != null)
+                {
+                    App.ShowErrorMsg(Application.Current.Resources["ErrorOccurForExcel"].ToString(), "");
+                    return;
+                }
                 try
                 {
                     objExcelReport.OpenExcelFile(excelFileName);
@@ -246,6 +251,13 @@ namespace MilaBex.Client
         private void DataDeleteWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             App.ShowHideBusyIndicator(false);
+            // A failed delete leaves no count; the worker has already reported the error, and the
+            // list is still reloaded.
+            if (e.Result == null)
+            {
+                btnSearch_Click(sender, null);
+                return;
+            }
             var result = e.Result.ToString();
 
             // A count of exactly one picks the singular message. Any other count picks the plural

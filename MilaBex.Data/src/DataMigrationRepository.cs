@@ -811,10 +811,10 @@ namespace MilaBex.Data
                 int PatientID;
                 foreach (KeyValuePair<int, byte[]> row in images)
                 {
-                    if (row.Value != null)
+                    // The key is the old PatientID. A patient whose insert failed has no entry
+                    // in PatientIDs, so its image is skipped.
+                    if (row.Value != null && PatientIDs.ContainsKey(row.Key))
                     {
-                        // The key is the old PatientID, so the patient must already be in
-                        // PatientIDs.
                         PatientID = PatientIDs[row.Key];
                         cmd = new OleDbCommand("Update Patient set [ProfileImage]=@file where PatientID = " + PatientID + "", conn);
                         prm = cmd.Parameters.Add("@file", OleDbType.Binary);
@@ -1227,18 +1227,17 @@ namespace MilaBex.Data
         }
 
         /// <summary>
-        /// Runs the statements one by one without a transaction. If one throws, the ones before it
-        /// stay applied, the rest are skipped, and the method returns 0 rather than the count that
-        /// succeeded.
+        /// Runs the statements one by one without a transaction. If one throws, it is logged, the
+        /// others still run, and the method returns the count that succeeded.
         /// </summary>
         public int ExecuteNonQueryWithConnectionString(List<string> strQuery, OleDbConnection oleDbConnection)
         {
             OleDbCommand cmd = new OleDbCommand();
 
             int counter = 0;
-            try
+            for (int i = 0; i < strQuery.Count; i++)
             {
-                for (int i = 0; i < strQuery.Count; i++)
+                try
                 {
                     cmd.Connection = oleDbConnection;
                     cmd.CommandText = strQuery[i];
@@ -1246,13 +1245,12 @@ namespace MilaBex.Data
                     cmd.ExecuteNonQuery();
                     counter++;
                 }
-                return counter;
+                catch (Exception ex)
+                {
+                    File.AppendAllText(currentPath + @"Data Migration.txt", ex.ToString() + Environment.NewLine);
+                }
             }
-            catch (Exception ex)
-            {
-                File.AppendAllText(currentPath + @"Data Migration.txt", ex.ToString() + Environment.NewLine);
-                return 0;
-            }
+            return counter;
         }
 
         /// <summary>

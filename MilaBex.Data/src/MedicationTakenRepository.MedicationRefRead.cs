@@ -375,6 +375,10 @@ namespace MilaBex.Data
                 {
                     selectMedicationQuery = selectMedicationQuery + " and ASMeasurementDetailID = " + MeasurementId;
                 }
+                else if (deviceClassName == Core.Enums.DeviceClassName.Sleep)
+                {
+                    selectMedicationQuery = selectMedicationQuery + " and SleepMasterId = " + MeasurementId;
+                }
                 else if (deviceClassName == Core.Enums.DeviceClassName.PulseOximeter)
                 {
                     selectMedicationQuery = selectMedicationQuery + " and POMeasurementID = " + MeasurementId;

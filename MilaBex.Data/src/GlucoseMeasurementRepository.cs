@@ -76,6 +76,7 @@ namespace MilaBex.Data
                 // For example, a stored 41 and three new rows give 41, 42 and 43, and 44 is
                 // written back at the end.
                 int counter = new CommonRepository().GetLastUsedIdentity(patientId, MedicationTableList.GlucoseMeasurement.ToString()).Counter;
+                int? nextRefCounter = null;
                 foreach (GlucoseMeasurement glucMeasurement in measurementToBeInserted)
                 {
                     // The post-increment gives the first new row the stored value itself and
@@ -144,10 +145,10 @@ namespace MilaBex.Data
                         // Medication sync
                         int counter1 = 0;
 
-                        // The medication link counter is read per measurement, keyed on the first
-                        // link's patient.
+                        // The medication link counter is read once, at the first measurement with
+                        // links, keyed on that first link's patient.
                         if (glucMeasurement.MeasurementMedicationRefToInsert != null && glucMeasurement.MeasurementMedicationRefToInsert.Count > 0)
-                            counter1 = new CommonRepository().GetLastUsedIdentity(glucMeasurement.MeasurementMedicationRefToInsert[0].PatientId,
+                            counter1 = nextRefCounter ?? new CommonRepository().GetLastUsedIdentity(glucMeasurement.MeasurementMedicationRefToInsert[0].PatientId,
                                 MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
 
                         if (glucMeasurement.MeasurementMedicationRefToInsert != null)
@@ -160,6 +161,7 @@ namespace MilaBex.Data
                                 measure.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),
                                             GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MMR.ToString(), counter1);
                                 counter1++;
+                                nextRefCounter = counter1;
                                 measurementMedicationRefToBeInserted.Add(measure);
                             }
                         }

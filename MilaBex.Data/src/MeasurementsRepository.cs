@@ -74,6 +74,7 @@ namespace MilaBex.Data
                 var commonIdentityResult = commonRepository.GetLastUsedIdentity(patientId, MedicationTableList.Measurements.ToString());
 
                 int currentCounter = commonIdentityResult.Counter;
+                int? nextMedRefCounter = null;
 
                 //// Loop through the Measurements list and insert each Measurement into database
                 foreach (Measurements oMeasurements in measurementsToInsert)
@@ -161,10 +162,10 @@ namespace MilaBex.Data
                             this.InsertMeasurementHistory(this.SelectMeasurementsByMeasurementId(measureID));
 
                         var currentMedRefCounter = 0;
-                        // The medication-ref counter is read once per measurement and is taken
-                        // from the first ref's patient.
+                        // The medication-ref counter is read once, at the first measurement with
+                        // refs, and is taken from that first ref's patient.
                         if (oMeasurements.MeasurementMedicationRefToInsert != null && oMeasurements.MeasurementMedicationRefToInsert.Count > 0)
-                            currentMedRefCounter = new CommonRepository().GetLastUsedIdentity(oMeasurements.MeasurementMedicationRefToInsert[0].PatientId, MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
+                            currentMedRefCounter = nextMedRefCounter ?? new CommonRepository().GetLastUsedIdentity(oMeasurements.MeasurementMedicationRefToInsert[0].PatientId, MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
 
                         if (oMeasurements.MeasurementMedicationRefToInsert != null && oMeasurements.MeasurementMedicationRefToInsert.Count > 0)
                         {
@@ -180,6 +181,7 @@ namespace MilaBex.Data
                                 currentMedRefCounter++;
                                 measurementMedicationRefsToInsert.Add(measurementMedicationRef);
                             });
+                            nextMedRefCounter = currentMedRefCounter;
                         }
                     }
                     // The builder is reused for every reading, so it must be emptied before the

@@ -108,6 +108,27 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void MedicationTickedOnTwoTransferredReadingsIsLinkedUnderTwoSources()
+        {
+            // chShowGlucoseDataTransfer: the patient's medication ticked on both readings before saving.
+            var medicationService = new MedicationService();
+            int patientId = GeneralDeclaration.currentSelectedPatientId;
+            medicationService.InsertMedication(NewMedication(patientId, "Metformin"));
+            DateTime day = DateTime.Today.AddDays(-1);
+            var readings = new List<DC.BloodGlucose>
+            {
+                new DC.BloodGlucose { Date = day, Time = day.AddHours(7), SugarInmgdL = 110, SugarInmmolL = 6.12m, SerialNumber = "GL50-1", MeasurementType = Evmeria.DeviceCommunicator.SupportLib.Entity.General.MeasurementType.BloodGlucoseFastingMeasure },
+                new DC.BloodGlucose { Date = day, Time = day.AddHours(13.5), SugarInmgdL = 150, SugarInmmolL = 8.33m, SerialNumber = "GL50-1", MeasurementType = Evmeria.DeviceCommunicator.SupportLib.Entity.General.MeasurementType.BloodGlucoseAfterMealMeasure }
+            };
+            List<GlucoseMeasurement> prepared = new DataTransferService().PrepareMeasurementsFromRecivedGlucoseData(readings, (int)Enums.Devices.GL50, Enums.GlucoseUnit.mmol_L.ToString());
+            prepared.ForEach(m => { m.RevisionCount = 1; m.MeasurementMedicationRefToInsert = Checked(medicationService.SelectMedicationByPatientId(patientId), null); });
+            Assert.Equal(2, service.InsertGlucoseMeasurement(prepared));
+
+            List<MeasurementMedicationRef> links = medicationService.GetSelectedMedicinesByPatientID(patientId, Enums.DeviceClassName.BloodGlucoseMonitor);
+            Assert.Equal(2, links.Select(l => l.Source).Distinct().Count());
+        }
+
+        [Fact]
         public void SwitchingAMetersUnitFindsTheMeterInTheOtherUnit()
         {
             // ucGlucoseSetting.ChangeGlucoseDevicesByUnit for a mg/dL user turning GL50 to mmol/L: the

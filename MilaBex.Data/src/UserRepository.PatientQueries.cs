@@ -441,8 +441,8 @@ namespace MilaBex.Data
                         else
                         {
                             record.LocalProfileImage = record.LocalProfileImage;
-                            record.ProfilePicture = record.ProfilePicture;
-                            record.DefaultPicture = record.DefaultPicture;
+                            record.ProfilePicture = record.LocalProfileImage != null ? (record.LocalProfileImage.Length > 0) ? true : false : false;
+                            record.DefaultPicture = record.LocalProfileImage == null ? true : (record.LocalProfileImage.Length > 0) ? false : true;
                         }
 
                     }

@@ -1275,7 +1275,10 @@ namespace MilaBex.Data
                             str.Append(item.TotalSleep.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + ",");
                             str.Append(item.DeepSleep.ToString(GeneralDeclaration.UserMachineCultureInfo) + ",");
                             str.Append(item.LightSleep.ToString(GeneralDeclaration.UserMachineCultureInfo) + ",");
-                            str.Append(item.Awake.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + ",");
+                            if (item.Awake != null)
+                                str.Append(item.Awake.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + ",");
+                            else
+                                str.Append("NULL,");
                             str.Append(item.GoalSleep.ToString(GeneralDeclaration.UserMachineCultureInfo) + ",");
                             str.Append("'" + ((DateTime)item.Date).ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
 
@@ -1354,7 +1357,10 @@ namespace MilaBex.Data
                             str.Append("TotalSleep = " + item.TotalSleep + ",");
                             str.Append("DeepSleep = " + item.DeepSleep + ",");
                             str.Append("LightSleep = " + item.LightSleep + ",");
-                            str.Append("Awake = " + item.Awake + ",");
+                            if (item.Awake != null)
+                                str.Append("Awake = " + item.Awake + ",");
+                            else
+                                str.Append("Awake = NULL,");
                             str.Append("GoalSleep = " + item.GoalSleep + ",");
                             str.Append("[Date] = '" + ((DateTime)item.Date).ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                             str.Append("IncludeInGraph = " + item.IncludeInGraph + ",");

@@ -73,6 +73,24 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void CloudNightWithoutAwakeTimeIsStoredAndUpdated()
+        {
+            // ucUser.SetDownloadRequestObject download: such a night, uploaded from another PC.
+            var night = new SleepMaster
+            {
+                PatientId = GeneralDeclaration.currentSelectedPatientId, Date = DateTime.Today.AddDays(-1), TotalSleep = 420, DeepSleep = 300,
+                LightSleep = 120, GoalSleep = GeneralDeclaration.GoalSleep, IncludeInGraph = true, CreatedDate = DateTime.Now, Revision = 1,
+                GlobalTime = DateTime.UtcNow, Source = "IO314ABCDEFSLM000001"
+            };
+            Assert.Equal(new[] { 1 }, service.InsertUpdateSyncResponceforSleep(new List<SleepMaster> { night }, new List<SleepDetails>()));
+            night.TotalSleep = 450;
+            night.GlobalTime = DateTime.UtcNow.AddMinutes(1);
+            Assert.Equal(new[] { 1 }, service.InsertUpdateSyncResponceforSleep(new List<SleepMaster> { night }, new List<SleepDetails>()));
+            SleepMaster stored = List().Single();
+            Assert.Equal(new object[] { 450, null }, new object[] { stored.TotalSleep, stored.Awake });
+        }
+
+        [Fact]
         public void SecondNightOnTheSameDayIsADuplicate()
         {
             AddSleep(DateTime.Today.AddDays(-1), 7, 20);

@@ -491,9 +491,7 @@ namespace MilaBex.Data
 
                 string strquery = "DELETE FROM GlucoseMeasurement_History where PatientID = " + patientId;
 
-                int rowsreturned = Conn.ExecuteNonQuery(strquery.ToString());
-
-                return rowsreturned;
+                return Conn.ExecuteNonQuery(strquery.ToString());
 
             }
             catch (Exception ex)

@@ -1132,10 +1132,8 @@ namespace MilaBex.Data
                 DataTable dt = oConnectionClass.ExecuteQuery(sSql).Tables[0];
                 // The projection yields the assigned StartDate, and the PulseOximeter object is
                 // discarded.
-                var measurementDate = (from data in dt.AsEnumerable()
-                                       select new PulseOximeter().StartDate = data.Field<DateTime>("StartDate")).ToList();
-
-                return measurementDate;
+                return (from data in dt.AsEnumerable()
+                        select new PulseOximeter().StartDate = data.Field<DateTime>("StartDate")).ToList();
             }
             catch (Exception ex)
             {

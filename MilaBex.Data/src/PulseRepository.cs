@@ -1198,10 +1198,8 @@ namespace MilaBex.Data
 
                 // The list is built once, so enumerating the result never queries the database
                 // again.
-                IEnumerable<DateTime> measurementDates = dt.AsEnumerable()
-                                             .Select(data => new PulseMeasurements().MeasurementDate = data.Field<DateTime>("MeasurementDate")).ToList();
-
-                return measurementDates;
+                return dt.AsEnumerable()
+                         .Select(data => new PulseMeasurements().MeasurementDate = data.Field<DateTime>("MeasurementDate")).ToList();
             }
             catch (Exception ex)
             {

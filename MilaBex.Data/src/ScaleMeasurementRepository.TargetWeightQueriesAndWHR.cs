@@ -261,9 +261,7 @@ namespace MilaBex.Data
                 // Returns 0 when there is no earlier goal in the window, so a caller cannot tell
                 // "none" from a stored value of 0. If several rows share the maximum date, the
                 // first row returned is used.
-                decimal previousTargetWeight = dtTargetWeight.Rows.Count > 0 ? Convert.ToDecimal(dtTargetWeight.Rows[0]["TargetWeightKg"]) : 0;
-                
-                return previousTargetWeight;
+                return dtTargetWeight.Rows.Count > 0 ? Convert.ToDecimal(dtTargetWeight.Rows[0]["TargetWeightKg"]) : 0;
             }
             catch (Exception ex)
             {

@@ -81,10 +81,9 @@ namespace MilaBex.Data
             {
                 ConnectionClass connectionClass = new ConnectionClass();
                 String query = "DELETE FROM UserWHRManagement_History where PatientID = " + patientId;
-                int DataTable = connectionClass.ExecuteNonQuery(query.ToString());
                 // The value is the number of rows removed. 0 means either no history rows or a
                 // failure that was logged, and callers cannot tell these apart.
-                return DataTable;
+                return connectionClass.ExecuteNonQuery(query.ToString());
             }
             catch (Exception e)
             {

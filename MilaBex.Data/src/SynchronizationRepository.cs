@@ -32,9 +32,7 @@ namespace MilaBex.Data
         {
             try
             {
-                SyncDownload objSyncDownload = new SyncDownload();
-
-                return objSyncDownload;
+                return new SyncDownload();
             }
             catch (Exception ex)
             {

@@ -887,7 +887,7 @@ namespace MilaBex.Data
                 {
                     #region Breakfast
                     DataRow dr = dtDeviceClassDuration.NewRow();
-                    dr["DeviceClassId"] = 2;
+                    dr["DeviceClassId"] = (int)MilaBex.Core.Enums.DeviceClassName.BloodGlucoseMonitor;
                     // This holds the old id. BindInsertQueryValues turns it into the new one
                     // through PatientIDs.
                     dr["PatientID"] = dictionary.Key;
@@ -902,7 +902,7 @@ namespace MilaBex.Data
                     #endregion
                     #region Lunch
                     DataRow dr1 = dtDeviceClassDuration.NewRow();
-                    dr1["DeviceClassId"] = 2;
+                    dr1["DeviceClassId"] = (int)MilaBex.Core.Enums.DeviceClassName.BloodGlucoseMonitor;
                     dr1["PatientID"] = dictionary.Key;
                     dr1["Duration"] = DataMigrationDefaultValues.LunchDuration;
                     dr1["StartTime"] = new DateTime().Add(DataMigrationDefaultValues.lunchStartTime);
@@ -913,7 +913,7 @@ namespace MilaBex.Data
                     #endregion
                     #region Dinner
                     DataRow dr2 = dtDeviceClassDuration.NewRow();
-                    dr2["DeviceClassId"] = 2;
+                    dr2["DeviceClassId"] = (int)MilaBex.Core.Enums.DeviceClassName.BloodGlucoseMonitor;
                     dr2["PatientID"] = dictionary.Key;
                     dr2["Duration"] = DataMigrationDefaultValues.DinnerDuration;
                     dr2["StartTime"] = new DateTime().Add(DataMigrationDefaultValues.dinnerStartTime);
@@ -924,7 +924,7 @@ namespace MilaBex.Data
                     #endregion
                     #region BEDTIME
                     DataRow dr3 = dtDeviceClassDuration.NewRow();
-                    dr3["DeviceClassId"] = 2;
+                    dr3["DeviceClassId"] = (int)MilaBex.Core.Enums.DeviceClassName.BloodGlucoseMonitor;
                     dr3["PatientID"] = dictionary.Key;
                     dr3["Duration"] = DataMigrationDefaultValues.BedTimeDuration;
                     dr3["StartTime"] = new DateTime().Add(DataMigrationDefaultValues.bedStartTime);
@@ -935,7 +935,7 @@ namespace MilaBex.Data
                     #endregion
                     #region Morning
                     DataRow dr4 = dtDeviceClassDuration.NewRow();
-                    dr4["DeviceClassId"] = 1;
+                    dr4["DeviceClassId"] = (int)MilaBex.Core.Enums.DeviceClassName.BloodPressureMonitor;
                     dr4["PatientID"] = dictionary.Key;
                     dr4["Duration"] = DataMigrationDefaultValues.MorningDuration;
                     dr4["StartTime"] = new DateTime().Add(DataMigrationDefaultValues.morningStartTime);
@@ -946,7 +946,7 @@ namespace MilaBex.Data
                     #endregion
                     #region Daytime
                     DataRow dr5 = dtDeviceClassDuration.NewRow();
-                    dr5["DeviceClassId"] = 1;
+                    dr5["DeviceClassId"] = (int)MilaBex.Core.Enums.DeviceClassName.BloodPressureMonitor;
                     dr5["PatientID"] = dictionary.Key;
                     dr5["Duration"] = DataMigrationDefaultValues.DayTimeDuration;
                     dr5["StartTime"] = new DateTime().Add(DataMigrationDefaultValues.dayTimeStartTime);
@@ -957,7 +957,7 @@ namespace MilaBex.Data
                     #endregion
                     #region Evening
                     DataRow dr6 = dtDeviceClassDuration.NewRow();
-                    dr6["DeviceClassId"] = 1;
+                    dr6["DeviceClassId"] = (int)MilaBex.Core.Enums.DeviceClassName.BloodPressureMonitor;
                     dr6["PatientID"] = dictionary.Key;
                     dr6["Duration"] = DataMigrationDefaultValues.EveningDuration;
                     dr6["StartTime"] = new DateTime().Add(DataMigrationDefaultValues.eveningStartTime);
@@ -968,7 +968,7 @@ namespace MilaBex.Data
                     #endregion
                     #region Night
                     DataRow dr7 = dtDeviceClassDuration.NewRow();
-                    dr7["DeviceClassId"] = 1;
+                    dr7["DeviceClassId"] = (int)MilaBex.Core.Enums.DeviceClassName.BloodPressureMonitor;
                     dr7["PatientID"] = dictionary.Key;
                     dr7["Duration"] = DataMigrationDefaultValues.NightDuration;
                     dr7["StartTime"] = new DateTime().Add(DataMigrationDefaultValues.nightStartTime);

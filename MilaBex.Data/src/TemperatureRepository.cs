@@ -500,7 +500,7 @@ namespace MilaBex.Data
                             // branch.
                             if (_temp.MeasurementType == 0)
                             {
-                                _temp.MeasurementType = 1;
+                                _temp.MeasurementType = (int)TemperatureMeasurementType.FOREHEAD;
                             }
                             Query.Append(_temp.MeasurementType + ",  ");
                             Query.Append("'" + (_temp.Comment ?? string.Empty).Replace("'", "''") + "',");
@@ -549,7 +549,7 @@ namespace MilaBex.Data
                             Query.Append("Fahrenheit ='" + _temp.Fahrenheit.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                             Query.Append("Celsius ='" + _temp.Celsius.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                             Query.Append("HasFever = " + _temp.HasFever + ",");
-                            Query.Append("MeasurementType = " + (_temp.MeasurementType == 0 ? 1 : _temp.MeasurementType) + ",");
+                            Query.Append("MeasurementType = " + (_temp.MeasurementType == 0 ? (int)TemperatureMeasurementType.FOREHEAD : _temp.MeasurementType) + ",");
                             Query.Append("Comment =");
                             if (_temp.Comment == null)
                                 Query.Append("'',");

@@ -521,7 +521,7 @@ namespace MilaBex.Data
                 strSynchHistory.Append(patientId + ",");
                 // Status is inserted as 1 while EndTime and GlobalEndTime are left NULL, so the
                 // row records a run that has started but not yet ended.
-                strSynchHistory.Append(1 + ",");
+                strSynchHistory.Append((int)SynchronizationStatus.InProcess + ",");
                 strSynchHistory.Append("'" + source + "') ");
 
 

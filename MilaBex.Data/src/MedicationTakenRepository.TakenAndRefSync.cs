@@ -187,7 +187,7 @@ namespace MilaBex.Data
                             q.Append("GlobalTime = '" + item.GlobalTime.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                             q.Append(" IsDeleted = " + item.IsDeleted);
                             // The WHERE clause uses the same Source and patient as the select at
-                            // line 31, so it updates the row that was compared.
+                            // the top of the loop, so it updates the row that was compared.
                             q.Append(" where Source = '" + EscapeSqlText(item.Source.ToString()) + "' AND PatientID = " + GeneralDeclaration.currentSelectedPatientId);
                             result.Add(1);
                             updateStringList.Add(q.ToString());
@@ -207,7 +207,7 @@ namespace MilaBex.Data
             {
                 HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, ex);
                 // After a failure, -1 is appended after any 1s already collected. If the failure
-                // happens before line 170, none of the queued statements run.
+                // happens inside the loop, none of the queued statements run.
                 result.Add(-1);
             }
 
@@ -240,8 +240,8 @@ namespace MilaBex.Data
                 }
 
                 // History is written only when at least one row changed, and never while a
-                // synchronization is in progress. Deletes made from the sync path at line 49
-                // therefore leave no history entry.
+                // synchronization is in progress. Deletes made from the sync path
+                // (InsertUpdateSyncResponceforMedicationTaken) therefore leave no history entry.
                 if (count > 0)
                     foreach (var measurement in measurements)
                     {

@@ -461,8 +461,8 @@ namespace MilaBex.Data
                 sQuery = new StringBuilder();
                 sQuery.Append("Select * From Patient where  IsDeleted = false");
                 DataTable oDataTable = new DataTable();
-                // This and the clearing update at 466 run against the backup file. The name lookup
-                // at 473 uses the default connection, which is the local database.
+                // This and the clearing update below run against the backup file. The name lookup
+                // after it uses the default connection, which is the local database.
                 oDataTable = oConnectionClass.ExecuteQueryWithConnectionString(sQuery.ToString(), oOleDbConnectionString);
                 var data1 = (from data in oDataTable.AsEnumerable()
                              select new Patient()

@@ -23,14 +23,14 @@ namespace MilaBex.Data
                 // object created stays reachable from the class.
                 connectionClass = new ConnectionClass();
 
-                string selectEWSMeasurement = "select ASMeasurementID, PatientId, MeasurementDate, TotalDuration, TotalNormalDuration, TotalIntensiveDuration, " +
+                string selectASMeasurement = "select ASMeasurementID, PatientId, MeasurementDate, TotalDuration, TotalNormalDuration, TotalIntensiveDuration, " +
                     "TotalSteps, TotalStepsWalked, TotalStepsRun, SmileLevel, TotalDistanceKm, TotalNormalDistanceKm, TotalIntensiveDistanceKm, " +
                      "TotalDistanceMiles, TotalNormalDistanceMiles, TotalIntensiveDistanceMiles,StrideWalkCm, StrideRunCm,RevisionCount,GlobalTime," +
                      "DeviceId,Source from ASMeasurements where IsDeleted = false order by MeasurementDate desc";
 
                 // Tables[0] assumes the query returned a result set. An empty table gives an empty
                 // list, not null.
-                DataTable dtUser = connectionClass.ExecuteQuery(selectEWSMeasurement).Tables[0];
+                DataTable dtUser = connectionClass.ExecuteQuery(selectASMeasurement).Tables[0];
                 // The LINQ orderby repeats the SQL ORDER BY. Removing either one still gives
                 // descending date order.
                 var measurement = from data in dtUser.AsEnumerable()
@@ -95,9 +95,9 @@ namespace MilaBex.Data
                 // logged is returned, including deleted ones (IsDeleted and DeletedDate are
                 // carried over). patientId is concatenated into the SQL as an integer, so no
                 // quoting applies.
-                string selectWeightMeasurement = "SELECT * FROM ASMeasurements_History where PatientId= " + patientId;
+                string selectASMeasurementHistory = "SELECT * FROM ASMeasurements_History where PatientId= " + patientId;
 
-                DataTable dtUser = connectionClass.ExecuteQuery(selectWeightMeasurement).Tables[0];
+                DataTable dtUser = connectionClass.ExecuteQuery(selectASMeasurementHistory).Tables[0];
 
 
                 var aSMeasurements = (from data in dtUser.AsEnumerable()

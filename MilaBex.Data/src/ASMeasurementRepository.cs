@@ -113,8 +113,10 @@ namespace MilaBex.Data
                     // holds, the current entry is returned alone and the loop ends.
                     if (dtresult.Rows.Count > 0)
                     {
+                        // A master added by hand has no DeviceId; as in the list above it counts
+                        // as 0 rather than failing the conversion.
                         string deviceId = dtresult.Rows[0]["DeviceId"].ToString();
-                        if (Convert.ToInt32(deviceId) == Convert.ToInt32(MilaBex.Core.Enums.Devices.AS80))
+                        if (HelperMethods.ConvertToInt(deviceId) == Convert.ToInt32(MilaBex.Core.Enums.Devices.AS80))
                         {
                             lstDevice.Add(it);
                             return lstDevice;

@@ -90,7 +90,7 @@ namespace MilaBex.Data
                 DataTable table = connection.ExecuteQuery(strSQL).Tables[0];
                 // If more than one row shares a Source, only the first one in query order is
                 // returned.
-                var ASMeasurementsList = table.AsEnumerable().Select(data => new ASMeasurementDetails
+                return table.AsEnumerable().Select(data => new ASMeasurementDetails
                 {
                     ASMeasurementDetailID = data.Field<int>("ASMeasurementDetailID"),
                     ASMeasurementId = data.Field<int>("ASMeasurementID"),
@@ -118,7 +118,6 @@ namespace MilaBex.Data
                     UpdatedSource = data.Field<string>("UpdatedSource"),
                     CommentWithMedication = GeneralMethods.GetCommentWithMedication(data.Field<int>("ASMeasurementDetailID"), data.Field<string>("Comment")),
                 }).FirstOrDefault();
-                return ASMeasurementsList;
             }
             catch (Exception Exc)
             {

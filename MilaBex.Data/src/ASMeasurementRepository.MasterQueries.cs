@@ -173,7 +173,7 @@ namespace MilaBex.Data
                 // The rows are sorted again in memory and the first is taken, so the newest
                 // MeasurementDate wins. An empty table gives null through FirstOrDefault. If two
                 // rows share the latest date, which one comes back is not defined.
-                var listASMeasurements = dataTable.AsEnumerable().OrderByDescending(data => data.Field<DateTime>("MeasurementDate"))
+                return dataTable.AsEnumerable().OrderByDescending(data => data.Field<DateTime>("MeasurementDate"))
                     .Select(data => new ASMeasurements
                     {
                         ASMeasurementId = data.Field<int>("ASMeasurementID"),
@@ -191,8 +191,6 @@ namespace MilaBex.Data
                     }
 
                     ).ToList().FirstOrDefault();
-
-                return listASMeasurements;
 
             }
             catch (Exception exception)
@@ -249,7 +247,7 @@ namespace MilaBex.Data
                 {
                     // The rows come back sorted newest MeasurementDate first, with no order set
                     // within a single date.
-                    var asMeasurementDetailsList = dataTable.AsEnumerable()
+                    return dataTable.AsEnumerable()
                         .Select(data => new ASMeasurementDetails
                         {
                             ASMeasurementDetailID = data.Field<int>("ASMeasurementDetailID"),
@@ -279,8 +277,6 @@ namespace MilaBex.Data
                                     )
 
                         }).ToList().OrderByDescending(data => data.MeasurementDate).ToList();
-
-                    return asMeasurementDetailsList;
 
                 }
 
@@ -388,7 +384,7 @@ namespace MilaBex.Data
                 {
 
 
-                    var asMeasurementDetailsList = dataTable.AsEnumerable()
+                    return dataTable.AsEnumerable()
                         .Select(data => new ASMeasurementDetails
                         {
                             ASMeasurementDetailID = data.Field<int>("ASMeasurementDetailID"),
@@ -420,8 +416,6 @@ namespace MilaBex.Data
                             IsChecked=false
 
                         }).ToList();
-
-                    return asMeasurementDetailsList;
                 }
 
                     return null;
@@ -469,15 +463,13 @@ namespace MilaBex.Data
                 // GlucoseMeasurement is used only to carry the date through, and its
                 // MeasurementDate is read straight back out. Distinct works on the full DateTime,
                 // so differing time parts would show up as separate entries for the same day.
-                var allASMeasurementDates = dataTable.AsEnumerable()
+                return dataTable.AsEnumerable()
                     .Select(data =>
                             new GlucoseMeasurement
                             {
                                 MeasurementDate = data.Field<DateTime>("MeasurementDate")
                             }.MeasurementDate)
                     .ToList();
-
-                return allASMeasurementDates;
             }
             catch (Exception exception)
             {
@@ -509,7 +501,7 @@ namespace MilaBex.Data
 
                 var dataTable = connectionClass.ExecuteQuery(strSQL).Tables[0];
 
-                var asMeasurementDetailsList = dataTable.AsEnumerable()
+                return dataTable.AsEnumerable()
                     .Select(data => new ASMeasurementDetails
                     {
                         ASMeasurementDetailID = data.Field<int>("ASMeasurementDetailID"),
@@ -537,8 +529,6 @@ namespace MilaBex.Data
                                                     )
 
                     }).ToList();
-
-                return asMeasurementDetailsList;
 
             }
             catch (Exception exception)

@@ -66,12 +66,11 @@ namespace MilaBex.Data
                 dt = oConnectionClass.ExecuteQuery(sql).Tables[0];
                 // Keeps only the first row. No row gives null, as does any failure, so callers
                 // cannot tell the two apart.
-                var selectedPerson = dt.AsEnumerable().Select(data => new DiaryFilterJsonData
+                return dt.AsEnumerable().Select(data => new DiaryFilterJsonData
                 {
                     PatientId = data.Field<int>("PatientId"),
                     FilterData = data.Field<string>("FilterData"),
                 }).FirstOrDefault();
-                return selectedPerson;
             }
             catch (Exception ex)
             {

@@ -968,7 +968,7 @@ namespace MilaBex.Data
                 string strquery = "select * from GlucoseMeasurement where Source = '" + EscapeSqlValue(source) + "'";
                 DataTable dt = oConnectionClass.ExecuteQuery(strquery).Tables[0];
 
-                var glucoseMeasurementData = dt.AsEnumerable().Select(data =>
+                return dt.AsEnumerable().Select(data =>
                 new GlucoseMeasurement
                 {
                     GlucoseMeasurementID = data.Field<int>("GlucoseMeasurementID"),
@@ -1003,7 +1003,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
                     UpdatedSource = data.Field<string>("UpdatedSource"),
                 }).FirstOrDefault();
-                return glucoseMeasurementData;
             }
             catch (Exception ex)
             {

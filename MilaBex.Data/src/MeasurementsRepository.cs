@@ -841,7 +841,7 @@ namespace MilaBex.Data
                 string selectCommand = "Select * from Measurements WHERE Source = '" + (source ?? string.Empty).Replace("'", "''") + "'";
 
                 DataTable returnDataTable = connectionClass.ExecuteQuery(selectCommand).Tables[0];
-                var medicationsData = returnDataTable.AsEnumerable().Select(data => new Measurements
+                return returnDataTable.AsEnumerable().Select(data => new Measurements
                 {
                     MeasurementID = data.Field<int>("MeasurementID"),
                     PatientId = data.Field<int>("PatientId"),
@@ -870,8 +870,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
                     UpdatedSource = data.Field<string>("UpdatedSource")
                 }).FirstOrDefault();
-
-                return medicationsData;
             }
             catch (Exception ex)
             {
@@ -895,7 +893,7 @@ namespace MilaBex.Data
                 // patients are returned. TimeValue strips the date part of the time column before
                 // it is combined with the date.
                 DataTable returnDataTable = connectionClass.ExecuteQuery("SELECT TimeValue(Measurements.MeasurementTime) as MeasurementTime, Measurements.*, DeviceClassDurationSettings.Duration FROM (Measurements INNER JOIN DeviceClassDurationSettings ON Measurements.DeviceClassDurationSettingId = DeviceClassDurationSettings.DeviceClassDurationSettingId) where DeviceClassDurationSettings.IsDeleted = false and Measurements.IsDeleted = false order by Measurements.MeasurementDate desc, Measurements.MeasurementTime desc").Tables[0];
-                var measurements = returnDataTable.AsEnumerable().Select(data => new Measurements()
+                return returnDataTable.AsEnumerable().Select(data => new Measurements()
                 {
                     MeasurementID = data.Field<int>("MeasurementID"),
                     PatientId = data.Field<int>("PatientId"),
@@ -922,8 +920,6 @@ namespace MilaBex.Data
                     //// Calculate Regular MAD Value for SYS and Dia
                     MAD = GeneralMethods.CalculateMADValue(data.Field<int?>("Systolic").Value, data.Field<int?>("Diastolic").Value)
                 }).ToList();
-
-                return measurements;
             }
             catch (Exception ex)
             {
@@ -1101,7 +1097,7 @@ namespace MilaBex.Data
                   " group by PatientId,MeasurementDate";
 
                 DataTable returnDataTable = connectionClass.ExecuteQuery(selectCommand).Tables[0];
-                var measurements = returnDataTable.AsEnumerable().Select(data => new Measurements
+                return returnDataTable.AsEnumerable().Select(data => new Measurements
                 {
                     PatientId = data.Field<int>("PatientId"),
                     MeasurementDate = data.Field<DateTime?>("MeasurementDate"),
@@ -1109,8 +1105,6 @@ namespace MilaBex.Data
                     AvgDiastolic = data.Field<double>("AvgDiastolic"),
                     AvgPulse = data.Field<double>("AvgPulse")
                 }).ToList();
-
-                return measurements;
             }
             catch (Exception ex)
             {

@@ -293,7 +293,7 @@ namespace MilaBex.Data
                     // Left joins keep medications whose unit or route has no matching lookup
                     // entry. Their display text becomes empty instead of the row being dropped. A
                     // value that matches two lookup entries produces duplicate rows.
-                    List<Medication> lstMedicationRef = (from data in lstMedication
+                    return (from data in lstMedication
                                                          join ld in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.DoseUnit.ToString()) on data.DoseUnit equals ld.Value into lookuplist
                                                          from ld in lookuplist.DefaultIfEmpty()
                                                          join ld1 in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.StrengthUnit.ToString()) on data.StrengthUnit equals ld1.Value into lookuplist1
@@ -327,7 +327,6 @@ namespace MilaBex.Data
                                                              StrengthUnitLookupText = ld1 == null ? string.Empty : ld1.DisplayText,
                                                              lstDoseUnit=data.lstDoseUnit
                                                          }).ToList();
-                    return lstMedicationRef;
                 }
                 else
                 {
@@ -381,7 +380,7 @@ namespace MilaBex.Data
                 // SelectMedicationByPatientId.
                 if (lstMedication != null && lstMedication.Count > 0)
                 {
-                    List<Medication> lstMedicationRef = (from data2 in lstMedication
+                    return (from data2 in lstMedication
                                                          join ld in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.DoseUnit.ToString()) on data2.DoseUnit equals ld.Value into lookuplist
                                                          from ld in lookuplist.DefaultIfEmpty()
                                                          join ld1 in GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.StrengthUnit.ToString()) on data2.StrengthUnit equals ld1.Value into lookuplist1
@@ -415,7 +414,6 @@ namespace MilaBex.Data
                                                              MedicationMasterId=data2.MedicationMasterId,
                                                              IsAutoComplete=data2.IsAutoComplete,
                                                          }).ToList();
-                    return lstMedicationRef;
                 }
                 else
                 {
@@ -440,7 +438,7 @@ namespace MilaBex.Data
                 DataTable data = new DataTable();
                 data = oConnectionClass.ExecuteQuery(query).Tables[0];
 
-                var medication = (from DataRow data1 in data.AsEnumerable()
+                return (from DataRow data1 in data.AsEnumerable()
                                   select new Medication()
                                   {
                                       MedicationId = data1.Field<int>("MedicationId"),
@@ -457,7 +455,6 @@ namespace MilaBex.Data
                                       RevisionCount = data1.Field<int>("RevisionCount"),
                                       GlobalTime = data1.Field<DateTime?>("GlobalTime"),
                                   }).FirstOrDefault();
-                return medication;
             }
             catch (Exception exe)
             {
@@ -477,7 +474,7 @@ namespace MilaBex.Data
                 var query = "select * from Medication where  Source ='" + EscapeSql(source) + "'";
                 DataTable data = new DataTable();
                 data = oConnectionClass.ExecuteQuery(query).Tables[0];
-                var medication = (from DataRow data1 in data.AsEnumerable()
+                return (from DataRow data1 in data.AsEnumerable()
                                   select new Medication()
                                   {
                                       MedicationId = data1.Field<int>("MedicationId"),
@@ -495,7 +492,6 @@ namespace MilaBex.Data
                                       Source = data1.Field<string>("Source"),
                                       UpdatedSource = data1.Field<string>("UpdatedSource"),
                                   }).FirstOrDefault();
-                return medication;
             }
             catch (Exception exe)
             {
@@ -516,7 +512,7 @@ namespace MilaBex.Data
                 DataTable data = new DataTable();
                 data = oConnectionClass.ExecuteQuery(query).Tables[0];
 
-                var medication = (from DataRow data1 in data.AsEnumerable()
+                return (from DataRow data1 in data.AsEnumerable()
                                   select new Medication()
                                   {
                                       MedicationId = data1.Field<int>("MedicationId"),
@@ -543,7 +539,6 @@ namespace MilaBex.Data
                                       Source = data1.Field<string>("Source"),
                                       UpdatedSource = data1.Field<string>("UpdatedSource"),
                                   }).FirstOrDefault();
-                return medication;
             }
             catch (Exception exe)
             {
@@ -1032,7 +1027,7 @@ namespace MilaBex.Data
                 string query = "SELECT * FROM Medication_History where PatientId= " + patientId;
 
                 DataTable res = oConnectionClass.ExecuteQuery(query).Tables[0];
-                List<Medication> lstMedicines = (from data in res.AsEnumerable()
+                return (from data in res.AsEnumerable()
                                                  select new Medication()
                                                  {
                                                      MedicationId = data.Field<int>("MedicationId"),
@@ -1058,7 +1053,6 @@ namespace MilaBex.Data
                                                      IsAutoComplete = data.Field<bool>("IsAutocomplete"),
                                                      Source = data.Field<string>("Source"),
                                                  }).ToList();
-                return lstMedicines;
 
             }
             catch (Exception exe)
@@ -1078,7 +1072,7 @@ namespace MilaBex.Data
                 string query = "SELECT * FROM MeasurementMedicationRef_History where PatientId= " + patientId;
                 DataTable data = oConnectionClass.ExecuteQuery(query).Tables[0];
 
-                List<MeasurementMedicationRef> lstMeasurementMedicationData = (from DataRow data1 in data.AsEnumerable()
+                return (from DataRow data1 in data.AsEnumerable()
                                                                                select new MeasurementMedicationRef()
                                                                                {
                                                                                    MeasurementMedicationRefId = data1.Field<int>("MeasurementMedicationId"),
@@ -1102,7 +1096,6 @@ namespace MilaBex.Data
                                                                                    IsDeleted = data1.Field<bool>("IsDeleted"),
                                                                                    Source = data1.Field<string>("Source"),
                                                                                }).ToList();
-                return lstMeasurementMedicationData;
             }
             catch (Exception exe)
             {
@@ -1480,7 +1473,7 @@ namespace MilaBex.Data
             string query = "select * from MedicationMaster where IsDeleted = false";
             DataTable data = new DataTable();
             data = oConnectionClass.ExecuteQuery(query).Tables[0];
-            List<MedicationMaster> lstMedicineMaster = (from DataRow data1 in data.AsEnumerable()
+            return (from DataRow data1 in data.AsEnumerable()
                                                         select new MedicationMaster()
                                                         {
                                                             MedicationId = data1.Field<int>("MedicationId"),
@@ -1493,7 +1486,6 @@ namespace MilaBex.Data
                                                             RevisionCount = data1.Field<int>("RevisionCount"),
                                                             GlobalTime = data1.Field<DateTime?>("GlobalTime"),
                                                         }).ToList();
-            return lstMedicineMaster;
         }
         /// <summary>
         /// Returns null, not an empty list, when the patient has no live links.
@@ -1509,7 +1501,7 @@ namespace MilaBex.Data
                 res = oConnectionClass.ExecuteQuery(query).Tables[0];
                 if (res != null && res.Rows.Count > 0)
                 {
-                    List<MeasurementMedicationRef> response = (from data in res.AsEnumerable()
+                    return (from data in res.AsEnumerable()
                                                                select new MeasurementMedicationRef
                                                                {
                                                                    MedicationId = data.Field<int>("MedicationId"),
@@ -1528,7 +1520,6 @@ namespace MilaBex.Data
                                                                    PatientId = data.Field<int>("PatientID"),
                                                                    Source = data.Field<string>("Source"),
                                                                }).ToList();
-                    return response;
                 }
                 else
                     return null;
@@ -1655,7 +1646,7 @@ namespace MilaBex.Data
                 query = query + " and PatientId=" + patientId;
                 DataTable data = new DataTable();
                 data = oConnectionClass.ExecuteQuery(query).Tables[0];
-                List<MeasurementMedicationRef> response = (from DataRow data1 in data.AsEnumerable()
+                return (from DataRow data1 in data.AsEnumerable()
                                                            select new MeasurementMedicationRef()
                                                            {
                                                                MedicationId = data1.Field<int>("MedicationId"),
@@ -1673,7 +1664,6 @@ namespace MilaBex.Data
                                                                PatientId = data1.Field<int>("PatientID"),
                                                                Source = data1.Field<string>("Source"),
                                                            }).ToList();
-                return response;
             }
             catch (Exception exe)
             {
@@ -1730,13 +1720,12 @@ namespace MilaBex.Data
                 query = query + ")";
                 DataTable data = new DataTable();
                 data = oConnectionClass.ExecuteQuery(query).Tables[0];
-                List<Medication> response = (from DataRow data1 in data.AsEnumerable()
+                return (from DataRow data1 in data.AsEnumerable()
                                              select new Medication()
                                              {
                                                  MedicationName = data1.Field<string>("MedicationName"),
                                                  MedicationId = data1.Field<int>("MedicationId"),
                                              }).ToList();
-                return response;
             }
             catch (Exception exe)
             {
@@ -1793,13 +1782,12 @@ namespace MilaBex.Data
 
                 DataTable data = new DataTable();
                 data = oConnectionClass.ExecuteQuery(query).Tables[0];
-                List<MeasurementMedicationRef> LstMedicines = (from DataRow data1 in data.AsEnumerable()
+                return (from DataRow data1 in data.AsEnumerable()
                                                                select new MeasurementMedicationRef()
                                                                {
                                                                    MeasurementMedicationRefId = data1.Field<int>("MeasurementMedicationId"),
                                                                    Source = data1.Field<string>("Source"),
                                                                }).ToList();
-                return LstMedicines;
             }
             catch (Exception exe)
             {
@@ -1820,7 +1808,7 @@ namespace MilaBex.Data
                     "MEasurementMedicationRef WHERE MeasurementMedicationId = " + measurementMedicationId.ToString() + " AND IsDeleted = 0";
                 DataTable data = new DataTable();
                 data = oConnectionClass.ExecuteQuery(query).Tables[0];
-                List<MeasurementMedicationRef> response = (from DataRow data1 in data.AsEnumerable()
+                return (from DataRow data1 in data.AsEnumerable()
                                                            select new MeasurementMedicationRef()
                                                            {
                                                                MedicationId = data1.Field<int>("MedicationId"),
@@ -1830,7 +1818,6 @@ namespace MilaBex.Data
                                                                Source = data1.Field<string>("Source"),
 
                                                            }).ToList();
-                return response;
             }
             catch (Exception exe)
             {
@@ -1852,7 +1839,7 @@ namespace MilaBex.Data
                     "MEasurementMedicationRef WHERE MedicationId in ( " + medicationId + " ) AND IsDeleted = 0";
                 DataTable data = new DataTable();
                 data = oConnectionClass.ExecuteQuery(query).Tables[0];
-                List<MeasurementMedicationRef> response = (from DataRow data1 in data.AsEnumerable()
+                return (from DataRow data1 in data.AsEnumerable()
                                                            select new MeasurementMedicationRef()
                                                            {
                                                                MeasurementMedicationRefId = data1.Field<int>("MeasurementMedicationId"),
@@ -1864,7 +1851,6 @@ namespace MilaBex.Data
                                                                UpdatedSource = data1.Field<string>("UpdatedSource"),
 
                                                            }).ToList();
-                return response;
             }
             catch (Exception exe)
             {
@@ -1884,7 +1870,7 @@ namespace MilaBex.Data
                 string query = "SELECT MeasurementMedicationRef.MedicationId, Medication.MedicationName, MeasurementMedicationRef.GlucoseMeasurementId, MeasurementMedicationRef.MeasurementID,MeasurementMedicationRef.ScaleMeasurementID, MeasurementMedicationRef.ASMeasurementDetailID,MeasurementMedicationRef.SleepMasterId,MeasurementMedicationRef.POMeasurementID, MeasurementMedicationRef.PulseMeasurementID,MeasurementMedicationRef.TemperatureMeasurementID, MeasurementMedicationRef.PatientId, MeasurementMedicationRef.HowOftenTaken,MeasurementMedicationRef.Dose, MeasurementMedicationRef.DoseUnit FROM (MeasurementMedicationRef INNER JOIN Medication ON MeasurementMedicationRef.MedicationId = Medication.MedicationId) WHERE (MeasurementMedicationRef.IsDeleted = 0 AND Medication.IsDeleted = 0)";
                 DataTable data = new DataTable();
                 data = oConnectionClass.ExecuteQuery(query).Tables[0];
-                List<MeasurementMedicationRef> LstMedicines = (from DataRow data1 in data.AsEnumerable()
+                return (from DataRow data1 in data.AsEnumerable()
                                                                select new MeasurementMedicationRef()
                                                                {
                                                                    MedicationId = data1.Field<int>("MedicationId"),
@@ -1903,7 +1889,6 @@ namespace MilaBex.Data
                                                                    DoseDisplayValueOnly = data1.Field<decimal>("Dose") > 0 ? data1.Field<decimal>("Dose").ToString() : string.Empty,
                                                                    DoseUnit = data1.Field<string>("DoseUnit"),
                                                                }).ToList();
-                return LstMedicines;
             }
             catch (Exception exe)
             {
@@ -1924,7 +1909,7 @@ namespace MilaBex.Data
                 string query = "SELECT     MeasurementMedicationRef.MedicationId, Medication.MedicationName, MeasurementMedicationRef.GlucoseMeasurementId, MeasurementMedicationRef.MeasurementID, MeasurementMedicationRef.PatientId FROM (MeasurementMedicationRef INNER JOIN Medication ON MeasurementMedicationRef.MedicationId = Medication.MedicationId) WHERE (MeasurementMedicationRef.IsDeleted = 0)";
                 DataTable data = new DataTable();
                 data = oConnectionClass.ExecuteQuery(query).Tables[0];
-                List<MeasurementMedicationRef> LstMedicines = (from DataRow data1 in data.AsEnumerable()
+                return (from DataRow data1 in data.AsEnumerable()
                                                                select new MeasurementMedicationRef()
                                                                {
                                                                    MedicationId = data1.Field<int>("MedicationId"),
@@ -1932,7 +1917,6 @@ namespace MilaBex.Data
                                                                    BPMeasurementId = data1.Field<int?>("MeasurementID"),
                                                                    GlucoseMeasurementId = data1.Field<int?>("GlucoseMeasurementId"),
                                                                }).ToList();
-                return LstMedicines;
             }
             catch (Exception exe)
             {
@@ -1952,7 +1936,7 @@ namespace MilaBex.Data
                 string query = "select * from UserMedication where IsDeleted = false";
                 DataTable data = new DataTable();
                 data = oConnectionClass.ExecuteQuery(query).Tables[0];
-                List<UserMedication> lstUserMedication = (from DataRow data1 in data.AsEnumerable()
+                return (from DataRow data1 in data.AsEnumerable()
                                                           select new UserMedication()
                                                           {
                                                               MeasurementMedicationId = data1.Field<int>("MeasurementMedicationId"),
@@ -1961,7 +1945,6 @@ namespace MilaBex.Data
                                                               JsonData = data1.Field<string>("JsonData"),
                                                               IsDeleted = data1.Field<bool>("IsDeleted")
                                                           }).ToList();
-                return lstUserMedication;
             }
             catch (Exception exe)
             {

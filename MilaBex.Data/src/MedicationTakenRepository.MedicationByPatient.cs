@@ -67,7 +67,7 @@ namespace MilaBex.Data
                     // so a record with no matching lookup row stays in the result with a null
                     // lookup and empty display texts. If several lookup rows share one Value under
                     // the same Name, the record appears once per match.
-                    var lResultMedication = lstMedication.GroupJoin(GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.DoseUnit.ToString()), data => data.DoseUnit, ld => ld.Value, (data, j) => new { data, j })
+                    return lstMedication.GroupJoin(GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.DoseUnit.ToString()), data => data.DoseUnit, ld => ld.Value, (data, j) => new { data, j })
                                        .SelectMany(b => b.j.DefaultIfEmpty(), (b, ld) => new { b, ld })
                                        .GroupJoin(GeneralDeclaration.lstLookupDetails.Where(l => l.Name == Lookup.StrengthUnit.ToString()), b => b.b.data.StrengthUnit, ld1 => ld1.Value, (b, lookuplist) => new { b, lookuplist })
                                        .SelectMany(b => b.lookuplist.DefaultIfEmpty(), (b, ld1) => new { b, ld1 })
@@ -96,8 +96,6 @@ namespace MilaBex.Data
                                            StrengthUnitLookupText = b.b.ld1 == null ? string.Empty : b.b.ld1.DisplayText,
                                            lstDoseUnit = b.b.b.b.b.data.lstDoseUnit
                                        }).ToList();
-
-                    return lResultMedication;
                 }
                 return lstMedication;
             }

@@ -146,7 +146,7 @@ namespace MilaBex.Data
                 dtMedication = oConnectionClass.ExecuteQuery(query).Tables[0];
                 // FirstOrDefault yields null when no row matches, the same value the catch block
                 // returns.
-                var retValue = (from data in dtMedication.AsEnumerable()
+                return (from data in dtMedication.AsEnumerable()
                                 select new Medication
                                 {
                                     // Field<T> needs the stored type to match T exactly, and
@@ -168,7 +168,6 @@ namespace MilaBex.Data
                                     Source = data.Field<string>("Source")
 
                                 }).FirstOrDefault();
-                return retValue;
             }
             catch (Exception e) { HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, e); return null; }
         }
@@ -190,7 +189,7 @@ namespace MilaBex.Data
                 dtMedication = new DataTable();
                 dtMedication = oConnectionClass.ExecuteQuery(query).Tables[0];
                 // Unlike SelectMedicationById, this mapping also fills UpdatedSource.
-                var retValue = (from data in dtMedication.AsEnumerable()
+                return (from data in dtMedication.AsEnumerable()
                                 select new Medication
                                 {
                                     MedicationId = data.Field<int>("MedicationId"),
@@ -208,7 +207,6 @@ namespace MilaBex.Data
                                     Source = data.Field<string>("Source"),
                                     UpdatedSource = data.Field<string>("UpdatedSource")
                                 }).FirstOrDefault();
-                return retValue;
             }
             catch (Exception e) { HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, e); return null; }
         }
@@ -233,7 +231,7 @@ namespace MilaBex.Data
                 // CreatedDate, IsDeleted, IsNewRecord, IsAutoComplete and Revision are read as
                 // non-nullable. A DBNull in any of them throws, so the method logs and returns
                 // null. MedicationMasterId, UpdatedDate, DeletedDate and GlobalTime accept nulls.
-                var retValue = (from data in dtMedication.AsEnumerable()
+                return (from data in dtMedication.AsEnumerable()
                                 select new Medication
                                 {
                                     //columns in Medication table
@@ -261,7 +259,6 @@ namespace MilaBex.Data
                                     Source = data.Field<string>("Source"),
                                     UpdatedSource = data.Field<string>("UpdatedSource")
                                 }).FirstOrDefault();
-                return retValue;
             }
             catch (Exception e) { HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, e); return null; }
         }

@@ -24,7 +24,7 @@ namespace MilaBex.Data
                 DataTable dt = new DataTable();
                 dt = objConn.ExecuteQuery(strQuery).Tables[0];
 
-                var medicationTakenData = (from data in dt.AsEnumerable()
+                return (from data in dt.AsEnumerable()
                                            select new MeasurementMedicationRef
                                            {
                                                MedicationId = data.Field<int>("MedicationId"),
@@ -32,7 +32,6 @@ namespace MilaBex.Data
                                                BPMeasurementId = data.Field<int?>("MeasurementID"),
                                                GlucoseMeasurementId = data.Field<int?>("GlucoseMeasurementId"),
                                            }).ToList();
-                return medicationTakenData;
             }
             catch (Exception ex)
             {
@@ -96,7 +95,7 @@ namespace MilaBex.Data
 
                 DataTable dt = objConn.ExecuteQuery(strQuery).Tables[0];
 
-                var medicationData = (from data in dt.AsEnumerable()
+                return (from data in dt.AsEnumerable()
                                       select new Medication
                                       {
                                           MedicationId = data.Field<int>("MedicationId"),
@@ -122,7 +121,6 @@ namespace MilaBex.Data
                                           IsAutoComplete = data.Field<bool>("IsAutocomplete"),
                                           Source = data.Field<string>("Source"),
                                       }).ToList();
-                return medicationData;
             }
             catch (Exception ex)
             {
@@ -139,7 +137,7 @@ namespace MilaBex.Data
                 string strQuery = "SELECT * FROM MeasurementMedicationRef_History where PatientId= " + patientId;
                 DataTable dt = objConn.ExecuteQuery(strQuery).Tables[0];
 
-                var medicationData = (from data in dt.AsEnumerable()
+                return (from data in dt.AsEnumerable()
                                       select new MeasurementMedicationRef
                                       {
                                           MeasurementMedicationRefId = data.Field<int>("MeasurementMedicationId"),
@@ -162,7 +160,6 @@ namespace MilaBex.Data
                                           IsDeleted = data.Field<bool>("IsDeleted"),
                                           Source = data.Field<string>("Source"),
                                       }).ToList();
-                return medicationData;
             }
             catch (Exception ex)
             {

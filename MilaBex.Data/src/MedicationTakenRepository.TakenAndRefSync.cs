@@ -350,7 +350,7 @@ namespace MilaBex.Data
             DataTable dt = new DataTable();
 
             dt = objDL.ExecuteQuery(q).Tables[0];
-            var medicationlist = dt.AsEnumerable().Select(data => new MedicationMaster
+            return dt.AsEnumerable().Select(data => new MedicationMaster
             {
                 MedicationId = data.Field<int>("MedicationId"),
                 MedicationName = data.Field<string>("MedicationName"),
@@ -362,7 +362,6 @@ namespace MilaBex.Data
                 RevisionCount = data.Field<int>("RevisionCount"),
                 GlobalTime = data.Field<DateTime?>("GlobalTime"),
             }).ToList();
-            return medicationlist;
         }
 
         /// <summary>
@@ -383,7 +382,7 @@ namespace MilaBex.Data
                 dt = oConnectionClass.ExecuteQuery(query).Tables[0];
                 if (dt != null && dt.Rows.Count > 0)
                 {
-                    var lstMeasurementmedicationinformation = dt.AsEnumerable().Select(data => new MeasurementMedicationRef
+                    return dt.AsEnumerable().Select(data => new MeasurementMedicationRef
                     {
                         MedicationId = data.Field<int>("MedicationId"),
                         MeasurementMedicationRefId = data.Field<int>("MeasurementMedicationId"),
@@ -400,7 +399,6 @@ namespace MilaBex.Data
                         PatientId = data.Field<int>("PatientID"),
                         Source = data.Field<string>("Source"),
                     }).ToList();
-                    return lstMeasurementmedicationinformation;
 
                 }
             }

@@ -171,7 +171,7 @@ namespace MilaBex.Data
                 string query = "Select * from MedicationTaken WHERE MedicationTakenId = " + Id;
                 DataTable Dtable = oConnectionClass.ExecuteQuery(query).Tables[0];
 
-                MilaBex.Core.Entity.MedicationTaken measurementObj = Dtable.AsEnumerable().Select(data =>
+                return Dtable.AsEnumerable().Select(data =>
                                  new MilaBex.Core.Entity.MedicationTaken
                                  {
                                      MedicationTakenId = data.Field<Int32>("MedicationTakenId"),
@@ -195,8 +195,6 @@ namespace MilaBex.Data
                                      MedicationSource = data.Field<string>("MedicationSource")
                                  })
                                   .FirstOrDefault();
-
-                return measurementObj;
             }
             catch (Exception ex)
             {

@@ -146,7 +146,7 @@ namespace MilaBex.Data
                 string sqlQuery = "select * from MedicationTaken where PatientId = " + patientId + " And " + dateRangeQuery + " IsDeleted = false order by MedicationTakenDate";
                 DataTable dt = new DataTable();
                 dt = oConnectionClass.ExecuteQuery(sqlQuery).Tables[0];
-                var medications = dt.AsEnumerable().OrderBy(data => data.Field<DateTime>("MedicationTakenDate")).Select(data => new MedicationTaken()
+                return dt.AsEnumerable().OrderBy(data => data.Field<DateTime>("MedicationTakenDate")).Select(data => new MedicationTaken()
                 {
                     MedicationTakenId = data.Field<int>("MedicationTakenId"),
                     PatientId = data.Field<int>("PatientId"),
@@ -168,8 +168,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
                     MedicationSource = data.Field<string>("MedicationSource")
                     }).ToList();
-
-                return medications;
             }
             catch (Exception e)
             {

@@ -36,7 +36,7 @@ namespace MilaBex.Data
                 // when the id does not exist, and null when the query throws.
                 string sSql = "select * from POMeasurements WHERE POMeasurementId = " + id;
                 DataTable dt = oConnectionClass.ExecuteQuery(sSql).Tables[0];
-                var sr = (from data in dt.AsEnumerable()
+                return (from data in dt.AsEnumerable()
                           select new PulseOximeter()
                           {
                               // Field<T> throws on DBNull for non-nullable types, so any NULL in
@@ -71,7 +71,6 @@ namespace MilaBex.Data
                               UpdatedSource = data.Field<string>("UpdatedSource"),
                               DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId")
                           }).ToList();
-                return sr;
             }
             catch (Exception ex)
             {
@@ -140,7 +139,7 @@ namespace MilaBex.Data
                               " And PulseAvgVal=" + poMeasurement.PulseAvgVal + " AND SPO2AvgVal = "
                               + poMeasurement.SPO2AvgVal + " And IsDeleted = False";
                 DataTable dt = oConnectionClass.ExecuteQuery(sSql).Tables[0];
-                var sr = (from data in dt.AsEnumerable()
+                return (from data in dt.AsEnumerable()
                           select new PulseOximeter()
                           {
                               POMeasurementId = data.Field<int>("POMeasurementId"),
@@ -172,7 +171,6 @@ namespace MilaBex.Data
                               UpdatedSource = data.Field<string>("UpdatedSource"),
                               DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId")
                           }).ToList();
-                return sr;
             }
             catch (Exception ex)
             {
@@ -192,7 +190,8 @@ namespace MilaBex.Data
 				// matching row is returned, or null when none is found.
 				string sSql = "Select * from POMeasurements WHERE Source = '" + EscapeSql(source) + "'";
 				DataTable dt = oConnectionClass.ExecuteQuery(sSql).Tables[0];
-				var sr = (from data in dt.AsEnumerable()
+				// Null means either no match or a logged failure.
+				return (from data in dt.AsEnumerable()
 						  select new PulseOximeter()
                           {
                               POMeasurementId = data.Field<int>("POMeasurementId"),
@@ -224,8 +223,6 @@ namespace MilaBex.Data
                               UpdatedSource = data.Field<string>("UpdatedSource"),
                               DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId")
                           }).FirstOrDefault();
-				// Null means either no match or a logged failure.
-				return sr;
 			}
 			catch (Exception ex)
 			{
@@ -548,7 +545,7 @@ namespace MilaBex.Data
                 string sSql = "Select * from POMeasurements WHERE POMeasurementId = " + Id +
                               " order by POMeasurements.StartDate, POMeasurements.StartTime";
                 DataTable dt = oConnectionClass.ExecuteQuery(sSql).Tables[0];
-                var sr = (from data in dt.AsEnumerable()
+                return (from data in dt.AsEnumerable()
                           select new PulseOximeter()
                           {
                               POMeasurementId = data.Field<int>("POMeasurementId"),
@@ -580,7 +577,6 @@ namespace MilaBex.Data
                               UpdatedSource = data.Field<string>("UpdatedSource"),
                               DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId")
                           }).FirstOrDefault();
-                return sr;
             }
 
             catch (Exception ex)
@@ -630,7 +626,7 @@ namespace MilaBex.Data
                 string sSql = "SELECT * from POMeasurements WHERE POMeasurements.IsDeleted = false and POMeasurements.PatientId = " + patientId +
                               " order by POMeasurements.StartDate desc";
                 DataTable dt = oConnectionClass.ExecuteQuery(sSql).Tables[0];
-                var sr = (from data in dt.AsEnumerable()
+                return (from data in dt.AsEnumerable()
                           select new PulseOximeter()
                           {
                               POMeasurementId = data.Field<int>("POMeasurementId"),
@@ -662,7 +658,6 @@ namespace MilaBex.Data
                               UpdatedSource = data.Field<string>("UpdatedSource"),
                               DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId")
                           }).FirstOrDefault();
-                return sr;
             }
             catch (Exception ex)
             {
@@ -703,7 +698,7 @@ namespace MilaBex.Data
                         wherecondition + " IsDeleted = false order by Format(startDate,'yyyyMMdd'),Format(StartTime,'hh:nn:ss') ";
                 DataTable dt = oConnectionClass.ExecuteQuery(query).Tables[0];
 
-                var lstPOMeasurements = (from data in dt.AsEnumerable()
+                return (from data in dt.AsEnumerable()
                                          select new PulseOximeter()
                                          {
                                              POMeasurementId = data.Field<int>("POMeasurementId"),
@@ -737,7 +732,6 @@ namespace MilaBex.Data
                                              DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId"),
                                              MeasurementMedicationRefToInsert = GeneralMethods.GetAssociatedMeasurementMedication(data.Field<int>("POMeasurementId"), data.Field<string>("Source"))
                                          }).ToList();
-                return lstPOMeasurements;
             }
             catch (Exception ex)
             {
@@ -967,7 +961,7 @@ namespace MilaBex.Data
                                 " And  IsDeleted = false order by StartDate, StartTime";
                 DataTable dt = oConnectionClass.ExecuteQuery(query).Tables[0];
 
-                var lstPOMeasurements = (from data in dt.AsEnumerable()
+                return (from data in dt.AsEnumerable()
                                          select new PulseOximeter()
                                          {
                                              POMeasurementId = data.Field<int>("POMeasurementID"),
@@ -1000,7 +994,6 @@ namespace MilaBex.Data
                                              CommentWithMedication = GeneralMethods.GetCommentWithMedication(data.Field<int>("POMeasurementId"), data.Field<string>("Comment")),
                                              DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId")
                                          }).ToList();
-                return lstPOMeasurements;
             }
             catch (Exception ex)
             {

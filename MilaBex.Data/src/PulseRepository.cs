@@ -46,7 +46,7 @@ namespace MilaBex.Data
                 string sqlstr = "select * from PulseMeasurements WHERE PulseMeasurementID = " + id;
                 DataTable dt = oConnectionClass.ExecuteQuery(sqlstr).Tables[0];
 
-                List<PulseMeasurements> pulsemeasurements = dt.AsEnumerable()
+                return dt.AsEnumerable()
                     .Select(data => new PulseMeasurements()
                     {
                         //Set Pulse measurements value from database
@@ -78,8 +78,6 @@ namespace MilaBex.Data
                         UpdatedSource = data.Field<string>("UpdatedSource"),
                         DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId")
                     }).ToList();
-
-                return pulsemeasurements;
             }
             catch (Exception ex)
             {
@@ -144,7 +142,7 @@ namespace MilaBex.Data
 
                 DataTable dtQueryData = oConnectionClass.ExecuteQuery(strQuery).Tables[0];
 
-                List<PulseMeasurements> pulsemeasurements = dtQueryData.AsEnumerable()
+                return dtQueryData.AsEnumerable()
                     .Select(data => new PulseMeasurements()
                     {
                         //Set Pulse measurements value from database
@@ -177,7 +175,6 @@ namespace MilaBex.Data
                         DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId"),
                         CommentWithMedication = GeneralMethods.GetCommentWithMedication(data.Field<int>("PulseMeasurementID"), data.Field<string>("Comment"))
                     }).ToList();
-                return pulsemeasurements;
             }
             catch (Exception ex)
             {
@@ -201,7 +198,7 @@ namespace MilaBex.Data
                 string strQuery = "Select * from PulseMeasurements WHERE Source = '" + EscapeSql(source) + "'";
                 DataTable dtQueryData = oConnectionClass.ExecuteQuery(strQuery).Tables[0];
 
-                PulseMeasurements pulsemeasurements = dtQueryData.AsEnumerable()
+                return dtQueryData.AsEnumerable()
                     .Select(data => new PulseMeasurements()
                     {
                         //Set Pulse measurements value from database
@@ -233,8 +230,6 @@ namespace MilaBex.Data
                         UpdatedSource = data.Field<string>("UpdatedSource"),
                         DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId")
                     }).FirstOrDefault();
-
-                return pulsemeasurements;
             }
             catch (Exception ex)
             {
@@ -560,7 +555,7 @@ namespace MilaBex.Data
                 DataTable dtQueryData = oConnectionClass.ExecuteQuery(strQuery).Tables[0];
                 UserRepository repository = new UserRepository();
 
-                PulseMeasurements pulsemeasurements = dtQueryData.AsEnumerable()
+                return dtQueryData.AsEnumerable()
                     .Select(data => new PulseMeasurements()
                     {
                         //Set Pulse measurements value from database
@@ -593,7 +588,6 @@ namespace MilaBex.Data
                         DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId"),
                         CommentWithMedication = GeneralMethods.GetCommentWithMedication(data.Field<int>("PulseMeasurementID"), data.Field<string>("Comment"))
                     }).FirstOrDefault();
-                return pulsemeasurements;
             }
             catch (Exception ex)
             {
@@ -638,7 +632,7 @@ namespace MilaBex.Data
                     " order by PulseMeasurements.MeasurementDate desc, PulseMeasurements.StartTime desc";
                 DataTable dtResult = oConnectionClass.ExecuteQuery(strQuery).Tables[0];
 
-                PulseMeasurements puMeasurement = dtResult.AsEnumerable()
+                return dtResult.AsEnumerable()
                     .Select(data => new PulseMeasurements()
                     {
                         //Set Pulse measurements value from database
@@ -671,8 +665,6 @@ namespace MilaBex.Data
                         DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId"),
                         CommentWithMedication = GeneralMethods.GetCommentWithMedication(data.Field<int>("PulseMeasurementID"), data.Field<string>("Comment"))
                     }).FirstOrDefault();
-
-                return puMeasurement;
             }
             catch (Exception ex)
             {
@@ -720,7 +712,7 @@ namespace MilaBex.Data
 
                 DataTable dtResult = oConnectionClass.ExecuteQuery(strSelectQuery).Tables[0];
 
-                List<PulseMeasurements> puMeasurements = dtResult.AsEnumerable()
+                return dtResult.AsEnumerable()
                    .Select(data => new PulseMeasurements()
                    {
                        //Set Pulse measurements value from database
@@ -754,7 +746,6 @@ namespace MilaBex.Data
                        CommentWithMedication = GeneralMethods.GetCommentWithMedication(data.Field<int>("PulseMeasurementID"), data.Field<string>("Comment")),
                        MeasurementMedicationRefToInsert = GeneralMethods.GetAssociatedMeasurementMedication(data.Field<int>("PulseMeasurementID"), data.Field<string>("Source"))
                    }).ToList();
-                return puMeasurements;
             }
             catch (Exception ex)
             {
@@ -887,7 +878,7 @@ namespace MilaBex.Data
 
                 DataTable dtPuMeasurmentCollection = oConnectionClass.ExecuteQuery(strSelectQuery).Tables[0];
 
-                List<PulseMeasurements> pulseMeasurements = dtPuMeasurmentCollection.AsEnumerable()
+                return dtPuMeasurmentCollection.AsEnumerable()
                    .Select(data => new PulseMeasurements()
                    {
                        //Set Pulse measurements value from database
@@ -920,8 +911,6 @@ namespace MilaBex.Data
                        DeviceClientRelationshipId = data.Field<int>("DeviceClientRelationshipId"),
                        CommentWithMedication = GeneralMethods.GetCommentWithMedication(data.Field<int>("PulseMeasurementID"), data.Field<string>("Comment"))
                    }).ToList();
-
-                return pulseMeasurements;
             }
             catch (Exception ex)
             {

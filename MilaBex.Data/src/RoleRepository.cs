@@ -20,12 +20,11 @@ namespace MilaBex.Data
                 DataTable dt = new DataTable();
                 dt = oConnectionClass.ExecuteQuery(SelectString).Tables[0];
                 // Field<int> throws if RoleId is DBNull, which lands in the catch and yields null.
-                var Roles = dt.AsEnumerable().Select(data => new UserRole
+                return dt.AsEnumerable().Select(data => new UserRole
                 {
                     RoleId = data.Field<int>("RoleId"),
                     RoleName = data.Field<string>("RoleName")
                 }).ToList();
-                return Roles;
             }
             catch (System.Exception objExec)
             {

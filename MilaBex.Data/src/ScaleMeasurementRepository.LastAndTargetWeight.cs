@@ -112,7 +112,7 @@ namespace MilaBex.Data
                 dataTable = oConnectionClass.ExecuteQuery(query).Tables[0];
                 // Nullable columns are kept as null here and not converted, unlike in
                 // GetLastScaleMeasurementByPatientId.
-                var scaleData = dataTable.AsEnumerable().Select(data => new ScaleMeasurement
+                return dataTable.AsEnumerable().Select(data => new ScaleMeasurement
                 {
                     MeasurementDate = data.Field<DateTime>("MeasurementDate"),
                     MeasurementTime = data.Field<DateTime?>("MeasurementTime").HasValue ? data.Field<DateTime>("MeasurementTime") : DateTime.MinValue,
@@ -130,8 +130,6 @@ namespace MilaBex.Data
                     RevisionCount = data.Field<int>("RevisionCount"),
                     GlobalTime = data.Field<DateTime?>("GlobalTime"),
                 }).FirstOrDefault();
-
-                return scaleData;
             }
               
             catch (Exception ex)

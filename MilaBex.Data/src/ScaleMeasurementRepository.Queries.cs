@@ -288,7 +288,7 @@ namespace MilaBex.Data
                 System.Data.DataTable dtScaleMeasurement = new System.Data.DataTable();
                 dtScaleMeasurement = oConnectionClass.ExecuteQuery(sqlQuery).Tables[0];
 
-                ScaleMeasurement oScaleMeasurement = dtScaleMeasurement.AsEnumerable().Select(data => new ScaleMeasurement
+                return dtScaleMeasurement.AsEnumerable().Select(data => new ScaleMeasurement
                 {
                     WeightKg = HelperMethods.ConvertToInt(data.Field<decimal?>("WeightKgValue")),
                     WeightPound = HelperMethods.ConvertToInt(data.Field<decimal?>("WeightPoundValue")),
@@ -298,8 +298,6 @@ namespace MilaBex.Data
                     BoneMassKg = HelperMethods.ConvertToDecimal(data.Field<decimal?>("BoneMassKgValue")),
                     BoneMassPound = HelperMethods.ConvertToDecimal(data.Field<decimal?>("BoneMassPoundValue"))
                 }).FirstOrDefault();
-
-                return oScaleMeasurement;
             }
             catch (Exception e)
             {
@@ -333,11 +331,10 @@ namespace MilaBex.Data
 
                 // Each row is wrapped in a ScaleMeasurement only to read its MeasurementDate back
                 // out, so the list holds exactly the column values in query order.
-                List<DateTime> oScaleMeasurementList = dtScaleMeasurement.AsEnumerable().Select(data => new ScaleMeasurement
+                return dtScaleMeasurement.AsEnumerable().Select(data => new ScaleMeasurement
                 {
                     MeasurementDate = data.Field<DateTime>("MeasurementDate"),
                 }).Select(data => data.MeasurementDate).ToList();
-                return oScaleMeasurementList;
             }
             catch (Exception e)
             {

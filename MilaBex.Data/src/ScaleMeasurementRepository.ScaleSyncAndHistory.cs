@@ -359,7 +359,7 @@ namespace MilaBex.Data
                 // The Field<T> casts require every listed column to be non-null and of exactly
                 // that type. A NULL in DOB, TargetWeight or any other column throws, which is
                 // logged and returns null.
-                UserDetailsFromDevice objUserDetailsFromDevice = (from data in dt.AsEnumerable()
+                return (from data in dt.AsEnumerable()
                                                                   select new UserDetailsFromDevice
                                                                   {
                                                                       ScaleDeviceProfileInfoId = data.Field<int>("ScaleDeviceProfileInfoId"),
@@ -371,7 +371,6 @@ namespace MilaBex.Data
                                                                       TargetWeight = data.Field<decimal>("TargetWeight"),
                                                                       CreatedDate = data.Field<DateTime>("CreatedDate")
                                                                   }).FirstOrDefault<UserDetailsFromDevice>();
-                return objUserDetailsFromDevice;
             }
             catch (Exception ex)
             {

@@ -37,7 +37,7 @@ namespace MilaBex.Data
                 // of the result.
                 dtTargetWeight = oConnectionClass.ExecuteQuery(Query).Tables[0];
 
-                UserTargetWeight userTargetWeight = (from data in dtTargetWeight.AsEnumerable()
+                return (from data in dtTargetWeight.AsEnumerable()
                                            select new UserTargetWeight
                                            {
                                                // Field<T> with a non-nullable type throws on
@@ -67,8 +67,6 @@ namespace MilaBex.Data
                                                Source = data.Field<string>("Source"),
                                                UpdatedSource = data.Field<string>("UpdatedSource")
                                            }).FirstOrDefault();
-
-                return userTargetWeight;
             }
             catch (Exception ex)
             {
@@ -97,7 +95,7 @@ namespace MilaBex.Data
                 DataTable dtTargetWeight = new DataTable();
                 dtTargetWeight = oConnectionClass.ExecuteQuery(query).Tables[0];
 
-                List<UserTargetWeight> usertargetWeight = (from data in dtTargetWeight.AsEnumerable()
+                return (from data in dtTargetWeight.AsEnumerable()
                                                  select new UserTargetWeight
                                                  {
                                                      TargetWeightId = data.Field<int>("TargetWeightId"),
@@ -118,8 +116,6 @@ namespace MilaBex.Data
                                                      CreatedDate = data.Field<DateTime>("CreatedDate"),
                                                      Source = data.Field<string>("Source")
                                                  }).ToList().OrderBy(t=>t.TargetStartDate).ToList();
-
-                return usertargetWeight;
             }
             catch (Exception ex)
             {
@@ -147,7 +143,7 @@ namespace MilaBex.Data
 
                 // This projection fills fewer fields than GetUserTargetWeightById. UpdatedDate,
                 // DeletedDate, IsDeleted, IsNewRecord and UpdatedSource keep their defaults.
-                UserTargetWeight usertargetWeight = (from data in dtTargetWeight.AsEnumerable()
+                return (from data in dtTargetWeight.AsEnumerable()
                                                      select new UserTargetWeight
                                                      {
                                                          TargetWeightId = data.Field<int>("TargetWeightId"),
@@ -168,8 +164,6 @@ namespace MilaBex.Data
                                                          CreatedDate = data.Field<DateTime>("CreatedDate"),
                                                          Source = data.Field<string>("Source")
                                                      }).FirstOrDefault();
-
-                return usertargetWeight;
             }
             catch (Exception ex)
             {
@@ -201,7 +195,7 @@ namespace MilaBex.Data
 
                 // Only the first row is returned when several live goals share the same day. There
                 // is no ORDER BY, so which row comes first is not fixed by this query.
-                UserTargetWeight usertargetWeight = (from data in dtTargetWeight.AsEnumerable()
+                return (from data in dtTargetWeight.AsEnumerable()
                                                      select new UserTargetWeight
                                                      {
                                                          TargetWeightId = data.Field<int>("TargetWeightId"),
@@ -222,8 +216,6 @@ namespace MilaBex.Data
                                                          CreatedDate = data.Field<DateTime>("CreatedDate"),
                                                          Source = data.Field<string>("Source")
                                                      }).FirstOrDefault();
-
-                return usertargetWeight;
             }
             catch (Exception ex)
             {
@@ -298,7 +290,7 @@ namespace MilaBex.Data
                 // This projection leaves TargetWeightId, PatientId, Revision, CreatedDate and
                 // Source at their defaults. Callers cannot use these results to look records up
                 // again.
-                List<UserTargetWeight> userTargetWeight = (from data in dtTargetWeight.AsEnumerable()
+                return (from data in dtTargetWeight.AsEnumerable()
                                                            select new UserTargetWeight
                                                            {
                                                                TargetStartDate = data.Field<DateTime>("TargetStartDate"),
@@ -312,8 +304,6 @@ namespace MilaBex.Data
                                                                Comment = data.Field<string>("Comment"),
 
                                                            }).ToList().OrderBy(t=>t.TargetDate).ToList();
-
-                return userTargetWeight;
             }
             catch (Exception ex)
             {

@@ -114,7 +114,9 @@ namespace MilaBex.Data
                 // Field<T> throws InvalidCastException for a NULL in any non-nullable column. The
                 // catch then makes the whole call return null. GlobalTime is the only nullable
                 // field mapped here.
-                var userWHRList = dtSettings.AsEnumerable().Select(data => new UserWHRManagement
+                // An empty list means the patient has no live WHR rows. null means the query or
+                // the mapping failed.
+                return dtSettings.AsEnumerable().Select(data => new UserWHRManagement
                 {
                     UserWHRId = data.Field<int>("UserWHRId"),
                     MeasurementDate = data.Field<DateTime>("MeasurementDate"),
@@ -132,9 +134,6 @@ namespace MilaBex.Data
                     GlobalTime = data.Field<DateTime?>("GlobalTime"),
                     CreatedDate = data.Field<DateTime>("CreatedDate"),
                 }).ToList();
-                // An empty list means the patient has no live WHR rows. null means the query or
-                // the mapping failed.
-                return userWHRList;
             }
             catch (Exception e)
             {
@@ -162,7 +161,7 @@ namespace MilaBex.Data
 
                 // UserWHRId is the key, so at most one row is expected. FirstOrDefault gives null
                 // when the id is missing or deleted.
-                var userWHR = dtSettings.AsEnumerable().Select(data => new UserWHRManagement
+                return dtSettings.AsEnumerable().Select(data => new UserWHRManagement
                 {
                     UserWHRId = data.Field<int>("UserWHRId"),
                     PatientId = data.Field<int>("PatientId"),
@@ -180,8 +179,6 @@ namespace MilaBex.Data
                     GlobalTime = data.Field<DateTime?>("GlobalTime"),
                     CreatedDate = data.Field<DateTime>("CreatedDate"),
                 }).FirstOrDefault();
-
-                return userWHR;
             }
             catch (Exception e)
             {
@@ -212,7 +209,7 @@ namespace MilaBex.Data
                 // Several measurements on the same day are possible. Only the first row the
                 // database returns is used, and no ORDER BY fixes which one that is. null means no
                 // row or a logged error.
-                var userWHR = dtWHRs.AsEnumerable().Select(data => new UserWHRManagement
+                return dtWHRs.AsEnumerable().Select(data => new UserWHRManagement
                 {
                     UserWHRId = data.Field<int>("UserWHRId"),
                     PatientId = data.Field<int>("PatientId"),
@@ -230,8 +227,6 @@ namespace MilaBex.Data
                     GlobalTime = data.Field<DateTime?>("GlobalTime"),
                     CreatedDate = data.Field<DateTime>("CreatedDate"),
                 }).FirstOrDefault();
-
-                return userWHR;
             }
             catch (Exception e)
             {
@@ -264,7 +259,7 @@ namespace MilaBex.Data
                 // This projection leaves UserWHRId, PatientId, Revision and CreatedDate at their
                 // default values. Callers that need them must load the record through one of the
                 // other methods.
-                var userWHRList = dtSettings.AsEnumerable().Select(data => new UserWHRManagement
+                return dtSettings.AsEnumerable().Select(data => new UserWHRManagement
                 {
                     MeasurementDate = data.Field<DateTime>("MeasurementDate"),
                     MeasurementTime = data.Field<DateTime>("MeasurementTime"),
@@ -278,8 +273,6 @@ namespace MilaBex.Data
                     GlobalTime = data.Field<DateTime?>("GlobalTime"),
                     Comment = data.Field<string>("Comment")
                 }).ToList();
-
-                return userWHRList;
             }
             catch (Exception e)
             {
@@ -305,7 +298,8 @@ namespace MilaBex.Data
                 DataTable dtWHRs = new DataTable();
                 dtWHRs = oConnectionClass.ExecuteQuery(query).Tables[0];
 
-                var userWHR = dtWHRs.AsEnumerable().Select(data => new UserWHRManagement
+                // null means either no row with this id or a logged error.
+                return dtWHRs.AsEnumerable().Select(data => new UserWHRManagement
                 {
                     UserWHRId = data.Field<int>("UserWHRId"),
                     MeasurementDate = data.Field<DateTime>("MeasurementDate"),
@@ -328,9 +322,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
                     UpdatedSource = data.Field<string>("UpdatedSource"),
                 }).FirstOrDefault();
-
-                // null means either no row with this id or a logged error.
-                return userWHR;
             }
             catch (Exception e)
             {
@@ -361,7 +352,9 @@ namespace MilaBex.Data
                 // HelperMethods.ConvertToDecimal receives a value that Field<decimal> has already
                 // read. A NULL weight column throws inside Field<decimal> before the conversion
                 // runs, so the method returns null.
-                var usertargetweight_history = dtUserTargetSettings.AsEnumerable().Select(data => new UserTargetWeight
+                // An empty list means nothing is pending for this patient. null means the read
+                // failed.
+                return dtUserTargetSettings.AsEnumerable().Select(data => new UserTargetWeight
                 {
                     TargetWeightId = data.Field<int>("TargetWeightId"),
                     PatientId = data.Field<int>("PatientId"),
@@ -382,9 +375,6 @@ namespace MilaBex.Data
                     IsDeleted = data.Field<bool>("IsDeleted"),
                     Source = data.Field<string>("Source"),
                 }).ToList();
-                // An empty list means nothing is pending for this patient. null means the read
-                // failed.
-                return usertargetweight_history;
 
             }
             catch (Exception e)
@@ -415,7 +405,9 @@ namespace MilaBex.Data
                 // Unlike the live-table readers, MeasurementTime here is the raw column with its
                 // date part. It is copied into both MeasurementTime and MeasurementTimeWithDate. A
                 // NULL in that column throws, and the method then returns null.
-                var UserWHR_History = dtUserWeightSettings.AsEnumerable().Select(data => new UserWHRManagement
+                // Deleted history entries are returned with IsDeleted set, so the deletion is also
+                // part of what gets synchronised.
+                return dtUserWeightSettings.AsEnumerable().Select(data => new UserWHRManagement
                 {
                     UserWHRId = data.Field<int>("UserWHRId"),
                     PatientId = data.Field<int>("PatientId"),
@@ -435,9 +427,6 @@ namespace MilaBex.Data
                     IsDeleted = data.Field<bool>("IsDeleted"),
                     Source = data.Field<string>("Source"),
                 }).ToList();
-                // Deleted history entries are returned with IsDeleted set, so the deletion is also
-                // part of what gets synchronised.
-                return UserWHR_History;
 
             }
             catch (Exception e)

@@ -45,7 +45,7 @@ namespace MilaBex.Data
 
                 // Only the first row is used. An empty table gives null, and a MetricFormat text
                 // that is not a Unit name throws, which the catch turns into null.
-                Settings setting = dataTable.AsEnumerable().Select(data =>
+                return dataTable.AsEnumerable().Select(data =>
                                         new Settings
                                         {
                                             SettingID = data.Field<int>("SettingID"),
@@ -61,7 +61,6 @@ namespace MilaBex.Data
                                             Is24Hours = data.Field<string>("TimeFormat").Equals("24-hours", StringComparison.InvariantCultureIgnoreCase),
                                             IsAutomaticUpdateCheck = data.Field<bool>("UpdateCheck").ToString().Equals("true", StringComparison.InvariantCultureIgnoreCase)
                                         }).FirstOrDefault();
-                return setting;
             }
             catch (Exception ex)
             {
@@ -83,12 +82,10 @@ namespace MilaBex.Data
                 dataTable = connectionClass.ExecuteQuery(commandText).Tables[0];
                 // On an empty table FirstOrDefault gives null and reading Version throws. A null
                 // version also throws. Either way the catch returns string.Empty.
-                string applicationVersion = (dataTable.AsEnumerable().Select(data => new Settings
+                return (dataTable.AsEnumerable().Select(data => new Settings
                 {
                     Version = data.Field<string>("Vesrion"),
                 }).FirstOrDefault()).Version.ToString();
-
-                return applicationVersion;
             }
             catch (Exception ex)
             {
@@ -223,7 +220,7 @@ namespace MilaBex.Data
                 dataTable = connectionClass.ExecuteQuery(commandText).Tables[0];
                 List<DataRow> settings = dataTable.AsEnumerable().Select(data => data).ToList();
 
-                Settings setting = dataTable.AsEnumerable().Select(data =>
+                return dataTable.AsEnumerable().Select(data =>
                                         new Settings
                                         {
                                             SettingID = data.Field<int>("SettingID"),
@@ -247,7 +244,6 @@ namespace MilaBex.Data
                                             InterimVersion = data.Field<string>("InterimVersion"),
                                             FirstDayofWeek = data.Field<int>("FirstDayofWeek"),
                                         }).FirstOrDefault();
-                return setting;
             }
             catch (Exception ex)
             {
@@ -280,14 +276,12 @@ namespace MilaBex.Data
                 DataRow data = dataTable.AsEnumerable().Select(data1 => data1).FirstOrDefault();
 
 
-                var hvOnlineStorage = new HVOnlineStorage
+                return new HVOnlineStorage
                 {
                     ApplicationId = HelperMethods.GetEmptyGUIDIfNull(data.Field<string>("ApplicationId")).ToString(),
                     ShellURL = data.Field<string>("ShellURL"),
                     HealthServiceURL = data.Field<string>("HealthServiceURL"),
                 };
-
-                return hvOnlineStorage;
 
             }
             catch (Exception ex)
@@ -313,7 +307,7 @@ namespace MilaBex.Data
 
                 // Builds one Settings object per history row, in table order. An empty table gives
                 // an empty list, and an error gives null.
-                List<Settings> setting = (from data in dataTable.AsEnumerable()
+                return (from data in dataTable.AsEnumerable()
                                           select new Settings()
                                           {
                                               SettingID = data.Field<int>("SettingID"),
@@ -332,8 +326,6 @@ namespace MilaBex.Data
                                               IsDeleted = data.Field<bool>("IsDeleted"),
                                               FirstDayofWeek = data.Field<int>("FirstDayofWeek")
                                           }).ToList();
-
-                return setting;
             }
             catch (Exception ex)
             {
@@ -511,7 +503,7 @@ namespace MilaBex.Data
                 {
                     List<DataRow> userSyncSettingData = dataTable.AsEnumerable().Select(data => data).ToList();
 
-                    UserSyncSettings userSyncSettingsData = dataTable.AsEnumerable()
+                    return dataTable.AsEnumerable()
                                      .Select(data => new UserSyncSettings
                                      {
                                          SyncSettingsId = data.Field<int>("SyncSettingsId"),
@@ -525,8 +517,6 @@ namespace MilaBex.Data
                                          AccessToken = data.Field<string>("AccessToken"),
                                          AccessTokenExpirationDateTime = data.Field<DateTime?>("AccessTokenExpirationDateTime")
                                      }).FirstOrDefault();
-
-                    return userSyncSettingsData;
                 }
                 else
                 {

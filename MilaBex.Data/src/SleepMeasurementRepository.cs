@@ -724,7 +724,7 @@ namespace MilaBex.Data
                 UserRepository rep = new UserRepository();
                 string sqlQuery = "Select * from SleepMaster WHERE SleepMasterId = " + Id;
                 DataTable dt = con.ExecuteQuery(sqlQuery).Tables[0];
-                var result = dt.AsEnumerable().Select(data => new SleepMaster
+                return dt.AsEnumerable().Select(data => new SleepMaster
                 {
                     SleepMasterId = data.Field<int>("SleepMasterId"),
                     PatientId = data.Field<int>("PatientId"),
@@ -748,7 +748,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
                     UpdatedSource = data.Field<string>("UpdatedSource")
                 }).FirstOrDefault();
-                return result;
             }
             catch (Exception ex)
             {
@@ -768,7 +767,7 @@ namespace MilaBex.Data
             // has none.
             string sqlQuery = "Select * from SleepDetails WHERE SleepMasterId = " + id.Value;
             DataTable dt = con.ExecuteQuery(sqlQuery).Tables[0];
-            var result = dt.AsEnumerable().Select(data => new SleepDetails
+            return dt.AsEnumerable().Select(data => new SleepDetails
             {
                 SleepDetailId = data.Field<int>("SleepDetailId"),
                 SleepMasterId = data.Field<int>("SleepMasterId"),
@@ -781,7 +780,6 @@ namespace MilaBex.Data
                 CreatedDate = data.Field<DateTime>("CreatedDate"),
                 Source = data.Field<string>("Source"),
             }).FirstOrDefault();
-            return result;
         }
 
         /// <summary>
@@ -793,7 +791,7 @@ namespace MilaBex.Data
             ConnectionClass con = new ConnectionClass();
             string sqlQuery = "Select * from SleepDetails WHERE SleepMasterId = " + id.Value;
             DataTable dt = con.ExecuteQuery(sqlQuery).Tables[0];
-            var result = dt.AsEnumerable().Select(data => new SleepDetails
+            return dt.AsEnumerable().Select(data => new SleepDetails
             {
                 SleepDetailId = data.Field<int>("SleepDetailId"),
                 SleepMasterId = data.Field<int>("SleepMasterId"),
@@ -810,7 +808,6 @@ namespace MilaBex.Data
                 DeletedDate = data.Field<DateTime?>("DeletedDate"),
                 IsDeleted = data.Field<bool>("IsDeleted"),
             }).ToList();
-            return result;
         }
 
         /// <summary>
@@ -828,7 +825,7 @@ namespace MilaBex.Data
                 // returned as well.
                 string sqlQuery = "Select * from SleepMaster WHERE Source = '" + (source ?? string.Empty).Replace("'", "''") + "'";
                 DataTable dt = con.ExecuteQuery(sqlQuery).Tables[0];
-                var result = dt.AsEnumerable().Select(data => new SleepMaster
+                return dt.AsEnumerable().Select(data => new SleepMaster
                 {
                     SleepMasterId = data.Field<int>("SleepMasterId"),
                     PatientId = data.Field<int>("PatientId"),
@@ -852,7 +849,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
                     UpdatedSource = data.Field<string>("UpdatedSource")
                 }).FirstOrDefault();
-                return result;
             }
             catch (Exception ex)
             {
@@ -871,7 +867,7 @@ namespace MilaBex.Data
             {
                 ConnectionClass con = new ConnectionClass();
                 DataTable dt = con.ExecuteQuery("SELECT * from SleepMaster").Tables[0];
-                var result = dt.AsEnumerable().Select(data => new SleepMaster
+                return dt.AsEnumerable().Select(data => new SleepMaster
                 {
                     SleepMasterId = data.Field<int>("SleepMasterId"),
                     PatientId = data.Field<int>("PatientId"),
@@ -895,7 +891,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
                     UpdatedSource = data.Field<string>("UpdatedSource")
                 }).ToList();
-                return result;
             }
             catch (Exception ex)
             {
@@ -917,7 +912,7 @@ namespace MilaBex.Data
                 // InsertMeasurements.
                 string sqlQuery = "select * from SleepMaster where PatientId = " + patientId;
                 DataTable dt = con.ExecuteQuery(sqlQuery).Tables[0];
-                var result = dt.AsEnumerable().Select(data => new SleepMaster
+                return dt.AsEnumerable().Select(data => new SleepMaster
                 {
                     SleepMasterId = data.Field<int>("SleepMasterId"),
                     PatientId = data.Field<int>("PatientId"),
@@ -941,7 +936,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
                     UpdatedSource = data.Field<string>("UpdatedSource")
                 }).ToList();
-                return result;
             }
             catch (Exception ex)
             {
@@ -980,7 +974,7 @@ namespace MilaBex.Data
                     // returned.
                     string sqlQuery = "select * from  SleepMaster where PatientId = " + patientId + " And " + filter + " IsDeleted = false order by Format(Date,'yyyyMMdd')";
                 DataTable dt = con.ExecuteQuery(sqlQuery).Tables[0];
-                var result = dt.AsEnumerable().Select(data => new SleepMaster
+                return dt.AsEnumerable().Select(data => new SleepMaster
                 {
                     SleepMasterId = data.Field<int>("SleepMasterId"),
                     PatientId = data.Field<int>("PatientId"),
@@ -1004,7 +998,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
                      MeasurementMedicationRefToInsert  = GeneralMethods.GetAssociatedMeasurementMedication(data.Field<int>("SleepMasterId"),data.Field<string>("Source"))
                 }).ToList();
-                return result;
             }
             catch (Exception ex)
             {
@@ -1071,7 +1064,7 @@ namespace MilaBex.Data
 
                 // The rows are sorted again in memory, so the first element is always the latest
                 // date.
-                var result = dt.AsEnumerable().OrderByDescending(data => data.Field<DateTime>("Date")).Select(data => new SleepMaster
+                return dt.AsEnumerable().OrderByDescending(data => data.Field<DateTime>("Date")).Select(data => new SleepMaster
                 {
                     SleepMasterId = data.Field<int>("SleepMasterId"),
                     PatientId = data.Field<int>("PatientId"),
@@ -1087,8 +1080,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
 
                 }).FirstOrDefault();
-
-                return result;
             }
             catch (Exception ex)
             {

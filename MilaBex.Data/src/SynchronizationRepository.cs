@@ -359,7 +359,7 @@ namespace MilaBex.Data
                 // Field<int> throws when UploadStatus or either id is NULL, while a NULL
                 // UploadStartTime reads as the default DateTime. The catch below then returns null,
                 // so null means the read failed, while an empty list means no rows exist.
-                List<SynchronizationHistoryDetails> ObjDataRecords = dtRecords.AsEnumerable().Select(data =>
+                return dtRecords.AsEnumerable().Select(data =>
                          new SynchronizationHistoryDetails
                          {
                              SynchronizationHistoryDetailsID = data.Field<int>("SynchronizationHistoryDetailID"),
@@ -369,8 +369,6 @@ namespace MilaBex.Data
                              Source = data.Field<string>("Source"),
                              UploadStatus = data.Field<int>("UploadStatus")
                          }).ToList();
-
-                return ObjDataRecords;
             }
             catch (Exception ex)
             {

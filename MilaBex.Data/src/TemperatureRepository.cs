@@ -278,7 +278,7 @@ namespace MilaBex.Data
                 // The id is an int, so it is put into the text as a number without quotes.
                 string sql_SelectTemperatureID = "Select * from TemperatureMeasurements WHERE TemperatureMeasurementID = " + Id + "";
                 DataTable _dt = ObjDBHelper.ExecuteQuery(sql_SelectTemperatureID).Tables[0];
-                TemperatureMeasurement _Temperature = _dt.AsEnumerable().Select(data =>
+                return _dt.AsEnumerable().Select(data =>
                            new TemperatureMeasurement
                            {
                                TemperatureMeasurementID = data.Field<int>("TemperatureMeasurementID"),
@@ -304,7 +304,6 @@ namespace MilaBex.Data
                                UpdatedSource = data.Field<string>("UpdatedSource"),
                                CommentWithMedication = GeneralMethods.GetCommentWithMedication(data.Field<int>("TemperatureMeasurementID"), data.Field<string>("Comment")),
                            }).FirstOrDefault();
-                return _Temperature;
             }
             catch (Exception ex)
             {
@@ -332,7 +331,7 @@ namespace MilaBex.Data
                 DataTable _dt = ObjDBHelper.ExecuteQuery(sql_SelectTemperatureID).Tables[0];
                 // Each row triggers further lookups for the comment text and the linked
                 // medications, so the cost grows with the number of readings in the range.
-                List<TemperatureMeasurement> _Temperature = _dt.AsEnumerable().Select(data =>
+                return _dt.AsEnumerable().Select(data =>
                            new TemperatureMeasurement
                            {
                                PatientId = data.Field<int>("PatientId"),
@@ -356,7 +355,6 @@ namespace MilaBex.Data
                                CommentWithMedication = GeneralMethods.GetCommentWithMedication(data.Field<int>("TemperatureMeasurementID"), data.Field<string>("Comment")),
                                MeasurementMedicationRefToInsert = GeneralMethods.GetAssociatedMeasurementMedication(data.Field<int>("TemperatureMeasurementID"), data.Field<string>("Source")),
                            }).ToList();
-                return _Temperature;
             }
             catch (Exception ex)
             {
@@ -692,7 +690,7 @@ namespace MilaBex.Data
                 string sql_SelectLocalSettingsID = "select *  from TemperatureSettings where  TemperatureSettingsID = " + Id;
                 DataTable _dt = new DataTable();
                 _dt = ObjDBHelper.ExecuteQuery(sql_SelectLocalSettingsID).Tables[0];
-                TemperatureSettings _TemperatureSettings = _dt.AsEnumerable().Select(data =>
+                return _dt.AsEnumerable().Select(data =>
                          new TemperatureSettings
                          {
                              TemperatureSettingsID = data.Field<int>("TemperatureSettingsID"),
@@ -706,7 +704,6 @@ namespace MilaBex.Data
                              Source = data.Field<string>("Source"),
                              UpdatedSource = data.Field<string>("UpdatedSource"),
                          }).FirstOrDefault();
-                return _TemperatureSettings;
             }
             catch (Exception ex)
             {
@@ -727,7 +724,7 @@ namespace MilaBex.Data
                 string strQuery = "select TemperatureSettingsID, PatientId, TemperatureUnit, GlobalTime, Source, UpdatedSource from TemperatureSettings";
                 DataTable dt = new DataTable();
                 dt = ObjDBHelper.ExecuteQuery(strQuery).Tables[0];
-                List<TemperatureSettings> _TemperatureSettings = dt.AsEnumerable().Select(data =>
+                return dt.AsEnumerable().Select(data =>
                          new TemperatureSettings
                          {
                              TemperatureSettingsID = data.Field<int>("TemperatureSettingsID"),
@@ -737,7 +734,6 @@ namespace MilaBex.Data
                              Source = data.Field<string>("Source"),
                              UpdatedSource = data.Field<string>("UpdatedSource"),
                          }).ToList();
-                return _TemperatureSettings;
             }
             catch (Exception ex)
             {
@@ -908,7 +904,7 @@ namespace MilaBex.Data
                 DataTable _dt = ObjDBHelper.ExecuteQuery(sql_SelectTemperatureID).Tables[0];
                 if (_dt != null && _dt.Rows.Count > 0)
                 {
-                    TemperatureMeasurement _Temperature = _dt.AsEnumerable().Select(data =>
+                    return _dt.AsEnumerable().Select(data =>
                                new TemperatureMeasurement
                                {
                                    TemperatureMeasurementID = data.Field<int>("TemperatureMeasurementID"),
@@ -934,7 +930,6 @@ namespace MilaBex.Data
                                    UpdatedSource = data.Field<string>("UpdatedSource"),
                                    CommentWithMedication = GeneralMethods.GetCommentWithMedication(data.Field<int>("TemperatureMeasurementID"), data.Field<string>("Comment")),
                                }).FirstOrDefault();
-                    return _Temperature;
                 }
                 else
                 {
@@ -959,7 +954,7 @@ namespace MilaBex.Data
                 ConnectionClass ObjDBHelper = new ConnectionClass();
                 string sql_SelectMeasurementsBySource = "Select * from TemperatureMeasurements WHERE Source = '" + (source ?? string.Empty).Replace("'", "''") + "'";
                 DataTable _dt = ObjDBHelper.ExecuteQuery(sql_SelectMeasurementsBySource).Tables[0];
-                TemperatureMeasurement _Temperature = _dt.AsEnumerable().Select(data =>
+                return _dt.AsEnumerable().Select(data =>
                            new TemperatureMeasurement
                            {
                                TemperatureMeasurementID = data.Field<int>("TemperatureMeasurementID"),
@@ -985,7 +980,6 @@ namespace MilaBex.Data
                                UpdatedSource = data.Field<string>("UpdatedSource"),
                                CommentWithMedication = GeneralMethods.GetCommentWithMedication(data.Field<int>("TemperatureMeasurementID"), data.Field<string>("Comment")),
                            }).FirstOrDefault();
-                return _Temperature;
             }
             catch (Exception ex)
             {

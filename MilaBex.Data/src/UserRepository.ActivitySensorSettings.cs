@@ -28,7 +28,7 @@ namespace MilaBex.Data
         string strQuery = "SELECT PatientID, FirstName, LastName, DOB, HeightCm, HeightFeet, HeightInch FROM Patient WHERE (((HeightInch = 0) AND (HeightFeet = 0)) OR (HeightCm = 0) OR ((HeightInch IS NULL) AND (HeightFeet IS NULL)) OR (HeightCm IS NULL) OR (LastName ='') OR (LastName Is NULL) OR (DOB IS NULL)) AND IsDeleted = false";
         DataTable dt = new DataTable();
         dt = oConnectionClass.ExecuteQuery(strQuery).Tables[0];
-        var patientDetails = (from DataRow data in dt.AsEnumerable()
+        return (from DataRow data in dt.AsEnumerable()
                               select new Patient
                               {
                                 PatientID = data.Field<int>("PatientID"),
@@ -40,7 +40,6 @@ namespace MilaBex.Data
                                 HeightFeet = data.Field<int?>("HeightFeet"),
                                 HeightInch = data.Field<int?>("HeightInch")
                               }).ToList<Patient>();
-        return patientDetails;
       }
       catch (Exception ex)
       {
@@ -141,7 +140,7 @@ namespace MilaBex.Data
         string query="SELECT ASSettingsID, PatientID, GoalSteps, WeightPound, WeightKg, StrideWalkCm, StrideWalkFt, StrideWalkInch, StrideRunCm, StrideRunFt, StrideRunInch,GoalUnit,GoalSleep,AlarmStatus,AlarmMinute,AlarmHour,MACAddress,UDID,Over100PctGoal,ActiveMode,CalorieBurnedPerStep,BMR,CalorieGoal,IsGoalReached, CreatedDate,RevisionCount,GlobalTime,[Source] From ASSettings WHERE IsDeleted = false";
         DataTable dt = new DataTable();
         dt = oConnectionClass.ExecuteQuery(query).Tables[0];
-        var activitySensorSettingsList = (from DataRow data in dt.AsEnumerable()
+        return (from DataRow data in dt.AsEnumerable()
                                           select new ASSettings
                                           {
                                             ASSettingsID = data.Field<int>("ASSettingsID").ConvertToInt(),
@@ -171,7 +170,6 @@ namespace MilaBex.Data
                                             StrideRunInch=data.Field<int?>("StrideRunInch").ConvertToInt(),
                                             Source=data.Field<string>("Source")
                                           }).ToList<ASSettings>();             
-        return activitySensorSettingsList;
          
       }
       catch (Exception ex)
@@ -198,7 +196,7 @@ namespace MilaBex.Data
         DataTable dt = new DataTable();
         dt = oConnectionClass.ExecuteQuery(query).Tables[0];
         // FirstOrDefault gives null when the patient has no live settings row.
-        var activitySensorSettings = (from DataRow data in dt.AsEnumerable()
+        return (from DataRow data in dt.AsEnumerable()
                                       select new ASSettings
                                       {
                                         // If more than one live row exists for the patient, the
@@ -231,7 +229,6 @@ namespace MilaBex.Data
                                         RevisionCount=data.Field<int>("RevisionCount"),
                                         GlobalTime=data.Field<DateTime?>("GlobalTime")
                                       }).FirstOrDefault<ASSettings>();
-        return activitySensorSettings;
 
       }
       catch (Exception ex)
@@ -257,7 +254,7 @@ namespace MilaBex.Data
         string query = "select * from ASSettings where  ASSettingsID = " + Id;
         DataTable dt = new DataTable();
         dt = oConnectionClass.ExecuteQuery(query).Tables[0];
-        var activitySensorSettings = (from DataRow data in dt.AsEnumerable()
+        return (from DataRow data in dt.AsEnumerable()
                                       select new ASSettings
                                       {
                                         ASSettingsID = data.Field<int>("ASSettingsID"),
@@ -288,7 +285,6 @@ namespace MilaBex.Data
                                         Source=data.Field<string>("Source"),
                                         UpdatedSource=data.Field<string>("UpdatedSource")
                                       }).FirstOrDefault<ASSettings>();
-        return activitySensorSettings;
 
       }
       catch (Exception ex)

@@ -39,7 +39,7 @@ namespace MilaBex.Data
                 // An empty result returns null, not an empty list, so callers must check for null.
                 if (dtResult != null && dtResult.Rows.Count > 0)
                 {
-                    var result = dtResult.AsEnumerable().Select(data =>
+                    return dtResult.AsEnumerable().Select(data =>
 
                                                     new Patient
                                                     {
@@ -49,7 +49,6 @@ namespace MilaBex.Data
                                                         FinalIdentifier = new Guid((data.Field<string>("FinalIdentifier") != null && data.Field<string>("FinalIdentifier") != string.Empty) ? data.Field<string>("FinalIdentifier") : Guid.Empty.ToString()),
                                                         Email = data.Field<string>("EmailId")
                                                     }).ToList();
-                    return result;
                 }
                 else return null;
             }
@@ -360,7 +359,7 @@ namespace MilaBex.Data
 
                 // Field<int>, Field<bool> and Field<DateTime> throw on DBNull. A row with nulls in
                 // those columns ends in the catch block and returns null.
-                var _userProfilePicture = dtResult.AsEnumerable().Select(data =>
+                return dtResult.AsEnumerable().Select(data =>
                                                 new UserProfilePicture
                                                 {
                                                     UserProfilePictureId = data.Field<int>("UserProfilePictureId"),
@@ -374,7 +373,6 @@ namespace MilaBex.Data
                                                     Source = data.Field<string>("Source"),
                                                     UpdatedSource = data.Field<string>("UpdatedSource")
                                                 }).FirstOrDefault();
-                return _userProfilePicture;
             }
             catch (Exception ex)
             {
@@ -395,7 +393,7 @@ namespace MilaBex.Data
                 dtResult = _conn.ExecuteQuery(_selectQuery).Tables[0];
 
                 // Returns an empty list when the table has no rows, and null only on error.
-                var result = dtResult.AsEnumerable().Select(data =>
+                return dtResult.AsEnumerable().Select(data =>
                                                 new UserProfilePicture
                                                 {
                                                     UserProfilePictureId = data.Field<int>("UserProfilePictureId"),
@@ -409,7 +407,6 @@ namespace MilaBex.Data
                                                     Source = data.Field<string>("Source"),
                                                     UpdatedSource = data.Field<string>("UpdatedSource")
                                                 }).ToList();
-                return result;
             }
             catch (Exception ex)
             {
@@ -648,7 +645,7 @@ namespace MilaBex.Data
                 DataTable dtResult = new DataTable();
                 dtResult = _conn.ExecuteQuery(_selectQuery).Tables[0];
 
-                var _userProfilePicture = dtResult.AsEnumerable().Select(data =>
+                return dtResult.AsEnumerable().Select(data =>
                                                 new UserProfilePicture
                                                 {
                                                     UserProfilePictureId = data.Field<int>("UserProfilePictureId"),
@@ -662,7 +659,6 @@ namespace MilaBex.Data
                                                     Source = data.Field<string>("Source"),
                                                     UpdatedSource = data.Field<string>("UpdatedSource")
                                                 }).FirstOrDefault();
-                return _userProfilePicture;
             }
             catch (Exception ex)
             {
@@ -686,7 +682,7 @@ namespace MilaBex.Data
                 DataTable dtResult = new DataTable();
                 dtResult = _conn.ExecuteQuery(_selectQuery).Tables[0];
 
-                var _userProfilePicture = dtResult.AsEnumerable().Select(data =>
+                return dtResult.AsEnumerable().Select(data =>
                                                 new UserProfilePicture
                                                 {
                                                     UserProfilePictureId = data.Field<int>("UserProfilePictureId"),
@@ -700,7 +696,6 @@ namespace MilaBex.Data
                                                     Source = data.Field<string>("Source"),
                                                     UpdatedSource = data.Field<string>("UpdatedSource")
                                                 }).FirstOrDefault();
-                return _userProfilePicture;
             }
             catch (Exception ex)
             {

@@ -98,7 +98,7 @@ namespace MilaBex.Data
                 devicesClass = this.oConnectionClass.ExecuteQuery(query).Tables[0];
                 // Each row becomes one DeviceClasses, kept in Sequence order. A failure gives
                 // null, not an empty list.
-                List<DeviceClasses> lstDevicesClass = (from data in devicesClass.AsEnumerable()
+                return (from data in devicesClass.AsEnumerable()
                                                        select new DeviceClasses
                                                        {
                                                            DeviceClassId = data.Field<int>("DeviceClassID"),
@@ -106,7 +106,6 @@ namespace MilaBex.Data
                                                            Image = data.Field<string>("ImageName"),
                                                            Sequence = data.Field<int>("Sequence")
                                                        }).ToList();
-                return lstDevicesClass;
             }
             catch (Exception ex)
             {
@@ -131,7 +130,7 @@ namespace MilaBex.Data
                     DataTable devices = new DataTable();
                     devices = this.oConnectionClass.ExecuteQuery(query).Tables[0];
                     // Sequence is used only for ordering and is not copied into the result.
-                    List<Devices> lstDevices = (from data in devices.AsEnumerable()
+                    return (from data in devices.AsEnumerable()
                                                 select new Devices
                                                 {
                                                     DeviceId = data.Field<int>("DeviceId"),
@@ -141,7 +140,6 @@ namespace MilaBex.Data
                                                     NoOfUserSupported = data.Field<int>("NoOfUserSupported"),
                                                     Unit = data.Field<string>("Unit")
                                                 }).ToList();
-                    return lstDevices;
                 }
             }
             catch (Exception ex)
@@ -309,7 +307,7 @@ namespace MilaBex.Data
                 resultTable = this.oConnectionClass.ExecuteQuery(query).Tables[0];
                 // Unlike GetUserDevicesByPatientID, this lists both selected and unselected
                 // devices.
-                var lstUserDevices = (from data in resultTable.AsEnumerable()
+                return (from data in resultTable.AsEnumerable()
                                       select new UserDevices
                                       {
                                           PatientId = data.Field<int>("PatientID"),
@@ -322,8 +320,6 @@ namespace MilaBex.Data
                                           RevisionCount = data.Field<int>("RevisionCount"),
                                           GlobalTime = data.Field<DateTime?>("GlobalTime")
                                       }).ToList();
-
-                return lstUserDevices;
             }
             catch (Exception ex)
             {
@@ -421,7 +417,7 @@ namespace MilaBex.Data
                 DataTable resultTable = new DataTable();
                 resultTable = this.oConnectionClass.ExecuteQuery(query).Tables[0];
                 // Only selected, non-deleted devices are returned.
-                var lstUserDevices = (from data in resultTable.AsEnumerable()
+                return (from data in resultTable.AsEnumerable()
                                       select new UserDevices
                                       {
                                           PatientId = data.Field<int>("PatientID"),
@@ -432,8 +428,6 @@ namespace MilaBex.Data
                                           RevisionCount = data.Field<int>("RevisionCount"),
                                           GlobalTime = data.Field<DateTime?>("GlobalTime")
                                       }).ToList();
-
-                return lstUserDevices;
             }
             catch (Exception ex)
             {
@@ -464,7 +458,7 @@ namespace MilaBex.Data
 
                 DataTable devices = new DataTable();
                 devices = this.oConnectionClass.ExecuteQuery(query.ToString()).Tables[0];
-                List<UserDevices> lstDevices = (from data in devices.AsEnumerable()
+                return (from data in devices.AsEnumerable()
                                                 select new UserDevices
                                                 {
                                                     PatientId = data.Field<int>("PatientID"),
@@ -481,7 +475,6 @@ namespace MilaBex.Data
                                                     GlobalTime = data.Field<DateTime?>("GlobalTime"),
                                                     Unit = data.Field<string>("Unit")
                                                 }).ToList();
-                return lstDevices;
             }
             catch (Exception ex)
             {
@@ -512,7 +505,7 @@ namespace MilaBex.Data
                 query.Append(" order by [Devices.Sequence]  ");
                 DataTable devices = new DataTable();
                 devices = this.oConnectionClass.ExecuteQuery(query.ToString()).Tables[0];
-                UserDevices lstDevices = (from data in devices.AsEnumerable()
+                return (from data in devices.AsEnumerable()
                                           select new UserDevices
                                           {
                                               PatientId = data.Field<int>("PatientID"),
@@ -529,7 +522,6 @@ namespace MilaBex.Data
                                               GlobalTime = data.Field<DateTime?>("GlobalTime"),
                                               Unit = data.Field<string>("Unit")
                                           }).FirstOrDefault();
-                return lstDevices;
             }
             catch (Exception ex)
             {

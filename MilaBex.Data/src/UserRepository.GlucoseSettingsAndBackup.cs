@@ -107,7 +107,7 @@ namespace MilaBex.Data
                 string adoqueryGetDeviceClassSingle = "select * from DeviceClassDurationSettings where PatientID = " + patientId + " and IsDeleted=false";
                 DataTable dt = new DataTable();
                 dt = oConnectionClass.ExecuteQuery(adoqueryGetDeviceClassSingle).Tables[0];
-                var devicedurationsetting = (from data in dt.AsEnumerable()
+                return (from data in dt.AsEnumerable()
                                              select new DeviceClassDurationSettings()
                                              {
                                                  DeviceClassDurationSettingID = data.Field<Int32>("DeviceClassDurationSettingId"),
@@ -117,7 +117,6 @@ namespace MilaBex.Data
                                                  Duration = data.Field<string>("Duration"),
                                                  Source = data.Field<string>("Source")
                                              }).ToList();
-                return devicedurationsetting;
             }
             catch (Exception ex)
             {
@@ -290,7 +289,7 @@ namespace MilaBex.Data
                 DataTable oDataTable = new DataTable();
                 oDataTable = oConnectionClass.ExecuteQuery(glucoseSettingsQuery).Tables[0];
 
-                var data1 = (from data in oDataTable.AsEnumerable()
+                return (from data in oDataTable.AsEnumerable()
                              select new GlucoseSettings()
                              {
                                  GlucoseSettingID = data.Field<Int32>("GlucoseSettingId"),
@@ -303,7 +302,6 @@ namespace MilaBex.Data
                                  RevisionCount = data.Field<Int32>("RevisionCount"),
                                  GlobalTime = data.Field<DateTime?>("GlobalTime")
                              }).FirstOrDefault();
-                return data1;
             }
             catch (Exception ex)
             {
@@ -326,7 +324,7 @@ namespace MilaBex.Data
                 DataTable oDataTable = new DataTable();
                 oDataTable = oConnectionClass.ExecuteQuery(glucoseSettingsQuery).Tables[0];
 
-                var data1 = (from data in oDataTable.AsEnumerable()
+                return (from data in oDataTable.AsEnumerable()
                              select new GlucoseSettings()
                              {
                                  GlucoseSettingID = data.Field<Int32>("GlucoseSettingId"),
@@ -347,7 +345,6 @@ namespace MilaBex.Data
                                  Source = data.Field<string>("Source"),
                                  UpdatedSource = data.Field<string>("UpdatedSource")
                              }).FirstOrDefault();
-                return data1;
             }
             catch (Exception ex)
             {
@@ -370,7 +367,7 @@ namespace MilaBex.Data
                 DataTable oDataTable = new DataTable();
                 oDataTable = oConnectionClass.ExecuteQuery(glucoseSettingsQuery).Tables[0];
 
-                var data1 = (from data in oDataTable.AsEnumerable()
+                return (from data in oDataTable.AsEnumerable()
                              select new GlucoseSettings()
                              {
                                  GlucoseSettingID = data.Field<Int32>("GlucoseSettingId"),
@@ -384,7 +381,6 @@ namespace MilaBex.Data
                                  GlobalTime = data.Field<DateTime?>("GlobalTime"),
                                  Source = data.Field<string>("Source")
                              }).ToList();
-                return data1;
             }
             catch (Exception ex)
             {

@@ -227,7 +227,7 @@ namespace MilaBex.Data
                 // Rows are read from GlucoseSettings_History, not from the live settings table.
                 // Non-nullable fields such as Revision or CreatedDate throw on DBNull, and the
                 // whole call then returns null.
-                var finalData = oDataTable.AsEnumerable().Select(data => new GlucoseSettings
+                return oDataTable.AsEnumerable().Select(data => new GlucoseSettings
                 {
                     GlucoseSettingID = data.Field<int>("GlucoseSettingId"),
                     PatientId = data.Field<int>("PatientId"),
@@ -244,8 +244,6 @@ namespace MilaBex.Data
                     IsDeleted = data.Field<bool>("IsDeleted"),
                     Source = data.Field<string>("Source")
                 }).ToList();
-
-                return finalData;
             }
             catch (Exception ex)
             {
@@ -273,7 +271,7 @@ namespace MilaBex.Data
 
                 // The list mirrors every history row for the patient, including rows flagged
                 // IsDeleted, so filtering is left to the caller.
-                var finalData = oDataTable.AsEnumerable().Select(data => new ASSettings
+                return oDataTable.AsEnumerable().Select(data => new ASSettings
                 {
                     ASSettingsID = HelperMethods.ConvertToInt(data.Field<int>("ASSettingsID")),
                     PatientID = HelperMethods.ConvertToInt(data.Field<int?>("PatientID")),
@@ -295,8 +293,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
 
                 }).ToList();
-
-                return finalData;
             }
             catch (Exception ex)
             {
@@ -324,7 +320,7 @@ namespace MilaBex.Data
 
 
                 // Duration is read as a string, while StartTime and EndTime may be null.
-                var finalData = oDataTable.AsEnumerable().Select(data => new DeviceClassDurationSettings
+                return oDataTable.AsEnumerable().Select(data => new DeviceClassDurationSettings
                 {
                     DeviceClassDurationSettingID = data.Field<int>("DeviceClassDurationSettingId"),
                     PatientId = data.Field<int>("PatientID"),
@@ -341,8 +337,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
 
                 }).ToList();
-
-                return finalData;
             }
             catch (Exception ex)
             {

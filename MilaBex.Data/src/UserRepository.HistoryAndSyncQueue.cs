@@ -434,7 +434,7 @@ namespace MilaBex.Data
                 string query = "select  DeviceClassDurationSettingId, PatientID, DeviceClassId, Duration, StartTime, EndTime,RevisionCount,GlobalTime from DeviceClassDurationSettings where PatientID = " + patientID + " and IsDeleted=false";
                 var dtResult = new DataTable();
                 dtResult = oConnectionClass.ExecuteQuery(query).Tables[0];
-                var lstDevicedurationSettings = dtResult.AsEnumerable().Select(data => new DeviceClassDurationSettings()
+                return dtResult.AsEnumerable().Select(data => new DeviceClassDurationSettings()
                 {
                     DeviceClassDurationSettingID = data.Field<int>("DeviceClassDurationSettingId"),
                     PatientId = data.Field<int>("PatientID"),
@@ -445,7 +445,6 @@ namespace MilaBex.Data
                     RevisionCount = data.Field<int>("RevisionCount"),
                     GlobalTime = data.Field<DateTime?>("GlobalTime")
                 }).ToList();
-                return lstDevicedurationSettings;
             }
             catch (Exception ex)
             {
@@ -467,7 +466,7 @@ namespace MilaBex.Data
                 }
                 var dtResult = new DataTable();
                 dtResult = oConnectionClass.ExecuteQuery(strSql.ToString()).Tables[0];
-                var lstpatient = dtResult.AsEnumerable().Select(data => new Patient()
+                return dtResult.AsEnumerable().Select(data => new Patient()
                 {
                     PatientID = data.Field<int>("PatientID"),
                     UpgradedFromVersion = data.Field<string>("UpgradedFromVersion"),
@@ -475,7 +474,6 @@ namespace MilaBex.Data
                     FinalIdentifier = ((data.Field<string>("FinalIdentifier") != null && data.Field<string>("FinalIdentifier") != string.Empty) ? new Guid(data.Field<string>("FinalIdentifier")) : Guid.Empty),
                     Email = data.Field<string>("EmailId")
                 }).ToList();
-                return lstpatient;
             }
             catch (Exception ex)
             {
@@ -548,7 +546,7 @@ namespace MilaBex.Data
                 dtResult = oConnectionClass.ExecuteQuery(strSqlInner.ToString()).Tables[0];
                 if (dtResult != null && dtResult.Rows.Count !=0)
                 {
-                    var user = dtResult.AsEnumerable().Select(data => new ClientCallDetails
+                    return dtResult.AsEnumerable().Select(data => new ClientCallDetails
                     {
                         Username = data.Field<string>("EmailId"),
                         FinalIdentifier = ((data.Field<string>("FinalIdentifier") != null && data.Field<string>("FinalIdentifier") != string.Empty) ? new Guid(data.Field<string>("FinalIdentifier")) : Guid.Empty),
@@ -558,21 +556,19 @@ namespace MilaBex.Data
                         AccessTokenExpirationDateTime = data.Field<DateTime?>("AccessTokenExpirationDateTime"),
                         SyncIntervalTime = data.Field<int>("SyncTimeInterval"),
                     }).FirstOrDefault();
-                    return user;
                 }
                 else
                 {
                     dtTable = oConnectionClass.ExecuteQuery(strSql.ToString()).Tables[0];
                     if (dtTable != null && dtTable.Rows.Count != 0)
                     {
-                        var user = dtTable.AsEnumerable().Select(data => new ClientCallDetails
+                        return dtTable.AsEnumerable().Select(data => new ClientCallDetails
                         {
                             Username = data.Field<string>("EmailId"),
                             FinalIdentifier = ((data.Field<string>("FinalIdentifier") != null && data.Field<string>("FinalIdentifier") != string.Empty) ? new Guid(data.Field<string>("FinalIdentifier")) : Guid.Empty),
                             Password = data.Field<string>("CloudPassword"),
                             LoginPlatform =  LoginPlatform.PC.ToString(),
                         }).FirstOrDefault();
-                        return user;
                     }
                     else
                         return null;

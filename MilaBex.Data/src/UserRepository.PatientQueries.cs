@@ -255,7 +255,7 @@ namespace MilaBex.Data
                 dt = oConnectionClass.ExecuteQuery(query).Tables[0];
                 // When several rows share the e-mail, the database's row order decides which one
                 // is returned.
-                var records = dt.AsEnumerable().Select(data => new Patient
+                return dt.AsEnumerable().Select(data => new Patient
                 {
                     PatientID = data.Field<int>("PatientID"),
                     PatientNo = data.Field<string>("PatientNo"),
@@ -291,7 +291,6 @@ namespace MilaBex.Data
                     CloudPassword = data.Field<string>("CloudPassword"),
                     Email = data.Field<string>("EmailId")
                 }).FirstOrDefault();
-                return records;
             }
             catch (Exception ex)
             {
@@ -314,7 +313,7 @@ namespace MilaBex.Data
                                 " WeightKg, WeightPound, BMI, HV_RecoedID, HV_IsProvisioned, HV_Email,UserLevel, [Password], OnlineStorageMedium, ProfileImage,FinalIdentifier,EmailId,CloudPassword,AssociatedEmails from Patient where IsDeleted = false";
                 DataTable dt = new DataTable();
                 dt = oConnectionClass.ExecuteQuery(query).Tables[0];
-                var records = dt.AsEnumerable().Select(data => new Patient
+                return dt.AsEnumerable().Select(data => new Patient
                 {
                     PatientID = data.Field<int>("PatientID"),
                     PatientNo = data.Field<string>("PatientNo"),
@@ -351,7 +350,6 @@ namespace MilaBex.Data
                     CloudPassword = data.Field<string>("CloudPassword"),
                     Email = data.Field<string>("EmailId")
                 }).ToList();
-                return records;
             }
             catch (Exception ex)
             {

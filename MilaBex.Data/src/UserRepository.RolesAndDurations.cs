@@ -37,7 +37,7 @@ namespace MilaBex.Data
                 DataTable dt = new DataTable();
                 dt = oConnectionClass.ExecuteQuery(strquery.ToString()).Tables[0];
 
-                List<UserDevices> result = dt.AsEnumerable().Select(data => new UserDevices
+                return dt.AsEnumerable().Select(data => new UserDevices
                 {
                     PatientId = data.Field<int>("PatientID"),
                     DeviceId = data.Field<int>("DeviceId"),
@@ -54,7 +54,6 @@ namespace MilaBex.Data
                     GlobalTime = data.Field<DateTime?>("GlobalTime"),
                     Unit = data.Field<string>("Unit")
                 }).ToList();
-                return result;
             }
             catch (Exception ex) { HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, ex); return null; }
         }
@@ -293,14 +292,13 @@ namespace MilaBex.Data
                 dt = oConnectionClass.ExecuteQuery(strquery).Tables[0];
                 // The column is read as PatientId here and as PatientID elsewhere. DataRow.Field
                 // looks up column names case-insensitively when no exact match exists.
-                List<UserInRole> result = dt.AsEnumerable().Select(data => new UserInRole
+                return dt.AsEnumerable().Select(data => new UserInRole
                 {
                     UserInRoleId = data.Field<int>("UserInRoleId"),
                     PatientId = data.Field<int>("PatientId"),
                     RoleId = data.Field<int>("RoleId"),
                     IsSelected = data.Field<bool>("IsSelected")
                 }).ToList();
-                return result;
             }
             catch (Exception ex) { HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, ex); return null; }
         }
@@ -315,14 +313,13 @@ namespace MilaBex.Data
                 string strquery = "select * from UsersInRole where PatientID = " + patientId + "";
                 DataTable dt = new DataTable();
                 dt = oConnectionClass.ExecuteQuery(strquery).Tables[0];
-                List<UserInRole> result = dt.AsEnumerable().Select(data => new UserInRole
+                return dt.AsEnumerable().Select(data => new UserInRole
                 {
                     UserInRoleId = data.Field<int>("UserInRoleId"),
                     PatientId = data.Field<int>("PatientID"),
                     RoleId = data.Field<int>("RoleId"),
                     IsSelected = data.Field<bool>("IsSelected")
                 }).ToList();
-                return result;
             }
             catch (Exception ex) { HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, ex); return null; }
         }
@@ -339,7 +336,7 @@ namespace MilaBex.Data
                 string strquery = "select  DeviceClassDurationSettingId, PatientID, DeviceClassId, Duration, StartTime, EndTime,RevisionCount,GlobalTime from DeviceClassDurationSettings where PatientID = " + patientID + "  and DeviceClassId = " + deviceClassId + " and IsDeleted=false";
                 DataTable dt = new DataTable();
                 dt = oConnectionClass.ExecuteQuery(strquery).Tables[0];
-                List<DeviceClassDurationSettings> result = dt.AsEnumerable().Select(data => new DeviceClassDurationSettings
+                return dt.AsEnumerable().Select(data => new DeviceClassDurationSettings
                 {
                     DeviceClassDurationSettingID = data.Field<int>("DeviceClassDurationSettingId"),
                     PatientId = data.Field<int>("PatientID"),
@@ -350,7 +347,6 @@ namespace MilaBex.Data
                     RevisionCount = data.Field<int>("RevisionCount"),
                     GlobalTime = data.Field<DateTime?>("GlobalTime")
                 }).ToList();
-                return result;
             }
             catch (Exception ex) { HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, ex); return null; }
         }
@@ -367,7 +363,7 @@ namespace MilaBex.Data
                 string strquery = "select  DeviceClassDurationSettingId, PatientID, DeviceClassId, Duration, StartTime, EndTime,RevisionCount,GlobalTime,[Source] from DeviceClassDurationSettings where IsDeleted=false";
                 DataTable dt = new DataTable();
                 dt = oConnectionClass.ExecuteQuery(strquery).Tables[0];
-                List<DeviceClassDurationSettings> result = dt.AsEnumerable().Select(data => new DeviceClassDurationSettings
+                return dt.AsEnumerable().Select(data => new DeviceClassDurationSettings
                 {
                     DeviceClassDurationSettingID = data.Field<int>("DeviceClassDurationSettingId"),
                     PatientId = data.Field<int>("PatientID"),
@@ -379,7 +375,6 @@ namespace MilaBex.Data
                     GlobalTime = data.Field<DateTime?>("GlobalTime"),
                     Source = data.Field<string>("Source")
                 }).ToList();
-                return result;
             }
             catch (Exception ex) { HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, ex); return null; }
         }
@@ -395,7 +390,7 @@ namespace MilaBex.Data
                 DataTable dt = new DataTable();
                 dt = oConnectionClass.ExecuteQuery(strquery).Tables[0];
                 // FirstOrDefault gives null when no row has this id.
-                DeviceClassDurationSettings result = dt.AsEnumerable().Select(data => new DeviceClassDurationSettings
+                return dt.AsEnumerable().Select(data => new DeviceClassDurationSettings
                 {
                     DeviceClassDurationSettingID = data.Field<int>("DeviceClassDurationSettingId"),
                     PatientId = data.Field<int>("PatientID"),
@@ -414,7 +409,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
                     UpdatedSource = data.Field<string>("UpdatedSource")
                 }).FirstOrDefault();
-                return result;
             }
             catch (Exception ex) { HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, ex); return null; }
         }

@@ -25,9 +25,10 @@ namespace MilaBex.Data
         {
             // Any failure while opening or running the query is written to the console only, and
             // the caller gets 0, the same as a statement that touched no rows.
+            OleDbConnection con = null;
             try
             {
-                OleDbConnection con = new OleDbConnection(strConnectionString);
+                con = new OleDbConnection(strConnectionString);
                 OleDbCommand cmd = new OleDbCommand(strQuery);
                 cmd.Connection = con;
                 cmd.CommandText = strQuery;
@@ -43,8 +44,6 @@ namespace MilaBex.Data
                 GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.DiagnosticScaleMonitor))
                     GeneralDeclaration.IsRecordInsertedOrUpdated = true;
 
-                // The connection is closed only on the success path; when an exception is thrown
-                // it is left to the garbage collector.
                 if (con.State == ConnectionState.Open) con.Close();
 
                 return val;
@@ -54,6 +53,11 @@ namespace MilaBex.Data
                 Console.WriteLine(ex.Message);
                 // A return of 0 cannot tell a failure apart from an update that matched nothing.
                 return 0;
+            }
+            finally
+            {
+                // A failed statement does not leave the connection open.
+                if (con != null) con.Close();
             }
         }
 
@@ -104,17 +108,25 @@ namespace MilaBex.Data
             OleDbCommand cmd;
             int val = 0;
             // All statements share one connection but no transaction, so a failure partway leaves
-            // earlier statements applied and the exception goes to the caller.
-            con.Open();
-            foreach (string strQuery in strQueryList)
+            // earlier statements applied and the exception goes to the caller, with the
+            // connection closed.
+            try
             {
-                cmd = new OleDbCommand(strQuery);
-                cmd.Connection = con;
-                cmd.CommandText = strQuery;
-                cmd.CommandType = CommandType.Text;
-                // The result is the total of affected rows, e.g. statements touching 2, 0 and 3
-                // rows give 5, not the count of statements.
-                val += cmd.ExecuteNonQuery();
+                con.Open();
+                foreach (string strQuery in strQueryList)
+                {
+                    cmd = new OleDbCommand(strQuery);
+                    cmd.Connection = con;
+                    cmd.CommandText = strQuery;
+                    cmd.CommandType = CommandType.Text;
+                    // The result is the total of affected rows, e.g. statements touching 2, 0 and 3
+                    // rows give 5, not the count of statements.
+                    val += cmd.ExecuteNonQuery();
+                }
+            }
+            finally
+            {
+                con.Close();
             }
 
             if (con.State == ConnectionState.Open) con.Close();

@@ -74,6 +74,7 @@ namespace MilaBex.Data
                 var commonIdentityResult = commonRepository.GetLastUsedIdentity(patientId, MedicationTableList.Measurements.ToString());
 
                 int currentCounter = commonIdentityResult.Counter;
+                int? nextMedRefCounter = null;
 
                 //// Loop through the Measurements list and insert each Measurement into database
                 foreach (Measurements oMeasurements in measurementsToInsert)
@@ -161,10 +162,10 @@ namespace MilaBex.Data
                             this.InsertMeasurementHistory(this.SelectMeasurementsByMeasurementId(measureID));
 
                         var currentMedRefCounter = 0;
-                        // The medication-ref counter is read once per measurement and is taken
-                        // from the first ref's patient.
+                        // The medication-ref counter is read once, at the first measurement with
+                        // refs, and is taken from that first ref's patient.
                         if (oMeasurements.MeasurementMedicationRefToInsert != null && oMeasurements.MeasurementMedicationRefToInsert.Count > 0)
-                            currentMedRefCounter = new CommonRepository().GetLastUsedIdentity(oMeasurements.MeasurementMedicationRefToInsert[0].PatientId, MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
+                            currentMedRefCounter = nextMedRefCounter ?? new CommonRepository().GetLastUsedIdentity(oMeasurements.MeasurementMedicationRefToInsert[0].PatientId, MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
 
                         if (oMeasurements.MeasurementMedicationRefToInsert != null && oMeasurements.MeasurementMedicationRefToInsert.Count > 0)
                         {
@@ -180,6 +181,7 @@ namespace MilaBex.Data
                                 currentMedRefCounter++;
                                 measurementMedicationRefsToInsert.Add(measurementMedicationRef);
                             });
+                            nextMedRefCounter = currentMedRefCounter;
                         }
                     }
                     // The builder is reused for every reading, so it must be emptied before the
@@ -839,7 +841,7 @@ namespace MilaBex.Data
                 string selectCommand = "Select * from Measurements WHERE Source = '" + (source ?? string.Empty).Replace("'", "''") + "'";
 
                 DataTable returnDataTable = connectionClass.ExecuteQuery(selectCommand).Tables[0];
-                var medicationsData = returnDataTable.AsEnumerable().Select(data => new Measurements
+                return returnDataTable.AsEnumerable().Select(data => new Measurements
                 {
                     MeasurementID = data.Field<int>("MeasurementID"),
                     PatientId = data.Field<int>("PatientId"),
@@ -868,8 +870,6 @@ namespace MilaBex.Data
                     Source = data.Field<string>("Source"),
                     UpdatedSource = data.Field<string>("UpdatedSource")
                 }).FirstOrDefault();
-
-                return medicationsData;
             }
             catch (Exception ex)
             {
@@ -893,7 +893,7 @@ namespace MilaBex.Data
                 // patients are returned. TimeValue strips the date part of the time column before
                 // it is combined with the date.
                 DataTable returnDataTable = connectionClass.ExecuteQuery("SELECT TimeValue(Measurements.MeasurementTime) as MeasurementTime, Measurements.*, DeviceClassDurationSettings.Duration FROM (Measurements INNER JOIN DeviceClassDurationSettings ON Measurements.DeviceClassDurationSettingId = DeviceClassDurationSettings.DeviceClassDurationSettingId) where DeviceClassDurationSettings.IsDeleted = false and Measurements.IsDeleted = false order by Measurements.MeasurementDate desc, Measurements.MeasurementTime desc").Tables[0];
-                var measurements = returnDataTable.AsEnumerable().Select(data => new Measurements()
+                return returnDataTable.AsEnumerable().Select(data => new Measurements()
                 {
                     MeasurementID = data.Field<int>("MeasurementID"),
                     PatientId = data.Field<int>("PatientId"),
@@ -920,8 +920,6 @@ namespace MilaBex.Data
                     //// Calculate Regular MAD Value for SYS and Dia
                     MAD = GeneralMethods.CalculateMADValue(data.Field<int?>("Systolic").Value, data.Field<int?>("Diastolic").Value)
                 }).ToList();
-
-                return measurements;
             }
             catch (Exception ex)
             {
@@ -1099,7 +1097,7 @@ namespace MilaBex.Data
                   " group by PatientId,MeasurementDate";
 
                 DataTable returnDataTable = connectionClass.ExecuteQuery(selectCommand).Tables[0];
-                var measurements = returnDataTable.AsEnumerable().Select(data => new Measurements
+                return returnDataTable.AsEnumerable().Select(data => new Measurements
                 {
                     PatientId = data.Field<int>("PatientId"),
                     MeasurementDate = data.Field<DateTime?>("MeasurementDate"),
@@ -1107,8 +1105,6 @@ namespace MilaBex.Data
                     AvgDiastolic = data.Field<double>("AvgDiastolic"),
                     AvgPulse = data.Field<double>("AvgPulse")
                 }).ToList();
-
-                return measurements;
             }
             catch (Exception ex)
             {

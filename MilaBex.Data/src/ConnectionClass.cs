@@ -44,8 +44,6 @@ namespace MilaBex.Data
                 GeneralDeclaration.CurrentSelectedDeviceClassName.Equals(Core.Enums.DeviceClassName.DiagnosticScaleMonitor))
                     GeneralDeclaration.IsRecordInsertedOrUpdated = true;
 
-                if (con.State == ConnectionState.Open) con.Close();
-
                 return val;
             }
             catch (Exception ex)
@@ -128,8 +126,6 @@ namespace MilaBex.Data
             {
                 con.Close();
             }
-
-            if (con.State == ConnectionState.Open) con.Close();
 
             return val;
 

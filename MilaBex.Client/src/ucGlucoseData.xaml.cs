@@ -251,21 +251,19 @@ namespace MilaBex.Client
         private void DataDeleteWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             App.ShowHideBusyIndicator(false);
-            // A failed delete leaves no count; the worker has already reported the error, and the
-            // list is still reloaded.
-            if (e.Result == null)
+            // A failed delete leaves no count and the worker has already reported the error, so
+            // no message is shown; the list is reloaded either way.
+            if (e.Result != null)
             {
-                btnSearch_Click(sender, null);
-                return;
-            }
-            var result = e.Result.ToString();
+                var result = e.Result.ToString();
 
-            // A count of exactly one picks the singular message. Any other count picks the plural
-            // message, and the count comes from the list sent to the delete.
-            if (measurementsToDelete.Count == 1)
-                App.ShowOkMsg(result + " " + Application.Current.Resources["SingleMeasurementDelete"].ToString());
-            else
-                App.ShowOkMsg(result + " " + Application.Current.Resources["MultipleMeasurementDelete"].ToString());
+                // A count of exactly one picks the singular message. Any other count picks the plural
+                // message, and the count comes from the list sent to the delete.
+                if (measurementsToDelete.Count == 1)
+                    App.ShowOkMsg(result + " " + Application.Current.Resources["SingleMeasurementDelete"].ToString());
+                else
+                    App.ShowOkMsg(result + " " + Application.Current.Resources["MultipleMeasurementDelete"].ToString());
+            }
 
             // The list is reloaded from the database after deleting, so removed rows disappear and
             // the check boxes reset.

@@ -477,17 +477,17 @@ namespace MilaBex.Client
 
         private void DeletePatient(int id)
         {
-            // Measurements, sync settings and queue entries are deleted even when the patient
-            // delete returns 0.
+            // Measurements, sync settings and queue entries are deleted only when the patient
+            // delete succeeds.
             int response = patientService.DeletePatient(id);
             MeasurementsService _measuremmentService = new MeasurementsService();
             SettingsService _settingService = new SettingsService();
             SynchronizationService _syncService = new SynchronizationService();
-            _measuremmentService.DeleteAllMeasurements(id);
-            _settingService.DeletefromUserSyncSettingTable(id);
-            _syncService.DeletefromSynchronizationQueueTableByPatientID(id);
             if (response != 0)
             {
+                _measuremmentService.DeleteAllMeasurements(id);
+                _settingService.DeletefromUserSyncSettingTable(id);
+                _syncService.DeletefromSynchronizationQueueTableByPatientID(id);
                 if (GeneralDeclaration.currentPatientDetails.HV_PersonID != null &&
                                  GeneralDeclaration.currentPatientDetails.HV_PersonID != string.Empty &&
                                  new Guid(GeneralDeclaration.currentPatientDetails.HV_PersonID) != System.Guid.Empty &&

@@ -288,7 +288,7 @@ namespace MilaBex.Client
                 if (syncResponse.TotalProcessRecordsCounts == _deviceClassSettings.deviceClassDurationSettings.Count)
                 {
                     eSynchistorydetailStatus4 = (int)SyncStatus.success;
-                    _patientservice.DeletefromGlucoseSettingsHistoryTable(GeneralDeclaration.currentSelectedPatientId);
+                    _patientservice.DeletefromDeviceDuartionSettingsHistoryTable(GeneralDeclaration.currentSelectedPatientId);
                 }
                 else
                 {

@@ -208,8 +208,8 @@ namespace MilaBex.Client
                         #region Insert
 
                         UserWHRManagement userWHRManagementInsert = GetValuesFromUserControl();
-                        // The identity counter is read for MedicationPatterns, not the WHR table,
-                        // and is passed into the generated source key.
+                        // The identity counter is read for the WHR table and is passed into the
+                        // generated source key.
                         userWHRManagementInsert.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString()
                             , GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.UWM.ToString(), new CommonService().GetLastUsedIdentity(userWHRManagementInsert.PatientId, MedicationTableList.UserWHRManagement.ToString()).Counter);
                         int res = scaleService.InsertUserWHR(userWHRManagementInsert);

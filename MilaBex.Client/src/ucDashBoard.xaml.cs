@@ -316,7 +316,7 @@ namespace MilaBex.Client
 
         /// <summary>
         /// Only a positive result refreshes the tiles. On -1 the tiles keep whatever they showed
-        /// before, and the busy indicator is hidden only on the positive path.
+        /// before; the busy indicator is hidden on both paths.
         /// </summary>
         private void FillLastMeasurementDetails(int result)
         {
@@ -330,8 +330,8 @@ namespace MilaBex.Client
                 this.FillPulseOximeterMeasurement();
                 this.FillPulseMeasurement();
                 this.FillTemperatureMeasurement();
-                App.ShowHideBusyIndicator(false);
             }
+            App.ShowHideBusyIndicator(false);
         }
         #endregion
 

@@ -47,8 +47,10 @@ namespace MilaBex.Client
         #region Window Loaded ...
         void chSelectUser_Loaded(object sender, RoutedEventArgs e)
         {
-            // No profiles opens the profile editor and exactly one is selected at once. In both
-            // cases there is nothing to choose, so the window closes at once and keeps that page.
+            // No profiles opens the profile editor and exactly one without a password is selected
+            // at once. In both cases there is nothing to choose, so the window closes at once and
+            // keeps that page. A single profile with a password is listed and asks for it when
+            // picked.
             patientService = new PatientService();
             List<Patient> lstPatient = patientService.SelectPatientFullName();
             if (lstPatient == null || lstPatient.Count == 0)
@@ -58,7 +60,7 @@ namespace MilaBex.Client
                 this.Closing -= chSelectUser_Closing;
                 this.Close();
             }
-            else if (lstPatient.Count == 1)
+            else if (lstPatient.Count == 1 && String.IsNullOrEmpty(lstPatient.ElementAt(0).Password))
             {
                 GeneralDeclaration.currentSelectedPatientId  = lstPatient.ElementAt(0).PatientID;
                 ucHomePage homePage = new ucHomePage();

@@ -184,6 +184,26 @@ namespace MilaBex.Client
                                     break;
                             }
                         }
+                        else if (operationMode == OperationMode.Add)
+                        {
+                            List<int> Insertstatus = medicationTakenService.InsertMedicationTaken(new List<MedicationTaken> { GetValuesFromUserControl() });
+                            // The service gives null on an error, 1 for an entry already stored and
+                            // 0 for a new one.
+                            if (Insertstatus == null)
+                                App.ShowWarningMsg(Application.Current.Resources["WarningMessage"].ToString());
+                            else if (Insertstatus[0] == 1)
+                                App.ShowWarningMsg(Application.Current.Resources["DuplicateMedicationMessage"].ToString());
+                            else
+                            {
+                                App.ShowOkMsg(Application.Current.Resources["AddMedicationSuccess"].ToString());
+                                var objHelperClass = new HelperClass();
+                                objHelperClass.SelectMedicationForAllUsers(MedicationDataType.Medication);
+                                objHelperClass.SelectMedicationAndMedicationRefByPatientId(GeneralDeclaration.currentSelectedPatientId);
+                                isDataSaved = true;
+                                DialogResult = false;
+                                OnInsert(null, null);
+                            }
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -408,6 +428,8 @@ namespace MilaBex.Client
                 // counter. An edited entry keeps its original Source and records the change in
                 // UpdatedSource.
                 medication.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.MET.ToString(), new CommonService().GetLastUsedIdentity(medication.PatientId, MedicationTableList.MedicationTaken.ToString()).Counter);
+                medication.CreatedDate = DateTime.Now;
+                medication.GlobalTime = DateTime.UtcNow;
             }
             else
             {

@@ -235,7 +235,7 @@ namespace MilaBex.Client
                             // comparing "First Last" with the stored name, whose '#' separator is
                             // turned into a space; the case is ignored. For example "Ann#Lee"
                             // matches "ann lee".
-                            if ((GeneralDeclaration.currentPatientDetails.FirstName + " " + GeneralDeclaration.currentPatientDetails.LastName).Equals(userName.Replace("#", " "), StringComparison.InvariantCultureIgnoreCase))
+                            if (GeneralDeclaration.currentPatientDetails != null && (GeneralDeclaration.currentPatientDetails.FirstName + " " + GeneralDeclaration.currentPatientDetails.LastName).Equals(userName.Replace("#", " "), StringComparison.InvariantCultureIgnoreCase))
                             {
                                 if (App.ShowYesNoMsg(Application.Current.Resources["RestoreDataMessage"].ToString(), ""))
                                 {
@@ -317,7 +317,7 @@ namespace MilaBex.Client
                     }
                     else if (!userName.Equals("-1"))
                     {
-                        if ((GeneralDeclaration.currentPatientDetails.FirstName + " " + GeneralDeclaration.currentPatientDetails.LastName).Equals(userName.Replace("#", " "), StringComparison.InvariantCultureIgnoreCase))
+                        if (GeneralDeclaration.currentPatientDetails != null && (GeneralDeclaration.currentPatientDetails.FirstName + " " + GeneralDeclaration.currentPatientDetails.LastName).Equals(userName.Replace("#", " "), StringComparison.InvariantCultureIgnoreCase))
                         {
                             if (App.ShowYesNoMsg(Application.Current.Resources["RestoreDataMessage"].ToString(), ""))
                             {

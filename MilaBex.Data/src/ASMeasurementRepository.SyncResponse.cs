@@ -787,7 +787,7 @@ namespace MilaBex.Data
 
                                 if (!(item.GoalUnit == null))
                                 {
-                                    sqlresult.Append("GoalUnit=" + item.Goal + ",  ");
+                                    sqlresult.Append("GoalUnit=" + item.GoalUnit + ",  ");
                                 }
 
                                 if (!(item.CalorieGoal == null))

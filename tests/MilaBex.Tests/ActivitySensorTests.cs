@@ -110,5 +110,22 @@ namespace MilaBex.Tests
             Assert.Equal(1, Delete(hours[1]));
             Assert.Empty(Masters());
         }
+
+        [Fact]
+        public void DownloadedChangeOfADayKeepsItsGoalUnit()
+        {
+            Assert.Equal("1", AddActivity(DateTime.Today.AddDays(-1), 8, 3000, 500, 30, 10));
+            var repository = new MilaBex.Data.ASMeasurementRepository();
+            ASMeasurements fromCloud = repository.SelectASMeasurementsById(Masters().Single().ASMeasurementId);
+
+            // ucUser.SetDownloadRequestObject download: the same day, changed later on another device.
+            fromCloud.Goal = 9000;
+            fromCloud.GoalUnit = 2;
+            fromCloud.GlobalTime = DateTime.UtcNow.AddMinutes(5);
+            service.InsertUpdateAsMeasurements(new List<ASMeasurements> { fromCloud }, new List<ASMeasurementDetails>());
+            ASMeasurements stored = repository.SelectASMeasurementsById(fromCloud.ASMeasurementId);
+            Assert.Equal(9000, stored.Goal);
+            Assert.Equal(2, stored.GoalUnit);
+        }
     }
 }

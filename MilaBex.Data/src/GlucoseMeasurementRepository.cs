@@ -697,8 +697,8 @@ namespace MilaBex.Data
                     strCondition += " And ";
                 }
 
-                // The unit filter is added only when a date condition exists.
-                if (!string.IsNullOrWhiteSpace(strCondition))
+                // The unit filter is added only when a unit is given.
+                if (!string.IsNullOrWhiteSpace(unit))
                 {
                     if (!string.IsNullOrWhiteSpace(unit))
                     {

@@ -138,5 +138,14 @@ namespace MilaBex.Tests
             int deviceIdToShow = GeneralDeclaration.AllDevices.Where(data => data.DeviceName == deviceName && data.DeviceId != deviceIdToHide).Select(data => data.DeviceId).FirstOrDefault();
             Assert.Equal((int)Enums.Devices.GL50, deviceIdToShow);
         }
+
+        [Fact]
+        public void ReadingsOfOneUnitAreListedWithoutDates()
+        {
+            Assert.Equal("1", AddInMgDl(DateTime.Today.AddDays(-1), new TimeSpan(9, 0, 0), 126m));
+            Func<Enums.GlucoseUnit, List<GlucoseMeasurement>> inUnit = unit => service.GetGlucoseMeasurementsByPatientIdWithDateRange(GeneralDeclaration.currentSelectedPatientId, DateTime.MinValue, DateTime.MinValue, false, unit.ToString());
+            Assert.Equal(126m, Assert.Single(inUnit(Enums.GlucoseUnit.mg_dL)).SugarLevelMgDL);
+            Assert.Empty(inUnit(Enums.GlucoseUnit.mmol_L));
+        }
     }
 }

@@ -832,14 +832,9 @@ namespace MilaBex.Data
                                 }
                             }
 
-                            // Details from an existing-source master are attached to the patient's
-                            // highest master id. That id is not looked up by this item's Source,
-                            // so it matches this item only when its master is the patient's
-                            // latest.
-                            string queryMasterInsert = "select max(ASMeasurementID) as result from ASMeasurements where PatientID = " + GeneralDeclaration.currentSelectedPatientId;
-                            DataTable dtMasterInsert = new DataTable();
-                            dtMasterInsert = conClass.ExecuteQuery(queryMasterInsert).Tables[0];
-                            int contolMasterId = dtMasterInsert.AsEnumerable().Select(data => data.Field<int>("result")).FirstOrDefault();
+                            // Details from an existing-source master are attached to the stored
+                            // master found by this item's Source above.
+                            int contolMasterId = Convert.ToInt32(tablecheck.Rows[0]["ASMeasurementID"]);
 
                             List<ASMeasurementDetails> asDetails = asDetailsData?.Where(c => c.ASMeasurementOldId == old_asid)?.ToList();
                             if (asDetails != null)

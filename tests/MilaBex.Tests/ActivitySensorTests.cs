@@ -127,5 +127,24 @@ namespace MilaBex.Tests
             Assert.Equal(9000, stored.Goal);
             Assert.Equal(2, stored.GoalUnit);
         }
+
+        [Fact]
+        public void DownloadedChangeOfAnOlderDayStaysOnThatDay()
+        {
+            DateTime day = DateTime.Today.AddDays(-2);
+            Assert.Equal("1", AddActivity(day, 8, 3000, 500, 30, 10));
+            Assert.Equal("1", AddActivity(day.AddDays(1), 9, 4000, 0, 40, 0));
+            var repository = new MilaBex.Data.ASMeasurementRepository();
+            ASMeasurements fromCloud = repository.SelectASMeasurementsById(Masters().Single(m => m.MeasurementDate == day).ASMeasurementId);
+            ASMeasurementDetails hour = repository.SelectASMeasurementsDetailsById(service.getDetails(fromCloud.ASMeasurementId).Single().ASMeasurementDetailID);
+
+            // ucUser.SetDownloadRequestObject download: the older day's entry got more steps on another device.
+            fromCloud.GlobalTime = hour.GlobalTime = DateTime.UtcNow.AddMinutes(5);
+            hour.StepWalked = 5000;
+            hour.ASMeasurementOldId = fromCloud.ASMeasurementId;
+            service.InsertUpdateAsMeasurements(new List<ASMeasurements> { fromCloud }, new List<ASMeasurementDetails> { hour });
+            Assert.Equal(5500, Masters().Single(m => m.MeasurementDate == day).TotalSteps);
+            Assert.Equal(4000, Masters().Single(m => m.MeasurementDate == day.AddDays(1)).TotalSteps);
+        }
     }
 }

@@ -312,7 +312,7 @@ namespace MilaBex.Data
                     if (dataTable == null || dataTable.Rows.Count == 0)
                     {
                         StringBuilder quer = new StringBuilder();
-                        quer.Append("Insert Into [MedicationTaken](MedicationName,CreatedDate,UpdatedDate,DeletedDate,RevisionCount,Revision,IsDeleted,IsUpdated,GlobalTime,MedicationId,PatientId,MedicationDate,Strength,StrengthUnit,DoseUnit,HowTaken,HowOftenTaken,ReasonForTaking,Note,Source) ");
+                        quer.Append("Insert Into [MedicationTaken](MedicationName,CreatedDate,UpdatedDate,DeletedDate,Revision,IsDeleted,GlobalTime,MedicationId,PatientId,MedicationTakenDate,MedicationTakenTime,Strength,StrengthUnit,DoseUnit,HowTaken,HowOftenTaken,ReasonForTaking,Note,Source) ");
                         quer.Append("values( ");
                         quer.Append("'" + mTaken.MedicationName.Replace("'", "''") + "', ");
                         quer.Append("'" + mTaken.CreatedDate.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
@@ -327,9 +327,9 @@ namespace MilaBex.Data
                         quer.Append(mTaken.Revision + ", ");
                         quer.Append(mTaken.IsDeleted + ",");
                         if (mTaken.GlobalTime == null)
-                            quer.Append("Null)");
+                            quer.Append("Null,");
                         else
-                            quer.Append("'" + mTaken.GlobalTime.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "')");
+                            quer.Append("'" + mTaken.GlobalTime.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                         quer.Append(mTaken.MedicationId + ",");
                         quer.Append(mTaken.PatientId + ", ");
                         quer.Append("'" + Convert.ToString((object)mTaken.MedicationTakenDate).Replace("'", "''") + "',");
@@ -337,6 +337,7 @@ namespace MilaBex.Data
                         quer.Append("'" + mTaken.Strength.ToString(GeneralDeclaration.UserMachineCultureInfo) + "', ");
                         quer.Append("'" + mTaken.StrengthUnit.Replace("'", "''") + "', ");
                         quer.Append("'" + mTaken.DoseUnit.Replace("'", "''") + "',");
+                        quer.Append("'" + mTaken.HowTaken.Replace("'", "''") + "',");
                         quer.Append("'" + mTaken.HowOftenTaken.Replace("'", "''") + "',");
                         quer.Append("'" + mTaken.ReasonForTaking.Replace("'", "''") + "',");
                         quer.Append("'" + mTaken.Note.Replace("'", "''") + "',");

@@ -165,5 +165,26 @@ namespace MilaBex.Tests
             empty.Note = "x";
             Assert.True(loaded.CheckIfMedicationChanged(empty, Enums.OperationMode.Add.ToString()));
         }
+
+        [Fact]
+        public void MedicationTakenFromTheCloudIsStored()
+        {
+            int patientId = UserWithTwoMedications();
+            DateTime day = DateTime.Today.AddDays(-1);
+            Medication aspirin = service.SelectMedicationByPatientId(patientId).Single(m => m.MedicationName == "Aspirin");
+            var fromCloud = new MedicationTaken
+            {
+                MedicationName = aspirin.MedicationName, MedicationSource = aspirin.Source, MedicationId = aspirin.MedicationId, PatientId = patientId,
+                MedicationTakenDate = day, MedicationTakenTime = new DateTime().Add(new TimeSpan(8, 30, 0)), Strength = aspirin.Strength, StrengthUnit = aspirin.StrengthUnit,
+                DoseUnit = aspirin.DoseUnit, HowTaken = aspirin.HowTaken, HowOftenTaken = aspirin.HowOftenTaken, ReasonForTaking = aspirin.ReasonForTaking, Note = "",
+                CreatedDate = DateTime.Now, GlobalTime = DateTime.UtcNow, Revision = 1, Source = "IO314ABCDEFMET000001"
+            };
+            // No service or handler calls this merge yet, so the repository is called directly.
+            var repository = new MilaBex.Data.MedicationTakenRepository();
+            Func<MedicationTaken> stored = () => new DiaryService().GetDiaryData(patientId, day, day, new DiaryFilter()).Single().DayWiseData.Cast<MedicationTaken>().Single();
+
+            repository.InsertUpdateSyncResponceforMedicationMaster(new List<MedicationTaken> { fromCloud });
+            Assert.Equal(new object[] { "Aspirin", "Oral" }, new object[] { stored().MedicationName, stored().HowTaken });
+        }
     }
 }

@@ -347,7 +347,7 @@ namespace MilaBex.Data
                     else
                     {
                         StringBuilder com = new StringBuilder();
-                        com.Append("Update MedicationMaster set ");
+                        com.Append("Update MedicationTaken set ");
                         com.Append("MedicationName = '" + mTaken.MedicationName.Replace("'", "''") + "', ");
                         com.Append("CreatedDate = '" + mTaken.CreatedDate.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                         if (mTaken.UpdatedDate == null)
@@ -364,7 +364,7 @@ namespace MilaBex.Data
                         else
                             com.Append("GlobalTime = '" + mTaken.GlobalTime.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
                         com.Append("Revision = " + mTaken.Revision);
-                        com.Append(" where MedicationId = " + mTaken.MedicationId + " ");
+                        com.Append(" where Source = '" + EscapeSqlText(mTaken.Source) + "' ");
                         Update.Add(com.ToString());
                     }
                 }

@@ -167,7 +167,7 @@ namespace MilaBex.Tests
         }
 
         [Fact]
-        public void MedicationTakenFromTheCloudIsStored()
+        public void MedicationTakenFromTheCloudIsStoredAndThenUpdatedBySource()
         {
             int patientId = UserWithTwoMedications();
             DateTime day = DateTime.Today.AddDays(-1);
@@ -185,6 +185,12 @@ namespace MilaBex.Tests
 
             repository.InsertUpdateSyncResponceforMedicationMaster(new List<MedicationTaken> { fromCloud });
             Assert.Equal(new object[] { "Aspirin", "Oral" }, new object[] { stored().MedicationName, stored().HowTaken });
+
+            // The same Source again updates that intake.
+            fromCloud.MedicationName = "Aspirin forte";
+            fromCloud.GlobalTime = DateTime.UtcNow.AddMinutes(1);
+            repository.InsertUpdateSyncResponceforMedicationMaster(new List<MedicationTaken> { fromCloud });
+            Assert.Equal("Aspirin forte", stored().MedicationName);
         }
     }
 }

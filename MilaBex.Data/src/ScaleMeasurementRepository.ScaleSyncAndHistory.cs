@@ -40,7 +40,7 @@ namespace MilaBex.Data
                 // scale's id. If no scale matches, FirstOrDefault sets it to 0.
                 if (measurement.DeviceName != null)
                 {
-                    measurement.DeviceId = devicesDetail.Where(t => t.DeviceId == measurement.DeviceId).Select(c => c.DeviceId).FirstOrDefault();
+                    measurement.DeviceId = devicesDetail.Where(t => t.DeviceName == measurement.DeviceName).Select(c => c.DeviceId).FirstOrDefault();
                 }
             }
             try

@@ -144,5 +144,19 @@ namespace MilaBex.Tests
             Assert.Equal(999, service.InsertScaleMeasurement(prepare(), user));
             Assert.Single(List());
         }
+
+        [Fact]
+        public void CloudReadingTakesTheIdOfTheScaleItNames()
+        {
+            // ucUser.SynchronizationProcess: a reading uploaded from another PC, where the BG64 has another id.
+            DateTime day = DateTime.Today.AddDays(-1);
+            var fromCloud = new ScaleMeasurement
+            {
+                PatientId = SelectedPatientId, MeasurementDate = day, MeasurementTimeWithDate = day.AddHours(7), WeightKg = 70m, WeightPound = 154.3m,
+                DeviceId = 12, DeviceName = "BG64", IncludeInGraph = true, CreatedDate = DateTime.Now, GlobalTime = DateTime.UtcNow, RevisionCount = 1, Source = "IO314ABCDEFSCM000001"
+            };
+            Assert.Equal(new[] { 1 }, service.InsertUpdateSyncResponceforscale(new List<ScaleMeasurement> { fromCloud }));
+            Assert.Equal((int)Enums.Devices.BG64, List().Single().DeviceId);
+        }
     }
 }

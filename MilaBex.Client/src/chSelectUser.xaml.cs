@@ -47,10 +47,8 @@ namespace MilaBex.Client
         #region Window Loaded ...
         void chSelectUser_Loaded(object sender, RoutedEventArgs e)
         {
-            // No profiles opens the profile editor and exactly one without a password is selected
-            // at once. In both cases there is nothing to choose, so the window closes at once and
-            // keeps that page. A single profile with a password is listed and asks for it when
-            // picked.
+            // No profiles opens the profile editor and exactly one is selected at once. In both
+            // cases there is nothing to choose, so the window closes at once and keeps that page.
             patientService = new PatientService();
             List<Patient> lstPatient = patientService.SelectPatientFullName();
             if (lstPatient == null || lstPatient.Count == 0)
@@ -60,7 +58,7 @@ namespace MilaBex.Client
                 this.Closing -= chSelectUser_Closing;
                 this.Close();
             }
-            else if (lstPatient.Count == 1 && String.IsNullOrEmpty(lstPatient.ElementAt(0).Password))
+            else if (lstPatient.Count == 1)
             {
                 GeneralDeclaration.currentSelectedPatientId  = lstPatient.ElementAt(0).PatientID;
                 ucHomePage homePage = new ucHomePage();

@@ -700,10 +700,7 @@ namespace MilaBex.Data
                 // The unit filter is added only when a unit is given.
                 if (!string.IsNullOrWhiteSpace(unit))
                 {
-                    if (!string.IsNullOrWhiteSpace(unit))
-                    {
-                        strCondition = strCondition + " [Unit] = '" + EscapeSqlValue(unit) + "'";
-                    }
+                    strCondition = strCondition + " [Unit] = '" + EscapeSqlValue(unit) + "'";
                 }
 
                 if (!string.IsNullOrWhiteSpace(unit))

@@ -434,8 +434,8 @@ namespace MilaBex.Service
                     // free text with no code.
                     bloodGlucose.MeasurementContext = new CodableValue(meas.DayDuration);
                     bloodGlucose.ReadingNormalcy = Normalcy.Normal;
-                    bloodGlucose.IsControlTest = true;
-                    bloodGlucose.OutsideOperatingTemperature = true;
+                    bloodGlucose.IsControlTest = false;
+                    bloodGlucose.OutsideOperatingTemperature = false;
                     bloodGlucoseArgument.Add(bloodGlucose);
                 }
                 IList<HealthRecordItem> setData = new List<HealthRecordItem>();

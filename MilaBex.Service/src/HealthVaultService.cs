@@ -217,9 +217,9 @@ namespace MilaBex.Service
                     double bodyFatFraction;
                     string units;
                     
-                    // The unit setting decides which weight field is read. The number is passed
-                    // unchanged as WeightValue, and the display units are set to "lb" or "kg" to
-                    // match.
+                    // The unit setting decides which weight field is shown. The display value
+                    // keeps that number with "lb" or "kg" to match, while WeightValue always takes
+                    // the kilogram figure.
                     if (HelperMethods.CheckStringEquality(GeneralDeclaration.settings.MetricFormat,"Imperial"))
                         weight = Convert.ToDouble(scaleMeasurement.WeightPound, GeneralDeclaration.CurrentAppCultureInfo);
                     else
@@ -244,7 +244,7 @@ namespace MilaBex.Service
                     massForDisplay.Units = units;
                     BodyCompositionValue bodyCompositionValue = new BodyCompositionValue();
                     bodyCompositionValue.PercentValue = bodyFatFraction;
-                    bodyCompositionValue.MassValue = new WeightValue(weight, massForDisplay);
+                    bodyCompositionValue.MassValue = new WeightValue(Convert.ToDouble(scaleMeasurement.WeightKg, GeneralDeclaration.CurrentAppCultureInfo), massForDisplay);
 
                     CodedValue codedValue = new CodedValue();
                     codedValue.Value = "Impedance";

@@ -1770,9 +1770,7 @@ namespace MilaBex.Core
                         string duration1 = measure.MeasurementTime.Value.TimeOfDay.ToString().Substring(0, 6) + "00";
                         string duration2 = asDetails.MeasurementTime.Value.TimeOfDay.ToString();
 
-                        // The two duration fields are joined with OR, so editing one of them alone
-                        // is not seen as a change if the other still matches.
-                        if (measure.MeasurementDate == asDetails.MeasurementDate && duration1 == duration2 && (measure.NormalDuration.Value == asDetails.NormalDuration.Value || measure.IntensiveDuration.Value == asDetails.IntensiveDuration.Value) && measure.IncludeInGraph == asDetails.IncludeInGraph && measure.StepWalked == asDetails.StepWalked && measure.StepRun == asDetails.StepRun && HelperMethods.CheckStringEquality(measure.Comment, asDetails.Comment))
+                        if (measure.MeasurementDate == asDetails.MeasurementDate && duration1 == duration2 && (measure.NormalDuration.Value == asDetails.NormalDuration.Value && measure.IntensiveDuration.Value == asDetails.IntensiveDuration.Value) && measure.IncludeInGraph == asDetails.IncludeInGraph && measure.StepWalked == asDetails.StepWalked && measure.StepRun == asDetails.StepRun && HelperMethods.CheckStringEquality(measure.Comment, asDetails.Comment))
                         {
                             hasChanged = false;
                         }

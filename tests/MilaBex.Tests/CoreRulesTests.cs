@@ -54,5 +54,14 @@ namespace MilaBex.Tests
             Assert.Equal(Enums.GlucoseTimeBlocks.Post_Lunch, HelperMethods.GetMealTimingsBasedOnTime(new DateTime(2024, 3, 10, 13, 0, 0)));
             Assert.Equal(Enums.GlucoseTimeBlocks.Bedtime, HelperMethods.GetMealTimingsBasedOnTime(new DateTime(2024, 3, 10, 23, 15, 0)));
         }
+
+        [Fact]
+        public void AnActivityEditOfOnlyOneDurationIsAChange()
+        {
+            Func<int, int, ASMeasurementDetails> detail = (normal, intensive) => new ASMeasurementDetails { MeasurementDate = new DateTime(2024, 3, 10), MeasurementTime = new DateTime(2024, 3, 10, 8, 15, 0), NormalDuration = normal, IntensiveDuration = intensive, StepWalked = 900, StepRun = 100, IncludeInGraph = true, Comment = "walk" };
+            Assert.False(HelperMethods.CheckIfASMeasurementChanged(detail(30, 10), detail(30, 10), "Edit"));
+            Assert.True(HelperMethods.CheckIfASMeasurementChanged(detail(30, 10), detail(45, 10), "Edit"));
+            Assert.True(HelperMethods.CheckIfASMeasurementChanged(detail(30, 10), detail(30, 20), "Edit"));
+        }
     }
 }

@@ -953,6 +953,7 @@ namespace MilaBex.Core
             catch (Exception exception)
             {
                 clsShowMsg.ShowErrorMsg(exception.ToString());
+                return;
             }
             // The template is opened in a hidden application window.
             if (this.oExcelApp.Visible)
@@ -967,8 +968,8 @@ namespace MilaBex.Core
             catch (Exception exception2)
             {
                 clsShowMsg.ShowErrorMsg(exception2.ToString());
+                return;
             }
-            // If opening failed above, oExcelWB may still be null here, and this line throws.
             this.oExcelWS = (Worksheet)this.oExcelWB.Worksheets[1];
             this.oExcelWS.Name = "Produktverkäufe";
         }

@@ -240,15 +240,15 @@ namespace MilaBex.Client
         {
             if (cmbLanguage.ItemsSource != null && cmbLanguage.Items.Count > 0 && cmbLanguage.SelectedValue != null)
             {
-                // When the saved language is chosen again, the saved selections are restored
-                // first, and then the format lists are rebuilt for that culture.
+                // When the saved language is chosen again, the format lists are rebuilt for that
+                // culture first, and then the saved selections are restored over their defaults.
                 if (GeneralDeclaration.settings.Language.Equals(cmbLanguage.SelectedValue.ToString(), StringComparison.InvariantCultureIgnoreCase)) //Because initial selected valued is null so only change it when user change it manually
                 {
                     //Fill Comboboxes with culture related values(date format,time format,metric format)
-                    FillControls();
                     FillDateFormats(cmbLanguage.SelectedValue.ToString());
                     FillTimeFormats(cmbLanguage.SelectedValue.ToString());
                     FillMetricFormat(cmbLanguage.SelectedValue.ToString());
+                    FillControls();
                 }
                 else
                 {

@@ -34,8 +34,8 @@ namespace MilaBex.Client
 
         #region Window Closing
         /// <summary>
-        /// Every way of closing this window, including after a user is picked, replaces the main
-        /// content with a new home page.
+        /// Closing this window, by the user or after a user is picked, replaces the main content
+        /// with a new home page. The load paths that close it themselves unhook this first.
         /// </summary>
         void chSelectUser_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {

@@ -332,6 +332,13 @@ namespace MilaBex.Client
                 ASSettings entActivitySensorSettings = new ASSettings();
                 entActivitySensorSettings = this.GetActivitySensorSettingsToSave();
 
+                // With no stored settings the defaults are inserted first, and the update below
+                // writes the form values to that new row.
+                if (entActivitySensorSettings.ASSettingsID == 0)
+                {
+                    this.patientService.InsertActivitySensorSettings(GeneralDeclaration.ASSettingForCurrentUser);
+                    entActivitySensorSettings.ASSettingsID = this.patientService.SelectASSettingsByPatientID(GeneralDeclaration.currentSelectedPatientId).ASSettingsID;
+                }
                 this.patientService.UpdateActivitySensorSettings(entActivitySensorSettings);
 
                 List<UserDevices> entUserDevices = this.GetUserDevicesToSave();
@@ -717,8 +724,21 @@ namespace MilaBex.Client
         /// <returns>ASSettings</returns>
         private ASSettings GetActivitySensorSettingsToSave()
         {
-            // The object starts as a copy of the current stored settings with the revision count
-            // incremented, so any field the user did not change is saved with its stored value.
+            // A patient with no stored settings gets the defaults a new profile gets, not yet
+            // stored (ASSettingsID 0), so that Save inserts them. CreateDefaultASSettings fills the
+            // current user's object and reads the static gender, age and height, so those are set
+            // first.
+            if (GeneralDeclaration.ASSettingForCurrentUser == null)
+            {
+                GeneralMethods.gender = GeneralDeclaration.currentPatientDetails.Gender == (short)Gender.Male ? Gender.Male : Gender.Female;
+                GeneralMethods.age = GeneralMethods.GetCurrentUserAge();
+                GeneralMethods.height = GeneralDeclaration.currentPatientDetails.HeightCm.GetValueOrDefault();
+                GeneralDeclaration.ASSettingForCurrentUser = new ASSettings() { PatientID = GeneralDeclaration.currentSelectedPatientId };
+                GeneralDeclaration.ASSettingForCurrentUser = GeneralMethods.CreateDefaultASSettings();
+                GeneralDeclaration.ASSettingForCurrentUser.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.ASS.ToString(), 0);
+            }
+            // The object starts as a copy of the current settings with the revision count
+            // incremented, so any field the user did not change is saved with its current value.
             ASSettings ActivitySensorSettingsToSave = new ASSettings()
             {
                 ASSettingsID = GeneralDeclaration.ASSettingForCurrentUser.ASSettingsID,

@@ -1052,9 +1052,9 @@ namespace MilaBex.Data
                             else
                             {
                                 List<ASMeasurements> dataToDelete = new List<ASMeasurements>();
-                                // The id and Source here come from a freshly constructed
-                                // ASMeasurements, not from a stored row.
-                                dataToDelete.Add(new ASMeasurements { ASMeasurementId = asMasterData.ASMeasurementId, UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMasterData.Source) });
+                                // The id and Source are those of the stored master found by
+                                // this item's Source above.
+                                dataToDelete.Add(new ASMeasurements { ASMeasurementId = contolMasterId, UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, item.Source) });
                                 this.DeleteASMeasurementMasterData(dataToDelete);
                             }
                         }

@@ -146,5 +146,21 @@ namespace MilaBex.Tests
             Assert.Equal(5500, Masters().Single(m => m.MeasurementDate == day).TotalSteps);
             Assert.Equal(4000, Masters().Single(m => m.MeasurementDate == day.AddDays(1)).TotalSteps);
         }
+
+        [Fact]
+        public void DownloadedDeletionOfADaysOnlyEntryDropsThatDay()
+        {
+            Assert.Equal("1", AddActivity(DateTime.Today.AddDays(-1), 8, 3000, 500, 30, 10));
+            var repository = new MilaBex.Data.ASMeasurementRepository();
+            ASMeasurements fromCloud = repository.SelectASMeasurementsById(Masters().Single().ASMeasurementId);
+            ASMeasurementDetails hour = repository.SelectASMeasurementsDetailsById(service.getDetails(fromCloud.ASMeasurementId).Single().ASMeasurementDetailID);
+
+            // ucUser.SetDownloadRequestObject download: the day's only entry was deleted on another device.
+            hour.GlobalTime = DateTime.UtcNow.AddMinutes(5);
+            hour.IsDeleted = true;
+            hour.ASMeasurementOldId = fromCloud.ASMeasurementId;
+            service.InsertUpdateAsMeasurements(new List<ASMeasurements> { fromCloud }, new List<ASMeasurementDetails> { hour });
+            Assert.True(repository.SelectASMeasurementsById(fromCloud.ASMeasurementId).IsDeleted);
+        }
     }
 }

@@ -18,13 +18,13 @@ namespace MilaBex.Data
         /// </summary>
         public int InsertIntoASMeasurements(ASMeasurements asMeasurements)
         {
-            // Any failure in this method is logged and turns into a return value of 0. This
-            // includes a null .Value on the nullable totals or a Source too short for the identity
-            // parse. Callers cannot tell a failed insert from one that found no id.
+            // Any failure in this method is logged. A failure before the new row's id is read,
+            // such as a null .Value on the nullable totals, returns 0; once the id is read, a
+            // later failure, such as a Source too short for the identity parse, still returns it.
+            int insertID = 0;
             try
             {
                 StringBuilder queryBuilder = new StringBuilder();
-                int insertID = 0;
                 queryBuilder.Append("Insert Into ASMeasurements(PatientId,MeasurementDate,TotalDuration,TotalNormalDuration,TotalIntensiveDuration,TotalSteps,TotalStepsWalked,TotalStepsRun,TotalDistanceKm,TotalNormalDistanceKm,TotalIntensiveDistanceKm,TotalDistanceMiles,TotalNormalDistanceMiles,TotalIntensiveDistanceMiles,StrideWalkCm,StrideRunCm,BMR,Goal,GoalUnit,CalorieGoal,IsPartiallyTransferData,SmileLevel,DailyCalConsumption,FatBurntGram,FatBurntOunce,");
                 queryBuilder.Append("CreatedDate,RevisionCount,GlobalTime,Source) ");
                 queryBuilder.Append("values( ");
@@ -70,16 +70,13 @@ namespace MilaBex.Data
                 // value stays inside its SQL literal.
                 queryBuilder.Append("'" + (asMeasurements.Source ?? string.Empty).Replace("'", "''") + "')");
                 int resultRows = connectionClass.ExecuteNonQuery(queryBuilder.ToString());
-                // Zero affected rows skips the identity update, the id lookup and the history
+                // Zero affected rows skips the id lookup, the identity update and the history
                 // write, so 0 is returned. On success, the six characters at index 14 of Source
                 // are parsed as the identity counter. Source must therefore be at least 20
-                // characters with digits there, or the catch returns 0 even though the row already
-                // exists.
+                // characters with digits there, or the catch returns the id without the counter
+                // update and the history write.
                 if (resultRows != 0)
                 {
-                    //Update last used identity
-                    new CommonRepository().UpdateLastUsedIdentity(asMeasurements.PatientID, MedicationTableList.ASMeasurements.ToString(), Convert.ToInt32(asMeasurements.Source.Substring(14, 6)));
-
                     // The new row's id is taken as the highest ASMeasurementID in the whole table,
                     // across all patients.
                     string query = "select max(ASMeasurementID) as result from ASMeasurements";
@@ -88,6 +85,8 @@ namespace MilaBex.Data
                     // No row gives 0 from FirstOrDefault. A NULL max on an empty table makes
                     // Field<int> throw, and that ends in the catch.
                     insertID = dt.AsEnumerable().Select(data => data.Field<int>("result")).FirstOrDefault();
+                    //Update last used identity
+                    new CommonRepository().UpdateLastUsedIdentity(asMeasurements.PatientID, MedicationTableList.ASMeasurements.ToString(), Convert.ToInt32(asMeasurements.Source.Substring(14, 6)));
                     // History is written only for local changes, never while synchronizing.
                     if (!GeneralDeclaration.IsSynchronization)
                         InsertIntoASMeasurementsHistory(this.SelectASMeasurementsById(insertID));
@@ -97,7 +96,7 @@ namespace MilaBex.Data
             catch (Exception ex)
             {
                 HelperMethods.ApplicationErrorLog(GeneralDeclaration.applicationErrorLogFileName, ex);
-                return 0;
+                return insertID;
             }
         }
 

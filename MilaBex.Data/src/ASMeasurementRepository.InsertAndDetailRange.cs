@@ -232,8 +232,11 @@ namespace MilaBex.Data
                     asMeasurements.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.ASM.ToString(), new CommonRepository().GetLastUsedIdentity(asMeasurements.PatientID, MedicationTableList.ASMeasurements.ToString()).Counter);
 
                     // The detail is saved only after the insert so it can carry the new master id.
-                    // A failed insert returns 0, and the detail is then saved with master id 0.
+                    // A failed insert returns 0; the detail then stays where it was and the error
+                    // is returned.
                     int ASMeasurementMasterId = InsertIntoASMeasurements(asMeasurements);
+                    if (ASMeasurementMasterId == 0)
+                        return "Error occurred.";
                     // Save ASMeasurements ID seperately in ASMeasurementDetails table.
                     asMeasurementDetails.ASMeasurementId = ASMeasurementMasterId;
                     this.UpdateASMeasurementDetailsData(asMeasurementDetails);

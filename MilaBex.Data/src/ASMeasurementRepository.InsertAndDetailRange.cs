@@ -198,7 +198,8 @@ namespace MilaBex.Data
                                                     TotalDistanceMile = data.Field<decimal?>("TotalDistanceMiles"),
                                                     TotalNormalDistanceMile = data.Field<decimal?>("TotalNormalDistanceMiles"),
                                                     TotalIntensiveDistanceMile = data.Field<decimal?>("TotalIntensiveDistanceMiles"),
-                                                    Source = data.Field<string>("Source")
+                                                    Source = data.Field<string>("Source"),
+                                                    RevisionCount = data.Field<int>("RevisionCount")
                                                 }).FirstOrDefault();
                 }
 
@@ -218,6 +219,9 @@ namespace MilaBex.Data
                     asMeasurements = GeneralMethods.GetASMeasurementsToInsert(lstDetails, asMeasurementDetails.MeasurementDate);
                     asMeasurements.ASMeasurementId = asMeasurementDetails.ASMeasurementId;
                     asMeasurements.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMeasurement.Source);
+                    // As on the same date, the revision count is raised outside synchronization.
+                    if (!GeneralDeclaration.IsSynchronization)
+                        asMeasurements.RevisionCount = asMeasurement.RevisionCount + 1;
                     UpdateASMeasurementMasterData(asMeasurements, true);
                 }
                 else
@@ -230,6 +234,9 @@ namespace MilaBex.Data
                     ASMeasurements asMeasurements = new ASMeasurements();
                     asMeasurements = GeneralMethods.GetASMeasurementsToInsert(asMeasureDetails, asMeasurementDetails.MeasurementDate);
                     asMeasurements.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.ASM.ToString(), new CommonRepository().GetLastUsedIdentity(asMeasurements.PatientID, MedicationTableList.ASMeasurements.ToString()).Counter);
+                    // A new master starts at revision 1 outside synchronization, as a manual entry's.
+                    if (!GeneralDeclaration.IsSynchronization)
+                        asMeasurements.RevisionCount = 1;
 
                     // The detail is saved only after the insert so it can carry the new master id.
                     // A failed insert returns 0; the detail then stays where it was and the error
@@ -254,6 +261,8 @@ namespace MilaBex.Data
                     ASMeasurements asMeasurements = GeneralMethods.GetASMeasurementsToInsert(existingDetailData, existingDetailData.FirstOrDefault().MeasurementDate);
                     asMeasurements.ASMeasurementId = asMeasurementsID;
                     asMeasurements.UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, asMeasurement1.Source);
+                    if (!GeneralDeclaration.IsSynchronization)
+                        asMeasurements.RevisionCount = asMeasurement1.RevisionCount + 1;
                     return UpdateASMeasurementMasterData(asMeasurements, true);                    
                 }
                 else

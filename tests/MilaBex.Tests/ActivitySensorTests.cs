@@ -162,5 +162,30 @@ namespace MilaBex.Tests
             service.InsertUpdateAsMeasurements(new List<ASMeasurements> { fromCloud }, new List<ASMeasurementDetails> { hour });
             Assert.True(repository.SelectASMeasurementsById(fromCloud.ASMeasurementId).IsDeleted);
         }
+
+        [Fact]
+        public void MovingEntriesToOtherDaysRaisesTheRevisionOfEachDayTouched()
+        {
+            DateTime day = DateTime.Today.AddDays(-3);
+            Assert.Equal("1", AddActivity(day, 8, 3000, 500, 30, 10));
+            Assert.Equal("1", AddActivity(day, 9, 1000, 0, 10, 0));
+            Assert.Equal("1", AddActivity(day.AddDays(1), 10, 4000, 0, 40, 0));
+            Dictionary<DateTime, int> before = Masters().ToDictionary(m => m.MeasurementDate, m => m.RevisionCount);
+
+            // chAddEditASMeasurement in edit mode: the 8 o'clock entry to the next day, then the other one to a day with no entry.
+            Func<int, DateTime, string> move = (walked, date) =>
+            {
+                ASMeasurementDetails entry = service.getDetails(Masters().Single(m => m.MeasurementDate == day).ASMeasurementId).Single(d => d.StepWalked == walked);
+                entry.PatientID = GeneralDeclaration.currentSelectedPatientId;
+                entry.MeasurementDate = date;
+                entry.UpdatedSource = UpdatedSource(entry.Source);
+                return service.UpdateManualASMeasurementDetails(entry, true);
+            };
+            Assert.Equal("1", move(3000, day.AddDays(1)));
+            Assert.Equal(before[day] + 1, Masters().Single(m => m.MeasurementDate == day).RevisionCount);
+            Assert.Equal(before[day.AddDays(1)] + 1, Masters().Single(m => m.MeasurementDate == day.AddDays(1)).RevisionCount);
+            Assert.Equal("1", move(1000, day.AddDays(2)));
+            Assert.Equal(1, Masters().Single(m => m.MeasurementDate == day.AddDays(2)).RevisionCount);
+        }
     }
 }

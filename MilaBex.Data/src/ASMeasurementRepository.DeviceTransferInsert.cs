@@ -230,6 +230,9 @@ namespace MilaBex.Data
                             // last number used here.
                             new CommonRepository().UpdateLastUsedIdentity(item.ASMeasurementDetails[0].PatientID, MedicationTableList.ASMeasurementDetails.ToString(), Counter);
                         }
+                        // With no incoming details, the day's stored details alone give the totals.
+                        else
+                            details = GetAllMeasurementDetailsByASMeasurementMasterId(AS.ASMeasurementId) ?? details;
 
                         StringBuilder updateBuilder = new StringBuilder();
                         // Totals are recomputed from all details of the day instead of adding to

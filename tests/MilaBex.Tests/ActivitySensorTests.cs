@@ -187,5 +187,19 @@ namespace MilaBex.Tests
             Assert.Equal("1", move(1000, day.AddDays(2)));
             Assert.Equal(1, Masters().Single(m => m.MeasurementDate == day.AddDays(2)).RevisionCount);
         }
+
+        [Fact]
+        public void TransferredDayWithoutHoursKeepsTheStoredTotals()
+        {
+            DateTime day = DateTime.Today.AddDays(-1);
+            Assert.Equal("1", AddActivity(day, 8, 3000, 500, 30, 10));
+
+            // chShowASDataTransfer.saveMeasurements: the sensor's record of that day brings no hours of its own.
+            var fromSensor = new ASMeasurements { PatientID = GeneralDeclaration.currentSelectedPatientId, MeasurementDate = day, StrideWalkCm = 70, StrideRunCm = 100, DeviceId = (int)Enums.Devices.AS50, RevisionCount = 1 };
+            service.InsertASMeasurements(new List<ASMeasurements> { fromSensor });
+            ASMeasurements master = Masters().Single();
+            Assert.Equal(3500, master.TotalSteps);
+            Assert.Equal(GeneralMethods.GetDistanceBasedOnStepsWalked(3000, 70), master.TotalNormalDistanceKm);
+        }
     }
 }

@@ -146,5 +146,60 @@ namespace MilaBex.Tests
             Assert.Equal(5500, Masters().Single(m => m.MeasurementDate == day).TotalSteps);
             Assert.Equal(4000, Masters().Single(m => m.MeasurementDate == day.AddDays(1)).TotalSteps);
         }
+
+        [Fact]
+        public void DownloadedDeletionOfADaysOnlyEntryDropsThatDay()
+        {
+            Assert.Equal("1", AddActivity(DateTime.Today.AddDays(-1), 8, 3000, 500, 30, 10));
+            var repository = new MilaBex.Data.ASMeasurementRepository();
+            ASMeasurements fromCloud = repository.SelectASMeasurementsById(Masters().Single().ASMeasurementId);
+            ASMeasurementDetails hour = repository.SelectASMeasurementsDetailsById(service.getDetails(fromCloud.ASMeasurementId).Single().ASMeasurementDetailID);
+
+            // ucUser.SetDownloadRequestObject download: the day's only entry was deleted on another device.
+            hour.GlobalTime = DateTime.UtcNow.AddMinutes(5);
+            hour.IsDeleted = true;
+            hour.ASMeasurementOldId = fromCloud.ASMeasurementId;
+            service.InsertUpdateAsMeasurements(new List<ASMeasurements> { fromCloud }, new List<ASMeasurementDetails> { hour });
+            Assert.True(repository.SelectASMeasurementsById(fromCloud.ASMeasurementId).IsDeleted);
+        }
+
+        [Fact]
+        public void MovingEntriesToOtherDaysRaisesTheRevisionOfEachDayTouched()
+        {
+            DateTime day = DateTime.Today.AddDays(-3);
+            Assert.Equal("1", AddActivity(day, 8, 3000, 500, 30, 10));
+            Assert.Equal("1", AddActivity(day, 9, 1000, 0, 10, 0));
+            Assert.Equal("1", AddActivity(day.AddDays(1), 10, 4000, 0, 40, 0));
+            Dictionary<DateTime, int> before = Masters().ToDictionary(m => m.MeasurementDate, m => m.RevisionCount);
+
+            // chAddEditASMeasurement in edit mode: the 8 o'clock entry to the next day, then the other one to a day with no entry.
+            Func<int, DateTime, string> move = (walked, date) =>
+            {
+                ASMeasurementDetails entry = service.getDetails(Masters().Single(m => m.MeasurementDate == day).ASMeasurementId).Single(d => d.StepWalked == walked);
+                entry.PatientID = GeneralDeclaration.currentSelectedPatientId;
+                entry.MeasurementDate = date;
+                entry.UpdatedSource = UpdatedSource(entry.Source);
+                return service.UpdateManualASMeasurementDetails(entry, true);
+            };
+            Assert.Equal("1", move(3000, day.AddDays(1)));
+            Assert.Equal(before[day] + 1, Masters().Single(m => m.MeasurementDate == day).RevisionCount);
+            Assert.Equal(before[day.AddDays(1)] + 1, Masters().Single(m => m.MeasurementDate == day.AddDays(1)).RevisionCount);
+            Assert.Equal("1", move(1000, day.AddDays(2)));
+            Assert.Equal(1, Masters().Single(m => m.MeasurementDate == day.AddDays(2)).RevisionCount);
+        }
+
+        [Fact]
+        public void TransferredDayWithoutHoursKeepsTheStoredTotals()
+        {
+            DateTime day = DateTime.Today.AddDays(-1);
+            Assert.Equal("1", AddActivity(day, 8, 3000, 500, 30, 10));
+
+            // chShowASDataTransfer.saveMeasurements: the sensor's record of that day brings no hours of its own.
+            var fromSensor = new ASMeasurements { PatientID = GeneralDeclaration.currentSelectedPatientId, MeasurementDate = day, StrideWalkCm = 70, StrideRunCm = 100, DeviceId = (int)Enums.Devices.AS50, RevisionCount = 1 };
+            service.InsertASMeasurements(new List<ASMeasurements> { fromSensor });
+            ASMeasurements master = Masters().Single();
+            Assert.Equal(3500, master.TotalSteps);
+            Assert.Equal(GeneralMethods.GetDistanceBasedOnStepsWalked(3000, 70), master.TotalNormalDistanceKm);
+        }
     }
 }

@@ -150,7 +150,7 @@ namespace MilaBex.Data
                     if (scaleMeasurement.MeasurementMedicationRefToInsert != null && scaleMeasurement.MeasurementMedicationRefToInsert.Count > 0)
                         deviceMRcount = new CommonRepository().GetLastUsedIdentity(scaleMeasurement.MeasurementMedicationRefToInsert[0].PatientId, Enums.MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
 
-                    foreach (var measurementMR in scaleMeasurement.MeasurementMedicationRefToInsert)
+                    foreach (var measurementMR in scaleMeasurement.MeasurementMedicationRefToInsert ?? new List<MeasurementMedicationRef>())
                     {
                         measurementMR.ScaleMeasurementId = scaleMeasurementId;
                         measurementMR.Source = GeneralMethods.GenerateSource(Enums.SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, Enums.TablePrefix.MMR.ToString(), deviceMRcount);

@@ -48,6 +48,15 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void ReadingWithoutAMedicationListIsSaved()
+        {
+            ScaleMeasurement measure = ScaleByHand(DateTime.Today.AddDays(-1), new TimeSpan(8, 0, 0), 70m, null);
+            measure.MeasurementMedicationRefToInsert = null;
+            Assert.Equal("1", service.InsertManualScaleMeasurement(measure));
+            Assert.Equal(70m, List().Single().WeightKg);
+        }
+
+        [Fact]
         public void TargetWeightIsAddedEditedShownAndDeletedAndAnOverlappingOneRefused()
         {
             // chAddEditTargetWeight.btnSave_Click in add mode (metric).

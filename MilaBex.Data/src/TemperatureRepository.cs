@@ -114,7 +114,7 @@ namespace MilaBex.Data
                     // only fetched when at least one link exists.
                     if (temperatureMeasurement.MeasurementMedicationRefToInsert != null && temperatureMeasurement.MeasurementMedicationRefToInsert.Count > 0)
                         Counter = objCommonRepository.GetLastUsedIdentity(temperatureMeasurement.MeasurementMedicationRefToInsert[0].PatientId, MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
-                    foreach (MeasurementMedicationRef measurementMedicationRef in temperatureMeasurement.MeasurementMedicationRefToInsert)
+                    foreach (MeasurementMedicationRef measurementMedicationRef in temperatureMeasurement.MeasurementMedicationRefToInsert ?? new List<MeasurementMedicationRef>())
                     {
                         // Each link gets the id of the reading that was just inserted before it is
                         // handed to the medication repository.

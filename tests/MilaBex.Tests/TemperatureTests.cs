@@ -59,6 +59,16 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void ReadingWithoutAMedicationListIsSaved()
+        {
+            TemperatureMeasurement measure = InFahrenheit(DateTime.Today.AddDays(-1), new TimeSpan(7, 0, 0), 98.6m);
+            measure.Source = Source(Enums.TablePrefix.TEM, Enums.MedicationTableList.TemperatureMeasurements);
+            measure.MeasurementMedicationRefToInsert = null;
+            Assert.Equal("1", service.InsertTemperatureMeasurementSingle(measure));
+            Assert.Equal(37.00m, List().Single().Celsius);
+        }
+
+        [Fact]
         public void SameValueAtTheSameTimeIsADuplicate()
         {
             DateTime day = DateTime.Today.AddDays(-2);

@@ -117,7 +117,7 @@ namespace MilaBex.Data
                             data.RevisionCount = 1;
                             data.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, TablePrefix.USD.ToString(), new CommonRepository().GetLastUsedIdentity(data.PatientId.Value, MedicationTableList.UserDevices.ToString()).Counter);
                         }
-                        InsertUserDevices(data);
+                        rowAffects += InsertUserDevices(data);
                     }
                 }
                 else if (result.Count > 0)
@@ -167,7 +167,7 @@ namespace MilaBex.Data
                         }
                     }
                     // Runs after the revision data is set, so the new counts are the ones written.
-                    UpdateUserDevice(userDevices);
+                    rowAffects = UpdateUserDevice(userDevices);
                 }
                 return rowAffects;
             }

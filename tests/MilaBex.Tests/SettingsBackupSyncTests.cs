@@ -90,6 +90,31 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void ActivitySettingsKeepTheirFractionOfACaloriePerStep()
+        {
+            // ucUser.Save stored the rate worked out from the default weight, 0.04401 kcal a step.
+            var patientService = new PatientService();
+            decimal rate = GeneralMethods.CalorieBurnedPerStep();
+            Assert.Equal(rate, patientService.SelectASSettingsByPatientID(SelectedPatientId).CalorieBurnedPerStep);
+            Assert.Equal(rate, patientService.SelectAllActivitySensorSettings().Single(s => s.PatientID == SelectedPatientId).CalorieBurnedPerStep);
+        }
+
+        [Fact]
+        public void SavingUserDevicesReportsTheRowsWritten()
+        {
+            // ucUserDeviceSetting saves the devices of a user who has none yet, then saves them again.
+            var patientService = new PatientService();
+            Func<List<UserDevices>> chosen = () => patientService.GetAllDevices().Select(d => new UserDevices
+            {
+                PatientId = SelectedPatientId, DeviceId = d.DeviceId, IsSelected = d.DeviceId == 1, IsDefault = d.DeviceId == 1, UserOnDevice = 0, UpdatedDate = DateTime.Now,
+                Source = Source(Enums.TablePrefix.USD, Enums.MedicationTableList.UserDevices)
+            }).ToList();
+            Assert.Empty(patientService.GetUserDevicesByPatientIDWithoutDefault(SelectedPatientId));
+            Assert.Equal(chosen().Count, patientService.UserDevicesInsertUpdate(chosen()));
+            Assert.True(patientService.UserDevicesInsertUpdate(chosen()) > 0);
+        }
+
+        [Fact]
         public void BackupOfOneUserKeepsOnlyThatUser()
         {
             AddBloodPressure(DateTime.Today.AddHours(8), 120);

@@ -792,26 +792,27 @@ namespace MilaBex.Data
 
                         if (record != null && record.Count > 0)
                         {
-                            var lst = (from d in record.Where(d => (
+                            sr = (from d in record.Where(d => (
                                 pomeasurements.StartTime >= d.StartTime && pomeasurements.StartTime <= d.EndTime ||
                                  pomeasurements.EndTime >= d.StartTime && pomeasurements.EndTime <= d.EndTime || d.StartTime >= pomeasurements.StartTime && d.StartTime <= pomeasurements.StartTime || d.EndTime >= pomeasurements.StartTime && d.EndTime <= pomeasurements.EndTime))
-                                       select new PulseOximeter()).ToList();
-                            // An overlapping local row with the same averages is soft-deleted, and
-                            // its UpdatedSource is derived from that row's Source. In this branch
-                            // the incoming record itself is not inserted and adds nothing to
-                            // rowAffectedlist.
-                            if (lst.Count > 0)
+                                       select d).ToList();
+                            // An overlapping local row with the same averages that is older than
+                            // the incoming record is soft-deleted, and its UpdatedSource is derived
+                            // from that row's Source. The incoming record is then inserted in its
+                            // place; a newer or equally new local row is kept, and the incoming
+                            // record adds nothing to rowAffectedlist.
+                            if (sr.Count > 0 && sr[0].GlobalTime < pomeasurements.GlobalTime)
                             {
                                 List<PulseOximeter> lPO = new List<PulseOximeter>();
                                 lPO.Add(new PulseOximeter()
                                 {
-                                    MeasurementID = Convert.ToInt32(lst[0].POMeasurementId),
-                                    UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, lst.FirstOrDefault().Source)
+                                    POMeasurementId = sr[0].POMeasurementId,
+                                    UpdatedSource = GeneralMethods.UpdateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(), GeneralDeclaration.currentPatientDetails.DeviceId, sr.FirstOrDefault().Source)
                                 });
                                 DeleteSelectedPOMeasurements(lPO);
                             }
                         }
-                        else if ((record == null || record.Count() == 0 || Convert.ToDateTime(record.Select(t => t.GlobalTime)) < pomeasurements.GlobalTime) && sr.Count == 0)
+                        if (sr.Count == 0 || sr[0].GlobalTime < pomeasurements.GlobalTime)
                         {
                             // Dates in sync inserts are concatenated with the current thread
                             // culture, unlike the manual paths, which use UserMachineCultureInfo.

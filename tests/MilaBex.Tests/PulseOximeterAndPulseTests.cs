@@ -59,6 +59,24 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void CloudOximeterReadingReplacesAnOlderLocalCopyAndOneOfAnotherDayIsAdded()
+        {
+            // ucUser.SynchronizationProcess: readings uploaded from another PC under their own sources.
+            DateTime day = DateTime.Today.AddDays(-2);
+            Assert.Equal("1", AddOximeterReading(day, new TimeSpan(8, 0, 0), new TimeSpan(8, 30, 0), 97, 70));
+            Func<DateTime, string, PulseOximeter> fromCloud = (date, source) =>
+            {
+                PulseOximeter reading = OximeterReading(date, new TimeSpan(8, 0, 0), new TimeSpan(8, 30, 0), 97, 70);
+                reading.CreatedDate = DateTime.Now;
+                reading.GlobalTime = DateTime.UtcNow.AddMinutes(1);
+                reading.Source = source;
+                return reading;
+            };
+            Assert.Equal(new[] { 1, 1 }, oximeterService.InsertUpdateSyncResponceforpo(new List<PulseOximeter> { fromCloud(day, "IO314ABCDEFPOM000001"), fromCloud(day.AddDays(1), "IO314ABCDEFPOM000002") }));
+            Assert.Equal(new[] { "IO314ABCDEFPOM000001", "IO314ABCDEFPOM000002" }, OximeterReadings().Select(m => m.Source));
+        }
+
+        [Fact]
         public void PulseOximeterReadingKeepsItsDayOnADayFirstMachine()
         {
             // App.OnStartup on a German machine: dates are written and read day first.

@@ -604,6 +604,7 @@ namespace MilaBex.Data
             listTables.Add(new ListofTables { TableName = MilaBex.Core.Enums.tableName.ScaleMeasurement.ToString(), Priority = 9 });
             listTables.Add(new ListofTables { TableName = MilaBex.Core.Enums.tableName.GlucoseMeasurement.ToString(), Priority = 10 });
             listTables.Add(new ListofTables { TableName = MilaBex.Core.Enums.tableName.UserWHRManagement.ToString(), Priority = 11 });
+            listTables.Add(new ListofTables { TableName = MilaBex.Core.Enums.tableName.ScaleDeviceProfileInfo.ToString(), Priority = 12 });
             return listTables;
         }
 

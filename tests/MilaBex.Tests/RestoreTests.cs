@@ -79,6 +79,29 @@ namespace MilaBex.Tests
             Assert.Equal(new[] { "Jansen" }, new PatientService().SelectPatient().Select(patient => patient.LastName));
         }
 
+        [Fact]
+        public void MigrationIntoAFreshDatabaseBringsTheScaleProfileOfTheUser()
+        {
+            // MilaBex.Data's migration in DataMigrationMode: an older database moved into a copy of the template.
+            string backup = MakeBackup(() =>
+            {
+                StartApp();
+                CreateAndSelectUser("Zed", "One");
+                int annId = CreateAndSelectUser("Ann", "Lee");
+                new PatientService().DeletePatientForRestoreData("Zed", "One");
+                new ScaleMeasurementService().InsertUserDetailsFromDevice(new UserDetailsFromDevice { UserID = annId, Height = 170m, Birthday = new DateTime(1980, 5, 1), Gender = 2, ActivityLevel = 3, TargetWeight = 65m });
+            });
+            new PatientService().SelectPatient(); // the template
+            string copy = Path.Combine(DatabaseFolder, "Temp", "Evmeria.mdb");
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(DatabasePath, copy);
+
+            new MilaBex.Data.DataMigrationRepository().ExportAccessData(backup, DatabasePath, copy, Enums.MigrationMode.DataMigrationMode.ToString());
+
+            UserDetailsFromDevice profile = new ScaleMeasurementService().GetUserDetailsFromDeviceById();
+            Assert.Equal(new object[] { new PatientService().SelectPatient().Single().PatientID, 170m }, new object[] { profile?.UserID, profile?.Height });
+        }
+
         /// <summary>
         /// Fills a fresh database file beside the target through the services, then points the
         /// program back at the target.

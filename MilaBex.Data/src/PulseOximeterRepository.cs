@@ -381,11 +381,9 @@ namespace MilaBex.Data
                                         pomeasurements.MeasurementMedicationRefToInsert[0].PatientId,
                                         MedicationTableList.MeasurementMedicationRef.ToString())
                                 .Counter;
-                    // This loop dereferences MeasurementMedicationRefToInsert without the null
-                    // check used above. The list must be non-null, though it may be empty, or the
-                    // catch turns the whole call into "Error occurred." after the row is already
-                    // saved.
-                    foreach (var measurementMedicationRef in pomeasurements.MeasurementMedicationRefToInsert)
+                    // A null MeasurementMedicationRefToInsert is taken as an empty list, as in the
+                    // null check above.
+                    foreach (var measurementMedicationRef in pomeasurements.MeasurementMedicationRefToInsert ?? new List<MeasurementMedicationRef>())
                     {
                         measurementMedicationRef.POMeasurementID = POMeasurementID;
                         measurementMedicationRef.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(),

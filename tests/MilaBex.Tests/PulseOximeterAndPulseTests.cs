@@ -59,6 +59,16 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void PulseOximeterReadingWithoutAMedicationListIsSaved()
+        {
+            PulseOximeter measurement = OximeterReading(DateTime.Today.AddDays(-1), new TimeSpan(9, 0, 0), new TimeSpan(9, 20, 0), 96, 68);
+            measurement.Source = Source(Enums.TablePrefix.POM, Enums.MedicationTableList.POMeasurements);
+            measurement.MeasurementMedicationRefToInsert = null;
+            Assert.Equal("1", oximeterService.InsertPulseOximeterManual(measurement, true));
+            Assert.Equal(96, OximeterReadings().Single().SPO2AvgVal);
+        }
+
+        [Fact]
         public void CloudOximeterReadingReplacesAnOlderLocalCopyAndOneOfAnotherDayIsAdded()
         {
             // ucUser.SynchronizationProcess: readings uploaded from another PC under their own sources.

@@ -697,14 +697,10 @@ namespace MilaBex.Data
                     strCondition += " And ";
                 }
 
-                // The unit filter is added only when a unit is given.
+                // The unit filter is added only when a unit is given, also followed by " And ".
                 if (!string.IsNullOrWhiteSpace(unit))
                 {
                     strCondition = strCondition + " [Unit] = '" + EscapeSqlValue(unit) + "'";
-                }
-
-                if (!string.IsNullOrWhiteSpace(unit))
-                {
                     strCondition += " And ";
                 }
                 // Sorting by yyyyMMdd text and then TimeValue puts readings in chronological order

@@ -310,7 +310,7 @@ namespace MilaBex.Client
                 this.SetWHOColorInAverageBorder(dotAxis, txtblkAllDaySystolicAvg);
                 this.SetWHOColorInAverageBorder(dotAxis, txtblkAllDayDiastolicAvg);
 
-                txtblkAllDayPulseAvg.Text = Math.Round(lstMeasurements.Average(a => a.Pulse).Value, (MidpointRounding.AwayFromZero)).ToString();
+                txtblkAllDayPulseAvg.Text = Math.Round(lstMeasurements.Average(a => a.Pulse).GetValueOrDefault(), (MidpointRounding.AwayFromZero)).ToString();
             }
         }
 
@@ -486,7 +486,7 @@ namespace MilaBex.Client
             //-------------------------- Getting Max Pulse Value -------------------------
             maxPulse = pulseValues.Count > 0 ? pulseValues.Max() : 0;
             Measurements objMaxPulse = new Measurements();
-            objMaxPulse = lstMeasurement.OrderByDescending(data => data.MeasurementDate).Where(data => data.Pulse == maxPulse).FirstOrDefault();
+            objMaxPulse = lstMeasurement.OrderByDescending(data => data.MeasurementDate).Where(data => (data.Pulse ?? 0) == maxPulse).FirstOrDefault();
             string sPulseDate = string.Empty;
             if (GeneralDeclaration.settings.DateFormat.ToString().Equals("yyyy-MM-dd"))
                 sPulseDate = Convert.ToDateTime(objMaxPulse.MeasurementDate).ToShortDateString().Substring(5);
@@ -523,8 +523,9 @@ namespace MilaBex.Client
         }
         /// <summary>
         /// Unlike GetMaxValues, only readings whose date lies within the global From..To range feed
-        /// the minimum. Their values are read with .Value, so each of them needs systolic,
-        /// diastolic and pulse set.
+        /// the minimum. Their systolic and diastolic values are read with .Value, so each of them
+        /// needs both set; a reading without a pulse is left out of the pulse minimum, which is 0
+        /// when no reading has one.
         /// </summary>
         public Measurements GetMinValues(List<Measurements> lstMeasurement)
         {
@@ -545,7 +546,8 @@ namespace MilaBex.Client
                     {
                         systolicValues.Add(dto.Systolic.Value);
                         diastolicValues.Add(dto.Diastolic.Value);
-                        pulseValues.Add(dto.Pulse.Value);
+                        if (dto.Pulse.HasValue)
+                            pulseValues.Add(dto.Pulse.Value);
                     }
                 }
             }
@@ -584,7 +586,7 @@ namespace MilaBex.Client
             //-------------------------- Getting Min Pulse Value -------------------------
             MinPulse = pulseValues.Count > 0 ? pulseValues.Min() : 0;
             Measurements objMinPulse = new Measurements();
-            objMinPulse = lstMeasurement.OrderByDescending(data => data.MeasurementDate).Where(data => data.Pulse == MinPulse).FirstOrDefault();
+            objMinPulse = lstMeasurement.OrderByDescending(data => data.MeasurementDate).Where(data => (data.Pulse ?? 0) == MinPulse).FirstOrDefault();
             string sMinPulseDate = string.Empty;
             if (GeneralDeclaration.settings.DateFormat.ToString().Equals("yyyy-MM-dd"))
                 sMinPulseDate = Convert.ToDateTime(objMinPulse.MeasurementDate).ToShortDateString().Substring(5);
@@ -815,7 +817,7 @@ namespace MilaBex.Client
             else if (diastolic != null)
                 lstMeasurements = lstMeasurement.OrderBy(data => data.MeasurementDate).Where(data => data.Diastolic == diastolic).ToList();
             else if (pulse != null)
-                lstMeasurements = lstMeasurement.OrderBy(data => data.MeasurementDate).Where(data => data.Pulse == pulse).ToList();
+                lstMeasurements = lstMeasurement.OrderBy(data => data.MeasurementDate).Where(data => (data.Pulse ?? 0) == pulse).ToList();
 
             ucBPAnalysisToolTip ucbpAnalysisToolTip = new ucBPAnalysisToolTip();
             ucbpAnalysisToolTip.MinWidth = 600;

@@ -37,14 +37,20 @@ namespace MilaBex.Client
         }
 
         /// <summary>
-        /// Runs on the UI thread after DoMigration returns, whatever its outcome. The application
-        /// always shuts down and restarts here, so every restore ends in a restart; clearing
+        /// Runs on the UI thread after DoMigration returns or throws. An exception from the worker
+        /// is shown and the program keeps running; otherwise the application shuts down and
+        /// restarts here, so a restore that ran ends in a restart; clearing
         /// quitApplicationFromMainForm first keeps the main form's quit handling from interfering
         /// with that shutdown.
         /// </summary>
         private void dataMigrationWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             dataMigrationBusyIndicator.IsBusy = false;
+            if (e.Error != null)
+            {
+                GeneralMethods.HandleError(e.Error);
+                return;
+            }
             App.ShowOkMsg(Application.Current.Resources["CloseMessage"].ToString());
             GeneralDeclaration.quitApplicationFromMainForm = false;
             Application.Current.Shutdown();

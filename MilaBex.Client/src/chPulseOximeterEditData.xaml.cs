@@ -650,10 +650,10 @@ namespace MilaBex.Client
                 TimeSpan originalTime = measure.MeasurementTime.Value.TimeOfDay;
                 measurement.tempMeasurementID = measure.tempMeasurementID;
                 measurement.POMeasurementId = measure.POMeasurementId;
-                // In memory-update mode the stored start and end times are kept and the picker
-                // values are not written back; a changed start time only sets IsUpdatedManually.
-                measurement.StartTime = measure.StartTime;
-                measurement.EndTime = measure.EndTime;
+                // In memory-update mode the stored start and end times keep their date and take
+                // the picker times; a changed start time also sets IsUpdatedManually.
+                measurement.StartTime = measure.StartTime.Date.Add(txtStartTime.SelectedTime);
+                measurement.EndTime = measure.EndTime.Date.Add(txtEndTime.SelectedTime);
                 measurement.PatientId = measure.PatientId;
                 measurement.RevisionCount = 1;
                 if (originalTime != txtStartTime.SelectedTime)

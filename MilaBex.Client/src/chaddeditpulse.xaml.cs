@@ -730,16 +730,17 @@ namespace MilaBex.Client
             #region "Update existing values with new value"
 
             pulsemeasurement = measureNew;
-            // In memory update mode the reading came from a device transfer. Its IDs, start and
-            // end times and patient are kept from the original, and the reading is marked as
-            // manually updated only when the start time picker differs from the measured time.
+            // In memory update mode the reading came from a device transfer. Its IDs and patient
+            // are kept from the original, its start and end times are taken from the date and
+            // time pickers, and the reading is marked as manually updated only when the start
+            // time picker differs from the measured time.
             if (operationMode.Equals("MemoryUpdate", StringComparison.OrdinalIgnoreCase))//tempMeasurementID has value in memory update mode
             {
                 lastChecktime = measure.MeasurementTime.Value.TimeOfDay;
                 pulsemeasurement.tempMeasurementID = measure.tempMeasurementID;
                 pulsemeasurement.PulseMeasurementID = measure.PulseMeasurementID;
-                pulsemeasurement.StartTime = measure.StartTime;
-                pulsemeasurement.EndTime = measure.EndTime;
+                pulsemeasurement.StartTime = Convert.ToDateTime(dpDate.SelectedDate).Add(txtStartTime.SelectedTime);
+                pulsemeasurement.EndTime = Convert.ToDateTime(dpDate.SelectedDate).Add(txtEndTime.SelectedTime);
                 pulsemeasurement.PatientId = measure.PatientId;
                 pulsemeasurement.RevisionCount = 1;
                 if (lastChecktime != txtStartTime.SelectedTime)

@@ -45,11 +45,11 @@ namespace MilaBex.Client
                             // block and later completion handlers can update that same row.
                             syncHistoryId = patientService.InsertsynchronizationHistory(GeneralDeclaration.currentSelectedPatientId);
 
-                            datauplodWorker = new BackgroundWorker();
+                            datauplodWorker = new BackgroundWorker { WorkerSupportsCancellation = true };
                             datauplodWorker.DoWork += datauplodWorker_DoWork;
                             datauplodWorker.RunWorkerCompleted += datauplodWorker_RunWorkerCompleted;
 
-                            datadownloadWorker = new BackgroundWorker();
+                            datadownloadWorker = new BackgroundWorker { WorkerSupportsCancellation = true };
                             datadownloadWorker.DoWork += datadownloadWorker_DoWork;
                             datadownloadWorker.RunWorkerCompleted += datadownloadWorker_RunWorkerCompleted;
 
@@ -438,9 +438,10 @@ namespace MilaBex.Client
         }
 
         /// <summary>
-        /// CancelAsync only requests cancellation. DoWork must check CancellationPending, and if
-        /// WorkerSupportsCancellation is false, CancelAsync throws InvalidOperationException. That
-        /// exception is swallowed here so the flags are always reset.
+        /// CancelAsync only requests cancellation. The sync workers are made with
+        /// WorkerSupportsCancellation, so both get the request; DoWork must check
+        /// CancellationPending for it to stop them. Any exception is swallowed here so the flags
+        /// are always reset.
         /// </summary>
         public void killAutoSync()
         {
@@ -456,7 +457,8 @@ namespace MilaBex.Client
                 
             }
             // Flags are reset right away, even though workers may still be running until they
-            // observe cancellation.
+            // observe cancellation; their DoWork makes one call and does not check for it, so a
+            // running worker goes on to its end.
             resetAutoSyncFlag();
         }
     }

@@ -65,10 +65,10 @@ namespace MilaBex.Client
                                 // 0 first, which keeps a stale id from an earlier run out of that
                                 // call.
                                 syncHistoryId = patientService.InsertsynchronizationHistory(GeneralDeclaration.currentSelectedPatientId);
-                                datauplodWorker = new BackgroundWorker();
+                                datauplodWorker = new BackgroundWorker { WorkerSupportsCancellation = true };
                                 datauplodWorker.DoWork += datauplodWorker_DoWork;
                                 datauplodWorker.RunWorkerCompleted += datauplodWorker_RunWorkerCompleted;
-                                datadownloadWorker = new BackgroundWorker();
+                                datadownloadWorker = new BackgroundWorker { WorkerSupportsCancellation = true };
                                 datadownloadWorker.DoWork += datadownloadWorker_DoWork;
                                 datadownloadWorker.RunWorkerCompleted += datadownloadWorker_RunWorkerCompleted;
                                 if (GeneralDeclaration.IsTokenRequired)

@@ -742,9 +742,9 @@ namespace MilaBex.Client
                 this.SetBlankOrNullValues(GetAllTextBlocksFromGrid(minEveningGrid));
             }
 
-            // The all-day cells depend only on there being any readings, not on the time-slot
-            // filter.
-            if (lstMeasurement.Count != 0)
+            // The all-day cells depend only on there being any readings marked for the graph, not
+            // on the time-slot filter.
+            if (lstMeasurement.Any(a => a.IncludeInGraph == true))
             {
                 #region Max
                 List<TextBlock> lstAllDayMaxTextBlocks = GetAllTextBlocksFromGrid(maxAllDayGrid);

@@ -519,11 +519,13 @@ namespace MilaBex.Client
         /// </summary>
         public bool AskUserToDiscardChange()
         {
+            string currentOperationMode = operationMode;
             operationMode = measure.IsAddMode ? "Add" : "Edit";
-            // The mode is reset to "Add" or "Edit" before comparing, so a dialog opened as
-            // "MemoryUpdate" loses that mode once this runs. Later saves and medication lookups
-            // then take the non-memory paths.
+            // The mode is "Add" or "Edit" for the comparison only; a dialog opened as
+            // "MemoryUpdate" gets that mode back afterwards, so later saves and medication lookups
+            // still take the memory paths.
             bool isDataChanged = HelperMethods.CheckIfBPMeasurementChanged(measure, GetValuesFromUserControl(), operationMode);
+            operationMode = currentOperationMode;
 
             if (isDataChanged)
             {

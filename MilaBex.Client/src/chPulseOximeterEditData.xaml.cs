@@ -596,10 +596,12 @@ namespace MilaBex.Client
         //check if the values are changed
         public bool AskUserToDiscardChange()
         {
-            // Sets operationMode to "Add" or "Edit" for the change check; this replaces a
-            // "MemoryUpdate" mode for the rest of the dialog's life.
+            // Sets operationMode to "Add" or "Edit" for the change check only; a "MemoryUpdate"
+            // mode is put back afterwards, so a later save still stays in memory.
+            string currentOperationMode = this.operationMode;
             this.operationMode = measure.IsAddMode ? "Add" : "Edit";
             bool check = HelperMethods.CheckIfPulseOximeterMeasurementChanged(measure, GetValuesFromUserControl(), operationMode);
+            this.operationMode = currentOperationMode;
             if (check == true)
             {
                 var message = Application.Current.Resources["PageChangesDiscardMeasurements"].ToString();

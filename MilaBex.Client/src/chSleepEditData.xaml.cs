@@ -116,10 +116,12 @@ namespace MilaBex.Client
         /// </summary>
         public bool AskUserToDiscardChange()
         {
-            // This sets operationMode to "Add" or "Edit" from measure.IsAddMode, replacing any
-            // value the caller set, including "MemoryUpdate".
+            // This sets operationMode to "Add" or "Edit" from measure.IsAddMode for the change
+            // check only; the value the caller set, including "MemoryUpdate", is put back after it.
+            string currentOperationMode = operationMode;
             operationMode = measure.IsAddMode ? "Add" : "Edit";
             bool flag = HelperMethods.CheckIfSleepMeasurementChanged(measure, GetValuesFromUserControl(), operationMode);
+            operationMode = currentOperationMode;
             if (flag)
             {
                 var result = Application.Current.Resources["PageChangesDiscardMeasurements"].ToString();

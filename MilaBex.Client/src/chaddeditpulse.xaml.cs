@@ -672,10 +672,12 @@ namespace MilaBex.Client
         /// <returns></returns>
         public bool AskUserToDiscardChange()
         {
-            // This replaces operationMode with "Add" or "Edit", so after the call a memory update
-            // dialog no longer acts in memory update mode.
+            // operationMode is "Add" or "Edit" for the change check only; a memory update mode is
+            // put back afterwards, so a later save still stays in memory.
+            string currentOperationMode = operationMode;
             operationMode = measure.IsAddMode ? "Add" : "Edit";
             var changes = HelperMethods.CheckIfPulseMeasurementChanged(measure, GetValuesFromUserControl(), operationMode);
+            operationMode = currentOperationMode;
             if (changes)
             {
                 string message = Application.Current.Resources["PageChangesDiscardMeasurements"].ToString();

@@ -596,10 +596,12 @@ namespace MilaBex.Client
         //check if the values are changed
         public bool AskUserToDiscardChange()
         {
-            // Sets operationMode to "Add" or "Edit" for the change check; this replaces a
-            // "MemoryUpdate" mode for the rest of the dialog's life.
+            // Sets operationMode to "Add" or "Edit" for the change check only; a "MemoryUpdate"
+            // mode is put back afterwards, so a later save still stays in memory.
+            string currentOperationMode = this.operationMode;
             this.operationMode = measure.IsAddMode ? "Add" : "Edit";
             bool check = HelperMethods.CheckIfPulseOximeterMeasurementChanged(measure, GetValuesFromUserControl(), operationMode);
+            this.operationMode = currentOperationMode;
             if (check == true)
             {
                 var message = Application.Current.Resources["PageChangesDiscardMeasurements"].ToString();
@@ -650,10 +652,10 @@ namespace MilaBex.Client
                 TimeSpan originalTime = measure.MeasurementTime.Value.TimeOfDay;
                 measurement.tempMeasurementID = measure.tempMeasurementID;
                 measurement.POMeasurementId = measure.POMeasurementId;
-                // In memory-update mode the stored start and end times are kept and the picker
-                // values are not written back; a changed start time only sets IsUpdatedManually.
-                measurement.StartTime = measure.StartTime;
-                measurement.EndTime = measure.EndTime;
+                // In memory-update mode the stored start and end times keep their date and take
+                // the picker times; a changed start time also sets IsUpdatedManually.
+                measurement.StartTime = measure.StartTime.Date.Add(txtStartTime.SelectedTime);
+                measurement.EndTime = measure.EndTime.Date.Add(txtEndTime.SelectedTime);
                 measurement.PatientId = measure.PatientId;
                 measurement.RevisionCount = 1;
                 if (originalTime != txtStartTime.SelectedTime)

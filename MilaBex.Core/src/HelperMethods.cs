@@ -496,9 +496,8 @@ namespace MilaBex.Core
             }).ToList();
             foreach (var item in AveragedRecords.ToList())
             {
-                // Every comment in the whole source list is appended to every day, not only
-                // comments from that day.
-                foreach (var f in sourceData)
+                // Each day gets only the comments of its own patient and day.
+                foreach (var f in sourceData.Where(s => s.PatientId == item.PatientId && s.StartDate.Date == item.StartDate.Date))
                 {
                     if (!string.IsNullOrEmpty(f.Comment))
                         item.Comment += f.Comment + Environment.NewLine;
@@ -540,7 +539,7 @@ namespace MilaBex.Core
             }).ToList();
             foreach (var item in AveragedRecords.ToList())
             {
-                foreach (var f in sourceData)
+                foreach (var f in sourceData.Where(s => s.PatientId == item.PatientId && s.MeasurementDate.Date == item.MeasurementDate.Date))
                 {
                     if (!string.IsNullOrEmpty(f.Comment)) item.Comment += f.Comment + Environment.NewLine;
                 }
@@ -615,7 +614,7 @@ namespace MilaBex.Core
             }).ToList();
             foreach (var item in AveragedRecords.ToList())
             {
-                foreach (var f in sourceData)
+                foreach (var f in sourceData.Where(s => s.PatientId == item.PatientId && s.MeasurementTime == item.MeasurementTime))
                 {
                     if (!string.IsNullOrEmpty(f.Comment)) item.Comment += f.Comment + Environment.NewLine;
                 }

@@ -130,6 +130,26 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void ChartDaysCarryOnlyTheCommentsOfTheirOwnDay()
+        {
+            DateTime day = DateTime.Today.AddDays(-2);
+            foreach (var dayAndComment in new[] { Tuple.Create(day, "slept badly"), Tuple.Create(day.AddDays(1), "after a walk") })
+            {
+                PulseOximeter oximeter = OximeterReading(dayAndComment.Item1, new TimeSpan(8, 0, 0), new TimeSpan(8, 30, 0), 96, 72);
+                oximeter.Comment = dayAndComment.Item2;
+                oximeter.Source = Source(Enums.TablePrefix.POM, Enums.MedicationTableList.POMeasurements);
+                Assert.Equal("1", oximeterService.InsertPulseOximeterManual(oximeter, true));
+                PulseMeasurements pulse = PulseReading(dayAndComment.Item1, new TimeSpan(7, 0, 0), new TimeSpan(7, 40, 0), 88);
+                pulse.Comment = dayAndComment.Item2;
+                pulse.Source = Source(Enums.TablePrefix.PUM, Enums.MedicationTableList.PulseMeasurements);
+                Assert.Equal("1", pulseService.InsertPulseManual(pulse, true));
+            }
+            var expected = new[] { "slept badly" + Environment.NewLine, "after a walk" + Environment.NewLine };
+            Assert.Equal(expected, oximeterService.SelectPOMeasurementsByPatientIdAndFiltersForChart(SelectedPatientId, day, day.AddDays(1)).Select(m => m.Comment));
+            Assert.Equal(expected, pulseService.SelectPUMeasurementsByPatientIdAndFiltersForChart(SelectedPatientId, day, day.AddDays(1)).Select(m => m.Comment));
+        }
+
+        [Fact]
         public void PulseReadingIsAddedEditedListedAndDeleted()
         {
             DateTime day = DateTime.Today.AddDays(-1);

@@ -77,5 +77,17 @@ namespace MilaBex.Tests
             Assert.Equal("1", AddInFahrenheit(day, new TimeSpan(21, 45, 0), 98.6m));
             Assert.Equal(2, List().Count);
         }
+
+        [Fact]
+        public void AveragedPointsCarryOnlyTheCommentsOfTheirOwnTime()
+        {
+            DateTime day = DateTime.Today.AddDays(-1);
+            TemperatureMeasurement morning = InFahrenheit(day, new TimeSpan(7, 0, 0), 98.6m);
+            morning.Comment = "on waking";
+            TemperatureMeasurement evening = InFahrenheit(day, new TimeSpan(21, 0, 0), 100.4m);
+            evening.Comment = "after paracetamol";
+            List<TemperatureMeasurement> points = HelperMethods.GetAverageTemperatureMeasurementsByDay(new List<TemperatureMeasurement> { morning, evening });
+            Assert.Equal(new[] { "on waking" + Environment.NewLine, "after paracetamol" + Environment.NewLine }, points.Select(m => m.Comment));
+        }
     }
 }

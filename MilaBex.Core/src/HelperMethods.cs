@@ -1814,10 +1814,10 @@ namespace MilaBex.Core
                         string duration1 = measure.MeasurementTime.Value.TimeOfDay.ToString().Substring(0, 6) + "00";
                         string duration2 = measurement.MeasurementTime.Value.TimeOfDay.ToString();
 
-                        // The sugar levels are compared truncated to whole numbers, and a match in
-                        // either unit is enough. For example, 5.2 and 5.9 mmol/L both truncate to
-                        // 5.
-                        if (measure.MeasurementDate == measurement.MeasurementDate && duration1 == duration2 && ((int)measure.SugarLevelMgDL == (int)measurement.SugarLevelMgDL || ((int)measure.SugarLevelMMOLL == (int)measurement.SugarLevelMMOLL)) && measure.IncludeInGraph == measurement.IncludeInGraph && measure.DeviceClassDurationSettingId == measurement.DeviceClassDurationSettingId && measure.Marking == measurement.Marking && HelperMethods.CheckStringEquality(measure.Comment, measurement.Comment))
+                        // The sugar level is compared exactly in the unit the form reads it in; the
+                        // other unit is converted from it and may differ from the stored value by
+                        // rounding. For example, 5.2 and 5.9 mmol/L differ.
+                        if (measure.MeasurementDate == measurement.MeasurementDate && duration1 == duration2 && (measurement.Unit == Enums.GlucoseUnit.mg_dL.ToString() ? measure.SugarLevelMgDL == measurement.SugarLevelMgDL : measure.SugarLevelMMOLL == measurement.SugarLevelMMOLL) && measure.IncludeInGraph == measurement.IncludeInGraph && measure.DeviceClassDurationSettingId == measurement.DeviceClassDurationSettingId && measure.Marking == measurement.Marking && HelperMethods.CheckStringEquality(measure.Comment, measurement.Comment))
                         {
                             hasChanged = false;
                         }

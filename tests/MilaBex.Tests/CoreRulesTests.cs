@@ -63,5 +63,16 @@ namespace MilaBex.Tests
             Assert.True(HelperMethods.CheckIfASMeasurementChanged(detail(30, 10), detail(45, 10), "Edit"));
             Assert.True(HelperMethods.CheckIfASMeasurementChanged(detail(30, 10), detail(30, 20), "Edit"));
         }
+
+        [Fact]
+        public void AGlucoseEditWithinTheSameWholeNumberIsAChange()
+        {
+            // chAddEditGlucoseMeasurements.GetValuesFromUserControl reads the typed unit and converts the other.
+            Func<decimal, decimal, string, GlucoseMeasurement> reading = (mgdl, mmol, unit) => new GlucoseMeasurement { MeasurementDate = new DateTime(2024, 3, 10), MeasurementTime = new DateTime(2024, 3, 10, 8, 15, 0), SugarLevelMgDL = mgdl, SugarLevelMMOLL = mmol, Unit = unit, IncludeInGraph = true, Marking = 1, Comment = "" };
+            string mmolL = Enums.GlucoseUnit.mmol_L.ToString(), mgdL = Enums.GlucoseUnit.mg_dL.ToString();
+            Assert.False(HelperMethods.CheckIfGlucoseMeasurementChanged(reading(100, 5.6m, mgdL), reading(101, 5.6m, mmolL), "Edit"));
+            Assert.True(HelperMethods.CheckIfGlucoseMeasurementChanged(reading(94, 5.2m, mmolL), reading(106, 5.9m, mmolL), "Edit"));
+            Assert.True(HelperMethods.CheckIfGlucoseMeasurementChanged(reading(100, 5.6m, mgdL), reading(101, 5.6m, mgdL), "Edit"));
+        }
     }
 }

@@ -309,9 +309,9 @@ namespace MilaBex.Service
                 {
                     healthVaultData = new ScaleMeasurement();
                     var scaleBodyComposition = (BodyComposition)item;
-                    // Both weight fields get the stored kilogram value.
+                    // The pound field is converted from the stored kilogram value.
                     healthVaultData.WeightKg = Convert.ToDecimal(scaleBodyComposition.Value.MassValue.Kilograms);
-                    healthVaultData.WeightPound = Convert.ToDecimal(scaleBodyComposition.Value.MassValue.Kilograms);
+                    healthVaultData.WeightPound = HelperMethods.ConvertToDecimal(GeneralMethods.ConvertKgToPound(scaleBodyComposition.Value.MassValue.Kilograms, true));
                     // The stored fraction is scaled back to a percentage, so 0.235 becomes 23.5,
                     // which matches the BodyFatPct that the device list holds.
                     healthVaultData.BodyFatPct = Convert.ToDecimal(scaleBodyComposition.Value.PercentValue * 100);

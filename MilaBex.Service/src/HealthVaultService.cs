@@ -409,7 +409,8 @@ namespace MilaBex.Service
                     bloodGlucose.When.Time = new ApproximateTime(
                         meas.MeasurementTime.GetValueOrDefault().Hour, meas.MeasurementTime.GetValueOrDefault().Minute, meas.MeasurementTime.GetValueOrDefault().Second);
                     measurement = new BloodGlucoseMeasurement();
-                    measurement.Value = Convert.ToDouble(meas.SugarLevelForSettingsUnit);
+                    // The base value is in mmol/L whatever the display unit.
+                    measurement.Value = Convert.ToDouble(meas.SugarLevelMMOLL);
                     sugarLevelForDisplay = new DisplayValue(); 
                     sugarLevelForDisplay.Value = Convert.ToDouble(meas.SugarLevelForSettingsUnit);
                     sugarLevelForDisplay.Units = GeneralDeclaration.GlucoseSettingForCurrentUser.DisplayUnit.Replace("_","/"); 
@@ -472,11 +473,11 @@ namespace MilaBex.Service
                 {
                     healthVaultData = new GlucoseMeasurement();
                     var scaleBodyComposition = (BloodGlucose)item;
-                    // The stored value goes into both unit fields unchanged. Unit keeps the
-                    // display text, and that text is the only record of which unit the number is
-                    // in.
-                    healthVaultData.SugarLevelMgDL = Convert.ToDecimal(scaleBodyComposition.Value.Value); 
-                    healthVaultData.SugarLevelMMOLL = Convert.ToDecimal(scaleBodyComposition.Value.Value);
+                    // The stored display value goes into both unit fields unchanged. Unit keeps
+                    // the display text, and that text is the only record of which unit the number
+                    // is in.
+                    healthVaultData.SugarLevelMgDL = Convert.ToDecimal(scaleBodyComposition.Value.DisplayValue.Value); 
+                    healthVaultData.SugarLevelMMOLL = Convert.ToDecimal(scaleBodyComposition.Value.DisplayValue.Value);
                     healthVaultData.Unit = scaleBodyComposition.Value.DisplayValue.Units;
                     healthVaultData.MeasurementDate = new DateTime(Convert.ToInt32(scaleBodyComposition.When.Date.Year), Convert.ToInt32(scaleBodyComposition.When.Date.Month), Convert.ToInt32(scaleBodyComposition.When.Date.Day));
                     // Both date and time must be present on each stored item. A missing time or
@@ -508,8 +509,8 @@ namespace MilaBex.Service
                 foreach (GlucoseMeasurement glucoseMeasurement in currentData)
                 {
                     // Sugar level matches when either the mg/dL or the mmol/L field is equal.
-                    // Fetched items hold the raw stored value in both fields, so a match on either
-                    // one is enough for the reading to be dropped.
+                    // Fetched items hold the stored display value in both fields, so a match on
+                    // either one is enough for the reading to be dropped.
                     duplicateMeasurement = dataFromHealthVault.Where(measures => measures.MeasurementDate.Date == glucoseMeasurement.MeasurementDate.Date && measures.MeasurementTime.GetValueOrDefault().Hour == glucoseMeasurement.MeasurementTime.GetValueOrDefault().Hour && measures.MeasurementTime.GetValueOrDefault().Minute == glucoseMeasurement.MeasurementTime.GetValueOrDefault().Minute && measures.MeasurementTime.GetValueOrDefault().Second == glucoseMeasurement.MeasurementTime.GetValueOrDefault().Second && (measures.SugarLevelMgDL == glucoseMeasurement.SugarLevelMgDL || measures.SugarLevelMMOLL == glucoseMeasurement.SugarLevelMMOLL)).FirstOrDefault();
                     if (duplicateMeasurement == null)
                     {
@@ -537,8 +538,8 @@ namespace MilaBex.Service
                 {
                     // The device value is parsed from the string for the current settings unit
                     // using the machine culture and compared with SugarLevelMgDL, which holds the
-                    // raw stored value. The units text must also match, so the same number stored
-                    // under a different unit is not counted.
+                    // stored display value. The units text must also match, so the same number
+                    // stored under a different unit is not counted.
                     duplicateMeasurement = dataFromHealthVault.Where(measures => measures.MeasurementDate.Date == glucoseMeasurement.MeasurementDate.Date && measures.MeasurementTime.GetValueOrDefault().Hour == glucoseMeasurement.MeasurementTime.GetValueOrDefault().Hour && measures.MeasurementTime.GetValueOrDefault().Minute == glucoseMeasurement.MeasurementTime.GetValueOrDefault().Minute && measures.MeasurementTime.GetValueOrDefault().Second == glucoseMeasurement.MeasurementTime.GetValueOrDefault().Second && measures.SugarLevelMgDL == Convert.ToDecimal(glucoseMeasurement.SugarLevelStringForSettingsUnit, GeneralDeclaration.UserMachineCultureInfo) && measures.Unit == glucoseMeasurement.UnitDisplayText).FirstOrDefault();
                     if (duplicateMeasurement != null)
                     {

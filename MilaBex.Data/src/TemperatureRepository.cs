@@ -844,19 +844,12 @@ namespace MilaBex.Data
                             }
                             else
                             {
-                                // If the local row is newer or equally new, the incoming values
-                                // are still written and its Source replaces the local one. After
-                                // that, later merges can match this row by Source.
+                                // If the local row is newer or equally new, its unit and time
+                                // are kept and only the incoming Source replaces the local one.
+                                // After that, later merges can match this row by Source.
                                 StringBuilder Query = new StringBuilder();
                                 Query.Append("Update TemperatureSettings set ");
-                                Query.Append("TemperatureUnit = '" + obj.TemperatureUnit + "', ");
-                                Query.Append("GlobalTime = '" + obj.GlobalTime.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
-                                Query.Append("Source = '" + EscapeSqlText(obj.Source) + "',");
-                                Query.Append("UpdatedSource = '" + EscapeSqlText(obj.UpdatedSource) + "',");
-                                if (obj.UpdatedDate == null)
-                                    Query.Append("UpdatedDate=Null");
-                                else
-                                    Query.Append(" UpdatedDate='" + obj.UpdatedDate.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "' ");
+                                Query.Append("Source = '" + EscapeSqlText(obj.Source) + "'");
                                 Query.Append(" where PatientId = " + obj.PatientId);
                                 mediactioninsertData.Add(Query.ToString());
                                 objDBHelper.ExecuteNonQueryList(mediactioninsertData);

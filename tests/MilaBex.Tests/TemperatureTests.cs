@@ -77,5 +77,24 @@ namespace MilaBex.Tests
             Assert.Equal("1", AddInFahrenheit(day, new TimeSpan(21, 45, 0), 98.6m));
             Assert.Equal(2, List().Count);
         }
+
+        [Fact]
+        public void OlderCloudUnitSettingDoesNotUndoANewerLocalChange()
+        {
+            // ucTemperatureSetting.SaveData with Fahrenheit ticked.
+            TemperatureSettings current = GeneralDeclaration.TemperatureSettingsForCurrentUser;
+            current.TemperatureUnit = (int)Enums.TemperatureUnit.Fahrenheit;
+            current.UpdatedSource = UpdatedSource(current.Source);
+            Assert.Equal(1, service.UpdateTemperatureSettings(current));
+
+            // ucUser.SetDownloadRequestObject download: the user's Celsius setting made earlier on another device.
+            var fromCloud = new TemperatureSettings
+            {
+                PatientId = GeneralDeclaration.currentSelectedPatientId, TemperatureUnit = (int)Enums.TemperatureUnit.Celsius,
+                CreatedDate = DateTime.Now.AddDays(-1), GlobalTime = DateTime.UtcNow.AddHours(-1), Source = "IO314ABCDEFTMS000001"
+            };
+            Assert.Equal(new[] { 1 }, service.InsertUpdateSyncResponceforTemperatureSettings(new List<TemperatureSettings> { fromCloud }));
+            Assert.Equal((int)Enums.TemperatureUnit.Fahrenheit, service.SelectAllTemperatureSettings().Single(t => t.PatientId == GeneralDeclaration.currentSelectedPatientId).TemperatureUnit);
+        }
     }
 }

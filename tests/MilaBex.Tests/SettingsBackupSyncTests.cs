@@ -100,6 +100,27 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void ActivitySettingsAreListedAndQueuedWithTheirStoredGoalAlarmAndDeviceFields()
+        {
+            // ucASSetting: a goal of 8000 steps.
+            var patientService = new PatientService();
+            ASSettings stored = patientService.SelectASSettingsByPatientID(SelectedPatientId);
+            stored.GoalSteps = 8000;
+            stored.RevisionCount++;
+            Assert.Equal(1, patientService.UpdateActivitySensorSettings(stored));
+
+            // What is queued for the cloud (the user's new settings and the change) carries the stored values.
+            Func<ASSettings, object[]> fields = s => new object[] { s.GoalUnit, s.AlarmStatus, s.MACAddress, s.UDID, s.Over100PctGoal, s.ActiveMode, s.isGoalReached };
+            List<ASSettings> queued = new SynchronizationService().GetJsonDataRecordsListByUserID(SelectedPatientId)
+                .Where(r => r.TableName == Enums.MedicationTableList.ASSettings.ToString()).Select(r => JsonConvert.DeserializeObject<ASSettings>(r.RecordData)).ToList();
+            Assert.Equal(2, queued.Count);
+            Assert.All(queued, q => Assert.Equal(fields(stored), fields(q)));
+            Assert.True(stored.Over100PctGoal);
+            // HelperClass.SelectSettingsForAllUsers lists the device address as stored.
+            Assert.Equal(stored.MACAddress, patientService.SelectAllActivitySensorSettings().Single(s => s.PatientID == SelectedPatientId).MACAddress);
+        }
+
+        [Fact]
         public void SavingUserDevicesReportsTheRowsWritten()
         {
             // ucUserDeviceSetting saves the devices of a user who has none yet, then saves them again.

@@ -66,8 +66,8 @@ namespace MilaBex.Client
                     this.rowPatientHeight.Height = new GridLength(0);
                 }
 
-                // LastName must not be null here, since Trim is called on it.
-                if (!this.Patient.LastName.Trim().Equals(string.Empty))
+                // A null LastName counts as missing, so its row stays visible.
+                if (!(this.Patient.LastName ?? string.Empty).Trim().Equals(string.Empty))
                 {
                     this.rowPatientLastName.MinHeight = 0;
                     this.rowPatientLastName.Height = new GridLength(0);
@@ -116,9 +116,9 @@ namespace MilaBex.Client
                 }
             }
 
-            // The last name is taken only when the stored one is blank, and it is copied without
-            // trimming.
-            if (this.Patient.LastName.Trim().Equals(string.Empty))
+            // The last name is taken only when the stored one is blank or missing, and it is copied
+            // without trimming.
+            if ((this.Patient.LastName ?? string.Empty).Trim().Equals(string.Empty))
                 this.Patient.LastName = this.txtLastName.Text;
 
             return this.Patient;

@@ -89,8 +89,8 @@ namespace MilaBex.Data
             isNullConditionAvailable = true;
           }
           // The surname is always the last clause, so isPrev is not set here; no later field needs
-          // a comma after it. LastName must be non-null, because Trim is called on it directly.
-          if (!patient.LastName.Trim().Equals(string.Empty))
+          // a comma after it. A null LastName counts as empty, so nothing is written for it.
+          if (!(patient.LastName ?? string.Empty).Trim().Equals(string.Empty))
           {
             if (isPrev)
               sbQueryUpdatePatient.Append(", ");

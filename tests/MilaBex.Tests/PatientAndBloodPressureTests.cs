@@ -86,6 +86,21 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void MissingBirthDateIsFilledInForAUserWithoutASurname()
+        {
+            int patientId = CreateUser(PatientFromForm("Jörg", "O'Neill", Gender.Male));
+            // A profile kept from an older database: no surname (NULL) and no birth date.
+            new MilaBex.Data.ConnectionClass().ExecuteNonQuery("Update Patient set LastName = NULL, DOB = NULL where PatientID = " + patientId);
+            var patientService = new PatientService();
+
+            // MainWindow lists the user for chAddMissingInformation, where only the birth date is picked.
+            Patient listed = patientService.FindUsersWithMissingDetails().Single(p => p.PatientID == patientId);
+            listed.DOB = new DateTime(1980, 5, 1);
+            Assert.Equal(1, patientService.UpdateMissingDetails(new List<Patient> { listed }));
+            Assert.Equal(new DateTime(1980, 5, 1), patientService.SelectPatientByID(patientId).DOB);
+        }
+
+        [Fact]
         public void BloodPressureByHandIsAddedEditedAndDeleted()
         {
             int patientId = CreateAndSelectUser("Jörg", "O'Neill", Gender.Male);

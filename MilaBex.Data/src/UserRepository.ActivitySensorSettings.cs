@@ -89,8 +89,8 @@ namespace MilaBex.Data
             isNullConditionAvailable = true;
           }
           // The surname is always the last clause, so isPrev is not set here; no later field needs
-          // a comma after it. LastName must be non-null, because Trim is called on it directly.
-          if (!patient.LastName.Trim().Equals(string.Empty))
+          // a comma after it. A null LastName counts as empty, so nothing is written for it.
+          if (!(patient.LastName ?? string.Empty).Trim().Equals(string.Empty))
           {
             if (isPrev)
               sbQueryUpdatePatient.Append(", ");
@@ -158,6 +158,7 @@ namespace MilaBex.Data
                                             AlarmStatus = data.Field<bool>("AlarmStatus"),
                                             AlarmMinute = data.Field<int?>("AlarmMinute").ConvertToInt(),
                                             AlarmHour = data.Field<int?>("AlarmHour").ConvertToInt(),
+                                            MACAddress=data.Field<string>("MACAddress"),
                                             UDID=data.Field<string>("UDID"),
                                             Over100PctGoal=data.Field<bool>("Over100PctGoal"),
                                             ActiveMode=data.Field<int?>("ActiveMode").ConvertToInt(),
@@ -165,6 +166,7 @@ namespace MilaBex.Data
                                             BMR=data.Field<int?>("BMR").ConvertToInt(),
                                             CalorieGoal=data.Field<int>("CalorieGoal").ConvertToInt(),
                                             isGoalReached=data.Field<bool>("IsGoalReached"),
+                                            CreatedDate=data.Field<DateTime?>("CreatedDate"),
                                             RevisionCount=data.Field<int>("RevisionCount"),
                                             GlobalTime=data.Field<DateTime?>("GlobalTime"),
                                             StrideRunInch=data.Field<int?>("StrideRunInch").ConvertToInt(),
@@ -268,6 +270,13 @@ namespace MilaBex.Data
                                         StrideRunCM = data.Field<int?>("StrideRunCm"),
                                         StrideRunFt = data.Field<int?>("StrideRunFt"),
                                         StrideRunInch = data.Field<int?>("StrideRunInch"),                                        
+                                        GoalUnit = data.Field<int?>("GoalUnit"),
+                                        AlarmStatus = data.Field<bool>("AlarmStatus"),
+                                        MACAddress = data.Field<string>("MACAddress"),
+                                        UDID = data.Field<string>("UDID"),
+                                        Over100PctGoal = data.Field<bool>("Over100PctGoal"),
+                                        ActiveMode = data.Field<int?>("ActiveMode").ConvertToInt(),
+                                        isGoalReached = data.Field<bool>("IsGoalReached"),
                                         CreatedDate = data.Field<DateTime>("CreatedDate"),
                                         UpdatedDate = data.Field<DateTime?>("UpdatedDate"),
                                         Revision = data.Field<int>("Revision"),

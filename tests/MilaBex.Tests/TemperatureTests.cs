@@ -89,5 +89,24 @@ namespace MilaBex.Tests
             List<TemperatureMeasurement> points = HelperMethods.GetAverageTemperatureMeasurementsByDay(new List<TemperatureMeasurement> { morning, evening });
             Assert.Equal(new[] { "on waking" + Environment.NewLine, "after paracetamol" + Environment.NewLine }, points.Select(m => m.Comment));
         }
+
+        [Fact]
+        public void OlderCloudUnitSettingDoesNotUndoANewerLocalChange()
+        {
+            // ucTemperatureSetting.SaveData with Fahrenheit ticked.
+            TemperatureSettings current = GeneralDeclaration.TemperatureSettingsForCurrentUser;
+            current.TemperatureUnit = (int)Enums.TemperatureUnit.Fahrenheit;
+            current.UpdatedSource = UpdatedSource(current.Source);
+            Assert.Equal(1, service.UpdateTemperatureSettings(current));
+
+            // ucUser.SetDownloadRequestObject download: the user's Celsius setting made earlier on another device.
+            var fromCloud = new TemperatureSettings
+            {
+                PatientId = GeneralDeclaration.currentSelectedPatientId, TemperatureUnit = (int)Enums.TemperatureUnit.Celsius,
+                CreatedDate = DateTime.Now.AddDays(-1), GlobalTime = DateTime.UtcNow.AddHours(-1), Source = "IO314ABCDEFTMS000001"
+            };
+            Assert.Equal(new[] { 1 }, service.InsertUpdateSyncResponceforTemperatureSettings(new List<TemperatureSettings> { fromCloud }));
+            Assert.Equal((int)Enums.TemperatureUnit.Fahrenheit, service.SelectAllTemperatureSettings().Single(t => t.PatientId == GeneralDeclaration.currentSelectedPatientId).TemperatureUnit);
+        }
     }
 }

@@ -268,9 +268,9 @@ namespace MilaBex.Data
                         counter = new CommonRepository().GetLastUsedIdentity(ManualGlucoseMeasurement.MeasurementMedicationRefToInsert[0].PatientId,
                             MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
 
-                    // MeasurementMedicationRefToInsert must be non-null here. An empty list leaves
-                    // the counter at 0 and inserts no links.
-                    foreach (MeasurementMedicationRef measure in ManualGlucoseMeasurement.MeasurementMedicationRefToInsert)
+                    // A null MeasurementMedicationRefToInsert is taken as an empty list, as in the
+                    // null check above. An empty list leaves the counter at 0 and inserts no links.
+                    foreach (MeasurementMedicationRef measure in ManualGlucoseMeasurement.MeasurementMedicationRefToInsert ?? new List<MeasurementMedicationRef>())
                     {
                         measure.GlucoseMeasurementId = GlucoseMeasurementID;
                         measure.Source = GeneralMethods.GenerateSource(SoftwarePrefix.PC.ToString(), GeneralDeclaration.CurrentReleaseVersion.VersionNr.ToString(),

@@ -147,5 +147,19 @@ namespace MilaBex.Tests
             Assert.Equal(126m, Assert.Single(inUnit(Enums.GlucoseUnit.mg_dL)).SugarLevelMgDL);
             Assert.Empty(inUnit(Enums.GlucoseUnit.mmol_L));
         }
+
+        [Fact]
+        public void ReadingSavedWithoutAMedicationListIsReportedSaved()
+        {
+            var measure = new GlucoseMeasurement
+            {
+                PatientId = SelectedPatientId, MeasurementDate = DateTime.Today.AddDays(-1), MeasurementTime = new DateTime().AddHours(9),
+                Unit = Enums.GlucoseUnit.mg_dL.ToString(), SugarLevelMgDL = 126m, SugarLevelMMOLL = 7.0m, IncludeInGraph = true, Comment = "",
+                IsAddedManually = true, RevisionCount = 1, DeviceClassDurationSettingId = GeneralDeclaration.DurationSettingsForCurrentUser.First().DeviceClassDurationSettingID,
+                MeasurementMedicationRefToInsert = null, Source = Source(Enums.TablePrefix.GLM, Enums.MedicationTableList.GlucoseMeasurement)
+            };
+            Assert.Equal("1", service.InsertManualGlucoseMeasurement(measure));
+            Assert.Equal(126m, List().Single().SugarLevelMgDL);
+        }
     }
 }

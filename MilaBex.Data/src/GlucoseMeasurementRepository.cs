@@ -817,7 +817,7 @@ namespace MilaBex.Data
                 objDeviceclas = DeviceDataobjs.GetDurationnameforBPandGlucoseMeasurements(GeneralDeclaration.currentSelectedPatientId);
 
                 // Only devices of class 2 are loaded. DeviceName and DeviceUnit are taken from the
-                // first of them, not matched to the row's DeviceId.
+                // one matching the row's DeviceId.
                 List<Devices> objDevice = DeviceDataobjs.GetAllDevices().Where(t => t.DeviceClassId == (int)DeviceClassName.BloodGlucoseMonitor && t.DeviceClassId != null).ToList();
 
                 oConnectionClass = new ConnectionClass();
@@ -866,8 +866,8 @@ namespace MilaBex.Data
                 if (glucoseMeasurementData != null)
                 {
                     glucoseMeasurementData.DeviceDuration = objDeviceclas.Where(t => t.DeviceClassDurationSettingID == glucoseMeasurementData.DeviceClassDurationSettingId).Select(b => b.Duration).FirstOrDefault();
-                    glucoseMeasurementData.DeviceName = objDevice.Select(t => t.DeviceName).FirstOrDefault();
-                    glucoseMeasurementData.DeviceUnit = objDevice.Select(t => t.Unit).FirstOrDefault();
+                    glucoseMeasurementData.DeviceName = objDevice.Where(t => t.DeviceId == glucoseMeasurementData.DeviceId).Select(t => t.DeviceName).FirstOrDefault();
+                    glucoseMeasurementData.DeviceUnit = objDevice.Where(t => t.DeviceId == glucoseMeasurementData.DeviceId).Select(t => t.Unit).FirstOrDefault();
                 }
                 return glucoseMeasurementData;
             }
@@ -933,8 +933,8 @@ namespace MilaBex.Data
                 if (glucoseMeasurementData != null)
                 {
                     glucoseMeasurementData.DeviceDuration = objDeviceclas.Where(t => t.DeviceClassDurationSettingID == glucoseMeasurementData.DeviceClassDurationSettingId).Select(b => b.Duration).FirstOrDefault();
-                    glucoseMeasurementData.DeviceName = objDevice.Select(t => t.DeviceName).FirstOrDefault();
-                    glucoseMeasurementData.DeviceUnit = objDevice.Select(t => t.Unit).FirstOrDefault();
+                    glucoseMeasurementData.DeviceName = objDevice.Where(t => t.DeviceId == glucoseMeasurementData.DeviceId).Select(t => t.DeviceName).FirstOrDefault();
+                    glucoseMeasurementData.DeviceUnit = objDevice.Where(t => t.DeviceId == glucoseMeasurementData.DeviceId).Select(t => t.Unit).FirstOrDefault();
                 }
                 return glucoseMeasurementData;
             }
@@ -1061,8 +1061,8 @@ namespace MilaBex.Data
                 foreach (var item in glucoseList)
                 {
                     item.DeviceDuration = objDeviceclas.Where(t => t.DeviceClassDurationSettingID == item.DeviceClassDurationSettingId).Select(b => b.Duration).FirstOrDefault();
-                    item.DeviceName = objDevice.Select(t => t.DeviceName).FirstOrDefault();
-                    item.DeviceUnit = objDevice.Select(t => t.Unit).FirstOrDefault();
+                    item.DeviceName = objDevice.Where(t => t.DeviceId == item.DeviceId).Select(t => t.DeviceName).FirstOrDefault();
+                    item.DeviceUnit = objDevice.Where(t => t.DeviceId == item.DeviceId).Select(t => t.Unit).FirstOrDefault();
                 }
                 return glucoseList;
 

@@ -742,9 +742,8 @@ namespace MilaBex.Data
                     if (measurementsData.DeviceDuration != TimePeriod.Morning.ToString() && measurementsData.DeviceDuration != TimePeriod.Evening.ToString())
                         measurementsData.DeviceDuration = TimePeriod.RESTOFTHEDAY.ToString();
 
-                    // DeviceName is the first device of the class, not one looked up by this row's
-                    // DeviceId.
-                    measurementsData.DeviceName = devicesList.Select(t => t.DeviceName).FirstOrDefault();
+                    // DeviceName is the name of the device of the class with this row's DeviceId.
+                    measurementsData.DeviceName = devicesList.Where(t => t.DeviceId == measurementsData.DeviceId).Select(t => t.DeviceName).FirstOrDefault();
                 }
 
                 return measurementsData;
@@ -814,7 +813,7 @@ namespace MilaBex.Data
                     if (measurementsData.DeviceDuration != TimePeriod.Morning.ToString() && measurementsData.DeviceDuration != TimePeriod.Evening.ToString())
                         measurementsData.DeviceDuration = TimePeriod.RESTOFTHEDAY.ToString();
 
-                    measurementsData.DeviceName = devicesList.Select(t => t.DeviceName).FirstOrDefault();
+                    measurementsData.DeviceName = devicesList.Where(t => t.DeviceId == measurementsData.DeviceId).Select(t => t.DeviceName).FirstOrDefault();
                 }
 
                 return measurementsData;
@@ -1339,7 +1338,7 @@ namespace MilaBex.Data
                     if (item.DeviceDuration != TimePeriod.Morning.ToString() && item.DeviceDuration != TimePeriod.Evening.ToString())
                         item.DeviceDuration = TimePeriod.RESTOFTHEDAY.ToString();
 
-                    item.DeviceName = devicesList.Select(t => t.DeviceName).FirstOrDefault();
+                    item.DeviceName = devicesList.Where(t => t.DeviceId == item.DeviceId).Select(t => t.DeviceName).FirstOrDefault();
                 }
 
                 return measurements;

@@ -22,6 +22,9 @@ namespace MilaBex.Tests
             Assert.Equal(new[] { "2 07:12:05 131 84 66", "2 19:40:00 152 97 81", "3 13:05:30 118 77 59" },
                 stored.Select(m => m.MeasurementDate.Value.Day + " " + m.MeasurementTime.Value.ToString("HH:mm:ss") + " " + m.Systolic + " " + m.Diastolic + " " + m.Pulse));
             Assert.All(stored, m => Assert.Equal((int)Enums.Devices.BM55, m.DeviceId));
+            // The queue ucUser uploads names the monitor the readings came from.
+            Assert.Equal(new[] { "BM55", "BM55", "BM55" }, new SynchronizationService().GetJsonDataRecordsListByUserID(SelectedPatientId)
+                .Where(r => r.TableName == Enums.MedicationTableList.Measurements.ToString()).Select(r => Newtonsoft.Json.JsonConvert.DeserializeObject<Measurements>(r.RecordData).DeviceName));
             Assert.Equal(new bool?[] { false, true, false }, stored.Select(m => m.HeartRhythmDisturbance));
             Assert.Equal(new bool?[] { false, false, true }, stored.Select(m => m.RestIndicator));
 

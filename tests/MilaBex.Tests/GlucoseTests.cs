@@ -161,5 +161,20 @@ namespace MilaBex.Tests
             Assert.Equal("1", service.InsertManualGlucoseMeasurement(measure));
             Assert.Equal(126m, List().Single().SugarLevelMgDL);
         }
+
+        [Fact]
+        public void ReadingQueuedForSynchronizationNamesTheMeterItCameFrom()
+        {
+            // A GL50 transfer (chShowGlucoseDataTransfer.saveMeasurements), then the queue ucUser uploads.
+            DateTime day = DateTime.Today.AddDays(-1);
+            var readings = new List<DC.BloodGlucose> { new DC.BloodGlucose { Date = day, Time = day.AddHours(7), SugarInmgdL = 110, SugarInmmolL = 6.12m, SerialNumber = "GL50-1" } };
+            List<GlucoseMeasurement> prepared = new DataTransferService().PrepareMeasurementsFromRecivedGlucoseData(readings, (int)Enums.Devices.GL50, Enums.GlucoseUnit.mmol_L.ToString());
+            prepared.ForEach(m => m.RevisionCount = 1);
+            Assert.Equal(1, service.InsertGlucoseMeasurement(prepared));
+
+            string queued = new SynchronizationService().GetJsonDataRecordsListByUserID(SelectedPatientId).Single(r => r.TableName == Enums.MedicationTableList.GlucoseMeasurement.ToString()).RecordData;
+            GlucoseMeasurement sent = Newtonsoft.Json.JsonConvert.DeserializeObject<GlucoseMeasurement>(queued);
+            Assert.Equal(new[] { "GL50", Enums.GlucoseUnit.mmol_L.ToString() }, new[] { sent.DeviceName, sent.DeviceUnit });
+        }
     }
 }

@@ -116,8 +116,8 @@ namespace MilaBex.Data
                     else
                         sbCommand.Append("'" + Convert.ToString(oMeasurements.Comment).Replace("'", "''") + "',");
                     sbCommand.Append(oMeasurements.IncludeInGraph + ",");                                       //// IncludeInGraph
-                    // A null stress level is stored as 5 on this path. The manual insert appends
-                    // the raw value instead.
+                    // A null stress level is stored as 5 on this path. The manual insert stores
+                    // NULL instead.
                     if (oMeasurements.StressLevel == null)
                         sbCommand.Append("5,");
                     else
@@ -282,9 +282,14 @@ namespace MilaBex.Data
                 else
                     sbCommand.Append("'" + Convert.ToString(measurements.Comment).Replace("'", "''") + "',");
                 sbCommand.Append(measurements.IncludeInGraph + ",");                                       //// IncludeInGraph
-                // A null StressLevel appends an empty value here, which leaves an empty slot in
-                // the VALUES list.
-                sbCommand.Append(measurements.StressLevel + ",");
+                if (measurements.StressLevel.HasValue)
+                {
+                    sbCommand.Append(measurements.StressLevel + ",");
+                }
+                else
+                {
+                    sbCommand.Append("NULL,");
+                }
                 //// StressLevel
                 sbCommand.Append(measurements.IsAddedManually + ",");                                      //// IsAddedManually  
                 sbCommand.Append(measurements.IsUpdatedManually + ",");                                    //// IsUpdatedManually  
@@ -321,9 +326,9 @@ namespace MilaBex.Data
                     if (measurements.MeasurementMedicationRefToInsert != null && measurements.MeasurementMedicationRefToInsert.Count > 0)
                         currentCounter = new CommonRepository().GetLastUsedIdentity(measurements.MeasurementMedicationRefToInsert[0].PatientId, MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
 
-                    // MeasurementMedicationRefToInsert is dereferenced without a null check. A
-                    // null list throws after the measurement and its history have been written.
-                    var medRefForThisMed = measurements.MeasurementMedicationRefToInsert;
+                    // A null MeasurementMedicationRefToInsert is taken as an empty list, as in the
+                    // null check above.
+                    var medRefForThisMed = measurements.MeasurementMedicationRefToInsert ?? new List<MeasurementMedicationRef>();
                     medRefForThisMed.ForEach(measurementMedicationRef =>
                     {
                         measurementMedicationRef.BPMeasurementId = measureID;

@@ -152,5 +152,17 @@ namespace MilaBex.Tests
             // Each slice takes the colour the program gives its grade everywhere else.
             Assert.All(pie, b => Assert.Equal(HelperMethods.GetChartAreaColor(b.Grade), b.SeriesColor));
         }
+
+        [Fact]
+        public void BloodPressureWithoutAStressLevelOrMedicationListIsSaved()
+        {
+            int patientId = CreateAndSelectUser();
+            var service = new MeasurementsService();
+            Measurements reading = ReadingByHand(new DateTime(2024, 3, 5), new TimeSpan(8, 0, 0), 130, 85, 70);
+            reading.StressLevel = null;
+            reading.MeasurementMedicationRefToInsert = null;
+            Assert.Equal("1", service.InsertMeasurementsSingle(reading, true));
+            Assert.Null(service.SelectMeasurementsByPatientId(patientId).Single().StressLevel);
+        }
     }
 }

@@ -1486,7 +1486,14 @@ namespace MilaBex.Data
                             else
                                 sbCommand.Append("'" + Convert.ToString(data.Comment).Replace("'", "''") + "',");
                             sbCommand.Append(data.IncludeInGraph + ",");                                       //// IncludeInGraph
-                            sbCommand.Append(data.StressLevel + ",");                                          //// StressLevel
+                            if (data.StressLevel.HasValue)
+                            {
+                                sbCommand.Append(data.StressLevel + ",");                                      //// StressLevel
+                            }
+                            else
+                            {
+                                sbCommand.Append("NULL,");
+                            }
                             sbCommand.Append(data.IsAddedManually + ",");                                      //// IsAddedManually  
                             sbCommand.Append(data.IsUpdatedManually + ",");                                    //// IsUpdatedManually  
                             //// DeviceId
@@ -1563,9 +1570,14 @@ namespace MilaBex.Data
                             sbCommand.Append("Revision = " + data.Revision + ",");
                             sbCommand.Append("RevisionCount = " + data.RevisionCount + ",");
                             sbCommand.Append("GlobalTime = '" + data.GlobalTime.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
-                            // StressLevel.Value throws if the incoming StressLevel is null. The
-                            // exception is caught below and aborts the whole batch.
-                            sbCommand.Append("StressLevel = " + data.StressLevel.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + ",");
+                            if (data.StressLevel.HasValue)
+                            {
+                                sbCommand.Append("StressLevel = " + data.StressLevel.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + ",");
+                            }
+                            else
+                            {
+                                sbCommand.Append("StressLevel = NULL,");
+                            }
                             sbCommand.Append("IsAddedManually = " + data.IsAddedManually + ",");
                             sbCommand.Append("IsUpdatedManually = " + data.IsUpdatedManually + ",");
                             //// DeviceId

@@ -164,5 +164,24 @@ namespace MilaBex.Tests
             Assert.Equal("1", service.InsertMeasurementsSingle(reading, true));
             Assert.Null(service.SelectMeasurementsByPatientId(patientId).Single().StressLevel);
         }
+
+        [Fact]
+        public void CloudBloodPressureWithoutAStressLevelIsStoredAndUpdated()
+        {
+            // ucUser.SynchronizationProcess: a reading from another device that brings no stress level, then a later change of it.
+            int patientId = CreateAndSelectUser();
+            var service = new MeasurementsService();
+            var fromCloud = new Measurements
+            {
+                PatientId = patientId, Systolic = 128, Diastolic = 82, Pulse = 66, MeasurementDate = new DateTime(2024, 3, 5),
+                MeasurementTimeWithDate = new DateTime(2024, 3, 5, 8, 0, 0), IncludeInGraph = true, RevisionCount = 1,
+                CreatedDate = DateTime.Now, GlobalTime = DateTime.UtcNow.AddMinutes(-5), Source = "IO314ABCDEFMEA000001"
+            };
+            Assert.Equal(new[] { 1 }, service.InsertUpdateSyncResponceforbp(new List<Measurements> { fromCloud }));
+            fromCloud.Systolic = 135;
+            fromCloud.GlobalTime = DateTime.UtcNow;
+            Assert.Equal(new[] { 1 }, service.InsertUpdateSyncResponceforbp(new List<Measurements> { fromCloud }));
+            Assert.Equal(135, service.SelectMeasurementsByPatientId(patientId).Single().Systolic);
+        }
     }
 }

@@ -398,8 +398,8 @@ namespace MilaBex.Data
 
                 string sqlQuery;
                 // Dates are compared with MinValue through their culture strings; MinValue means
-                // "no bound". With both bounds at MinValue the filter stays empty, which produces
-                // "And  And" in the command below.
+                // "no bound". With both bounds at MinValue the filter stays empty and the command
+                // below leaves it out, so every live reading of the patient is deleted.
                 if (startDate.ToString(GeneralDeclaration.UserMachineCultureInfo) != DateTime.MinValue.ToString(GeneralDeclaration.UserMachineCultureInfo) || endDate.ToString(GeneralDeclaration.UserMachineCultureInfo) != DateTime.MinValue.ToString(GeneralDeclaration.UserMachineCultureInfo))
                 {
                     // if date values are proper and checkbox filter check candition is ok
@@ -420,7 +420,7 @@ namespace MilaBex.Data
                 string sbCommand = "Update Measurements set IsDeleted = true,RevisionCount = RevisionCount + 1,GlobalTime = '"
                    + DateTime.Now.ToUniversalTime().ToString(GeneralDeclaration.UserMachineCultureInfo) +
                     "', DeletedDate = '" + DateTime.Now.ToString(GeneralDeclaration.UserMachineCultureInfo) + "' where PatientId = " + patientId + " And " +
-                    sqlQuery + " And IsDeleted = false";
+                    (sqlQuery == "" ? "" : sqlQuery + " And ") + "IsDeleted = false";
 
                 return connectionClass.ExecuteNonQuery(sbCommand);
             }

@@ -183,5 +183,16 @@ namespace MilaBex.Tests
             Assert.Equal(new[] { 1 }, service.InsertUpdateSyncResponceforbp(new List<Measurements> { fromCloud }));
             Assert.Equal(135, service.SelectMeasurementsByPatientId(patientId).Single().Systolic);
         }
+
+        [Fact]
+        public void DeletingReadingsWithoutDatesDeletesThemAll()
+        {
+            int patientId = CreateAndSelectUser();
+            var service = new MeasurementsService();
+            AddBloodPressure(new DateTime(2024, 3, 1, 8, 0, 0), 120);
+            AddBloodPressure(new DateTime(2024, 3, 9, 8, 0, 0), 140);
+            Assert.Equal(2, service.DeleteMeasurementsByPatientIdWithDateRange(patientId, DateTime.MinValue, DateTime.MinValue));
+            Assert.Empty(service.SelectMeasurementsByPatientId(patientId));
+        }
     }
 }

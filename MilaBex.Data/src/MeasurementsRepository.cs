@@ -116,8 +116,8 @@ namespace MilaBex.Data
                     else
                         sbCommand.Append("'" + Convert.ToString(oMeasurements.Comment).Replace("'", "''") + "',");
                     sbCommand.Append(oMeasurements.IncludeInGraph + ",");                                       //// IncludeInGraph
-                    // A null stress level is stored as 5 on this path. The manual insert appends
-                    // the raw value instead.
+                    // A null stress level is stored as 5 on this path. The manual insert stores
+                    // NULL instead.
                     if (oMeasurements.StressLevel == null)
                         sbCommand.Append("5,");
                     else
@@ -282,9 +282,14 @@ namespace MilaBex.Data
                 else
                     sbCommand.Append("'" + Convert.ToString(measurements.Comment).Replace("'", "''") + "',");
                 sbCommand.Append(measurements.IncludeInGraph + ",");                                       //// IncludeInGraph
-                // A null StressLevel appends an empty value here, which leaves an empty slot in
-                // the VALUES list.
-                sbCommand.Append(measurements.StressLevel + ",");
+                if (measurements.StressLevel.HasValue)
+                {
+                    sbCommand.Append(measurements.StressLevel + ",");
+                }
+                else
+                {
+                    sbCommand.Append("NULL,");
+                }
                 //// StressLevel
                 sbCommand.Append(measurements.IsAddedManually + ",");                                      //// IsAddedManually  
                 sbCommand.Append(measurements.IsUpdatedManually + ",");                                    //// IsUpdatedManually  
@@ -321,9 +326,9 @@ namespace MilaBex.Data
                     if (measurements.MeasurementMedicationRefToInsert != null && measurements.MeasurementMedicationRefToInsert.Count > 0)
                         currentCounter = new CommonRepository().GetLastUsedIdentity(measurements.MeasurementMedicationRefToInsert[0].PatientId, MedicationTableList.MeasurementMedicationRef.ToString()).Counter;
 
-                    // MeasurementMedicationRefToInsert is dereferenced without a null check. A
-                    // null list throws after the measurement and its history have been written.
-                    var medRefForThisMed = measurements.MeasurementMedicationRefToInsert;
+                    // A null MeasurementMedicationRefToInsert is taken as an empty list, as in the
+                    // null check above.
+                    var medRefForThisMed = measurements.MeasurementMedicationRefToInsert ?? new List<MeasurementMedicationRef>();
                     medRefForThisMed.ForEach(measurementMedicationRef =>
                     {
                         measurementMedicationRef.BPMeasurementId = measureID;
@@ -393,8 +398,8 @@ namespace MilaBex.Data
 
                 string sqlQuery;
                 // Dates are compared with MinValue through their culture strings; MinValue means
-                // "no bound". With both bounds at MinValue the filter stays empty, which produces
-                // "And  And" in the command below.
+                // "no bound". With both bounds at MinValue the filter stays empty and the command
+                // below leaves it out, so every live reading of the patient is deleted.
                 if (startDate.ToString(GeneralDeclaration.UserMachineCultureInfo) != DateTime.MinValue.ToString(GeneralDeclaration.UserMachineCultureInfo) || endDate.ToString(GeneralDeclaration.UserMachineCultureInfo) != DateTime.MinValue.ToString(GeneralDeclaration.UserMachineCultureInfo))
                 {
                     // if date values are proper and checkbox filter check candition is ok
@@ -415,7 +420,7 @@ namespace MilaBex.Data
                 string sbCommand = "Update Measurements set IsDeleted = true,RevisionCount = RevisionCount + 1,GlobalTime = '"
                    + DateTime.Now.ToUniversalTime().ToString(GeneralDeclaration.UserMachineCultureInfo) +
                     "', DeletedDate = '" + DateTime.Now.ToString(GeneralDeclaration.UserMachineCultureInfo) + "' where PatientId = " + patientId + " And " +
-                    sqlQuery + " And IsDeleted = false";
+                    (sqlQuery == "" ? "" : sqlQuery + " And ") + "IsDeleted = false";
 
                 return connectionClass.ExecuteNonQuery(sbCommand);
             }
@@ -742,9 +747,8 @@ namespace MilaBex.Data
                     if (measurementsData.DeviceDuration != TimePeriod.Morning.ToString() && measurementsData.DeviceDuration != TimePeriod.Evening.ToString())
                         measurementsData.DeviceDuration = TimePeriod.RESTOFTHEDAY.ToString();
 
-                    // DeviceName is the first device of the class, not one looked up by this row's
-                    // DeviceId.
-                    measurementsData.DeviceName = devicesList.Select(t => t.DeviceName).FirstOrDefault();
+                    // DeviceName is the name of the device of the class with this row's DeviceId.
+                    measurementsData.DeviceName = devicesList.Where(t => t.DeviceId == measurementsData.DeviceId).Select(t => t.DeviceName).FirstOrDefault();
                 }
 
                 return measurementsData;
@@ -814,7 +818,7 @@ namespace MilaBex.Data
                     if (measurementsData.DeviceDuration != TimePeriod.Morning.ToString() && measurementsData.DeviceDuration != TimePeriod.Evening.ToString())
                         measurementsData.DeviceDuration = TimePeriod.RESTOFTHEDAY.ToString();
 
-                    measurementsData.DeviceName = devicesList.Select(t => t.DeviceName).FirstOrDefault();
+                    measurementsData.DeviceName = devicesList.Where(t => t.DeviceId == measurementsData.DeviceId).Select(t => t.DeviceName).FirstOrDefault();
                 }
 
                 return measurementsData;
@@ -1339,7 +1343,7 @@ namespace MilaBex.Data
                     if (item.DeviceDuration != TimePeriod.Morning.ToString() && item.DeviceDuration != TimePeriod.Evening.ToString())
                         item.DeviceDuration = TimePeriod.RESTOFTHEDAY.ToString();
 
-                    item.DeviceName = devicesList.Select(t => t.DeviceName).FirstOrDefault();
+                    item.DeviceName = devicesList.Where(t => t.DeviceId == item.DeviceId).Select(t => t.DeviceName).FirstOrDefault();
                 }
 
                 return measurements;
@@ -1482,7 +1486,14 @@ namespace MilaBex.Data
                             else
                                 sbCommand.Append("'" + Convert.ToString(data.Comment).Replace("'", "''") + "',");
                             sbCommand.Append(data.IncludeInGraph + ",");                                       //// IncludeInGraph
-                            sbCommand.Append(data.StressLevel + ",");                                          //// StressLevel
+                            if (data.StressLevel.HasValue)
+                            {
+                                sbCommand.Append(data.StressLevel + ",");                                      //// StressLevel
+                            }
+                            else
+                            {
+                                sbCommand.Append("NULL,");
+                            }
                             sbCommand.Append(data.IsAddedManually + ",");                                      //// IsAddedManually  
                             sbCommand.Append(data.IsUpdatedManually + ",");                                    //// IsUpdatedManually  
                             //// DeviceId
@@ -1559,9 +1570,14 @@ namespace MilaBex.Data
                             sbCommand.Append("Revision = " + data.Revision + ",");
                             sbCommand.Append("RevisionCount = " + data.RevisionCount + ",");
                             sbCommand.Append("GlobalTime = '" + data.GlobalTime.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + "',");
-                            // StressLevel.Value throws if the incoming StressLevel is null. The
-                            // exception is caught below and aborts the whole batch.
-                            sbCommand.Append("StressLevel = " + data.StressLevel.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + ",");
+                            if (data.StressLevel.HasValue)
+                            {
+                                sbCommand.Append("StressLevel = " + data.StressLevel.Value.ToString(GeneralDeclaration.UserMachineCultureInfo) + ",");
+                            }
+                            else
+                            {
+                                sbCommand.Append("StressLevel = NULL,");
+                            }
                             sbCommand.Append("IsAddedManually = " + data.IsAddedManually + ",");
                             sbCommand.Append("IsUpdatedManually = " + data.IsUpdatedManually + ",");
                             //// DeviceId

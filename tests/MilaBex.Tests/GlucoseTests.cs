@@ -147,5 +147,34 @@ namespace MilaBex.Tests
             Assert.Equal(126m, Assert.Single(inUnit(Enums.GlucoseUnit.mg_dL)).SugarLevelMgDL);
             Assert.Empty(inUnit(Enums.GlucoseUnit.mmol_L));
         }
+
+        [Fact]
+        public void ReadingSavedWithoutAMedicationListIsReportedSaved()
+        {
+            var measure = new GlucoseMeasurement
+            {
+                PatientId = SelectedPatientId, MeasurementDate = DateTime.Today.AddDays(-1), MeasurementTime = new DateTime().AddHours(9),
+                Unit = Enums.GlucoseUnit.mg_dL.ToString(), SugarLevelMgDL = 126m, SugarLevelMMOLL = 7.0m, IncludeInGraph = true, Comment = "",
+                IsAddedManually = true, RevisionCount = 1, DeviceClassDurationSettingId = GeneralDeclaration.DurationSettingsForCurrentUser.First().DeviceClassDurationSettingID,
+                MeasurementMedicationRefToInsert = null, Source = Source(Enums.TablePrefix.GLM, Enums.MedicationTableList.GlucoseMeasurement)
+            };
+            Assert.Equal("1", service.InsertManualGlucoseMeasurement(measure));
+            Assert.Equal(126m, List().Single().SugarLevelMgDL);
+        }
+
+        [Fact]
+        public void ReadingQueuedForSynchronizationNamesTheMeterItCameFrom()
+        {
+            // A GL50 transfer (chShowGlucoseDataTransfer.saveMeasurements), then the queue ucUser uploads.
+            DateTime day = DateTime.Today.AddDays(-1);
+            var readings = new List<DC.BloodGlucose> { new DC.BloodGlucose { Date = day, Time = day.AddHours(7), SugarInmgdL = 110, SugarInmmolL = 6.12m, SerialNumber = "GL50-1" } };
+            List<GlucoseMeasurement> prepared = new DataTransferService().PrepareMeasurementsFromRecivedGlucoseData(readings, (int)Enums.Devices.GL50, Enums.GlucoseUnit.mmol_L.ToString());
+            prepared.ForEach(m => m.RevisionCount = 1);
+            Assert.Equal(1, service.InsertGlucoseMeasurement(prepared));
+
+            string queued = new SynchronizationService().GetJsonDataRecordsListByUserID(SelectedPatientId).Single(r => r.TableName == Enums.MedicationTableList.GlucoseMeasurement.ToString()).RecordData;
+            GlucoseMeasurement sent = Newtonsoft.Json.JsonConvert.DeserializeObject<GlucoseMeasurement>(queued);
+            Assert.Equal(new[] { "GL50", Enums.GlucoseUnit.mmol_L.ToString() }, new[] { sent.DeviceName, sent.DeviceUnit });
+        }
     }
 }

@@ -167,5 +167,47 @@ namespace MilaBex.Tests
             // Each slice takes the colour the program gives its grade everywhere else.
             Assert.All(pie, b => Assert.Equal(HelperMethods.GetChartAreaColor(b.Grade), b.SeriesColor));
         }
+
+        [Fact]
+        public void BloodPressureWithoutAStressLevelOrMedicationListIsSaved()
+        {
+            int patientId = CreateAndSelectUser();
+            var service = new MeasurementsService();
+            Measurements reading = ReadingByHand(new DateTime(2024, 3, 5), new TimeSpan(8, 0, 0), 130, 85, 70);
+            reading.StressLevel = null;
+            reading.MeasurementMedicationRefToInsert = null;
+            Assert.Equal("1", service.InsertMeasurementsSingle(reading, true));
+            Assert.Null(service.SelectMeasurementsByPatientId(patientId).Single().StressLevel);
+        }
+
+        [Fact]
+        public void CloudBloodPressureWithoutAStressLevelIsStoredAndUpdated()
+        {
+            // ucUser.SynchronizationProcess: a reading from another device that brings no stress level, then a later change of it.
+            int patientId = CreateAndSelectUser();
+            var service = new MeasurementsService();
+            var fromCloud = new Measurements
+            {
+                PatientId = patientId, Systolic = 128, Diastolic = 82, Pulse = 66, MeasurementDate = new DateTime(2024, 3, 5),
+                MeasurementTimeWithDate = new DateTime(2024, 3, 5, 8, 0, 0), IncludeInGraph = true, RevisionCount = 1,
+                CreatedDate = DateTime.Now, GlobalTime = DateTime.UtcNow.AddMinutes(-5), Source = "IO314ABCDEFMEA000001"
+            };
+            Assert.Equal(new[] { 1 }, service.InsertUpdateSyncResponceforbp(new List<Measurements> { fromCloud }));
+            fromCloud.Systolic = 135;
+            fromCloud.GlobalTime = DateTime.UtcNow;
+            Assert.Equal(new[] { 1 }, service.InsertUpdateSyncResponceforbp(new List<Measurements> { fromCloud }));
+            Assert.Equal(135, service.SelectMeasurementsByPatientId(patientId).Single().Systolic);
+        }
+
+        [Fact]
+        public void DeletingReadingsWithoutDatesDeletesThemAll()
+        {
+            int patientId = CreateAndSelectUser();
+            var service = new MeasurementsService();
+            AddBloodPressure(new DateTime(2024, 3, 1, 8, 0, 0), 120);
+            AddBloodPressure(new DateTime(2024, 3, 9, 8, 0, 0), 140);
+            Assert.Equal(2, service.DeleteMeasurementsByPatientIdWithDateRange(patientId, DateTime.MinValue, DateTime.MinValue));
+            Assert.Empty(service.SelectMeasurementsByPatientId(patientId));
+        }
     }
 }

@@ -439,9 +439,9 @@ namespace MilaBex.Client
 
         /// <summary>
         /// CancelAsync only requests cancellation. The sync workers are made with
-        /// WorkerSupportsCancellation, so both get the request; DoWork must check
-        /// CancellationPending for it to stop them. Any exception is swallowed here so the flags
-        /// are always reset.
+        /// WorkerSupportsCancellation, so both get the request, and their completed handlers
+        /// then skip the completion step. Any exception is swallowed here so the flags are always
+        /// reset.
         /// </summary>
         public void killAutoSync()
         {
@@ -456,9 +456,8 @@ namespace MilaBex.Client
             {
                 
             }
-            // Flags are reset right away, even though workers may still be running until they
-            // observe cancellation; their DoWork makes one call and does not check for it, so a
-            // running worker goes on to its end.
+            // Flags are reset right away; a running worker's DoWork makes one call and goes on to
+            // its end, but its completion no longer counts towards a sync.
             resetAutoSyncFlag();
         }
     }

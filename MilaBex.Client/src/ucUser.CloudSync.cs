@@ -36,7 +36,9 @@ namespace MilaBex.Client
         /// </summary>
         private void datadownloadWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-         
+            // A worker that killAutoSync cancelled finishes without counting towards a sync.
+            if (((BackgroundWorker)sender).CancellationPending)
+                return;
             // Below condition is true when Both Pc Service and Tablet Service Finished syncing the data.
             isDownloadComplete = true;
             if (isUploadComplete && isDownloadComplete)
@@ -68,7 +70,8 @@ namespace MilaBex.Client
         /// </summary>
         private void datauplodWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-           
+            if (((BackgroundWorker)sender).CancellationPending)
+                return;
             // Below condition is true when Both Pc Service and Tablet Service Finished syncing the data.
             isUploadComplete = true;
             if (isUploadComplete && isDownloadComplete)

@@ -1032,7 +1032,7 @@ namespace MilaBex.Client
 
                 // The stress level row is hidden for both user levels.
                 brdStressLevelValue.Visibility = Visibility.Hidden;
-                brdStresslevel.Visibility = Visibility.Hidden;
+                brdStressLevel.Visibility = Visibility.Hidden;
 
                 Grid.SetRow(lblManuallyAdded, 5);
                 Grid.SetColumn(lblManuallyAdded, 3);
